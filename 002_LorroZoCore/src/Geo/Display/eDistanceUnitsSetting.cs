@@ -1,0 +1,10 @@
+namespace LorroZo.Core.Geo.Display
+{
+    /// <summary>
+    /// English means nautical miles for alarm distances.
+    /// </summary>
+    public enum eDistanceUnitsSetting
+    {
+        Metric, English
+    }
+}

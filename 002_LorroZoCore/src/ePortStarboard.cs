@@ -1,0 +1,11 @@
+namespace LorroZo.Core
+{
+    /// <summary>
+    /// The side of a sidescan channel.
+    /// </summary>
+    public enum ePortStarboard
+    {
+        Port,
+        Starboard,
+    }
+}

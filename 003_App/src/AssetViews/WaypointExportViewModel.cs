@@ -1,0 +1,140 @@
+namespace AssetViews
+{
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Windows.Input;
+    using LorroZo;
+    using LorroZo.FileHandling;
+    using LorroZo.Models;
+    using LorroZo.ViewModels;
+
+    /// <summary>
+    /// Export dialog state for a flat list of waypoints. One exporter per format is built on first
+    /// use and then cached, and every exporter shares the same waypoint list, collection name and
+    /// options object.
+    /// </summary>
+    internal sealed class WaypointExportViewModel : ViewModelBase
+    {
+        private readonly List<Waypoint> waypoints;
+
+        private readonly string collectionName;
+
+        private readonly string title;
+
+        private readonly string windowTitle;
+
+        private readonly ExportOptions exportOptions;
+
+        private dje_z3ZHJ2MCW6W6PT5ZEET28YKHKU4PVKYZV446AY9GTQQUD5NN9EAXYYC4SRSSF57W4EA_ejd shapefileExporter;
+
+        private dje_zC4UWMNBKYZHLW9B54F3GETE85EH6DF2YM93FQRFDLUNP4H2NXHN5Q_ejd kmlExporter;
+
+        private UsrExporter usrExporter;
+
+        private CsvExporter csvExporter;
+
+        private GpxExporter gpxExporter;
+
+        private HumminbirdExporter humminbirdExporter;
+
+        public WaypointExportViewModel(string filenamebase, IEnumerable<WaypointCollection> wc)
+        {
+            windowTitle = Title;
+            title = filenamebase + ResourceStrings.bka(907089892);
+            // When aog.kpb() returns null, a fresh ExportOptions with defaults is used instead.
+            exportOptions = aog.kpb()?.Clone() ?? new ExportOptions();
+            waypoints = new List<Waypoint>();
+            // Waypoints from all collections are flattened in collection order, and duplicates are
+            // kept. An empty sequence gives an empty list.
+            foreach (var v in wc.SelectMany(v => v.Waypoints))
+            {
+                waypoints.Add(v);
+            }
+
+            // Only the first collection's name is used. With no collections, or a null or empty
+            // name, it falls back to the resource default below.
+            if (wc.Any())
+            {
+                collectionName = wc.First().Name;
+            }
+
+            collectionName = string.IsNullOrEmpty(collectionName) ? ResourceStrings.bka(907042767) : collectionName;
+        }
+
+        /// <summary>
+        /// ToList snapshots the sequence, so later changes to the caller's source are not seen by
+        /// the exporters.
+        /// </summary>
+        public WaypointExportViewModel(string filenamebase, IEnumerable<Waypoint> waypoints)
+        {
+            windowTitle = Title;
+            title = filenamebase + ResourceStrings.bka(907089892);
+            exportOptions = aog.kpb()?.Clone() ?? new ExportOptions();
+            this.waypoints = waypoints.ToList();
+            collectionName = ResourceStrings.bka(907042767);
+        }
+
+        public string Title => title;
+
+        public string WindowTitle => windowTitle;
+
+        protected override void ExecuteExport()
+        {
+            // Export runs only when the current format's check returns true. A null result counts
+            // as false, so nothing is written.
+            if (SelectedFormatViewModel?.__n9eef3bc1f0d593cb4ab169ee() ?? false)
+            {
+                base.ExecuteExport();
+            }
+        }
+
+        public ICommand WriteFile => new RelayCommand(OnWriteFile, a => dje_zA3T4J5BJ9VD7BTZ46VGYE_ejd.pls());
+
+        public eExportFormat ExportFormat
+        {
+            get => exportOptions.SelectedExportFormat;
+            set
+            {
+                exportOptions.SelectedExportFormat = value;
+                // Both dependent properties are re-announced, so bindings to the format and its
+                // settings view refresh together.
+                __n1b0f8cc56f34f116a6518df4(ResourceStrings.bka(907052669));
+                __n1b0f8cc56f34f116a6518df4(ResourceStrings.bka(907089900));
+            }
+        }
+
+        public asr SelectedFormatViewModel
+        {
+            // Any format value outside the six handled ones throws, including an unset or cast
+            // integer value.
+            get => ExportFormat switch
+            {
+                eExportFormat.Humminbird => GetHumminbirdExporter(),
+                eExportFormat.Gpx => GetGpxExporter(),
+                eExportFormat.CSV => GetCsvExporter(),
+                eExportFormat.USR => GetUsrExporter(),
+                eExportFormat.KML => GetKmlExporter(),
+                eExportFormat.Shapefile => GetShapefileExporter(),
+                _ => throw new System.ArgumentOutOfRangeException()
+            };
+        }
+
+        /// <summary>
+        /// Each getter creates its exporter once and caches it. Switching away from a format and
+        /// back returns the same instance with the settings the user already changed.
+        /// </summary>
+        private dje_z3ZHJ2MCW6W6PT5ZEET28YKHKU4PVKYZV446AY9GTQQUD5NN9EAXYYC4SRSSF57W4EA_ejd GetShapefileExporter() => shapefileExporter ?? (shapefileExporter = new dje_z3ZHJ2MCW6W6PT5ZEET28YKHKU4PVKYZV446AY9GTQQUD5NN9EAXYYC4SRSSF57W4EA_ejd(collectionName, waypoints, exportOptions.ShapefileExportOptions));
+
+        private dje_zC4UWMNBKYZHLW9B54F3GETE85EH6DF2YM93FQRFDLUNP4H2NXHN5Q_ejd GetKmlExporter() => kmlExporter ?? (kmlExporter = new dje_zC4UWMNBKYZHLW9B54F3GETE85EH6DF2YM93FQRFDLUNP4H2NXHN5Q_ejd(collectionName, waypoints));
+
+        private UsrExporter GetUsrExporter() => usrExporter ?? (usrExporter = new UsrExporter(waypoints, exportOptions.USRExportOptions));
+
+        private CsvExporter GetCsvExporter() => csvExporter ?? (csvExporter = new CsvExporter(waypoints, exportOptions.CSVExportOptions));
+
+        private GpxExporter GetGpxExporter() => gpxExporter ?? (gpxExporter = new GpxExporter(collectionName, waypoints, exportOptions.GPXExportOptions));
+
+        private HumminbirdExporter GetHumminbirdExporter() => humminbirdExporter ?? (humminbirdExporter = new HumminbirdExporter(collectionName, waypoints, exportOptions.HBExportOptions));
+
+        private void OnWriteFile(object a) => ExecuteExport();
+    }
+}

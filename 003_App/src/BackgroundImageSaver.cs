@@ -1,0 +1,15 @@
+using LorroZo.Models;
+
+public sealed class BackgroundImageSaver : UndoableAction
+{
+    public BackgroundImageSaver(BackgroundImage backgroundImage, string newName)
+    {
+        // The rename and its database update are handed to ksh together, so both run as one
+        // undoable step.
+        ksh(() =>
+        {
+            backgroundImage.Name = newName;
+            new ImageRepository(WorkspaceManager.Instance.DB).UpdateName(backgroundImage);
+        });
+    }
+}

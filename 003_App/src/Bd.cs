@@ -1,0 +1,209 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+/// <summary>
+/// Reads the header once when constructed; each enumeration reopens the file and re-reads it, so
+/// the file must still exist and hold the same layout.
+/// </summary>
+public sealed class RecordFile : ProfileSourceBase
+{
+    private readonly string _path;
+    private short _version;
+    private bool _valid;
+
+    private readonly short _fileType;
+    private readonly int _fileHeaderSize;
+
+    public RecordFile(string path)
+    {
+        _path = path;
+
+        using (var fs = new BinaryReader(new FileStream(_path, FileMode.Open, FileAccess.Read, FileShare.Read)))
+        {
+            // read header
+            _fileType = fs.ReadInt16();
+            var headerSize = fs.ReadInt16();
+            // The declared header size is read but not used; records start 10 bytes in for type 1
+            // and 8 bytes in otherwise.
+            _fileHeaderSize = (_fileType == 1) ? 10 : 8;
+
+            SetVersion(fs.ReadInt16());
+            SetIsValid(fs.ReadInt16() == 0);
+
+            // Consumes a fifth Int16 so the header read covers 10 bytes, matching the type 1
+            // record offset.
+            fs.ReadInt16();
+        }
+    }
+
+    public short GetCount()
+    {
+        return _version;
+    }
+
+    private void SetVersion(short version)
+    {
+        _version = version;
+    }
+
+    public bool GetIsValid()
+    {
+        return _valid;
+    }
+
+    private void SetIsValid(bool valid)
+    {
+        _valid = valid;
+    }
+
+    public static DateTimeOffset ReadTimestamp(string path)
+    {
+        using (var fs = new BinaryReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read)))
+        {
+            // Only type 2 files carry a timestamp; any other type yields MinValue.
+            if (fs.ReadInt16() != 2)
+                return DateTimeOffset.MinValue;
+            // Together with the 2-byte type field, this places the Unix seconds value at byte
+            // offset 68.
+            fs.ReadBytes(66);
+            // Read as signed seconds since 1970 UTC, so a negative value gives a time before 1970
+            // and is rejected below.
+            var time = DateTimeOffset.FromUnixTimeSeconds(fs.ReadInt32());
+
+            // stupid, but there seem to be bad times in some files
+            // 01-01-2012 to 10 days from current time
+            return time > new DateTimeOffset(new DateTime(2012, 1, 1)) && time < DateTimeOffset.Now + new TimeSpan(10, 0, 0, 0)
+                ? time
+                : DateTimeOffset.MinValue;
+        }
+    }
+
+    private RecordReaderBase GetCreatePing()
+    {
+        // Picks the record parser for the file type; every type other than 1 uses the generic
+        // binary parser.
+        return _fileType == 1
+            ? (RecordReaderBase)new BdPingVersion1(this)
+            : new BinaryRecordParser();
+    }
+
+    public override IEnumerator<SonarRecord> GetEnumerator()
+    {
+        var p = GetCreatePing();
+
+        using (var fs = new BinaryReader(new FileStream(_path, FileMode.Open, FileAccess.Read, FileShare.Read)))
+        {
+            // skip the header
+            fs.ReadBytes(_fileHeaderSize);
+
+            // Loops until the stream is used up, so every ReadRecord call must advance the
+            // position or this never ends.
+            while (fs.BaseStream.Position < fs.BaseStream.Length)
+            {
+                var ping = p.ReadRecord(fs, 0);
+                
+                // Progress is a percentage from 0 to 100; the 100L multiply runs in 64 bits so
+                // large positions cannot overflow int, e.g. position 500 of 2000 gives 25.
+                UiProgress((double)(100L * fs.BaseStream.Position) / fs.BaseStream.Length);
+                // Progress is still reported for records the parser returned as null; those
+                // records are skipped without ending the loop.
+                if (ping == null) continue;
+
+                yield return ping;
+            }
+        }
+    }
+}
+
+
+public sealed class RangeScale : SonarRecord
+{
+    private readonly double _negativeStart;
+
+    private double _factor, _offset, _origin;
+
+    private readonly double _multiplier = 1;
+
+    public RangeScale(LorroZo.Core.eSonarType type)
+    {
+        SetSonarType(type);
+
+
+        if (GetSonarType() == LorroZo.Core.eSonarType.BlueView2)
+            _negativeStart = 0.6;
+    }
+
+    public void UpdateScale(bool reverse)
+    {
+        // A zero width leaves the factor at 1, so positions map one-to-one to indices.
+        if (GetWidth() == 0)
+        {
+            _factor = 1;
+            return;
+        }
+
+        // Spreads the span from bearing to distance over the raw samples, e.g. 0 to 50 over 500
+        // samples gives 0.1 per index; an empty raw data array makes this infinite or NaN.
+        _factor = (GetDistance() - GetBearing()) / (GetRawData().Length * _multiplier);
+    }
+
+    public override double GetBearing() { return _offset; }
+    public override void SetBearing(double value) { _offset = value; }
+    public override double GetDistance() { return _origin; }
+    public override void SetDistance(double value) { _origin = value; }
+
+    public override int FindIndexAt(double value)
+    {
+        // Adds 0.6 for BlueView2 before truncating, so values round up from 0.4 of a step; other
+        // types truncate toward zero.
+        return (int)(value / _factor + _negativeStart);
+    }
+
+    public override double GetValue(int i)
+    {
+        return i * _factor;
+    }
+}
+
+
+public sealed partial class IconSet
+{
+    private string _name;
+    private System.Windows.Media.Imaging.BitmapSource _imageBitmap, _nonAlphaBitmap, _spriteBitmap;
+    private AnchorMode _enum;
+
+    public IconSet(string name, System.Windows.Media.Imaging.BitmapSource map, System.Windows.Media.Imaging.BitmapSource nonAlphaMap, System.Windows.Media.Imaging.BitmapSource savedSprite, AnchorMode sonarEnum)
+    {
+        Name = name;
+        SetNonAlphaBitmap(nonAlphaMap);
+        SetImageBitmap(map);
+        SetSpriteBitmap(savedSprite);
+
+        // Frozen bitmaps are read-only and may be used from threads other than the one that
+        // created them; this throws if any of the three bitmaps is null.
+        GetHighlightIcon().Freeze();
+        GetStandardIcon().Freeze();
+        GetDisabledIcon().Freeze();
+
+        SetEnum(sonarEnum);
+    }
+
+    public string Name
+    {
+        get { return _name; }
+        private set { _name = value; }
+    }
+
+    public System.Windows.Media.Imaging.BitmapSource GetStandardIcon() { return _imageBitmap; }
+    private void SetImageBitmap(System.Windows.Media.Imaging.BitmapSource value) { _imageBitmap = value; }
+
+    public System.Windows.Media.Imaging.BitmapSource GetHighlightIcon() { return _nonAlphaBitmap; }
+    private void SetNonAlphaBitmap(System.Windows.Media.Imaging.BitmapSource value) { _nonAlphaBitmap = value; }
+
+    public System.Windows.Media.Imaging.BitmapSource GetDisabledIcon() { return _spriteBitmap; }
+    private void SetSpriteBitmap(System.Windows.Media.Imaging.BitmapSource value) { _spriteBitmap = value; }
+
+    public AnchorMode GetVariant() { return _enum; }
+    private void SetEnum(AnchorMode value) { _enum = value; }
+}

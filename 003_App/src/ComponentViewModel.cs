@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Media;
+using LorroZo.Models.ProjectLayers;
+using LorroZo.Models.ProjectLayers.MapLayer;
+
+public abstract class ComponentViewModel : MapLayerComponentBase
+{
+	private bool forImageExport;
+
+	private readonly LayerContext style;
+
+	private bool isEditing;
+
+	private string dragText;
+
+	public bool ForImageExport
+	{
+		get
+		{
+			return forImageExport;
+		}
+		set
+		{
+			forImageExport = value;
+		}
+	}
+
+	public virtual Brush Brush => Style?.Brush;
+
+	public virtual Pen Pen => Style?.Pen;
+
+	public LayerContext Style => style;
+
+	public bool IsEditing
+	{
+		get
+		{
+			return isEditing;
+		}
+		set
+		{
+			isEditing = value;
+			RaisePropertyChanged(StringTable.Lookup(303843635));
+		}
+	}
+
+	public string DragText
+	{
+		get
+		{
+			return dragText;
+		}
+		set
+		{
+			dragText = value;
+		}
+	}
+
+	protected ComponentViewModel(VectorMapLayerComponent component, LayerContext parentStyle, eVectorColourScheme colourScheme, float scale)
+		: base(component)
+	{
+		style = new LayerContext(parentStyle, component.Style, colourScheme, scale);
+		Style.AddChangedHandler(new EventHandler<EventArgs>(delegate
+		{
+			OnExtentChanged();
+			LayerStyleExport.SaveLayerStyle(WorkspaceManager.Instance.DB, component);
+		}));
+	}
+
+	public abstract void ApplyToGroup(IEnumerable<ComponentViewModel> items);
+}

@@ -1,0 +1,21 @@
+#region Using Directives
+
+using System.Collections.Generic;
+using System.Linq;
+
+#endregion
+
+public sealed class DeleteDepthPoints : UndoableAction
+{
+	/// <summary>
+	/// Only a do action is registered here; persistence goes through the workspace database.
+	/// </summary>
+	public DeleteDepthPoints(IEnumerable<DepthSample> depth)
+	{
+		Description = StringTable.Lookup(303925268);
+		addAction(delegate
+		{
+			new DepthDataService(WorkspaceManager.Instance.DB).GPSDepthTrackPoints(depth);
+		});
+	}
+}

@@ -1,0 +1,65 @@
+using System;
+using LorroZo.Core.Geo.Operations;
+using LorroZo.Models;
+
+/// <summary>
+/// Builds a running mean depth per grid cell from the incoming soundings.
+/// </summary>
+public sealed class DepthGridAccumulator : DepthOperationBase
+{
+    private TiledGrid<uint> _count_at_grid_oint;
+    private TiledGrid<float> _depth_cm_grid_double;
+    public DepthGridAccumulator(gridded_depth_data gdm) : base(gdm)
+    {
+    }
+
+    public override void AccumulateSample(double latitude, double longitude, double depth, int tvu_cm, float heave)
+    {
+        // Heave is added to the depth before it is converted, so every stored sum already includes
+        // heave.
+        depth = depth + heave;
+
+        if (_count_at_grid_oint == null)
+        {
+            // Per-cell sums and counts are allocated on first use and sized to match the depth
+            // grid.
+            _count_at_grid_oint = new TiledGrid<uint>(DepthGrid.Width, DepthGrid.Height, 0, 250);
+        }
+
+        if (_depth_cm_grid_double == null)
+        {
+            _depth_cm_grid_double = new TiledGrid<float>(DepthGrid.Width, DepthGrid.Height, 0, 250);
+        }
+
+        if (!DepthGrid.Extent.Contains(latitude, longitude))
+            return;
+
+        // Cell index is the distance from the origin less half a cell, divided by the resolution;
+        // at a resolution of 2 m, 5 m gives (5 - 1) / 2 = 2.
+        var x = (int)(((DistanceCalculations.distance_from_origin_x_metres(DepthGrid.Origin, longitude)) - DepthGrid.Resolution / 2) / DepthGrid.Resolution);
+        var y = (int)(((DistanceCalculations.distance_from_origin_y_metres(DepthGrid.Origin, latitude)) - DepthGrid.Resolution / 2) / DepthGrid.Resolution);
+
+        if (!DepthGrid.within_bounds(x, y))
+            return;
+
+        // Both branches do the same update: the converted depth is added to the cell sum, the
+        // count is increased, and the cell gets the truncated mean.
+        if (DepthGrid.depth_grid[x, y] == Int32.MaxValue)
+        {
+            _depth_cm_grid_double[x,y] = _depth_cm_grid_double[x, y] + DepthConverter.Convert(depth);
+            _count_at_grid_oint[x,y] = _count_at_grid_oint[x, y] + 1;
+            // The float sum loses precision once it grows large, which can happen for cells that
+            // receive many soundings.
+            var ijic = (Int32)(_depth_cm_grid_double[x, y] / (float)_count_at_grid_oint[x, y]);
+            DepthGrid.add_value(x, y, DepthConverter.Convert(ijic));
+        }
+        else
+        {
+            _depth_cm_grid_double[x,y] = _depth_cm_grid_double[x, y] + DepthConverter.Convert(depth);
+            _count_at_grid_oint[x,y] = _count_at_grid_oint[x, y] + 1;
+            var ijic = (Int32)(_depth_cm_grid_double[x, y] / (float)_count_at_grid_oint[x, y]);
+            DepthGrid.add_value(x, y, DepthConverter.Convert(ijic));
+        }
+    }
+
+}

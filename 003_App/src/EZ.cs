@@ -1,0 +1,295 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Windows;
+using System.Windows.Media;
+using LorroZo.Core;
+using LorroZo.Core.Utils;
+using LorroZo.Models;
+
+public abstract class VisualAssetBase : DrawingVisual
+{
+    protected SonarTrackControl Host;
+
+    public abstract void Render3();
+
+    protected VisualAssetBase(SonarTrackControl host)
+    {
+        Host = host;
+    }
+}
+
+/// <summary>
+/// Reads the OS cursor position directly, so it works even when WPF mouse events aren't arriving.
+/// </summary>
+public sealed class CursorHelper
+{
+    [DllImport("user32.dll", EntryPoint = "GetCursorPos")]
+    private static extern bool GetCursorPos(ref ScreenPoint point);
+    [DllImport("user32.dll", EntryPoint = "ScreenToClient")]
+    private static extern bool ScreenToClient(IntPtr hWnd, ref ScreenPoint point);
+
+    private struct ScreenPoint { public int X; public int Y; }
+
+    public CursorHelper() { }
+
+    public static Point GetCursorInVisual(Visual control)
+    {
+        ScreenPoint mp;
+        mp = default(ScreenPoint);
+        GetCursorPos(ref mp);
+        return control.PointFromScreen(new Point((double)mp.X, (double)mp.Y));
+    }
+}
+
+internal struct DepthSample2
+{
+    internal float Magnitude;
+    internal int Index;
+
+    internal DepthSample2(float magnitude, int index)
+    {
+        Magnitude = magnitude;
+        Index = index;
+    }
+}
+
+internal sealed class SonarRecordReader : RecordReaderBase
+{
+    private SoundSpeedSource m_soundSpeedSource;
+
+    internal SonarRecordReader(SoundSpeedSource soundSpeedSource)
+    {
+        m_soundSpeedSource = soundSpeedSource;
+    }
+
+    /// <summary>
+    /// Uses the record size known from the parsed file when this offset has one; otherwise the rest
+    /// of the stream counts as the record. On any parse error it skips to that end and returns
+    /// null, so the next read starts at the following record.
+    /// </summary>
+    internal override SonarRecord ReadEntry(BinaryReader reader, long offset = 0L)
+    {
+        var recordOffset = offset + reader.BaseStream.Position;
+        var recordLength = reader.BaseStream.Length - reader.BaseStream.Position;
+        long knownLength;
+        if (m_soundSpeedSource.GetParsedFile() != null && m_soundSpeedSource.GetParsedFile().GetRecordSizes().TryGetValue(recordOffset, out knownLength))
+            recordLength = knownLength;
+        var recordEnd = reader.BaseStream.Position + recordLength;
+        SonarRecord result;
+        try
+        {
+            result = ParseRecord(reader, recordLength);
+        }
+        catch (Exception)
+        {
+            reader.ReadBytes((int)(recordEnd - reader.BaseStream.Position));
+            result = null;
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// The fields are big-endian, with each value preceded by a one-byte tag that is read and
+    /// thrown away. Position and field order are fixed until tag 80. A record that runs out while
+    /// looking for a tag returns null.
+    /// </summary>
+    internal SonarRecord ParseRecord(BinaryReader reader, long length)
+    {
+        var start = reader.BaseStream.Position;
+        reader.ReadBytes(4);
+        reader.ReadByte();
+        reader.ReadBytes(4);
+        reader.ReadByte();
+        var channel = TypeExtensions.swap_bytes(reader.ReadInt32());
+        reader.ReadByte();
+        // Stored in spherical Mercator units and turned into degrees here.
+        var longitude = WebMercator.MercatorUnitsToDegrees(TypeExtensions.swap_bytes(reader.ReadInt32()));
+        reader.ReadByte();
+        var latitude = WebMercator.MercatorYToGeodeticLatitude(TypeExtensions.swap_bytes(reader.ReadInt32()));
+        reader.ReadByte();
+        TypeExtensions.swap_bytes(reader.ReadInt16());
+        MathUtils.to_radians(TypeExtensions.swap_bytes(reader.ReadInt16()) / 10.0);
+        reader.ReadByte();
+        TypeExtensions.swap_bytes(reader.ReadInt16());
+        var range = TypeExtensions.swap_bytes(reader.ReadInt16());
+        var tag = reader.ReadByte();
+        // Tag 134 marks an optional extra 4-byte field before depth.
+        if (tag == 134)
+        {
+            reader.ReadBytes(4);
+            reader.ReadByte();
+        }
+        var depth = TypeExtensions.swap_bytes(reader.ReadInt32());
+        tag = reader.ReadByte();
+        while (tag != 80)
+        {
+            // Steps over unknown fields in chunks of at most 4 bytes, never going past the end of
+            // the record.
+            reader.ReadBytes(Math.Min(4, (int)(length - (reader.BaseStream.Position - start))));
+            if (reader.BaseStream.Position - start >= length)
+                return null;
+            tag = reader.ReadByte();
+        }
+        var transducer = reader.ReadByte();
+        var sonarType = eSonarType.Secondary;
+        switch (transducer)
+        {
+            case 0:
+                sonarType = eSonarType.Primary;
+                break;
+            case 1:
+                sonarType = eSonarType.Secondary;
+                break;
+            case 2:
+                sonarType = eSonarType.SideScanLeft;
+                break;
+            case 3:
+                sonarType = eSonarType.SideScanRight;
+                break;
+            case 4:
+                sonarType = eSonarType.DownScan;
+                break;
+            default:
+                throw new Exception(string.Format("Unknown Transducer Type - {0} ", transducer));
+        }
+        reader.ReadByte();
+        reader.ReadBytes(1);
+        reader.ReadByte();
+        var pingIndex = TypeExtensions.swap_bytes(reader.ReadInt32());
+        reader.ReadByte();
+        reader.ReadBytes(1);
+        reader.ReadByte();
+        reader.ReadBytes(1);
+        reader.ReadByte();
+        reader.ReadBytes(4);
+        reader.ReadByte();
+        reader.ReadBytes(1);
+        reader.ReadByte();
+        reader.ReadBytes(1);
+        tag = reader.ReadByte();
+        while (tag != 160)
+        {
+            reader.ReadBytes(Math.Min(4, (int)(length - (reader.BaseStream.Position - start))));
+            if (reader.BaseStream.Position - start >= length)
+                return null;
+            tag = reader.ReadByte();
+        }
+        var dataLength = TypeExtensions.swap_bytes(reader.ReadInt32());
+        reader.ReadByte();
+        var headerLength = reader.BaseStream.Position - start;
+        // Rejects a sample block that would reach past the end of the record.
+        if (headerLength + dataLength > length)
+        {
+            throw new Exception("Error trying to read datagram of size");
+        }
+        var data = reader.ReadBytes(dataLength);
+        var record = new ScaleAxis();
+        record.SetPingIndex(pingIndex);
+        record.SetRawValue(m_soundSpeedSource.GetSoundSpeed());
+        record.SetTimestamp(start);
+        record.SetLatitude(latitude);
+        record.SetLongitude(longitude);
+        // Depth is stored in tenths, so a raw 125 becomes 12.5.
+        record.SetDepth(depth / 10.0);
+        record.SetChannel(channel);
+        record.SetRawData(data);
+        record.SetWidth(dataLength);
+        // Height holds the header byte count, not an image height.
+        record.SetHeight((int)headerLength);
+        record.SetHeading(0.0);
+        record.SetIsValid(dataLength > 0);
+        record.SetIsReversed(true);
+        record.SetRange(range);
+        record.SetSonarType(sonarType);
+        record.UpdateScale(true);
+        return record;
+    }
+}
+
+public static class ListExtensions
+{
+    /// <summary>
+    /// The standard binary search over a list sorted in the comparer's order. A match returns its
+    /// index; with duplicates, whichever index is hit first is returned. A miss returns the bitwise
+    /// complement of the insertion point, for example ~2 = -3 when the item belongs at index 2. An
+    /// empty list gives ~0 = -1.
+    /// </summary>
+    public static int BinarySearch<TItem, TSearch>(this IList<TItem> list, TSearch searchItem, Func<TSearch, TItem, int> comparer)
+    {
+        if (list == null)
+        {
+            throw new ArgumentNullException("list");
+        }
+        if (comparer == null)
+        {
+            throw new ArgumentNullException("comparer");
+        }
+        var low = 0;
+        var high = list.Count - 1;
+        while (low <= high)
+        {
+            // Written this way rather than (low+high)/2 so the sum of two large indices can't
+            // overflow.
+            var index = low + (high - low) / 2;
+            var comparison = comparer(searchItem, list[index]);
+            if (comparison < 0)
+            {
+                high = index - 1;
+            }
+            else
+            {
+                if (comparison <= 0)
+                {
+                    return index;
+                }
+                low = index + 1;
+            }
+        }
+        return ~low;
+    }
+
+    public static int BinarySearch<TItem>(this IList<TItem> list, TItem item)
+    {
+        return list.BinarySearch(item, Comparer<TItem>.Default);
+    }
+
+    public static int BinarySearch<TItem>(this IList<TItem> list, TItem item, IComparer<TItem> comparer)
+    {
+        return list.BinarySearch(item, new Func<TItem, TItem, int>(comparer.Compare));
+    }
+}
+
+/// <summary>
+/// Execute adds the tracks to the project and stores the list returned by AddTracks. Undo removes
+/// and deletes each of the original tracks. Both do nothing for a null or empty list.
+/// </summary>
+public sealed class TrackCommand : UndoableAction
+{
+    public TrackCommand(Project project, List<GPSDepthTrack> tracks)
+    {
+        SetExecuteHandler(delegate
+        {
+            if (tracks != null && tracks.Count > 0)
+            {
+                var list = project.AddTracks(tracks);
+                new ProjectRepository(WorkspaceManager.Instance.DB).SaveDepthTracks(project.Id, list);
+            }
+        });
+        SetUndoHandler(delegate
+        {
+            if (tracks != null && tracks.Count > 0)
+            {
+                foreach (var track in tracks)
+                {
+                    project.RemoveTrack(track);
+                    new ProjectRepository(WorkspaceManager.Instance.DB).DeleteDepthTrack(project, track);
+                }
+            }
+        });
+        // tracks is dereferenced here without a null check, so a null list throws during
+        // construction.
+        Description = string.Format("Detach Track{0} From Project", tracks.Count > 1 ? "s" : string.Empty);
+    }
+}

@@ -1,0 +1,118 @@
+using System.Collections.Generic;
+using LorroZo.Core.Geo.Geometry;
+using System.Linq;
+
+/// <summary>
+/// Splits the items into zoom-15 map tiles covering their combined extent. Only tiles that produce
+/// geometry are kept.
+/// </summary>
+public sealed class GeographicTileIndex<T0> where T0 : class, LorroZo.Core.Geo.Geometry.IGeographicExtentProvider
+{
+  readonly Dictionary<int, Dictionary<int, GeometryOverlay>> _tilesByZoomAndIndex;
+  GeographicExtent extent;
+  public GeographicTileIndex(
+    IEnumerable<T0> points
+  )
+  {
+    _tilesByZoomAndIndex = new Dictionary<int, Dictionary<int, GeometryOverlay>>();
+    Initialize(points);
+  }
+
+  /// <summary>
+  /// Outer key is TileY and inner key is ZoomLevel. If a key pair repeats, the first tile added is
+  /// kept.
+  /// </summary>
+  void Add(GeometryOverlay tile)
+  {
+    if (!_tilesByZoomAndIndex.ContainsKey(tile.TileY))
+    {
+      _tilesByZoomAndIndex[tile.TileY] = new Dictionary<int, GeometryOverlay>();
+    }
+    if (!_tilesByZoomAndIndex[tile.TileY].ContainsKey(tile.ZoomLevel))
+    {
+      _tilesByZoomAndIndex[tile.TileY][tile.ZoomLevel] = tile;
+    }
+  }
+
+  GeometryOverlay GetTileAt(
+    int zoomLevel,
+    int index,
+    int offset
+  )
+  {
+    return _tilesByZoomAndIndex.ContainsKey(index) && _tilesByZoomAndIndex[index].ContainsKey(offset)
+      ? _tilesByZoomAndIndex[index][offset]
+      : null;
+  }
+
+  void Initialize(
+    IEnumerable<T0> points
+  )
+  {
+    var array = points as IList<T0> ?? points.ToList();
+
+    var compositeExtent = new CompositeGeographicExtent(array);
+    extent = compositeExtent.Extent;
+
+    // With no combined extent nothing is indexed, and QueryTiles returns an empty list.
+    if (extent is null)
+    {
+      return;
+    }
+
+    var zoomLevel = 15;
+
+    // The north-west corner gives the lowest tile indices and the south-east corner the highest,
+    // so the loops run upward.
+    MapTile4.ToTileIndex(extent.MinLongitude, extent.MaxLatitude, zoomLevel, out var x1, out var x2);
+    MapTile4.ToTileIndex(extent.MaxLongitude, extent.MinLatitude, zoomLevel, out var x3, out var x4);
+
+    var tiles = new List<GeometryOverlay>();
+    for (var i1 = x2; i1 <= x4; i1++)
+    {
+      for (var i2 = x1; i2 <= x3; i2++)
+      {
+        tiles.Add(TileGeometryBuilder.Generate(zoomLevel, i2, i1, array));
+      }
+    }
+    foreach (var tile in tiles.Where(a => a.GetGeometry() != null))
+    {
+      Add(tile);
+    }
+  }
+
+  public List<GeometryOverlay> QueryTiles(
+    GeographicExtent extent,
+    double resolution
+  )
+  {
+    if (this.extent is null)
+    {
+      return new List<GeometryOverlay>();
+    }
+    // The requested area is clipped to the indexed extent before it is converted to tile ranges.
+    extent = this.extent.Intersection(extent);
+
+    int y;
+    int x;
+
+    int zoomLevel = 15;
+
+    MapTile4.ToTileIndex(extent.MinLongitude, extent.MaxLatitude, zoomLevel, out var x1, out var y1);
+    MapTile4.ToTileIndex(extent.MaxLongitude, extent.MinLatitude, zoomLevel, out var x2, out var y2);
+
+    var result = new List<GeometryOverlay>();
+    for (y = y1; y <= y2; y++)
+    {
+      for (x = x1; x <= x2; x++)
+      {
+        var item = GetTileAt(zoomLevel, x, y);
+        if (item != null)
+        {
+          result.Add(item);
+        }
+      }
+    }
+    return result;
+  }
+}

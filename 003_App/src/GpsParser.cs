@@ -1,0 +1,310 @@
+using DotSpatial.Data;
+using NMEA;
+using LorroZo.Core;
+using LorroZo.Core.Geo.Geometry;
+using LorroZo.Core.Utils;
+using LorroZo.Models;
+using LorroZo.Models.ProjectLayers;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Point = System.Windows.Point;
+
+/// <summary>
+/// Turns one GPS log file into a single timed track. sentenceFilter is static, so the sentence list
+/// of the most recently constructed importer applies to every instance.
+/// </summary>
+public sealed class NmeaTrackImporter : ISounderProfileReader
+{
+    private const double UNSET = -999d;
+
+    private static HashSet<SentenceIdentifiers> sentenceFilter;
+    public NmeaTrackImporter(List<SentenceIdentifiers> sentences)
+    {
+        // Duplicate identifiers in the list collapse into one entry in the set.
+        sentenceFilter = new HashSet<SentenceIdentifiers>(sentences);
+    }
+
+    static string ReadCleanLine(StreamReader sr)
+    {
+        char[] newlines = { '\r', '\n', ' ' };
+
+        string x = sr.ReadLine();
+        if (x == null) { return null; }
+        // Trailing CR, LF and spaces are trimmed before the fixed suffix is appended. Returns null
+        // at end of stream, which callers use to stop looping.
+        return x.TrimEnd(newlines) + StringTable.Lookup(303945127);
+    }
+
+    /// <summary>
+    /// Early detection to see roughly if this is a valid file
+    /// </summary>
+    public static bool IsNmeaFile(string path)
+    {
+        // Only about the first hundred lines are tried, so a file whose first standard sentence
+        // comes later is reported as not NMEA.
+        int count = 0;
+        string line;
+        using (StreamReader sr = new StreamReader(path))
+        {
+            while ((line = ReadCleanLine(sr)) != null)
+            {
+                try
+                {
+                    // Junk lines are expected to throw, and those errors are swallowed. A single
+                    // standard sentence within the scanned lines is enough to accept the file.
+                    object sentence = NMEAParser.Parse(line);
+                    if (sentence is NMEAStandartSentence)
+                    {
+                        return true;
+                    }
+                }
+                catch (Exception)
+                {
+                    // try to find a valid line
+                }
+                if (count++ >= 100) { break; }
+            }
+
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Position sentences become samples, while depth sentences only update the depth carried onto
+    /// the next position. Each sample's order is the milliseconds elapsed since the first
+    /// timestamped line.
+    /// </summary>
+    private List<DepthSample> ReadGPSTrack(string fn, GPSSounderProfile sp, out DateTimeOffset start)
+    {
+        List<DepthSample> track = new List<DepthSample>();
+
+        using (StreamReader sr = new System.IO.StreamReader(fn))
+        {
+            string text;
+            double lastLat = UNSET;
+            double lastLon = UNSET;
+            double uselessdepth = 0d;
+            DateTimeOffset? firstDate = null;
+            DateTimeOffset? lastDate = null;
+            DateTimeOffset? strippedFirstDate = null;
+            while ((text = ReadCleanLine(sr)) != null)
+            {
+                MeasurementSummary v = SentenceFilterHelper.ExtractTimeLatLonDepth(text, sentenceFilter);
+                DateTimeOffset? time = v.DateTime;
+
+                // The date is rebuilt from the first date plus one day per midnight crossing.
+                // Example: 23:59:58 followed by 00:00:01 puts the second line on the next day, so
+                // order grows by 3000 ms instead of going negative.
+                if (time != null)
+                {
+                    if (firstDate == null)
+                    {
+                        firstDate = time.Value; // store first date in offset
+                        strippedFirstDate = time.Value;
+                        lastDate = time.Value;
+                    }
+
+                    // if we move past midnight
+                    if (time.Value.TimeOfDay < lastDate.Value.TimeOfDay)
+                    {
+                        // Any backward step in time of day counts as a midnight crossing, so lines
+                        // that are out of order also advance the date.
+                        strippedFirstDate = strippedFirstDate + TimeSpan.FromDays(1);
+                    }
+                    // Built from the UTC date and the UTC time of day, so the result has a zero
+                    // offset.
+                    time = new DateTimeOffset(strippedFirstDate.Value.UtcDateTime.Date + time.Value.UtcDateTime.TimeOfDay);
+                    lastDate = time;
+                }
+
+
+                // if we have depth and lat / lon, priority to lat / lon
+                if (v.minDepth != UNSET && v.maxDepth != UNSET)
+                {
+                    // lastLat and lastLon start at UNSET, so the first position is stored. After
+                    // that, a repeated position within 1e-7 of the last stored one is not added
+                    // again.
+                    if (!MathUtils.within_epsilon(v.minDepth, lastLat, 1e-07) || !MathUtils.within_epsilon(v.maxDepth, lastLon, 1e-07) && uselessdepth != UNSET)
+                    {
+                        DepthSample point = new DepthSample(0L) { Latitude = v.minDepth, Longitude = v.maxDepth };
+                        point.SetDepth(uselessdepth);
+                        // The cast to int limits order to about 24.8 days of milliseconds after
+                        // the first timestamp.
+                        point.SetOrder((int)(time.Value - firstDate.Value).TotalMilliseconds);
+                        track.Add(point);
+                        lastLat = v.minDepth;
+                        lastLon = v.maxDepth;
+                    }
+                }
+                else if (!MathUtils.within_epsilon(v.endDepth, UNSET, 1e-07))
+                {
+                    // Depth is held until the next position arrives. Positions seen before any
+                    // depth reading get 0.
+                    uselessdepth = v.endDepth;
+                }
+            }
+            // If no line carries a time, start falls back to the current local time.
+            start = firstDate ?? DateTimeOffset.Now;
+        }
+        return track;
+    }
+
+
+    public List<TrackFileItem> ReadProfiles(string path, string name, GPSSounderProfile profile)
+    {
+        var track = ReadGPSTrack(path, profile, out var dateOffset);
+        // A file with no samples yields an empty list rather than an empty track item.
+        if (track.Count > 0)
+        {
+            return new List<TrackFileItem>()
+            {
+                new GpsDepthTrackItem(name, name, path, track.Count, dateOffset,
+                new GPSDepthTrack(track, dateOffset, SettingsStore.GetTimeZone(), null, null, null, 0L) { OriginalFilename = path, Name = name },
+                profile, true),
+            };
+        }
+        else
+        {
+            return new List<TrackFileItem>();
+        }
+    }
+}
+
+
+/// <summary>
+/// Keeps the map's defined area in step with the drag. The area is re-read on every render, so
+/// changes made elsewhere show up.
+/// </summary>
+internal sealed class MapAreaDragTool : ExtentSelectionVisual
+{
+    private readonly MapDocument _map;
+
+    public MapAreaDragTool(MapDocument map) : base(map, map.DefinedMapArea)
+    {
+        _map = map;
+    }
+
+    public override void DragEnd()
+    {
+        base.DragEnd();
+        // Hardness generation runs once per completed drag, over the final extent.
+        new HardnessGenerationCommand(_map.project.Model, Extent).Build().Invoke();
+
+    }
+
+    public override void Dragging(Point p)
+    {
+        base.Dragging(p);
+        _map.DefinedMapArea = Extent;
+    }
+
+    public override void Render(Views.MapRenderContext context)
+    {
+        // Cloned so the base class's edits don't touch the map's area until Dragging writes it
+        // back.
+        Extent = _map.DefinedMapArea?.Clone();
+        base.Render(context);
+    }
+}
+
+public abstract class NamedRecord : ViewModelBase2
+{
+    private long internalId;
+    protected string recordName;
+
+    protected NamedRecord()
+    {
+    }
+
+    public long Id { get => internalId; set => internalId = value; }
+    public string Name { get => recordName; set { recordName = value; Changed(StringTable.Lookup(303940424)); } }
+
+}
+
+
+
+public sealed class ShapefileBoundaryLoader : VectorLayerConverter
+{
+
+    private readonly string baseName;
+    public ShapefileBoundaryLoader(string g) : base(null)
+    {
+        baseName = g;
+    }
+
+    /// <summary>
+    /// Each polygon shell and each hole becomes its own boundary. Names are numbered from 1 across
+    /// the whole feature set, in output order. Other geometry types are skipped.
+    /// </summary>
+    public override IEnumerable<VectorMapLayerComponent> ConvertFeatures(IFeatureSet fs)
+    {
+        List<MapBoundary> components = new List<MapBoundary>();
+        foreach (IFeature f in fs.Features)
+        {
+            if (f.BasicGeometry is DotSpatial.Topology.Polygon || f.BasicGeometry is DotSpatial.Topology.MultiPolygon)
+            {
+                foreach (var x in ExtractPolygons(f.BasicGeometry, fs.Projection))
+                {
+                    components.Add(new MapBoundary(x.Shell, string.Format(StringTable.Lookup(303955671), baseName, components.Count + 1), -1, -1));
+                    foreach (var y in x.Holes)
+                    {
+                        components.Add(new MapBoundary(y, string.Format(StringTable.Lookup(303955671), baseName, components.Count + 1), -1, -1));
+                    }
+                }
+            }
+            else if (f.BasicGeometry is DotSpatial.Topology.LineString || f.BasicGeometry is DotSpatial.Topology.MultiLineString)
+            {
+                foreach (var x in ExtractPolyLines(f.BasicGeometry, fs.Projection))
+                {
+                    components.Add(new MapBoundary(x, string.Format(StringTable.Lookup(303955671), baseName, components.Count + 1), -1, -1));
+                }
+            }
+        }
+        return components;
+    }
+}
+
+public sealed class SonarFileInfo
+{
+    private long _id;
+    private eSonarChannel myChannel; private eSonarType mySonarType;
+    private string _displayName;
+    private long _dataSize;
+    private int _frequency, _pingCount, _beamCount, _headCount;
+    public SonarFileInfo() {}
+
+    public long Id { get => _id; set => _id = value; }
+    public eSonarChannel GetChannel() { return myChannel; }
+    public void SetChannel(eSonarChannel value) { myChannel = value; }
+    public eSonarType GetSonarType() { return mySonarType; }
+    public void SetSonarType(eSonarType value) { mySonarType = value; }
+    public string Filename { get => _displayName; set => _displayName = value; }
+    public long GetDataSize() { return _dataSize; }
+    public void SetDataSize(long value) { _dataSize = value; }
+    public int Frequency { get => _frequency; set => _frequency = value; }
+    public int PingCount { get => _pingCount; set => _pingCount = value; }
+    public int GetBeamCount() { return _beamCount; }
+    public void SetBeamCount(int value) { _beamCount = value; }
+    public int GetHeadCount() { return _headCount; }
+    public void SetHeadCount(int value) { _headCount = value; }
+}
+
+internal sealed class LabeledItem : ViewModelBase
+{
+    private string _name;
+    private string _title;
+    private string _header;
+
+    public LabeledItem() {}
+
+    public string Name { get => _name; set { _name = value; Changed(StringTable.Lookup(303940424)); } }
+
+    /// <summary>
+    /// Throws if Name is null.
+    /// </summary>
+    protected override bool IsValid() { return Name.Length > 0; }
+
+    public string Title { get => _title; set => _title = value; }
+    public string Header { get => _header; set => _header = value; }
+}

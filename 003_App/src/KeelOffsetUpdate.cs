@@ -1,0 +1,14 @@
+using LorroZo.Models;
+
+public sealed class KeelOffsetUpdate : UndoableAction
+{
+    public KeelOffsetUpdate(GPSDepthTrack track, int keelOffset)
+    {
+        ksh(() =>
+        {
+            track.KeelOffset_cm = keelOffset;
+            // Depths are reprocessed right after the offset, in centimetres, is stored.
+            new DepthDataService(WorkspaceManager.Instance.DB).gdi(track);
+        });
+    }
+}

@@ -1,0 +1,48 @@
+using System;
+using LorroZo.ViewModels.SonarViewer;
+using LorroZo.Core;
+
+namespace LorroZo.ViewModels.ViewModelStateSerializers
+{
+    /// <summary>
+    /// Saved sonar viewer state, one slot per displayed channel.
+    /// </summary>
+    [Serializable]
+    public class SonarViewerStateSerializer
+    {
+        /// <summary>
+        /// The depth scale is on by default.
+        /// </summary>
+        public bool ShowDepthScale { get; set; } = true;
+        public bool ShowBoatPosition { get; set; }
+        public double Position { get; set; }
+
+        public SonarViewerDisplayChannelStateSerializer PrimaryChannelState { get; set; }
+        public SonarViewerDisplayChannelStateSerializer SecondaryChannelState { get; set; }
+        public SonarViewerDisplayChannelStateSerializer DownscanChannelState { get; set; }
+        public SonarViewerDisplayChannelStateSerializer SidescanChannelState { get; set; }
+
+        /// <summary>
+        /// Maps a channel to its saved slot; left and right use primary and secondary, and all
+        /// sidescan channels share one slot. Any other value throws.
+        /// </summary>
+        public SonarViewerDisplayChannelStateSerializer StateForChannel(eSonarChannel channel)
+        {
+            switch (channel)
+            {
+                case eSonarChannel.left:
+                    return PrimaryChannelState;
+                case eSonarChannel.right:
+                    return SecondaryChannelState;
+                case eSonarChannel.downscan:
+                    return DownscanChannelState;
+                case eSonarChannel.sidescan_left:
+                case eSonarChannel.sidescan_right:
+                case eSonarChannel.sidescan:
+                    return SidescanChannelState;
+                default:
+                    throw new ArgumentOutOfRangeException(nameof(channel), channel, null);
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// Base type for map data errors.
+/// </summary>
+public class MapDataException : Exception
+{
+    public MapDataException(string message) : base(message)
+    {
+    }
+}

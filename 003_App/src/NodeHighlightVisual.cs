@@ -1,0 +1,56 @@
+using System.Windows.Media;
+using LorroZo.UserControls.GeoPlotter.DrawingVisuals;
+
+/// <summary>
+/// Highlights the node being edited along with rubber-band lines to the mouse and to the next node.
+/// </summary>
+public sealed class NodeHighlightVisual : DrawingVisualComponentAsset
+{
+    private readonly PolyLineNodeViewModel nodeViewModel;
+
+    private static readonly Pen highlightPen = new Pen(new SolidColorBrush(Colors.Yellow) { Opacity = 0.6 }, 5);
+    static NodeHighlightVisual()
+    {
+        highlightPen.Freeze();
+    }
+    public NodeHighlightVisual(PolyLineNodeViewModel n) : base(n)
+    {
+        this.SetMovable(false);
+        this.nodeViewModel = n;
+    }
+
+    public override void Draw(Views.MapRenderContext dc)
+    {
+        var nodePoint = dc.ToScreenPoint(nodeViewModel.Node.Longitude, nodeViewModel.Node.Latitude);
+        var mousePoint = dc.ToScreenPoint(nodeViewModel.MousePosition.Longitude, nodeViewModel.MousePosition.Latitude);
+
+        // The mouse point and the next node's screen point are dereferenced without null checks.
+        // Only the node point is checked.
+        if (nodePoint != null)
+        {
+            // Coordinates are rounded to whole pixels so the 6x6 square and lines render crisply.
+            var p1 = new System.Windows.Point(System.Math.Round(nodePoint.Value.X) - 3, System.Math.Round(nodePoint.Value.Y) - 3);
+            var p2 = new System.Windows.Point(System.Math.Round(nodePoint.Value.X) + 3, System.Math.Round(nodePoint.Value.Y) + 3);
+
+            // Opening the render context replaces any previous drawing of this visual. If the node
+            // is off-screen, the old drawing is left unchanged.
+            using (var drawingContext = this.RenderOpen())
+            {
+                {
+                    drawingContext.DrawLine(highlightPen, new System.Windows.Point(System.Math.Round(nodePoint.Value.X), System.Math.Round(nodePoint.Value.Y)), new System.Windows.Point(System.Math.Round(mousePoint.Value.X), System.Math.Round(mousePoint.Value.Y)));
+                    drawingContext.DrawRectangle(Brushes.Yellow, null, new System.Windows.Rect(p1, p2));
+
+                    if (nodeViewModel.NextNode != null)
+                    {
+                        var np = dc.ToScreenPoint(nodeViewModel.NextNode.Longitude, nodeViewModel.NextNode.Latitude);
+                        var p11 = new System.Windows.Point(System.Math.Round(np.Value.X) - 3, System.Math.Round(np.Value.Y) - 3);
+                        var p22 = new System.Windows.Point(System.Math.Round(np.Value.X) + 3, System.Math.Round(np.Value.Y) + 3);
+
+                        drawingContext.DrawRectangle(Brushes.Yellow, null, new System.Windows.Rect(p11, p22));
+                        drawingContext.DrawLine(highlightPen, new System.Windows.Point(System.Math.Round(np.Value.X), System.Math.Round(np.Value.Y)), new System.Windows.Point(System.Math.Round(mousePoint.Value.X), System.Math.Round(mousePoint.Value.Y)));
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Windows.Input;
+
+public sealed class ShowMasterViewCommand : ICommand
+{
+    public event EventHandler CanExecuteChanged;
+
+    public bool CanExecute(object parameter) { return true; }
+
+    public void Execute(object parameter)
+    {
+        // Switches the main view host to the master view model.
+        Views.MainViewHost.dje_zNBARL9H3_ejd.ActiveViewModel = Views.dje_zT3UUD7EEYZE9B576FSK5R_ejd.dje_zNBARL9H3_ejd.MasterViewViewModel;
+    }
+}

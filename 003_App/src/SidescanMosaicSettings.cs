@@ -1,0 +1,67 @@
+using System;
+using LorroZo.Models.Mosaic;
+
+/// <summary>
+/// Mosaic processing and display settings; Id -1 marks settings that are not stored.
+/// </summary>
+public sealed class SidescanMosaicSettings : ICloneable
+{
+    private string _name = StringTable.Lookup(303940327);
+
+    public SidescanMosaicSettings(long id = -1L)
+    {
+        Id = id;
+    }
+
+    public long Id { get; set; }
+
+    public int NoiseReductionPasses { get; set; } = 1;
+
+    public bool NoiseReduction { get; set; }
+
+    public bool UseSharpening { get; set; }
+
+    public int BlurRadius { get; set; } = 1;
+
+    public float Sharpening { get; set; }
+
+    public SidescanMosaic.MosaicDisplayMode DisplayMode { get; set; } = SidescanMosaic.MosaicDisplayMode.Closest;
+
+    public string GetName()
+    {
+        return _name;
+    }
+
+    public void SetName(string name)
+    {
+        _name = name;
+    }
+
+    public int MinCurveRadius { get; set; }
+
+    public double MaxSpeedMPS { get; set; }
+
+    public int Brightness { get; set; }
+
+    public int Contrast { get; set; }
+
+    public float AGInfluence { get; set; } = 0.75f;
+
+    public double Opacity { get; set; } = 1d;
+
+    /// <summary>
+    /// The copy gets Id -1, so it is a new unstored setting. Only contrast, brightness, name,
+    /// opacity, curve radius and speed are copied; the rest keep the constructor defaults.
+    /// </summary>
+    public object Clone()
+    {
+        SidescanMosaicSettings copy = new SidescanMosaicSettings(-1L);
+        copy.Contrast = Contrast;
+        copy.Brightness = Brightness;
+        copy.SetName(GetName());
+        copy.Opacity = Opacity;
+        copy.MinCurveRadius = MinCurveRadius;
+        copy.MaxSpeedMPS = MaxSpeedMPS;
+        return copy;
+    }
+}

@@ -1,0 +1,20 @@
+using LorroZo.Models;
+
+public sealed class TideSourceBinding : UndoableAction
+{
+    private eTideInfoSource previousSource;
+
+    public TideSourceBinding(GPSDepthTrack track, eTideInfoSource source)
+    {
+        // The prior source is kept so the step can be reverted.
+        previousSource = track.TideInfoSource;
+
+        ksh(() =>
+        {
+            track.TideInfoSource = source;
+            // Depth data is recomputed after the source changes so the track reflects the new tide
+            // data.
+            new DepthDataService(WorkspaceManager.Instance.DB).gdm(track);
+        });
+    }
+}

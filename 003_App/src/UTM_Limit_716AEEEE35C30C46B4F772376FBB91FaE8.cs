@@ -1,0 +1,219 @@
+using System;
+
+public sealed class SegmentListEventArgs : EventArgs
+{
+    private System.Collections.Generic.List<SidescanTrackView> segments;
+
+    private System.Collections.Generic.List<SidescanTrackView> secondarySegments;
+
+    public SegmentListEventArgs()
+    {
+    }
+
+    public System.Collections.Generic.List<SidescanTrackView> GetSegments()
+    {
+        return segments;
+    }
+
+    public void SetSegments(System.Collections.Generic.List<SidescanTrackView> value)
+    {
+        segments = value;
+    }
+
+    public System.Collections.Generic.List<SidescanTrackView> GetSecondarySegments()
+    {
+        return secondarySegments;
+    }
+
+    public void SetSecondarySegments(System.Collections.Generic.List<SidescanTrackView> value)
+    {
+        secondarySegments = value;
+    }
+}
+
+public sealed class TimingEventArgs : EventArgs
+{
+    private System.TimeSpan start;
+
+    private System.TimeSpan duration;
+
+    private System.Windows.Size viewportSize;
+
+    private D3DTextureImage position;
+
+    public TimingEventArgs()
+    {
+        // Duration, viewport size and position keep their default values until they are set.
+        SetStart(System.TimeSpan.Zero);
+    }
+
+    public System.TimeSpan GetStart()
+    {
+        return start;
+    }
+
+    public void SetStart(System.TimeSpan value)
+    {
+        start = value;
+    }
+
+    public System.TimeSpan GetDuration()
+    {
+        return duration;
+    }
+
+    public void SetDuration(System.TimeSpan value)
+    {
+        duration = value;
+    }
+
+    public System.Windows.Size GetViewportSize()
+    {
+        return viewportSize;
+    }
+
+    public void SetViewportSize(System.Windows.Size value)
+    {
+        viewportSize = value;
+    }
+
+    public D3DTextureImage GetPosition()
+    {
+        return position;
+    }
+
+    public void SetPosition(D3DTextureImage value)
+    {
+        position = value;
+    }
+}
+
+public sealed class GpsDepthTrackContextMenuGenerator : LorroZo.ViewModels.ContextMenuGenerator
+{
+    private readonly LorroZo.ViewModels.GPSDepthTrackViewModel gpsDepthTrack;
+
+    public GpsDepthTrackContextMenuGenerator(LorroZo.ViewModels.GPSDepthTrackViewModel track) : base(track)
+    {
+        gpsDepthTrack = track;
+    }
+
+    protected override System.Collections.Generic.IEnumerable<object> SingleAssetMenuItems(SelectableItem item)
+    {
+        // A null item gives an empty list rather than null, so callers can always enumerate the
+        // result.
+        if (item == null)
+        {
+            return new System.Collections.Generic.List<object>();
+        }
+
+        // The item's own entries come first, and segment entries are appended after them.
+        System.Collections.Generic.IList<object> d = new System.Collections.Generic.List<object>(item.ProvideMenuItems());
+        MosaicSegmentAsset segmentAsset = (object)item as MosaicSegmentAsset;
+        if (segmentAsset != null)
+        {
+            foreach (object s in SegmentContextMenu.BuildSegmentMenuItems(segmentAsset.MosaicSegmentViewModel))
+            {
+                d.Add(s);
+            }
+        }
+
+        return d;
+    }
+}
+
+public sealed class PointViewModel : ViewModelBase
+{
+    private readonly LorroZo.Core.Geo.Geometry.Point point;
+
+    public PointViewModel(LorroZo.Core.Geo.Geometry.Point source)
+    {
+        // The view model edits its own clone, so the text setters change that clone, not the
+        // source point. A null source fails here.
+        point = source.Clone();
+    }
+
+    public LorroZo.Core.Geo.Geometry.Point Point
+    {
+        get
+        {
+            return point;
+        }
+    }
+
+    public string LatitudeString
+    {
+        get
+        {
+            return CoordinateFormatter.FormatCoordinate(CoordinateFormatter.CoordinateAxis.Latitude, Point.Latitude);
+        }
+
+        set
+        {
+            // Whatever ParseCoordinate returns is written straight to the latitude.
+            Point.Latitude = CoordinateFormatter.ParseCoordinate(CoordinateFormatter.CoordinateAxis.Latitude, value);
+        }
+    }
+
+    public string LongitudeString
+    {
+        get
+        {
+            return CoordinateFormatter.FormatCoordinate(CoordinateFormatter.CoordinateAxis.Longitude, Point.Longitude);
+        }
+
+        set
+        {
+            Point.Longitude = CoordinateFormatter.ParseCoordinate(CoordinateFormatter.CoordinateAxis.Longitude, value);
+        }
+    }
+}
+
+internal sealed class BottomLineDetector : ComponentHolderBase
+{
+    private readonly float smoothingDistance;
+
+    internal BottomLineDetector(ColumnBuilder builder, float smoothing) : base(builder)
+    {
+        smoothingDistance = smoothing;
+    }
+
+    internal float[] DetectBottomLine()
+    {
+        // The window never drops below 3 rows, and half of it is passed as the smoothing radius: a
+        // window of 3 gives a radius of 1, and one of 9 gives 4.
+        int window = System.Math.Max(3, Component.MetersToColumnMax(smoothingDistance));
+        float[,] smoothed = RasterFilters.SmoothGrid(Component.Columns, window / 2, false);
+        // The kernel has six weights of 1 followed by seven of -2, so it responds most strongly at
+        // a step in intensity along the column. The result is then smoothed again with a radius of
+        // 3.
+        float[,] filtered = RasterFilters.SmoothGrid(RasterFilters.ConvolveGrid(smoothed, new float[]{1f, 1f, 1f, 1f, 1f, 1f, -2f, -2f, -2f, -2f, -2f, -2f, -2f}), 3, false);
+        // The search is limited to rows from 0.2 m up to, but not including, 2 m.
+        int minRow = Component.MetersToColumn(0.2f);
+        int maxRow = Component.MetersToColumn(2f);
+        int left = Component.GetLeftExtent();
+        // Each result is stored at its column minus the left extent, so index 0 is the left
+        // extent.
+        float[] result = new float[Component.GetSpanWidth()];
+        for (int column = left; column < Component.GetCenterExtent(); column++)
+        {
+            float best = float.MinValue;
+            int bestRow = -1;
+            for (int row = minRow; row < maxRow; row++)
+            {
+                if (filtered[row, column] > best)
+                {
+                    best = filtered[row, column];
+                    bestRow = row;
+                }
+            }
+
+            // A column counts as found only when its strongest response is above zero. If no row
+            // is searched, bestRow stays at -1.
+            bool found = bestRow >= 0 && filtered[bestRow, column] > 0f;
+            // -10000 marks a column where no bottom line was found.
+            result[column - left] = found ? Component.ColumnToMeters(bestRow) : -10000f;
+        }
+
+        return result;
+    }
+}

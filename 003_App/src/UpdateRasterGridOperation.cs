@@ -1,0 +1,14 @@
+using LorroZo.Models.Mosaic;
+
+public sealed class UpdateRasterGridOperation : UndoableAction
+{
+	public UpdateRasterGridOperation(SidescanMosaic MosaicRaster, string description = "UpdateRasterGrid sidescan mosaic name")
+	{
+		Description = description;
+		// The insert runs as the do step of this undoable action.
+		Do(delegate
+		{
+			new SegmentRepository(WorkspaceManager.Instance.DB).Insert(MosaicRaster);
+		});
+	}
+}

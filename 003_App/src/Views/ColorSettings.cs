@@ -1,0 +1,52 @@
+namespace Views
+{
+    /// <summary>
+    /// Colour setting kept in step with a Lowrance colour picker in both directions.
+    /// </summary>
+    public sealed class ColorSettings : aoh
+    {
+        private agr lowranceColor;
+        public ColorSettings(gn c, nb d = null)
+            : base(c, d)
+        {
+            PropertyChanged += delegate (object e, System.ComponentModel.PropertyChangedEventArgs s)
+            {
+                // Clearing SelectedColor also clears the picker, so the two stay consistent.
+                if (s.PropertyName == ResourceStrings.gcu(-904167965) && SelectedColor == null)
+                {
+                    LowranceColor.SelectedColor = null;
+                }
+            };
+            LowranceColor.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(OnLowranceColorChanged);
+        }
+        private void OnLowranceColorChanged(object c, System.ComponentModel.PropertyChangedEventArgs d)
+        {
+            if (d.PropertyName == ResourceStrings.gcu(-904167965))
+            {
+                // A picker change rebuilds SelectedColor; this raises PropertyChanged, but the
+                // handler only acts when SelectedColor is null.
+                SelectedColor = new aic(LowranceColor.SelectedColor);
+            }
+        }
+        public agr LowranceColor
+        {
+            get
+            {
+                if (lowranceColor == null)
+                {
+                    if (SelectedColor == null)
+                    {
+                        lowranceColor = new agr(default(int?));
+                    }
+                    else
+                    {
+                        // Assumes a non-null SelectedColor is an aic; the picker starts from its
+                        // Id.
+                        lowranceColor = new agr((int?)((SelectedColor as aic).LowranceColor.Id));
+                    }
+                }
+                return lowranceColor;
+            }
+        }
+    }
+}

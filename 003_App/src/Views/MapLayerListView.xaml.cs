@@ -1,0 +1,19 @@
+using System.Windows;
+using System.Windows.Controls;
+namespace Views
+{
+    public sealed partial class MapLayerListView : UserControl
+    {
+        public MapLayerListView() {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// The menu is built only when the DataContext is a MapLayerViewModel with a display
+        /// manager; otherwise nothing is built and the menu opens unchanged.
+        /// </summary>
+        private void OnContextMenuOpening(object sender, ContextMenuEventArgs e) {
+            if (this.DataContext as MapLayerViewModel != null && ((MapLayerViewModel)this.DataContext).MapLayerViewModelDisplayManager != null) ((MapLayerViewModel)this.DataContext).MapLayerViewModelDisplayManager.BuildContextMenu();
+        }
+    }
+}

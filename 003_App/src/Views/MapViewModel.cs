@@ -1,0 +1,481 @@
+namespace Views {
+    using LorroZo.Models;
+    using System;
+    using System.Collections.Generic;
+    using System.Collections.ObjectModel;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Media;
+    using System.Windows.Media.Imaging;
+
+    /// <summary>
+    /// View model for one user map. It owns two layer sets, one for background images and one for
+    /// lines, and tracks which group and path component is being edited.
+    /// </summary>
+    public sealed class MapViewModel : ViewModelBase, IDisplayable, IExportable {
+        private WaypointManager waypointManager;
+        private vp imageAggregator;
+        private ObservableCollection<anh> mapGroups;
+        private anh selectedGroup;
+        private readonly WeakEventHandler<ox> drawCompleteHandler;
+        private readonly WeakEventHandler<ox> drawPointHandler;
+        private readonly WeakEventHandler<ox> drawDragHandler;
+        private UndoStack undoManager;
+        private nv editingPath;
+        private ajs editingComponent;
+        private ajs editingTarget;
+        private UserMap model;
+        private ExtentLayerSet areaLayer;
+        private ExtentLayerSet lineLayer;
+        private IVisualProvider visualProvider;
+
+        public MapViewModel(UserMap map) {
+            Model = map;
+            // The layer sets must exist before the provider is built, because the provider's layer
+            // source is made from them.
+            visual_layer_visual_area_assets = new ExtentLayerSet();
+            var areaAssets = visual_layer_visual_area_assets;
+            var imagePriority = 10;
+            // Image layer built from the shared background-image assets, added at priority 10.
+            var imageSource = new ExtentSource2(ImageAggregator.Assets, null, false) {
+                ExtentProvider = false
+            };
+            areaAssets.drl(imagePriority, imageSource);
+            visual_layer_visual_line_assets = new ExtentLayerSet();
+            var layers = new List<ExtentLayerSet>() {
+                visual_layer_visual_line_assets,
+                visual_layer_visual_area_assets
+            };
+            var layerSource = new dw(layers);
+            VisualProvider = new IVisualProvider(layerSource, true, 2, false, null) {
+                ShowCrop = true,
+                ShowDraw = true,
+                ShowDropPin = true
+            };
+            VisualProvider.htg(105, visual_layer_visual_area_assets);
+            VisualProvider.htg(110, visual_layer_visual_line_assets);
+            // Created after the provider because it needs the provider's selection manager. The
+            // pin-drop subscription below also depends on it.
+            waypointManager = new WaypointManager(visual_layer_visual_line_assets, 300, VisualProvider.SelectionManager, false, null);
+            VisualProvider.SelectionManager.MultiSelectionManager.WaypointViewModelManager = waypointManager;
+            VisualProvider.ContextMenuGenerator = new hu(this, VisualProvider.SelectionManager);
+            // On a selection change, the first group that holds the selected asset becomes the
+            // editing target and the selected group. A cleared selection ends editing.
+            VisualProvider.SelectionManager.PropertyChanged += ((sender, args) => {
+                if (args.PropertyName == ResourceStrings.gcu(-904158454)) {
+                    if (VisualProvider.SelectionManager.SelectedAsset != null) {
+                        foreach (var group in MapGroups) {
+                            var component = group.__n7e332e73f0c1e352d33c1eb7(VisualProvider.SelectionManager.SelectedAsset);
+                            if (component != null) {
+                                SetEditingTarget(component, group);
+                                SelectedGroup = group;
+                                break;
+                            }
+                        }
+                    } else {
+                        SetEditingTarget(null, null);
+                    }
+                }
+            });
+            VisualProvider.GeoPlotterVisualPinDropped += new PinDroppedHandler(WaypointViewModelManager.ghe);
+            foreach (var mapGroup in map.Groups) {
+                MapGroups.Add(anh.jcg(mapGroup, this));
+            }
+            // Finishing a draw only affects the path in Draw mode, and only while a path is being
+            // edited.
+            drawCompleteHandler = new WeakEventHandler<ox>(
+                (sender, args) => {
+                    if (VisualProvider.VisualPlotterMouseMode == dje_qM9WH4XN2RT2DC629KV455BHM8G2B56WHTETWMLH5B6VPXAXC97LZ3RCXFKB9CEZ2XCB7NTAD7ELFW_ejd.Draw && EditingPath != null) {
+                        EditingPath.dgh();
+                    }
+                });
+            drawPointHandler = new WeakEventHandler<ox>(OnDrawPoint);
+            drawDragHandler = new WeakEventHandler<ox>(OnDrawDrag);
+            // The handlers are kept in readonly fields so they live as long as this view model.
+            abk.gnj(VisualProvider, drawCompleteHandler);
+            aca.gpf(VisualProvider, drawPointHandler);
+            amo.izp(VisualProvider, drawDragHandler);
+            // Drawing stays off until SetEditingTarget picks an editable component.
+            VisualProvider.DrawEnabled = false;
+            // A map with no groups leaves SelectedGroup null.
+            if (MapGroups.Count > 0) {
+                SelectedGroup = MapGroups[0];
+            }
+        }
+
+        public UserMap Model {
+            get {
+                return model;
+            }
+            private set {
+                model = value;
+            }
+        }
+
+        public WaypointManager WaypointViewModelManager {
+            get {
+                return waypointManager;
+            }
+        }
+
+        /// <summary>
+        /// Created on first use from the workspace's background-image assets.
+        /// </summary>
+        public vp ImageAggregator {
+            get {
+                if (imageAggregator == null) {
+                    imageAggregator = new vp(AppContext.geb.WorkspaceAssets[typeof(BackgroundImage)]);
+                }
+                return imageAggregator;
+            }
+        }
+
+        public ExtentLayerSet visual_layer_visual_area_assets {
+            get {
+                return areaLayer;
+            }
+            private set {
+                areaLayer = value;
+            }
+        }
+
+        public ExtentLayerSet visual_layer_visual_line_assets {
+            get {
+                return lineLayer;
+            }
+            private set {
+                lineLayer = value;
+            }
+        }
+
+        public IVisualProvider VisualProvider {
+            get {
+                return visualProvider;
+            }
+            set {
+                visualProvider = value;
+            }
+        }
+
+        public ObservableCollection<anh> MapGroups {
+            get {
+                if (mapGroups == null) {
+                    mapGroups = new ObservableCollection<anh>();
+                }
+                return mapGroups;
+            }
+        }
+
+        public anh SelectedGroup {
+            get {
+                return selectedGroup;
+            }
+            set {
+                // Raises the change before calling jcd on the new group. Null is allowed and skips
+                // jcd.
+                selectedGroup = value;
+                __n3073d642455807b1758cc5da(ResourceStrings.gcu(-904249657));
+                if (SelectedGroup != null) {
+                    SelectedGroup.jcd(true);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Returns null when no group holds the asset.
+        /// </summary>
+        public IList<object> FindItemsForAsset(ea asset) {
+            foreach (var group in MapGroups) {
+                if (group.__n7e332e73f0c1e352d33c1eb7(asset) != null) {
+                    return group.__nf03810f51939969207031e37();
+                }
+            }
+            return null;
+        }
+
+        public UndoStack UndoManager {
+            get {
+                if (undoManager == null) {
+                    undoManager = new UndoStack();
+                }
+                return undoManager;
+            }
+        }
+
+        internal void SimplifyPath(dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd path, double level) {
+            // The point list is passed as a new list, so sh.eez never receives the original path's
+            // list. Depth, path type and level carry over.
+            var simplified = new dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd(sh.eez(new List<eh>(path.Path), level), path.Depth_cm, 0L) {
+                PathType = path.PathType,
+                SimplifiedLevel = level
+            };
+        }
+
+        /// <summary>
+        /// Only paths simplified below the requested level are redone. Paths already at or above it
+        /// are skipped. Every item must be of the path type, or the foreach cast throws.
+        /// </summary>
+        internal void SimplifyPaths(IEnumerable<fe> paths, double level) {
+            ((MainShell)Application.Current.MainWindow).jsg();
+            var toSimplify = new List<dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd>();
+            foreach (dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd path in paths) {
+                if (path.SimplifiedLevel < level) {
+                    toSimplify.Add(path);
+                }
+            }
+            // The work runs on the UI thread, so the window only repaints when PumpDispatcher is
+            // called.
+            var progressWindow = new dje_qSR6Y5N36DXQSV4VYXFH4EADWKT2B95DFZBDXB5G4DWXM476VERQWBV98WANM2S2SBDAB9X99ZS985_ejd();
+            var progress = new vx() {
+                OverallPercent = 0,
+                ShowSubTasks = false,
+                IsIndeterminate = true
+            };
+            progressWindow.DataContext = progress;
+            progressWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            progressWindow.Owner = Application.Current.MainWindow;
+            progress.OverallPercent = 0;
+            progressWindow.Show();
+            var simplifiedPaths = new List<dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd>();
+            for (var i = 0; i < toSimplify.Count; i++) {
+                // The last argument is empty when exactly one path is processed, and the plural
+                // text otherwise.
+                progress.TaskName = String.Format(ResourceStrings.gcu(-904249813), i + 1, toSimplify.Count, toSimplify.Count == 1 ? String.Empty : ResourceStrings.gcu(-904178112));
+                // Percent is taken before each path, so with 3 paths it shows 0, 33.3 and 66.7,
+                // never 100. With no paths the loop is skipped and there is no division by zero.
+                var percent = (double)i / (double)toSimplify.Count * 100;
+                progress.OverallPercent = percent;
+                PumpDispatcher();
+                dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd simplified = new dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd(sh.eez(new List<eh>(toSimplify[i].Path), level), toSimplify[i].Depth_cm, 0L);
+                simplified.PathType = toSimplify[i].PathType;
+                simplified.SimplifiedLevel = level;
+                simplifiedPaths.Add(simplified);
+            }
+            progressWindow.Close();
+            __n3073d642455807b1758cc5da(ResourceStrings.gcu(-904249844));
+            ((MainShell)Application.Current.MainWindow).jsh();
+        }
+
+        /// <summary>
+        /// Pushes a nested dispatcher frame that ends once a Background-priority callback runs.
+        /// Work queued at higher priority, such as layout and rendering, gets done before this
+        /// returns.
+        /// </summary>
+        public static void PumpDispatcher() {
+            var frame = new System.Windows.Threading.DispatcherFrame();
+            // Background priority is what makes the frame wait for pending rendering before it
+            // closes.
+            System.Windows.Threading.Dispatcher.CurrentDispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new System.Windows.Threading.DispatcherOperationCallback(ContinueDispatcherFrame), frame);
+            System.Windows.Threading.Dispatcher.PushFrame(frame);
+        }
+
+        public static object ContinueDispatcherFrame(object frame) {
+            ((System.Windows.Threading.DispatcherFrame)frame).Continue = false;
+            return null;
+        }
+
+        public override string Name {
+            get {
+                return Model.Name;
+            }
+            set {
+                // Renaming goes through anq. The setter invokes the delegate anq returns and never
+                // writes Model.Name directly.
+                var rename = new anq(Model, value);
+                rename.__n794bd7c4bcdf470b7a808923()();
+            }
+        }
+
+        public GPSMapExtent Extent {
+            get {
+                return Model.Extent;
+            }
+        }
+
+        public override string ImageSource {
+            get {
+                return ResourceStrings.gcu(-904249840);
+            }
+        }
+
+        /// <summary>
+        /// Forwards three model property names as changes of this view model under the same names.
+        /// </summary>
+        private void OnModelPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs args) {
+            if (args.PropertyName == ResourceStrings.gcu(-904179674)) {
+                __n3073d642455807b1758cc5da(ResourceStrings.gcu(-904179674));
+            } else if (args.PropertyName == ResourceStrings.gcu(-904170717)) {
+                __n3073d642455807b1758cc5da(ResourceStrings.gcu(-904170717));
+            } else if (args.PropertyName == ResourceStrings.gcu(-904249771)) {
+                __n3073d642455807b1758cc5da(ResourceStrings.gcu(-904249771));
+            }
+        }
+
+        /// <summary>
+        /// The list is rebuilt on each call, so the image submenu shows the workspace's images as
+        /// they are now.
+        /// </summary>
+        public IEnumerable<object> ProvideMenuItems(ContextMenu menu) {
+            var items = new List<object>();
+            items.Add(new MenuItem() {
+                Header = ResourceStrings.gcu(-904145146),
+                Command = new RelayCommand(
+                    map => {
+                        ExportService.hul(Model, null);
+                    }),
+                Icon = new Image() {
+                    Source = new BitmapImage(new Uri(ResourceStrings.gcu(-904145045))),
+                    Height = 16,
+                    Width = 16
+                }
+            });
+            items.Add(new MenuItem() {
+                Header = ResourceStrings.gcu(-904163868),
+                Command = new RelayCommand(
+                    parameter => {
+                        var context = AppContext.geb;
+                        var targets = new List<IDeletable>() {
+                            Model
+                        };
+                        context.gen(targets, true);
+                    }),
+                Icon = new Image() {
+                    Source = new BitmapImage(new Uri(ResourceStrings.gcu(-904144959))),
+                    Height = 16,
+                    Width = 16
+                }
+            });
+            var importItem = new MenuItem() {
+                Header = ResourceStrings.gcu(-904249411),
+                Icon = new Image() {
+                    Source = new BitmapImage(new Uri(ResourceStrings.gcu(-904249447))),
+                    Height = 20,
+                    Width = 20,
+                    Margin = new Thickness(-3)
+                }
+            };
+            foreach (var asset in AppContext.geb.WorkspaceAssets[typeof(BackgroundImage)]) {
+                // Declared inside the loop, so each menu command captures its own image rather
+                // than the last one.
+                var image = (BackgroundImage)asset;
+                importItem.Items.Add(new MenuItem() {
+                    Header = image.Name,
+                    Command = new RelayCommand(
+                        parameter => {
+                            ZoomToExtent(image.Extent);
+                        })
+                });
+            }
+            items.Add(importItem);
+            // Separators are added even when the provider or undo lists are empty.
+            items.Add(new Separator());
+            foreach (var providerItem in VisualProvider.hsp()) {
+                items.Add(providerItem);
+            }
+            items.Add(new Separator());
+            foreach (var undoItem in UndoManager.ezg()) {
+                items.Add(undoItem);
+            }
+            return items;
+        }
+
+        private void ZoomToExtent(GPSMapExtent extent) {
+            // A null extent is ignored, so images without an extent do nothing.
+            if (extent != null && VisualProvider != null) {
+                VisualProvider.DesiredExtent = extent;
+            }
+        }
+
+        /// <summary>
+        /// Editing stops if the component being edited is among those removed.
+        /// </summary>
+        public void OnComponentsRemoved(IEnumerable<ajs> components) {
+            foreach (var component in components) {
+                if (component == EditingComponent) {
+                    SetEditingTarget(null, null);
+                }
+            }
+        }
+
+        public nv EditingPath {
+            get {
+                return editingPath;
+            }
+            set {
+                editingPath = value;
+                __n3073d642455807b1758cc5da(ResourceStrings.gcu(-904233396));
+            }
+        }
+
+        public ajs EditingComponent {
+            get {
+                return editingComponent;
+            }
+            set {
+                editingComponent = value;
+                __n3073d642455807b1758cc5da(ResourceStrings.gcu(-904249560));
+                __n3073d642455807b1758cc5da(ResourceStrings.gcu(-904233029));
+            }
+        }
+
+        public bool PathSelected {
+            get {
+                return EditingComponent != null;
+            }
+        }
+
+        /// <summary>
+        /// A null component, or a group that is not editable, ends editing and turns drawing off. A
+        /// non-null component with a null group is still edited.
+        /// </summary>
+        public void SetEditingTarget(ajs component, anh group) {
+            editingTarget = component;
+            if (component == null || group != null && !group.IsEditable) {
+                if (EditingPath != null) {
+                    EditingPath.dfx();
+                }
+                EditingPath = null;
+                EditingComponent = null;
+                VisualProvider.DrawEnabled = false;
+            } else {
+                // The setter already raises its notifications. This block only runs when the
+                // component actually changes.
+                if (EditingComponent == null || EditingComponent != component) {
+                    EditingComponent = component;
+                    __n3073d642455807b1758cc5da(ResourceStrings.gcu(-904233029));
+                }
+                // An existing path editor is retargeted with dfv instead of being rebuilt.
+                if (EditingPath == null) {
+                    EditingPath = new nv(editingTarget.editing_path, editingTarget, visual_layer_visual_line_assets, VisualProvider, VisualProvider.SelectionManager);
+                } else {
+                    EditingPath.dfv(editingTarget.editing_path, editingTarget);
+                }
+                VisualProvider.DrawEnabled = true;
+            }
+            // The old group's selection is cleared before the group switches, so the previous
+            // group never keeps a stale selected item.
+            if (SelectedGroup != null) {
+                SelectedGroup.SelectedItem = null;
+            }
+            if (group != null) {
+                SelectedGroup = group;
+            }
+            if (SelectedGroup != null) {
+                SelectedGroup.SelectedItem = component;
+            }
+        }
+
+        private void OnDrawDrag(object sender, ox args) {
+            // Drag points only reach the path in Draw mode, and only when args.dlf is true.
+            if (VisualProvider.VisualPlotterMouseMode == dje_qM9WH4XN2RT2DC629KV455BHM8G2B56WHTETWMLH5B6VPXAXC97LZ3RCXFKB9CEZ2XCB7NTAD7ELFW_ejd.Draw && args.dlf && EditingPath != null) {
+                EditingPath.dgg(args.dle, args.dld);
+            }
+        }
+
+        private void OnDrawPoint(object sender, ox args) {
+            if (VisualProvider.VisualPlotterMouseMode == dje_qM9WH4XN2RT2DC629KV455BHM8G2B56WHTETWMLH5B6VPXAXC97LZ3RCXFKB9CEZ2XCB7NTAD7ELFW_ejd.Draw && EditingPath != null) {
+                EditingPath.dgf(args.dle, args.dld);
+            }
+        }
+    }
+}

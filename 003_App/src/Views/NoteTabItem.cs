@@ -1,0 +1,32 @@
+namespace Views
+{
+    public sealed class NoteTabItem : ITabItem
+    {
+        private string note;
+        public NoteTabItem() { }
+        /// <summary>
+        /// Setting Note always raises a change notification, even when the value is the same.
+        /// </summary>
+        public string Note
+        {
+            get
+            {
+                return note;
+            }
+            set
+            {
+                note = value;
+                __n3073d642455807b1758cc5da(ResourceStrings.gcu(-904147185));
+            }
+        }
+        public override object Clone()
+        {
+            // Clone copies Id, Note and Time into a new item.
+            NoteTabItem c = new NoteTabItem();
+            c.Id = Id;
+            c.Note = Note;
+            c.Time = Time;
+            return c;
+        }
+    }
+}

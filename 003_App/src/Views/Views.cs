@@ -1,0 +1,686 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using LorroZo.ViewModels;
+using LorroZo;
+using LorroZo.Core.Geo.Geometry;
+using LorroZo.UserControls;
+using LorroZo.Models;
+
+namespace Views
+{
+    public sealed class LicenseStatus : ViewModelBase2
+    {
+        /// <summary>
+        /// All entitlement fields are static, so every instance, and not just Instance, reports the
+        /// same values.
+        /// </summary>
+        private static readonly LicenseStatus instance;
+        private static bool volumes;
+        private static bool bluetoothEnabled;
+
+        private static bool sideScanEnabled;
+
+        static LicenseStatus()
+        {
+            instance = new LicenseStatus();
+        }
+        public LicenseStatus()
+            : base()
+        {
+        }
+        public static LicenseStatus Instance
+        {
+            get
+            {
+                return instance;
+            }
+        }
+
+        public bool BluetoothEnabled
+        {
+            get
+            {
+                return bluetoothEnabled;
+            }
+        }
+
+        public bool SideScanEnabled
+        {
+            get
+            {
+                return sideScanEnabled;
+            }
+        }
+
+        public bool Volumes
+        {
+            get
+            {
+                return volumes;
+            }
+        }
+
+        public bool IsLicensed
+        {
+            get { return LicenseEngine.GetIsActivated(); }
+        }
+
+        public bool IsTrial
+        {
+            get
+            {
+                return LicenseEngine.IsTrial;
+            }
+        }
+
+        public static bool HasBluetooth()
+        {
+            return LicenseEngine.GetIsPremium();
+        }
+        public static bool HasSideScan()
+        {
+            return LicenseEngine.GetIsLicensed();
+        }
+        public static bool HasVolumes()
+        {
+            return LicenseEngine.GetIsReportingEnabled();
+        }
+
+        /// <summary>
+        /// The engine status is refreshed first, so the checks below read current values.
+        /// </summary>
+        public void RefreshEntitlements()
+        {
+            LicenseEngine.RefreshStatus();
+
+            // Any nonzero trial day count, including a negative one, unlocks each feature
+            // regardless of its paid flag.
+            bluetoothEnabled = LicenseStatus.HasBluetooth() || (LicenseEngine.GetTrialDaysLeft() != 0);
+
+            sideScanEnabled = LicenseStatus.HasSideScan() || (LicenseEngine.GetTrialDaysLeft() != 0);
+
+            volumes = LicenseStatus.HasVolumes() || (LicenseEngine.GetTrialDaysLeft() != 0);
+
+            // Five notifications follow because the flags above are static fields that bindings
+            // cannot observe on their own.
+            OnPropertyChanged(StringTable.Lookup(303952309));
+            OnPropertyChanged(StringTable.Lookup(303926855));
+            OnPropertyChanged(StringTable.Lookup(303926876));
+            OnPropertyChanged(StringTable.Lookup(303926869));
+            OnPropertyChanged(StringTable.Lookup(303926887));
+        }
+
+        /// <summary>
+        /// Both files must match their expected hashes. Any exception, such as a missing file,
+        /// yields false.
+        /// </summary>
+        private static bool VerifyLibraries()
+        {
+            bool dllOK = true;
+
+            try
+            {
+                MD5 md5 = MD5.Create();
+
+                using (FileStream stream = File.OpenRead(AppDomain.CurrentDomain.BaseDirectory + StringTable.Lookup(303926900)))
+                {
+                    byte[] hash = md5.ComputeHash(stream);
+
+                    dllOK = BitConverter.ToString(hash).Replace(StringTable.Lookup(303926813), string.Empty) == StringTable.Lookup(303926805);
+                }
+
+                using (FileStream stream = File.OpenRead(AppDomain.CurrentDomain.BaseDirectory + StringTable.Lookup(303926988)))
+                {
+                    byte[] hash = md5.ComputeHash(stream);
+
+                    // The second result only counts if the first check already passed.
+                    dllOK = dllOK && BitConverter.ToString(hash).Replace(StringTable.Lookup(303926813), string.Empty) == StringTable.Lookup(303927019);
+                }
+            }
+            catch (Exception)
+            {
+                dllOK = false;
+            }
+
+            return dllOK;
+        }
+    }
+    public sealed class GpsDepthPath : TrackBase, ICloneable
+    {
+        public enum ePathType
+        {
+            Major,
+            Minor,
+            Shoreline,
+            Island,
+            Track,
+            Hardness,
+            Isobath,
+            Empty,
+            CustomPath,
+            CustomPolygon
+        }
+
+        private LineStyle qpt;
+        private GpsDepthPath.ePathType qpu;
+
+        /// <summary>
+        /// Each track sample becomes a vertex whose index is its position in the track, starting at
+        /// 0.
+        /// </summary>
+        public GpsDepthPath(GPSDepthTrack baseTrack, double depth_CM = 0, long rowVersion = 0)
+            : base(null, 0, 0)
+        {
+            List<CoordinateRecord> vertices = new List<CoordinateRecord>();
+            int i = 0;
+            foreach (DepthSample p in baseTrack.Track_points)
+            {   
+                vertices.Add(new CoordinateRecord(p.Latitude, p.Longitude, i++));
+            }
+
+            // Construct Track Path
+
+            pathPoints = new List<CoordinateRecord>(vertices);
+            RecalculateExtent();
+        }
+
+        public GpsDepthPath(System.Collections.Generic.IEnumerable<CoordinateRecord> points = null, double depth_CM = 0, long rowVersion = 0)
+            : base(points, depth_CM, rowVersion)
+        {
+        }
+
+        public LineStyle AT5Style
+        {
+            get
+            {
+                return qpt;
+            }
+            set
+            {
+                qpt = value;
+            }
+        }
+
+        public GpsDepthPath.ePathType PathType
+        {
+            get
+            {
+                return qpu;
+            }
+            set
+            {
+                qpu = value;
+            }
+        }
+
+        public void SetPath(List<CoordinateRecord> p)
+        {
+            // The caller's list is stored as given, not copied. The cached multiscale paths are
+            // dropped and the extent is recomputed so they match the new points.
+            pathPoints = p;
+            multiscalePaths = null;
+            RecalculateExtent();
+        }
+
+        public override void AddRange(IEnumerable<CoordinateRecord> points)
+        {
+            base.AddRange(points);
+            // New points invalidate the cached multiscale paths and the extent, just as SetPath
+            // does.
+            multiscalePaths = null;
+            RecalculateExtent();
+        }
+
+        public object Clone()
+        {
+            // The points are cloned one by one, so edits to the clone's vertices do not touch this
+            // path.
+            var points = new List<CoordinateRecord>();
+
+            foreach (var p in Path)
+            {
+                points.Add(p.Clone() as CoordinateRecord);
+            }
+
+            var track = new GpsDepthPath(points, Depth_cm)
+            {
+                PathType = PathType
+            };
+
+            return track;
+        }
+    }
+    public sealed partial class HeaderBodyView : UserControl
+    {
+        public static readonly DependencyProperty HeaderProperty = DependencyProperty.Register(StringTable.Lookup(303878599), typeof(string), typeof(HeaderBodyView), new PropertyMetadata(string.Empty));
+
+        public static readonly DependencyProperty BodyProperty = DependencyProperty.Register(StringTable.Lookup(303878608), typeof(string), typeof(HeaderBodyView), new PropertyMetadata(string.Empty));
+
+        public HeaderBodyView()
+        {
+            this.InitializeComponent();
+            // Header and Body are copied into the text blocks only when Loaded fires. Values set
+            // after that are not shown until the control loads again.
+            this.Loaded += delegate (object sender, RoutedEventArgs e)
+            {
+                this.headerText.Text = this.Header;
+                this.bodyText.Text = this.Body;
+            };
+        }
+
+        public string Header
+        {
+            get
+            {
+                return base.GetValue(HeaderBodyView.HeaderProperty) as string;
+            }
+            set
+            {
+                base.SetValue(HeaderBodyView.HeaderProperty, value);
+            }
+        }
+
+        public string Body
+        {
+            get
+            {
+                return base.GetValue(HeaderBodyView.BodyProperty) as string;
+            }
+            set
+            {
+                base.SetValue(HeaderBodyView.BodyProperty, value);
+            }
+        }
+
+    }
+    public sealed partial class BackgroundImageViewModel : ViewModelBase3, IMenuProvider, IVisualProviderHost
+    {
+        private AssetCollectionSet assets;
+
+        private WaypointLayerViewModel waypointLayer;
+
+        private readonly CommandSink commandSink;
+
+        private UndoRedoManager undoManager;
+
+        private CalibrationPopup calibratePopup;
+
+        private BackgroundImageViewModel.CalibrationMode calibrateMode;
+
+        private List<ControlPoint> calibrationPoints;
+
+        private BackgroundImage model;
+
+        private GeoPlotterVisualProvider visualProvider;
+
+        public BackgroundImageViewModel(BackgroundImage model)
+        {
+            this.Model = model;
+            this.assets = new AssetCollectionSet();
+            // The image controller supplies the extent used by the plotter.
+            this.assets.AddController(50, new BackgroundImageVisualController(this)
+            {
+                ExtentProvider = true
+            });
+            BackgroundImage backgroundImage = model;
+            Color? selectionColor = default(Color?);
+            this.VisualProvider = new GeoPlotterVisualProvider(this.assets, true, 2, false, selectionColor, true, false)
+            {
+                ShowCalibrate = !backgroundImage.Tiled
+            };
+            this.VisualProvider.ContextMenuGenerator = new ContextMenuGenerator(this);
+            // This is created after VisualProvider because it needs the provider's
+            // SelectionManager, and it must exist before the pin-drop subscription below.
+            this.waypointLayer = new WaypointLayerViewModel(this.assets, 100, this.VisualProvider.SelectionManager, false);
+            this.VisualProvider.GeoPlotterVisualPinDropped += new ItemEventHandler(this.WaypointViewModelManager.OnNewWaypointRequested);
+            model.PropertyChanged += new PropertyChangedEventHandler(OnModelPropertyChanged);
+            this.VisualProvider.GeoPlotterVisualCalibrate += new ResultEventHandler(delegate (object sender, MapPointEventArgs e)
+            {
+                // Each calibrate request replaces the popup with a new one at the clicked
+                // location.
+                this.CalibratePopupViewModel = new CalibrationPopup(this, e.Location);
+                var optionalLocation = e.OptionalLocation;
+                if (optionalLocation != null)
+                {
+                    // When a geographic position is supplied, Y is latitude and X is longitude.
+                    this.CalibratePopupViewModel.Latitude = optionalLocation.GetValueOrDefault().Y;
+                    this.CalibratePopupViewModel.Longitude = e.OptionalLocation.GetValueOrDefault().X;
+                }
+                this.CalibratePopupViewModel.IsOpen = true;
+            });
+            this.commandSink = new CommandSink();
+            this.CommandSink.Register(ApplicationCommands.Delete, (object parameter) => this.CanDelete(), new Action<object>(this.ExecuteDelete));
+            this.CommandSink.Register(ApplicationCommands.Undo, new Predicate<object>(this.CanUndo), new Action<object>(this.ExecuteUndo));
+            this.CommandSink.Register(ApplicationCommands.Redo, new Predicate<object>(this.CanRedo), new Action<object>(this.ExecuteRedo));
+        }
+
+        public WaypointLayerViewModel WaypointViewModelManager
+        {
+            get
+            {
+                return this.waypointLayer;
+            }
+        }
+
+        public CommandSink CommandSink
+        {
+            get
+            {
+                return this.commandSink;
+            }
+        }
+
+        public UndoRedoManager UndoManager
+        {
+            get
+            {
+                // Created lazily on first use and reused after that.
+                return this.undoManager ?? (this.undoManager = new UndoRedoManager(WaypointLayerViewModel.GetUndoManager()));
+            }
+        }
+
+        bool CanDelete()
+        {
+            // Delete is allowed when there is a single selected asset or a non-null
+            // multi-selection with at least one item. A null list counts as empty.
+            bool flag = this.VisualProvider.SelectionManager.SelectedAsset != null;
+            int? num;
+            if (!flag)
+            {
+                var list = this.VisualProvider.SelectionManager.GetSelectedAssets();
+                num = ((list != null) ? new int?(list.Count) : null);
+                int num2 = 0;
+                flag = (num.GetValueOrDefault() > num2 & num != null);
+            }
+            return flag;
+        }
+
+        void DeleteSelection()
+        {
+            // Only the selected waypoints are deleted. Other selected assets are not touched here.
+            this.WaypointViewModelManager.DeleteWaypoints(this.VisualProvider.SelectionManager.GetSelectedWaypoints());
+        }
+
+        public CalibrationPopup CalibratePopupViewModel
+        {
+            get
+            {
+                return this.calibratePopup;
+            }
+            set
+            {
+                this.calibratePopup = value;
+                OnPropertyChanged(StringTable.Lookup(303858849));
+            }
+        }
+
+        void OnModelPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            // Only these three model properties are forwarded to the view. Other changes raise
+            // nothing here.
+            if (e.PropertyName == StringTable.Lookup(303940424) || e.PropertyName == StringTable.Lookup(303955362) || e.PropertyName == StringTable.Lookup(303955331))
+            {
+                OnPropertyChanged(e.PropertyName);
+            }
+        }
+
+        public double Opacity
+        {
+            get
+            {
+                return this.Model.Opacity;
+            }
+            set
+            {
+                this.Model.Opacity = value;
+            }
+        }
+
+        public BackgroundImageViewModel.CalibrationMode CalibrateMode
+        {
+            get
+            {
+                return this.calibrateMode;
+            }
+            set
+            {
+                // Every mode change raises three notifications so that bindings depending on the
+                // mode are re-read together.
+                this.calibrateMode = value;
+                OnPropertyChanged(StringTable.Lookup(303859011));
+                OnPropertyChanged(StringTable.Lookup(303884653));
+                OnPropertyChanged(StringTable.Lookup(303884572));
+            }
+        }
+
+        public bool DragCalibrating
+        {
+            get
+            {
+                return this.CalibrateMode == BackgroundImageViewModel.CalibrationMode.Drag;
+            }
+            set
+            {
+                bool flag = value;
+                if (flag)
+                {
+                    // Entering drag mode always discards earlier calibration points, even if drag
+                    // mode was already active.
+                    this.CalibrationPoints.Clear();
+                    this.CalibrateMode = BackgroundImageViewModel.CalibrationMode.Drag;
+                    return;
+                }
+                this.CalibrateMode = BackgroundImageViewModel.CalibrationMode.None;
+            }
+        }
+
+        public bool PointCalibrating
+        {
+            get
+            {
+                return this.CalibrateMode == BackgroundImageViewModel.CalibrationMode.Point;
+            }
+            set
+            {
+                // Setting true while already in Point mode falls through to None, so a repeated
+                // true toggles point calibration off. Points are cleared only on entering the
+                // mode.
+                bool flag = value && this.CalibrateMode != BackgroundImageViewModel.CalibrationMode.Point;
+                if (flag)
+                {
+                    this.CalibrationPoints.Clear();
+                    this.CalibrateMode = BackgroundImageViewModel.CalibrationMode.Point;
+                    return;
+                }
+                this.CalibrateMode = BackgroundImageViewModel.CalibrationMode.None;
+            }
+        }
+
+        public List<ControlPoint> CalibrationPoints
+        {
+            get
+            {
+                // Created on first access, so callers never see null.
+                bool flag = this.calibrationPoints == null;
+                if (flag)
+                {
+                    this.calibrationPoints = new List<ControlPoint>();
+                }
+                return this.calibrationPoints;
+            }
+        }
+
+        public void AddCalibrationPoint(ControlPoint point)
+        {
+            this.CalibrateMode = BackgroundImageViewModel.CalibrationMode.Point;
+            // A third point throws away the previous pair and starts a new one, so the list never
+            // holds more than two points.
+            bool flag = this.CalibrationPoints.Count >= 2;
+            if (flag)
+            {
+                this.CalibrationPoints.Clear();
+            }
+            this.CalibrationPoints.Add(point);
+            // ApplyCalibration acts only on exactly one or two points, so each added point
+            // immediately re-places the image.
+            this.ApplyCalibration();
+            // The view is moved to the new extent once it has been applied.
+            this.VisualProvider.DesiredExtent = this.Extent;
+        }
+
+        void ApplyCalibration()
+        {
+            double pixelHeight = (double)this.Model.PixelHeight;
+            double pixelWidth = (double)this.Model.PixelWidth;
+            bool flag = this.CalibrationPoints.Count == 1;
+            if (flag)
+            {
+                ControlPoint point = this.CalibrationPoints[0];
+                double relX = point.PixelPosition.X / pixelWidth;
+                double relY = point.PixelPosition.Y / pixelHeight;
+                double num = point.GPSPosition.X - this.Model.Extent.Width * relX;
+                // Single-point calibration keeps the current extent size and only shifts it so the
+                // picked pixel lands on its GPS position. Pixel Y grows downward while latitude
+                // grows upward, so Y is added to reach the top edge. Example: width 0.1, pixel X
+                // 250 of 1000 gives relX 0.25, and GPS X 10.0 gives MinLongitude 9.975.
+                double num2 = point.GPSPosition.Y + this.Model.Extent.Height * relY;
+                new ExtentImageEditor(this.Model, new GeographicExtent
+                {
+                    MinLongitude = num,
+                    MaxLongitude = num + this.Model.Extent.Width,
+                    MinLatitude = num2 - this.Model.Extent.Height,
+                    MaxLatitude = num2
+                }).CreateApplyAction()();
+            }
+            else
+            {
+                bool flag2 = this.CalibrationPoints.Count == 2;
+                if (flag2)
+                {
+                    ControlPoint first = this.CalibrationPoints.First<ControlPoint>();
+                    ControlPoint last = this.CalibrationPoints.Last<ControlPoint>();
+                    double gpsDiffX = Math.Abs(first.GPSPosition.X - last.GPSPosition.X);
+                    double gpsDiffY = Math.Abs(first.GPSPosition.Y - last.GPSPosition.Y);
+                    double pixelDiffX = Math.Abs(first.PixelPosition.X - last.PixelPosition.X);
+                    double pixelDiffY = Math.Abs(first.PixelPosition.Y - last.PixelPosition.Y);
+                    // Two points set the scale: the GPS span between them divided by their pixel
+                    // span, stretched to the full image. Example: 0.02 degrees across 200 px on a
+                    // 1000 px wide image gives a width of 0.1. If both points share a pixel X or
+                    // Y, the division is by zero and yields infinity or NaN in double arithmetic
+                    // rather than throwing.
+                    double num3 = gpsDiffX * (pixelWidth / pixelDiffX);
+                    double num4 = gpsDiffY * (pixelHeight / pixelDiffY);
+                    double num5 = first.PixelPosition.X / pixelWidth;
+                    double num6 = first.PixelPosition.Y / pixelHeight;
+                    // The extent is anchored on the first point, as in the single-point case,
+                    // using the newly derived width and height.
+                    double num7 = first.GPSPosition.X - num3 * num5;
+                    double num8 = first.GPSPosition.Y + num4 * num6;
+                    new ExtentImageEditor(this.Model, new GeographicExtent
+                    {
+                        MinLongitude = num7,
+                        MaxLongitude = num7 + num3,
+                        MinLatitude = num8 - num4,
+                        MaxLatitude = num8
+                    }).CreateApplyAction()();
+                }
+            }
+        }
+
+        public override string Name
+        {
+            get
+            {
+                return this.Model.Name;
+            }
+            set
+            {
+                this.Model.Name = value;
+            }
+        }
+
+        public GeographicExtent Extent
+        {
+            get
+            {
+                return this.Model.Extent;
+            }
+            set
+            {
+                this.Model.Extent = value;
+            }
+        }
+
+        public BackgroundImage Model
+        {
+            get
+            {
+                return this.model;
+            }
+            set
+            {
+                this.model = value;
+            }
+        }
+
+        public GeoPlotterVisualProvider VisualProvider
+        {
+            get
+            {
+                return this.visualProvider;
+            }
+            set
+            {
+                this.visualProvider = value;
+            }
+        }
+
+        public override string ImageSource
+        {
+            get
+            {
+                return StringTable.Lookup(303899511);
+            }
+        }
+
+        public IEnumerable<object> ProvideMenuItems()
+        {
+            List<object> list = new List<object>();
+            list.AddRange(this.UndoManager.CreateMenuItems());
+            return list;
+        }
+
+        void ExecuteDelete(object parameter)
+        {
+            this.DeleteSelection();
+        }
+
+        bool CanUndo(object parameter)
+        {
+            return this.UndoManager.CanUndo();
+        }
+
+        void ExecuteUndo(object parameter)
+        {
+            this.UndoManager.Undo();
+        }
+
+        bool CanRedo(object parameter)
+        {
+            return this.UndoManager.CanRedo();
+        }
+
+        void ExecuteRedo(object parameter)
+        {
+            this.UndoManager.Redo();
+        }
+    }
+}

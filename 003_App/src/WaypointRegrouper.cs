@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using System.Linq;
+using LorroZo.UserControls.GeoPlotter.VisualAssets;
+using Views;
+
+public sealed class WaypointRegrouper : AssetItem
+{
+    /// <summary>
+    /// Groups the waypoints by their route in item order and hands each route its list. Routes with
+    /// no waypoint here are left untouched. Every item must be a VisualAssetWaypoint, or Cast
+    /// throws.
+    /// </summary>
+    public override void Update()
+    {
+        var groups = new Dictionary<RouteViewModel, List<WaypointViewModel>>();
+        foreach (var asset in Items.Cast<VisualAssetWaypoint>())
+        {
+            if (!groups.ContainsKey(asset.Waypoint.WaypointCollectionViewModel))
+            {
+                groups[asset.Waypoint.WaypointCollectionViewModel] = new List<WaypointViewModel>();
+            }
+            groups[asset.Waypoint.WaypointCollectionViewModel].Add(asset.Waypoint);
+        }
+        foreach (var group in groups)
+        {
+            group.Key.SetWaypoints(group.Value);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using LorroZo.Models;
+using Views;
+
+public sealed class WorkspaceRootNode : MapDataException
+{
+    public WorkspaceRootNode()
+        : base("Test Zone")
+    {
+    }
+}

@@ -1,0 +1,1143 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using GongSolutions.Wpf.DragDrop;
+using Microsoft.Win32;
+using LorroZo.Core;
+using LorroZo.Core.Geo.Geometry;
+using LorroZo.Core.Geo.Operations;
+using LorroZo.Models;
+using LorroZo.UserControls;
+using Views;
+using Point = LorroZo.Core.Geo.Geometry.Point;
+
+#nullable disable
+
+public sealed class RecordSettings : IComparable
+{
+  private int _number;
+  private int _rank;
+
+  private long _offset;
+
+  private int _width;
+
+  private int _height;
+  private double _latitude;
+  private double _longitude;
+
+  private long _ticks;
+  private int _level;
+  private string _title;
+
+  public RecordSettings()
+  {
+  }
+
+  public int GetNumber() => _number;
+
+  public void SetNumber(int value) => _number = value;
+
+  public int GetRank() => _rank;
+
+  public void SetRank(int value) => _rank = value;
+
+  public long GetOffset() => _offset;
+
+  public void SetOffset(long value) => _offset = value;
+
+  public int GetWidth() => _width;
+
+  public void SetWidth(int value) => _width = value;
+
+  public int GetHeight() => _height;
+
+  public void SetHeight(int value) => _height = value;
+
+  public double GetLatitude() => _latitude;
+
+  public void SetLatitude(double value) => _latitude = value;
+
+  public double GetLongitude() => _longitude;
+
+  public void SetLongitude(double value) => _longitude = value;
+
+  public long GetTicks() => _ticks;
+
+  public void SetTicks(long value) => _ticks = value;
+
+  public int GetLevel() => _level;
+
+  public void SetLevel(int value) => _level = value;
+
+  /// <summary>
+  /// Orders by number only. A null or non-RecordSettings argument makes the cast yield null, and
+  /// the call throws.
+  /// </summary>
+  public int CompareTo(object obj) => GetNumber().CompareTo((obj as RecordSettings).GetNumber());
+
+  public string GetTitle() => _title;
+
+  public void SetTitle(string value) => _title = value;
+
+  public override string ToString()
+  {
+    // Comma-separated in field order, with the number written first and again just before the
+    // title.
+    return $"{GetNumber()},{GetRank()},{GetOffset()},{GetWidth()},{GetHeight()},{GetLatitude()},{GetLongitude()},{GetTicks()},{GetLevel()},{GetNumber()},{GetTitle()}";
+  }
+}
+
+/// <summary>
+/// Execute Command Pattern
+/// </summary>
+public sealed class RelayCommand2 : ICommand
+{
+  private readonly Predicate<object> _canExecute;
+  private readonly Action<object> _execute;
+
+  /// <summary>
+  /// Command Constructor
+  /// </summary>
+  /// <param name="execute"></param>
+  public RelayCommand2(Action<object> execute)
+      : this(execute, (Predicate<object>) null)
+  {
+  }
+
+  /// <summary>
+  /// Execute Command Constructor
+  /// </summary>
+  /// <param name="execute"></param>
+  /// <param name="canExecute"></param>
+  public RelayCommand2(Action<object> execute, Predicate<object> canExecute)
+  {
+    this._execute = execute;
+    this._canExecute = canExecute;
+  }
+
+  public event EventHandler CanExecuteChanged
+  {
+    // Hooks into CommandManager.RequerySuggested so WPF re-queries CanExecute on its own.
+    add => CommandManager.RequerySuggested += value;
+    remove => CommandManager.RequerySuggested -= value;
+  }
+
+  public bool CanExecute(object parameter)
+  {
+    // With no predicate the command is always enabled.
+    return this._canExecute == null || this._canExecute(parameter);
+  }
+
+  public void Execute(object parameter) => this._execute(parameter);
+}
+
+public sealed class RotationManipulator : ManipulatorBase
+{
+  private SharpDX.Quaternion _rotation;
+  private float _distance;
+  private SharpDX.Matrix _transform;
+
+  public SharpDX.Matrix GetTransform() => _transform;
+
+  private void SetTransform(SharpDX.Matrix value) => _transform = value;
+
+  /// <inheritdoc />
+  public override void Initialize(SharpDX.Vector3 origin, SharpDX.Vector3 unprojectedOrginFar, SharpDX.Vector3 direction)
+  {
+    base.Initialize(origin, unprojectedOrginFar, direction);
+    // Each Initialize starts again from identity, so rotation does not carry over between calls.
+    this._rotation = SharpDX.Quaternion.Identity;
+    this._distance = (origin - unprojectedOrginFar).Length();
+    this.UpdateTransform();
+  }
+
+  private void UpdateTransform() => this.SetTransform(SharpDX.Matrix.RotationQuaternion(this._rotation));
+
+  protected override void ApplyRotation(SharpDX.Quaternion quat)
+  {
+    // Quaternion products do not commute, and the new rotation is applied on the right of the
+    // accumulated one.
+    this._rotation *= quat;
+    this.UpdateTransform();
+  }
+}
+
+public sealed class MoveDragHandler : DefaultDragHandler
+{
+  /// <inheritdoc />
+  public override void StartDrag(IDragInfo dragInfo)
+  {
+    // The base method is not called; only the allowed effect is set here, to Move.
+    dragInfo.Effects = DragDropEffects.Move;
+  }
+}
+
+public sealed class MapViewModel : ViewModelBase2, IGeographicExtentProvider, INotifyPropertyChanged, IVisualProvider, IVisualComponentEvents
+{
+  private TileSourceLoader _mapTileServer;
+  private readonly WeakEventListener<PropertyChangedEventArgs> _defaultMapSourceListener;
+  private VisualComponentGroup _visualComponent;
+  private VisualComponentItemChangedEvent _visualComponentItemChangedEvent;
+  private VisualComponentsChangedEvent _visualComponentsChangedEvent;
+
+  /// <summary>
+  /// Constructor
+  /// </summary>
+  public MapViewModel()
+  {
+    this.MapTileServer = new TileSourceLoader(MapSourceRegistry.GetInstance().DefaultMapSource);
+    // Held in a field because the weak event manager keeps the listener only weakly. Without the
+    // field it could be collected and stop receiving changes.
+    this._defaultMapSourceListener = new WeakEventListener<PropertyChangedEventArgs>(new EventHandler<PropertyChangedEventArgs>((sender, e) =>
+    {
+      this.MapTileServer.ChangeTileSource(MapSourceRegistry.GetInstance().DefaultMapSource);
+      this._visualComponent?.Refresh();
+      this.RaiseVisualComponentsChanged();
+    }));
+
+    // The registry singleton reaches this view model only through the weak event manager, so it
+    // does not keep it alive. Only DefaultMapSource changes trigger the handler.
+    PropertyChangedEventManager.AddListener((INotifyPropertyChanged) MapSourceRegistry.GetInstance(), (IWeakEventListener) this._defaultMapSourceListener, "DefaultMapSource");
+    this.GenerateVisualComponents();
+  }
+
+  /// <inheritdoc />
+  public bool ExtentProvider => false;
+
+  public TileSourceLoader MapTileServer
+  {
+    get => this._mapTileServer;
+    set => this._mapTileServer = value;
+  }
+
+  public void GenerateVisualComponents()
+  {
+    this._visualComponent = new VisualComponentGroup(this);
+  }
+
+  public void RaiseVisualComponentsChanged()
+  {
+    if (this.VisualComponentsChangedEvent == null)
+      return;
+    // Listeners get two calls in this order: first with the group as the second argument, then
+    // with it as the first.
+    this.VisualComponentsChangedEvent(this, new AssetsChangedEventArgs((IVisualComponent) null, (IVisualComponent) this._visualComponent));
+    this.VisualComponentsChangedEvent(this, new AssetsChangedEventArgs((IVisualComponent) this._visualComponent, (IVisualComponent) null));
+  }
+
+  public int VisualComponentCount => this._visualComponent == null ? 0 : 1;
+
+  /// <summary>
+  /// Retrieve the specified scene item
+  /// </summary>
+  /// <param name="i"></param>
+  /// <returns></returns>
+  public IVisualComponent GetVisualComponent(int i)
+  {
+    // Only index 0 is accepted, and it returns null when no group exists. Any other index throws.
+    return i == 0 ? (IVisualComponent) this._visualComponent : throw new Exception("Out of information error");
+  }
+
+  public GeographicExtent Extent => null;
+
+  public VisualComponentItemChangedEvent VisualComponentItemChangedEvent
+  {
+    get => this._visualComponentItemChangedEvent;
+    set => this._visualComponentItemChangedEvent = value;
+  }
+
+  public VisualComponentsChangedEvent VisualComponentsChangedEvent
+  {
+    get => this._visualComponentsChangedEvent;
+    set => this._visualComponentsChangedEvent = value;
+  }
+}
+
+public sealed class ExportImageViewModel : ViewModelBase
+{
+  private readonly IMapDocument _map;
+  private GeographicExtent _extent;
+  private RenderTargetBitmap _mapImage;
+  private int _imageSizeDragged;
+  private Color _backgroundColor = Colors.White;
+  private Color _minorContourColor = Colors.Gray;
+  private Color _majorContourColor = Color.FromArgb((byte) byte.MaxValue, (byte) 0, (byte) 44, (byte) 98);
+  private Color _shorelineColor = Color.FromArgb((byte) byte.MaxValue, (byte) 48 /*0x30*/, (byte) 48 /*0x30*/, (byte) 48 /*0x30*/);
+  private Color _labelColor = Colors.Black;
+  private bool _showFrameAndScale = true;
+  private bool _transparentBackground = true;
+  private bool _generateKmlFile = true;
+  private int _labelSize = 2;
+  private int _contourThickness = 1;
+  private int _imageSize = -1;
+
+  public ExportImageViewModel(IMapDocument map) => this._map = map;
+
+  /// <summary>
+  /// A new command object is built on every read of this property.
+  /// </summary>
+  public ICommand ExportImage => new RelayCommand2(new Action<object>(this.ExportImageCommand), new Predicate<object>(this.CanExportImage));
+
+  public bool IsTrial => LicenseStatus.Current.IsTrial;
+
+
+  private void ExportImageCommand()
+  {
+    // Drops the old bitmap and forces a collection before rendering the full-size image, so the
+    // previous bitmap's memory can be released first.
+    this._mapImage = (RenderTargetBitmap) null;
+    GC.Collect();
+    GC.WaitForPendingFinalizers();
+    this._mapImage = this.RenderMapImage(false);
+    // On cancel or a failed save the method returns before DialogResult is set, so the dialog
+    // stays open.
+    if (!ExportImageViewModel.PromptAndSaveImage(this._map.Name, (BitmapSource) this._mapImage, this._extent, this.GenerateKMLFile))
+      return;
+    this.DialogResult = new bool?(true);
+  }
+
+  public static void SavePng(BitmapSource source, string filename)
+  {
+    PngBitmapEncoder pngBitmapEncoder = new PngBitmapEncoder();
+    pngBitmapEncoder.Frames.Add(BitmapFrame.Create(source));
+    // FileMode.Create overwrites an existing file of the same name.
+    using (FileStream fileStream = new FileStream(filename, FileMode.Create))
+    {
+      pngBitmapEncoder.Save((Stream) fileStream);
+      fileStream.Flush();
+      fileStream.Close();
+    }
+  }
+
+  public static void SaveJpeg(BitmapSource source, string filename)
+  {
+    JpegBitmapEncoder jpegBitmapEncoder = new JpegBitmapEncoder()
+    {
+      QualityLevel = 90
+    };
+    jpegBitmapEncoder.Frames.Add(BitmapFrame.Create(source));
+    using (FileStream fileStream = new FileStream(filename, FileMode.Create))
+    {
+      jpegBitmapEncoder.Save((Stream) fileStream);
+      fileStream.Flush();
+      fileStream.Close();
+    }
+  }
+
+  public static bool PromptAndSaveImage(
+    string filename,
+    BitmapSource bmp,
+    GeographicExtent extent,
+    bool isKml)
+  {
+    SaveFileDialog saveFileDialog = new SaveFileDialog();
+    saveFileDialog.Filter = $"Press Graphics PNG image (*.{"png"})|*.{"png"}";
+    saveFileDialog.FilterIndex = 1;
+    saveFileDialog.RestoreDirectory = true;
+    saveFileDialog.FileName = $"{filename} - Highlights.png";
+    // A null result from ShowDialog counts as cancel.
+    if (saveFileDialog.ShowDialog().GetValueOrDefault())
+    {
+      try
+      {
+        ExportImageViewModel.SavePng(bmp, saveFileDialog.FileName);
+        return true;
+      }
+      catch (Exception ex)
+      {
+        // Any save error is reported and turned into a false result.
+        ExceptionReporter.ReportException(ex);
+      }
+    }
+    return false;
+  }
+
+  public bool NotTransparent => !this.TransparentBackground;
+
+  public Color BackgroundColor
+  {
+    get => this._backgroundColor;
+    set
+    {
+      this._backgroundColor = value;
+      this.RaisePropertyChangedEvent("BackgroundColor");
+      // Clearing MapImage discards the preview, and the next read renders a new one.
+      this.MapImage = (RenderTargetBitmap) null;
+    }
+  }
+
+  public Color MinorContourColor
+  {
+    get => this._minorContourColor;
+    set
+    {
+      this._minorContourColor = value;
+      this.RaisePropertyChangedEvent(nameof (MinorContourColor));
+      this.MapImage = (RenderTargetBitmap) null;
+    }
+  }
+
+  public Color MajorContourColor
+  {
+    get => this._majorContourColor;
+    set
+    {
+      this._majorContourColor = value;
+      this.RaisePropertyChangedEvent(nameof (MajorContourColor));
+      this.MapImage = (RenderTargetBitmap) null;
+    }
+  }
+
+  public Color ShorelineColor
+  {
+    get => this._shorelineColor;
+    set
+    {
+      this._shorelineColor = value;
+      this.RaisePropertyChangedEvent("ShorelineColor");
+      this.MapImage = (RenderTargetBitmap) null;
+    }
+  }
+
+  public Color LabelColor
+  {
+    get => this._labelColor;
+    set
+    {
+      this._labelColor = value;
+      this.RaisePropertyChangedEvent(nameof (LabelColor));
+      this.MapImage = (RenderTargetBitmap) null;
+    }
+  }
+
+  public RenderTargetBitmap MapImage
+  {
+    get
+    {
+      // Rendered lazily as a preview on the first read after being cleared.
+      if (this._mapImage == null)
+        this._mapImage = this.RenderMapImage(true);
+      return this._mapImage;
+    }
+    set
+    {
+      this._mapImage = value;
+      // Only clearing forces a collection, to free the old bitmap at once.
+      if (value == null)
+      {
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
+      }
+      this.RaisePropertyChangedEvent(nameof (MapImage));
+    }
+  }
+
+  private RenderTargetBitmap RenderMapImage(bool preview)
+  {
+    return null;
+  }
+
+  public bool ShowFrameAndScale
+  {
+    get => this._showFrameAndScale;
+    set
+    {
+      this._showFrameAndScale = value;
+      this.MapImage = (RenderTargetBitmap) null;
+    }
+  }
+
+  public bool TransparentBackground
+  {
+    get => this._transparentBackground;
+    set
+    {
+      this._transparentBackground = value;
+      this.MapImage = (RenderTargetBitmap) null;
+      this.RaisePropertyChangedEvent(nameof (TransparentBackground));
+    }
+  }
+
+  public bool GenerateKMLFile
+  {
+    get => this._generateKmlFile;
+    set
+    {
+      this._generateKmlFile = value;
+      this.RaisePropertyChangedEvent(nameof (GenerateKMLFile));
+    }
+  }
+
+  public int LabelSize
+  {
+    get => this._labelSize;
+    set
+    {
+      this._labelSize = value;
+      this.MapImage = (RenderTargetBitmap) null;
+    }
+  }
+
+  public int ContourThickness
+  {
+    get => this._contourThickness;
+    set
+    {
+      this._contourThickness = value;
+      this.MapImage = (RenderTargetBitmap) null;
+    }
+  }
+
+  public int ImageSizeDragged
+  {
+    get => this._imageSizeDragged;
+    set
+    {
+      this._imageSizeDragged = value;
+      this.RaisePropertyChangedEvent(nameof (ImageSizeDragged));
+    }
+  }
+
+  public int ImageSize
+  {
+    get
+    {
+      // -1 means not yet computed. The default is 2000 divided by the square root of the cell
+      // count, at least 1. A 100 x 100 grid gives 20, and a 500 x 400 grid gives 2000 / 447 = 4. A
+      // grid with no cells makes the integer divisor zero and throws.
+      if (this._imageSize == -1)
+        this._imageSize = Math.Max(1, 2000 / (int) Math.Sqrt((double) (this._map.Model.DepthGrid.Width * this._map.Model.DepthGrid.Height)));
+      return this._imageSize;
+    }
+    set
+    {
+      // Values outside 1 to MaxImageSize are dropped silently, with no change notification.
+      if (value < 1 || value > this.MaxImageSize)
+        return;
+      this._imageSize = value;
+      this.MapImage = (RenderTargetBitmap) null;
+    }
+  }
+
+  public string ImageSizeString
+  {
+    get
+    {
+      return string.Format("{0} x {1}", (object) this.ImageWidthPixels, (object) this.ImageHeightPixels);
+    }
+  }
+
+  /// <summary>
+  /// Pixels per side are cells times ImageSizeDragged, so 300 cells at 5 gives 1500.
+  /// </summary>
+  public int ImageWidthPixels => this.ImageSizeDragged * this._map.Model.DepthGrid.Width;
+
+  public int ImageHeightPixels => this.ImageSizeDragged * this._map.Model.DepthGrid.Height;
+
+  public int MaxImageSize
+  {
+    get
+    {
+      // The upper bound is 8000 over the square root of the cell count, rounded up and at least 1.
+      // A 100 x 100 grid gives 80, and 500 x 400 gives ceil(17.89) = 18.
+      return Math.Max(1, (int) Math.Ceiling(8000.0 / Math.Sqrt((double) (this._map.Model.DepthGrid.Width * this._map.Model.DepthGrid.Height))));
+    }
+  }
+
+  private void ExportImageCommand(object param) => this.ExportImageCommand();
+
+  /// <summary>
+  /// Export is disabled while the licence is a trial.
+  /// </summary>
+  private bool CanExportImage(object arg) => !this.IsTrial;
+}
+
+public sealed class ResolutionViewModel : ViewModelBase2
+{
+  private static readonly Brush NormalBrush;
+  private static readonly Brush WarningBrush;
+  private static readonly Brush DangerBrush;
+  private int _dangerSize;
+  private int _warningSize;
+  private readonly double[] _ppmValues = new double[9]
+  {
+    0.5,
+    1.0,
+    2.0,
+    3.0,
+    4.0,
+    5.0,
+    10.0,
+    15.0,
+    20.0
+  };
+  private Size _size;
+  private int _ppmIndex;
+
+
+
+  static ResolutionViewModel()
+  {
+    // Define the Brush
+    ResolutionViewModel.NormalBrush = (Brush) new SolidColorBrush(System.Windows.Media.Colors.WhiteSmoke);
+    SolidColorBrush instance1 = new SolidColorBrush();
+    instance1.Color = System.Windows.Media.Colors.Orange;
+    instance1.Opacity = 0.5;
+    ResolutionViewModel.WarningBrush = (Brush) instance1;
+    SolidColorBrush instance2 = new SolidColorBrush();
+    instance2.Color = System.Windows.Media.Colors.Red;
+    instance2.Opacity = 0.5;
+    ResolutionViewModel.DangerBrush = (Brush) instance2;
+  }
+
+  /// <summary>
+  /// With the int.MaxValue defaults, no warning or danger colour shows unless limits are passed.
+  /// </summary>
+  public ResolutionViewModel(Size size, int maxWarningPixels = 2147483647, int maxDangerPixels = 2147483647)
+  {
+    this._size = size;
+    this._dangerSize = maxDangerPixels;
+    this._warningSize = maxWarningPixels;
+  }
+
+  public int DangerSize
+  {
+    get => this._dangerSize;
+    set
+    {
+      this._dangerSize = value;
+      this.RaisePropertyChangedEvent(nameof (DangerSize));
+    }
+  }
+
+  public int WarningSize
+  {
+    get => this._warningSize;
+    set
+    {
+      this._warningSize = value;
+      this.RaisePropertyChangedEvent(nameof (WarningSize));
+    }
+  }
+
+  public Brush SizeWarningColour
+  {
+    get
+    {
+      // The longer side decides. Danger is tested first, so it wins when both limits are crossed.
+      // Example: 4000 x 3000 with warning 3000 and danger 5000 gives the warning brush.
+      if (Math.Max(this.ImageWidth, this.ImageHeight) >= this._dangerSize)
+        return ResolutionViewModel.DangerBrush;
+      return Math.Max(this.ImageWidth, this.ImageHeight) >= this._warningSize ? ResolutionViewModel.WarningBrush : ResolutionViewModel.NormalBrush;
+    }
+  }
+
+  public int MaxPPMIndex => this._ppmValues.Length - 1;
+
+  public int PPMIndex
+  {
+    get => this._ppmIndex;
+    set
+    {
+      // Indexes outside the table are ignored, with no notification.
+      if (value < 0 || value >= this._ppmValues.Length)
+        return;
+      this._ppmIndex = value;
+      this.RaisePropertyChangedEvent("PPM");
+      this.RaisePropertyChangedEvent("SizeWarningColour");
+      this.RaisePropertyChangedEvent("ImageWidth");
+      this.RaisePropertyChangedEvent("ImageSizeString");
+    }
+  }
+
+  public double PPM
+  {
+    get => this._ppmValues[this.PPMIndex];
+    set
+    {
+      for (int index = 0; index < this._ppmValues.Length; ++index)
+      {
+        // Matching uses exact double equality, so a value not in the table, even a nearly equal
+        // one, throws.
+        if (this._ppmValues[index] == value)
+        {
+          this.PPMIndex = index;
+          return;
+        }
+      }
+      throw new Exception($"{value} is not a set PPM value");
+    }
+  }
+
+  /// <summary>
+  /// The cast truncates, so PPM 0.5 on a width of 1001 gives 500.
+  /// </summary>
+  public int ImageWidth => (int) (this.PPM * this._size.Width);
+
+  public int ImageHeight => (int) (this.PPM * this._size.Height);
+
+  public string ImageSizeString
+  {
+    get => string.Format("{0} x {1}", (object) this.ImageWidth, (object) this.ImageHeight);
+  }
+}
+
+public sealed class LayerItemViewModel : ViewModelBase2
+{
+  private readonly MapLayerListController _controller;
+  private readonly MapLayerViewModelBase _mapLayerViewModel;
+  private ContentPresenter _contentPresenter;
+
+  public LayerItemViewModel(MapLayerListController controller, MapLayerViewModelBase mapLayerViewModel)
+  {
+    this._controller = controller;
+    this._mapLayerViewModel = mapLayerViewModel;
+    (this.MapLayerViewModel as INotifyPropertyChanged).PropertyChanged += 
+    new PropertyChangedEventHandler((sender, eventArgs) =>
+    {
+      string name = eventArgs.PropertyName;
+      // Only these four layer properties are passed on, and all other changes are ignored.
+      if (name != "IsVisible" && 
+      name != "IsGenerated" && 
+      name != "MapTileLayerRendererComponent" && 
+      name != "ImageSource")
+        return;
+      this.RaisePropertyChangedEvent(eventArgs.PropertyName);
+    });
+  }
+
+  public MapLayerViewModelBase MapLayerViewModel => this._mapLayerViewModel;
+
+  public string Name => this.MapLayerViewModel.Name;
+
+  public string ImageSource => this.MapLayerViewModel.ImageSource;
+
+  public bool IsVisible
+  {
+    get => this.MapLayerViewModel.IsVisible;
+    set => this.MapLayerViewModel.IsVisible = value;
+  }
+
+  public bool IsGenerated => this.MapLayerViewModel.IsGenerated;
+
+  public ContextMenu ContextMenu
+  {
+    get => this._controller.LayerItemContextMenu;
+    // The setter ignores the value and only raises a change, so bindings read the menu again from
+    // the controller.
+    set => this.RaisePropertyChangedEvent(nameof (ContextMenu));
+  }
+
+  public bool IsEditing
+  {
+    get => this.MapLayerViewModel.IsEditing;
+    set => this.MapLayerViewModel.IsEditing = value;
+  }
+
+  /// <summary>
+  /// Created once on first read and cached, with the layer view model as its content.
+  /// </summary>
+  public ContentPresenter ContentPresenter => 
+  this._contentPresenter ?? (this._contentPresenter = new ContentPresenter()
+  {
+    Content = (object) this.MapLayerViewModel,
+    ContentTemplateSelector = (DataTemplateSelector) new LayerTemplateSelector()
+  });
+}
+
+public sealed class PolyLineAsset2 : SelectableItem
+{
+  private readonly PolyLine _polyLine;
+  private readonly PolyLineGrid _polyLineNodeGrid;
+  private readonly PolyLineEditingLayer _assetCollection;
+  private double _widthMetres;
+  private double _heightMetres;
+
+  public PolyLineAsset2(PolyLineEditingLayer layer, PolyLine polyline)
+  {
+    this.CanMouseOver = CanSelect =  true;
+    this._polyLine = polyline;
+    this._assetCollection = layer;
+    this._polyLineNodeGrid = new PolyLineGrid(polyline);
+    this.UpdateDimensions();
+  }
+
+  /// <inheritdoc />
+  public PolyLine PolyLine => this._polyLine;
+
+  /// <inheritdoc />
+  public GeographicExtent Extent => this.PolyLine.Extent;
+
+  public PolyLineGrid PolyLineNodeGrid => this._polyLineNodeGrid;
+
+  public PolyLineEditingLayer AssetCollection => this._assetCollection;
+
+  private void UpdateDimensions()
+  {
+    if (this.PolyLine?.Extent == null)
+      return;
+    // Width is measured along the centre latitude across the longitude range. Height is measured
+    // along the minimum longitude across the latitude range.
+    this._widthMetres = DistanceCalculations.distance_point_to_point_metres(this.PolyLine.Extent.Center.Latitude, this.PolyLine.Extent.MinLongitude, this.PolyLine.Extent.Center.Latitude, this.PolyLine.Extent.MaxLongitude);
+    this._heightMetres = DistanceCalculations.distance_point_to_point_metres(this.PolyLine.Extent.MaxLatitude, this.PolyLine.Extent.MinLongitude, this.PolyLine.Extent.MinLatitude, this.PolyLine.Extent.MinLongitude);
+  }
+
+  public void InsertPointAfter(Point a, Point b)
+  {
+    // A null a uses index 0. If a is not on the line, IndexOfPoint is negative and neither the
+    // line nor the grid changes.
+    int num = (object) a != null ? this.PolyLine.IndexOfPoint(a) : 0;
+    if (num < 0)
+      return;
+    this.PolyLine.InsertPoint(b, num);
+    // Keeps the node grid in step with the line so that snapping sees the new point.
+    this.AddNode(b);
+  }
+
+  public void AddNode(Point point)
+  {
+    this.PolyLineNodeGrid.AddPoint(point);
+    this.Refresh();
+  }
+
+  public void RemoveNode(Point point)
+  {
+    this.PolyLineNodeGrid.RemovePoint(point);
+    this.Refresh();
+  }
+
+  public void Refresh()
+  {
+    this.UpdateDimensions();
+    this.VisualAssetChanged?.Invoke(this);
+  }
+
+  private static double Scale(double d, double d2, double d3)
+  {
+    // Converts a degree difference into metres in proportion to the extent. Example: 0.005 degrees
+    // across an extent 0.02 degrees and 1000 m wide gives 250 m.
+    return d / d2 * d3;
+  }
+
+  private double DistanceBetween(Point a, Point b)
+  {
+    // A zero-width or zero-height extent would make Scale divide by zero, so the direct
+    // point-to-point distance is used instead.
+    if (this._widthMetres == 0.0 || this._heightMetres == 0.0)
+      return DistanceCalculations.distance_point_to_point_metres(a.Latitude, a.Longitude, b.Latitude, b.Longitude);
+    double num1 = PolyLineAsset2.Scale(a.Longitude - b.Longitude, this.PolyLine.Extent.Width, this._widthMetres);
+    double num2 = PolyLineAsset2.Scale(a.Latitude - b.Latitude, this.PolyLine.Extent.Height, this._heightMetres);
+    // Treats the extent as a flat plane, so the result is an approximation within the line's own
+    // extent.
+    return Math.Sqrt(num2 * num2 + num1 * num1);
+  }
+
+  private void FindNearestInRow(
+    Point point,
+    SortedList<double, Point> discreteIndex,
+    out double maxDistance,
+    out Point snapPoint)
+  {
+    maxDistance = double.MaxValue;
+    snapPoint = (Point) null;
+    int num = ListExtensions.BinarySearch<double>((IList<double>) discreteIndex.Keys, point.Longitude);
+    if (num >= 0)
+    {
+      double distance = this.DistanceBetween(point, discreteIndex[discreteIndex.Keys[num]]);
+      // On an exact longitude match that single node is the row's candidate. The check only
+      // rejects a distance of double.MaxValue.
+      if (distance >= maxDistance)
+        return;
+      maxDistance = distance;
+      snapPoint = discreteIndex[discreteIndex.Keys[num]];
+    }
+    else
+    {
+      // A negative result is the complement of the insertion index. Only the keys just before and
+      // at that index are tried, clamped to the list, so each row offers at most two candidates by
+      // longitude.
+      num = ~num;
+      for (int index = Math.Max(0, num - 1); index < Math.Min(num + 1, discreteIndex.Keys.Count); ++index)
+      {
+        double distance = this.DistanceBetween(point, discreteIndex[discreteIndex.Keys[index]]);
+        if (distance < maxDistance)
+        {
+          maxDistance = distance;
+          snapPoint = discreteIndex[discreteIndex.Keys[index]];
+        }
+      }
+    }
+  }
+
+  public double FindNearestPoint(Point point, out Point snapPoint)
+  {
+    // Rows are keyed by latitude. A miss is turned into the insertion index, which may equal the
+    // row count.
+    int grid = ListExtensions.BinarySearch<double>((IList<double>) this.PolyLineNodeGrid.Grid.Keys, point.Latitude);
+    int index1;
+    index1 = grid < 0 ? ~grid : grid;
+    double maxDistance = double.MaxValue;
+    snapPoint = (Point) null;
+    int index2;
+    // Every row is scanned, upward from the start row and then downward, so the nearest node
+    // across all rows is found. With an empty grid the result is double.MaxValue and a null snap
+    // point.
+    for (index2 = index1; index2 < this.PolyLineNodeGrid.Grid.Keys.Count; ++index2)
+    {
+      this.FindNearestInRow(point, this.PolyLineNodeGrid.Grid[this.PolyLineNodeGrid.Grid.Keys[index2]], out double rowDistance, out Point rowPoint);
+      // Strict less-than keeps the earlier candidate on a tie, so rows from the upward pass win
+      // ties.
+      if (rowDistance < maxDistance)
+      {
+        maxDistance = rowDistance;
+        snapPoint = rowPoint;
+      }
+    }
+    for (int index3 = index1 - 1; index3 >= 0; --index3)
+    {
+      this.FindNearestInRow(point, this.PolyLineNodeGrid.Grid[this.PolyLineNodeGrid.Grid.Keys[index3]], out double rowDistance, out Point rowPoint);
+      if (rowDistance < maxDistance)
+      {
+        maxDistance = rowDistance;
+        snapPoint = rowPoint;
+      }
+    }
+    return maxDistance;
+  }
+}
+
+public sealed partial class LayerChangedEventArgs : EventArgs
+{
+  private readonly ChangeKind _changeType;
+  private readonly UndoableAction _layer;
+
+  public LayerChangedEventArgs(
+    ChangeKind changeType,
+    UndoableAction layer = null)
+  {
+    this._layer = layer;
+    this._changeType = changeType;
+  }
+
+  public ChangeKind GetChangeKind()
+  {
+    return this._changeType;
+  }
+
+  public UndoableAction GetLayer()
+  {
+    return this._layer;
+  }
+}
+
+public sealed class DepthHistogram
+{
+  private double _averageDepth;
+  private double _totalVolume;
+  private double _clearanceVolume;
+  private double _coveredArea;
+  private double _surfaceDepth;
+  private double _gridHeightMetres;
+  private double _gridWidthMetres;
+  private double _maxDepth;
+  private double _minDepth;
+  private GeographicExtent _extent;
+  private List<DepthBand> _surfaceBands;
+  private List<DepthBand> _deepBands;
+  private readonly gridded_depth_data _grid;
+
+  public DepthHistogram(gridded_depth_data grid)
+  {
+    this._grid = grid;
+    // With a null grid every figure stays zero. Recalculate reads the grid, so it needs a non-null
+    // one.
+    if (this._grid == null)
+      return;
+    this.SetGridHeightMetres(this._grid.Height * grid.Resolution);
+    this.SetGridWidthMetres(this._grid.Width * grid.Resolution);
+    this.SetExtent(this._grid.Extent);
+    this.SetMaxDepth(this._grid.max_populated_z);
+    this.SetMinDepth(this._grid.min_populated_z);
+  }
+
+  /// <summary>Average Depth of the data</summary>
+  public double GetAverageDepth() => this._averageDepth;
+
+  private void SetAverageDepth(double value) => this._averageDepth = value;
+
+  public double GetTotalVolume() => this._totalVolume;
+
+  private void SetTotalVolume(double value) => this._totalVolume = value;
+
+  public double GetClearanceVolume() => this._clearanceVolume;
+
+  private void SetClearanceVolume(double value) => this._clearanceVolume = value;
+
+  public double GetCoveredArea() => this._coveredArea;
+
+  private void SetCoveredArea(double value) => this._coveredArea = value;
+
+  public double GetSurfaceDepth() => this._surfaceDepth;
+
+  public void SetSurfaceDepth(double value) => this._surfaceDepth = value;
+
+  /// <summary>The height of the grid</summary>
+  public double GetGridHeightMetres() => this._gridHeightMetres;
+
+  private void SetGridHeightMetres(double value) => this._gridHeightMetres = value;
+
+  /// <summary>The width of the grid</summary>
+  public double GetGridWidthMetres() => this._gridWidthMetres;
+
+  private void SetGridWidthMetres(double value) => this._gridWidthMetres = value;
+
+  public double GetMaxDepth() => this._maxDepth;
+
+  private void SetMaxDepth(double value) => this._maxDepth = value;
+
+  public double GetMinDepth() => this._minDepth;
+
+  private void SetMinDepth(double value) => this._minDepth = value;
+
+  /// <summary>The extent of the grid</summary>
+  public GeographicExtent GetExtent() => this._extent;
+
+  private void SetExtent(GeographicExtent value) => this._extent = value;
+
+  public List<DepthBand> GetSurfaceBands() => this._surfaceBands;
+
+  public List<DepthBand> GetDeepBands() => this._deepBands;
+
+  public static List<double> ComputeBandEdges(double min, double max, double resolution)
+  {
+    List<double> doubleList = new List<double>();
+    // Edges are stepped in the values FormatDepthValue returns, and each one goes back through
+    // ToMetres. Band boundaries therefore sit on whole steps of resolution in those units.
+    double minValue = DepthUnitConverter.FormatDepthValue(min, new LorroZo.eDepthUnitsSetting?());
+    double maxValue = DepthUnitConverter.FormatDepthValue(max, new LorroZo.eDepthUnitsSetting?());
+    // Snaps the lower edge down to a multiple of resolution by truncation, which moves negative
+    // values toward zero instead. Example with resolution 1: min 3.7 gives 3, and max 7.2 gives a
+    // span of 4.2, so 1 + 4 edges plus one more for the 0.2 remainder: 3, 4, 5, 6, 7, 8.
+    double num1 = (double) (int) (minValue / resolution) * resolution;
+    double num2 = maxValue - num1;
+    int num3 = 1 + (int) (num2 / resolution);
+    // The 1E-06 tolerance stops float noise on an exact multiple from adding a needless edge, so
+    // max 7.0 above yields just 3 to 7. Resolution must be positive.
+    if (num2 % resolution > 1E-06)
+      ++num3;
+    for (int index = 0; index < num3; ++index)
+      doubleList.Add(DepthUnitConverter.ToMetres(num1 + (double) index * resolution, new LorroZo.eDepthUnitsSetting?()));
+    return doubleList;
+  }
+
+  public void Recalculate(double resolution, double surfaceDepth)
+  {
+    // -1 means no surface depth was given, and max_populated_z is used in its place.
+    this.SetSurfaceDepth(surfaceDepth == -1.0 ? this._grid.max_populated_z : surfaceDepth);
+    // Deep bands run from the smallest populated value to the surface depth. Surface bands run
+    // from zero to the largest populated value.
+    List<double> values1 = DepthHistogram.ComputeBandEdges(this._grid.min_populated_z, this.GetSurfaceDepth(), resolution);
+    this._deepBands = new List<DepthBand>();
+    // N edges give N - 1 bands, so a single edge leaves the list empty.
+    for (int index = 0; index < values1.Count - 1; ++index)
+      this._deepBands.Add(new DepthBand(values1[index], values1[index + 1]));
+    List<double> values2 = DepthHistogram.ComputeBandEdges(0.0, this._grid.max_populated_z, resolution);
+    this._surfaceBands = new List<DepthBand>();
+    for (int index = 0; index < values2.Count - 1; ++index)
+      this._surfaceBands.Add(new DepthBand(values2[index], values2[index + 1]));
+    this.SetTotalVolume(0.0);
+    this.SetClearanceVolume(0.0);
+    double num1 = 0.0;
+    double count = 0.0;
+    for (int index1 = 0; index1 < this._grid.Width; ++index1)
+    {
+      for (int index2 = 0; index2 < this._grid.Height; ++index2)
+      {
+        // Cells holding either of these two values are skipped outright, so they add nothing to
+        // the volumes, band areas, count or average.
+        if (this._grid.depth_grid[index1, index2] != int.MaxValue && this._grid.depth_grid[index1, index2] != 2147483646)
+        {
+          double num3 = DepthConverter.FromGridValue(this._grid.depth_grid[index1, index2]);
+          // Each cell adds its value divided by 100, times Resolution. Example: value 250 with
+          // Resolution 4 adds 10.
+          this.SetTotalVolume(this.GetTotalVolume() + num3 / 100.0 * this._grid.Resolution);
+          ++count;
+          num1 += num3;
+          foreach (DepthBand depth in this._surfaceBands)
+          {
+            // Adds the part of this cell's depth that lies inside the band, clamped at zero.
+            // Example: band 200 to 300, depth 250 and Resolution 4 give (250 - 200) / 100 * 4 = 2.
+            double val2 = Math.Max(0.0, Math.Min(num3, depth.GetMaxDepth()) - depth.GetMinDepth()) / 100.0 * this._grid.Resolution;
+            depth.SetVolume(depth.GetVolume() + val2);
+            // Area grows only on a positive share, so a cell that merely touches a band's lower
+            // edge is not counted in that band.
+            if (val2 > 0.0)
+              depth.SetArea(depth.GetArea() + this._grid.Resolution);
+          }
+          this.SetClearanceVolume(this.GetClearanceVolume() + Math.Max(0.0, this.GetSurfaceDepth() - num3) / 100.0 * this._grid.Resolution);
+          foreach (DepthBand depthSlice in this._deepBands)
+          {
+            // Volume is the overlap of the band with the span from the cell depth up to the
+            // surface depth. Example: band 100 to 200, surface 180 and depth 150 give (180 - 150)
+            // / 100 * Resolution.
+            double num4 = Math.Max(0.0, Math.Min(depthSlice.GetMaxDepth(), this.GetSurfaceDepth()) - Math.Max(depthSlice.GetMinDepth(), num3)) / 100.0 * this._grid.Resolution;
+            depthSlice.SetVolume(depthSlice.GetVolume() + num4);
+            if (num4 > 0.0)
+              depthSlice.SetArea(depthSlice.GetArea() + this._grid.Resolution);
+          }
+        }
+      }
+    }
+    // With no populated cells the average keeps its previous value, while the covered area becomes
+    // zero.
+    if (count > 0.0)
+      this.SetAverageDepth(num1 / count);
+    this.SetCoveredArea(count * this._grid.Resolution);
+  }
+}
+
+public abstract class AssetBase : ViewModelBase2, ICloneable
+{
+  private long _id;
+  private DateTimeOffset _time;
+
+  public abstract object Clone();
+
+  protected AssetBase()
+  {
+  }
+
+  public long Id
+  {
+    get => this._id;
+    internal set => this._id = value;
+  }
+
+  public DateTimeOffset Time
+  {
+    get => this._time;
+    set
+    {
+      this._time = value;
+      this.RaisePropertyChangedEvent(nameof (Time));
+    }
+  }
+}
+
+internal static class SonarProfileFactory
+{
+  public static SonarRecorder Create(eSonarType sonarType)
+  {
+    // dIndividual gets a SonarChannelSplitter, which must be a SonarRecorder to be returned here.
+    // Every other type gets a plain SonarRecorder.
+    return sonarType == eSonarType.dIndividual 
+    ? new SonarChannelSplitter(sonarType) : new SonarRecorder(sonarType);
+  }
+}
