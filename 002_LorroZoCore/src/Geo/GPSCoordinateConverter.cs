@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using LorroZo.Core.Geo.Display;
 
 
 namespace LorroZo.Core.Geo

@@ -1,6 +1,6 @@
 using System;
 
-using LorroZo.Core.Geo;
+using LorroZo.Core.Geo.Display;
 
 namespace LorroZo.Core.Utils
 {

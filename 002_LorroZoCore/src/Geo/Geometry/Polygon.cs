@@ -53,13 +53,9 @@ namespace LorroZo.Core.Geo.Geometry
 
         private bool IsShellAntiClockwise(PolyLine shell)
         {
-            // An empty ring counts as anticlockwise so it is kept without reversing.
-            if (!shell.Any())
-                return true;
-            var polygon = shell.Select(p => new IntPoint(p.Longitude, p.Latitude)).ToList();
-            // Orientation is tested on integer-truncated degrees, so very small rings may all
-            // collapse to one point.
-            return !Clipper.Orientation(polygon);
+            // An empty ring counts as anticlockwise so it is kept without reversing. Orientation
+            // is tested on the scaled Clipper coordinates, so small rings keep their shape.
+            return Operations.ClipperLibHelpers.PolyLineOrientation(shell);
         }
 
         /// <summary>

@@ -23,8 +23,8 @@ namespace LorroZo.Core.Geo.Operations
 
             // The line is an open subject path and the extent a closed clip path, so the result
             // holds clipped open segments.
-            clipper.AddPath(polyLine.PolyLineAsClipperPolygon, PolyType.ptSubject, false);
-            clipper.AddPath(extent.ExtentAsPolygon.PolygonAsClipperPolygon, PolyType.ptClip, true);
+            clipper.AddPath(ClipperLibHelpers.PolyLineAsClipperPolygon(polyLine), PolyType.ptSubject, false);
+            clipper.AddPath(ClipperLibHelpers.PolygonAsClipperPolygon(extent.ExtentAsPolygon), PolyType.ptClip, true);
             var intersections = new PolyTree();
 
             clipper.Execute(ClipType.ctIntersection, intersections, PolyFillType.pftEvenOdd);

@@ -23,21 +23,20 @@ namespace LorroZo.Core.Geo.Operations
             // Empty input returns an empty line, avoiding use of a missing extent.
             if (!polyLine.Any()) return new PolyLine(new List<Point>());
             var original = new List<Point>(polyLine);
-            // Width is taken at the centre latitude, height on the diagonal from NW to SE corner,
-            // so height includes the horizontal span too.
+            // Width is taken at the centre latitude, height along the western edge.
             var width_m_next = DistanceCalculations.distance_point_to_point_metres(polyLine.Extent.Center.Latitude,
                 polyLine.Extent.MinLongitude, polyLine.Extent.Center.Latitude, polyLine.Extent.MaxLongitude);
             var height_m_next = DistanceCalculations.distance_point_to_point_metres(polyLine.Extent.MaxLatitude,
-                polyLine.Extent.MinLongitude, polyLine.Extent.MinLatitude, polyLine.Extent.MaxLongitude);
+                polyLine.Extent.MinLongitude, polyLine.Extent.MinLatitude, polyLine.Extent.MinLongitude);
             // get NW corner, scalar base point
             var sw_m_corner = new Point(polyLine.Extent.MaxLatitude, polyLine.Extent.MinLongitude);
 
-            // Multiplies converted coordinates by the extent size in metres so the tolerance can
-            // be compared in metres, assuming LatLonToDoublePoint gives a unit-scale position.
+            // Multiplies the degrees of LatLonToDoublePoint by the extent's metres per degree so
+            // the tolerance can be compared in metres.
             DoublePoint scalarConversion(DoublePoint d)
             {
-                var x_scaleFactor = (width_m_next / 1.0);
-                var y_scaleFactor = (height_m_next / 1.0);
+                var x_scaleFactor = polyLine.Extent.Width > 0 ? width_m_next / polyLine.Extent.Width : 0;
+                var y_scaleFactor = polyLine.Extent.Height > 0 ? height_m_next / polyLine.Extent.Height : 0;
                 var newX = d.X * x_scaleFactor;
                 var newY = d.Y * y_scaleFactor;
                 var p = new DoublePoint(newX, newY);

@@ -29,9 +29,9 @@ namespace LorroZo.Core.Geo.Operations
             return result;
         }
 
-        public static GeoAPI.Geometries.ILinearRing PolygonPolyLineToLinearRing(PolyLine polyLine)
+        public static NetTopologySuite.Geometries.LinearRing PolygonPolyLineToLinearRing(PolyLine polyLine)
         {
-            var lRing = polyLine.Select(p => new GeoAPI.Geometries.Coordinate(p.Longitude, p.Latitude)).ToList();
+            var lRing = polyLine.Select(p => new NetTopologySuite.Geometries.Coordinate(p.Longitude, p.Latitude)).ToList();
             //need closed rings, same as clipperlib expects but we don't want to mess with shapefile and point modifications so we're going to add an extra point at the end rather than modify in place
             lRing.Add(lRing[0]);
             return new NetTopologySuite.Geometries.LinearRing(lRing.ToArray());

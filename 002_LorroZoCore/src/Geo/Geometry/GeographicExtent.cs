@@ -1,8 +1,10 @@
-using LorroZo.Core.Geo;
+using LorroZo.Core.Geo.Display;
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
-namespace LorroZo.Models
+namespace LorroZo.Core.Geo.Geometry
 {
     /// <summary>
     /// Latitude/longitude bounding box in degrees. It does not handle the antimeridian, and min
@@ -83,6 +85,10 @@ namespace LorroZo.Models
         {
             return c.Latitude >= MinLatitude && c.Latitude <= MaxLatitude && c.Longitude >= MinLongitude && c.Longitude <= MaxLongitude;
         }
+        public bool Contains(Point p)
+        {
+            return Contains(p.Latitude, p.Longitude);
+        }
         public bool Contains(double latitude, double longitude)
         {
             return latitude >= MinLatitude && latitude <= MaxLatitude && longitude >= MinLongitude && longitude <= MaxLongitude;
@@ -139,9 +145,56 @@ namespace LorroZo.Models
             get { return new GPSCoordinate((MaxLatitude + MinLatitude) / 2.0, (MaxLongitude + MinLongitude) / 2.0); }
         }
 
-        public object Clone()
+        public GeographicExtent Clone()
         {
             return new GeographicExtent(MinLongitude, MinLatitude, MaxLongitude, MaxLatitude);
+        }
+
+        object ICloneable.Clone()
+        {
+            return Clone();
+        }
+
+        /// <summary>
+        /// The four corners, anticlockwise from the south-west one.
+        /// </summary>
+        public List<Point> Points => new List<Point>
+        {
+            new Point(MinLatitude, MinLongitude), new Point(MinLatitude, MaxLongitude),
+            new Point(MaxLatitude, MaxLongitude), new Point(MaxLatitude, MinLongitude)
+        };
+
+        public Polygon ExtentAsPolygon => new Polygon(new PolyLine(Points));
+
+        /// <summary>
+        /// The smallest extent holding every point, or null when there are none.
+        /// </summary>
+        public static GeographicExtent BoundingBox(IEnumerable<Point> points)
+        {
+            var list = points?.Where(p => p != null).ToList();
+            if (list == null || list.Count == 0)
+            {
+                return null;
+            }
+            return new GeographicExtent(list.Min(p => p.Longitude), list.Min(p => p.Latitude), list.Max(p => p.Longitude), list.Max(p => p.Latitude));
+        }
+
+        /// <summary>
+        /// "min_longitude,min_latitude,max_longitude,max_latitude" in the invariant culture.
+        /// </summary>
+        public string ToSerializationString()
+        {
+            return string.Join(",", new[] { MinLongitude, MinLatitude, MaxLongitude, MaxLatitude }.Select(v => v.ToString("R", CultureInfo.InvariantCulture)));
+        }
+
+        public static GeographicExtent FromSerializationString(string text)
+        {
+            var v = text.Split(',').Select(s => double.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+            if (v.Length != 4)
+            {
+                throw new FormatException("An extent needs four values: " + text);
+            }
+            return new GeographicExtent(v[0], v[1], v[2], v[3]);
         }
     }
 }
