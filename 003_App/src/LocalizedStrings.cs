@@ -5,7 +5,7 @@ using System.Resources;
 
 [GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
 [DebuggerNonUserCode]
-internal sealed class LocalizedStrings
+internal sealed partial class LocalizedStrings
 {
     private static ResourceManager _resourceManager;
     private static CultureInfo _resourceCulture;
