@@ -53,7 +53,7 @@ public sealed class DepthSentenceHandler : NmeaSentenceListener, ILiveTrackHolde
             {
                 var args = new ScaleChangedEventArgs();
                 args.SetScaleFactor(h);
-                await TaskHelper.jqb(GetChannelIndex(), default(CancellationToken));
+                await TaskHelper.Delay(GetChannelIndex(), default(CancellationToken));
                 // The handler is read when the task runs, so one set in between receives the
                 // value.
                 GetHandler()?.Invoke(this, args);

@@ -74,7 +74,7 @@ internal sealed class SonarRecordReader : RecordReaderBase
         var recordOffset = offset + reader.BaseStream.Position;
         var recordLength = reader.BaseStream.Length - reader.BaseStream.Position;
         long knownLength;
-        if (m_soundSpeedSource.GetParsedFile() != null && m_soundSpeedSource.GetParsedFile().GetRecordSizes().TryGetValue(recordOffset, out knownLength))
+        if (m_soundSpeedSource.GetParsedFile() != null && m_soundSpeedSource.GetParsedFile().GetOffsets().TryGetValue(recordOffset, out knownLength))
             recordLength = knownLength;
         var recordEnd = reader.BaseStream.Position + recordLength;
         SonarRecord result;

@@ -91,7 +91,7 @@ public sealed class NmeaTrackImporter : ISounderProfileReader
             while ((text = ReadCleanLine(sr)) != null)
             {
                 MeasurementSummary v = SentenceFilterHelper.ExtractTimeLatLonDepth(text, sentenceFilter);
-                DateTimeOffset? time = v.DateTime;
+                DateTimeOffset? time = v.measuredAt;
 
                 // The date is rebuilt from the first date plus one day per midnight crossing.
                 // Example: 23:59:58 followed by 00:00:01 puts the second line on the next day, so

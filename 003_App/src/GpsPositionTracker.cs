@@ -120,7 +120,7 @@ public sealed class GpsPositionTracker : NmeaSentenceListener, IHandlerStore
                 deviceArgs.SetLongitude(fdbOldLongitude);
                 deviceArgs.SetLatitude(fdbOldLatitude);
                 deviceArgs.SetDepth(depth);
-                await TaskHelper.WaitForChannelAsync(GetChannelIndex(), default(CancellationToken));
+                await TaskHelper.Delay(GetChannelIndex(), default(CancellationToken));
                 GetChangedHandler()?.Invoke(this, deviceArgs);
             }));
         }
@@ -152,7 +152,7 @@ public sealed class GpsPositionTracker : NmeaSentenceListener, IHandlerStore
         {
             // If the sentence has no time, local now is used. If it has no startDepth, depth 0 is
             // reported.
-            CreateGpsRenderingOverlay(gdd.minDepth, gdd.maxDepth, (gdd.time.HasValue ? gdd.time.Value : System.DateTimeOffset.Now),
+            CreateGpsRenderingOverlay(gdd.minDepth, gdd.maxDepth, (gdd.measuredAt.HasValue ? gdd.measuredAt.Value : System.DateTimeOffset.Now),
                 (gdd.startDepth == -999.0 ? 0.0 : gdd.startDepth));
         }
     }
@@ -164,7 +164,7 @@ public sealed class GpsPositionTracker : NmeaSentenceListener, IHandlerStore
     {
         DepthChangedEventArgs depthChangedEventArgs = new DepthChangedEventArgs();
         depthChangedEventArgs.SetDepth(fdbTrueHeading);
-        await TaskHelper.WaitForChannelAsync(GetChannelIndex(), default(CancellationToken));
+        await TaskHelper.Delay(GetChannelIndex(), default(CancellationToken));
         GetSelectedHandler()?.Invoke(this, depthChangedEventArgs);
     }
 }

@@ -30,8 +30,8 @@ internal sealed class ImageRepository : RepositoryBase
         var t = obj as BackgroundImage;
         var parms = new Dictionary<string, string>
         {
-            ["name"] = TextEscaper.Format(t.Name),
-            ["originalFileName"] = TextEscaper.Format(t.OriginalFilename),
+            ["name"] = TextEscaper.Sanitize(t.Name),
+            ["originalFileName"] = TextEscaper.Sanitize(t.OriginalFilename),
             ["lat1"] = t.Extent.MinLatitude.ToString(CultureInfo.InvariantCulture),
             ["lat2"] = t.Extent.MaxLatitude.ToString(CultureInfo.InvariantCulture),
             ["long1"] = t.Extent.MinLongitude.ToString(CultureInfo.InvariantCulture),
@@ -58,7 +58,7 @@ internal sealed class ImageRepository : RepositoryBase
                 File.Copy(t.OriginalFilename, WorkspaceManager.Instance.CurrentWorkspaceDirectory + @"\" + newfile);
                 var d2 = new Dictionary<string, string>
                 {
-                    ["originalFileName"] = TextEscaper.Format(newfile),
+                    ["originalFileName"] = TextEscaper.Sanitize(newfile),
                 };
                 // This rewrites originalFileName as a workspace-relative path only after the copy
                 // has succeeded.
@@ -144,7 +144,7 @@ internal sealed class ImageRepository : RepositoryBase
     {
         var parms = new Dictionary<string, string>
         {
-            ["name"] = TextEscaper.Format(t.Name)
+            ["name"] = TextEscaper.Sanitize(t.Name)
         };
 
         db.Update("background_images", parms, string.Format("id = {0}", t.Id.ToString(CultureInfo.InvariantCulture)));
@@ -154,7 +154,7 @@ internal sealed class ImageRepository : RepositoryBase
     {
         var parms = new Dictionary<string, string>
         {
-            ["originalFileName"] = TextEscaper.Format(t.OriginalFilename)
+            ["originalFileName"] = TextEscaper.Sanitize(t.OriginalFilename)
         };
 
         db.Update("background_images", parms, string.Format("id = {0}", t.Id.ToString(CultureInfo.InvariantCulture)));

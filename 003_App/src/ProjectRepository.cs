@@ -22,7 +22,7 @@ public sealed class ProjectRepository : RepositoryBase
         Project type = item as Project;
         Dictionary<string, string> lookupvalues = new Dictionary<string, string>
         {
-            { "Name", TextEscaper.Encode(type.Name) }
+            { "Name", TextEscaper.Sanitize(type.Name) }
         };
         // When the project has no defined range, the four range columns are left out, so they keep
         // whatever the table default is.
@@ -427,7 +427,7 @@ public sealed class ProjectRepository : RepositoryBase
     public void UpdateName(Project project)
     {
         Dictionary<string, string> lookupvalues = new Dictionary<string, string>();
-        // Unlike InsertProject, the name is stored here without TextEscaper.Encode.
+        // Unlike InsertProject, the name is stored here without TextEscaper.Sanitize.
         lookupvalues["Name"] = project.Name;
         Database.Update("Projects", lookupvalues, string.Format("ID = {0}", project.Id.ToString(CultureInfo.InvariantCulture)));
     }
@@ -539,7 +539,7 @@ public sealed class ProjectRepository : RepositoryBase
                     cmd.Parameters["D"].Value = spb.Depth.ToString(CultureInfo.InvariantCulture);
                     cmd.Parameters["IE"].Value = spb.IncludeExclude.ToString();
                     cmd.Parameters["V"].Value = spb.Visible ? 1.ToString(CultureInfo.InvariantCulture) : 0.ToString(CultureInfo.InvariantCulture);
-                    cmd.Parameters["N"].Value = TextEscaper.Encode(spb.Name);
+                    cmd.Parameters["N"].Value = TextEscaper.Sanitize(spb.Name);
                     cmd.Parameters["PLID"].Value = polylinesnumbs.Item1[i].ToString(CultureInfo.InvariantCulture);
                     cmd.ExecuteNonQuery();
                     // The polyline Id is stored on the boundary only after its row has been
@@ -601,7 +601,7 @@ public sealed class ProjectRepository : RepositoryBase
         lookupvalues["IncludeExclude"] = boundary.IncludeExclude.ToString();
         lookupvalues["Visible"] = boundary.Visible ? 1.ToString(CultureInfo.InvariantCulture) : 0.ToString(CultureInfo.InvariantCulture);
         // A null name is stored as an empty string rather than passed to the encoder.
-        lookupvalues["Name"] = boundary.Name == null ? string.Empty : TextEscaper.Encode(boundary.Name);
+        lookupvalues["Name"] = boundary.Name == null ? string.Empty : TextEscaper.Sanitize(boundary.Name);
         Database.Update("ProjectMapBoundaries", lookupvalues, string.Format("ID = {0}", boundary.Id.ToString(CultureInfo.InvariantCulture)));
     }
     #endregion

@@ -25,8 +25,8 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
         var waypointCollection = record as LorroZo.Models.WaypointCollection;
 
         Dictionary<String, String> map = new Dictionary<String, String>();
-        map["name"] = TextEscaper.Escape(waypointCollection.Name);
-        map["original_filename"] = TextEscaper.Escape(waypointCollection.OriginalFilename);
+        map["name"] = TextEscaper.Sanitize(waypointCollection.Name);
+        map["original_filename"] = TextEscaper.Sanitize(waypointCollection.OriginalFilename);
         // The invariant culture keeps the stored number free of culture-specific formatting.
         map["colour_ID"] = waypointCollection.ColourID.ToString(System.Globalization.CultureInfo.InvariantCulture);
         map["timezone"] = waypointCollection.TimeZone.Id;
@@ -74,7 +74,7 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
                 foreach (LorroZo.Models.Waypoint waypoint in waypoints)
                 {
                     cmd.Parameters["@p1"].Value = collectionId.ToString(CultureInfo.InvariantCulture);
-                    cmd.Parameters["@p2"].Value = TextEscaper.Escape(waypoint.Name);
+                    cmd.Parameters["@p2"].Value = TextEscaper.Sanitize(waypoint.Name);
                     cmd.Parameters["@p3"].Value = waypoint.Latitude.ToString(CultureInfo.InvariantCulture);
                     cmd.Parameters["@p4"].Value = waypoint.Longitude.ToString(CultureInfo.InvariantCulture);
                     cmd.Parameters["@p5"].Value = waypoint.Depth_cm.ToString(CultureInfo.InvariantCulture);
@@ -82,7 +82,7 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
                     // ReadWaypoints parses back with DateTimeOffset.Parse.
                     cmd.Parameters["@p6"].Value = waypoint.Time.ToString("yyyy-MM-dd HH:mm:ss.fff zzz");
                     cmd.Parameters["@p7"].Value = waypoint.WaypointSymbol.LorrozoSymbol.ToString();
-                    cmd.Parameters["@p8"].Value = TextEscaper.Escape(waypoint.WaypointSymbol.OriginalName);
+                    cmd.Parameters["@p8"].Value = TextEscaper.Sanitize(waypoint.WaypointSymbol.OriginalName);
                     cmd.Parameters["@p9"].Value = waypoint.WaypointSymbol.OriginalNumber.ToString();
                     cmd.Parameters["@p10"].Value = waypoint.WaypointSymbol.OriginalType.ToString();
                     cmd.ExecuteNonQuery();
@@ -313,7 +313,7 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
     public void UpdateCollection(LorroZo.Models.WaypointCollection waypoints)
     {
         Dictionary<String, String> map = new Dictionary<String, String>();
-        map["name"] = TextEscaper.Escape(waypoints.Name);
+        map["name"] = TextEscaper.Sanitize(waypoints.Name);
         map["colour_ID"] = waypoints.ColourID.ToString();
 
         // Only the name and colour are written. The original filename and time zone are left
@@ -324,7 +324,7 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
     public void UpdateTimeZone(LorroZo.Models.WaypointCollection waypoints)
     {
         Dictionary<String, String> map = new Dictionary<String, String>();
-        map["timezone"] = TextEscaper.Escape(waypoints.TimeZone.Id);
+        map["timezone"] = TextEscaper.Sanitize(waypoints.TimeZone.Id);
 
         Database.Update("waypoint_waypoint_collections", map, $"Id = '{waypoints.Id}'");
     }
@@ -375,13 +375,13 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
                 foreach (var waypoint in waypoints)
                 {
                     cmd.Parameters["@p1"].Value = collectionId.ToString(CultureInfo.InvariantCulture);
-                    cmd.Parameters["@p2"].Value = TextEscaper.Escape(waypoint.Name);
+                    cmd.Parameters["@p2"].Value = TextEscaper.Sanitize(waypoint.Name);
                     cmd.Parameters["@p3"].Value = waypoint.Latitude.ToString(CultureInfo.InvariantCulture);
                     cmd.Parameters["@p4"].Value = waypoint.Longitude.ToString(CultureInfo.InvariantCulture);
                     cmd.Parameters["@p5"].Value = waypoint.Depth_cm.ToString(CultureInfo.InvariantCulture);
                     cmd.Parameters["@p6"].Value = waypoint.Time.ToString("yyyy-MM-dd HH:mm:ss.fff zzz");
                     cmd.Parameters["@p7"].Value = waypoint.WaypointSymbol.LorrozoSymbol.ToString();
-                    cmd.Parameters["@p8"].Value = TextEscaper.Escape(waypoint.WaypointSymbol.OriginalName);
+                    cmd.Parameters["@p8"].Value = TextEscaper.Sanitize(waypoint.WaypointSymbol.OriginalName);
                     cmd.Parameters["@p9"].Value = waypoint.WaypointSymbol.OriginalNumber.ToString();
                     cmd.Parameters["@p10"].Value = waypoint.WaypointSymbol.OriginalType.ToString();
                     cmd.ExecuteNonQuery();
@@ -420,13 +420,13 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
     {
         Dictionary<String, String> map = new Dictionary<String, String>();
         map["waypointcollection_ID"] = waypointCollection.Id.ToString(CultureInfo.InvariantCulture);
-        map["name"] = TextEscaper.Escape(waypoint.Name);
+        map["name"] = TextEscaper.Sanitize(waypoint.Name);
         map["latitude"] = waypoint.Latitude.ToString(CultureInfo.InvariantCulture);
         map["longitude"] = waypoint.Longitude.ToString(CultureInfo.InvariantCulture);
         map["depth_cm"] = waypoint.Depth_cm.ToString(CultureInfo.InvariantCulture);
         map["timestamp"] = waypoint.Time.ToString("yyyy-MM-dd HH:mm:ss.fff zzz");
         map["type"] = waypoint.WaypointSymbol.LorrozoSymbol.ToString();
-        map["original_name"] = TextEscaper.Escape(waypoint.WaypointSymbol.OriginalName);
+        map["original_name"] = TextEscaper.Sanitize(waypoint.WaypointSymbol.OriginalName);
         map["original_number"] = waypoint.WaypointSymbol.OriginalNumber.ToString(CultureInfo.InvariantCulture);
         map["original_type"] = waypoint.WaypointSymbol.OriginalType.ToString();
 
@@ -458,7 +458,7 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
     {
         Dictionary<String, String> map = new Dictionary<String, String>();
         map["waypointcollection_ID"] = waypoint.WaypointCollection.Id.ToString();
-        map["name"] = TextEscaper.Escape(waypoint.Name);
+        map["name"] = TextEscaper.Sanitize(waypoint.Name);
 
         map["latitude"] = waypoint.Latitude.ToString(CultureInfo.InvariantCulture);
         map["longitude"] = waypoint.Longitude.ToString(CultureInfo.InvariantCulture);
@@ -466,7 +466,7 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
         map["depth_cm"] = waypoint.Depth_cm.ToString(CultureInfo.InvariantCulture);
         map["timestamp"] = waypoint.Time.ToString("yyyy-MM-dd HH:mm:ss.fff zzz");
         map["type"] = waypoint.WaypointSymbol.LorrozoSymbol.ToString();
-        map["original_name"] = TextEscaper.Escape(waypoint.WaypointSymbol.OriginalName);
+        map["original_name"] = TextEscaper.Sanitize(waypoint.WaypointSymbol.OriginalName);
         map["original_number"] = waypoint.WaypointSymbol.OriginalNumber.ToString(CultureInfo.InvariantCulture);
         map["original_type"] = waypoint.WaypointSymbol.OriginalType.ToString();
 
@@ -478,7 +478,7 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
     {
         Dictionary<String, String> map = new Dictionary<String, String>();
         map["waypointcollection_ID"] = waypointCollection.Id.ToString(CultureInfo.InvariantCulture);
-        map["name"] = TextEscaper.Escape(waypoint.Name);
+        map["name"] = TextEscaper.Sanitize(waypoint.Name);
 
         map["latitude"] = waypoint.Latitude.ToString(CultureInfo.InvariantCulture);
         map["longitude"] = waypoint.Longitude.ToString(CultureInfo.InvariantCulture);
@@ -486,7 +486,7 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
         map["depth_cm"] = waypoint.Depth_cm.ToString(CultureInfo.InvariantCulture);
         map["timestamp"] = waypoint.Time.ToString("yyyy-MM-dd HH:mm:ss.fff zzz");
         map["type"] = waypoint.WaypointSymbol.LorrozoSymbol.ToString();
-        map["original_name"] = TextEscaper.Escape(waypoint.WaypointSymbol.OriginalName);
+        map["original_name"] = TextEscaper.Sanitize(waypoint.WaypointSymbol.OriginalName);
         map["original_number"] = waypoint.WaypointSymbol.OriginalNumber.ToString(CultureInfo.InvariantCulture);
         map["original_type"] = waypoint.WaypointSymbol.OriginalType.ToString();
 
@@ -523,7 +523,7 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
         Dictionary<string, string> map = new Dictionary<string, string>();
         map["waypoint_id"] = waypoint.Id.ToString(CultureInfo.InvariantCulture);
         map["timestamp"] = waypointNote.Time.ToString("yyyy-MM-dd HH:mm:ss.fff zzz");
-        map["note"] = TextEscaper.Escape(waypointNote.Note);
+        map["note"] = TextEscaper.Sanitize(waypointNote.Note);
 
         Database.Insert("waypoint_waypoint_notes", map);
         return Database.LastInsertedID("waypoint_waypoint_notes");
@@ -570,7 +570,7 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
     {
         Dictionary<String, String> map = new Dictionary<String, String>();
         map["timestamp"] = a.Time.ToString("yyyy-MM-dd HH:mm:ss.fff zzz");
-        map["note"] = TextEscaper.Escape(a.Note);
+        map["note"] = TextEscaper.Sanitize(a.Note);
 
         Database.Update("waypoint_waypoint_notes", map, $"Id = '{a.Id}'");
     }
