@@ -57,7 +57,7 @@ namespace AssetViews {
 			DateTime date = DateTime.Today.ToUniversalTime().Date;
 			// In Local mode the day starts at midnight in the station's time zone, converted to
 			// UTC. Otherwise it starts at today's local midnight expressed in UTC.
-			DateTime utc = DisplaySettings.TimeDisplaySetting == eTimeDisplaySetting.Local ? TimeZoneInfo.ConvertTimeToUtc(new DateTime(date.Year, date.Month, date.Day), Model.TimeZone) : DateTime.Today.ToUniversalTime();
+			DateTime utc = SettingsStore.TimeDisplaySetting == eTimeDisplaySetting.Local ? TimeZoneInfo.ConvertTimeToUtc(new DateTime(date.Year, date.Month, date.Day), Model.TimeZone) : DateTime.Today.ToUniversalTime();
 			DateTimeOffset dateTimeOffset = (DateTimeOffset)utc;
 			this.TideControlViewModel = new TideControlViewModel(Model.TimeZone, new TideOffsetTimeRange(Model, dateTimeOffset, dateTimeOffset.AddDays(1))) {
 				ShowUserControl = false
@@ -184,7 +184,7 @@ namespace AssetViews {
 				}
 				// In Local mode the entered value is read as station time and converted to UTC.
 				// Otherwise it is used as it stands.
-				this.SelectedDay = (DateTimeOffset)(DisplaySettings.TimeDisplaySetting == eTimeDisplaySetting.Local ? TimeZoneInfo.ConvertTimeToUtc(value, this.Model.TimeZone) : value);
+				this.SelectedDay = (DateTimeOffset)(SettingsStore.TimeDisplaySetting == eTimeDisplaySetting.Local ? TimeZoneInfo.ConvertTimeToUtc(value, this.Model.TimeZone) : value);
 			}
 		}
 		public override string Name {

@@ -88,7 +88,7 @@ namespace Views {
 
             // A repository failure here is swallowed so that opening the view still goes ahead.
             try {
-                new TrackRepository(AppContext.geb.DB).cxw(viewModel);
+                new TrackRepository(WorkspaceManager.Instance.DB).cxw(viewModel);
             }
             catch (Exception) {
             }
@@ -196,7 +196,7 @@ namespace Views {
         public void RemoveViewModel(ViewModelBase viewModel) {
             // Repository errors are swallowed so the window and dictionaries are still cleaned up.
             try {
-                new TrackRepository(AppContext.geb.DB).cxu(viewModel);
+                new TrackRepository(WorkspaceManager.Instance.DB).cxu(viewModel);
             }
             catch (Exception) {
             }
@@ -328,7 +328,7 @@ namespace Views {
                 }
             }
             catch (Exception ex) {
-                ErrorReporter.gpm(ex);
+                ExceptionReporter.ReportException(ex);
             }
         }
 

@@ -96,13 +96,13 @@ namespace Views
                     }
                 }
             });
-            System.Collections.Specialized.CollectionChangedEventManager.AddListener(AppContext.geb.WorkspaceAssets[typeof(GPSDepthTrack)],
+            System.Collections.Specialized.CollectionChangedEventManager.AddListener(WorkspaceManager.Instance.WorkspaceAssets[typeof(GPSDepthTrack)],
 
                 workspaceCollectionHandler);
-            System.Collections.Specialized.CollectionChangedEventManager.AddListener(AppContext.geb.WorkspaceAssets[typeof(WaypointCollection)],
+            System.Collections.Specialized.CollectionChangedEventManager.AddListener(WorkspaceManager.Instance.WorkspaceAssets[typeof(WaypointCollection)],
 
                 workspaceCollectionHandler);
-            System.Collections.Specialized.CollectionChangedEventManager.AddListener(AppContext.geb.WorkspaceAssets[typeof(UserMap)], workspaceCollectionHandler);
+            System.Collections.Specialized.CollectionChangedEventManager.AddListener(WorkspaceManager.Instance.WorkspaceAssets[typeof(UserMap)], workspaceCollectionHandler);
 
             extentLayers = new ExtentLayerSet();
 
@@ -440,15 +440,15 @@ namespace Views
             CandidateTracks.Clear();
             CandidateUserMaps.Clear();
 
-            foreach (IDeletable track in AppContext.geb.WorkspaceAssets[typeof(GPSDepthTrack)])
+            foreach (IDeletable track in WorkspaceManager.Instance.WorkspaceAssets[typeof(GPSDepthTrack)])
             {
                 AddCandidate(track);
             }
-            foreach (IDeletable waypoints in AppContext.geb.WorkspaceAssets[typeof(WaypointCollection)])
+            foreach (IDeletable waypoints in WorkspaceManager.Instance.WorkspaceAssets[typeof(WaypointCollection)])
             {
                 AddCandidate(waypoints);
             }
-            foreach (IDeletable userMap in AppContext.geb.WorkspaceAssets[typeof(UserMap)])
+            foreach (IDeletable userMap in WorkspaceManager.Instance.WorkspaceAssets[typeof(UserMap)])
             {
                 AddCandidate(userMap);
             }
@@ -739,7 +739,7 @@ namespace Views
                 {
                     // Save passes a list holding just this export, with true as the second
                     // argument.
-                    AppContext.geb.gen(new List<IDeletable> { Export }, true);
+                    WorkspaceManager.Instance.gen(new List<IDeletable> { Export }, true);
                 }),
 
                 Icon = new Image

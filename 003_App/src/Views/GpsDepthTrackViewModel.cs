@@ -424,7 +424,7 @@ namespace Views
 		{
 			get
 			{
-				return AppContext.geb.WorkspaceAssets[typeof(LorroZo.Models.TideStation)];
+				return WorkspaceManager.Instance.WorkspaceAssets[typeof(LorroZo.Models.TideStation)];
 			}
 		}
 
@@ -530,7 +530,7 @@ namespace Views
 			{
 				// When times are displayed as local, the entered value is read in the track's own
 				// time zone and converted to UTC. Otherwise it is passed through unchanged.
-				DateTimeOffset startTime = (SonarDefaults.TimeDisplaySetting == TimeReference.Local) ? TimeZoneInfo.ConvertTimeToUtc(value, Model.TimeZone) : value;
+				DateTimeOffset startTime = (SettingsStore.TimeDisplaySetting == TimeReference.Local) ? TimeZoneInfo.ConvertTimeToUtc(value, Model.TimeZone) : value;
 				new StartTimeChangeCommand(Model, startTime).__n794bd7c4bcdf470b7a808923().Invoke();
 			}
 		}
@@ -714,7 +714,7 @@ namespace Views
 					sonarFileIndexEntry.file_name = track.Filenames[keyValuePair2.Key];
 				}
 			}
-			new GPSDepthTrackSerializer(AppContext.geb.DB).mmu(track);
+			new GPSDepthTrackSerializer(WorkspaceManager.Instance.DB).mmu(track);
 		}
 
 		public IEnumerable<object> ProvideMenuItems(ContextMenu contextMenu)
@@ -746,7 +746,7 @@ namespace Views
 				Header = "Upload to Live Track",
 				Command = new RelayCommand(delegate(object parameter)
 				{
-					AppContext.geb.gen(new List<IDeletable>
+					WorkspaceManager.Instance.gen(new List<IDeletable>
 					{
 						this.Model
 					}, true);
@@ -818,7 +818,7 @@ namespace Views
 		{
 			// Playback is refused for the track currently being live-logged and while a player is
 			// already running.
-			return (AppContext.geb.LiveTrack == null || AppContext.geb.LiveTrack.Track != Model) && (this.trackPlayer == null || !this.trackPlayer.dnq());
+			return (WorkspaceManager.Instance.LiveTrack == null || WorkspaceManager.Instance.LiveTrack.Track != Model) && (this.trackPlayer == null || !this.trackPlayer.dnq());
 		}
 
 		public ICommand Play
@@ -906,7 +906,7 @@ namespace Views
 		{
 			get
 			{
-				return AppContext.geb.LiveTrack != null && Model == AppContext.geb.LiveTrack.Track;
+				return WorkspaceManager.Instance.LiveTrack != null && Model == WorkspaceManager.Instance.LiveTrack.Track;
 			}
 		}
 
@@ -927,7 +927,7 @@ namespace Views
 					// A track that is not live reports 0, which shows as "0 min".
 					return 0;
 				}
-				return AppContext.geb.LiveTrack.UpdateFrequency;
+				return WorkspaceManager.Instance.LiveTrack.UpdateFrequency;
 			}
 			set
 			{
@@ -935,7 +935,7 @@ namespace Views
 				{
 					// The setter raises notifications even when the track is not live, in which
 					// case the value is discarded.
-					AppContext.geb.LiveTrack.UpdateFrequency = value;
+					WorkspaceManager.Instance.LiveTrack.UpdateFrequency = value;
 				}
 				__n3073d642455807b1758cc5da("UpdateFrequency");
 				__n3073d642455807b1758cc5da("UpdateFrequencyString");
@@ -954,7 +954,7 @@ namespace Views
 		{
 			if (IsLiveTrack)
 			{
-				AppContext.geb.LiveTrack.azm();
+				WorkspaceManager.Instance.LiveTrack.azm();
 			}
 		}
 

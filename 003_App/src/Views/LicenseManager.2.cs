@@ -159,7 +159,7 @@ namespace Views
         {
             get
             {
-                return SonarDefaults.IsSimpleMode();
+                return SettingsStore.IsSimpleMode();
             }
 
             set
@@ -173,7 +173,7 @@ namespace Views
         {
             get
             {
-                return SonarDefaults.IsAdvancedMode();
+                return SettingsStore.IsAdvancedMode();
             }
         }
 

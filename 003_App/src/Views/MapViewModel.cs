@@ -124,7 +124,7 @@ namespace Views {
         public vp ImageAggregator {
             get {
                 if (imageAggregator == null) {
-                    imageAggregator = new vp(AppContext.geb.WorkspaceAssets[typeof(BackgroundImage)]);
+                    imageAggregator = new vp(WorkspaceManager.Instance.WorkspaceAssets[typeof(BackgroundImage)]);
                 }
                 return imageAggregator;
             }
@@ -333,7 +333,7 @@ namespace Views {
                 Header = ResourceStrings.gcu(-904163868),
                 Command = new RelayCommand(
                     parameter => {
-                        var context = AppContext.geb;
+                        var context = WorkspaceManager.Instance;
                         var targets = new List<IDeletable>() {
                             Model
                         };
@@ -354,7 +354,7 @@ namespace Views {
                     Margin = new Thickness(-3)
                 }
             };
-            foreach (var asset in AppContext.geb.WorkspaceAssets[typeof(BackgroundImage)]) {
+            foreach (var asset in WorkspaceManager.Instance.WorkspaceAssets[typeof(BackgroundImage)]) {
                 // Declared inside the loop, so each menu command captures its own image rather
                 // than the last one.
                 var image = (BackgroundImage)asset;

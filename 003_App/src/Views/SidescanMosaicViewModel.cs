@@ -369,14 +369,14 @@ namespace Views
         {
             if (GpsDepthTrackViewModel.EnsureSourceFile(track))
             {
-                var sonarFileIndices = new GPSDepthTrackSerializer(AppContext.Instance.DB).GetSonarFileIndexEntries(track.Id, (int)ChannelConverter.DepthProfileTypeToBGDataTypeMapping(type));
+                var sonarFileIndices = new GPSDepthTrackSerializer(WorkspaceManager.Instance.DB).GetSonarFileIndexEntries(track.Id, (int)ChannelConverter.DepthProfileTypeToBGDataTypeMapping(type));
                 // When no index is stored for this track and channel, it is built from the sonar
                 // file and saved. Later loads then read it from the database instead of
                 // rescanning.
                 if (sonarFileIndices.Count == 0)
                 {
                     sonarFileIndices = new SonarIndexBuilder().GetSonarFileIndexEntriesFromBG(track, track.Filenames[(int)ChannelConverter.DepthProfileTypeToBGDataTypeMapping(type)], (int)ChannelConverter.DepthProfileTypeToBGDataTypeMapping(type), geometry);
-                    new GPSDepthTrackSerializer(AppContext.Instance.DB).SaveSonarFileIndices(sonarFileIndices, track.Id, track.Filenames[(int)ChannelConverter.DepthProfileTypeToBGDataTypeMapping(type)], (int)ChannelConverter.DepthProfileTypeToBGDataTypeMapping(type));
+                    new GPSDepthTrackSerializer(WorkspaceManager.Instance.DB).SaveSonarFileIndices(sonarFileIndices, track.Id, track.Filenames[(int)ChannelConverter.DepthProfileTypeToBGDataTypeMapping(type)], (int)ChannelConverter.DepthProfileTypeToBGDataTypeMapping(type));
                 }
                 List<TrackLeg> waveformElevationProfiles = new List<TrackLeg>();
                 // Double.MinValue marks that no earlier leg exists yet. The first leg therefore
@@ -789,7 +789,7 @@ namespace Views
             contextMenu.Add(new MenuItem
             {
                 Header = "Make Visible To Export/Import",
-                Command = new RelayCommand((o) => { AppContext.Instance.SelectObjects(new List<IDeletable>() { Mosaic }, true); }),
+                Command = new RelayCommand((o) => { WorkspaceManager.Instance.SelectObjects(new List<IDeletable>() { Mosaic }, true); }),
                 Icon = new Image
                 {
                     Source = new BitmapImage(new Uri("pack://application:,,,/LorroZo;component/Resources/IconSet/point11.png")),
@@ -943,7 +943,7 @@ namespace Views
                     }
                     catch (Exception ex)
                     {
-                        ErrorReporter.Report(ex);
+                        ExceptionReporter.ReportException(ex);
                     }
                     finally
                     {
@@ -956,7 +956,7 @@ namespace Views
             }
             catch (Exception ex)
             {
-                ErrorReporter.Report(ex);
+                ExceptionReporter.ReportException(ex);
                 KillProcess(process);
             }
         }

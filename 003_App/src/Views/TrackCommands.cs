@@ -80,8 +80,8 @@ namespace Views {
 
             (System.Windows.Application.Current.MainWindow as MainShell).jsg();
             if (dialog.ShowDialog() == true) {
-                LorroZo.Models.Serialization.GPSDepthTrackSerializer serializer = new LorroZo.Models.Serialization.GPSDepthTrackSerializer(AppContext.geb.DB);
-                LorroZo.Models.GPSDepthTrack newTrack = new LorroZo.Models.GPSDepthTrack(new List<LorroZo.Models.TrackPoint>(), DateTimeOffset.Now, SonarDefaults.imu(), null, null, null, 0L, 0L);
+                LorroZo.Models.Serialization.GPSDepthTrackSerializer serializer = new LorroZo.Models.Serialization.GPSDepthTrackSerializer(WorkspaceManager.Instance.DB);
+                LorroZo.Models.GPSDepthTrack newTrack = new LorroZo.Models.GPSDepthTrack(new List<LorroZo.Models.TrackPoint>(), DateTimeOffset.Now, SettingsStore.imu(), null, null, null, 0L, 0L);
                 // An emptied name field falls back to a resource string rather than saving a track
                 // with no name.
                 newTrack.Name = request.TrackName.Length == 0 ? ResourceStrings.gcu(-904173415) : request.TrackName;
@@ -93,8 +93,8 @@ namespace Views {
                 // and the project both hold the stored instance, not the one built here.
                 long trackId = serializer.__na8c7c9453dbd1041ca9ac762(newTrack);
                 LorroZo.Models.GPSDepthTrack track = serializer.__n3a123a31c08efe7e93601b77(trackId) as LorroZo.Models.GPSDepthTrack;
-                AppContext.geb.gel(track);
-                AppContext.geb.LiveTrack = new LiveTrackSelection(track);
+                WorkspaceManager.Instance.gel(track);
+                WorkspaceManager.Instance.LiveTrack = new LiveTrackSelection(track);
 
                 if (request.AddTrackToProject) {
                     LorroZo.Models.Project project = null;

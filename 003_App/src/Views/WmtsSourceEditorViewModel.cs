@@ -238,7 +238,7 @@ namespace Views
             }
             catch (Exception exc)
             {
-                ExceptionLogger.ReportException(exc);
+                ExceptionReporter.ReportException(exc);
             }
             finally
             {

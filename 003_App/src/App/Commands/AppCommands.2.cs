@@ -133,7 +133,7 @@ namespace App.Commands {
             // track, and cancel or close skip straight to EndBusy.
             if (result.GetValueOrDefault() && result.HasValue) {
                 // Create LiveTrack
-                var serializer = new LorroZo.Models.Serialization.GPSDepthTrackSerializer(AppState.Current.DB);
+                var serializer = new LorroZo.Models.Serialization.GPSDepthTrackSerializer(WorkspaceManager.Instance.DB);
                 LorroZo.Models.GPSDepthTrack newTrack = new LorroZo.Models.GPSDepthTrack(new System.Collections.Generic.List<LorroZo.Models.TrackPoint>(), System.DateTime.Now, AppSettings.GetDefaults(), null, null, null, 0L, 0L);
                 // An empty name falls back to a resource string, so the stored track never has an
                 // empty name.
@@ -147,10 +147,10 @@ namespace App.Commands {
                 LorroZo.Models.GPSDepthTrack track = serializer.LoadTrack(id)
                  as LorroZo.Models.GPSDepthTrack;
                 // Set the live track
-                AppState.Current.AddTrack(track);
+                WorkspaceManager.Instance.AddTrack(track);
                 // LiveTrack is set only after AddTrack, so the view model wraps a track that
                 // AppState already holds.
-                AppState.Current.LiveTrack = new LiveTrackViewModel(track);
+                WorkspaceManager.Instance.LiveTrack = new LiveTrackViewModel(track);
                 // Save track to current project
                 if (settings.AddTrackToProject) {
                     LorroZo.Models.Project project = null;
@@ -169,7 +169,7 @@ namespace App.Commands {
                             track).Execute(null);
                         // The project view becomes active first; the track view set at the end of
                         // the method replaces it, so the track ends up in front.
-                        NavigationState.ActiveViewModel = ApplicationShell.GetViewModel(project, true);
+                        global::Views.MainViewHost.Instance.ActiveViewModel = ApplicationShell.GetViewModel(project, true);
                         // Sizing to the live track applies only to a newly created project, never
                         // to an existing one that the user picked.
                         if (settings.NewProject && settings.SizeProjectToTrack) {
@@ -186,7 +186,7 @@ namespace App.Commands {
                 viewModel.VisualProvider.KeepBoatInView = true;
                 viewModel.VisualProvider.ShowDataPanel = true;
                 // Set the active workspace
-                NavigationState.ActiveViewModel = viewModel;
+                global::Views.MainViewHost.Instance.ActiveViewModel = viewModel;
             }
             var mainWindow = System.Windows.Application.Current.MainWindow as MainWindow2;
             mainWindow.EndBusy();

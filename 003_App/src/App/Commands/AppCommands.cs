@@ -94,13 +94,13 @@ namespace App.Commands
             if (view.ShowDialog() == true)
             {
                 newMosaic = new SidescanMosaic(winVM.Name, -1L, null);
-                var man = new EntityRepository(AppServices.Instance.DB);
+                var man = new EntityRepository(WorkspaceManager.Instance.DB);
                 // The stored item is read back by its key so the cached and displayed mosaic is
                 // the one the repository holds, not the unsaved instance.
                 var key = man.PutItem(newMosaic);
                 newMosaic = man.GetItem(key) as SidescanMosaic;
-                AppServices.Instance.CacheItem(newMosaic);
-                AppContext.AppViewState.ActiveViewModel = AppViewModelLocator.GetViewModelForData(newMosaic, true);
+                WorkspaceManager.Instance.CacheItem(newMosaic);
+                global::Views.MainViewHost.Instance.ActiveViewModel = AppViewModelLocator.GetViewModelForData(newMosaic, true);
 
             }
             (Application.Current.MainWindow as MainWindow).EndBusy();
@@ -134,7 +134,7 @@ namespace App.Commands
             (Application.Current.MainWindow as MainWindow).BeginBusy();
             if (view.ShowDialog() == true)
             {
-                var cache = new GpsTrackRepository(AppServices.Instance.DB);
+                var cache = new GpsTrackRepository(WorkspaceManager.Instance.DB);
 
                 // The track starts with no samples; an empty name entered in the dialog falls back
                 // to "GPS Track". Cone angle and keel offset come from the GPS profile chosen in
@@ -142,10 +142,10 @@ namespace App.Commands
                 var key = cache.PutItem(new GPSDepthTrack(new List<DepthSample>(), System.DateTime.Now, AppSettings.GetCurrentVesselProfile(), null, null, null, 0L) { Name = newTrackViewModel.TrackName.Length == 0 ? "GPS Track" : newTrackViewModel.TrackName, ConeAngle = newTrackViewModel.SelectedGPSProfile.ConeAngle, KeelOffset_cm = newTrackViewModel.SelectedGPSProfile.KeelOffset, Extent = null });
 
                 var newTrack = cache.GetItem(key) as GPSDepthTrack;
-                AppServices.Instance.CacheItem(newTrack);
+                WorkspaceManager.Instance.CacheItem(newTrack);
                 // The stored copy, not the constructed one, drives live tracking, matching what is
                 // cached.
-                AppServices.Instance.LiveTrack = new LiveTrackController(newTrack);
+                WorkspaceManager.Instance.LiveTrack = new LiveTrackController(newTrack);
 
                 if (newTrackViewModel.AddTrackToProject)
                 {
@@ -165,7 +165,7 @@ namespace App.Commands
                     {
                         var command = new ProjectTrackActions.AddTrackToProjectCommand(project, newTrack);
                         command.Execute(null);
-                        AppContext.AppViewState.ActiveViewModel = AppViewModelLocator.GetViewModelForData(project, true);
+                        global::Views.MainViewHost.Instance.ActiveViewModel = AppViewModelLocator.GetViewModelForData(project, true);
                         // Sizing to the live track applies only to a project created here, and
                         // only after the track has been added.
                         if (newTrackViewModel.NewProject && newTrackViewModel.SizeProjectToTrack) project.SizeToLiveTrack = true;
@@ -180,7 +180,7 @@ namespace App.Commands
 
                 // The track view becomes active last, so it replaces the project view set when
                 // adding to a project.
-                AppContext.AppViewState.ActiveViewModel = nv;
+                global::Views.MainViewHost.Instance.ActiveViewModel = nv;
             }
 
 

@@ -222,11 +222,11 @@ namespace App.Commands
             }
 
             // Global undo and redo entries appear only when there is something to undo or redo.
-            if (AppServices.GlobalUndoManager.CanRedo || AppServices.GlobalUndoManager.CanUndo)
+            if (global::Views.WaypointCollectionsViewModel.Instance.GlobalUndoManager.CanRedo || global::Views.WaypointCollectionsViewModel.Instance.GlobalUndoManager.CanUndo)
             {
                 options.Add(new Separator());
 
-                foreach (var item in AppServices.GlobalUndoManager.GetMenuItems())
+                foreach (var item in global::Views.WaypointCollectionsViewModel.Instance.GlobalUndoManager.GetMenuItems())
                 {
                     options.Add(item);
                 }
@@ -259,7 +259,7 @@ namespace App.Commands
             get
             {
                 if (_image_aggregator == null)
-                    _image_aggregator = new ImageAggregatorService(AppState.Current.WorkspaceAssets[typeof(BackgroundImage)]);
+                    _image_aggregator = new ImageAggregatorService(WorkspaceManager.Instance.WorkspaceAssets[typeof(BackgroundImage)]);
                 return _image_aggregator;
             }
         }

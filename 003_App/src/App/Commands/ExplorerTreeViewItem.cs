@@ -163,9 +163,9 @@ namespace App.Commands
                 }
 
                 if(models.Count>0)
-                    new WorkspaceRepository(AppServices.Instance.DB).AddModelsAsync(_folder, models);
+                    new WorkspaceRepository(WorkspaceManager.Instance.DB).AddModelsAsync(_folder, models);
                 if(folders.Count>0)
-                    new WorkspaceRepository(AppServices.Instance.DB).AddFoldersAsync(_folder, folders);
+                    new WorkspaceRepository(WorkspaceManager.Instance.DB).AddFoldersAsync(_folder, folders);
             }
             WorkspaceTreeView.RefreshTreeView();
         }
@@ -193,9 +193,9 @@ namespace App.Commands
                 }
 
                 if (models.Count > 0)
-                    new WorkspaceRepository(AppServices.Instance.DB).RemoveModelsAsync(_folder, models);
+                    new WorkspaceRepository(WorkspaceManager.Instance.DB).RemoveModelsAsync(_folder, models);
                 if (folders.Count > 0)
-                    new WorkspaceRepository(AppServices.Instance.DB).RemoveFoldersAsync(_folder, folders);
+                    new WorkspaceRepository(WorkspaceManager.Instance.DB).RemoveFoldersAsync(_folder, folders);
             }
 
             WorkspaceTreeView.RefreshTreeView();
@@ -433,7 +433,7 @@ namespace App.Commands
                 // The name changes and is saved only when the dialog returns true. The tree
                 // refreshes in every case.
                 _folder.Name = nnm.Name;
-                new WorkspaceRepository(AppServices.Instance.DB).UpdateFolderAsync(_folder);
+                new WorkspaceRepository(WorkspaceManager.Instance.DB).UpdateFolderAsync(_folder);
             }
             (Application.Current.MainWindow as MainWindow2).EndBusy();
             WorkspaceTreeView.RefreshTreeView();

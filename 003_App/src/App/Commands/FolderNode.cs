@@ -146,11 +146,11 @@ namespace App.Commands
 
                 if (a.Count > 0)
                 {
-                    (new WorkspaceRepository(AppServices.kec.DB)).kgy(Folder, a);
+                    (new WorkspaceRepository(WorkspaceManager.Instance.DB)).kgy(Folder, a);
                 }
                 if (b.Count > 0)
                 {
-                    (new WorkspaceRepository(AppServices.kec.DB)).kha(Folder, b);
+                    (new WorkspaceRepository(WorkspaceManager.Instance.DB)).kha(Folder, b);
                 }
 
             }
@@ -187,12 +187,12 @@ namespace App.Commands
 
                 if (a.Count > 0)
                 {
-                    (new WorkspaceRepository(AppServices.kec.DB)).khe(Folder, a);
+                    (new WorkspaceRepository(WorkspaceManager.Instance.DB)).khe(Folder, a);
                 }
 
                 if (b.Count > 0)
                 {
-                    (new WorkspaceRepository(AppServices.kec.DB)).khc(Folder, b);
+                    (new WorkspaceRepository(WorkspaceManager.Instance.DB)).khc(Folder, b);
                 }
             }
             TreeViewModel.ofy();
@@ -287,7 +287,7 @@ namespace App.Commands
             if (a == true)
             {
                 Folder.Name = nm.Name;
-                (new WorkspaceRepository(AppServices.kec.DB)).khf(Folder);
+                (new WorkspaceRepository(WorkspaceManager.Instance.DB)).khf(Folder);
             }
             (System.Windows.Application.Current.MainWindow as dje_zHHKB3E6CNRY4PBREFG8S4_ejd).EndBusy();
 

@@ -326,7 +326,7 @@ namespace App.Commands
 
         public AssetCollection<LorroZo.MVVM.Model> TideStations
         {
-            get { return AppState.Current.WorkspaceAssets[typeof(TideStation)]; }
+            get { return WorkspaceManager.Instance.WorkspaceAssets[typeof(TideStation)]; }
         }
 
         TideChartViewModel _tc_vm;
@@ -612,7 +612,7 @@ namespace App.Commands
                     e.file_name = m.Filenames[kvp.Key];
                 }
             }
-            new GPSDepthTrackSerializer(AppState.Current.DB).InsertFilenames(m);
+            new GPSDepthTrackSerializer(WorkspaceManager.Instance.DB).InsertFilenames(m);
         }
 
         public IEnumerable<object> ProvideMenuItems(ContextMenu menu)
@@ -638,7 +638,7 @@ namespace App.Commands
                 {
                     var models = new List<LorroZo.MVVM.Model>();
                     models.Add(Model);
-                    AppState.Current.ExportToSurvey(models, true);
+                    WorkspaceManager.Instance.ExportToSurvey(models, true);
                 }),
                 Icon = new Image() { Source = new BitmapImage(new Uri("pack://application:,,,/Images/Table_2432x32.png")), Height = 16, Width = 16 }
             });
@@ -691,7 +691,7 @@ namespace App.Commands
         {
             // A track being logged live cannot be played back, and play is disabled while playback
             // is running.
-            if (AppState.Current.LiveTrack != null && AppState.Current.LiveTrack.Track == Model)
+            if (WorkspaceManager.Instance.LiveTrack != null && WorkspaceManager.Instance.LiveTrack.Track == Model)
                 return false;
             return _play_method == null || !_play_method.IsPlaying();
         }
@@ -765,7 +765,7 @@ namespace App.Commands
         {
             get
             {
-                if (AppState.Current.LiveTrack != null && Model == AppState.Current.LiveTrack.Track)
+                if (WorkspaceManager.Instance.LiveTrack != null && Model == WorkspaceManager.Instance.LiveTrack.Track)
                     return true;
                 return false;
             }
@@ -779,13 +779,13 @@ namespace App.Commands
             get
             {
                 if (IsLiveTrack)
-                    return AppState.Current.LiveTrack.UpdateFrequency;
+                    return WorkspaceManager.Instance.LiveTrack.UpdateFrequency;
                 return 0;
             }
             set
             {
                 if (this.IsLiveTrack)
-                    AppState.Current.LiveTrack.UpdateFrequency = value;
+                    WorkspaceManager.Instance.LiveTrack.UpdateFrequency = value;
                 NotifyPropertyChanged("UpdateFrequency");
                 NotifyPropertyChanged("UpdateFrequencyString");
             }
@@ -800,7 +800,7 @@ namespace App.Commands
         {
             if (this.IsLiveTrack)
             {
-                AppState.Current.LiveTrack.StopLiveTrack();
+                WorkspaceManager.Instance.LiveTrack.StopLiveTrack();
             }
         }
         #endregion

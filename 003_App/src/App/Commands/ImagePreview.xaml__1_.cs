@@ -59,7 +59,7 @@ namespace App.Commands
                 }
                 catch (System.Exception ex)
                 {
-                    ErrorLogger.Log(ex);
+                    ExceptionReporter.ReportException(ex);
                 }
             }
         }

@@ -41,7 +41,7 @@ namespace App.Commands
                     // for example a 1000x500 image decodes to 250x125.
                     bmp.DecodePixelHeight = 125;
                     // The file is expected at <workspace>\images\<Id>.jpg.
-                    var path = string.Format(@"{0}\images\{1}.jpg", AppServices.Instance.CurrentWorkspaceDirectory, Id);
+                    var path = string.Format(@"{0}\images\{1}.jpg", WorkspaceManager.Instance.CurrentWorkspaceDirectory, Id);
                     bmp.UriSource = new Uri(path);
                     bmp.EndInit();
                     return bmp;
@@ -69,14 +69,14 @@ namespace App.Commands
                     BitmapImage bmp = new BitmapImage();
                     bmp.BeginInit();
                     bmp.CacheOption = BitmapCacheOption.OnLoad;
-                    var path = string.Format(@"{0}\images\{1}.jpg", AppServices.Instance.CurrentWorkspaceDirectory, Id);
+                    var path = string.Format(@"{0}\images\{1}.jpg", WorkspaceManager.Instance.CurrentWorkspaceDirectory, Id);
                     bmp.UriSource = new Uri(path);
                     bmp.EndInit();
                     return bmp;
                 }
                 catch (Exception e)
                 {
-                    ErrorLogger.Log(e);
+                    ExceptionReporter.ReportException(e);
                 }
 
 

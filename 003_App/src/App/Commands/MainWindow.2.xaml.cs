@@ -80,8 +80,8 @@ namespace App.Commands
         {
             MyDockSite.ChangeColorScheme(eDockVisualStyle.Office2007,
                                       Color.FromRgb(0x00, 0x3F, 0x78));
-            NavigationState.SetActivatedWindow(MyDockSite);
-            NavigationState.ActiveViewModel = NavigationState.MasterViewViewModel;
+            global::Views.MainViewHost.Instance.SetDockSite(MyDockSite);
+            global::Views.MainViewHost.Instance.ActiveViewModel = global::Views.MainViewHost.Instance.MasterViewViewModel;
             ApplyAppState();
         }
 
@@ -227,7 +227,7 @@ namespace App.Commands
             SaveWindowState();
             // Runs after the window state is saved, so the layout is stored even if this step
             // throws.
-            new DatabaseSession(AppServices.Current.DB).StoreLastOpenedFilesList();
+            new DatabaseSession(WorkspaceManager.Instance.DB).StoreLastOpenedFilesList();
         }
 
         private void MainWindow_ContentRendered(object sender, EventArgs e)
@@ -244,7 +244,7 @@ namespace App.Commands
                 try
                 {
                     var showImport = AppSettings.ShouldShowImport();
-                    if (AppServices.OpenFile(Environment.GetCommandLineArgs()[1], ref showImport))
+                    if (WorkspaceManager.OpenFile(Environment.GetCommandLineArgs()[1], ref showImport))
                         return;
                 }
                 catch (Exception)

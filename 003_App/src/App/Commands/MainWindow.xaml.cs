@@ -70,8 +70,8 @@ namespace App.Commands
 		{
 			// Docking must be registered before the view model is set and window state restored.
 			dockSite.ChangeColorScheme(eDockVisualStyle.VS2013Dark, Color.FromRgb(0, 63, 120));
-			AppContext.AppViewState.RegisterDockSite(dockSite);
-			AppContext.AppViewState.ActiveViewModel = AppViewModelLocator.Instance.MasterViewViewModel;
+			global::Views.MainViewHost.Instance.SetDockSite(dockSite);
+			global::Views.MainViewHost.Instance.ActiveViewModel = AppViewModelLocator.Instance.MasterViewViewModel;
 			RestoreWindowState();
 		}
 
@@ -249,7 +249,7 @@ namespace App.Commands
 				{
 					// The first command-line argument is tried as a file; a failure or exception
 					// falls through to the startup dialog.
-					if (AppServices.TryOpenFile(Environment.GetCommandLineArgs()[1]))
+					if (WorkspaceManager.OpenExistingWorkspace(Environment.GetCommandLineArgs()[1]))
 					{
 						return;
 					}

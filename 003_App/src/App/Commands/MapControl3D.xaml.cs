@@ -423,7 +423,7 @@ namespace App.Commands {
 				Waypoint w = dragState.Marker.Waypoint;
 				// The undo entry is recorded when the drag is released, carrying the start
 				// coordinates. The model was already moved live during the drag.
-				AppServices.GlobalUndoManager.Execute(new WaypointMoveUndo(w.WaypointCollectionViewModel.Model, w.Model, dragState.StartLongitude, dragState.StartLatitude));
+				global::Views.WaypointCollectionsViewModel.Instance.GlobalUndoManager.Execute(new WaypointMoveUndo(w.WaypointCollectionViewModel.Model, w.Model, dragState.StartLongitude, dragState.StartLatitude));
 				dragState = null;
 
 				Mouse.Capture(null);

@@ -56,7 +56,7 @@ namespace App.Commands
 			}
 			catch (Exception e)
 			{
-				ErrorLogger.LogException(e);
+				ExceptionReporter.ReportException(e);
 			}
 
 			// Runs after both success and a logged failure, so the active-document entry is always
@@ -85,7 +85,7 @@ namespace App.Commands
 			}
 			catch (Exception e)
 			{
-				ErrorLogger.LogException(e);
+				ExceptionReporter.ReportException(e);
 				return false;
 			}
 			return true;

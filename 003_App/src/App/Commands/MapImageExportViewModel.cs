@@ -249,7 +249,7 @@ namespace App.Commands
             }
             catch (Exception e)
             {
-                ErrorLogger.Log(e);
+                ExceptionReporter.ReportException(e);
             }
             finally
             {

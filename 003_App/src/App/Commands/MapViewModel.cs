@@ -18,7 +18,7 @@ namespace App.Commands
     {
         
         LorroZo.Models.UserMap _Model;
-        AppServices _WaypointViewModelManager;
+        WaypointManager _WaypointViewModelManager;
 
         ObservableCollection<MapGroup> _MapGroups;
         MapGroup _SelectedGroup;
@@ -63,7 +63,7 @@ namespace App.Commands
             VisualProvider.AddLayer(110, visual_layer_visual_line_assets);
             // The multi-selection manager gets this same waypoint manager, so both work on
             // waypoints in the line stack.
-            _WaypointViewModelManager = new AppServices(visual_layer_visual_line_assets, 300, VisualProvider.SelectionManager, false, null);
+            _WaypointViewModelManager = new WaypointManager(visual_layer_visual_line_assets, 300, VisualProvider.SelectionManager, false, null);
             VisualProvider.SelectionManager.MultiSelectionManager.WaypointViewModelManager = _WaypointViewModelManager;
             VisualProvider.ContextMenuGenerator = new MapContextMenuGenerator(this, VisualProvider.SelectionManager);
             VisualProvider.SelectionManager.PropertyChanged += new PropertyChangedEventHandler(SelectionManager_PropertyChanged);
@@ -130,7 +130,7 @@ namespace App.Commands
             }
         }
 
-        public AppServices WaypointViewModelManager
+        public WaypointManager WaypointViewModelManager
         {
             get
             {
@@ -147,7 +147,7 @@ namespace App.Commands
             {
                 if (_ImageAggregator == null)
                 {
-                    _ImageAggregator = new ImageAggregatorService(AppState.Instance.WorkspaceAssets[typeof(LorroZo.Models.BackgroundImage)]);
+                    _ImageAggregator = new ImageAggregatorService(WorkspaceManager.Instance.WorkspaceAssets[typeof(LorroZo.Models.BackgroundImage)]);
                 }
                 return _ImageAggregator;
             }
@@ -539,14 +539,14 @@ namespace App.Commands
 
             MenuItem itemDeleteArea = new MenuItem();
             itemDeleteArea.Header = ResourceStrings.Lookup(1109261561);
-            itemDeleteArea.Command = new RelayCommand(o => AppState.Instance.DeleteModels(new List<LorroZo.MVVM.Model>() { Model }, true));
+            itemDeleteArea.Command = new RelayCommand(o => WorkspaceManager.Instance.DeleteModels(new List<LorroZo.MVVM.Model>() { Model }, true));
             itemDeleteArea.Icon = new Image() { Source = new BitmapImage(new System.Uri(ResourceStrings.Lookup(1109242468))), Height = 16, Width = 16 };
             items.Add(itemDeleteArea);
 
             MenuItem itemMapChooser = new MenuItem() { Header = ResourceStrings.Lookup(1109147884) };
             itemMapChooser.Icon = new Image() { Source = new BitmapImage(new System.Uri(ResourceStrings.Lookup(1109147848))), Height = 20, Width = 20, Margin = new Thickness(-3) };
 
-            foreach (var image in AppState.Instance.WorkspaceAssets[typeof(LorroZo.Models.BackgroundImage)])
+            foreach (var image in WorkspaceManager.Instance.WorkspaceAssets[typeof(LorroZo.Models.BackgroundImage)])
             {
                 // Every asset stored under the BackgroundImage key must be a BackgroundImage, or
                 // this cast throws.

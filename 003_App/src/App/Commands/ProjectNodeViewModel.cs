@@ -51,10 +51,10 @@ namespace App.Commands
 
         protected void ShowMasterView()
         {
-            NavigationState.ActiveViewModel = NavigationState.MasterViewViewModel;
+            global::Views.MainViewHost.Instance.ActiveViewModel = global::Views.MainViewHost.Instance.MasterViewViewModel;
             // Opens the map at the depth grid extent when both the grid and its extent exist, else
             // at the project extent.
-            NavigationState.MasterViewViewModel.kiz(Model, ((Project)Model).DepthGrid == null || ((Project)Model).DepthGrid.extent == null ? ((Project)Model).Extent : ((Project)Model).DepthGrid.extent);
+            global::Views.MainViewHost.Instance.MasterViewViewModel.kiz(Model, ((Project)Model).DepthGrid == null || ((Project)Model).DepthGrid.extent == null ? ((Project)Model).Extent : ((Project)Model).DepthGrid.extent);
         }
 
         public override object ToolTipValue

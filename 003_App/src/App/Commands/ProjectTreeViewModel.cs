@@ -56,7 +56,7 @@ namespace App.Commands
         }
         protected void ShowInMasterView()
         {
-            AppContext.AppViewState.ActiveViewModel = AppViewModelLocator.Instance.MasterViewViewModel;
+            global::Views.MainViewHost.Instance.ActiveViewModel = AppViewModelLocator.Instance.MasterViewViewModel;
 
             // Opens the project on its depth grid extent when one exists, otherwise on the
             // project's own extent.

@@ -469,7 +469,7 @@ namespace App.Commands
             }
             catch (Exception ex)
             {
-                ErrorLogger.LogException(ex);
+                ExceptionReporter.ReportException(ex);
                 DialogWindow w = new DialogWindow();
                 w.WindowStartupLocation = WindowStartupLocation.CenterScreen;
                 w.DataContext = new MessageDialogModel()

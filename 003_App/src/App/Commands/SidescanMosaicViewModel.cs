@@ -345,14 +345,14 @@ namespace App.Commands
 				return null;
 			}
 			int channel = (int)ChannelMapper.GetChannel(level);
-			var entries = new GPSDepthTrackSerializer(AppServices.Instance.DB).GetSonarIndexEntries(track.Id, channel);
+			var entries = new GPSDepthTrackSerializer(WorkspaceManager.Instance.DB).GetSonarIndexEntries(track.Id, channel);
 			// If no sonar index is stored yet, it is built from the channel's source file and
 			// saved to the database. Later calls then read the stored entries instead of
 			// rescanning the file.
 			if (entries.Count == 0)
 			{
 				entries = new SonarIndexBuilder().BuildIndex(track, track.Filenames[channel], channel, samples);
-				new GPSDepthTrackSerializer(AppServices.Instance.DB).InsertSonarFile(entries, track.Id, track.Filenames[channel], channel);
+				new GPSDepthTrackSerializer(WorkspaceManager.Instance.DB).InsertSonarFile(entries, track.Id, track.Filenames[channel], channel);
 			}
 
 			var sections = new List<SectionPoint>();
@@ -662,7 +662,7 @@ namespace App.Commands
 			rv.Add(new MenuItem { Header = "Save",
 				Command = new RelayCommand(
 								(object c) => {
-									AppServices.Instance.SaveModels(new List<LorroZo.MVVM.Model> { Mosaic }, true);
+									WorkspaceManager.Instance.SaveModels(new List<LorroZo.MVVM.Model> { Mosaic }, true);
 								} )
 				 ,
 				Icon = new Image()
@@ -797,7 +797,7 @@ namespace App.Commands
 				}
 				catch (Exception ex)
 				{
-					ErrorLogger.LogException(ex);
+					ExceptionReporter.ReportException(ex);
 				}
 				finally
 				{
@@ -817,7 +817,7 @@ namespace App.Commands
 			}
 			catch (Exception ex)
 			{
-				ErrorLogger.LogException(ex);
+				ExceptionReporter.ReportException(ex);
 				// When Start fails, Exited never runs, so _isOperationInProgress stays true and
 				// the export commands remain disabled.
 				KillProcess(process);

@@ -252,7 +252,7 @@ namespace App.Imaging
             {
                 // Exceptions are logged and not rethrown. In an async void method, a rethrown
                 // exception would escape to the dispatcher.
-                ErrorLogger.HandleException(ex);
+                ExceptionReporter.ReportException(ex);
             }
             finally
             {

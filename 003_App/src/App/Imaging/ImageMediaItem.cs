@@ -88,7 +88,7 @@ namespace App.Imaging
                 }
                 catch (Exception ex)
                 {
-                    ErrorLogger.Log(ex);
+                    ExceptionReporter.ReportException(ex);
                 }
 
                 return null;

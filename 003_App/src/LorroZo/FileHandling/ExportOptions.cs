@@ -145,7 +145,7 @@ namespace LorroZo.FileHandling
         /// </summary>
         public CSVExportOptions()
         {
-            DepthUnitsSetting = UserPreferences.DepthUnitsSetting;
+            DepthUnitsSetting = SettingsStore.DepthUnitsSetting;
         }
         public bool TideAdjustDepths { get; set; } = true;
         public bool ExportHardness { get; set; } = false;

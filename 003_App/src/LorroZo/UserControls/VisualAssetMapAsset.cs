@@ -84,7 +84,7 @@ namespace LorroZo.UserControls
         public override void Edit()
         {
             // Opens the map editor by making it the active view model.
-            MainVM.NavigationState.ActiveViewModel = ApplicationShell.CreateMapEditor(Map, true);
+            global::Views.MainViewHost.Instance.ActiveViewModel = ApplicationShell.CreateMapEditor(Map, true);
         }
 
         /// <summary>
@@ -106,7 +106,7 @@ namespace LorroZo.UserControls
             result.Add(new MenuItem
             {
                 Header = "Recreate Downsampled Image...",
-                Command = new RelayCommand(o => AppServices.Instance.CreateDownsampledImage(new List<UserMap> { Map }, true)),
+                Command = new RelayCommand(o => WorkspaceManager.Instance.CreateDownsampledImage(new List<UserMap> { Map }, true)),
                 Icon = new Image { Source = new BitmapImage(new System.Uri("pack://application:,,,/LorroZo;component/Images/web-image.png")), Height = 16, Width = 16 }
             });
 

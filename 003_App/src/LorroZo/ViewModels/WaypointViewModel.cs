@@ -332,7 +332,7 @@ namespace LorroZo.ViewModels
             // A null target means a new collection is created when the command runs, not when the
             // menu is built.
             moveAssetMenu.Items.Add(new MenuItem { Header = "New Waypoint Collection", Command = new MoveToCollectionCommand(this, null), Icon = new Image() { Source = new BitmapImage(new Uri("pack://application:,,,/LorroZo;component/Resources/NewAsset.png")), Height = 16, Width = 16 } });
-            foreach (Models.WaypointCollection collection in AppServices.Instance.WorkspaceAssets[typeof(Models.WaypointCollection)])
+            foreach (Models.WaypointCollection collection in WorkspaceManager.Instance.WorkspaceAssets[typeof(Models.WaypointCollection)])
             {
                 // The waypoint's current collection is left out, so it cannot be moved into the
                 // collection it already belongs to.
@@ -343,7 +343,7 @@ namespace LorroZo.ViewModels
 
             var addAssetMenu = new MenuItem() { Header = "Add To Waypoint Collection", Icon = new Image() { Source = new BitmapImage(new Uri("pack://application:,,,/LorroZo;component/Resources/CopyAsset.png")), Height = 16, Width = 16 } };
             addAssetMenu.Items.Add(new MenuItem { Header = "New Waypoint Collection", Command = new CopyToCollectionCommand(this, null), Icon = new Image() { Source = new BitmapImage(new Uri("pack://application:,,,/LorroZo;component/Resources/NewAsset.png")), Height = 16, Width = 16 } });
-            foreach (Models.WaypointCollection collection in AppServices.Instance.WorkspaceAssets[typeof(Models.WaypointCollection)])
+            foreach (Models.WaypointCollection collection in WorkspaceManager.Instance.WorkspaceAssets[typeof(Models.WaypointCollection)])
             {
                 // The current collection is left out of the copy targets too.
                 if (collection == WaypointCollectionViewModel.Model) continue;

@@ -459,8 +459,8 @@ namespace LorroZo.Models.Serialization
                     // station id with no match leaves tideStation null.
                     if (_assets != null && _assets[typeof(TideStation)] != null)
                         tideStation = _assets[typeof(TideStation)].FirstOrDefault(x => (x as TideStation).Id == tideStationId) as TideStation;
-                    else if (AppServices.glp.WorkspaceAssets[typeof(TideStation)] != null)
-                        tideStation = AppServices.glp.WorkspaceAssets[typeof(TideStation)].FirstOrDefault(x => (x as TideStation).Id == tideStationId) as TideStation;
+                    else if (WorkspaceManager.Instance.WorkspaceAssets[typeof(TideStation)] != null)
+                        tideStation = WorkspaceManager.Instance.WorkspaceAssets[typeof(TideStation)].FirstOrDefault(x => (x as TideStation).Id == tideStationId) as TideStation;
                 }
 
                 UserTidePoints tidePoints = null;
