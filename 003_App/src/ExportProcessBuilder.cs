@@ -137,9 +137,9 @@ public class ExportProcessBuilder
     {
       StartInfo =
       {
-        FileName = AppState.GetDataFilesExeWrapperPath(),
+        FileName = AppState.GetIMCLocation(),
         WindowStyle = ProcessWindowStyle.Minimized,
-        WorkingDirectory = Path.GetDirectoryName(AppState.GetDataFilesExeWrapperPath()),
+        WorkingDirectory = Path.GetDirectoryName(AppState.GetIMCLocation()),
         Arguments = " --imcfile \"" + filePath + "\" --imcmode 1"
       }
     };
@@ -211,9 +211,9 @@ public class ExportProcessBuilder
     {
       StartInfo =
       {
-        FileName = AppState.GetDataFilesExeWrapperPath(),
+        FileName = AppState.GetIMCLocation(),
         WindowStyle = ProcessWindowStyle.Minimized,
-        WorkingDirectory = Path.GetDirectoryName(AppState.GetDataFilesExeWrapperPath()),
+        WorkingDirectory = Path.GetDirectoryName(AppState.GetIMCLocation()),
         Arguments = " --imcfile \"" + filePath + "\" --imcmode 1"
       }
     };

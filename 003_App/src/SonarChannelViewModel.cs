@@ -99,7 +99,7 @@ public class SonarChannelViewModel : ViewModelBase2
         }
         else
         {
-            serializer = AppState.GetDisplayChannelSettingsForLatestVersion(Channel);
+            serializer = AppState.GetDisplayState(Channel);
             if (serializer != null)
                 {
                 Brightness = serializer.Brightness;
@@ -221,7 +221,7 @@ public ICommand UseSettingsAsDefault => new RelayCommand2(OnUseSettingsAsDefault
     /// </summary>
     protected virtual void SaveDisplayState()
     {
-        AppState.SaveDisplayChannelSettingsForLatestVersion(new SonarViewerDisplayChannelStateSerializer()
+        AppState.PutDisplayState(new SonarViewerDisplayChannelStateSerializer()
             {
                 Brightness = Brightness,
                 Sensitivity = Contrast,

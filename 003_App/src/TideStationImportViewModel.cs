@@ -42,7 +42,7 @@ using Views;
             Name = tidestation?.Name ?? "New WXTide Station";
             TideStation = tidestation;
             SelectedTimeZone = tidestation?.TimeZone ?? SettingsStore.GetTimeZone();
-            _progLocation = AppState.GetWXTideProgramLocation();
+            _progLocation = AppState.GetWXTideLocation();
             if (!string.IsNullOrEmpty(WXTideProgramLocation))
             {
                 GetStations();
@@ -232,7 +232,7 @@ using Views;
             result = _openDialog.ShowDialog();
             if (result == true && string.Equals(Path.GetFileName(_openDialog.FileName), @"wxtt.exe", StringComparison.CurrentCultureIgnoreCase) && File.Exists(_openDialog.FileName))
             {
-                AppState.SetWXTideProgramLocation(_openDialog.FileName);
+                AppState.SetWXTideLocation(_openDialog.FileName);
                 WXTideProgramLocation = _openDialog.FileName;
             }
 

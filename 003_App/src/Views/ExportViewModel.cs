@@ -31,7 +31,7 @@ namespace Views
             this.baseName = baseName;
             // A clone is edited rather than the loaded options, so choices made in this dialog
             // only reach the stored options when an export succeeds.
-            exportOptions = AppState.LoadExportOptions()?.Clone() ?? new LorroZo.FileHandling.ExportOptions();
+            exportOptions = AppState.GetExportOptions()?.Clone() ?? new LorroZo.FileHandling.ExportOptions();
             hasVectorLayers = System.Linq.Enumerable.Any(this.layers, (MapLayerViewModelBase layer) => layer is LorroZo.ViewModels.ProjectLayers.VectorMapLayerViewModel);
             // Without vector layers only image and AT5 output remain on offer, so any other
             // remembered format falls back to image. AT5 is kept because its style dialog works
@@ -63,7 +63,7 @@ namespace Views
                 return;
             }
             exportOptions.SelectedExportFormat = ExportFormat;
-            AppState.SaveExportOptions(exportOptions);
+            AppState.SetExportOptions(exportOptions);
             base.ExecuteExport();
         }
 

@@ -136,7 +136,7 @@ namespace App.Commands
 
         private void ApplyAppState()
         {
-            var appState = global::AppState.LoadWindowState();
+            var appState = global::AppState.GetWindowState();
             if (appState != null)
             {
                 //height / width if possible
@@ -172,7 +172,7 @@ namespace App.Commands
 
         private void ApplyAutoHideLayout()
         {
-            var layout = global::AppState.LoadLayout();
+            var layout = global::AppState.GetLayout();
             if (layout != null)
             {
                 if (layout.DashboardLayout != null)
@@ -202,7 +202,7 @@ namespace App.Commands
                 appState.Width = Width;
                 appState.Height = Height;
                 appState.WindowState = WindowState;
-                global::AppState.SaveWindowState(appState);
+                global::AppState.SetWindowState(appState);
             }
             var appLayout = new ApplicationLayout
             {
@@ -210,7 +210,7 @@ namespace App.Commands
                 EditWindowLayout = GetLayoutFromDockWindow(EditSplitPanel, EditWindow),
                 WaypointsWindowLayout = GetLayoutFromDockWindow(WaypointsSplitPanel, WaypointsWindow)
             };
-            global::AppState.SaveLayout(appLayout);
+            global::AppState.SetLayout(appLayout);
         }
 
         private DockWindowLayout GetLayoutFromDockWindow(SplitPanel panel, DockWindow window)
