@@ -5,7 +5,6 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using LorroZo;
-using LorroZo.Core.Geo;
 using LorroZo.FileHandling.IMC.Protobuf;
 using LorroZo.MapTiles;
 using LorroZo.Models;
@@ -30,13 +29,13 @@ public static class AppState
 
 	public static void SetTimeDisplaySetting(eTimeDisplaySetting value) { S.TimeDisplay = value; Save(); }
 
-	public static eGPSDisplaySetting GetGPSDisplaySetting() => (eGPSDisplaySetting)S.GPSUnitsDisplay;
+	public static LorroZo.Core.Geo.Display.eGPSDisplaySetting GetGPSDisplaySetting() => (LorroZo.Core.Geo.Display.eGPSDisplaySetting)S.GPSUnitsDisplay;
 
-	public static void SetGPSDisplaySetting(eGPSDisplaySetting value) { S.GPSUnitsDisplay = (Views.CoordinateDisplayFormat)value; Save(); }
+	public static void SetGPSDisplaySetting(LorroZo.Core.Geo.Display.eGPSDisplaySetting value) { S.GPSUnitsDisplay = (Views.CoordinateDisplayFormat)value; Save(); }
 
-	public static eDistanceUnitsSetting GetDistanceUnitsSetting() => (eDistanceUnitsSetting)S.DistanceUnitsDisplay;
+	public static LorroZo.Core.Geo.Display.eDistanceUnitsSetting GetDistanceUnitsSetting() => (LorroZo.Core.Geo.Display.eDistanceUnitsSetting)S.DistanceUnitsDisplay;
 
-	public static void SetDistanceUnitsSetting(eDistanceUnitsSetting value) { S.DistanceUnitsDisplay = (Views.DistanceUnits)value; Save(); }
+	public static void SetDistanceUnitsSetting(LorroZo.Core.Geo.Display.eDistanceUnitsSetting value) { S.DistanceUnitsDisplay = (Views.DistanceUnits)value; Save(); }
 
 	public static eDepthUnitsSetting GetDepthUnitsSetting() => S.DepthUnitsDisplay;
 

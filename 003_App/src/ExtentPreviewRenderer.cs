@@ -72,18 +72,18 @@ public sealed class ExtentPreviewRenderer : IDisposable, IExtentRenderer
     {
         // The same grid ratio, computed from the longitude span, is used for both the longitude
         // and the latitude lines.
-        var gridRatio = CoordinateFormatter.CalculateGridRatio(fullExtent.MinLongitude, fullExtent.MaxLongitude, 10);
+        var gridRatio = CoordinateFormatter.GetGridlineSpacing(fullExtent.MinLongitude, fullExtent.MaxLongitude, 10);
         var labelFontSize = 10;
         const int lineWidth = 3;
         var lineColor = System.Windows.Media.Colors.Black;
 
-        foreach (var i in CoordinateFormatter.yieldLongitudes(fullExtent.MinLongitude, fullExtent.MaxLongitude, gridRatio))
+        foreach (var i in CoordinateFormatter.GetIncrements(fullExtent.MinLongitude, fullExtent.MaxLongitude, gridRatio))
         {
             GridComponents().Add(new LongitudeGridLine(i, fullExtent.MaxLatitude, lineWidth, lineColor, labelFontSize, 1.0, false, false));
         }
         // Latitude lines are stepped with the same yieldLongitudes helper, run over the latitude
         // range.
-        foreach (var i in CoordinateFormatter.yieldLongitudes(fullExtent.MinLatitude, fullExtent.MaxLatitude, gridRatio))
+        foreach (var i in CoordinateFormatter.GetIncrements(fullExtent.MinLatitude, fullExtent.MaxLatitude, gridRatio))
         {
             GridComponents().Add(new LatitudeGridLine(fullExtent.MinLongitude, i, lineWidth, lineColor, labelFontSize, 1.0, false, false));
         }

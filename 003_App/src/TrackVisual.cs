@@ -161,11 +161,11 @@ internal sealed class MosaicTileRenderer : IDisposable, IExtentRenderer
     private List<IOverlayElement> CreateRenderGridLines(GeographicExtent extent)
     {
         // The longitude interval is used for both axes, so latitude lines share the same spacing.
-        double renderInterval = CoordinateFormatter.GetDivisionInterval(extent.MinLongitude, extent.MaxLongitude, 10);
+        double renderInterval = CoordinateFormatter.GetGridlineSpacing(extent.MinLongitude, extent.MaxLongitude, 10);
         int tickCount = 10;
         int lineThickness = 3;
-        List<IOverlayElement> gridLines = CoordinateFormatter.GetDivisionValues(extent.MinLongitude, extent.MaxLongitude, renderInterval).Select(value => new LongitudeGridLine(value, extent.MaxLatitude, lineThickness, Colors.Black, tickCount, 1d, false, false)).Cast<IOverlayElement>().ToList();
-        gridLines.AddRange(CoordinateFormatter.GetDivisionValues(extent.MinLatitude, extent.MaxLatitude, renderInterval).Select(value => new LatitudeGridLine(extent.MinLongitude, value, lineThickness, Colors.Black, tickCount, 1d, false, false)).Cast<IOverlayElement>());
+        List<IOverlayElement> gridLines = CoordinateFormatter.GetIncrements(extent.MinLongitude, extent.MaxLongitude, renderInterval).Select(value => new LongitudeGridLine(value, extent.MaxLatitude, lineThickness, Colors.Black, tickCount, 1d, false, false)).Cast<IOverlayElement>().ToList();
+        gridLines.AddRange(CoordinateFormatter.GetIncrements(extent.MinLatitude, extent.MaxLatitude, renderInterval).Select(value => new LatitudeGridLine(extent.MinLongitude, value, lineThickness, Colors.Black, tickCount, 1d, false, false)).Cast<IOverlayElement>());
         return gridLines;
     }
 
