@@ -1,0 +1,40 @@
+-- The workspace schema: the tables and columns that the repositories' plain SQL reads and writes.
+-- WorkspaceManager.CreateWorkspace runs it on a new workspace file.
+CREATE TABLE Version (rowid INTEGER PRIMARY KEY, MajorVersion INTEGER, MinorVersion INTEGER);
+
+CREATE TABLE MapLayerComponentData (Id INTEGER PRIMARY KEY, MapLayerComponentId INTEGER, Label TEXT,
+    Data TEXT, StringData TEXT, DoubleData REAL, ByteData BLOB);
+
+CREATE TABLE MapLayers (id INTEGER PRIMARY KEY, attributeId INTEGER, attributeChoicesId TEXT, name TEXT, type TEXT,
+    isGenerated BOOLEAN, zorder INTEGER, isVisible BOOLEAN, opacity REAL, colourScheme TEXT);
+CREATE TABLE PolyLineMapLayerComponents (id INTEGER PRIMARY KEY, parentId INTEGER, attributeId INTEGER);
+CREATE TABLE PolygonMapLayerComponents (id INTEGER PRIMARY KEY, parentId INTEGER, attributeId INTEGER);
+CREATE TABLE PointMapLayerComponents (id INTEGER PRIMARY KEY, parentId INTEGER, attributeId INTEGER);
+
+CREATE TABLE Projects (Id INTEGER PRIMARY KEY, Name TEXT, attributeId INTEGER,
+    DefinedRangeMinLong REAL, DefinedRangeMinLat REAL, DefinedRangeMaxLong REAL, DefinedRangeMaxLat REAL,
+    GridResolutionMode TEXT, GridResolution REAL, SmoothingVal INTEGER, ShowMinorContours BOOLEAN,
+    ContourSpacingIndex INTEGER, MaxInterpolation INTEGER, GenerateMinorContours BOOLEAN, LimitMinorContours BOOLEAN,
+    MinorContourMinimum REAL, MinorContourMaximum REAL, ColourMode TEXT, DepthDisplayRange BOOLEAN,
+    DepthDisplayMinimum REAL, DepthDisplayMaximum REAL, MapLayerOpacity REAL, WaterLevelOffset REAL,
+    NeedsGenerate BOOLEAN, SpotDepthsLayerBitmap INTEGER DEFAULT -1);
+CREATE TABLE ProjectTracks (Id INTEGER PRIMARY KEY, ProjectId INTEGER, TrackId INTEGER);
+CREATE TABLE ProjectMapBoundaries (Id INTEGER PRIMARY KEY, PolyLineId INTEGER, Name TEXT, IsBoundary BOOLEAN,
+    UseDepth BOOLEAN, Visible BOOLEAN, Depth REAL, IncludeExclude TEXT);
+CREATE TABLE ProjectMapBoundaryLinks (Id INTEGER PRIMARY KEY, ParentProjectId INTEGER, ProjectMapBoundaryId INTEGER);
+CREATE TABLE ProjectHardnessLayers (Id INTEGER PRIMARY KEY, ParentProjectId INTEGER, HardnessPolyLineId INTEGER);
+CREATE TABLE ProjectHardnessAttributes (Id INTEGER PRIMARY KEY, ParentProjectId INTEGER, ActiveBottomType TEXT,
+    HardnessSmoothing INTEGER, NumberOfContours INTEGER, ContourLowerLimit INTEGER, ContourUpperLimit INTEGER,
+    MapLayerOpacity REAL);
+
+CREATE TABLE waypoint_waypoint_collections (Id INTEGER PRIMARY KEY, name TEXT, original_filename TEXT,
+    colour_ID INTEGER, timezone TEXT);
+-- WaypointCollectionRepository reads the waypoint columns by position, in this order.
+CREATE TABLE waypoint_waypoint_waypoints (Id INTEGER PRIMARY KEY, name TEXT, latitude REAL, longitude REAL,
+    depth_cm REAL, timestamp TEXT, type TEXT, original_name TEXT, original_number INTEGER, original_type TEXT,
+    waypointcollection_ID INTEGER);
+CREATE TABLE waypoint_waypoint_notes (Id INTEGER PRIMARY KEY, timestamp TEXT, note TEXT, waypoint_id INTEGER);
+CREATE TABLE waypoint_waypoint_images (Id INTEGER PRIMARY KEY, timestamp TEXT, waypoint_id INTEGER);
+
+CREATE TABLE background_images (id INTEGER PRIMARY KEY, name TEXT, originalFileName TEXT,
+    lat1 REAL, lat2 REAL, long1 REAL, long2 REAL, tiled INTEGER);
