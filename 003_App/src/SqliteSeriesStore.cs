@@ -169,7 +169,8 @@ public sealed class SqliteSeriesStore
     {
         var queryString =
             $@"SELECT MapLayerComponentId, Label, {type}Data FROM MapLayerComponentData
-              WHERE MapLayerComponentId IN ({String.Join(",", IDs.Select(n => n.ToString(CultureInfo.InvariantCulture))).TrimEnd(new char[] { ',' })})";
+              WHERE MapLayerComponentId IN ({String.Join(",", IDs.Select(n => n.ToString(CultureInfo.InvariantCulture))).TrimEnd(new char[] { ',' })})
+              ORDER BY MapLayerComponentId, Id";
         using (var cnn = new SQLiteConnection(db.dbConnection, true))
         {
             cnn.Open();
@@ -198,7 +199,8 @@ public sealed class SqliteSeriesStore
                             Console.WriteLine(e);
                         }
 
-                        // A new group starts whenever the id differs from the previous row's id.
+                        // Rows come ordered by id, so a new group starts whenever the id differs
+                        // from the previous row's id.
                         if (id != currentID)
                         {
                             values = new List<Tuple<string, string>>();
