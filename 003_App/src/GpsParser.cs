@@ -208,22 +208,6 @@ internal sealed class MapAreaDragTool : ExtentSelectionVisual
     }
 }
 
-public abstract class NamedRecord : ViewModelBase2
-{
-    private long internalId;
-    protected string recordName;
-
-    protected NamedRecord()
-    {
-    }
-
-    public long Id { get => internalId; set => internalId = value; }
-    public string Name { get => recordName; set { recordName = value; Changed(StringTable.Lookup(303940424)); } }
-
-}
-
-
-
 public sealed class ShapefileBoundaryLoader : VectorLayerConverter
 {
 

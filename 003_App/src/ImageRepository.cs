@@ -25,7 +25,7 @@ internal sealed class ImageRepository : RepositoryBase
     /// Inserts the row first, because the folder name for the copied file comes from the new row
     /// id. A failed copy is reported and swallowed, and the id is still returned.
     /// </summary>
-    public override long SaveImage(NamedRecord obj)
+    public override long Insert(NamedRecord obj)
     {
         var t = obj as BackgroundImage;
         var parms = new Dictionary<string, string>
@@ -39,9 +39,9 @@ internal sealed class ImageRepository : RepositoryBase
             ["tiled"] = t.Tiled ? 1.ToString(CultureInfo.InvariantCulture) : 0.ToString(CultureInfo.InvariantCulture)
         };
 
-        db.Insert("background_images", parms);
+        Database.Insert("background_images", parms);
 
-        var dbid = db.LastInsertedID("background_images");
+        var dbid = Database.LastInsertedID("background_images");
 
         // Tiled images keep their original path. Only untiled images are copied into the
         // workspace.
@@ -62,7 +62,7 @@ internal sealed class ImageRepository : RepositoryBase
                 };
                 // This rewrites originalFileName as a workspace-relative path only after the copy
                 // has succeeded.
-                db.Update("background_images", d2, string.Format("id = {0}", dbid.ToString(CultureInfo.InvariantCulture)));
+                Database.Update("background_images", d2, string.Format("id = {0}", dbid.ToString(CultureInfo.InvariantCulture)));
             }
             catch (Exception ex)
             {
@@ -76,14 +76,14 @@ internal sealed class ImageRepository : RepositoryBase
     /// Replaces the cache with the dictionary passed in. Progress starts at 0 and reaches 100 after
     /// the last row. With an empty table, no per-row progress is raised.
     /// </summary>
-    public override List<NamedRecord> LoadAllImages(Dictionary<Type, List<NamedRecord>> previouslyLoaded)
+    public override List<NamedRecord> LoadAll(Dictionary<Type, List<NamedRecord>> previouslyLoaded)
     {
         _newCache = previouslyLoaded;
         var progressMessage = "Loading export images..";
         if (ProgressChanged != null)
             ProgressChanged(this, new ProgressChangedEventArgs(0, progressMessage));
         var l = new List<NamedRecord>();
-        var a = db.GetDataTable("SELECT id FROM background_images");
+        var a = Database.GetDataTable("SELECT id FROM background_images");
 
         var i = 0;
         foreach (var dr in a.Rows)
@@ -98,9 +98,9 @@ internal sealed class ImageRepository : RepositoryBase
         return l;
     }
 
-    public override NamedRecord LoadImage(long id)
+    public override NamedRecord Load(long id)
     {
-        var dt = db.GetDataTable(string.Format("SELECT * FROM background_images where id = {0}",
+        var dt = Database.GetDataTable(string.Format("SELECT * FROM background_images where id = {0}",
             id.ToString(CultureInfo.InvariantCulture)));
 
         // Zero rows or duplicate ids both throw. The caller gets no partial object.
@@ -120,7 +120,7 @@ internal sealed class ImageRepository : RepositoryBase
         return retVal;
     }
 
-    public override void DeleteImages(IEnumerable<NamedRecord> objects)
+    public override void Delete(IEnumerable<NamedRecord> objects)
     {
         foreach (var bi in objects)
             Delete2(bi);
@@ -131,7 +131,7 @@ internal sealed class ImageRepository : RepositoryBase
     /// </summary>
     private void Delete2(NamedRecord bi)
     {
-        db.ExecuteNonQuery(
+        Database.ExecuteNonQuery(
             string.Format("DELETE FROM background_images WHERE id = {0} ", (bi as BackgroundImage).Id), false);
     }
 
@@ -147,7 +147,7 @@ internal sealed class ImageRepository : RepositoryBase
             ["name"] = TextEscaper.Format(t.Name)
         };
 
-        db.Update("background_images", parms, string.Format("id = {0}", t.Id.ToString(CultureInfo.InvariantCulture)));
+        Database.Update("background_images", parms, string.Format("id = {0}", t.Id.ToString(CultureInfo.InvariantCulture)));
     }
 
     public void UpdateOriginalFilename(BackgroundImage t)
@@ -157,7 +157,7 @@ internal sealed class ImageRepository : RepositoryBase
             ["originalFileName"] = TextEscaper.Format(t.OriginalFilename)
         };
 
-        db.Update("background_images", parms, string.Format("id = {0}", t.Id.ToString(CultureInfo.InvariantCulture)));
+        Database.Update("background_images", parms, string.Format("id = {0}", t.Id.ToString(CultureInfo.InvariantCulture)));
     }
 
     public void UpdateExtent(BackgroundImage t)
@@ -170,6 +170,6 @@ internal sealed class ImageRepository : RepositoryBase
             ["long2"] = t.Extent.MaxLongitude.ToString(CultureInfo.InvariantCulture)
         };
 
-        db.Update("background_images", parms, string.Format("id = {0}", t.Id.ToString(CultureInfo.InvariantCulture)));
+        Database.Update("background_images", parms, string.Format("id = {0}", t.Id.ToString(CultureInfo.InvariantCulture)));
     }
 }

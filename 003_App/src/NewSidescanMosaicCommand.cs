@@ -44,10 +44,10 @@ internal sealed class NewSidescanMosaicCommand : ICommand
             // -1 and null are placeholders until the repository assigns an id on save.
             mosaic = new SidescanMosaic(pi.Name, -1, null);
             var ip = new SegmentRepository(WorkspaceManager.Instance.DB);
-            long ia = ip.SaveImage(mosaic);
+            long ia = ip.Insert(mosaic);
             // Reloaded so the asset added to the workspace is the stored instance with its
             // assigned id.
-            mosaic = ip.LoadImage(ia) as SidescanMosaic;
+            mosaic = ip.Load(ia) as SidescanMosaic;
             WorkspaceManager.Instance.AddAsset(mosaic);
             //Open the mosaic for manipulation
             Views.MainViewHost.dje_zNBARL9H3_ejd.ActiveViewModel = Views.dje_zT3UUD7EEYZE9B576FSK5R_ejd.quo(mosaic, true);

@@ -89,10 +89,10 @@ internal sealed class OpenBackgroundImageCommand : ICommand
 
 
                 ImageRepository SQLStorage = new ImageRepository(WorkspaceManager.Instance.DB);
-                long id = SQLStorage.SaveImage(visual);
+                long id = SQLStorage.Insert(visual);
                 // The record is reloaded by the id it was saved under, so the asset list and
                 // viewer get the stored copy rather than the in-memory BackgroundImage.
-                NamedRecord image = SQLStorage.LoadImage(id);
+                NamedRecord image = SQLStorage.Load(id);
 
                 WorkspaceManager.Instance.AddAsset(image);
                 MainViewHost.Current.ActiveViewModel = DockSite.ShowImageViewer(image, true);
@@ -112,8 +112,8 @@ internal sealed class OpenBackgroundImageCommand : ICommand
         var visual = new BackgroundImage(null, extentReader.GetExtent(), Path.GetFileNameWithoutExtension(file), file) { Tiled = true };
 
         ImageRepository SQLStorage = new ImageRepository(WorkspaceManager.Instance.DB);
-        long id = SQLStorage.SaveImage(visual);
-        NamedRecord image = SQLStorage.LoadImage(id);
+        long id = SQLStorage.Insert(visual);
+        NamedRecord image = SQLStorage.Load(id);
 
         WorkspaceManager.Instance.AddAsset(image);
         MainViewHost.Current.ActiveViewModel = DockSite.ShowImageViewer(image, true);
@@ -210,18 +210,18 @@ internal sealed class OpenBackgroundImageCommand : ICommand
                 var visual = new BackgroundImage(null, mainExtent, Path.GetFileNameWithoutExtension(sourceFile), name) { Tiled = true };
 
                 ImageRepository SQLStorage = new ImageRepository(WorkspaceManager.Instance.DB);
-                var id = SQLStorage.SaveImage(visual);
+                var id = SQLStorage.Insert(visual);
                 visual.Id = id;
 
                 if (ShowImportDialog(name, sourceFile, imports))
                 {
-                    NamedRecord image = SQLStorage.LoadImage(id);
+                    NamedRecord image = SQLStorage.Load(id);
 
                     WorkspaceManager.Instance.AddAsset(image);
                 }
                 else
                 {
-                    SQLStorage.DeleteImages(new List<NamedRecord>() { visual });
+                    SQLStorage.Delete(new List<NamedRecord>() { visual });
                 }
             }
             catch (Exception ex)

@@ -58,8 +58,8 @@ public sealed class OpenProjectCommand : ICommand
         // was stored.
         var project = new Project(name, 0L);
         var repository = new ProjectRepository(WorkspaceManager.Instance.DB);
-        long id = repository.InsertProject(project);
-        project = repository.LoadProject(id) as Project;
+        long id = repository.Insert(project);
+        project = repository.Load(id) as Project;
         // The reloaded project is registered with the workspace before its view model becomes the
         // active view.
         WorkspaceManager.Instance.AddAsset(project);

@@ -17,7 +17,7 @@ public sealed class ProjectRepository : RepositoryBase
 
     public ProjectRepository(SQLiteDatabase db) : base(db) { }
 
-    public override long InsertProject(NamedRecord item)
+    public override long Insert(NamedRecord item)
     {
         Project type = item as Project;
         Dictionary<string, string> lookupvalues = new Dictionary<string, string>
@@ -105,7 +105,7 @@ public sealed class ProjectRepository : RepositoryBase
             false);
         return bgb;
     }
-    public override NamedRecord LoadProject(long id)
+    public override NamedRecord Load(long id)
     {
         DataTable t = Database.GetDataTable("SELECT" +
             " * FROM Projects WHERE Id = " + id.ToString(CultureInfo.InvariantCulture) + " ORDER BY Id");
@@ -337,7 +337,7 @@ public sealed class ProjectRepository : RepositoryBase
         Database.ExecuteNonQuery(StringTable.Lookup(303913770) + projectId.ToString(CultureInfo.InvariantCulture) + StringTable.Lookup(303950790), false);
     }
 
-    public override void DeleteAll(IEnumerable<NamedRecord> items)
+    public override void Delete(IEnumerable<NamedRecord> items)
     {
         foreach (NamedRecord item in items)
         {

@@ -20,7 +20,7 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
     {
     }
 
-    public override long Save2(NamedRecord record)
+    public override long Insert(NamedRecord record)
     {
         var waypointCollection = record as LorroZo.Models.WaypointCollection;
 
@@ -207,7 +207,7 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
         return waypointCollection;
     }
 
-    public override void DeleteCollections(IEnumerable<NamedRecord> collections)
+    public override void Delete(IEnumerable<NamedRecord> collections)
     {
         foreach (NamedRecord collection in collections)
         {

@@ -33,7 +33,7 @@ internal sealed class WaypointCollectionCommand : ICommand
 			TimeZone = SettingsStore.GetTimeZone()
 		};
 		WaypointCollectionRepository repository = new WaypointCollectionRepository(WorkspaceManager.Instance.DB);
-		long id = repository.Save2(collection);
+		long id = repository.Insert(collection);
 		collection = repository.Load(id) as WaypointCollection;
 		WorkspaceManager.Instance.AddAsset(collection);
 		(Application.Current.MainWindow as MainWindow2).EndBusy();

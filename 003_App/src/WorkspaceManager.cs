@@ -377,9 +377,9 @@ public sealed class WorkspaceManager : ViewModelBase2
 
             if (mosaicManipulator != null)
             {
-                mosaicManipulator.ProgressUpdate = progressHandler;
+                mosaicManipulator.ProgressChanged = progressHandler;
                 
-                assets[type] = mosaicManipulator.Load(assets);
+                assets[type] = mosaicManipulator.LoadAll(assets);
             }
             completedSteps++;
         }

@@ -142,9 +142,9 @@ namespace App.Commands {
                 newTrack.KeelOffset_cm = settings.SelectedGPSProfile.KeelOffset;
                 newTrack.Extent = null;
                 // Save new track
-                long id = serializer.InsertTrack(newTrack);
+                long id = serializer.Insert(newTrack);
                 // Get item from track database
-                LorroZo.Models.GPSDepthTrack track = serializer.LoadTrack(id)
+                LorroZo.Models.GPSDepthTrack track = serializer.Load(id)
                  as LorroZo.Models.GPSDepthTrack;
                 // Set the live track
                 AppState.Current.AddTrack(track);

@@ -18,7 +18,7 @@ using Point = System.Windows.Point;
 
 namespace LorroZo.Models.Serialization
 {
-    public sealed class GPSDepthTrackSerializer : AssetSerializer
+    public sealed class GPSDepthTrackSerializer : RepositoryBase
     {
         private static readonly string SonarFilesTable = StringTable.cen(1109215784);
         private static readonly string InsertSonarFileSql = StringTable.cen(1109215770);
@@ -52,7 +52,7 @@ namespace LorroZo.Models.Serialization
         private static readonly string InsertProfilePointSql = StringTable.cen(1109227961);
         private static readonly string SelectProfilePointsSql = StringTable.cen(1109227819);
 
-        private Dictionary<Type, List<Model>> _assets;
+        private Dictionary<Type, List<NamedRecord>> _assets;
         public GPSDepthTrackSerializer(SQLiteDatabase database) : base(database) { }
 
          private static string GetFilename (string fullpath)
@@ -66,7 +66,7 @@ namespace LorroZo.Models.Serialization
         /// and only then the hardness values. A track with no time zone or tide station leaves
         /// those columns out of the insert.
         /// </summary>
-        public override long InsertTrack(Model asset)
+        public override long Insert(NamedRecord asset)
         {
             var track = asset as GPSDepthTrack;
 
@@ -81,11 +81,11 @@ namespace LorroZo.Models.Serialization
             trackValues[DBFieldAndTableNames.TideInfoSource] = TideInfoSourceToString(track.TideInfoSource);
             if (track.TideStation != null)
                 trackValues[DBFieldAndTableNames.TideStationId] = track.TideStation.Id.ToString(CultureInfo.InvariantCulture);
-            trackValues[DBFieldAndTableNames.UserTidePointsId] = TidePointStore.dgh(_db).ToString(CultureInfo.InvariantCulture);
+            trackValues[DBFieldAndTableNames.UserTidePointsId] = TidePointStore.dgh(Database).ToString(CultureInfo.InvariantCulture);
             trackValues[DBFieldAndTableNames.KeelOffset] = track.KeelOffset_cm.ToString(CultureInfo.InvariantCulture);
-            _db.Insert(_tableName, trackValues);
+            Database.Insert(_tableName, trackValues);
             // Clamped to 0 so that a negative result from LastInsertedID never becomes a track id.
-            var tmpTrackID = Math.Max(0, _db.LastInsertedID(_tableName));
+            var tmpTrackID = Math.Max(0, Database.LastInsertedID(_tableName));
 
             InsertTrackPoints(track.Track_points, tmpTrackID);
 
@@ -95,7 +95,7 @@ namespace LorroZo.Models.Serialization
 
             if (track.hardness_manager != null)
             {
-                var hardnessSerializer = new HardnessLayerLoader(_db);
+                var hardnessSerializer = new HardnessLayerLoader(Database);
                 foreach (var hardnessLayer in track.hardness_manager.HardnessLayers)
                 {
                     // Each layer gets a new id here, and that id is used for both the mapping row
@@ -116,7 +116,7 @@ namespace LorroZo.Models.Serialization
         /// </summary>
         public void InsertSonarFiles(long trackId, string firstFilename, Dictionary<int, string> fileNames, Dictionary<int, List<SonarFileIndexEntry>> indexEntries)
         {
-            using (var dbConnection = new SQLiteConnection(_db.dbConnection, true))
+            using (var dbConnection = new SQLiteConnection(Database.dbConnection, true))
             {
                 dbConnection.Open();
                 using (var myTransaction = dbConnection.BeginTransaction())
@@ -126,7 +126,7 @@ namespace LorroZo.Models.Serialization
                     // consecutive ids. Example: if the last id is 7, the first file is linked as 8
                     // and the second as 9. When the table is empty, the result is clamped to 0, so
                     // the first file becomes 1.
-                    var numFiles = Math.Max(0, _db.LastInsertedID(SonarFilesTable));
+                    var numFiles = Math.Max(0, Database.LastInsertedID(SonarFilesTable));
                     foreach (var entries in indexEntries)
                     {
 
@@ -167,7 +167,7 @@ namespace LorroZo.Models.Serialization
         /// </summary>
         public void InsertSonarFile(List<SonarFileIndexEntry> indexEntries, long trackId, string filename, int filetype)
         {
-            using (var dbConnection = new SQLiteConnection(_db.dbConnection, true))
+            using (var dbConnection = new SQLiteConnection(Database.dbConnection, true))
             {
                 dbConnection.Open();
                 using (var myTransaction = dbConnection.BeginTransaction())
@@ -184,7 +184,7 @@ namespace LorroZo.Models.Serialization
 
                     // The new file's id is taken as the last id read for the table plus one. The
                     // link row and the index entries both depend on this value.
-                    var indexentryid = _db.LastInsertedID(SonarFilesTable) + 1;
+                    var indexentryid = Database.LastInsertedID(SonarFilesTable) + 1;
                     using (SQLiteCommand command = dbConnection.CreateCommand())
                     {
                         command.CommandText = LinkSonarFileSql;
@@ -209,7 +209,7 @@ namespace LorroZo.Models.Serialization
         {
             // Returned only when no sonar file matches the track and type.
             var retVal = new List<SonarFileIndexEntry>();
-            using (var dbConnection = new SQLiteConnection(_db.dbConnection, true))
+            using (var dbConnection = new SQLiteConnection(Database.dbConnection, true))
             {
                 dbConnection.Open();
                 using (SQLiteCommand dataReaderCmd = new SQLiteCommand(string.Format(SelectSonarFileSql, trackId.ToString(CultureInfo.InvariantCulture), filetype.ToString(CultureInfo.InvariantCulture)), dbConnection))
@@ -279,8 +279,8 @@ namespace LorroZo.Models.Serialization
             // Read before the insert, because the id assignment at the end counts up from here.
             // Example: if the last id is 100 and three points are added, they get 101, 102 and
             // 103.
-            var counter = Math.Max(0, _db.LastInsertedID(TrackPointsTable));
-            using (var dbConnection = new SQLiteConnection(_db.dbConnection, true))
+            var counter = Math.Max(0, Database.LastInsertedID(TrackPointsTable));
+            using (var dbConnection = new SQLiteConnection(Database.dbConnection, true))
             using (var cmd = dbConnection.CreateCommand())
             {
                 dbConnection.Open();
@@ -342,11 +342,11 @@ namespace LorroZo.Models.Serialization
             var mappingValues = new Dictionary<string, string>();
             mappingValues[TrackPointFieldAndTableNames.TrackIdLayerMapping] = trackId.ToString(CultureInfo.InvariantCulture);
             mappingValues[TrackPointFieldAndTableNames.HardnessLayerId] = layerId.ToString(CultureInfo.InvariantCulture);
-            // The mapping row goes in through a separate call on _db and is not part of the
+            // The mapping row goes in through a separate call on Database and is not part of the
             // transaction below.
-            _db.Insert(TrackPointFieldAndTableNames.TrackTableName_layerMapping, mappingValues);
+            Database.Insert(TrackPointFieldAndTableNames.TrackTableName_layerMapping, mappingValues);
 
-            using (var dbConnection = new SQLiteConnection(_db.dbConnection, true))
+            using (var dbConnection = new SQLiteConnection(Database.dbConnection, true))
             using (var cmd = dbConnection.CreateCommand())
             {
                 dbConnection.Open();
@@ -374,18 +374,18 @@ namespace LorroZo.Models.Serialization
         /// finished. The order of the result is not fixed. A track that fails to load is left out,
         /// and its error message is shown instead.
         /// </summary>
-        public override List<Model> LoadAll(Dictionary<Type, List<Model>> assets)
+        public override List<NamedRecord> LoadAll(Dictionary<Type, List<NamedRecord>> assets)
         {
             // LoadTrack reads this field to look up tide stations, so it must be set before any
             // work item starts.
             _assets = assets;
             string message = "Importing Tracks...";
             ProgressChanged?.Invoke(this, new System.ComponentModel.ProgressChangedEventArgs(0, message));
-            var tracks = _db.GetDataTable(SelectAllTracksSql);
+            var tracks = Database.GetDataTable(SelectAllTracksSql);
 
             var numRows = tracks.Rows.Count;
             var rowsLoaded = 0;
-            var retVal = new ConcurrentBag<Model>();
+            var retVal = new ConcurrentBag<NamedRecord>();
             // With no rows, nothing is queued. Waiting here would then never end, because no work
             // item would ever set the event.
             if (numRows > 0)
@@ -430,20 +430,20 @@ namespace LorroZo.Models.Serialization
                     resetEvent.WaitOne();
                 }
             }
-            return new List<Model>(retVal);
+            return new List<NamedRecord>(retVal);
         }
 
         /// <summary>
         /// Throws unless exactly one row has the id. A null tide station id or tide points id is
         /// read as 0, which means none.
         /// </summary>
-        public override Model LoadTrack(long id)
+        public override NamedRecord Load(long id)
         {
             long tideTableId;
-            using (var dbConnection = new SQLiteConnection(_db.dbConnection, true))
+            using (var dbConnection = new SQLiteConnection(Database.dbConnection, true))
             {
                 dbConnection.Open();
-                var allTracks = _db.GetDataTable(string.Format(SelectTrackSql, id));
+                var allTracks = Database.GetDataTable(string.Format(SelectTrackSql, id));
                 if (allTracks.Rows.Count != 1)
                     throw new Exception(string.Format(TrackCountErrorFormat, allTracks.Rows.Count, id));
 
@@ -466,7 +466,7 @@ namespace LorroZo.Models.Serialization
                 UserTidePoints tidePoints = null;
                 if (tideTableId != 0)
                 {
-                    var s = new TidePointStore(_db);
+                    var s = new TidePointStore(Database);
                     tidePoints = new UserTidePoints();
                     tidePoints.TidePointsTableId = tideTableId;
                     tidePoints.TideOffsetPoints = s.dgm(tideTableId, dbConnection);
@@ -518,7 +518,7 @@ namespace LorroZo.Models.Serialization
         /// Deletes all the given tracks with one statement built from their ids joined by commas.
         /// Every asset must be a GPSDepthTrack.
         /// </summary>
-        public override void Delete(IEnumerable<Model> assets)
+        public override void Delete(IEnumerable<NamedRecord> assets)
         {
             var tidesToDelete = new List<long>();
 
@@ -527,7 +527,7 @@ namespace LorroZo.Models.Serialization
                 tidesToDelete.Add((asset as GPSDepthTrack).Id);
             }
 
-            _db.ExecuteNonQuery(string.Format(DeleteTracksSql,
+            Database.ExecuteNonQuery(string.Format(DeleteTracksSql,
                                               string.Join(",", tidesToDelete.Select(x => x.ToString(CultureInfo.InvariantCulture))).
                                                   TrimEnd(',')));
         }
@@ -537,12 +537,12 @@ namespace LorroZo.Models.Serialization
         {
             var updateValues = new Dictionary<string, string>();
             updateValues[DBFieldAndTableNames.Name] = SQLiteDatabase.InQuotes(track.Name);
-            _db.Update(_tableName, updateValues, string.Format(WhereIdFormat, track.Id)); 
+            Database.Update(_tableName, updateValues, string.Format(WhereIdFormat, track.Id)); 
         }
 
         public void DeleteTrackPoints(IList<TrackPoint> trackPoints)
         {
-            _db.ExecuteNonQuery(string.Format(DeleteTrackPointsSql, string.Join(",", trackPoints.Select(x => x.Id.ToString(CultureInfo.InvariantCulture))).TrimEnd(',')));
+            Database.ExecuteNonQuery(string.Format(DeleteTrackPointsSql, string.Join(",", trackPoints.Select(x => x.Id.ToString(CultureInfo.InvariantCulture))).TrimEnd(',')));
         }
 
         /// <summary>
@@ -552,7 +552,7 @@ namespace LorroZo.Models.Serialization
         public void UpdateDepths(IEnumerable<TrackPoint> trackPoints)
         {
             
-            using (var con = new SQLiteConnection(_db.dbConnection, true))
+            using (var con = new SQLiteConnection(Database.dbConnection, true))
             using (var cmd = con.CreateCommand())
             {
                 con.Open();
@@ -576,13 +576,13 @@ namespace LorroZo.Models.Serialization
         {
             var updateValues = new Dictionary<string, string>();
             updateValues[TrackPointFieldAndTableNames.DepthCM] = trackPoint.Depth_cm.ToString(CultureInfo.InvariantCulture);
-            _db.Update(TrackPointsTable, updateValues,
+            Database.Update(TrackPointsTable, updateValues,
                              string.Format(WhereIdFormat, trackPoint.Id.ToString(CultureInfo.InvariantCulture)));
         }
 
         public void UnlinkTrackPoint(GPSDepthTrack track, TrackPoint trackPoint)
         {
-            _db.ExecuteNonQuery(
+            Database.ExecuteNonQuery(
                 string.Format(UnlinkTrackPointSql, track.Id, trackPoint.Id));
         }
 
@@ -590,35 +590,35 @@ namespace LorroZo.Models.Serialization
         {
             var updateValues = new Dictionary<string, string>();
             updateValues[DBFieldAndTableNames.ConeAngle] = track.ConeAngle.ToString(CultureInfo.InvariantCulture);
-            _db.Update(_tableName, updateValues, string.Format(WhereIdFormat, track.Id));
+            Database.Update(_tableName, updateValues, string.Format(WhereIdFormat, track.Id));
         }
 
         public void UpdateKeelOffset(GPSDepthTrack track)
         {
             var updateValues = new Dictionary<string, string>();
             updateValues[DBFieldAndTableNames.KeelOffset] = track.KeelOffset_cm.ToString(CultureInfo.InvariantCulture);
-            _db.Update(_tableName, updateValues, string.Format(WhereIdFormat, track.Id));
+            Database.Update(_tableName, updateValues, string.Format(WhereIdFormat, track.Id));
         }
 
         public void UpdateTimeZone(GPSDepthTrack track)
         {
             var updateValues = new Dictionary<string, string>();
             updateValues[DBFieldAndTableNames.TimeZone] = SQLiteDatabase.InQuotes(track.TimeZone.Id);
-            _db.Update(_tableName, updateValues, string.Format(WhereIdFormat, track.Id));
+            Database.Update(_tableName, updateValues, string.Format(WhereIdFormat, track.Id));
         }
 
         public void UpdateStartTime(GPSDepthTrack track)
         {
             var updateValues = new Dictionary<string, string>();
             updateValues[DBFieldAndTableNames.StartTimeUTC] = track.StartTime.ToString(UTCDateStorageFormat);
-            _db.Update(_tableName, updateValues, string.Format(WhereIdFormat, track.Id.ToString(CultureInfo.InvariantCulture)));
+            Database.Update(_tableName, updateValues, string.Format(WhereIdFormat, track.Id.ToString(CultureInfo.InvariantCulture)));
         }
 
         public void UpdateTideInfoSource(GPSDepthTrack track)
         {
             var updateValues = new Dictionary<string, string>();
             updateValues[DBFieldAndTableNames.TideInfoSource] = TideInfoSourceToString(track.TideInfoSource);
-            _db.Update(_tableName, updateValues, string.Format(WhereIdFormat, track.Id.ToString(CultureInfo.InvariantCulture)));
+            Database.Update(_tableName, updateValues, string.Format(WhereIdFormat, track.Id.ToString(CultureInfo.InvariantCulture)));
         }
 
         /// <summary>
@@ -658,14 +658,14 @@ namespace LorroZo.Models.Serialization
                 updateValues[DBFieldAndTableNames.TideStationId] = track.TideStation.Id.ToString(CultureInfo.InvariantCulture);
             else
                 updateValues[DBFieldAndTableNames.TideStationId] = null;
-            _db.Update(_tableName, updateValues, string.Format(WhereIdFormat, track.Id.ToString(CultureInfo.InvariantCulture)));
+            Database.Update(_tableName, updateValues, string.Format(WhereIdFormat, track.Id.ToString(CultureInfo.InvariantCulture)));
         }
 
         public void UpdateOriginalFilename(GPSDepthTrack track)
         {
             var updateValues = new Dictionary<string, string>();
             updateValues[DBFieldAndTableNames.OriginalFilename] = SQLiteDatabase.InQuotes(track.OriginalFilename);
-            _db.Update(_tableName, updateValues, string.Format(WhereIdFormat, track.Id.ToString(CultureInfo.InvariantCulture)));
+            Database.Update(_tableName, updateValues, string.Format(WhereIdFormat, track.Id.ToString(CultureInfo.InvariantCulture)));
         }
 
         /// <summary>
@@ -675,9 +675,9 @@ namespace LorroZo.Models.Serialization
         {
             foreach (var filename in track.Filenames)
             {
-                _db.ExecuteNonQuery(string.Format(SaveFilenameSql, SQLiteDatabase.InQuotes(filename.Value), track.Id.ToString(CultureInfo.InvariantCulture),
+                Database.ExecuteNonQuery(string.Format(SaveFilenameSql, SQLiteDatabase.InQuotes(filename.Value), track.Id.ToString(CultureInfo.InvariantCulture),
                                                    filename.Key.ToString(CultureInfo.InvariantCulture)));
-                _db.ExecuteNonQuery(string.Format(SaveSonarFilenameSql, SQLiteDatabase.InQuotes(filename.Value), track.Id.ToString(CultureInfo.InvariantCulture),
+                Database.ExecuteNonQuery(string.Format(SaveSonarFilenameSql, SQLiteDatabase.InQuotes(filename.Value), track.Id.ToString(CultureInfo.InvariantCulture),
                                                    filename.Key.ToString(CultureInfo.InvariantCulture)));
             }
         }
@@ -775,7 +775,7 @@ namespace LorroZo.Models.Serialization
         List<Tuple<eBottomType, long>> LoadHardnessLayers(long trackId)
         {
             var hardnessLayers = new List<Tuple<eBottomType, long>>();
-            var hardnessTable = _db.GetDataTable(string.Format(SelectHardnessLayersSql, trackId.ToString(CultureInfo.InvariantCulture)));
+            var hardnessTable = Database.GetDataTable(string.Format(SelectHardnessLayersSql, trackId.ToString(CultureInfo.InvariantCulture)));
             foreach (DataRow row in hardnessTable.Rows)
             {
                 var id = (long) row[DBFieldAndTableNames.ID];
@@ -895,7 +895,7 @@ namespace LorroZo.Models.Serialization
             {
                 var mappingValues = new Dictionary<string, string>();
                 mappingValues[HardnessFieldAndTableNames.DepthCM] = trackPoint.GetDepth(layer.Item1).ToString(CultureInfo.InvariantCulture);
-                _db.Update(HardnessFieldAndTableNames.TableName, mappingValues,
+                Database.Update(HardnessFieldAndTableNames.TableName, mappingValues,
                                    string.Format(HardnessValueWhereFormat, layer.Item2, trackPoint.Id));
             }
         }
@@ -906,8 +906,8 @@ namespace LorroZo.Models.Serialization
         /// </summary>
         public void UpdateTrackHardness(GPSDepthTrack track, IEnumerable<TrackPoint> trackPoints)
         {
-            var hardnessLayers = _db.GetDataTable(string.Format(SelectHardnessLayersSql,track.Id.ToString(CultureInfo.InvariantCulture)));
-            using (var dbConnection = new SQLiteConnection(_db.dbConnection, true))
+            var hardnessLayers = Database.GetDataTable(string.Format(SelectHardnessLayersSql,track.Id.ToString(CultureInfo.InvariantCulture)));
+            using (var dbConnection = new SQLiteConnection(Database.dbConnection, true))
             using (var cmd = dbConnection.CreateCommand())
             {
                 dbConnection.Open();
@@ -938,9 +938,9 @@ namespace LorroZo.Models.Serialization
         /// </summary>
         internal void SaveProfilePoints(long id, ProfileKind type, List<Samples.Sample<double>> data)
         {
-            _db.ExecuteNonQuery(string.Format(ClearProfileSql, id.ToString(CultureInfo.InvariantCulture), type.ToString()));
-            _db.ExecuteNonQuery(string.Format(InsertProfileSql, id.ToString(CultureInfo.InvariantCulture), type.ToString()));
-            using (var dbConnection = new SQLiteConnection(_db.dbConnection, true))
+            Database.ExecuteNonQuery(string.Format(ClearProfileSql, id.ToString(CultureInfo.InvariantCulture), type.ToString()));
+            Database.ExecuteNonQuery(string.Format(InsertProfileSql, id.ToString(CultureInfo.InvariantCulture), type.ToString()));
+            using (var dbConnection = new SQLiteConnection(Database.dbConnection, true))
             {
                 dbConnection.Open();
                 using (var cmd = dbConnection.CreateCommand())
@@ -949,7 +949,7 @@ namespace LorroZo.Models.Serialization
                     {
                         // Read after the profile row has been inserted, so the points attach to
                         // the profile just added.
-                        var table_id = _db.LastInsertedID(ProfileTable);
+                        var table_id = Database.LastInsertedID(ProfileTable);
                         cmd.CommandText = InsertProfilePointSql;
                         cmd.Parameters.AddWithValue("@file_id", string.Empty);
                         cmd.Parameters.AddWithValue("@TimeOffsetMS", string.Empty);
@@ -979,7 +979,7 @@ namespace LorroZo.Models.Serialization
         {
             // Declare the return variable
             var retVal = new List<Samples.Sample<double>>();
-            using (var dbConnection = new SQLiteConnection(_db.dbConnection, true))
+            using (var dbConnection = new SQLiteConnection(Database.dbConnection, true))
             {
                 using (
                     SQLiteCommand cmd =
