@@ -163,15 +163,11 @@ public sealed class MapLayerRepository
     public static List<MapLayer> ReadLayers(SQLiteDatabase database, List<long> projectMapLayerIds, Dictionary<Type, List<NamedRecord>> allAttributes)
     {
         var mapLayers = new List<MapLayer>();
-        // All attribute series for the requested ids are loaded in one call up front. Each layer
-        // row then picks its own series by id; if a row has none, a null series goes to the layer
-        // constructor.
-        IEnumerable<Tuple<long, IEnumerable<Tuple<string, string>>>> layerAttributesTuple = SqliteSeriesStore.LoadQuaternarySeries(database, projectMapLayerIds);
 
         using (var c = new SQLiteConnection(database.dbConnection, true))
         {
             c.Open();
-            using (var cmd = new SQLiteCommand("SELECT id, attributeId, attributeChoicesId, type, isGenerated, zorder, isVisible, opacity, colourScheme " +
+            using (var cmd = new SQLiteCommand("SELECT id, attributeId, name, type, isGenerated, zorder, isVisible, opacity, colourScheme " +
                                                "FROM " + MapLayer.TableName +
                                                " WHERE id IN (" +
                                                string.Join(",", projectMapLayerIds.Select(x => x.ToString(CultureInfo.InvariantCulture))).TrimEnd(',') +
@@ -184,10 +180,8 @@ public sealed class MapLayerRepository
                     {
                         long id = dr.GetInt64(0);
                         long attributesId = dr.GetInt64(1);
-                        // A NULL attributeChoicesId column becomes an empty string. The resulting
-                        // value is passed as the layer name in
-                        // CreateMapLayerFromSerializedAttributes.
-                        string attributeChoicesId = dr.IsDBNull(2) ? string.Empty : dr.GetString(2);
+                        // A NULL name column becomes an empty string.
+                        string name = dr.IsDBNull(2) ? string.Empty : dr.GetString(2);
                         // The type and the colour scheme are stored as enum names. They are parsed
                         // case-insensitively, and a text that matches no member throws out of the
                         // whole read.
@@ -200,10 +194,12 @@ public sealed class MapLayerRepository
                         var transparency = dr.GetFloat(7);
                         var cs = (MapLayer.eVectorColourScheme)Enum.Parse(typeof(MapLayer.eVectorColourScheme), dr.GetString(8), true);
 
+                        // The layer's serialization attributes are the series stored under its
+                        // AttributesId; if it has none, a null series goes to the layer constructor.
                         var layerAttributes =
-                            layerAttributesTuple.FirstOrDefault(idAttr => idAttr.Item1 == id)?.Item2;
+                            SqliteSeriesStore.LoadSecondarySeries(database, new List<long> { attributesId }).FirstOrDefault()?.Item2;
 
-                        mapLayers.Add(CreateMapLayerFromSerializedAttributes(id, attributesId, type, attributeChoicesId, isGenerated, isVisible, transparency, zorder, cs, layerAttributes, allAttributes));
+                        mapLayers.Add(CreateMapLayerFromSerializedAttributes(id, attributesId, type, name, isGenerated, isVisible, transparency, zorder, cs, layerAttributes, allAttributes));
                     }
                 }
             }
@@ -490,12 +486,11 @@ public sealed class MapLayerRepository
     }
 
     /// <summary>
-    /// Deletes link rows by the given components' Id values, matched against the link table's own
-    /// id column.
+    /// Deletes the layer's link rows to the given components, matched by the components' Id values.
     /// </summary>
     public static void RemoveComponents(SQLiteDatabase database, MapLayer layer, IEnumerable<VectorMapLayerComponent> componentRange)
     {
-        database.ExecuteNonQuery("DELETE FROM " + MapLayerComponentType(layer.Type) + " WHERE id IN (" +
+        database.ExecuteNonQuery("DELETE FROM " + MapLayerComponentType(layer.Type) + " WHERE attributeId IN (" +
                                  string.Join(",", componentRange.Select(x => x.Id.ToString(CultureInfo.InvariantCulture))).TrimEnd(',') + ")",
             false);
     }

@@ -97,7 +97,7 @@ public sealed class ProjectRepository : RepositoryBase
         SpotDepthsLayer bgb = new SpotDepthsLayer(null);
         MapLayerRepository.AddLayer(Database, bgb);
 
-        Database.ExecuteNonQuery("UPDATE Projects SET PolyLayerBitmap = " +
+        Database.ExecuteNonQuery("UPDATE Projects SET SpotDepthsLayerBitmap = " +
             bgb.Id.ToString(CultureInfo.InvariantCulture) +
             " WHERE Id = " +
             projId.ToString(CultureInfo.InvariantCulture) +
@@ -136,6 +136,7 @@ public sealed class ProjectRepository : RepositoryBase
         Project cp = new Project(t.Rows[0]["Name"] as string, id)
         {
             GridResolutionMode = (eGridResolutionMode)Enum.Parse(typeof(eGridResolutionMode), t.Rows[0]["GridResolutionMode"] as string, true),
+            MapGridResolution = (int)(long)t.Rows[0]["GridResolution"],
             SmoothingKernelSize = (int)(long)t.Rows[0]["SmoothingVal"],
             ContourSpacingIndex = (int)(long)t.Rows[0]["ContourSpacingIndex"],
             ShowMinorContourLevels = (bool)t.Rows[0]["ShowMinorContours"],
@@ -194,8 +195,8 @@ public sealed class ProjectRepository : RepositoryBase
             if (lt.Count > 0) { cp.AddTracks(lt); }
         }
         //read the linked map boundaries
-        DataTable mapBoundaries = Database.GetDataTable("SELECT (Id, PolyLineId, Name, IsBoundary, UseDepth, Visible, Depth, IncludeExclude) FROM ProjectMapBoundaries " +
-            "WHERE ParentProjectId = " + id.ToString(CultureInfo.InvariantCulture) + StringTable.Lookup(303951837));
+        DataTable mapBoundaries = Database.GetDataTable("SELECT Id, PolyLineId, Name, IsBoundary, UseDepth, Visible, Depth, IncludeExclude FROM ProjectMapBoundaries " +
+            "WHERE Id IN (SELECT ProjectMapBoundaryId FROM ProjectMapBoundaryLinks WHERE ParentProjectId = " + id.ToString(CultureInfo.InvariantCulture) + StringTable.Lookup(303951837));
         foreach (DataRow spbound in mapBoundaries.Rows)
         {
             var polys = PolyLineStore.ReadObjects(Database, new List<long> { (long)spbound["PolyLineId"] });

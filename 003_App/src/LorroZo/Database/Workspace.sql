@@ -5,7 +5,7 @@ CREATE TABLE Version (rowid INTEGER PRIMARY KEY, MajorVersion INTEGER, MinorVers
 CREATE TABLE MapLayerComponentData (Id INTEGER PRIMARY KEY, MapLayerComponentId INTEGER, Label TEXT,
     Data TEXT, StringData TEXT, DoubleData REAL, ByteData BLOB);
 
-CREATE TABLE MapLayers (id INTEGER PRIMARY KEY, attributeId INTEGER, attributeChoicesId TEXT, name TEXT, type TEXT,
+CREATE TABLE MapLayers (id INTEGER PRIMARY KEY, attributeId INTEGER, name TEXT, type TEXT,
     isGenerated BOOLEAN, zorder INTEGER, isVisible BOOLEAN, opacity REAL, colourScheme TEXT);
 CREATE TABLE PolyLineMapLayerComponents (id INTEGER PRIMARY KEY, parentId INTEGER, attributeId INTEGER);
 CREATE TABLE PolygonMapLayerComponents (id INTEGER PRIMARY KEY, parentId INTEGER, attributeId INTEGER);
@@ -13,7 +13,7 @@ CREATE TABLE PointMapLayerComponents (id INTEGER PRIMARY KEY, parentId INTEGER, 
 
 CREATE TABLE Projects (Id INTEGER PRIMARY KEY, Name TEXT, attributeId INTEGER,
     DefinedRangeMinLong REAL, DefinedRangeMinLat REAL, DefinedRangeMaxLong REAL, DefinedRangeMaxLat REAL,
-    GridResolutionMode TEXT, GridResolution REAL, SmoothingVal INTEGER, ShowMinorContours BOOLEAN,
+    GridResolutionMode TEXT, GridResolution INTEGER, SmoothingVal INTEGER, ShowMinorContours BOOLEAN,
     ContourSpacingIndex INTEGER, MaxInterpolation INTEGER, GenerateMinorContours BOOLEAN, LimitMinorContours BOOLEAN,
     MinorContourMinimum REAL, MinorContourMaximum REAL, ColourMode TEXT, DepthDisplayRange BOOLEAN,
     DepthDisplayMinimum REAL, DepthDisplayMaximum REAL, MapLayerOpacity REAL, WaterLevelOffset REAL,

@@ -610,7 +610,7 @@ namespace LorroZo.Models.Serialization
         public void UpdateStartTime(GPSDepthTrack track)
         {
             var updateValues = new Dictionary<string, string>();
-            updateValues[DBFieldAndTableNames.StartTimeUTC] = track.StartTime.ToString(UTCDateStorageFormat);
+            updateValues[DBFieldAndTableNames.StartTimeUTC] = track.StartTime.UtcDateTime.ToString(UTCDateStorageFormat);
             Database.Update(_tableName, updateValues, string.Format(WhereIdFormat, track.Id.ToString(CultureInfo.InvariantCulture)));
         }
 
