@@ -17,7 +17,7 @@ public sealed class ProjectRepository : RepositoryBase
 
     public ProjectRepository(SQLiteDatabase db) : base(db) { }
 
-    public override long InsertProject(NamedRecord item)
+    public override long Insert(NamedRecord item)
     {
         Project type = item as Project;
         Dictionary<string, string> lookupvalues = new Dictionary<string, string>
@@ -97,7 +97,7 @@ public sealed class ProjectRepository : RepositoryBase
         SpotDepthsLayer bgb = new SpotDepthsLayer(null);
         MapLayerRepository.AddLayer(Database, bgb);
 
-        Database.ExecuteNonQuery("UPDATE Projects SET PolyLayerBitmap = " +
+        Database.ExecuteNonQuery("UPDATE Projects SET SpotDepthsLayerBitmap = " +
             bgb.Id.ToString(CultureInfo.InvariantCulture) +
             " WHERE Id = " +
             projId.ToString(CultureInfo.InvariantCulture) +
@@ -105,7 +105,7 @@ public sealed class ProjectRepository : RepositoryBase
             false);
         return bgb;
     }
-    public override NamedRecord LoadProject(long id)
+    public override NamedRecord Load(long id)
     {
         DataTable t = Database.GetDataTable("SELECT" +
             " * FROM Projects WHERE Id = " + id.ToString(CultureInfo.InvariantCulture) + " ORDER BY Id");
@@ -136,6 +136,7 @@ public sealed class ProjectRepository : RepositoryBase
         Project cp = new Project(t.Rows[0]["Name"] as string, id)
         {
             GridResolutionMode = (eGridResolutionMode)Enum.Parse(typeof(eGridResolutionMode), t.Rows[0]["GridResolutionMode"] as string, true),
+            MapGridResolution = (int)(long)t.Rows[0]["GridResolution"],
             SmoothingKernelSize = (int)(long)t.Rows[0]["SmoothingVal"],
             ContourSpacingIndex = (int)(long)t.Rows[0]["ContourSpacingIndex"],
             ShowMinorContourLevels = (bool)t.Rows[0]["ShowMinorContours"],
@@ -194,8 +195,8 @@ public sealed class ProjectRepository : RepositoryBase
             if (lt.Count > 0) { cp.AddTracks(lt); }
         }
         //read the linked map boundaries
-        DataTable mapBoundaries = Database.GetDataTable("SELECT (Id, PolyLineId, Name, IsBoundary, UseDepth, Visible, Depth, IncludeExclude) FROM ProjectMapBoundaries " +
-            "WHERE ParentProjectId = " + id.ToString(CultureInfo.InvariantCulture) + StringTable.Lookup(303951837));
+        DataTable mapBoundaries = Database.GetDataTable("SELECT Id, PolyLineId, Name, IsBoundary, UseDepth, Visible, Depth, IncludeExclude FROM ProjectMapBoundaries " +
+            "WHERE Id IN (SELECT ProjectMapBoundaryId FROM ProjectMapBoundaryLinks WHERE ParentProjectId = " + id.ToString(CultureInfo.InvariantCulture) + StringTable.Lookup(303951837));
         foreach (DataRow spbound in mapBoundaries.Rows)
         {
             var polys = PolyLineStore.ReadObjects(Database, new List<long> { (long)spbound["PolyLineId"] });
@@ -337,7 +338,7 @@ public sealed class ProjectRepository : RepositoryBase
         Database.ExecuteNonQuery(StringTable.Lookup(303913770) + projectId.ToString(CultureInfo.InvariantCulture) + StringTable.Lookup(303950790), false);
     }
 
-    public override void DeleteAll(IEnumerable<NamedRecord> items)
+    public override void Delete(IEnumerable<NamedRecord> items)
     {
         foreach (NamedRecord item in items)
         {
