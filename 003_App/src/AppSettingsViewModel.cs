@@ -194,7 +194,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
     public string HelpfileLocation
     {
         get { return _helpfileLocation; }
-        set { _helpfileLocation = value; NotifyPropertyChanged("HelpfileLocation"); }
+        set { _helpfileLocation = value; OnPropertyChanged("HelpfileLocation"); }
     }
 
     public ICommand ClearHelpfileLocation => new RelayCommand2(a => HelpfileLocation = string.Empty);
@@ -299,7 +299,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         set
         {
             _selectedMapSource = value;
-            NotifyPropertyChanged("SelectedMapSource");
+            OnPropertyChanged("SelectedMapSource");
         }
     }
 
@@ -342,7 +342,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
     /// If the live data settings have changes that fail to apply, the method returns before
     /// anything else is saved. The dialog then stays unapplied as a whole.
     /// </summary>
-    protected override void ApplySettings()
+    protected override void ApplyChanges()
     {
         if (LiveDataConfigViewModel.HasChanges() && !LiveDataConfigViewModel.TryApplySettings())
         {
@@ -398,14 +398,14 @@ public sealed class AppSettingsViewModel : ViewModelBase
             restartReqdWindow.ShowDialog();
             SettingsStore.SetRequestFlag(UseHardwareAcceleration);
         }
-        base.ApplySettings();
+        base.ApplyChanges();
     }
 
     string _backgroundMapPath;
     public string BackgroundMapPath
     {
         get { return _backgroundMapPath; }
-        set { _backgroundMapPath = value; NotifyPropertyChanged("BackgroundMapPath"); }
+        set { _backgroundMapPath = value; OnPropertyChanged("BackgroundMapPath"); }
     }
 
     public ICommand EditPalettes => new RelayCommand2(a =>
@@ -424,7 +424,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         set
         {
             _showBackgroundMap = value;
-            NotifyPropertyChanged("ShowBackgroundMap");
+            OnPropertyChanged("ShowBackgroundMap");
         }
     }
 
@@ -454,7 +454,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         set
         {
             _timeDisplaySettingField = value;
-            NotifyPropertyChanged("TimeDisplaySetting");
+            OnPropertyChanged("TimeDisplaySetting");
         }
     }
     GPSDisplaySettings _gPSDisplaySettingField;
@@ -468,7 +468,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         set
         {
             _gPSDisplaySettingField = value;
-            NotifyPropertyChanged("GPSDisplaySetting");
+            OnPropertyChanged("GPSDisplaySetting");
         }
     }
     DistanceUnitsSetting _distanceUnitsSettingField;
@@ -482,7 +482,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         set
         {
             _distanceUnitsSettingField = value;
-            NotifyPropertyChanged("DistanceUnitsSetting");
+            OnPropertyChanged("DistanceUnitsSetting");
         }
     }
     eDepthUnitsSetting _depthUnitsSettingField;
@@ -496,7 +496,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         set
         {
             _depthUnitsSettingField = value;
-            NotifyPropertyChanged("DepthUnitsSetting");
+            OnPropertyChanged("DepthUnitsSetting");
         }
     }
     TemperatureUnitsSetting _temperatureUnitsSettingField;
@@ -510,7 +510,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         set
         {
             _temperatureUnitsSettingField = value;
-            NotifyPropertyChanged("TemperatureUnitsSetting");
+            OnPropertyChanged("TemperatureUnitsSetting");
         }
     }
     SpeedUnitsSetting _speedUnitsSettingField;
@@ -524,7 +524,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         set
         {
             _speedUnitsSettingField = value;
-            NotifyPropertyChanged("SpeedUnitsSetting");
+            OnPropertyChanged("SpeedUnitsSetting");
         }
     }
     eLowranceColor _aT5Compatibility;
@@ -538,7 +538,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         set
         {
             _aT5Compatibility = value;
-            NotifyPropertyChanged("AT5Compatibility");
+            OnPropertyChanged("AT5Compatibility");
         }
     }
 
@@ -574,7 +574,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         set
         {
             _defaultEquipmentProfile = value;
-            NotifyPropertyChanged("DefaultEquipmentProfile");
+            OnPropertyChanged("DefaultEquipmentProfile");
         }
     }
     string _wXTideLocation;
@@ -588,7 +588,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         set
         {
             _wXTideLocation = value;
-            NotifyPropertyChanged("WXTideLocation");
+            OnPropertyChanged("WXTideLocation");
         }
     }
 
@@ -684,7 +684,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         set
         {
             _iMCLocation = value;
-            NotifyPropertyChanged("IMCLocation");
+            OnPropertyChanged("IMCLocation");
         }
     }
 
@@ -751,7 +751,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
                         PaletteFactory.Reload();
                         MessageBoxHelper.ShowMessage(StringTable.Lookup(303846268), StringTable.Lookup(303846148),
                             StringTable.Lookup(303846177), null, false);
-                        RequestClose();
+                        CloseDialog();
                     }
                     catch (Exception)
                     {

@@ -133,9 +133,9 @@ public sealed class AtlasExportViewModel : ViewModelBase
         set
         {
             _selectedMapStyleViewModel = value;
-            NotifyPropertyChanged("MapStyle");
-            NotifyPropertyChanged("MapStyleNotAvailable");
-            NotifyPropertyChanged("CannotExportMap");
+            OnPropertyChanged("MapStyle");
+            OnPropertyChanged("MapStyleNotAvailable");
+            OnPropertyChanged("CannotExportMap");
         }
     }
 
@@ -455,7 +455,7 @@ public sealed class AtlasExportViewModel : ViewModelBase
         {
             // Save new atlas setting to settings
             AppState.SetAtlasVersionPreference(AtlasVersion);
-            ExecuteExport();
+            ApplyChanges();
         }
 
         return mapCreationSuccessful;

@@ -51,7 +51,7 @@ public sealed class BackgroundImageLayerViewModel : SelectableItem
         set
         {
             _show = value;
-            NotifyPropertyChanged(nameof(Show));
+            OnPropertyChanged(nameof(Show));
         }
     }
 
@@ -61,7 +61,7 @@ public sealed class BackgroundImageLayerViewModel : SelectableItem
         set
         {
             _opacity = value;
-            NotifyPropertyChanged(nameof(Opacity));
+            OnPropertyChanged(nameof(Opacity));
         }
     }
 

@@ -923,7 +923,7 @@ public sealed class NmeaConnectionManager : ViewModelBase2
         set
         {
             nmeaOn = value;
-            RaisePropertyChanged("NMEAOn");
+            OnPropertyChanged("NMEAOn");
         }
     }
 
@@ -1069,7 +1069,7 @@ public sealed class NameInputDialogViewModel : ViewModelBase2
         set
         {
             name = value;
-            RaisePropertyChanged("Name");
+            OnPropertyChanged("Name");
         }
     }
 
@@ -1083,7 +1083,7 @@ public sealed class NameInputDialogViewModel : ViewModelBase2
         set
         {
             dialogResult = value;
-            RaisePropertyChanged("DialogResult");
+            OnPropertyChanged("DialogResult");
         }
     }
 
@@ -1123,7 +1123,7 @@ public sealed class NameInputDialogViewModel : ViewModelBase2
         set
         {
             isOpen = value;
-            RaisePropertyChanged("IsOpen");
+            OnPropertyChanged("IsOpen");
         }
     }
 

@@ -32,7 +32,7 @@ public abstract class ColourSwatchBase : ViewModelBase2
 		set
 		{
 			_selected_col = value;
-			RaisePropertyChanged("SelectedColor");
+			OnPropertyChanged("SelectedColor");
 
 			if (_cols != null) _cols.RefreshColours();
 		}
@@ -47,7 +47,7 @@ public abstract class ColourSwatchBase : ViewModelBase2
 		set
 		{
 			_interp = value;
-			RaisePropertyChanged("InterpolatedColor");
+			OnPropertyChanged("InterpolatedColor");
 		}
 	}
 

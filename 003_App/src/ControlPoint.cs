@@ -29,7 +29,7 @@ public sealed class ControlPoint : ViewModelBase2
         set
         {
             pixelPosition = value;
-            RaisePropertyChanged(StringTable.Lookup(303856765));
+            OnPropertyChanged(StringTable.Lookup(303856765));
         }
     }
 
@@ -39,7 +39,7 @@ public sealed class ControlPoint : ViewModelBase2
         set
         {
             gpsPosition = value;
-            RaisePropertyChanged(StringTable.Lookup(303856641));
+            OnPropertyChanged(StringTable.Lookup(303856641));
         }
     }
 }

@@ -74,7 +74,7 @@ public sealed class DeleteAssetsDialogViewModel : ViewModelBase2
         set
         {
             m_dialogResult = value;
-            RaisePropertyChanged(StringTable.Lookup(303858685));
+            OnPropertyChanged(StringTable.Lookup(303858685));
         }
     }
 
@@ -108,7 +108,7 @@ public sealed class DeleteAssetsDialogViewModel : ViewModelBase2
         set
         {
             m_name = value;
-            RaisePropertyChanged(StringTable.Lookup(303940424));
+            OnPropertyChanged(StringTable.Lookup(303940424));
         }
     }
 
@@ -127,7 +127,7 @@ public sealed class DeleteAssetsDialogViewModel : ViewModelBase2
         set
         {
             m_isOpen = value;
-            RaisePropertyChanged(StringTable.Lookup(303864558));
+            OnPropertyChanged(StringTable.Lookup(303864558));
         }
     }
 

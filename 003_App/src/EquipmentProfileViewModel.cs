@@ -38,7 +38,7 @@ public sealed class EquipmentProfileViewModel : ViewModelBase
         set 
         { 
             EquipmentProfile.Name = value; 
-            Notify(nameof(Name));
+            OnPropertyChanged(nameof(Name));
         }
     }
     public Views.OffsetViewModel TransducerLocationOffsetViewModel
@@ -57,16 +57,16 @@ public sealed class EquipmentProfileViewModel : ViewModelBase
             // Pushes the new profile's transducer offsets into the offset view model, which in
             // turn writes them back through the handler above.
             TransducerLocationOffsetViewModel.SetValues(_sounderProfile.TransducerForwardAftCM, _sounderProfile.TransducerPortStarboardCM);
-            Notify(nameof(Name));
-            Notify(nameof(KeelOffset));
-            Notify(nameof(WaterTemperature));
-            Notify(nameof(WaterType));
-            Notify(nameof(UseRegularTrackpointInterval));
-            Notify(nameof(BottomHardnessOffset));
-            Notify(nameof(BottomHardnessScale));
-            Notify(nameof(LowranceElite7));
-            Notify(nameof(UnicodeNamesForHB));
-            Notify(nameof(TrackpointTimeSpacing));
+            OnPropertyChanged(nameof(Name));
+            OnPropertyChanged(nameof(KeelOffset));
+            OnPropertyChanged(nameof(WaterTemperature));
+            OnPropertyChanged(nameof(WaterType));
+            OnPropertyChanged(nameof(UseRegularTrackpointInterval));
+            OnPropertyChanged(nameof(BottomHardnessOffset));
+            OnPropertyChanged(nameof(BottomHardnessScale));
+            OnPropertyChanged(nameof(LowranceElite7));
+            OnPropertyChanged(nameof(UnicodeNamesForHB));
+            OnPropertyChanged(nameof(TrackpointTimeSpacing));
         }
     }
     public string DepthSuffix => DepthUnitConverter.DepthSuffix();
@@ -78,7 +78,7 @@ public sealed class EquipmentProfileViewModel : ViewModelBase
             // The display value is converted back to storage units and truncated to int, so any
             // fractional part of the converted value is dropped.
             EquipmentProfile.KeelOffset = (int)DepthUnitConverter.DepthForStorage(value);
-            Notify(nameof(KeelOffset));  
+            OnPropertyChanged(nameof(KeelOffset));  
         }
     }
     public string TemperatureUnits => DepthUnitConverter.TemperatureUnits();
@@ -89,7 +89,7 @@ public sealed class EquipmentProfileViewModel : ViewModelBase
         set
         {
             EquipmentProfile.WaterTemperature = DepthUnitConverter.TemperatureForStorage(value);
-            Notify(nameof(WaterTemperature));
+            OnPropertyChanged(nameof(WaterTemperature));
         }
     }
     public eWaterType WaterType
@@ -98,7 +98,7 @@ public sealed class EquipmentProfileViewModel : ViewModelBase
         set 
         {
             EquipmentProfile.WaterType = value;
-            Notify(nameof(WaterType));
+            OnPropertyChanged(nameof(WaterType));
         }
     }
     public int TrackpointTimeSpacing
@@ -107,7 +107,7 @@ public sealed class EquipmentProfileViewModel : ViewModelBase
         set
         {
             EquipmentProfile.TrackpointTimeSpacing = value;
-            Notify(nameof(TrackpointTimeSpacing));
+            OnPropertyChanged(nameof(TrackpointTimeSpacing));
         }
     }
     public bool UseRegularTrackpointInterval
@@ -116,7 +116,7 @@ public sealed class EquipmentProfileViewModel : ViewModelBase
         set
         {
             EquipmentProfile.UseRegularTrackpointInterval = value;
-            Notify(nameof(UseRegularTrackpointInterval));
+            OnPropertyChanged(nameof(UseRegularTrackpointInterval));
         }
     }
     public double BottomHardnessOffset
@@ -125,7 +125,7 @@ public sealed class EquipmentProfileViewModel : ViewModelBase
         set
         {
             EquipmentProfile.BottomHardnessOffset = value;
-            Notify(nameof(BottomHardnessOffset));
+            OnPropertyChanged(nameof(BottomHardnessOffset));
         }
     }
     public double BottomHardnessScale
@@ -134,7 +134,7 @@ public sealed class EquipmentProfileViewModel : ViewModelBase
         set
         {
             EquipmentProfile.BottomHardnessScale = value;
-            Notify(nameof(BottomHardnessScale));
+            OnPropertyChanged(nameof(BottomHardnessScale));
         }
     }
     public bool LowranceElite7
@@ -143,7 +143,7 @@ public sealed class EquipmentProfileViewModel : ViewModelBase
         set
         {
             EquipmentProfile.LowranceElite7 = value;
-            Notify(nameof(LowranceElite7));
+            OnPropertyChanged(nameof(LowranceElite7));
         }
     }
     public bool UnicodeNamesForHB
@@ -152,7 +152,7 @@ public sealed class EquipmentProfileViewModel : ViewModelBase
         set
         {
             EquipmentProfile.UnicodeNamesForHB = value;
-            Notify(nameof(UnicodeNamesForHB));
+            OnPropertyChanged(nameof(UnicodeNamesForHB));
         }
     }
     public ICommand EditEquipmentProfileCommand

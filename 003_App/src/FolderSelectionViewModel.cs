@@ -39,7 +39,7 @@ internal sealed class FolderSelectionViewModel : ViewModelBase
         }
     }
 
-    protected override bool IsValid()
+    protected override bool CanApplyChanges()
     {
         // Location starts as null, which passes the empty-string check; Directory.Exists then
         // returns false for it.
@@ -76,7 +76,7 @@ internal sealed class FolderSelectionViewModel : ViewModelBase
             {
                 _name = value;
             }
-            RaisePropertyChanged(StringTable.Lookup(303940424));
+            OnPropertyChanged(StringTable.Lookup(303940424));
         }
     }
 
@@ -90,7 +90,7 @@ internal sealed class FolderSelectionViewModel : ViewModelBase
         set
         {
             _location = value;
-            RaisePropertyChanged(StringTable.Lookup(303920436));
+            OnPropertyChanged(StringTable.Lookup(303920436));
         }
     }
 

@@ -218,7 +218,7 @@ public abstract class NamedRecord : ViewModelBase2
     }
 
     public long Id { get => internalId; set => internalId = value; }
-    public string Name { get => recordName; set { recordName = value; Changed(StringTable.Lookup(303940424)); } }
+    public string Name { get => recordName; set { recordName = value; OnPropertyChanged(StringTable.Lookup(303940424)); } }
 
 }
 
@@ -298,12 +298,12 @@ internal sealed class LabeledItem : ViewModelBase
 
     public LabeledItem() {}
 
-    public string Name { get => _name; set { _name = value; Changed(StringTable.Lookup(303940424)); } }
+    public string Name { get => _name; set { _name = value; OnPropertyChanged(StringTable.Lookup(303940424)); } }
 
     /// <summary>
     /// Throws if Name is null.
     /// </summary>
-    protected override bool IsValid() { return Name.Length > 0; }
+    protected override bool CanApplyChanges() { return Name.Length > 0; }
 
     public string Title { get => _title; set => _title = value; }
     public string Header { get => _header; set => _header = value; }

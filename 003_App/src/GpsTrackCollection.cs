@@ -170,7 +170,7 @@ public sealed class GpsTrackCollection : ViewModelBase2, IEnumerable<DepthSample
         // MinDepth or MaxDepth.
         MinDepth_ = min;
         MaxDepth_ = max;
-        NotifyPropertyChanged(nameof(DepthRange));
+        OnPropertyChanged(nameof(DepthRange));
     }
 
     /// <summary>
@@ -252,7 +252,7 @@ public sealed class GpsTrackCollection : ViewModelBase2, IEnumerable<DepthSample
     public GeographicExtent Extent
     {
         get { return Extent_; }
-        private set { Extent_ = value; NotifyPropertyChanged(nameof(Extent)); }
+        private set { Extent_ = value; OnPropertyChanged(nameof(Extent)); }
     }
 
     /// <summary>
@@ -261,7 +261,7 @@ public sealed class GpsTrackCollection : ViewModelBase2, IEnumerable<DepthSample
     public double MinDepth
     {
         get { return MinDepth_; }
-        private set { MinDepth_ = value; NotifyPropertyChanged(nameof(MinDepth)); }
+        private set { MinDepth_ = value; OnPropertyChanged(nameof(MinDepth)); }
     }
 
     /// <summary>
@@ -270,7 +270,7 @@ public sealed class GpsTrackCollection : ViewModelBase2, IEnumerable<DepthSample
     public double MaxDepth
     {
         get { return MaxDepth_; }
-        private set { MaxDepth_ = value; NotifyPropertyChanged(nameof(MaxDepth)); }
+        private set { MaxDepth_ = value; OnPropertyChanged(nameof(MaxDepth)); }
     }
 
     public DateTimeOffset StartTime => throw new NotSupportedException();

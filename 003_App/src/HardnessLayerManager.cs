@@ -38,7 +38,7 @@ public sealed class HardnessLayerManager : BottomHardnessSource
             // finds.
             FindAvailableLayers();
             GenerateLayersWithCurrentHardnessDataSets();
-            NotifyPropertyChanged(nameof(GPSDepthTrack));
+            OnPropertyChanged(nameof(GPSDepthTrack));
         });
         CollectionChangedEventManager.AddListener(_gpsDepthTracks, collectionChangedListener);
     }
@@ -122,7 +122,7 @@ public sealed class HardnessLayerManager : BottomHardnessSource
         {
             AvailableHardnessTypes.Add(eBottomType.Composite);
         }
-        NotifyPropertyChanged(nameof(GPSDepthTrack));
+        OnPropertyChanged(nameof(GPSDepthTrack));
     }
 
     public int NumContours

@@ -123,7 +123,7 @@ public sealed class LicenseViewModel : ViewModelBase
 			}
 			else
 			{
-				ApplySettings();
+				ApplyChanges();
 			}
 		}
 		catch (Exception ex)
@@ -163,7 +163,7 @@ public sealed class LicenseViewModel : ViewModelBase
 			}
 			else
 			{
-				ApplySettings();
+				ApplyChanges();
 			}
 		}
 		catch (Exception ex)
@@ -195,7 +195,7 @@ public sealed class LicenseViewModel : ViewModelBase
 		try
 		{
 			LicenseManager.ActivateTrialKey(trialKey);
-			ApplySettings();
+			ApplyChanges();
 		}
 		catch (Exception ex)
 		{

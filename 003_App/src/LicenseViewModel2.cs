@@ -267,13 +267,13 @@ internal sealed class LicenseViewModel2 : ViewModelBase
     private void RefreshLicenseProperties()
     {
         LicenseStatus.Current.RefreshEntitlements();
-        RaisePropertyChanged(StringTable.Lookup(303926887));
-        RaisePropertyChanged(StringTable.Lookup(303926869));
-        RaisePropertyChanged(StringTable.Lookup(303860170));
-        RaisePropertyChanged(StringTable.Lookup(303860190));
-        RaisePropertyChanged(StringTable.Lookup(303860201));
-        RaisePropertyChanged(StringTable.Lookup(303860217));
-        RaisePropertyChanged(StringTable.Lookup(303860105));
+        OnPropertyChanged(StringTable.Lookup(303926887));
+        OnPropertyChanged(StringTable.Lookup(303926869));
+        OnPropertyChanged(StringTable.Lookup(303860170));
+        OnPropertyChanged(StringTable.Lookup(303860190));
+        OnPropertyChanged(StringTable.Lookup(303860201));
+        OnPropertyChanged(StringTable.Lookup(303860217));
+        OnPropertyChanged(StringTable.Lookup(303860105));
     }
 
     private void ReactivateLicense()

@@ -75,9 +75,9 @@ public sealed class HeadingPanel : ViewModelBase2
             gpsLong = gpsResult.Longitude();
             gpsSOG = gpsResult.SpeedOverGround();
 
-            RaisePropertyChanged(nameof(LatitudeString));
-            RaisePropertyChanged(nameof(LongitudeString));
-            RaisePropertyChanged(nameof(SpeedString));
+            OnPropertyChanged(nameof(LatitudeString));
+            OnPropertyChanged(nameof(LongitudeString));
+            OnPropertyChanged(nameof(SpeedString));
 
             // A fix is shown as stale when its own timestamp is more than 10 seconds away from the
             // local clock in either direction, so a receiver clock running ahead also counts as
@@ -121,7 +121,7 @@ public sealed class HeadingPanel : ViewModelBase2
         if (e.PropertyName == nameof(NmeaConnectionManager.NMEAOn))
         {
             this.nmeaOn = NmeaConnectionManager.Instance.NMEAOn;
-            RaisePropertyChanged(nameof(NmeaOn));
+            OnPropertyChanged(nameof(NmeaOn));
         }
     }
 
@@ -204,7 +204,7 @@ public sealed class HeadingPanel : ViewModelBase2
     private void ChangeDisplayMode(FixState newMode)
     {
         mode = newMode;
-        RaisePropertyChanged(nameof(PanelBackground));
+        OnPropertyChanged(nameof(PanelBackground));
     }
 
     private void InvalidateBottomTrackMessageMemento()
@@ -253,7 +253,7 @@ public sealed class HeadingPanel : ViewModelBase2
     private void ReceivedBottomTrackingMessage(object sender, ScaleChangedEventArgs e)
     {
         observedDepth = e.GetScaleFactor();
-        RaisePropertyChanged(nameof(DepthString));
+        OnPropertyChanged(nameof(DepthString));
 
         InvalidateBottomTrackMessageMemento();
         IntroduceBoatPositionPulse(LiveDepthBrush);
@@ -270,7 +270,7 @@ public sealed class HeadingPanel : ViewModelBase2
 
         SetCompassAndBoatHeading(gpsHeading, differenceMessages);
 
-        RaisePropertyChanged(nameof(HeadingString));
+        OnPropertyChanged(nameof(HeadingString));
     }
 
     #region Public Methods
@@ -358,7 +358,7 @@ public sealed class HeadingPanel : ViewModelBase2
             if (value != nmeaOn && NmeaConnectionManager.Instance.ConnectOrDisconnect(value))
             {
                 this.nmeaOn = value;
-                RaisePropertyChanged(nameof(NmeaOn));
+                OnPropertyChanged(nameof(NmeaOn));
             }
         }
     }

@@ -47,7 +47,7 @@ public sealed class NmeaImportViewModel : ViewModelBase
 
     }
 
-    protected override void ApplySettings()
+    protected override void ApplyChanges()
     {
 
         List<SentenceIdentifiers> depthSentences = this.DepthSentences;
@@ -61,7 +61,7 @@ public sealed class NmeaImportViewModel : ViewModelBase
         }
     
 
-        base.ApplySettings();
+        base.ApplyChanges();
     }
 
 

@@ -173,7 +173,7 @@ public sealed class MapLayerListController : ViewModelBase2
         set
         {
             contextMenu = value;
-            NotifyOfPropertyChange("ContextMenu");
+            OnPropertyChanged("ContextMenu");
         }
     }
 
@@ -254,7 +254,7 @@ public sealed class MapLayerListController : ViewModelBase2
             if (ProjectViewModel != null)
             {
                 ProjectViewModel.Model.DepthDisplayRange = value;
-                NotifyOfPropertyChange(nameof(DepthDisplayRange));
+                OnPropertyChanged(nameof(DepthDisplayRange));
                 // The range is written to the model first; the command then runs with the updated
                 // model.
                 new DepthDisplayRangeCommand(ProjectViewModel.Model).CreateAction().Invoke();
@@ -275,7 +275,7 @@ public sealed class MapLayerListController : ViewModelBase2
                 // The value is converted from display units to centimetres and cut to an int
                 // before storing; DepthDisplayMaximum does the same.
                 ProjectViewModel.Model.DepthDisplayMinimumCM = (int)DepthUnitConverter.ParseDepthValue(value);
-                NotifyOfPropertyChange(nameof(DepthDisplayMinimum));
+                OnPropertyChanged(nameof(DepthDisplayMinimum));
                 new DepthDisplayRangeCommand(ProjectViewModel.Model).CreateAction().Invoke();
             }
         }
@@ -289,7 +289,7 @@ public sealed class MapLayerListController : ViewModelBase2
             if (ProjectViewModel != null)
             {
                 ProjectViewModel.Model.DepthDisplayMaximumCM = (int)DepthUnitConverter.ParseDepthValue(value);
-                NotifyOfPropertyChange(nameof(DepthDisplayMaximum));
+                OnPropertyChanged(nameof(DepthDisplayMaximum));
                 new DepthDisplayRangeCommand(ProjectViewModel.Model).CreateAction().Invoke();
             }
         }
@@ -518,7 +518,7 @@ public sealed class MapLayerListController : ViewModelBase2
 
             if (selectedMapLayer != null)
                 selectedMapLayer.IsEditing = true;
-            NotifyOfPropertyChange(nameof(SelectedMapLayer));
+            OnPropertyChanged(nameof(SelectedMapLayer));
         }
     }
 
@@ -565,7 +565,7 @@ public sealed class MapLayerListController : ViewModelBase2
         VisualProvider.GeoPlotterVisualMouseMoved += LayerEditor_MouseMove;
         VisualProvider.GeoPlotterVisualMouseLeave += LayerEditor_MouseLeave;
 
-        NotifyOfPropertyChange(nameof(IsEditing));
+        OnPropertyChanged(nameof(IsEditing));
     }
 
     private void LayerEditor_MouseLeave(object sender, EventArgs args)
@@ -616,7 +616,7 @@ public sealed class MapLayerListController : ViewModelBase2
         // afterwards.
         editableLayerEditor = null;
 
-        NotifyOfPropertyChange(nameof(IsEditing));
+        OnPropertyChanged(nameof(IsEditing));
         
     }
 

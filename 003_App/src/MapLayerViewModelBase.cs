@@ -39,7 +39,7 @@ public class MapLayerViewModelBase : ViewModelBase2, IGeographicExtentProvider
         set
         {
             editing = value;
-            NotifyPropertyChanged(nameof(IsEditing));
+            OnPropertyChanged(nameof(IsEditing));
         }
     }
 
@@ -58,7 +58,7 @@ public class MapLayerViewModelBase : ViewModelBase2, IGeographicExtentProvider
         set
         {
             mapLayer.Name = value;
-            NotifyPropertyChanged(nameof(Name));
+            OnPropertyChanged(nameof(Name));
             SaveLayer();
         }
     }
@@ -94,7 +94,7 @@ public class MapLayerViewModelBase : ViewModelBase2, IGeographicExtentProvider
         set
         {
             mapLayer.IsVisible = value;
-            NotifyPropertyChanged(nameof(IsVisible));
+            OnPropertyChanged(nameof(IsVisible));
             SaveLayer();
         }
     }
@@ -114,7 +114,7 @@ public class MapLayerViewModelBase : ViewModelBase2, IGeographicExtentProvider
         set
         {
             mapLayer.Opacity = value;
-            NotifyPropertyChanged(nameof(Opacity));
+            OnPropertyChanged(nameof(Opacity));
             SaveLayer();
         }
     }
@@ -193,7 +193,7 @@ public class MapLayerViewModelBase : ViewModelBase2, IGeographicExtentProvider
         set
         {
             _itemTempContextMenu = value;
-            NotifyPropertyChanged(nameof(ItemsContextMenu));
+            OnPropertyChanged(nameof(ItemsContextMenu));
         }
     }
 
@@ -207,7 +207,7 @@ public class MapLayerViewModelBase : ViewModelBase2, IGeographicExtentProvider
         mapLayer.IsGenerated = false;
         SaveLayer();
 
-        NotifyPropertyChanged(nameof(MapLayer));
+        OnPropertyChanged(nameof(MapLayer));
     }
 
     private void DuplicateLayerCommand(object obj)

@@ -70,7 +70,7 @@ public sealed class MosaicDisplayViewModel : ViewModelBase2
             {
                 m_settings.SetName(value.UniqueIdentifier);
                 ScheduleRefresh();
-                RaisePropertyChanged(StringTable.Lookup(303955441));
+                OnPropertyChanged(StringTable.Lookup(303955441));
             }
         }
     }
@@ -82,7 +82,7 @@ public sealed class MosaicDisplayViewModel : ViewModelBase2
         {
             m_settings.Brightness = value;
             ScheduleRefresh();
-            RaisePropertyChanged(StringTable.Lookup(303955424));
+            OnPropertyChanged(StringTable.Lookup(303955424));
         }
     }
 
@@ -93,7 +93,7 @@ public sealed class MosaicDisplayViewModel : ViewModelBase2
         {
             m_settings.Contrast = value;
             ScheduleRefresh();
-            RaisePropertyChanged(StringTable.Lookup(303955409));
+            OnPropertyChanged(StringTable.Lookup(303955409));
         }
     }
 
@@ -103,8 +103,8 @@ public sealed class MosaicDisplayViewModel : ViewModelBase2
         set
         {
             m_settings.MinCurveRadius = value;
-            RaisePropertyChanged(StringTable.Lookup(303871661));
-            RaisePropertyChanged(StringTable.Lookup(303871932));
+            OnPropertyChanged(StringTable.Lookup(303871661));
+            OnPropertyChanged(StringTable.Lookup(303871932));
             ScheduleRefresh();
         }
     }
@@ -127,8 +127,8 @@ public sealed class MosaicDisplayViewModel : ViewModelBase2
         set
         {
             m_settings.MaxSpeedMPS = value;
-            RaisePropertyChanged(StringTable.Lookup(303871670));
-            RaisePropertyChanged(StringTable.Lookup(303871080));
+            OnPropertyChanged(StringTable.Lookup(303871670));
+            OnPropertyChanged(StringTable.Lookup(303871080));
             ScheduleRefresh();
         }
     }
@@ -151,7 +151,7 @@ public sealed class MosaicDisplayViewModel : ViewModelBase2
             if (value != m_gainAdjust)
             {
                 m_gainAdjust = value;
-                RaisePropertyChanged(StringTable.Lookup(303955357));
+                OnPropertyChanged(StringTable.Lookup(303955357));
             }
         }
     }
@@ -163,7 +163,7 @@ public sealed class MosaicDisplayViewModel : ViewModelBase2
         {
             m_settings.AGInfluence = value;
             ScheduleRefresh();
-            RaisePropertyChanged(StringTable.Lookup(303896755));
+            OnPropertyChanged(StringTable.Lookup(303896755));
             // Keeps GainAdjust in step with the influence. Setting GainAdjust alone does not
             // change the influence.
             GainAdjust = value > 0f;
@@ -177,7 +177,7 @@ public sealed class MosaicDisplayViewModel : ViewModelBase2
         {
             m_settings.Opacity = value;
             ScheduleRefresh();
-            RaisePropertyChanged(StringTable.Lookup(303955331));
+            OnPropertyChanged(StringTable.Lookup(303955331));
         }
     }
 
@@ -204,7 +204,7 @@ public sealed class MosaicDisplayViewModel : ViewModelBase2
         set
         {
             m_settings.DisplayMode = value;
-            RaisePropertyChanged(StringTable.Lookup(303898898));
+            OnPropertyChanged(StringTable.Lookup(303898898));
             ScheduleRefresh();
         }
     }
@@ -215,7 +215,7 @@ public sealed class MosaicDisplayViewModel : ViewModelBase2
         set
         {
             m_settings.NoiseReduction = value;
-            RaisePropertyChanged(StringTable.Lookup(303897004));
+            OnPropertyChanged(StringTable.Lookup(303897004));
             ScheduleRefresh();
         }
     }
@@ -234,8 +234,8 @@ public sealed class MosaicDisplayViewModel : ViewModelBase2
         {
             // Unlike the other setters, changing the passes does not schedule a refresh.
             m_settings.NoiseReductionPasses = value == ZoomSteps.Single ? 1 : 2;
-            RaisePropertyChanged(StringTable.Lookup(303897004));
-            RaisePropertyChanged(StringTable.Lookup(303897009));
+            OnPropertyChanged(StringTable.Lookup(303897004));
+            OnPropertyChanged(StringTable.Lookup(303897009));
         }
     }
 
@@ -245,7 +245,7 @@ public sealed class MosaicDisplayViewModel : ViewModelBase2
         set
         {
             m_settings.BlurRadius = value;
-            RaisePropertyChanged(StringTable.Lookup(303870978));
+            OnPropertyChanged(StringTable.Lookup(303870978));
             ScheduleRefresh();
         }
     }
@@ -256,7 +256,7 @@ public sealed class MosaicDisplayViewModel : ViewModelBase2
         set
         {
             m_settings.Sharpening = value;
-            RaisePropertyChanged(StringTable.Lookup(303870995));
+            OnPropertyChanged(StringTable.Lookup(303870995));
             ScheduleRefresh();
         }
     }
@@ -267,7 +267,7 @@ public sealed class MosaicDisplayViewModel : ViewModelBase2
         set
         {
             m_settings.UseSharpening = value;
-            RaisePropertyChanged(StringTable.Lookup(303871008));
+            OnPropertyChanged(StringTable.Lookup(303871008));
             ScheduleRefresh();
         }
     }

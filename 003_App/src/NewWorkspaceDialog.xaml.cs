@@ -115,7 +115,7 @@ public sealed class StartupViewModel : ViewModelBase2
 		set
 		{
 			_dialog_result = value;
-			RaisePropertyChanged("DialogResult");
+			OnPropertyChanged("DialogResult");
 		}
 	}
 

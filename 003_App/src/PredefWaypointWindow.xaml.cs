@@ -190,7 +190,7 @@ public class WaypointEditor : ViewModelBase
 		set
 		{
 			_ShowFullEdit = value;
-			RaisePropertyChanged("ShowFullEdit");
+			OnPropertyChanged("ShowFullEdit");
 		}
 	}
 
@@ -211,7 +211,7 @@ public class WaypointEditor : ViewModelBase
 		set
 		{
 			GetEditedWaypoint().WaypointCollection = value;
-			RaisePropertyChanged("WaypointCollection");
+			OnPropertyChanged("WaypointCollection");
 		}
 	}
 
@@ -379,7 +379,7 @@ public class WaypointEditor : ViewModelBase
 			{
 				_symbol_colour = value;
 				Symbol = _symbol_colour.SymbolId;
-				RaisePropertyChanged("SymbolColour");
+				OnPropertyChanged("SymbolColour");
 			}
 		}
 	}
@@ -395,7 +395,7 @@ public class WaypointEditor : ViewModelBase
 			if (value != GetEditedWaypoint().Symbol)
 			{
 				GetEditedWaypoint().Symbol = value;
-				RaisePropertyChanged("Symbol");
+				OnPropertyChanged("Symbol");
 			}
 		}
 	}

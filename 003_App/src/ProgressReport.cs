@@ -34,7 +34,7 @@ public class ProgressReport : ViewModelBase2
     set
     {
       _isIndeterminate = value; 
-      RaisePropertyChanged(nameof(IsIndeterminate));
+      OnPropertyChanged(nameof(IsIndeterminate));
     }
   }
 
@@ -53,7 +53,7 @@ public class ProgressReport : ViewModelBase2
     set
     {
       _overallPercent = value;
-      RaisePropertyChanged(nameof(OverallPercent));
+      OnPropertyChanged(nameof(OverallPercent));
     }
   }
 
@@ -63,7 +63,7 @@ public class ProgressReport : ViewModelBase2
     set
     {
       _taskName = value;
-      RaisePropertyChanged(nameof(TaskName));
+      OnPropertyChanged(nameof(TaskName));
     }
   }
 
@@ -73,7 +73,7 @@ public class ProgressReport : ViewModelBase2
     set
     {
       _progressState = value;
-      RaisePropertyChanged(nameof(ProgressState));
+      OnPropertyChanged(nameof(ProgressState));
     }
   }
 
@@ -92,7 +92,7 @@ public class ProgressReport : ViewModelBase2
     set
     {
       _subTaskPercent = value;
-      RaisePropertyChanged(nameof(SubTaskPercent));
+      OnPropertyChanged(nameof(SubTaskPercent));
     }
   }
   
@@ -102,7 +102,7 @@ public class ProgressReport : ViewModelBase2
     set
     {
       _progressDetail = value;
-      RaisePropertyChanged(nameof(ProgressDetail));
+      OnPropertyChanged(nameof(ProgressDetail));
     }
   }
   

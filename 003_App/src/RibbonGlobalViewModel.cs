@@ -74,7 +74,7 @@ public sealed class RibbonTabManager : ViewModelBase2
         set
         {
             _selectedMenuTab = value;
-            NotifyPropertyChanged(nameof(SelectedMenuTab));
+            OnPropertyChanged(nameof(SelectedMenuTab));
         }
     }
 

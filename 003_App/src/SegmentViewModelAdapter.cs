@@ -56,7 +56,7 @@ public sealed partial class SegmentViewModelAdapter : SelectableItem
             e.PropertyName == "SelectedPoint" ||
             e.PropertyName == nameof(_visibleBoundary))
         {
-            RaisePropertyChanged(e.PropertyName);
+            OnPropertyChanged(e.PropertyName);
         }
     }
 
@@ -70,7 +70,7 @@ public sealed partial class SegmentViewModelAdapter : SelectableItem
     {
         if (e.PropertyName == "GainAdjust")
         {
-            RaisePropertyChanged("GainAdjust");
+            OnPropertyChanged("GainAdjust");
             // A gain change alters the rendered image, so the change is both notified and redrawn.
             VisualAssetChanged?.Invoke(this);
         }

@@ -138,7 +138,7 @@ public sealed class ShadedReliefViewModel : ViewModelBase
 		set
 		{
 			zScaleTransform = value;
-			RaisePropertyChanged(StringTable.Lookup(303863949));
+			OnPropertyChanged(StringTable.Lookup(303863949));
 		}
 	}
 
@@ -151,7 +151,7 @@ public sealed class ShadedReliefViewModel : ViewModelBase
 		set
 		{
 			modelTransform = value;
-			RaisePropertyChanged(StringTable.Lookup(303863959));
+			OnPropertyChanged(StringTable.Lookup(303863959));
 		}
 	}
 
@@ -199,8 +199,8 @@ public sealed class ShadedReliefViewModel : ViewModelBase
 			// Bearing in degrees: 0 points the light along +Y and 90 along +X, always tilted
 			// downward.
 			GetKeyLight().Direction = new Vector3D(Math.Sin(MathUtils.to_radians(value)), Math.Cos(MathUtils.to_radians(value)), -1.0);
-			RaisePropertyChanged(StringTable.Lookup(303863992));
-			RaisePropertyChanged(StringTable.Lookup(303864141));
+			OnPropertyChanged(StringTable.Lookup(303863992));
+			OnPropertyChanged(StringTable.Lookup(303864141));
 		}
 	}
 
@@ -220,8 +220,8 @@ public sealed class ShadedReliefViewModel : ViewModelBase
 		{
 			brightness = value;
 			UpdateLightColours(value);
-			RaisePropertyChanged(StringTable.Lookup(303955424));
-			RaisePropertyChanged(StringTable.Lookup(303864064));
+			OnPropertyChanged(StringTable.Lookup(303955424));
+			OnPropertyChanged(StringTable.Lookup(303864064));
 		}
 	}
 
@@ -240,8 +240,8 @@ public sealed class ShadedReliefViewModel : ViewModelBase
 			{
 				zScaleTransform.ScaleZ = value / resolution;
 			}
-			RaisePropertyChanged(StringTable.Lookup(303864107));
-			RaisePropertyChanged(StringTable.Lookup(303864100));
+			OnPropertyChanged(StringTable.Lookup(303864107));
+			OnPropertyChanged(StringTable.Lookup(303864100));
 		}
 	}
 
@@ -267,7 +267,7 @@ public sealed class ShadedReliefViewModel : ViewModelBase
 		set
 		{
 			colourMode = value;
-			RaisePropertyChanged(StringTable.Lookup(303864267));
+			OnPropertyChanged(StringTable.Lookup(303864267));
 			// The whole mesh and material are rebuilt on every mode change.
 			Model = CreateModel();
 		}
@@ -282,7 +282,7 @@ public sealed class ShadedReliefViewModel : ViewModelBase
 		set
 		{
 			model = value;
-			RaisePropertyChanged(StringTable.Lookup(303864280));
+			OnPropertyChanged(StringTable.Lookup(303864280));
 		}
 	}
 
@@ -295,7 +295,7 @@ public sealed class ShadedReliefViewModel : ViewModelBase
 		set
 		{
 			lights = value;
-			RaisePropertyChanged(StringTable.Lookup(303864276));
+			OnPropertyChanged(StringTable.Lookup(303864276));
 		}
 	}
 

@@ -91,7 +91,7 @@ public class MosaicSegmentVisualProvider : VisualAssetLayerBase
   {
     if (e.PropertyName == nameof(VM.SelectedMosaicFromSonarMosaicsSource))
     {
-      RaisePropertyChanged(nameof(VM.SelectedMosaicFromSonarMosaicsSource));
+      OnPropertyChanged(nameof(VM.SelectedMosaicFromSonarMosaicsSource));
     }
   }
 

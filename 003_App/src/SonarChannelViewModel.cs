@@ -28,7 +28,7 @@ public class SonarChannelViewModel : ViewModelBase2
             PaletteFactory.GetChannelPalette(Channel), true);
 
         // The listener is weak, so the palette selector does not keep this view model alive.
-        _SettingsChanged = new WeakEventListener<PropertyChangedEventArgs>((o, e) => { NotifyPropertyChanged("SelectedPaletteSettings"); });
+        _SettingsChanged = new WeakEventListener<PropertyChangedEventArgs>((o, e) => { OnPropertyChanged("SelectedPaletteSettings"); });
         PropertyChangedEventManager.AddListener(PaletteSelector, _SettingsChanged, "SelectedPaletteSettings");
 
         // Limits must be set before the serializer is applied, because the stored limits are
@@ -61,7 +61,7 @@ public class SonarChannelViewModel : ViewModelBase2
             if (_DepthCalibration != value)
             {
                 _DepthCalibration = value;
-                NotifyPropertyChanged(nameof(DepthCalibration));
+                OnPropertyChanged(nameof(DepthCalibration));
             }
         }
     }
@@ -196,8 +196,8 @@ public class SonarChannelViewModel : ViewModelBase2
                 FitLimitsToData();
                 SonarViewerViewModel.HorizontalScale = _horizontalScale;
 
-                NotifyPropertyChanged(nameof(HorizontalScale));
-                NotifyPropertyChanged("Width_ms");
+                OnPropertyChanged(nameof(HorizontalScale));
+                OnPropertyChanged("Width_ms");
             }
         }
     }
@@ -244,7 +244,7 @@ public ICommand UseSettingsAsDefault => new RelayCommand2(OnUseSettingsAsDefault
         set
         {
             _contrast = value;
-            NotifyPropertyChanged(nameof(Contrast));
+            OnPropertyChanged(nameof(Contrast));
         }
     }
 
@@ -254,7 +254,7 @@ public ICommand UseSettingsAsDefault => new RelayCommand2(OnUseSettingsAsDefault
         set
         {
             _brightness = value;
-            NotifyPropertyChanged(nameof(Brightness));
+            OnPropertyChanged(nameof(Brightness));
         }
     }
 
@@ -264,7 +264,7 @@ public ICommand UseSettingsAsDefault => new RelayCommand2(OnUseSettingsAsDefault
         set
         {
             _noiseReduction = value;
-            NotifyPropertyChanged(nameof(NoiseReduction));
+            OnPropertyChanged(nameof(NoiseReduction));
         }
     }
 
@@ -274,7 +274,7 @@ public ICommand UseSettingsAsDefault => new RelayCommand2(OnUseSettingsAsDefault
         set
         {
             _noiseReductionPasses = value;
-            NotifyPropertyChanged(nameof(NoiseReductionPasses));
+            OnPropertyChanged(nameof(NoiseReductionPasses));
         }
     }
 
@@ -284,7 +284,7 @@ public ICommand UseSettingsAsDefault => new RelayCommand2(OnUseSettingsAsDefault
         set
         {
             _sharpen = value;
-            NotifyPropertyChanged(nameof(Sharpen));
+            OnPropertyChanged(nameof(Sharpen));
         }
     }
 
@@ -300,8 +300,8 @@ public ICommand UseSettingsAsDefault => new RelayCommand2(OnUseSettingsAsDefault
             // would use an empty time window.
             if (_renderSize.Width != 0)
             {
-                NotifyPropertyChanged("Width_ms");
-                NotifyPropertyChanged(nameof(MaxVerticalPosition));
+                OnPropertyChanged("Width_ms");
+                OnPropertyChanged(nameof(MaxVerticalPosition));
                 FitLimitsToData();
             }
         }
@@ -384,12 +384,12 @@ public ICommand UseSettingsAsDefault => new RelayCommand2(OnUseSettingsAsDefault
                 // The upper limit is clamped to at least MinUpperLimit and at most LowerLimit - 3;
                 // with limits of 0 and 10, setting 9 gives 7.
                 _upperLimit = Math.Min(Math.Max(MinUpperLimit, value), LowerLimit - GetMinLimitGap());
-                NotifyPropertyChanged(nameof(UpperLimit));
-                NotifyPropertyChanged(nameof(VerticalScale));
-                NotifyPropertyChanged(nameof(Height));
-                NotifyPropertyChanged(nameof(VerticalPosition));
-                NotifyPropertyChanged(nameof(MaxVerticalPosition));
-                NotifyPropertyChanged(nameof(SliderUpperLimit));
+                OnPropertyChanged(nameof(UpperLimit));
+                OnPropertyChanged(nameof(VerticalScale));
+                OnPropertyChanged(nameof(Height));
+                OnPropertyChanged(nameof(VerticalPosition));
+                OnPropertyChanged(nameof(MaxVerticalPosition));
+                OnPropertyChanged(nameof(SliderUpperLimit));
             }
         }
     }
@@ -440,9 +440,9 @@ public ICommand UseSettingsAsDefault => new RelayCommand2(OnUseSettingsAsDefault
                     // The fields are set directly, which skips the setter clamps and the gap rule.
                     _LowerLimit = newLowerlimit;
                     _upperLimit = newUpperlimit;
-                    NotifyPropertyChanged(nameof(UpperLimit));
-                    NotifyPropertyChanged(nameof(LowerLimit));
-                    NotifyPropertyChanged(nameof(Height));
+                    OnPropertyChanged(nameof(UpperLimit));
+                    OnPropertyChanged(nameof(LowerLimit));
+                    OnPropertyChanged(nameof(Height));
                 }
             }
         }
@@ -456,7 +456,7 @@ public ICommand UseSettingsAsDefault => new RelayCommand2(OnUseSettingsAsDefault
             if (_minUpperLimit != value)
             {
                 _minUpperLimit = value;
-                NotifyPropertyChanged(nameof(MinUpperLimit));
+                OnPropertyChanged(nameof(MinUpperLimit));
             }
         }
     }
@@ -472,7 +472,7 @@ public ICommand UseSettingsAsDefault => new RelayCommand2(OnUseSettingsAsDefault
             if (_maxLowerLimit != value)
             {
                 _maxLowerLimit = value;
-                NotifyPropertyChanged(nameof(MaxLowerLimit));
+                OnPropertyChanged(nameof(MaxLowerLimit));
             }
         }
     }
@@ -487,7 +487,7 @@ public ICommand UseSettingsAsDefault => new RelayCommand2(OnUseSettingsAsDefault
             if (value != _gainByDistCorrection)
             {
                 _gainByDistCorrection = value;
-                NotifyPropertyChanged(nameof(GainByDistCorrection));
+                OnPropertyChanged(nameof(GainByDistCorrection));
             }
         }
     }
@@ -636,12 +636,12 @@ public ICommand UseSettingsAsDefault => new RelayCommand2(OnUseSettingsAsDefault
         // The lower limit is clamped to at most MaxLowerLimit and at least UpperLimit + 3; with an
         // upper limit of 5, setting 6 gives 8.
         _LowerLimit = Math.Max(Math.Min(MaxLowerLimit, value), UpperLimit + GetMinLimitGap());
-        NotifyPropertyChanged(nameof(LowerLimit));
-        NotifyPropertyChanged(nameof(VerticalScale));
-        NotifyPropertyChanged(nameof(Height));
-        NotifyPropertyChanged(StringTable.Lookup(303896429));
-        NotifyPropertyChanged(nameof(MaxVerticalPosition));
-        NotifyPropertyChanged(nameof(SliderLowerLimit));
+        OnPropertyChanged(nameof(LowerLimit));
+        OnPropertyChanged(nameof(VerticalScale));
+        OnPropertyChanged(nameof(Height));
+        OnPropertyChanged(StringTable.Lookup(303896429));
+        OnPropertyChanged(nameof(MaxVerticalPosition));
+        OnPropertyChanged(nameof(SliderLowerLimit));
     }
 
     /// <summary>
@@ -680,7 +680,7 @@ public ICommand UseSettingsAsDefault => new RelayCommand2(OnUseSettingsAsDefault
         set
         {
             _autoFit = value;
-            NotifyPropertyChanged(nameof(AutoFit));
+            OnPropertyChanged(nameof(AutoFit));
             if (value)
             {
                 FitLimitsToData();

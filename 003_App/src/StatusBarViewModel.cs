@@ -32,7 +32,7 @@ public sealed class StatusBarViewModel : ViewModelBase2
         set
         {
             mousePosition = value;
-            RaisePropertyChanged("MousePosition");
+            OnPropertyChanged("MousePosition");
         }
     }
     public HeadingPanel LivePanelViewModel
@@ -43,9 +43,9 @@ public sealed class StatusBarViewModel : ViewModelBase2
     {
         // A global event re-raises the three derived display strings so their formatting is read
         // again.
-        RaisePropertyChanged(StringTable.Lookup(303853263));
-        RaisePropertyChanged(StringTable.Lookup(303853267));
-        RaisePropertyChanged(StringTable.Lookup(303853284));
+        OnPropertyChanged(StringTable.Lookup(303853263));
+        OnPropertyChanged(StringTable.Lookup(303853267));
+        OnPropertyChanged(StringTable.Lookup(303853284));
 
     }
 
@@ -58,7 +58,7 @@ public sealed class StatusBarViewModel : ViewModelBase2
         set
         {
             isIndeterminate = value;
-            RaisePropertyChanged("IsIndeterminate");
+            OnPropertyChanged("IsIndeterminate");
         }
     }
 
@@ -89,7 +89,7 @@ public sealed class StatusBarViewModel : ViewModelBase2
         set
         {
             statusText = value;
-            RaisePropertyChanged("StatusText");
+            OnPropertyChanged("StatusText");
         }
     }
 
@@ -111,7 +111,7 @@ public sealed class StatusBarViewModel : ViewModelBase2
                 this.mouseDepth = depth;
             else
                 this.mouseDepth = null;
-            RaisePropertyChanged(StringTable.Lookup(303853284));
+            OnPropertyChanged(StringTable.Lookup(303853284));
         }
     }
 
@@ -128,7 +128,7 @@ public sealed class StatusBarViewModel : ViewModelBase2
         {
             progressPercentage = value;
 
-            RaisePropertyChanged("ProgressPercentage");
+            OnPropertyChanged("ProgressPercentage");
         }
     }
 
@@ -139,8 +139,8 @@ public sealed class StatusBarViewModel : ViewModelBase2
     public void SetMousePosition(Point? mousePosition)
     {
         MousePosition = mousePosition;
-        RaisePropertyChanged(StringTable.Lookup(303853267));
-        RaisePropertyChanged(StringTable.Lookup(303853263));
+        OnPropertyChanged(StringTable.Lookup(303853267));
+        OnPropertyChanged(StringTable.Lookup(303853263));
     }
 
     /// <summary>
@@ -172,7 +172,7 @@ public sealed class StatusBarViewModel : ViewModelBase2
         set
         {
             showTracer = value;
-            RaisePropertyChanged("ShowTracer");
+            OnPropertyChanged("ShowTracer");
         }
     }
 }

@@ -68,7 +68,7 @@ using Views;
             set
             {
                 _name = value;
-                NotifyPropertyChanged("Name");
+                OnPropertyChanged("Name");
             }
 
         }
@@ -79,7 +79,7 @@ using Views;
             set
             {
                 _sourceFormat = value;
-                NotifyPropertyChanged("SourceFormat");
+                OnPropertyChanged("SourceFormat");
             }
 
         }
@@ -113,7 +113,7 @@ using Views;
             set
             {
                 _programBeginDate = SettingsStore.TimeDisplaySetting == LorroZo.eTimeDisplaySetting.Local ? TimeZoneInfo.ConvertTimeToUtc(value, SelectedTimeZone) : TimeZoneInfo.ConvertTimeToUtc(value, TimeZoneInfo.Utc);
-                NotifyPropertyChanged("WXTideImportStartDate");
+                OnPropertyChanged("WXTideImportStartDate");
             }
         }
 
@@ -127,7 +127,7 @@ using Views;
             set
             {
                 _programEndDate = SettingsStore.TimeDisplaySetting == LorroZo.eTimeDisplaySetting.Local ? TimeZoneInfo.ConvertTimeToUtc(value, SelectedTimeZone) : TimeZoneInfo.ConvertTimeToUtc(value, TimeZoneInfo.Utc);
-                NotifyPropertyChanged("WXTideImportEndDate");
+                OnPropertyChanged("WXTideImportEndDate");
             }
         }
 
@@ -137,7 +137,7 @@ using Views;
             set
             {
                 _selectedStation = value;
-                NotifyPropertyChanged("SelectedWXTideStation");
+                OnPropertyChanged("SelectedWXTideStation");
             }
         }
 
@@ -149,7 +149,7 @@ using Views;
             set
             {
                 _stationFilterString = value;
-                NotifyPropertyChanged("WXTideStationFilterString");
+                OnPropertyChanged("WXTideStationFilterString");
                 WXTideStationView?.Refresh();
             }
         }
@@ -171,7 +171,7 @@ using Views;
                         string station = a as string;
                         return WXTideStationFilterString == null || station.IndexOf(WXTideStationFilterString, StringComparison.OrdinalIgnoreCase) >= 0;
                     };
-                    NotifyPropertyChanged("WXTideProgramLocation");
+                    OnPropertyChanged("WXTideProgramLocation");
                 }
             }
         }
@@ -210,7 +210,7 @@ using Views;
                 }
                 read.Close();
                 File.Delete(tempFile);
-                NotifyPropertyChanged("WXTideStations");
+                OnPropertyChanged("WXTideStations");
             }
 
         }
@@ -297,7 +297,7 @@ using Views;
             set
             {
                 _txtTimes = value;
-                NotifyPropertyChanged("TextFileTimes");
+                OnPropertyChanged("TextFileTimes");
             }
         }
         public DepthUnit TextFileDepthUnits
@@ -306,7 +306,7 @@ using Views;
             set
             {
                 _txtDepthUnits = value;
-                NotifyPropertyChanged("TextFileDepthUnits");
+                OnPropertyChanged("TextFileDepthUnits");
             }
         }
 

@@ -73,7 +73,7 @@ public abstract class TrackBase : ViewModelBase2
         set
         {
             _Depth_cm = value;
-            NotifyPropertyChanged(nameof(Depth_cm));
+            OnPropertyChanged(nameof(Depth_cm));
         }
     }
 
@@ -170,14 +170,14 @@ public abstract class TrackBase : ViewModelBase2
         }
 
         RecalculateExtent();
-        NotifyPropertyChanged(nameof(Path));
+        OnPropertyChanged(nameof(Path));
     }
 
     public void RemovePoint(CoordinateRecord path)
     {
         Path.Remove(path);
         RecalculateExtent();
-        NotifyPropertyChanged(nameof(Path));
+        OnPropertyChanged(nameof(Path));
     }
 
     private double _SimplifiedLevel;
@@ -192,7 +192,7 @@ public abstract class TrackBase : ViewModelBase2
         set
         {
             _SimplifiedLevel = value;
-            NotifyPropertyChanged(nameof(SimplifiedLevel));
+            OnPropertyChanged(nameof(SimplifiedLevel));
         }
     }
 
@@ -202,7 +202,7 @@ public abstract class TrackBase : ViewModelBase2
         private set
         {
             _extent = value;
-            NotifyPropertyChanged(nameof(Extent));
+            OnPropertyChanged(nameof(Extent));
 
         }
     }

@@ -67,7 +67,7 @@ public abstract class TrackFileItem : ViewModelBase2
         set
         {
             show = value;
-            RaisePropertyChanged(nameof(Show));
+            OnPropertyChanged(nameof(Show));
         }
     }
 
@@ -77,7 +77,7 @@ public abstract class TrackFileItem : ViewModelBase2
         set
         {
             duplicateStatus = value;
-            RaisePropertyChanged(nameof(DuplicateStatus));
+            OnPropertyChanged(nameof(DuplicateStatus));
         }
     }
 
@@ -104,7 +104,7 @@ public abstract class TrackFileItem : ViewModelBase2
         get => extendedName;
         set
         {
-            extendedName = value; RaisePropertyChanged(nameof(ExtendedName));
+            extendedName = value; OnPropertyChanged(nameof(ExtendedName));
         }
     }
 
@@ -118,7 +118,7 @@ public abstract class TrackFileItem : ViewModelBase2
         set
         {
             Model.Name = value;
-            RaisePropertyChanged(nameof(Name));
+            OnPropertyChanged(nameof(Name));
         }
     }
 
@@ -190,7 +190,7 @@ public abstract class TrackFileItem : ViewModelBase2
         get => selectedForImport;
         set
         {
-            selectedForImport = value; RaisePropertyChanged(nameof(SelectedForImport));
+            selectedForImport = value; OnPropertyChanged(nameof(SelectedForImport));
         }
     }
     

@@ -20,21 +20,21 @@ internal sealed class TrackImportViewModel : ViewModelBase
         set
         {
             trackName = value;
-            RaisePropertyChanged(StringTable.Lookup(303955681));
+            OnPropertyChanged(StringTable.Lookup(303955681));
         }
     }
 
     /// <summary>
     /// Import is allowed only once a track name is entered.
     /// </summary>
-    protected override bool CanImport()
+    protected override bool CanApplyChanges()
     {
         return !string.IsNullOrEmpty(TrackName);
     }
 
-    protected override void ExecuteImport()
+    protected override void ApplyChanges()
     {
-        base.ExecuteImport();
+        base.ApplyChanges();
     }
 
     public GPSSounderProfile SelectedGPSProfile
@@ -43,7 +43,7 @@ internal sealed class TrackImportViewModel : ViewModelBase
         set
         {
             selectedGPSProfile = value;
-            RaisePropertyChanged(StringTable.Lookup(303873425));
+            OnPropertyChanged(StringTable.Lookup(303873425));
         }
     }
 
@@ -58,7 +58,7 @@ internal sealed class TrackImportViewModel : ViewModelBase
         set
         {
             selectedProject = value;
-            RaisePropertyChanged(StringTable.Lookup(303873470));
+            OnPropertyChanged(StringTable.Lookup(303873470));
         }
     }
 
@@ -73,7 +73,7 @@ internal sealed class TrackImportViewModel : ViewModelBase
         set
         {
             addTrackToProject = value;
-            RaisePropertyChanged(StringTable.Lookup(303872576));
+            OnPropertyChanged(StringTable.Lookup(303872576));
         }
     }
 
@@ -90,7 +90,7 @@ internal sealed class TrackImportViewModel : ViewModelBase
             {
                 newProject = value;
                 ExistingProject = !value;
-                RaisePropertyChanged(StringTable.Lookup(303941652));
+                OnPropertyChanged(StringTable.Lookup(303941652));
             }
         }
     }
@@ -104,7 +104,7 @@ internal sealed class TrackImportViewModel : ViewModelBase
             {
                 existingProject = value;
                 NewProject = !value;
-                RaisePropertyChanged(StringTable.Lookup(303872616));
+                OnPropertyChanged(StringTable.Lookup(303872616));
             }
         }
     }
@@ -115,7 +115,7 @@ internal sealed class TrackImportViewModel : ViewModelBase
         set
         {
             sizeProjectToTrack = value;
-            RaisePropertyChanged(StringTable.Lookup(303872626));
+            OnPropertyChanged(StringTable.Lookup(303872626));
         }
     }
 }

@@ -101,7 +101,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
         // before TrackChanged fires, so listeners see the refreshed state.
         _weakTrackChangedListener = new WeakEventListener<EventArgs>((sender, args) =>
         {
-            RaisePropertyChanged(StringTable.Lookup(303852814));
+            OnPropertyChanged(StringTable.Lookup(303852814));
             SelectTrackPoint(null);
             trackpoint_grid?.Reload(Track);
             TrackChanged?.Invoke(this, EventArgs.Empty);
@@ -159,7 +159,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
         // through the PaletteSelector property.
         _paletteSelector = new PaletteSelector(MapLayer.eVectorColourScheme.Both, palette, false);
         _weakPalettePropertyChangedListener = new WeakEventListener<PropertyChangedEventArgs>(
-            (sender, args) => { RaisePropertyChanged(StringTable.Lookup(303899107)); });
+            (sender, args) => { OnPropertyChanged(StringTable.Lookup(303899107)); });
         PropertyChangedEventManager.AddListener((INotifyPropertyChanged) PaletteSelector,
             _weakPalettePropertyChangedListener, "SelectedPalette");
     }
@@ -206,7 +206,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
         set
         {
             _selectedTrackPoint = value;
-            RaisePropertyChanged(StringTable.Lookup(303895750));
+            OnPropertyChanged(StringTable.Lookup(303895750));
         }
     }
 
@@ -233,7 +233,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
             if (hardness_manager_view_model != null)
             {
                 hardness_manager_view_model.Selected = value;
-                RaisePropertyChanged("ShowBottomType");
+                OnPropertyChanged("ShowBottomType");
             }
         }
     }
@@ -345,7 +345,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
         set
         {
             _active_range = value;
-            RaisePropertyChanged(StringTable.Lookup(303906376));
+            OnPropertyChanged(StringTable.Lookup(303906376));
         }
     }
 
@@ -399,8 +399,8 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
             {
                 _min_display_depth = value;
             }
-            RaisePropertyChanged("MinDisplayDepth");
-            RaisePropertyChanged("MinDisplayDepthString");
+            OnPropertyChanged("MinDisplayDepth");
+            OnPropertyChanged("MinDisplayDepthString");
         }
     }
 
@@ -429,8 +429,8 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
             {
                 _max_display_depth = value;
             }
-            RaisePropertyChanged("MaxDisplayDepth");
-            RaisePropertyChanged("MaxDisplayDepthString");
+            OnPropertyChanged("MaxDisplayDepth");
+            OnPropertyChanged("MaxDisplayDepthString");
         }
     }
 
@@ -549,25 +549,25 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
 
     private void SettingsChanged(object sender, EventArgs e)
     {
-        RaisePropertyChanged(StringTable.Lookup(303864571));
-        RaisePropertyChanged(StringTable.Lookup(303864491));
-        RaisePropertyChanged(StringTable.Lookup(303864451));
-        RaisePropertyChanged(StringTable.Lookup(303864496));
-        RaisePropertyChanged("MaxDisplayDepthString");
-        RaisePropertyChanged("MinDisplayDepthString");
-        RaisePropertyChanged(StringTable.Lookup(303841613));
-        RaisePropertyChanged(StringTable.Lookup(303841464));
-        RaisePropertyChanged(StringTable.Lookup(303868347));
+        OnPropertyChanged(StringTable.Lookup(303864571));
+        OnPropertyChanged(StringTable.Lookup(303864491));
+        OnPropertyChanged(StringTable.Lookup(303864451));
+        OnPropertyChanged(StringTable.Lookup(303864496));
+        OnPropertyChanged("MaxDisplayDepthString");
+        OnPropertyChanged("MinDisplayDepthString");
+        OnPropertyChanged(StringTable.Lookup(303841613));
+        OnPropertyChanged(StringTable.Lookup(303841464));
+        OnPropertyChanged(StringTable.Lookup(303868347));
     }
 
     private void TrackPropertyChanged(object sender, PropertyChangedEventArgs e)
     {
         if (e.PropertyName == StringTable.Lookup(303955362))
         {
-            RaisePropertyChanged(StringTable.Lookup(303864571));
-            RaisePropertyChanged(StringTable.Lookup(303864491));
-            RaisePropertyChanged(StringTable.Lookup(303864451));
-            RaisePropertyChanged(StringTable.Lookup(303864496));
+            OnPropertyChanged(StringTable.Lookup(303864571));
+            OnPropertyChanged(StringTable.Lookup(303864491));
+            OnPropertyChanged(StringTable.Lookup(303864451));
+            OnPropertyChanged(StringTable.Lookup(303864496));
             return;
         }
         if (e.PropertyName == StringTable.Lookup(303927267) || e.PropertyName == StringTable.Lookup(303927171) ||
@@ -583,14 +583,14 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
             {
                 MinDisplayDepth = MinDepth;
             }
-            RaisePropertyChanged(StringTable.Lookup(303927280));
-            RaisePropertyChanged(StringTable.Lookup(303927171));
-            RaisePropertyChanged("MinDisplayDepth");
-            RaisePropertyChanged("MaxDisplayDepth");
-            RaisePropertyChanged(StringTable.Lookup(303841464));
-            RaisePropertyChanged(StringTable.Lookup(303841613));
-            RaisePropertyChanged("MaxDisplayDepthString");
-            RaisePropertyChanged("MinDisplayDepthString");
+            OnPropertyChanged(StringTable.Lookup(303927280));
+            OnPropertyChanged(StringTable.Lookup(303927171));
+            OnPropertyChanged("MinDisplayDepth");
+            OnPropertyChanged("MaxDisplayDepth");
+            OnPropertyChanged(StringTable.Lookup(303841464));
+            OnPropertyChanged(StringTable.Lookup(303841613));
+            OnPropertyChanged("MaxDisplayDepthString");
+            OnPropertyChanged("MinDisplayDepthString");
         }
     }
 
@@ -629,7 +629,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
         }
         if (ShowBottomType)
         {
-            RaisePropertyChanged("ShowBottomType");
+            OnPropertyChanged("ShowBottomType");
         }
     }
 
@@ -638,7 +638,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
         // A change of Selected is forwarded only while bottom type is shown.
         if ((ShowBottomType && e.PropertyName == "Selected") || e.PropertyName == "SelectedPalette" ||
             e.PropertyName == ("SelectedLayer"))
-            RaisePropertyChanged("ShowBottomType");
+            OnPropertyChanged("ShowBottomType");
     }
 
     /// <summary>
@@ -894,7 +894,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
                     ViewModelServiceProvider.CreateTrackViewModels(new_track, true);
 
                 _selectedTrackPoints.Clear();
-                RaisePropertyChanged("TrackpointsSelected");
+                OnPropertyChanged("TrackpointsSelected");
             }
             ((MainWindow2) Application.Current.MainWindow).EndBusy();
         }
@@ -946,7 +946,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
         {
             _selectedTrackPoints.Add(w);
         }
-        RaisePropertyChanged("TrackpointsSelected");
+        OnPropertyChanged("TrackpointsSelected");
     }
 
     private void _map_viz_provider_GeoPlotterVisualSelectionChanged(object sender, ExtentChangedArgs e)

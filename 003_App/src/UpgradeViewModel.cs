@@ -49,7 +49,7 @@ internal sealed class UpgradeViewModel : ViewModelBase
 	private void Purchase()
 	{
 		ClosedWithPurchase = true;
-		ApplySettings();
+		ApplyChanges();
 	}
 
 	public RelayCommand2 UpgradeWithCode => new RelayCommand2((object parameter) => ApplyUpgradeCode(), (object parameter) => CanUpgradeWithCode());
@@ -64,7 +64,7 @@ internal sealed class UpgradeViewModel : ViewModelBase
 	private void ApplyUpgradeCode()
 	{
 		ClosedWithCode = true;
-		ApplySettings();
+		ApplyChanges();
 	}
 
 	public string UpgradeCode
@@ -85,7 +85,7 @@ internal sealed class UpgradeViewModel : ViewModelBase
 			{
 				upgradeCode = value;
 			}
-			RaisePropertyChanged(StringTable.Lookup(303856887));
+			OnPropertyChanged(StringTable.Lookup(303856887));
 		}
 	}
 }

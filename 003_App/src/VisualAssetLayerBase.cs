@@ -25,7 +25,7 @@ public abstract class VisualAssetLayerBase : ViewModelBase2, IGeographicExtentPr
     public ObservableCollection<SelectableItem> VisualAssets
     {
         get { return _visualAssets ?? (_visualAssets = new ObservableCollection<SelectableItem>()); }
-        internal set { _visualAssets = value; RaisePropertyChanged("VisualAssets"); }
+        internal set { _visualAssets = value; OnPropertyChanged("VisualAssets"); }
     }
     public bool ExtentProvider { get { return extentProvider; } set { extentProvider = value; } }
 

@@ -321,7 +321,7 @@ public sealed class WaypointLayerViewModel : ViewModelBase2
                 SelectionManager.SelectAsset(null, false, true);
             }
 
-            NotifyPropertyChanged(AppConstants.PNSelectedWaypoint);
+            OnPropertyChanged(AppConstants.PNSelectedWaypoint);
         }
     }
 

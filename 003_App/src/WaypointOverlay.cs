@@ -28,7 +28,7 @@ internal sealed class WaypointOverlay : VisualAssetLayerBase
         {
             if (e.PropertyName == StringTable.Lookup(303955362))
             {
-                RaisePropertyChanged(StringTable.Lookup(303955362));
+                OnPropertyChanged(StringTable.Lookup(303955362));
             }
         });
         PropertyChangedEventManager.AddListener(WaypointViewModel, m_propertyChangedListener, string.Empty);

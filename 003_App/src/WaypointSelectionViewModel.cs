@@ -22,12 +22,12 @@ public sealed class WaypointSelectionViewModel : ViewModelBase
     {
     }
 
-    protected override void OnConfirmed()
+    protected override void ConfirmClose()
     {
         // Copies or moves the waypoints into the chosen collection; a null selection passes a null
         // target.
         new WaypointCopyCommand(this.Waypoints, this.SelectedWaypointCollection?.Model, this.Move).Execute(null);
-        base.OnConfirmed();
+        base.ConfirmClose();
     }
 
     public string HeaderText
@@ -97,7 +97,7 @@ public sealed class WaypointSelectionViewModel : ViewModelBase
             this.selectedWaypointCollection = value;
             // Choosing a collection confirms at once, so setting this property runs the copy;
             // setting Move or Waypoints afterwards has no effect on it.
-            this.OnConfirmed();
+            this.ConfirmClose();
         }
     }
 

@@ -78,13 +78,13 @@ namespace AssetViews
 
         public string WindowTitle => windowTitle;
 
-        protected override void ExecuteExport()
+        protected override void ApplyChanges()
         {
             // Export runs only when the current format's check returns true. A null result counts
             // as false, so nothing is written.
             if (SelectedFormatViewModel?.__n9eef3bc1f0d593cb4ab169ee() ?? false)
             {
-                base.ExecuteExport();
+                base.ApplyChanges();
             }
         }
 
@@ -135,6 +135,6 @@ namespace AssetViews
 
         private HumminbirdExporter GetHumminbirdExporter() => humminbirdExporter ?? (humminbirdExporter = new HumminbirdExporter(collectionName, waypoints, exportOptions.HBExportOptions));
 
-        private void OnWriteFile(object a) => ExecuteExport();
+        private void OnWriteFile(object a) => ApplyChanges();
     }
 }

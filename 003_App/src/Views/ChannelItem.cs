@@ -30,7 +30,7 @@ namespace Views
             set
             {
                 _Background = value;
-                NotifyPropertyChanged(StringTable.Lookup(303896937));
+                OnPropertyChanged(StringTable.Lookup(303896937));
             }
         }
 
@@ -74,7 +74,7 @@ namespace Views
                 if (_ChannelDropHandler.IsChannelVisibleElsewhere(Channel))
                 {
                     isVisible = value;
-                    NotifyPropertyChanged(StringTable.Lookup(303954512));
+                    OnPropertyChanged(StringTable.Lookup(303954512));
                 }
             }
         }

@@ -18,7 +18,7 @@ namespace Views
         {
             if (e.PropertyName == LocalizedStrings.Lookup(303945107))
             {
-                NotifyPropertyChanged(LocalizedStrings.Lookup(303848570));
+                OnPropertyChanged(LocalizedStrings.Lookup(303848570));
             }
         }
 
@@ -49,7 +49,7 @@ namespace Views
                     ClearSelectedColor();
                 }
 
-                NotifyPropertyChanged(LocalizedStrings.Lookup(303848570));
+                OnPropertyChanged(LocalizedStrings.Lookup(303848570));
             }
         }
 

@@ -46,9 +46,9 @@ namespace Views
 
         public string WindowTitle => _windowTitle;
 
-        protected override void Save()
+        protected override void ApplyChanges()
         {
-            // The format is remembered and base.Save runs only if the guard allows the export and
+            // The format is remembered and base.ApplyChanges runs only if the guard allows the export and
             // the exporter returns true. A cancelled or failed export leaves the stored options
             // unchanged.
             if (ExportGuard.CanExport())
@@ -58,7 +58,7 @@ namespace Views
                     _options.SelectedExportFormat = ExportFormat;
                     AppState.SetExportOptions(_options);
 
-                    base.Save();
+                    base.ApplyChanges();
                 }
             }
         }
@@ -77,8 +77,8 @@ namespace Views
                 _options.SelectedExportFormat = value;
                 // SelectedFormatViewModel is derived from this value, so a format change is also
                 // announced for the properties that depend on it.
-                NotifyPropertyChanged(StringTable.Lookup(303891655));
-                NotifyPropertyChanged(StringTable.Lookup(303863126));
+                OnPropertyChanged(StringTable.Lookup(303891655));
+                OnPropertyChanged(StringTable.Lookup(303863126));
             }
         }
 

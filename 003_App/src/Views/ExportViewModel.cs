@@ -52,7 +52,7 @@ namespace Views
         /// The format is remembered and the options saved only after the chosen export reports
         /// success; a failed or cancelled export leaves the stored options unchanged.
         /// </summary>
-        protected override void ExecuteExport()
+        protected override void ApplyChanges()
         {
             if (!ExportGuard.CanExport())
             {
@@ -64,7 +64,7 @@ namespace Views
             }
             exportOptions.SelectedExportFormat = ExportFormat;
             AppState.SaveExportOptions(exportOptions);
-            base.ExecuteExport();
+            base.ApplyChanges();
         }
 
         /// <summary>
@@ -195,7 +195,7 @@ namespace Views
 
         private void OnWriteFile(object parameter)
         {
-            ExecuteExport();
+            ApplyChanges();
         }
     }
 }

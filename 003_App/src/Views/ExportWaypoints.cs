@@ -84,13 +84,13 @@ namespace Views
         #endregion // Properties
 
         #region Commands
-        protected override void ExecuteExport()
+        protected override void ApplyChanges()
         {
             // The base export runs only when the user confirmed a file. A null format view model
             // counts as cancelled.
             if (SelectedFormatViewModel?.PromptAndSave() ?? false)
             {
-                base.ExecuteExport();
+                base.ApplyChanges();
             }
         }
         public ICommand WriteFile
@@ -102,7 +102,7 @@ namespace Views
                 return new RelayCommand2(
                     o =>
                     {
-                        ExecuteExport();
+                        ApplyChanges();
                     },
                     o => LicenceState.GetIsActivated());
             }
@@ -118,8 +118,8 @@ namespace Views
                 _exportOptions.SelectedExportFormat = value;
                 // The format view models are cached, so switching back to a format returns the
                 // same instance with its earlier settings.
-                NotifyOfPropertyChange("SelectedFormatIndex");
-                NotifyOfPropertyChange("SelectedFormatViewModel");
+                OnPropertyChanged("SelectedFormatIndex");
+                OnPropertyChanged("SelectedFormatViewModel");
             }
         }
 

@@ -434,12 +434,12 @@ namespace Views
                     }
 
                     // notify property change
-                    this.NotifyPropertyChanged("ActiveViewModel");
+                    this.OnPropertyChanged("ActiveViewModel");
                     // These properties derive from ActiveViewModel, so they are raised with it to
                     // refresh bound panels.
-                    this.NotifyPropertyChanged("ActiveViewModelLayersControl");
-                    this.NotifyPropertyChanged("ActiveViewModelPropertiesControl");
-                    this.NotifyPropertyChanged("ShowLayers");
+                    this.OnPropertyChanged("ActiveViewModelLayersControl");
+                    this.OnPropertyChanged("ActiveViewModelPropertiesControl");
+                    this.OnPropertyChanged("ShowLayers");
                 }
             }
         }

@@ -50,7 +50,7 @@ namespace Views
                 if (value < 0 || value >= MaxZoom)
                     return;
                 _minZoom = value;
-                NotifyOfPropertyChange("MinZoom");
+                OnPropertyChanged("MinZoom");
             }
         }
         /// <summary>
@@ -65,7 +65,7 @@ namespace Views
                 if (value <= MinZoom || value > 22)
                     return;
                 _maxZoom = value;
-                NotifyOfPropertyChange("MaxZoom");
+                OnPropertyChanged("MaxZoom");
             }
         }
 
@@ -75,7 +75,7 @@ namespace Views
             set
             {
                 _axis = value;
-                NotifyOfPropertyChange("YAxis");
+                OnPropertyChanged("YAxis");
             }
         }
         public bool UseServerNodes { get; set; }
@@ -85,7 +85,7 @@ namespace Views
         /// <summary>
         /// A URL is always required; server nodes are required only when UseServerNodes is on.
         /// </summary>
-        protected override bool IsInputValid() => !string.IsNullOrEmpty(URL) && (!UseServerNodes || (UseServerNodes && !string.IsNullOrEmpty(ServerNodes)));
+        protected override bool CanApplyChanges() => !string.IsNullOrEmpty(URL) && (!UseServerNodes || (UseServerNodes && !string.IsNullOrEmpty(ServerNodes)));
 
         protected override void ApplyChanges()
         {

@@ -31,7 +31,7 @@ namespace Views
             set
             {
                 portStarboard = value;
-                NotifyPropertyChanged();
+                OnPropertyChanged();
             }
         }
 
@@ -106,15 +106,15 @@ namespace Views
             SetForwardAftValue(Math.Abs(forwardAftValue));
             // The signed values are computed and have no setters, so their change has to be raised
             // by hand after both parts are set.
-            NotifyPropertyChanged(nameof(ForwardAftValue));
-            NotifyPropertyChanged(nameof(PortStarboardValue));
+            OnPropertyChanged(nameof(ForwardAftValue));
+            OnPropertyChanged(nameof(PortStarboardValue));
         }
         public eForwardAft ForwardAft
         {
             get => forwardAft; set
             {
                 forwardAft = value;
-                NotifyPropertyChanged(nameof(ForwardAft));
+                OnPropertyChanged(nameof(ForwardAft));
             }
         }
         private ePortStarboard portStarboard;
@@ -138,7 +138,7 @@ namespace Views
                 SetPortStarboardValue(DepthUnitConverter.itb(value, null));
                 // Only the signed value is announced here; a change of direction alone raises just
                 // the direction property.
-                NotifyPropertyChanged(nameof(PortStarboardValue));
+                OnPropertyChanged(nameof(PortStarboardValue));
             }
         }
 
@@ -148,7 +148,7 @@ namespace Views
             set
             {
                 SetForwardAftValue(DepthUnitConverter.itb(value, null));
-                NotifyPropertyChanged(nameof(ForwardAftValue));
+                OnPropertyChanged(nameof(ForwardAftValue));
             }
         }
     }

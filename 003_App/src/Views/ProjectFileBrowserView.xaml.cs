@@ -21,7 +21,7 @@ namespace Views
             set
             {
                 workspaceName = value;
-                NotifyOfPropertyChange("WorkspaceName");
+                OnPropertyChanged("WorkspaceName");
             }
         }
 
@@ -40,7 +40,7 @@ namespace Views
             set
             {
                 _workspaceFullPath = value;
-                NotifyOfPropertyChange("WorkspaceFullPath");
+                OnPropertyChanged("WorkspaceFullPath");
             }
         }
 

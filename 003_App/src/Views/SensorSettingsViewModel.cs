@@ -476,11 +476,11 @@ namespace Views
         /// The dialog closes only if the settings were applied, either directly or after the user
         /// confirmed the error dialog. Otherwise the close is cancelled by skipping the base call.
         /// </summary>
-        protected override void OnClosing()
+        protected override void OnClosed()
         {
             if (TryApplySettings())
             {
-                base.OnClosing();
+                base.OnClosed();
             }
         }
 

@@ -31,7 +31,7 @@ namespace Views
             _weakEventListener = new WeakEventListener<PropertyChangedEventArgs>((sender, e) =>
             {
                 if (e.PropertyName == nameof(NamedRecord.Name))
-                    NotifyPropertyChanged(nameof(Name));
+                    OnPropertyChanged(nameof(Name));
             });
             // A weak listener lets the record outlive this node without keeping it alive; only
             // Name changes are forwarded.
@@ -108,7 +108,7 @@ namespace Views
             internal set
             {
                 contextMenu = value;
-                NotifyPropertyChanged(nameof(ContextMenu));
+                OnPropertyChanged(nameof(ContextMenu));
             }
         }
 

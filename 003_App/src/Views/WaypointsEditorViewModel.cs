@@ -121,10 +121,10 @@ namespace Views
                         {
                             // After a media change every waypoint-derived binding is refreshed,
                             // since the set's contents may differ without a collection event.
-                            this.RaisePropertyChanged("Waypoints");
-                            this.RaisePropertyChanged("SelectedWaypoints");
-                            this.RaisePropertyChanged("SelectedWaypoint");
-                            this.RaisePropertyChanged("Extent");
+                            this.OnPropertyChanged("Waypoints");
+                            this.OnPropertyChanged("SelectedWaypoints");
+                            this.OnPropertyChanged("SelectedWaypoint");
+                            this.OnPropertyChanged("Extent");
                         });
 
             EventRegistry.AddMediaChangedListener(this._mediaChangedWeakEventHandler);
@@ -153,8 +153,8 @@ namespace Views
             set
             {
                 this._selectedWaypoints = value;
-                this.RaisePropertyChanged("SelectedWaypoints");
-                this.RaisePropertyChanged("Model");
+                this.OnPropertyChanged("SelectedWaypoints");
+                this.OnPropertyChanged("Model");
             }
         }
 
@@ -176,8 +176,8 @@ namespace Views
                     // Keeps the shared manager's selection in step with this editor before
                     // bindings are told of the change.
                     this._waypointManager.SelectedWaypoint = this._selectedWaypoint;
-                    this.RaisePropertyChanged("SelectedWaypoint");
-                    this.RaisePropertyChanged("Model");
+                    this.OnPropertyChanged("SelectedWaypoint");
+                    this.OnPropertyChanged("Model");
                 }
             }
         }
@@ -300,8 +300,8 @@ namespace Views
                 // Raises the image property as well, because LockWaypointsButtonImage is derived
                 // from this flag.
                 this._lockWaypoints = value;
-                this.RaisePropertyChanged("LockWaypoints");
-                this.RaisePropertyChanged("LockWaypointsButtonImage");
+                this.OnPropertyChanged("LockWaypoints");
+                this.OnPropertyChanged("LockWaypointsButtonImage");
             }
         }
 
@@ -360,7 +360,7 @@ namespace Views
 
             set
             {
-                this._pinSize = value; this.RaisePropertyChanged("PinSize");
+                this._pinSize = value; this.OnPropertyChanged("PinSize");
             }
         }
 
@@ -377,7 +377,7 @@ namespace Views
             set
             {
                 this._showLabels = value;
-                this.RaisePropertyChanged("ShowLabels");
+                this.OnPropertyChanged("ShowLabels");
             }
         }
 
@@ -460,17 +460,17 @@ namespace Views
             // is refreshed too.
             if (e.PropertyName == "ColourID")
             {
-                this.RaisePropertyChanged("ColourID");
-                this.RaisePropertyChanged("Waypoints");
-                this.RaisePropertyChanged("SelectedWaypoints");
-                this.RaisePropertyChanged("SelectedWaypoint");
-                this.RaisePropertyChanged("Extent");
+                this.OnPropertyChanged("ColourID");
+                this.OnPropertyChanged("Waypoints");
+                this.OnPropertyChanged("SelectedWaypoints");
+                this.OnPropertyChanged("SelectedWaypoint");
+                this.OnPropertyChanged("Extent");
                 return;
             }
 
             if (e.PropertyName == "Name")
             {
-                this.RaisePropertyChanged("Name");
+                this.OnPropertyChanged("Name");
                 return;
             }
 
@@ -478,19 +478,19 @@ namespace Views
             // ShowLabels are not raised by this step.
             if (e.PropertyName == "Pinsize")
             {
-                this.RaisePropertyChanged("Pinsize");
+                this.OnPropertyChanged("Pinsize");
                 return;
             }
 
             if (e.PropertyName == "Showlabel")
             {
-                this.RaisePropertyChanged("Showlabel");
+                this.OnPropertyChanged("Showlabel");
                 return;
             }
 
             if (e.PropertyName == "Extent")
             {
-                this.RaisePropertyChanged("Extent");
+                this.OnPropertyChanged("Extent");
             }
         }
 
@@ -552,7 +552,7 @@ namespace Views
 
             // Raised for adds and removes alike, because the count is read straight from the
             // model.
-            this.RaisePropertyChanged("NumWaypoints");
+            this.OnPropertyChanged("NumWaypoints");
         }
 
         /// <summary>

@@ -112,7 +112,7 @@ namespace Views
                 expanded = value;
                 // After the flag changes the whole folder tree is rebuilt, so each toggle costs a
                 // full refresh.
-                NotifyPropertyChanged(LocalizedStrings.Lookup(303893800));
+                OnPropertyChanged(LocalizedStrings.Lookup(303893800));
                 TreeViewModel.RefreshFolders();
             }
         }

@@ -59,7 +59,7 @@ namespace App.Commands
                 // Only these three model properties are re-raised; other model changes do not
                 // reach bindings on this view model.
                 if (c.PropertyName == "Name" || c.PropertyName == "Extent" || c.PropertyName == "Opacity")
-                    NotifyPropertyChanged(c.PropertyName);
+                    OnPropertyChanged(c.PropertyName);
             };
 
             VisualProvider.GeoPlotterVisualCalibrate += (o, c) =>
@@ -83,7 +83,7 @@ namespace App.Commands
         public WaypointManager WaypointViewModelManager { get; }
 
         private CalibratePopupViewModel _vm;
-        public CalibratePopupViewModel CalibratePopupViewModel { get { return _vm; } set { _vm = value; NotifyPropertyChanged("CalibratePopupViewModel"); } }
+        public CalibratePopupViewModel CalibratePopupViewModel { get { return _vm; } set { _vm = value; OnPropertyChanged("CalibratePopupViewModel"); } }
 
         public double Opacity
         {
@@ -109,9 +109,9 @@ namespace App.Commands
             {
                 // DragCalibrating and PointCalibrating derive from the mode, so both are re-raised
                 // with every mode change.
-                _calibmode = value; NotifyPropertyChanged("CalibrateMode");
-                NotifyPropertyChanged("DragCalibrating");
-                NotifyPropertyChanged("PointCalibrating");
+                _calibmode = value; OnPropertyChanged("CalibrateMode");
+                OnPropertyChanged("DragCalibrating");
+                OnPropertyChanged("PointCalibrating");
             }
         }
 

@@ -109,7 +109,7 @@ namespace App.Commands
             {
                 if (d.PropertyName == "CompositeTrack" || d.PropertyName == "CandidateTracks" || d.PropertyName == "NMEA_NextLineSourceType" || d.PropertyName == "Extent")
                 {
-                    NotifyPropertyChanged(d.PropertyName);
+                    OnPropertyChanged(d.PropertyName);
                 }
                 // The boundary polygons are rebuilt on an Extent change only while none exist yet.
                 // Once polygons exist, extent changes do not trigger a rebuild from here.
@@ -250,7 +250,7 @@ namespace App.Commands
             internal set
             {
                 AssetCollection = value;
-                NotifyPropertyChanged("Assets");
+                OnPropertyChanged("Assets");
             }
         }
 
@@ -346,7 +346,7 @@ namespace App.Commands
             set
             {
                 _editing_path = value;
-                NotifyPropertyChanged("EditingPath");
+                OnPropertyChanged("EditingPath");
             }
         }
 
@@ -356,8 +356,8 @@ namespace App.Commands
             set
             {
                 _editing_map_boundary = value;
-                NotifyPropertyChanged("EditingMapBoundary");
-                NotifyPropertyChanged("PathSelected");
+                OnPropertyChanged("EditingMapBoundary");
+                OnPropertyChanged("PathSelected");
             }
         }
 
@@ -384,7 +384,7 @@ namespace App.Commands
                 if (this.EditingMapBoundary == null || this.EditingMapBoundary.MapBoundary != path)
                 {
                     this.EditingMapBoundary = new MapBoundaryViewModel(path, this);
-                    NotifyPropertyChanged("PathSelected");
+                    OnPropertyChanged("PathSelected");
                 }
 
                 if (EditingPath == null)
@@ -551,7 +551,7 @@ namespace App.Commands
             set
             {
                 _map_size_metres = value;
-                NotifyPropertyChanged("MapSizeMetres");
+                OnPropertyChanged("MapSizeMetres");
             }
         }
 
@@ -689,7 +689,7 @@ namespace App.Commands
             if (Model.GetMapBoundaries().Count == 0)
             {
                 MapBoundaryPolygons.Clear();
-                NotifyPropertyChanged("MapBoundaryPolygons");
+                OnPropertyChanged("MapBoundaryPolygons");
                 return;
             }
 
@@ -775,7 +775,7 @@ namespace App.Commands
                 }
                 MapBoundaryPolygons.Add(newpoly);
             }
-            NotifyPropertyChanged("MapBoundaryPolygons");
+            OnPropertyChanged("MapBoundaryPolygons");
         }
 
         public List<WaterPolygon> MapBoundaryPolygons

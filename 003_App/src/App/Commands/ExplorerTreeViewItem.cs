@@ -40,7 +40,7 @@ namespace App.Commands
                 // The setter notifies and refreshes the whole tree on every assignment, even when
                 // the value is unchanged.
                 _isExpanded = value;
-                NotifyOfPropertyChange(StringTable.Lookup(1109245116));
+                OnPropertyChanged(StringTable.Lookup(1109245116));
                 WorkspaceTreeView.RefreshTreeView();
             }
         }

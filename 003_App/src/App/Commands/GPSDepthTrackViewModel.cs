@@ -129,7 +129,7 @@ namespace App.Commands
                     SidescanMosaicViewModel.SelectedPalette = value as PaletteDefinition;
                 else
                     track_point_display_vm.TrackPointPalette = value;
-                NotifyPropertyChanged("SelectedPalette");
+                OnPropertyChanged("SelectedPalette");
             }
 
         }
@@ -171,9 +171,9 @@ namespace App.Commands
                 {
                     _sidescan_vm.SetAutoRefresh(value);
                 }
-                NotifyPropertyChanged("ShowSidescan");
-                NotifyPropertyChanged("PaletteCollection");
-                NotifyPropertyChanged("SelectedPalette");
+                OnPropertyChanged("ShowSidescan");
+                OnPropertyChanged("PaletteCollection");
+                OnPropertyChanged("SelectedPalette");
                 ShowTrackPoints = !value;
             }
         }
@@ -185,7 +185,7 @@ namespace App.Commands
             set
             {
                 _has_sidescan = value;
-                NotifyPropertyChanged("HasSidescan");
+                OnPropertyChanged("HasSidescan");
             }
         }
 
@@ -196,7 +196,7 @@ namespace App.Commands
             set
             {
                 _show_track_points = value;
-                NotifyPropertyChanged("ShowTrackPoints");
+                OnPropertyChanged("ShowTrackPoints");
                 track_point_display_vm.Visible = value;
                 // The track point visuals are added back at layer 50, the same slot the
                 // constructor uses.
@@ -234,7 +234,7 @@ namespace App.Commands
             set
             {
                 track_point_display_vm.ShowBottomType = value;
-                NotifyPropertyChanged("ShowBottomType");
+                OnPropertyChanged("ShowBottomType");
             }
         }
 
@@ -247,7 +247,7 @@ namespace App.Commands
             private set
             {
                 _has_sonar = value;
-                NotifyPropertyChanged("HasSonar");
+                OnPropertyChanged("HasSonar");
             }
         }
 
@@ -282,17 +282,17 @@ namespace App.Commands
                 if (value != _sonar_pane_expanded)
                 {
                     _sonar_pane_expanded = value;
-                    NotifyPropertyChanged("SonarPaneExpanded");
+                    OnPropertyChanged("SonarPaneExpanded");
                 }
             }
         }
 
         void m_Model_Modified(object sender, EventArgs e)
         {
-            NotifyPropertyChanged("DepthSuffix");
-            NotifyPropertyChanged("KeelOffset");
-            NotifyPropertyChanged("StartTime");
-            NotifyPropertyChanged("EndTime");
+            OnPropertyChanged("DepthSuffix");
+            OnPropertyChanged("KeelOffset");
+            OnPropertyChanged("StartTime");
+            OnPropertyChanged("EndTime");
         }
 
         public IEnumerable<TimeZoneInfo> TimeZones
@@ -336,7 +336,7 @@ namespace App.Commands
             set
             {
                 _tc_vm = value;
-                NotifyPropertyChanged("TideControlViewModel");
+                OnPropertyChanged("TideControlViewModel");
             }
         }
 
@@ -352,7 +352,7 @@ namespace App.Commands
                     // no check for a missing start time, unlike the constructor.
                     UndoManager.AddCommand(new ChangeTideStation(Model, value));
                     TideControlViewModel.TideTimeRange = Model.TideInfo == null ? null : new TideTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1), Model.EndTime.AddHours(1));
-                    NotifyPropertyChanged("SelectedTideStation");
+                    OnPropertyChanged("SelectedTideStation");
                 }
             }
         }
@@ -371,7 +371,7 @@ namespace App.Commands
                 }
                 TideControlViewModel.ShowUserControl = Model.TideInfoSource == eTideInfoSource.User;
                 TideControlViewModel.TideTimeRange = Model.TideInfo == null ? null : new TideTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1), Model.EndTime.AddHours(1)); 
-                NotifyPropertyChanged("TideInfoSource");
+                OnPropertyChanged("TideInfoSource");
             }
         }
 
@@ -421,38 +421,38 @@ namespace App.Commands
         {
             if (e.PropertyName == "Name")
             {
-                NotifyPropertyChanged("Name");
+                OnPropertyChanged("Name");
             }
             else if (e.PropertyName == "StartTime")
             {
                 TideControlViewModel.TideTimeRange = Model.TideInfo == null ? null : new TideTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1), Model.EndTime.AddHours(1));
                 TideControlViewModel.SetTrackTimes(Model.StartTime, Model.EndTime);
-                NotifyPropertyChanged("StartTime");
-                NotifyPropertyChanged("EndTime");
+                OnPropertyChanged("StartTime");
+                OnPropertyChanged("EndTime");
             }
             else if (e.PropertyName == "EndTime")
             {
-                NotifyPropertyChanged("EndTime");
+                OnPropertyChanged("EndTime");
             }
             else if (e.PropertyName == "TideInfo")
             {
-                NotifyPropertyChanged("StartTime");
-                NotifyPropertyChanged("EndTime");
+                OnPropertyChanged("StartTime");
+                OnPropertyChanged("EndTime");
             }
             else if (e.PropertyName == "KeelOffset_cm")
             {
-                NotifyPropertyChanged("KeelOffset");
+                OnPropertyChanged("KeelOffset");
             }
             else if (e.PropertyName == "TrackPointPalette")
             {
-                NotifyPropertyChanged("TrackPointPalette");
+                OnPropertyChanged("TrackPointPalette");
             }
             else if (e.PropertyName == "TideInfoSource")
             {
                 TideInfoSource = Model.TideInfoSource;
             }
             // Every model property change, even one not handled above, also raises Modified.
-            NotifyPropertyChanged("Modified");
+            OnPropertyChanged("Modified");
         }
 
         public int ConeAngle
@@ -484,7 +484,7 @@ namespace App.Commands
             set
             {
                 _visual_provider = value;
-                NotifyPropertyChanged("VisualProvider");
+                OnPropertyChanged("VisualProvider");
             }
         }
 
@@ -668,7 +668,7 @@ namespace App.Commands
             set
             {
                 this.Model.TiltDegrees = value;
-                this.NotifyPropertyChanged("TiltDegrees");
+                this.OnPropertyChanged("TiltDegrees");
             }
         }
 
@@ -741,7 +741,7 @@ namespace App.Commands
                 _speed = value;
                 if (_play_method != null)
                     _play_method.Speed = _speed;
-                NotifyPropertyChanged("Speed");
+                OnPropertyChanged("Speed");
             }
         }
 
@@ -786,8 +786,8 @@ namespace App.Commands
             {
                 if (this.IsLiveTrack)
                     AppState.Current.LiveTrack.UpdateFrequency = value;
-                NotifyPropertyChanged("UpdateFrequency");
-                NotifyPropertyChanged("UpdateFrequencyString");
+                OnPropertyChanged("UpdateFrequency");
+                OnPropertyChanged("UpdateFrequencyString");
             }
         }
 
@@ -804,12 +804,12 @@ namespace App.Commands
             }
         }
         #endregion
-        public override string SaveState()
+        public override string SaveViewState()
         {
             XmlSerializer s = new XmlSerializer(typeof(GPSDepthTrackStateSerializer));
             StringWriter sw = new StringWriter();
             // The palette is saved by its identifier. The extent and the pane and bottom type
-            // flags are saved, but RestoreState does not apply them.
+            // flags are saved, but RestoreViewState does not apply them.
             var state = new GPSDepthTrackStateSerializer { extent = this.VisualProvider.Extent, show_bottom_hardness = this.ShowBottomType, show_sonar = this.SonarPaneExpanded, selected_palette = this.track_point_display_vm.TrackPointPalette.unique_identifier };
             if (HasSonar)
                 state.sonar_state = this.SonarViewerViewModel.GetSerializedData();
@@ -817,7 +817,7 @@ namespace App.Commands
             s.Serialize(sw, state);
             return sw.ToString();
         }
-        public override void RestoreState(string serializedstate)
+        public override void RestoreViewState(string serializedstate)
         {
             XmlSerializer s = new XmlSerializer(typeof(GPSDepthTrackStateSerializer));
             StringReader sw = new StringReader(serializedstate);

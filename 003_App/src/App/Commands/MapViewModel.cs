@@ -214,7 +214,7 @@ namespace App.Commands
             set
             {
                 _EditingPath = value;
-                NotifyPropertyChanged(ResourceStrings.Lookup(1109134829));
+                OnPropertyChanged(ResourceStrings.Lookup(1109134829));
             }
         }
 
@@ -227,8 +227,8 @@ namespace App.Commands
             set
             {
                 _editingcomponent = value;
-                NotifyPropertyChanged("EditingComponent");
-                NotifyPropertyChanged(ResourceStrings.Lookup(1109134648));
+                OnPropertyChanged("EditingComponent");
+                OnPropertyChanged(ResourceStrings.Lookup(1109134648));
             }
         }
 
@@ -269,7 +269,7 @@ namespace App.Commands
                 if (EditingComponent == null || EditingComponent != model)
                 {
                     EditingComponent = model;
-                    NotifyPropertyChanged(ResourceStrings.Lookup(1109134648));
+                    OnPropertyChanged(ResourceStrings.Lookup(1109134648));
                 }
 
                 // One editor is reused across items by refreshing it, instead of building a new
@@ -372,7 +372,7 @@ namespace App.Commands
             set
             {
                 _SelectedGroup = value;
-                NotifyPropertyChanged("SelectedGroup");
+                OnPropertyChanged("SelectedGroup");
                 if(SelectedGroup != null)
                     SelectedGroup.SetVisible(true);
             }
@@ -467,7 +467,7 @@ namespace App.Commands
                 t.Add(shape);
             }
             progressWindow.Close();
-            NotifyPropertyChanged("MapGroups");
+            OnPropertyChanged("MapGroups");
             (Application.Current.MainWindow as MainWindow2).EndBusy();
         }
 

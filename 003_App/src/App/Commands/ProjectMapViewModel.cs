@@ -41,7 +41,7 @@ namespace App.Commands
 
                 if (e.PropertyName == ResourceStrings.GetString(1109135231))
                 {
-                    RaisePropertyChanged(ResourceStrings.GetString(1109135231));
+                    OnPropertyChanged(ResourceStrings.GetString(1109135231));
                 }
             }));
 
@@ -165,7 +165,7 @@ namespace App.Commands
             set
             {
                 _visualPlotterMouseMode = value;
-                RaisePropertyChanged("VisualPlotterMouseMode");
+                OnPropertyChanged("VisualPlotterMouseMode");
             }
         }
 
@@ -223,7 +223,7 @@ namespace App.Commands
             set
             {
                 _minz = value;
-                RaisePropertyChanged(nameof(MinZ));
+                OnPropertyChanged(nameof(MinZ));
             }
         }
         private double _maxz;
@@ -233,7 +233,7 @@ namespace App.Commands
             set
             {
                 _maxz = value;
-                RaisePropertyChanged(nameof(MaxZ));
+                OnPropertyChanged(nameof(MaxZ));
             }
         }
 
@@ -255,7 +255,7 @@ namespace App.Commands
             private set
             {
                 _waypointCollectionViewModel = value;
-                RaisePropertyChanged(nameof(WaypointCollectionViewModel3D));
+                OnPropertyChanged(nameof(WaypointCollectionViewModel3D));
             }
         }
 
@@ -287,7 +287,7 @@ namespace App.Commands
                 {
                     _zScaleTransform = value;
 
-                    RaisePropertyChanged("ZScaleTransform");
+                    OnPropertyChanged("ZScaleTransform");
                 }
             }
         }
@@ -307,7 +307,7 @@ namespace App.Commands
                 if (ZScaleTransform != null)
                 {
                     ZScaleTransform.ScaleZ = _zScale;
-                    RaisePropertyChanged("ZScale");
+                    OnPropertyChanged("ZScale");
                 }
             }
         }
@@ -372,7 +372,7 @@ namespace App.Commands
             set
             {
                 _MouseLatitude = value;
-                RaisePropertyChanged("MouseLatitude");
+                OnPropertyChanged("MouseLatitude");
             }
         }
 
@@ -383,7 +383,7 @@ namespace App.Commands
             set
             {
                 _MouseLongitude = value;
-                RaisePropertyChanged("MouseLongitude");
+                OnPropertyChanged("MouseLongitude");
             }
         }
 
@@ -394,7 +394,7 @@ namespace App.Commands
             set
             {
                 _MouseDepth = value;
-                RaisePropertyChanged("MouseDepth");
+                OnPropertyChanged("MouseDepth");
             }
         }
         public WaypointMarker MouseOverWaypoint
@@ -447,7 +447,7 @@ namespace App.Commands
         public bool LockWaypoints
         {
             get { return _lockWaypointsInPlace; }
-            set { _lockWaypointsInPlace = value; RaisePropertyChanged("LockWaypoints"); }
+            set { _lockWaypointsInPlace = value; OnPropertyChanged("LockWaypoints"); }
         }
 
 
@@ -511,7 +511,7 @@ namespace App.Commands
                 BuildSurfaceModel(positionCollection, triangleCollection);
             }
 
-            RaisePropertyChanged(nameof(_3DModel));
+            OnPropertyChanged(nameof(_3DModel));
         }
 
 
@@ -1135,7 +1135,7 @@ namespace App.Commands
                     _mapVisual.ShowBackgroundMap = value;
                 }
 
-                RaisePropertyChanged("ShowBackgroundMap");
+                OnPropertyChanged("ShowBackgroundMap");
             }
         }
         private Brush MapBrushCore(bool mask, bool resolution)

@@ -418,12 +418,12 @@ namespace App.Commands
         }
 
 
-        protected override void Commit()
+        protected override void ApplyChanges()
         {
             // Commit only goes ahead when the ports were applied or the user chose to continue
             // after a failure. Cancelling the error dialog keeps the dialog open.
             if (TryApplyConnection())
-                base.Commit();
+                base.ApplyChanges();
         }
         public ICommand TestConnection
         {

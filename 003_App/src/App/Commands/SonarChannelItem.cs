@@ -27,7 +27,7 @@ namespace App.Commands
         public Brush Background
         {
             get => _background;
-            set { _background = value; RaisePropertyChanged("Background"); }
+            set { _background = value; OnPropertyChanged("Background"); }
         }
         public eSonarChannel Channel
         {
@@ -76,7 +76,7 @@ namespace App.Commands
                 if (_vm.IsChannelViewModelAvailable(Channel))
                 {
                     isVisible = value;
-                    RaisePropertyChanged("Visible");
+                    OnPropertyChanged("Visible");
                 }
             }
         }

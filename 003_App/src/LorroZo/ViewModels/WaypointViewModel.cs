@@ -60,18 +60,18 @@ namespace LorroZo.ViewModels
         /// </summary>
         private void EventHub_ChangedEventHandler(object sender, EventArgs e)
         {
-            RaisePropertyChanged(() => LatitudeString);
-            RaisePropertyChanged(() => LatitudeLongitude);
-            RaisePropertyChanged(() => LongitudeString);
-            RaisePropertyChanged(() => LatitudeLongitude);
-            RaisePropertyChanged(() => DepthString);
+            OnPropertyChanged(nameof(LatitudeString));
+            OnPropertyChanged(nameof(LatitudeLongitude));
+            OnPropertyChanged(nameof(LongitudeString));
+            OnPropertyChanged(nameof(LatitudeLongitude));
+            OnPropertyChanged(nameof(DepthString));
         }
 
         private void ImageCollectionViewModel_CollectionChangedEventHandler(object sender, EventArgs e)
         {
-            RaisePropertyChanged(() => NumNotesString);
-            RaisePropertyChanged(() => HasImages);
-            RaisePropertyChanged(() => HasNotes);
+            OnPropertyChanged(nameof(NumNotesString));
+            OnPropertyChanged(nameof(HasImages));
+            OnPropertyChanged(nameof(HasNotes));
         }
 
         private void ObservableObject_PropertyChangedEventHandler(object sender, PropertyChangedEventArgs e)
@@ -79,21 +79,21 @@ namespace LorroZo.ViewModels
             switch (e.PropertyName)
             {
                 case "Latitude":
-                    RaisePropertyChanged(() => LatitudeString);
-                    RaisePropertyChanged(() => LatitudeLongitude);
+                    OnPropertyChanged(nameof(LatitudeString));
+                    OnPropertyChanged(nameof(LatitudeLongitude));
                     break;
                 case "Longitude":
-                    RaisePropertyChanged(() => LongitudeString);
-                    RaisePropertyChanged(() => LatitudeLongitude);
+                    OnPropertyChanged(nameof(LongitudeString));
+                    OnPropertyChanged(nameof(LatitudeLongitude));
                     break;
                 case "Name":
-                    RaisePropertyChanged(() => Name);
+                    OnPropertyChanged(nameof(Name));
                     break;
                 case "Symbol":
-                    RaisePropertyChanged(() => Symbol);
+                    OnPropertyChanged(nameof(Symbol));
                     // WaypointImageSmall is built from the collection colour and the symbol
                     // together, so it is raised here and again when ColourID changes.
-                    RaisePropertyChanged("WaypointImageSmall");
+                    OnPropertyChanged("WaypointImageSmall");
                     break;
             }
         }
@@ -105,14 +105,14 @@ namespace LorroZo.ViewModels
                 // These are collection-level settings shared by every waypoint in the collection.
                 // The waypoint's own properties only forward them.
                 case "ColourID":
-                    RaisePropertyChanged(() => ColourID);
-                    RaisePropertyChanged("WaypointImageSmall");
+                    OnPropertyChanged(nameof(ColourID));
+                    OnPropertyChanged("WaypointImageSmall");
                     break;
                 case "ShowLabels":
-                    RaisePropertyChanged(() => ShowLabels);
+                    OnPropertyChanged(nameof(ShowLabels));
                     break;
                 case "PinSize":
-                    RaisePropertyChanged(() => PinSize);
+                    OnPropertyChanged(nameof(PinSize));
                     break;
             }
         }
@@ -149,8 +149,8 @@ namespace LorroZo.ViewModels
             set
             {
                 (Application.Current.MainWindow as MainWindow2).ShowImages(this);
-                RaisePropertyChanged("ReefImagePopupDescription");
-                RaisePropertyChanged("ReefImagePopupImage");
+                OnPropertyChanged("ReefImagePopupDescription");
+                OnPropertyChanged("ReefImagePopupImage");
             }
         }
 
