@@ -25,21 +25,21 @@ namespace Views
 
         private ObservableCollection<ComponentViewModel> components;
 
-        private ObservableList<IDeletable> trackModels;
+        private NotifyingCollection<IDeletable> trackModels;
 
-        private ObservableList<IDeletable> waypointModels;
+        private NotifyingCollection<IDeletable> waypointModels;
 
-        private ObservableList<IDeletable> userMapModels;
+        private NotifyingCollection<IDeletable> userMapModels;
 
         private readonly WeakEventHandler<System.Collections.Specialized.NotifyCollectionChangedEventArgs> exportCollectionHandler;
 
         private readonly WeakEventHandler<System.Collections.Specialized.NotifyCollectionChangedEventArgs> workspaceCollectionHandler;
 
-        private ObservableList<IModelCandidate> candidateWaypointCollections;
+        private NotifyingCollection<IModelCandidate> candidateWaypointCollections;
 
-        private ObservableList<IModelCandidate> candidateTracks;
+        private NotifyingCollection<IModelCandidate> candidateTracks;
 
-        private ObservableList<IModelCandidate> candidateUserMaps;
+        private NotifyingCollection<IModelCandidate> candidateUserMaps;
 
         private IVisualProvider visualProvider;
 
@@ -276,29 +276,29 @@ namespace Views
             }
         }
 
-        private ObservableList<IDeletable> GetTrackModels()
+        private NotifyingCollection<IDeletable> GetTrackModels()
         {
             if (trackModels == null)
             {
-                trackModels = new ObservableList<IDeletable>();
+                trackModels = new NotifyingCollection<IDeletable>();
             }
             return trackModels;
         }
 
-        private ObservableList<IDeletable> GetWaypointModels()
+        private NotifyingCollection<IDeletable> GetWaypointModels()
         {
             if (waypointModels == null)
             {
-                waypointModels = new ObservableList<IDeletable>();
+                waypointModels = new NotifyingCollection<IDeletable>();
             }
             return waypointModels;
         }
 
-        private ObservableList<IDeletable> GetUserMapModels()
+        private NotifyingCollection<IDeletable> GetUserMapModels()
         {
             if (userMapModels == null)
             {
-                userMapModels = new ObservableList<IDeletable>();
+                userMapModels = new NotifyingCollection<IDeletable>();
             }
             return userMapModels;
         }
@@ -331,37 +331,37 @@ namespace Views
             }
         }
 
-        public ObservableList<IModelCandidate> CandidateWaypointCollections
+        public NotifyingCollection<IModelCandidate> CandidateWaypointCollections
         {
             get
             {
                 if (candidateWaypointCollections == null)
                 {
-                    candidateWaypointCollections = new ObservableList<IModelCandidate>();
+                    candidateWaypointCollections = new NotifyingCollection<IModelCandidate>();
                 }
                 return candidateWaypointCollections;
             }
         }
 
-        public ObservableList<IModelCandidate> CandidateTracks
+        public NotifyingCollection<IModelCandidate> CandidateTracks
         {
             get
             {
                 if (candidateTracks == null)
                 {
-                    candidateTracks = new ObservableList<IModelCandidate>();
+                    candidateTracks = new NotifyingCollection<IModelCandidate>();
                 }
                 return candidateTracks;
             }
         }
 
-        public ObservableList<IModelCandidate> CandidateUserMaps
+        public NotifyingCollection<IModelCandidate> CandidateUserMaps
         {
             get
             {
                 if (candidateUserMaps == null)
                 {
-                    candidateUserMaps = new ObservableList<IModelCandidate>();
+                    candidateUserMaps = new NotifyingCollection<IModelCandidate>();
                 }
                 return candidateUserMaps;
             }

@@ -185,7 +185,7 @@ namespace Views
 			}
 		}
 
-		public ObservableList<ColourPalette> PaletteCollection
+		public NotifyingCollection<ColourPalette> PaletteCollection
 		{
 			get
 			{
@@ -420,7 +420,7 @@ namespace Views
 			}
 		}
 
-		public ObservableList<IDeletable> TideStations
+		public NotifyingCollection<IDeletable> TideStations
 		{
 			get
 			{

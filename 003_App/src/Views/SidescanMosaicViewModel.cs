@@ -223,7 +223,7 @@ namespace Views
             }
         }
 
-        public ObservableList<ColourPalette> PaletteCollection
+        public NotifyingCollection<ColourPalette> PaletteCollection
         {
             get
             {
@@ -647,14 +647,14 @@ namespace Views
                 }
             }
         }
-        ObservableList<SegmentViewModel> _SegmentViewModels;
-        public ObservableList<SegmentViewModel> SegmentViewModels
+        NotifyingCollection<SegmentViewModel> _SegmentViewModels;
+        public NotifyingCollection<SegmentViewModel> SegmentViewModels
         {
             get
             {
                 if (_SegmentViewModels == null)
                 {
-                    _SegmentViewModels = new ObservableList<SegmentViewModel>();
+                    _SegmentViewModels = new NotifyingCollection<SegmentViewModel>();
                 }
                 return _SegmentViewModels;
             }

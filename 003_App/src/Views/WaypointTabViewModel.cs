@@ -9,7 +9,7 @@ namespace Views
     /// </summary>
     public sealed class WaypointTabViewModel : PreviewViewModel
     {
-        public WaypointTabViewModel(WaypointModel model, ObservableList<ITabItem> tabItems) : base(model, tabItems)
+        public WaypointTabViewModel(WaypointModel model, NotifyingCollection<ITabItem> tabItems) : base(model, tabItems)
         {
         }
 

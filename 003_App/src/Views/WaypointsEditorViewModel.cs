@@ -55,7 +55,7 @@ namespace Views
         private bool _lockWaypoints = true;
         private List<int> _waypointColors;
 
-        private ObservableList<WaypointViewModel> _waypoints;
+        private NotifyingCollection<WaypointViewModel> _waypoints;
         private WaypointCollection _wpCollection;
         private IVisualProvider _visualProvider;
         private bool _forImageExport = false;
@@ -494,13 +494,13 @@ namespace Views
             }
         }
 
-        public ObservableList<WaypointViewModel> Waypoints
+        public NotifyingCollection<WaypointViewModel> Waypoints
         {
             get
             {
                 if (this._waypoints == null)
                 {
-                    this._waypoints = new ObservableList<WaypointViewModel>();
+                    this._waypoints = new NotifyingCollection<WaypointViewModel>();
                 }
 
                 return this._waypoints;

@@ -23,7 +23,7 @@ namespace App.Commands
 {
     public sealed class BoundaryEditorViewModel : ViewModelBase, IDisplayable, IExtentSource
     {
-        public ObservableList<LorroZo.MVVM.Model> AssetCollection;
+        public NotifyingCollection<LorroZo.MVVM.Model> AssetCollection;
         private LayerStack _visual_asset_collection;
         private ImageAggregatorService _image_aggregator;
         private WaypointManager _waypoint_manager;
@@ -239,12 +239,12 @@ namespace App.Commands
 
         #endregion
 
-        public ObservableList<LorroZo.MVVM.Model> Assets
+        public NotifyingCollection<LorroZo.MVVM.Model> Assets
         {
             get
             {
                 if (AssetCollection == null)
-                    AssetCollection = new ObservableList<LorroZo.MVVM.Model>();
+                    AssetCollection = new NotifyingCollection<LorroZo.MVVM.Model>();
                 return AssetCollection;
             }
             internal set

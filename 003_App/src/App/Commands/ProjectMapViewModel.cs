@@ -184,7 +184,7 @@ namespace App.Commands
         {
             get { return _TrackballTransformStateHolder ?? (_TrackballTransformStateHolder = new TrackballTransformState()); }
         }
-        public ObservableList<DepthPalette> PaletteCollection
+        public NotifyingCollection<DepthPalette> PaletteCollection
         {
             get
             {
