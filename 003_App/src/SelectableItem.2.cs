@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// Base for map objects whose look depends on a selection state; each Can* flag decides which
 /// states the object may enter.
 /// </summary>
-public abstract class SelectableItem : NotifyPropertyChanged, IMenuItemProvider
+public abstract class SelectableItem : NotifyPropertyChanged, IMenuProvider
 {
     private bool _canSelect;
     private bool _canMouseOver;

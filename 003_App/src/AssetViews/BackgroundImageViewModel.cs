@@ -10,11 +10,11 @@ using System.Windows.Input;
 
 namespace AssetViews
 {
-    public sealed partial class BackgroundImageViewModel : LayerViewModel, IMenuItemProvider, ICommandHost
+    public sealed partial class BackgroundImageViewModel : LayerViewModel, IMenuProvider, ICommandHost
     {
         PlotLayerCollection layer;
         private WaypointManager waypointViewModelManager;
-        private readonly CommandBinder commandSink;
+        private readonly CommandSink commandSink;
         private UndoHistoryManager undoManager;
 
         private BackgroundImage model;
@@ -56,7 +56,7 @@ namespace AssetViews
             };
             VisualProvider.GeoPlotterVisualCalibrate += VisualProvider_GeoPlotterVisualCalibrate;
 
-            commandSink = new CommandBinder();
+            commandSink = new CommandSink();
             commandSink.Add(ApplicationCommands.Delete, (o) => CanExecute(o), _ => Delete(_));
             // The undo history is created on first use, through UndoManager.
             commandSink.Add(ApplicationCommands.Undo, (s) => UndoManager.IsUndo(), s => UndoManager.Undo());
@@ -69,7 +69,7 @@ namespace AssetViews
             get { return waypointViewModelManager; }
         }
 
-        public CommandBinder CommandSink
+        public CommandSink CommandSink
         {
             get { return commandSink; }
         }

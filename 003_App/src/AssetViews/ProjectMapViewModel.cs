@@ -25,7 +25,7 @@ namespace AssetViews
     /// single plotter. It also routes the standard edit commands to whichever layer owns the
     /// current selection.
     /// </summary>
-    public sealed class ProjectMapViewModel : LayerViewModel, IMenuItemProvider, ICommandHost
+    public sealed class ProjectMapViewModel : LayerViewModel, IMenuProvider, ICommandHost
     {
         public AssetCollection<ExportableItem> AssetStore;
         private PlotLayerCollection _plotLayers;
@@ -38,7 +38,7 @@ namespace AssetViews
         private readonly MapBoundaryMapLayerViewModel _mapBoundaryMapLayerViewModel;
         private readonly MapLayerCollectionViewModel<PolygonMapLayerComponent> m_RegionBoundaryPolygonsViewModel;
         private readonly SpotDepthLayerViewModel m_SpotDepthLayerViewModel;
-        private readonly CommandBinder _commandSink;
+        private readonly CommandSink _commandSink;
         private readonly MapDropHandler _dropHandler;
         private eVisualPlotterMouseMode _mouseModeToResume;
         private readonly ProjectViewModel m_ProjectViewModel;
@@ -159,25 +159,25 @@ namespace AssetViews
             // from the model's boundaries.
             RebuildMapBoundaryPolygons();
 
-            _commandSink = new CommandBinder();
-            CommandSink.RegisterCommand(ApplicationCommands.Delete, CanDelete, a => Delete());
-            CommandSink.RegisterCommand(ApplicationCommands.Paste, CanPaste, Paste);
-            CommandSink.RegisterCommand(ApplicationCommands.Undo, CanUndo, Undo);
-            CommandSink.RegisterCommand(ApplicationCommands.Redo, CanRedo, Redo);
-            CommandSink.RegisterCommand(ApplicationCommands.Copy, CanCopy, Copy);
-            CommandSink.RegisterCommand(ApplicationCommands.Cut, CanCut, Cut);
+            _commandSink = new CommandSink();
+            CommandSink.Register(ApplicationCommands.Delete, CanDelete, a => Delete());
+            CommandSink.Register(ApplicationCommands.Paste, CanPaste, Paste);
+            CommandSink.Register(ApplicationCommands.Undo, CanUndo, Undo);
+            CommandSink.Register(ApplicationCommands.Redo, CanRedo, Redo);
+            CommandSink.Register(ApplicationCommands.Copy, CanCopy, Copy);
+            CommandSink.Register(ApplicationCommands.Cut, CanCut, Cut);
             // Select All is enabled only when the shoreline layer has components, and it selects
             // only those.
-            CommandSink.RegisterCommand(ApplicationCommands.SelectAll,
+            CommandSink.Register(ApplicationCommands.SelectAll,
                 a => MapBoundaryPolyLineViewModel.ViewModelComponents.Any(), SelectAll);
-            CommandSink.RegisterCommand(RoutedUICommands.EditGeometry, CanEditGeometry, EditGeometry);
-            CommandSink.RegisterCommand(RoutedUICommands.Edit, CanEditTrack,
+            CommandSink.Register(RoutedUICommands.EditGeometry, CanEditGeometry, EditGeometry);
+            CommandSink.Register(RoutedUICommands.Edit, CanEditTrack,
                 a => TrackPointDisplayVm?.EditTrackPoint(TrackPointDisplayVm?.SelectedTrackPoint));
-            CommandSink.RegisterCommand(RoutedUICommands.CancelEdit,
+            CommandSink.Register(RoutedUICommands.CancelEdit,
                 a => MapBoundaryPolyLineViewModel.IsEditingComponent,
                 a => MapBoundaryPolyLineViewModel.CancelEditingComponent());
-            CommandSink.RegisterCommand(RoutedUICommands.CommitEdit, CanCommitEdit, CommitEdit);
-            CommandSink.RegisterCommand(ApplicationCommands.New, a => true, NewForm);
+            CommandSink.Register(RoutedUICommands.CommitEdit, CanCommitEdit, CommitEdit);
+            CommandSink.Register(ApplicationCommands.New, a => true, NewForm);
         }
 
         public AssetCollection<ExportableItem> Assets
@@ -200,7 +200,7 @@ namespace AssetViews
         public SpotDepthLayerViewModel SpotDepthsViewModel => m_SpotDepthLayerViewModel;
         public List<Polygon> MapBoundaryPolygons { get; private set; }
 
-        public CommandBinder CommandSink => _commandSink;
+        public CommandSink CommandSink => _commandSink;
         public MapDropHandler DropHandler => _dropHandler;
 
         /// <summary>

@@ -19,13 +19,13 @@ namespace AssetViews
     /// Map workspace view model. It owns the plot layers, selection wiring, undo history and the
     /// command bindings for delete, undo, redo, edit and save.
     /// </summary>
-    public sealed class WorkspaceMapViewModel : LayerViewModel, IMenuItemProvider, ICommandHost
+    public sealed class WorkspaceMapViewModel : LayerViewModel, IMenuProvider, ICommandHost
     {
         private PlotLayerCollection layers;
         private bool waypointPaneExpanded;
         private readonly WaypointManager waypointManager;
         private TrackAssetProvider trackLayer;
-        private readonly CommandBinder commandSink;
+        private readonly CommandSink commandSink;
         private UndoHistoryManager undoManager;
         private bool openRegionSelectToolbar;
         private LorroZo.UserControls.GeoPlotterVisualProvider visualProvider;
@@ -56,14 +56,14 @@ namespace AssetViews
             // field set above. Moving this line before line 165 would subscribe through a null
             // reference.
             VisualProvider.GeoPlotterVisualPinDropped += WaypointViewModelManager.kuj;
-            commandSink = new CommandBinder();
+            commandSink = new CommandSink();
             // Delete and Save are enabled by any single or multi selection, while Edit needs a
             // single selected asset.
-            CommandSink.emq(ApplicationCommands.Delete, a => CanDelete(a), a => DeleteSelection());
-            CommandSink.emq(ApplicationCommands.Undo, a => CanUndo(a), a => Undo(a));
-            CommandSink.emq(ApplicationCommands.Redo, a => CanRedo(a), a => UndoManager.jip());
-            CommandSink.emq(LorroZo.RoutedCommands.RoutedUICommands.Edit, a => CanEdit(a), a => EditSelectedAsset());
-            CommandSink.emq(ApplicationCommands.Save, a => HasSelection(), a => Save(a));
+            CommandSink.Register(ApplicationCommands.Delete, a => CanDelete(a), a => DeleteSelection());
+            CommandSink.Register(ApplicationCommands.Undo, a => CanUndo(a), a => Undo(a));
+            CommandSink.Register(ApplicationCommands.Redo, a => CanRedo(a), a => UndoManager.jip());
+            CommandSink.Register(LorroZo.RoutedCommands.RoutedUICommands.Edit, a => CanEdit(a), a => EditSelectedAsset());
+            CommandSink.Register(ApplicationCommands.Save, a => HasSelection(), a => Save(a));
         }
 
         public bool WaypointPaneExpanded
@@ -93,7 +93,7 @@ namespace AssetViews
 
         public WaypointManager WaypointViewModelManager => waypointManager;
 
-        public CommandBinder CommandSink => commandSink;
+        public CommandSink CommandSink => commandSink;
 
         /// <summary>
         /// Built lazily on first use by commands or menus.

@@ -31,9 +31,9 @@ namespace Views
 
         private NotifyingCollection<IDeletable> userMapModels;
 
-        private readonly WeakEventHandler<System.Collections.Specialized.NotifyCollectionChangedEventArgs> exportCollectionHandler;
+        private readonly WeakEventListener<System.Collections.Specialized.NotifyCollectionChangedEventArgs> exportCollectionHandler;
 
-        private readonly WeakEventHandler<System.Collections.Specialized.NotifyCollectionChangedEventArgs> workspaceCollectionHandler;
+        private readonly WeakEventListener<System.Collections.Specialized.NotifyCollectionChangedEventArgs> workspaceCollectionHandler;
 
         private NotifyingCollection<IModelCandidate> candidateWaypointCollections;
 
@@ -50,7 +50,7 @@ namespace Views
             // It is kept in a readonly field because the weak event manager holds the listener
             // only weakly; without a strong reference here the handler could be collected and
             // updates would stop.
-            exportCollectionHandler = new WeakEventHandler<System.Collections.Specialized.NotifyCollectionChangedEventArgs>(delegate (object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs args)
+            exportCollectionHandler = new WeakEventListener<System.Collections.Specialized.NotifyCollectionChangedEventArgs>(delegate (object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs args)
             {
                 // NewItems are handled before OldItems, so a Replace adds the new item before
                 // dropping the old one. A Reset fills neither list, so nothing is mirrored for it.
@@ -77,7 +77,7 @@ namespace Views
 
             // Keeps the candidate lists in step with the workspace assets, held strongly here for
             // the same weak-listener reason as the export handler.
-            workspaceCollectionHandler = new WeakEventHandler<System.Collections.Specialized.NotifyCollectionChangedEventArgs>(delegate (object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs args)
+            workspaceCollectionHandler = new WeakEventListener<System.Collections.Specialized.NotifyCollectionChangedEventArgs>(delegate (object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs args)
             {
                 // A workspace item that is already a component is skipped by AddCandidate, so a
                 // new asset only becomes a candidate when the export lacks it.

@@ -37,7 +37,7 @@ namespace Views
 			// The listener is held in a field and registered through PropertyChangedEventManager,
 			// a WPF weak event. The model therefore does not keep this view model alive, but the
 			// field must live as long as the listener is needed.
-			modelChangedListener = new WeakEventHandler<PropertyChangedEventArgs>(delegate(object sender, PropertyChangedEventArgs e)
+			modelChangedListener = new WeakEventListener<PropertyChangedEventArgs>(delegate(object sender, PropertyChangedEventArgs e)
 			{
 				if (e.PropertyName == ResourceStrings.gcu(-904170717))
 				{
@@ -79,7 +79,7 @@ namespace Views
 			// String.Empty subscribes to every property change on the model. The handler itself
 			// filters on the property name.
 			PropertyChangedEventManager.AddListener(Model, modelChangedListener, string.Empty);
-			metricsChangedListener = new WeakEventHandler<EventArgs>(delegate(object sender, EventArgs e)
+			metricsChangedListener = new WeakEventListener<EventArgs>(delegate(object sender, EventArgs e)
 			{
 				__n3073d642455807b1758cc5da(ResourceStrings.gcu(-904246165));
 				__n3073d642455807b1758cc5da(ResourceStrings.gcu(-904178207));
@@ -1055,9 +1055,9 @@ namespace Views
 
 		private UndoStack undoStack;
 
-		private readonly WeakEventHandler<PropertyChangedEventArgs> modelChangedListener;
+		private readonly WeakEventListener<PropertyChangedEventArgs> modelChangedListener;
 
-		private readonly WeakEventHandler<EventArgs> metricsChangedListener;
+		private readonly WeakEventListener<EventArgs> metricsChangedListener;
 
 		private ExtentLayerSet extentLayers;
 

@@ -17,9 +17,9 @@ namespace Views {
         private vp imageAggregator;
         private ObservableCollection<anh> mapGroups;
         private anh selectedGroup;
-        private readonly WeakEventHandler<ox> drawCompleteHandler;
-        private readonly WeakEventHandler<ox> drawPointHandler;
-        private readonly WeakEventHandler<ox> drawDragHandler;
+        private readonly WeakEventListener<ox> drawCompleteHandler;
+        private readonly WeakEventListener<ox> drawPointHandler;
+        private readonly WeakEventListener<ox> drawDragHandler;
         private UndoStack undoManager;
         private nv editingPath;
         private ajs editingComponent;
@@ -83,14 +83,14 @@ namespace Views {
             }
             // Finishing a draw only affects the path in Draw mode, and only while a path is being
             // edited.
-            drawCompleteHandler = new WeakEventHandler<ox>(
+            drawCompleteHandler = new WeakEventListener<ox>(
                 (sender, args) => {
                     if (VisualProvider.VisualPlotterMouseMode == dje_qM9WH4XN2RT2DC629KV455BHM8G2B56WHTETWMLH5B6VPXAXC97LZ3RCXFKB9CEZ2XCB7NTAD7ELFW_ejd.Draw && EditingPath != null) {
                         EditingPath.dgh();
                     }
                 });
-            drawPointHandler = new WeakEventHandler<ox>(OnDrawPoint);
-            drawDragHandler = new WeakEventHandler<ox>(OnDrawDrag);
+            drawPointHandler = new WeakEventListener<ox>(OnDrawPoint);
+            drawDragHandler = new WeakEventListener<ox>(OnDrawDrag);
             // The handlers are kept in readonly fields so they live as long as this view model.
             abk.gnj(VisualProvider, drawCompleteHandler);
             aca.gpf(VisualProvider, drawPointHandler);

@@ -14,7 +14,7 @@ namespace Views
     public sealed class PathLayer : anh
     {
         private z pathCollection;
-        private readonly WeakEventHandler<NotifyCollectionChangedEventArgs> collectionChangedHandler;
+        private readonly WeakEventListener<NotifyCollectionChangedEventArgs> collectionChangedHandler;
         private ajn lineAssetLayer;
         private ObservableCollection<rd> items;
         public PathLayer(z c, dje_qNRRK4ZFZB2K94UEJ5VFVW96LH8H5UZ2W4EG55R6WZGMP4GAY47G8Y84WFN9HDH3AF9BR4493WXRVR_ejd d)
@@ -33,7 +33,7 @@ namespace Views
             // construction; the Level setter re-adds it at jcf(Level) without the offset.
             d.visual_layer_visual_line_assets.drl(jcf(Level) + 100, lineAssetLayer);
             // A weak handler is used so the stored collection does not keep this layer alive.
-            collectionChangedHandler = new WeakEventHandler<NotifyCollectionChangedEventArgs>(delegate (object v, NotifyCollectionChangedEventArgs x)
+            collectionChangedHandler = new WeakEventListener<NotifyCollectionChangedEventArgs>(delegate (object v, NotifyCollectionChangedEventArgs x)
             {
                 // Removals are handled before additions, so a Replace event drops the old item
                 // before adding the new one.

@@ -123,7 +123,7 @@ namespace Views
             };
             // Weak listeners let the mosaic and the selection manager hold this view model without
             // keeping it alive.
-            Weak_SegmentsCollectionChanged = new WeakEventHandler<NotifyCollectionChangedEventArgs>(
+            Weak_SegmentsCollectionChanged = new WeakEventListener<NotifyCollectionChangedEventArgs>(
                     (s, e) =>
                     {
                         // Removals are handled before additions so that a Replace, which carries
@@ -150,7 +150,7 @@ namespace Views
                 Weak_SegmentsCollectionChanged);
             if (VisualProvider.SelectionManager != null)
             {
-                Weak_SelectionPropertyChanged = new WeakEventHandler<PropertyChangedEventArgs>(
+                Weak_SelectionPropertyChanged = new WeakEventListener<PropertyChangedEventArgs>(
                     SelectionManager_PropertyChanged
                 );
                 PropertyChangedEventManager.AddListener(
@@ -159,7 +159,7 @@ namespace Views
                     string.Empty  // Empty for property name means ALL properties
                 );
             }
-            Weak_VisualProviderPropertyChanged = new WeakEventHandler<PropertyChangedEventArgs>(
+            Weak_VisualProviderPropertyChanged = new WeakEventListener<PropertyChangedEventArgs>(
                 VisualProvider_PropertyChanged
             );
             PropertyChangedEventManager.AddListener(
@@ -1066,9 +1066,9 @@ namespace Views
 
 
         private bool sidescanRegionSelected;
-        private WeakEventHandler<PropertyChangedEventArgs> Weak_SelectionPropertyChanged;
-        private WeakEventHandler<PropertyChangedEventArgs> Weak_VisualProviderPropertyChanged;
-        private WeakEventHandler<NotifyCollectionChangedEventArgs> Weak_SegmentsCollectionChanged;
+        private WeakEventListener<PropertyChangedEventArgs> Weak_SelectionPropertyChanged;
+        private WeakEventListener<PropertyChangedEventArgs> Weak_VisualProviderPropertyChanged;
+        private WeakEventListener<NotifyCollectionChangedEventArgs> Weak_SegmentsCollectionChanged;
         GPSMapExtent selectedRegion;
 
         private void SelectionManager_PropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -11,7 +11,7 @@ namespace Views
 {
     public sealed partial class ImagePreviewPopup : Popup
     {
-        private WeakEventHandler<PropertyChangedEventArgs> _pcem;
+        private WeakEventListener<PropertyChangedEventArgs> _pcem;
         private System.Nullable<double> _zoom;
 
         public ImagePreviewPopup()
@@ -25,7 +25,7 @@ namespace Views
                 if (this.DataContext != null)
                 {
                     PreviewViewModel vm = this.DataContext as PreviewViewModel;
-                    _pcem = new WeakEventHandler<PropertyChangedEventArgs>((o, e2) =>
+                    _pcem = new WeakEventListener<PropertyChangedEventArgs>((o, e2) =>
                     {
                         if (e2.PropertyName == "ImagePath")
                         {

@@ -1,7 +1,7 @@
 namespace Views {
     public sealed class TimeRangeView : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector {
         private SegmentViewModel segment;
-        private readonly WeakEventHandler<System.ComponentModel.PropertyChangedEventArgs> segmentPropertyChangedHandler;
+        private readonly WeakEventListener<System.ComponentModel.PropertyChangedEventArgs> segmentPropertyChangedHandler;
         internal AC.AvalonControlsLibrary.Controls.RangeSlider rangeSlider;
         private bool contentLoaded;
         public TimeRangeView() {
@@ -19,7 +19,7 @@ namespace Views {
                     System.ComponentModel.PropertyChangedEventManager.AddListener(((System.ComponentModel.INotifyPropertyChanged)(segment)), segmentPropertyChangedHandler, string.Empty);
                 }
             };
-            this.segmentPropertyChangedHandler = new WeakEventHandler<System.ComponentModel.PropertyChangedEventArgs>(delegate(object sender, System.ComponentModel.PropertyChangedEventArgs e) {
+            this.segmentPropertyChangedHandler = new WeakEventListener<System.ComponentModel.PropertyChangedEventArgs>(delegate(object sender, System.ComponentModel.PropertyChangedEventArgs e) {
                 if (((e.PropertyName == ResourceStrings.gcu(-904151068)) 
                             && (segment.VisibleStartTimeMS != rangeSlider.RangeStartSelected)) 
                             || ((e.PropertyName == ResourceStrings.gcu(-904151091)) 

@@ -29,23 +29,23 @@ namespace Views
         public static ImageSource UnlockedImage = new BitmapImage(new Uri("pack://application:,,,/BraleZo.GUI;component/Resources/LockImg_State2.png"));
 
         // Weak events for appropriate binding
-        private readonly WeakEventHandler<PropertyChangedEventArgs> _propertyChangedEventArgsWeakEventHandler;
+        private readonly WeakEventListener<PropertyChangedEventArgs> _propertyChangedEventArgsWeakEventHandler;
         /// <summary>
         /// Mirrors the model's collection changes into Waypoints, so added and removed models gain
         /// or lose their view models.
         /// </summary>
-        private readonly WeakEventHandler<NotifyCollectionChangedEventArgs> _collectionChangedWeakEventHandler;
+        private readonly WeakEventListener<NotifyCollectionChangedEventArgs> _collectionChangedWeakEventHandler;
         /// <summary>
         /// Clears are handled separately, because a cleared collection gives no OldItems to match
         /// view models against.
         /// </summary>
-        private readonly WeakEventHandler<EventArgs> _collectionClearedWeakEventHandler;
-        private readonly WeakEventHandler<EventArgs> _mediaChangedWeakEventHandler;
+        private readonly WeakEventListener<EventArgs> _collectionClearedWeakEventHandler;
+        private readonly WeakEventListener<EventArgs> _mediaChangedWeakEventHandler;
         /// <summary>
         /// Created only when the manager has a SelectionManager, so this field stays null when that
         /// manager is null.
         /// </summary>
-        private readonly WeakEventHandler<PropertyChangedEventArgs> _selectedAssetChangedWeakEventHandler;
+        private readonly WeakEventListener<PropertyChangedEventArgs> _selectedAssetChangedWeakEventHandler;
 
         private SelectionManager _selectionManager;
         private WaypointManager _waypointManager;
@@ -75,18 +75,18 @@ namespace Views
             this._selectionManager = waypointManager.SelectionManager;
             this._waypointManager = waypointManager;
 
-            this._propertyChangedEventArgsWeakEventHandler = new WeakEventHandler<PropertyChangedEventArgs>(this.OnPropertyChanged);
+            this._propertyChangedEventArgsWeakEventHandler = new WeakEventListener<PropertyChangedEventArgs>(this.OnPropertyChanged);
             PropertyChangedEventManager.AddListener(this.Model, this._propertyChangedEventArgsWeakEventHandler, string.Empty);
 
-            this._collectionChangedWeakEventHandler = new WeakEventHandler<NotifyCollectionChangedEventArgs>(this.OnWaypointsChanged);
+            this._collectionChangedWeakEventHandler = new WeakEventListener<NotifyCollectionChangedEventArgs>(this.OnWaypointsChanged);
             CollectionChangedEventManager.AddListener(Model.Waypoints, this._collectionChangedWeakEventHandler);
 
-            this._collectionClearedWeakEventHandler = new WeakEventHandler<EventArgs>(this.OnWaypointsCleared);
+            this._collectionClearedWeakEventHandler = new WeakEventListener<EventArgs>(this.OnWaypointsCleared);
             EventHelper<WaypointModel>.AddListener(this.Model.Waypoints, this._collectionClearedWeakEventHandler);
 
             if (this._selectionManager != null)
             {
-                this._selectedAssetChangedWeakEventHandler = new WeakEventHandler<PropertyChangedEventArgs>(
+                this._selectedAssetChangedWeakEventHandler = new WeakEventListener<PropertyChangedEventArgs>(
                     (sender, e) =>
                         {
                             // Only SelectedAsset changes matter; every other property raised by
@@ -116,7 +116,7 @@ namespace Views
             this.PopulateWaypointObservableCollection();
 
             this._mediaChangedWeakEventHandler =
-                new WeakEventHandler<EventArgs>(
+                new WeakEventListener<EventArgs>(
                     (s, e) =>
                         {
                             // After a media change every waypoint-derived binding is refreshed,

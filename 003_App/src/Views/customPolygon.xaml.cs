@@ -22,7 +22,7 @@ namespace Views
         /// <summary>
         /// Weak listener for changes of the model's paths
         /// </summary>
-        private readonly WeakEventHandler<NotifyCollectionChangedEventArgs> areaChangedListener;
+        private readonly WeakEventListener<NotifyCollectionChangedEventArgs> areaChangedListener;
 
         /// <summary>
         /// The visual layer of this layer
@@ -49,7 +49,7 @@ namespace Views
 
             // use listeners and weak references to keep stuff more up to date with
             // background changes
-            this.areaChangedListener = new WeakEventHandler<NotifyCollectionChangedEventArgs>(new EventHandler<NotifyCollectionChangedEventArgs>(OnAreaChange));
+            this.areaChangedListener = new WeakEventListener<NotifyCollectionChangedEventArgs>(new EventHandler<NotifyCollectionChangedEventArgs>(OnAreaChange));
             CollectionChangedEventManager.AddListener(this.areaCollection.Items, this.areaChangedListener);
         }
 

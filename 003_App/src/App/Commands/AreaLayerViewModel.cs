@@ -14,7 +14,7 @@ namespace App.Commands
     public sealed class AreaLayerViewModel : LayerViewModelBase
     {
         AreaLayer areaLayer;
-        private readonly WeakEventHandler<NotifyCollectionChangedEventArgs> itemsChangedListener;
+        private readonly WeakEventListener<NotifyCollectionChangedEventArgs> itemsChangedListener;
         VisualAreaLayer visualAreaLayer;
         ObservableCollection<AreaItemViewModel> items;
         public AreaLayerViewModel(AreaLayer layer, MapLayerContext context)
@@ -31,7 +31,7 @@ namespace App.Commands
             context.visual_layer_visual_area_assets.Insert(GetLayerIndex(areaLayer.Level), visualAreaLayer);
             // The listener is weak, so the layer's collection does not keep this view model alive
             // through the subscription.
-            itemsChangedListener = new WeakEventHandler<NotifyCollectionChangedEventArgs>(OnAreasChanged);
+            itemsChangedListener = new WeakEventListener<NotifyCollectionChangedEventArgs>(OnAreasChanged);
             CollectionChangedEventManager.AddListener(areaLayer.Items, itemsChangedListener);
         }
 

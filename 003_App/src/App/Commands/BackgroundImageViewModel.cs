@@ -15,11 +15,11 @@ namespace App.Commands
     /// <summary>
     /// Acts as an abstracted SOURCE OF TRUTH surrounding a background image.
     /// </summary>
-    public sealed partial class BackgroundImageViewModel : MapItemViewModel, IMenuItemProvider, ICommandSinkProvider
+    public sealed partial class BackgroundImageViewModel : MapItemViewModel, IMenuProvider, ICommandSinkProvider
     {
         private MapSurface mapSurface;
         private WaypointManager waypointsViewModel;
-        private readonly CommandBinder commandSink;
+        private readonly CommandSink commandSink;
         private UndoRedoViewModel undoManager;
         private CalibrationPopup calibratePopupViewModel;
         private CalibrationMode calibrateMode;
@@ -84,23 +84,23 @@ namespace App.Commands
                 CalibratePopupViewModel.IsOpen = true;
             };
 
-            //Initialise a new instance of the CommandBinder class:
-            commandSink = new CommandBinder();
+            //Initialise a new instance of the CommandSink class:
+            commandSink = new CommandSink();
 
             //Register a sink for the delete action.
-            CommandSink.RegisterSink(ApplicationCommands.Delete,
+            CommandSink.Register(ApplicationCommands.Delete,
                 d => DeleteCanExecute(),
                 d => DeleteExecuted());
 
             // Undo and redo go through the shared global undo manager, so they can reverse
             // commands issued from other views too.
-            CommandSink.RegisterSink(ApplicationCommands.Undo, d => UndoManager.CanUndo(), d => UndoManager.Undo());
-            CommandSink.RegisterSink(ApplicationCommands.Redo, d => UndoManager.CanRedo(), d => UndoManager.Redo());
+            CommandSink.Register(ApplicationCommands.Undo, d => UndoManager.CanUndo(), d => UndoManager.Undo());
+            CommandSink.Register(ApplicationCommands.Redo, d => UndoManager.CanRedo(), d => UndoManager.Redo());
         }
 
         public WaypointManager WaypointViewModelManager => waypointsViewModel;
 
-        public CommandBinder CommandSink => commandSink;
+        public CommandSink CommandSink => commandSink;
 
         /// <summary>
         /// Created on first use so every caller shares one wrapper around the global undo manager.

@@ -27,15 +27,15 @@ namespace App.Commands
         private LayerStack _visual_asset_collection;
         private ImageAggregatorService _image_aggregator;
         private WaypointManager _waypoint_manager;
-        protected readonly WeakEventHandler<NotifyCollectionChangedEventArgs> trackCollectionChangedHandler;
-        protected readonly WeakEventHandler<ModelChangedEventArgs> modelChangedHandler;
-        protected readonly WeakEventHandler<NotifyCollectionChangedEventArgs> componentTracksChangedHandler;
-        protected readonly WeakEventHandler<ModelChangedEventArgs> extentChangedHandler;
-        protected readonly WeakEventHandler<PropertyChangedEventArgs> modelPropertyChangedHandler;
-        private WeakEventHandler<PropertyChangedEventArgs> _selection_changed_handler;
-        private readonly WeakEventHandler<GeoPlotterMouseEventArgs> _selection_finish_handler;
-        private readonly WeakEventHandler<GeoPlotterMouseEventArgs> _selection_begin_handler;
-        private readonly WeakEventHandler<GeoPlotterMouseEventArgs> _mouse_down_handler;
+        protected readonly WeakEventListener<NotifyCollectionChangedEventArgs> trackCollectionChangedHandler;
+        protected readonly WeakEventListener<ModelChangedEventArgs> modelChangedHandler;
+        protected readonly WeakEventListener<NotifyCollectionChangedEventArgs> componentTracksChangedHandler;
+        protected readonly WeakEventListener<ModelChangedEventArgs> extentChangedHandler;
+        protected readonly WeakEventListener<PropertyChangedEventArgs> modelPropertyChangedHandler;
+        private WeakEventListener<PropertyChangedEventArgs> _selection_changed_handler;
+        private readonly WeakEventListener<GeoPlotterMouseEventArgs> _selection_finish_handler;
+        private readonly WeakEventListener<GeoPlotterMouseEventArgs> _selection_begin_handler;
+        private readonly WeakEventListener<GeoPlotterMouseEventArgs> _mouse_down_handler;
         private TrackPointDisplayViewModel _track_point_display_vm;
         private ProjectEditorViewModel _project_view_model;
         private EditingPathInfo _editing_path;
@@ -87,7 +87,7 @@ namespace App.Commands
             };
             VisualProvider.GeoPlotterVisualPinDropped += WaypointViewModelManager.HandlePinDrop;
 
-            this._selection_changed_handler = new WeakEventHandler<PropertyChangedEventArgs>((o, d) =>
+            this._selection_changed_handler = new WeakEventListener<PropertyChangedEventArgs>((o, d) =>
             {
                 if (d.PropertyName == "SelectedAsset")
                 {
@@ -105,7 +105,7 @@ namespace App.Commands
             });
             PropertyChangedEventManager.AddListener(VisualProvider.SelectionManager, _selection_changed_handler, string.Empty);
 
-            this.modelPropertyChangedHandler = new WeakEventHandler<PropertyChangedEventArgs>((o, d) =>
+            this.modelPropertyChangedHandler = new WeakEventListener<PropertyChangedEventArgs>((o, d) =>
             {
                 if (d.PropertyName == "CompositeTrack" || d.PropertyName == "CandidateTracks" || d.PropertyName == "NMEA_NextLineSourceType" || d.PropertyName == "Extent")
                 {
@@ -120,16 +120,16 @@ namespace App.Commands
             });
             PropertyChangedEventManager.AddListener(Model, modelPropertyChangedHandler, string.Empty);
 
-            componentTracksChangedHandler = new WeakEventHandler<NotifyCollectionChangedEventArgs>(OnComponentTracksChanged);
+            componentTracksChangedHandler = new WeakEventListener<NotifyCollectionChangedEventArgs>(OnComponentTracksChanged);
             CollectionChangedEventManager.AddListener(Model.ComponentTracks, componentTracksChangedHandler);
 
-            modelChangedHandler = new WeakEventHandler<ModelChangedEventArgs>((o, d) =>
+            modelChangedHandler = new WeakEventListener<ModelChangedEventArgs>((o, d) =>
             {
                 RebuildMapBoundaryPolygons();
             });
             ModelChangedEventManager<MapBoundary>.AddListener(Model.GetMapBoundaries(), modelChangedHandler);
 
-            trackCollectionChangedHandler = new WeakEventHandler<NotifyCollectionChangedEventArgs>((o, d) =>
+            trackCollectionChangedHandler = new WeakEventListener<NotifyCollectionChangedEventArgs>((o, d) =>
             {
                 RebuildMapBoundaryPolygons();
             });
@@ -138,9 +138,9 @@ namespace App.Commands
             // This first build runs after the listeners are attached, so it reflects the model
             // state at construction.
             RebuildMapBoundaryPolygons();
-            _selection_finish_handler = new WeakEventHandler<GeoPlotterMouseEventArgs>(_mouse_selection_finish_weak_manager);
-            _selection_begin_handler = new WeakEventHandler<GeoPlotterMouseEventArgs>(_mouse_selection_begin_weak_manager);
-            _mouse_down_handler = new WeakEventHandler<GeoPlotterMouseEventArgs>(_mouse_down_weak_manager);
+            _selection_finish_handler = new WeakEventListener<GeoPlotterMouseEventArgs>(_mouse_selection_finish_weak_manager);
+            _selection_begin_handler = new WeakEventListener<GeoPlotterMouseEventArgs>(_mouse_selection_begin_weak_manager);
+            _mouse_down_handler = new WeakEventListener<GeoPlotterMouseEventArgs>(_mouse_down_weak_manager);
             MouseSelectionFinishedEventManager.AddListener(VisualProvider, _selection_finish_handler);
             MouseSelectionBeganEventManager.AddListener(VisualProvider, _selection_begin_handler);
             MouseDownEventManager.AddListener(VisualProvider, _mouse_down_handler);

@@ -25,8 +25,8 @@ namespace App.Commands
         DepthAdjusterViewModel _adjuster_vm;
         WaypointManager _waypoint_viewmodel_manager;
         UndoStack _undo_manager;
-        readonly WeakEventHandler<PropertyChangedEventArgs> _model_listener;
-        readonly WeakEventHandler<EventArgs> _modified_listener;
+        readonly WeakEventListener<PropertyChangedEventArgs> _model_listener;
+        readonly WeakEventListener<EventArgs> _modified_listener;
         LayerCollection _layers;
         SidescanMosaicViewModel _sidescan_vm;
         bool _is_creating_tiled_mosaic;
@@ -49,9 +49,9 @@ namespace App.Commands
             VisualProvider.SelectionManager.MultiSelectionManager.WaypointViewModelManager = _waypoint_viewmodel_manager;
             VisualProvider.ContextMenuGenerator = new ContextMenuGenerator(this, VisualProvider.SelectionManager);
             // Weak handlers stop the model and the event hub from keeping this view model alive.
-            _model_listener = new WeakEventHandler<PropertyChangedEventArgs>(new EventHandler<PropertyChangedEventArgs>(Model_PropertyChanged));
+            _model_listener = new WeakEventListener<PropertyChangedEventArgs>(new EventHandler<PropertyChangedEventArgs>(Model_PropertyChanged));
             PropertyChangedEventManager.AddListener(Model, _model_listener, string.Empty);
-            _modified_listener = new WeakEventHandler<EventArgs>(new EventHandler<EventArgs>(m_Model_Modified));
+            _modified_listener = new WeakEventListener<EventArgs>(new EventHandler<EventArgs>(m_Model_Modified));
             EventHub.Subscribe(_modified_listener);
             var tide_vm = new TideChartViewModel(Model.TimeZone, null);
             // The tide range is null when the track has no start time or no tide info. Otherwise

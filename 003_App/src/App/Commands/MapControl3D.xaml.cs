@@ -21,7 +21,7 @@ namespace App.Commands {
 		private static ImageBrush compassBrush = new ImageBrush(new BitmapImage(new Uri(ResourceStrings.Get(1109240000))));
 		private static DiffuseMaterial compassMaterial;
 
-		private readonly WeakPropertyChangedListener<PropertyChangedEventArgs> propertyChangedListener;
+		private readonly WeakEventListener<PropertyChangedEventArgs> propertyChangedListener;
 		private DragState dragState;
 		private bool isMiddleDragging;
 
@@ -119,7 +119,7 @@ namespace App.Commands {
 
 			// The listener is created last, after the lambda above has been attached. It runs only
 			// when DataContextChanged fires, so it is set by then.
-			propertyChangedListener = new WeakPropertyChangedListener<PropertyChangedEventArgs>(OnViewModelPropertyChanged);
+			propertyChangedListener = new WeakEventListener<PropertyChangedEventArgs>(OnViewModelPropertyChanged);
 		}
 
 		private void OnUnloaded(object sender, RoutedEventArgs e) {

@@ -32,9 +32,9 @@ namespace App.Commands
         BackgroundMapViewModel _visual_provider;
         UndoStack _UndoManager;
 
-        private readonly WeakPropertyChangedListener<PlotterMouseEventArgs> _mouseDownListener;
-        private readonly WeakPropertyChangedListener<PlotterMouseEventArgs> _mouseMoveListener;
-        private readonly WeakPropertyChangedListener<PlotterMouseEventArgs> _mouseUpListener;
+        private readonly WeakEventListener<PlotterMouseEventArgs> _mouseDownListener;
+        private readonly WeakEventListener<PlotterMouseEventArgs> _mouseMoveListener;
+        private readonly WeakEventListener<PlotterMouseEventArgs> _mouseUpListener;
 
         /// <summary>
         /// Order matters here. Both stacks must exist before the provider is built from them. The
@@ -74,9 +74,9 @@ namespace App.Commands
             }
             // The listeners are kept in readonly fields so they live exactly as long as this view
             // model.
-            _mouseDownListener = new WeakPropertyChangedListener<PlotterMouseEventArgs>(new EventHandler<PlotterMouseEventArgs>(draw_down));
-            _mouseMoveListener = new WeakPropertyChangedListener<PlotterMouseEventArgs>(new EventHandler<PlotterMouseEventArgs>(draw_moved));
-            _mouseUpListener = new WeakPropertyChangedListener<PlotterMouseEventArgs>(new EventHandler<PlotterMouseEventArgs>(draw_up));
+            _mouseDownListener = new WeakEventListener<PlotterMouseEventArgs>(new EventHandler<PlotterMouseEventArgs>(draw_down));
+            _mouseMoveListener = new WeakEventListener<PlotterMouseEventArgs>(new EventHandler<PlotterMouseEventArgs>(draw_moved));
+            _mouseUpListener = new WeakEventListener<PlotterMouseEventArgs>(new EventHandler<PlotterMouseEventArgs>(draw_up));
             MouseDownEventManager.AddListener(VisualProvider, _mouseDownListener);
             MouseMoveEventManager.AddListener(VisualProvider, _mouseMoveListener);
             MouseUpEventManager.AddListener(VisualProvider, _mouseUpListener);

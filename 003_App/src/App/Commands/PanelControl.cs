@@ -21,9 +21,9 @@ namespace App.Commands
         #region Private Variables
 
         private VisualCollection visuals;
-        private readonly WeakEventHandler<VisualsChangedArgs> visualsChangedHandler;
-        private readonly WeakEventHandler<ComponentsChangedArgs> componentsChangedHandler;
-        private readonly WeakEventHandler<PropertyChangedEventArgs> propertyChangedHandler;
+        private readonly WeakEventListener<VisualsChangedArgs> visualsChangedHandler;
+        private readonly WeakEventListener<ComponentsChangedArgs> componentsChangedHandler;
+        private readonly WeakEventListener<PropertyChangedEventArgs> propertyChangedHandler;
         private GPSMapExtent _anim;
         private GPSMapExtent _finalExtent;
         private HoverDelayToken _lastContextMenuTimer;
@@ -72,9 +72,9 @@ namespace App.Commands
             UseLayoutRounding = true;
             SnapsToDevicePixels = true;
 
-            visualsChangedHandler = new WeakEventHandler<VisualsChangedArgs>(OnVisualsChanged);
-            componentsChangedHandler = new WeakEventHandler<ComponentsChangedArgs>(OnComponentsChanged);
-            propertyChangedHandler = new WeakEventHandler<PropertyChangedEventArgs>(VisualProviderPropertyChanged);
+            visualsChangedHandler = new WeakEventListener<VisualsChangedArgs>(OnVisualsChanged);
+            componentsChangedHandler = new WeakEventListener<ComponentsChangedArgs>(OnComponentsChanged);
+            propertyChangedHandler = new WeakEventListener<PropertyChangedEventArgs>(VisualProviderPropertyChanged);
         }
 
         #endregion

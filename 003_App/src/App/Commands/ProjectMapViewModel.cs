@@ -19,14 +19,14 @@ namespace App.Commands
 
         public bool isReady = true;
 
-        private readonly WeakPropertyChangedListener<PropertyChangedEventArgs> _projectListener;
+        private readonly WeakEventListener<PropertyChangedEventArgs> _projectListener;
 
         public ProjectMapViewModel(ProjectEditorViewModel projectViewModel)
         {
             Model = projectViewModel.Model;
             ProjectViewModel = projectViewModel;
 
-            _projectListener = new WeakPropertyChangedListener<PropertyChangedEventArgs>(new EventHandler<PropertyChangedEventArgs>((sender, e) =>
+            _projectListener = new WeakEventListener<PropertyChangedEventArgs>(new EventHandler<PropertyChangedEventArgs>((sender, e) =>
             {
                 if (e.PropertyName == ResourceStrings.GetString(1109208395))
                 {

@@ -45,9 +45,9 @@ namespace App.Commands
 		private MapVisualProvider _visualProvider;
 		private PositionInfo _sharedPositionInfo;
 		private ExtentProvider _extentProvider;
-		private readonly WeakEventHandler<PropertyChangedEventArgs> _visualProviderPropertyChangedEventHandler;
-		private readonly WeakEventHandler<NotifyCollectionChangedEventArgs> _segmentsContainerPropertyChangedEventHandler;
-		private readonly WeakEventHandler<PropertyChangedEventArgs> _selectionManagerPropertyChangedEventHandler;
+		private readonly WeakEventListener<PropertyChangedEventArgs> _visualProviderPropertyChangedEventHandler;
+		private readonly WeakEventListener<NotifyCollectionChangedEventArgs> _segmentsContainerPropertyChangedEventHandler;
+		private readonly WeakEventListener<PropertyChangedEventArgs> _selectionManagerPropertyChangedEventHandler;
 		private WaypointManager _waypointViewModelManager;
 		private SidescanRenderer _renderer;
 		private bool _sidescanRegionSelected = false;
@@ -144,7 +144,7 @@ namespace App.Commands
 			};
 			// Weak handlers let the model's collection and the selection manager hold this view
 			// model without keeping it alive.
-			_segmentsContainerPropertyChangedEventHandler = new WeakEventHandler<NotifyCollectionChangedEventArgs>((sender, args) =>
+			_segmentsContainerPropertyChangedEventHandler = new WeakEventListener<NotifyCollectionChangedEventArgs>((sender, args) =>
 			{
 				if (args.OldItems != null)
 				{
@@ -173,10 +173,10 @@ namespace App.Commands
 			CollectionChangedEventManager.AddListener(model.SidescanSegments, _segmentsContainerPropertyChangedEventHandler);
 			if (_visualProvider.SelectionManager != null)
 			{
-				_selectionManagerPropertyChangedEventHandler = new WeakEventHandler<PropertyChangedEventArgs>(OnSelectionManagerPropertyChanged);
+				_selectionManagerPropertyChangedEventHandler = new WeakEventListener<PropertyChangedEventArgs>(OnSelectionManagerPropertyChanged);
 				PropertyChangedEventManager.AddListener(_visualProvider.SelectionManager, _selectionManagerPropertyChangedEventHandler, String.Empty);
 			}
-			_visualProviderPropertyChangedEventHandler = new WeakEventHandler<PropertyChangedEventArgs>((view, args) =>
+			_visualProviderPropertyChangedEventHandler = new WeakEventListener<PropertyChangedEventArgs>((view, args) =>
 			{
 				// Changing the map tool discards any selected region, so the export-region command
 				// does not act on a stale rectangle.

@@ -22,7 +22,7 @@ namespace LorroZo.UserControls
         /// keeps only a weak reference to its listener, and without this field the listener could
         /// be collected and updates would stop.
         /// </summary>
-        private readonly WeakEventHandler<System.EventArgs> _onChanged;
+        private readonly WeakEventListener<System.EventArgs> _onChanged;
         private bool _render_details;
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace LorroZo.UserControls
         {
             Map = map;
             RenderDetails = render_details;
-            _onChanged = new WeakEventHandler<System.EventArgs>((o, args) =>
+            _onChanged = new WeakEventListener<System.EventArgs>((o, args) =>
             {
                 // Any change on the map is relayed as a change of this whole asset.
                 if (VisualAssetChanged != null)

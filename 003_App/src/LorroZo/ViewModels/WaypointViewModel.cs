@@ -24,10 +24,10 @@ namespace LorroZo.ViewModels
         /// The handler objects are kept in fields so they stay reachable for as long as this view
         /// model exists. The weak event managers hold them only weakly.
         /// </summary>
-        private readonly WeakEventHandler<PropertyChangedEventArgs> observableObject_PropertyChangedEventWeakEventListener;
-        private readonly WeakEventHandler<PropertyChangedEventArgs> waypointCollection_PropertyChangedEventWeakEventListener;
-        private readonly WeakEventHandler<NotifyCollectionChangedEventArgs> imageCollection_CollectionChangedEventWeakEventListener;
-        private readonly WeakEventHandler<EventArgs> eventHub_ChangedEventWeakEventListener;
+        private readonly WeakEventListener<PropertyChangedEventArgs> observableObject_PropertyChangedEventWeakEventListener;
+        private readonly WeakEventListener<PropertyChangedEventArgs> waypointCollection_PropertyChangedEventWeakEventListener;
+        private readonly WeakEventListener<NotifyCollectionChangedEventArgs> imageCollection_CollectionChangedEventWeakEventListener;
+        private readonly WeakEventListener<EventArgs> eventHub_ChangedEventWeakEventListener;
 
         public WaypointViewModel(AssetInfo model, WaypointCollectionViewModel waypoint_collection)
         {
@@ -35,22 +35,22 @@ namespace LorroZo.ViewModels
             WaypointCollectionViewModel = waypoint_collection;
             // listen for specific property change events
             observableObject_PropertyChangedEventWeakEventListener =
-                new WeakEventHandler<PropertyChangedEventArgs>(WaypointCollectionViewModel_PropertyChanged);
+                new WeakEventListener<PropertyChangedEventArgs>(WaypointCollectionViewModel_PropertyChanged);
             // With an empty property name, PropertyChangedEventManager delivers every property
             // change, and the handler switch picks the ones it needs. The weak manager does not
             // keep this view model alive through the collection or the model.
             PropertyChangedEventManager.AddListener(WaypointCollectionViewModel, observableObject_PropertyChangedEventWeakEventListener, string.Empty);
             waypointCollection_PropertyChangedEventWeakEventListener =
-                new WeakEventHandler<PropertyChangedEventArgs>(ObservableObject_PropertyChangedEventHandler);
+                new WeakEventListener<PropertyChangedEventArgs>(ObservableObject_PropertyChangedEventHandler);
             PropertyChangedEventManager.AddListener(Model, waypointCollection_PropertyChangedEventWeakEventListener, string.Empty);
             imageCollection_CollectionChangedEventWeakEventListener =
-                new WeakEventHandler<NotifyCollectionChangedEventArgs>(ImageCollectionViewModel_CollectionChangedEventHandler);
+                new WeakEventListener<NotifyCollectionChangedEventArgs>(ImageCollectionViewModel_CollectionChangedEventHandler);
             // One handler serves both the Notes and the Images collections, because the same three
             // summary properties depend on both counts.
             CollectionChangedEventManager.AddListener(Model.Notes, imageCollection_CollectionChangedEventWeakEventListener);
             CollectionChangedEventManager.AddListener(Model.Images, imageCollection_CollectionChangedEventWeakEventListener);
             eventHub_ChangedEventWeakEventListener =
-                new WeakEventHandler<EventArgs>(EventHub_ChangedEventHandler);
+                new WeakEventListener<EventArgs>(EventHub_ChangedEventHandler);
             EventHub.AddListener(eventHub_ChangedEventWeakEventListener);
         }
 
