@@ -176,7 +176,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         w.ShowDialog();
     }
 
-    public ICommand ConfigureLiveData => new RelayCommand2(a => DisplayNewLiveDataConfig());
+    public ICommand ConfigureLiveData => new RelayCommand(a => DisplayNewLiveDataConfig());
 
     PaletteManager _paletteEditorViewModel;
     public PaletteManager PaletteEditorViewModel =>
@@ -197,8 +197,8 @@ public sealed class AppSettingsViewModel : ViewModelBase
         set { _helpfileLocation = value; OnPropertyChanged("HelpfileLocation"); }
     }
 
-    public ICommand ClearHelpfileLocation => new RelayCommand2(a => HelpfileLocation = string.Empty);
-    public ICommand BrowseHelpfileLocation => new RelayCommand2(a => BrowseForHelpFile());
+    public ICommand ClearHelpfileLocation => new RelayCommand(a => HelpfileLocation = string.Empty);
+    public ICommand BrowseHelpfileLocation => new RelayCommand(a => BrowseForHelpFile());
 
     void BrowseForHelpFile()
     {
@@ -247,7 +247,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         private set { _tideStationSettingsViewModel = value; }
     }
 
-    public ICommand ManageMapSourcesCommand => new RelayCommand2(a => ManageMapSources());
+    public ICommand ManageMapSourcesCommand => new RelayCommand(a => ManageMapSources());
 
     void ManageMapSources()
     {
@@ -321,7 +321,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         get { return _equipmentProfileListboxViewModel ?? (_equipmentProfileListboxViewModel = new EquipmentProfilesViewModel()); }
     }
 
-    public ICommand EditEquipmentProfilesCommand => new RelayCommand2(a => LaunchEquipmentProfileConfig());
+    public ICommand EditEquipmentProfilesCommand => new RelayCommand(a => LaunchEquipmentProfileConfig());
 
     void LaunchEquipmentProfileConfig()
     {
@@ -408,7 +408,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         set { _backgroundMapPath = value; OnPropertyChanged("BackgroundMapPath"); }
     }
 
-    public ICommand EditPalettes => new RelayCommand2(a =>
+    public ICommand EditPalettes => new RelayCommand(a =>
     {
         var wnd = new PaletteEditorWindow();
         wnd.DataContext = new PaletteManager();
@@ -428,7 +428,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         }
     }
 
-    public ICommand EnglishSettings => new RelayCommand2(a =>
+    public ICommand EnglishSettings => new RelayCommand(a =>
     {
         DistanceUnitsSetting = DistanceUnitsSetting.English;
         DepthUnitsSetting = eDepthUnitsSetting.English;
@@ -436,7 +436,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         SpeedUnitsSetting = SpeedUnitsSetting.Knots;
     });
 
-    public ICommand MetricSettings => new RelayCommand2(a =>
+    public ICommand MetricSettings => new RelayCommand(a =>
     {
         DistanceUnitsSetting = DistanceUnitsSetting.Metric;
         DepthUnitsSetting = eDepthUnitsSetting.Metric;
@@ -592,7 +592,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         }
     }
 
-    public ICommand LocateWXTide => new RelayCommand2(a => AttemptWXTideLocate());
+    public ICommand LocateWXTide => new RelayCommand(a => AttemptWXTideLocate());
 
     private static string LocateDefault()
     {
@@ -630,7 +630,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         }
     }
 
-    public ICommand LocateIMC => new RelayCommand2(a => AttemptIMCLocate());
+    public ICommand LocateIMC => new RelayCommand(a => AttemptIMCLocate());
 
     void AttemptIMCLocate()
     {
@@ -688,7 +688,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         }
     }
 
-    public ICommand ExportSettings => new RelayCommand2(a => ExportSettingsToFile());
+    public ICommand ExportSettings => new RelayCommand(a => ExportSettingsToFile());
 
     void ExportSettingsToFile()
     {
@@ -711,7 +711,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         }
     }
 
-    public ICommand ImportSettings => new RelayCommand2(a => ImportSettingsFromFile());
+    public ICommand ImportSettings => new RelayCommand(a => ImportSettingsFromFile());
 
     void ImportSettingsFromFile()
     {

@@ -115,7 +115,7 @@ public sealed class AtlasExportViewModel : ViewModelBase
     {
         get
         {
-            return new RelayCommand2(s => ExportFile(),
+            return new RelayCommand(s => ExportFile(),
                 s => SelectedMapStyle != null &&
                      !SelectedMapStyle.CannotExportMap &&
                      !SelectedMapStyle.MapStyleNotAvailable);

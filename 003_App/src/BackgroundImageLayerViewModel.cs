@@ -73,7 +73,7 @@ public sealed class BackgroundImageLayerViewModel : SelectableItem
             {
                 // "Unload" runs the edit command, which opens the image's editor tab.
                 Header = "Unload",
-                Command = new RelayCommand2(EditCommand),
+                Command = new RelayCommand(EditCommand),
                 Icon = new Image
                 {
                     Source = new BitmapImage(new Uri("pack://application:,,,/Resources/materialDesign/discoverWhite.png")),
@@ -84,7 +84,7 @@ public sealed class BackgroundImageLayerViewModel : SelectableItem
             new MenuItem
             {
                 Header = "Delete",
-                Command = new RelayCommand2(DeleteCommand),
+                Command = new RelayCommand(DeleteCommand),
                 Icon = new Image
                 {
                     Source = new BitmapImage(new Uri("pack://application:,,,/Resources/materialDesign/deleteWhite.png")),

@@ -25,7 +25,7 @@ public sealed class BackgroundImageTreeItem : TreeNodeViewModel
         if (TreeViewModel.SelectedItems.Count < 2)
         {
             ContextMenu.Items.Add(new Separator());
-            ContextMenu.Items.Add(new MenuItem() { Header = "Continuous Colors...", Command = new RelayCommand2(SetColorMapProperties) });
+            ContextMenu.Items.Add(new MenuItem() { Header = "Continuous Colors...", Command = new RelayCommand(SetColorMapProperties) });
         }
 
         // Cast expects every selected model to be a BackgroundImage. Any other type throws
@@ -58,7 +58,7 @@ public sealed class BackgroundImageTreeItem : TreeNodeViewModel
         if (TreeViewModel.SelectedItems.Count < 2)
         {
             ContextMenu.Items.Add(new Separator());
-            ContextMenu.Items.Add(new MenuItem() { Header = "One to one", Command = new RelayCommand2(o => ShowInMasterView()), Icon = new Image() { Source = new BitmapImage(new System.Uri(@"/LorroZo;component/Images/zoom_1_1-24x24.png", System.UriKind.Relative)), Height = 16, Width = 16 } });
+            ContextMenu.Items.Add(new MenuItem() { Header = "One to one", Command = new RelayCommand(o => ShowInMasterView()), Icon = new Image() { Source = new BitmapImage(new System.Uri(@"/LorroZo;component/Images/zoom_1_1-24x24.png", System.UriKind.Relative)), Height = 16, Width = 16 } });
             __n4aac0cd7e2b92bac53d64beb("");
         }
     }

@@ -32,7 +32,7 @@ public sealed class BackgroundMapSettingsViewModel : ViewModelBase
     {
         get
         {
-            return new RelayCommand2(a =>
+            return new RelayCommand(a =>
             {
                 VistaFolderBrowserDialog fld = new VistaFolderBrowserDialog();
                 fld.ShowNewFolderButton = false;
@@ -77,7 +77,7 @@ public sealed class BackgroundMapSettingsViewModel : ViewModelBase
     {
         get
         {
-            return new RelayCommand2(a =>
+            return new RelayCommand(a =>
             {
                 BackgroundMapDirectoryCollection.Level1.Level = GetDir(BackgroundMapDirectoryCollection.Level1.Level);
             });
@@ -89,7 +89,7 @@ public sealed class BackgroundMapSettingsViewModel : ViewModelBase
     {
         get
         {
-            return new RelayCommand2(a =>
+            return new RelayCommand(a =>
             {
                 BackgroundMapDirectoryCollection.Level2.Level = GetDir(BackgroundMapDirectoryCollection.Level2.Level);
             });
@@ -101,7 +101,7 @@ public sealed class BackgroundMapSettingsViewModel : ViewModelBase
     {
         get
         {
-            return new RelayCommand2(a =>
+            return new RelayCommand(a =>
             {
                 BackgroundMapDirectoryCollection.Level3.Level = GetDir(BackgroundMapDirectoryCollection.Level3.Level);
             });
@@ -113,7 +113,7 @@ public sealed class BackgroundMapSettingsViewModel : ViewModelBase
     {
         get
         {
-            return new RelayCommand2(a =>
+            return new RelayCommand(a =>
             {
                 BackgroundMapDirectoryCollection.Level4.Level = GetDir(BackgroundMapDirectoryCollection.Level4.Level);
             });
@@ -127,7 +127,7 @@ public sealed class BackgroundMapSettingsViewModel : ViewModelBase
     {
         get
         {
-            return new RelayCommand2(a =>
+            return new RelayCommand(a =>
             {
                 BackgroundMapDirectoryCollection.Level5.Level = GetDir(BackgroundMapDirectoryCollection.Level5.Level);
             });

@@ -990,8 +990,8 @@ public sealed class NmeaConnectionManager : ViewModelBase2
 public sealed class NameInputDialogViewModel : ViewModelBase2
 {
     private NameAcceptedHandler nameAccepted;
-    private RelayCommand2 cancelCommand;
-    private RelayCommand2 okCommand;
+    private RelayCommand cancelCommand;
+    private RelayCommand okCommand;
     private string name;
 
     private System.Nullable<bool> dialogResult;
@@ -1006,13 +1006,13 @@ public sealed class NameInputDialogViewModel : ViewModelBase2
         nameAccepted = func;
     }
 
-    public RelayCommand2 CancelCommand
+    public RelayCommand CancelCommand
     {
         get
         {
             if (cancelCommand == null)
             {
-                cancelCommand = new RelayCommand2(ExecuteCancel);
+                cancelCommand = new RelayCommand(ExecuteCancel);
             }
 
             return cancelCommand;
@@ -1028,13 +1028,13 @@ public sealed class NameInputDialogViewModel : ViewModelBase2
         IsOpen = false;
     }
 
-    public RelayCommand2 OKCommand
+    public RelayCommand OKCommand
     {
         get
         {
             if (okCommand == null)
             {
-                okCommand = new RelayCommand2(e => Accept(), CanExecuteOk);
+                okCommand = new RelayCommand(e => Accept(), CanExecuteOk);
             }
 
             return okCommand;

@@ -61,7 +61,7 @@ public abstract class ColourSwatchBase : ViewModelBase2
 		get
 		{
 			// Remove is enabled only while a colour is selected.
-			return new RelayCommand2((param) => ClearSelectedColor(), (param) => OnRemoveOrSimilar(param));
+			return new RelayCommand((param) => ClearSelectedColor(), (param) => OnRemoveOrSimilar(param));
 		}
 	}
 

@@ -52,7 +52,7 @@ public sealed class ContextMenuBuilder : ContextMenuGenerator
 			menuItems.Add(new MenuItem
 			{
 				Header = StringTable.Lookup(303890814),
-				Command = new RelayCommand2(_ => (mappableAsset as SpotDepthMapItem).Edit()),
+				Command = new RelayCommand(_ => (mappableAsset as SpotDepthMapItem).Edit()),
 
 				Icon = new Image
 				{
@@ -86,7 +86,7 @@ public sealed class ContextMenuBuilder : ContextMenuGenerator
 			{
 				Header = StringTable.Lookup(303857670),
 				Command =
-					new RelayCommand2(_ => _tcDocumentFactory.UndoManager.AddAndExecute(new ProjectTrackRemoval(_tcDocumentFactory.Model, track))),
+					new RelayCommand(_ => _tcDocumentFactory.UndoManager.AddAndExecute(new ProjectTrackRemoval(_tcDocumentFactory.Model, track))),
 				Icon = new Image
 				{
 					Source = new BitmapImage(new Uri(StringTable.Lookup(303857703))),

@@ -52,9 +52,9 @@ public sealed class DeleteAssetsDialogViewModel : ViewModelBase2
     /// <summary>
     /// A new command instance is created on every read of the property.
     /// </summary>
-    public RelayCommand2 CancelCommand
+    public RelayCommand CancelCommand
     {
-        get { return new RelayCommand2(OnCancel); }
+        get { return new RelayCommand(OnCancel); }
     }
 
     private void Cancel()
@@ -63,9 +63,9 @@ public sealed class DeleteAssetsDialogViewModel : ViewModelBase2
         DialogResult = false;
     }
 
-    public RelayCommand2 OKCommand
+    public RelayCommand OKCommand
     {
-        get { return new RelayCommand2(OnOk); }
+        get { return new RelayCommand(OnOk); }
     }
 
     public bool? DialogResult

@@ -180,7 +180,7 @@ public abstract class DepthPalette : ViewModelBase2
     {
         get
         {
-            return new RelayCommand2(new Action<object>(PaletteClearAction));
+            return new RelayCommand(new Action<object>(PaletteClearAction));
         }
     }
 

@@ -161,7 +161,7 @@ public sealed class EquipmentProfileViewModel : ViewModelBase
         {
             // A new command object is built on every get, so each binding read receives a distinct
             // instance.
-            return new RelayCommand2((arg) =>
+            return new RelayCommand((arg) =>
             {
                 Edit();
             });
@@ -177,7 +177,7 @@ public sealed class EquipmentProfileViewModel : ViewModelBase
     {
         get
         {
-            return new RelayCommand2((arg) =>
+            return new RelayCommand((arg) =>
             {
                 Delete();
             });

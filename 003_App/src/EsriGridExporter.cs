@@ -27,7 +27,7 @@ public sealed class EsriGridExporter : ViewModelBase
         project_vm = project;
     }
 
-    public System.Windows.Input.ICommand WriteFile => new RelayCommand2(a => output_to_file());
+    public System.Windows.Input.ICommand WriteFile => new RelayCommand(a => output_to_file());
     public int MAX_CELL_SIZE => 20;
 
     /// <summary>

@@ -75,7 +75,7 @@ public sealed class FolderBrowserModel : ViewModelBase2, IDropTarget, IDragSourc
     {
         get
         {
-            return new RelayCommand2(param => ColumnHeaderClickHandler(param));
+            return new RelayCommand(param => ColumnHeaderClickHandler(param));
         }
     }
 
@@ -221,11 +221,11 @@ public sealed class FolderBrowserModel : ViewModelBase2, IDropTarget, IDragSourc
         get { return FolderTree.FoldersAsList; }
     }
 
-    public RelayCommand2 NewFolderCommand
+    public RelayCommand NewFolderCommand
     {
         get
         {
-            return new RelayCommand2(param => CreateFolder(null));
+            return new RelayCommand(param => CreateFolder(null));
         }
     }
 

@@ -17,11 +17,11 @@ internal sealed class FolderSelectionViewModel : ViewModelBase
     {
     }
 
-    public RelayCommand2 Browse
+    public RelayCommand Browse
     {
         get
         {
-            return new RelayCommand2(OnBrowse);
+            return new RelayCommand(OnBrowse);
         }
     }
 

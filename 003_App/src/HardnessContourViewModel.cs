@@ -109,7 +109,7 @@ public sealed class HardnessContourViewModel : BottomTypeLayerBase
     /// <summary>
     /// A new command is built on each read, and it can always execute.
     /// </summary>
-    public ICommand RegenerateHardness => new RelayCommand2(s => Regenerate(), k => true);
+    public ICommand RegenerateHardness => new RelayCommand(s => Regenerate(), k => true);
 
     private void Regenerate()
     {

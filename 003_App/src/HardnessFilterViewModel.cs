@@ -143,7 +143,7 @@ public sealed class HardnessFilterViewModel : ViewModelBase2
     { 
         get 
         { 
-            return new RelayCommand2(
+            return new RelayCommand(
                 new System.Action<object>(this.ExecuteApplyRange), 
                 new System.Predicate<object>(this.CanExecuteApplyRange)); 
         } 

@@ -57,7 +57,7 @@ public sealed class LicenseViewModel : ViewModelBase
 	/// The command properties create a new command on each read, and they are enabled only while
 	/// the current key checks valid.
 	/// </summary>
-	public RelayCommand2 WriteFileRequestCommand => new RelayCommand2((object parameter) => WriteRequestFile(), (object parameter) => isLicenseValid);
+	public RelayCommand WriteFileRequestCommand => new RelayCommand((object parameter) => WriteRequestFile(), (object parameter) => isLicenseValid);
 
 	private void WriteRequestFile()
 	{
@@ -97,7 +97,7 @@ public sealed class LicenseViewModel : ViewModelBase
 		}
 	}
 
-	public RelayCommand2 ReadFileResponseCommand => new RelayCommand2((object parameter) => ReadResponseFile(), (object parameter) => isLicenseValid);
+	public RelayCommand ReadFileResponseCommand => new RelayCommand((object parameter) => ReadResponseFile(), (object parameter) => isLicenseValid);
 
 	private void ReadResponseFile()
 	{
@@ -150,7 +150,7 @@ public sealed class LicenseViewModel : ViewModelBase
 		CloseDialog();
 	}
 
-	public RelayCommand2 ActivateLicenseCommand => new RelayCommand2((object parameter) => ActivateOnline(), (object parameter) => isLicenseValid);
+	public RelayCommand ActivateLicenseCommand => new RelayCommand((object parameter) => ActivateOnline(), (object parameter) => isLicenseValid);
 
 	private void ActivateOnline()
 	{
@@ -188,7 +188,7 @@ public sealed class LicenseViewModel : ViewModelBase
 		}
 	}
 
-	public RelayCommand2 ExtendTrialCommand => new RelayCommand2((object parameter) => ExtendTrial(), (object parameter) => hasTrialKey);
+	public RelayCommand ExtendTrialCommand => new RelayCommand((object parameter) => ExtendTrial(), (object parameter) => hasTrialKey);
 
 	private void ExtendTrial()
 	{

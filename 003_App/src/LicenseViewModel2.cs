@@ -116,7 +116,7 @@ internal sealed class LicenseViewModel2 : ViewModelBase
     {
         get
         {
-            return new RelayCommand2(a => ShowUpgradeDialog(UpgradeTarget.VolumesAndAreas), a => !LicenseStatus.HasVolumes());
+            return new RelayCommand(a => ShowUpgradeDialog(UpgradeTarget.VolumesAndAreas), a => !LicenseStatus.HasVolumes());
         }
     }
 
@@ -156,7 +156,7 @@ internal sealed class LicenseViewModel2 : ViewModelBase
     {
         get
         {
-            return new RelayCommand2(a => ShowUpgradeDialog(UpgradeTarget.Bluetooth), a => !LicenseStatus.HasBluetooth());
+            return new RelayCommand(a => ShowUpgradeDialog(UpgradeTarget.Bluetooth), a => !LicenseStatus.HasBluetooth());
         }
     }
 
@@ -181,7 +181,7 @@ internal sealed class LicenseViewModel2 : ViewModelBase
         get
         {
             // Side scan can be offered only on a licensed copy, unlike the other upgrades.
-            return new RelayCommand2(a => ShowUpgradeDialog(UpgradeTarget.SideScan), a => !LicenseStatus.HasSideScan() && LicenseStatus.Current.IsLicensed);
+            return new RelayCommand(a => ShowUpgradeDialog(UpgradeTarget.SideScan), a => !LicenseStatus.HasSideScan() && LicenseStatus.Current.IsLicensed);
         }
     }
 
@@ -215,7 +215,7 @@ internal sealed class LicenseViewModel2 : ViewModelBase
     {
         get
         {
-            return new RelayCommand2(a => CopyLicenseToClipboard(), a => LicenseManager.GetIsActivated());
+            return new RelayCommand(a => CopyLicenseToClipboard(), a => LicenseManager.GetIsActivated());
         }
     }
 
@@ -236,7 +236,7 @@ internal sealed class LicenseViewModel2 : ViewModelBase
     {
         get
         {
-            return new RelayCommand2(a => ShowThirdPartyLicenses());
+            return new RelayCommand(a => ShowThirdPartyLicenses());
         }
     }
 
@@ -251,17 +251,17 @@ internal sealed class LicenseViewModel2 : ViewModelBase
 
     public ICommand BuyLorroZoCommand
     {
-        get { return new RelayCommand2(OpenPurchasePage); }
+        get { return new RelayCommand(OpenPurchasePage); }
     }
 
     public ICommand ActivateLicenseCommand
     {
-        get { return new RelayCommand2(a => ShowActivationDialog()); }
+        get { return new RelayCommand(a => ShowActivationDialog()); }
     }
 
     public ICommand DeactivateLicenseCommand
     {
-        get { return new RelayCommand2(DeactivateLicense, a => LicenseManager.GetIsActivated()); }
+        get { return new RelayCommand(DeactivateLicense, a => LicenseManager.GetIsActivated()); }
     }
 
     private void RefreshLicenseProperties()
@@ -318,7 +318,7 @@ internal sealed class LicenseViewModel2 : ViewModelBase
     {
         get
         {
-            return new RelayCommand2(a => ReactivateLicense(), a => LicenseManager.GetIsActivated());
+            return new RelayCommand(a => ReactivateLicense(), a => LicenseManager.GetIsActivated());
         }
     }
 

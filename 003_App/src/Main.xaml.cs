@@ -343,7 +343,7 @@ public sealed class HeadingPanel : ViewModelBase2
     /// <summary>
     /// Gets an ICommand object to show the NMEA connection help
     /// </summary>
-    public System.Windows.Input.ICommand ShowNMEASettings => new RelayCommand2(_ => NmeaConnectionManager.Instance.ShowConnectionHelp());
+    public System.Windows.Input.ICommand ShowNMEASettings => new RelayCommand(_ => NmeaConnectionManager.Instance.ShowConnectionHelp());
 
     /// <summary>
     /// Gets or sets whether the NMEA reader is turned on

@@ -95,14 +95,14 @@ public sealed class MapLayerListController : ViewModelBase2
             Header = StringTable.Lookup("IDS_STRING1408") + (SelectedComponents.Count > 1 ? StringTable.Lookup("IDS_STRING1409") : string.Empty) + StringTable.Lookup("IDS_STRING747"),
             Icon = new Image { Source = new BitmapImage(new Uri(StringTable.Lookup("IDI_SEND"), UriKind.RelativeOrAbsolute)), Height = 16, Width = 16 }
         };
-        exportLayersMenu.Items.Add(new MenuItem() { Header = StringTable.Lookup("IDS_STRING1412"), Command = new RelayCommand2(new Action<object>(NewProject)), Icon = new Image { Source = new BitmapImage(new Uri("Icons/icons8-shutdown-project-16.png", UriKind.RelativeOrAbsolute)), Height = 16, Width = 16 } });
+        exportLayersMenu.Items.Add(new MenuItem() { Header = StringTable.Lookup("IDS_STRING1412"), Command = new RelayCommand(new Action<object>(NewProject)), Icon = new Image { Source = new BitmapImage(new Uri("Icons/icons8-shutdown-project-16.png", UriKind.RelativeOrAbsolute)), Height = 16, Width = 16 } });
 
         IEnumerable<Project> projects = WorkspaceManager.Instance.WorkspaceAssets[typeof(Project)].Cast<Project>().ToList();
         foreach (Project project in projects)
         {
             // The current project is left out of the export targets.
             if (project != ProjectViewModel?.Model)
-                exportLayersMenu.Items.Add(new MenuItem() { Header = project.Name, Command = new RelayCommand2(new Action<object>((a) => ExportSelectedLayerToProject(project))) });
+                exportLayersMenu.Items.Add(new MenuItem() { Header = project.Name, Command = new RelayCommand(new Action<object>((a) => ExportSelectedLayerToProject(project))) });
         }
 
         return new List<object>
@@ -118,7 +118,7 @@ public sealed class MapLayerListController : ViewModelBase2
             new Separator(),
             new MenuItem()
             {
-                Command = new RelayCommand2(new Action<object>((a) => ProjectMapLayerManagerViewModel?.DuplicateLayer(SelectedMapLayer?.MapLayerViewModel?.MapLayer))
+                Command = new RelayCommand(new Action<object>((a) => ProjectMapLayerManagerViewModel?.DuplicateLayer(SelectedMapLayer?.MapLayerViewModel?.MapLayer))
                     , new Predicate<object>((a) => SelectedComponents.Count == 1)), Header = StringTable.Lookup("IDS_STRING1411")
             },
             CommandIconCatalog.CreateMenuItem(ApplicationCommands.Delete, null),

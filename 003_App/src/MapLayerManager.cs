@@ -197,7 +197,7 @@ public abstract class MapLayerManager
     {
         get
         {
-            return new RelayCommand2(a =>
+            return new RelayCommand(a =>
             {
                 NewCommand();
             });
@@ -593,7 +593,7 @@ public abstract class MapLayerManager
 
     public ICommand ImportLayersCommand()
     {
-        return new RelayCommand2(ImportFromSourceCommand);
+        return new RelayCommand(ImportFromSourceCommand);
     }
 
     /// <summary>

@@ -102,7 +102,7 @@ public class MapLayerViewModelBase : ViewModelBase2, IGeographicExtentProvider
     /// <summary>
     /// Each read makes a new command object.
     /// </summary>
-    public ICommand DetachLayer => new RelayCommand2(DetachLayerCommand);
+    public ICommand DetachLayer => new RelayCommand(DetachLayerCommand);
 
     public bool IsGenerated => mapLayer.IsGenerated;
 
@@ -147,7 +147,7 @@ public class MapLayerViewModelBase : ViewModelBase2, IGeographicExtentProvider
             new Separator(),
             new MenuItem
             {
-                Command = new RelayCommand2(DuplicateLayerCommand),
+                Command = new RelayCommand(DuplicateLayerCommand),
                 Header = "_ExportAreas"
             },
             CommandIconCatalog.CreateMenuItem(ApplicationCommands.Delete, null),

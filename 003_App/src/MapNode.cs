@@ -76,20 +76,20 @@ public sealed class MapNode : SelectableItem
             new MenuItem()
             {
                 Header = "Open",
-                Command = new RelayCommand2(EditCommandExecuted),
+                Command = new RelayCommand(EditCommandExecuted),
                 Icon = new Image() { Source = new BitmapImage(new System.Uri(@"Icons/bathy_highres_grid.png", System.UriKind.Relative)), Height = 16, Width = 16 }
             },
             new MenuItem()
             {
                 Header = "Save",
-                Command = new RelayCommand2(param => WorkspaceManager.Instance.DeleteAssets( new List<UserMap>() { Map }, true)),
+                Command = new RelayCommand(param => WorkspaceManager.Instance.DeleteAssets( new List<UserMap>() { Map }, true)),
                 Icon = new Image() { Source = new BitmapImage(new System.Uri(@"Icons/save.png", System.UriKind.Relative)), Height = 16, Width = 16 }
             },
             new Separator(),
             new MenuItem()
             {
                 Header = "Delete",
-                Command = new RelayCommand2(DeleteCommandExecuted),
+                Command = new RelayCommand(DeleteCommandExecuted),
                 Icon = new Image(){ Source = new BitmapImage(new System.Uri(@"Icons/delete.png", System.UriKind.Relative)), Height = 16, Width = 16 }
             }
         };

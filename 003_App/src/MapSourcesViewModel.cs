@@ -49,17 +49,17 @@ public sealed class MapSourcesViewModel : ViewModelBase
 	{
 		// A new command is built on every get, so bindings that read the property again get a
 		// different instance.
-		get { return new RelayCommand2(DeleteMapSource, CanDeleteMapSource); }
+		get { return new RelayCommand(DeleteMapSource, CanDeleteMapSource); }
 	}
 
     public ICommand AddHTTPMapSourceCommand
     {
-        get { return new RelayCommand2(o => AddBruTilteMapSource(BruTileMapTileSource.eBrutileMapSourceType.HTTP)); }
+        get { return new RelayCommand(o => AddBruTilteMapSource(BruTileMapTileSource.eBrutileMapSourceType.HTTP)); }
     }
 
     public ICommand AddWMTSMapSourceCommand
     {
-        get { return new RelayCommand2(o => AddBruTilteMapSource(BruTileMapTileSource.eBrutileMapSourceType.WMTS)); }
+        get { return new RelayCommand(o => AddBruTilteMapSource(BruTileMapTileSource.eBrutileMapSourceType.WMTS)); }
     }
 
 	private void DeleteMapSource(object a)
@@ -122,7 +122,7 @@ public sealed class MapSourcesViewModel : ViewModelBase
 
     public ICommand EditMapSourceCommand
     {
-        get { return new RelayCommand2(o => EditBruTileMapSource(), CanEditBruTileMapSource); }
+        get { return new RelayCommand(o => EditBruTileMapSource(), CanEditBruTileMapSource); }
     }
 
     private void EditBruTileMapSource()

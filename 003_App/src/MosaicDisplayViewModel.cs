@@ -48,7 +48,7 @@ public sealed class MosaicDisplayViewModel : ViewModelBase2
 
     public ICommand ApplyActiveFilters
     {
-        get { return new RelayCommand2(parameter => ApplyFilters?.Invoke()); }
+        get { return new RelayCommand(parameter => ApplyFilters?.Invoke()); }
     }
 
     public bool IsMosaicView

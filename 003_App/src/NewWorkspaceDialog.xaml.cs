@@ -11,8 +11,8 @@ public sealed class StartupViewModel : ViewModelBase2
 
 	private System.Collections.ObjectModel.ObservableCollection<WorkspaceViewModel> _recent_workspaces;
 	private bool? _dialog_result;
-	private RelayCommand2 _new_ws_command;
-	private RelayCommand2 _open_file_command;
+	private RelayCommand _new_ws_command;
+	private RelayCommand _open_file_command;
 
 	/// <summary>
 	/// Both menus share one recent-workspace source. Picking a file opens it directly, while
@@ -123,7 +123,7 @@ public sealed class StartupViewModel : ViewModelBase2
 	{
 		get
 		{
-			return _new_ws_command ?? (_new_ws_command = new RelayCommand2(param => NewWorkspace(param)));
+			return _new_ws_command ?? (_new_ws_command = new RelayCommand(param => NewWorkspace(param)));
 		}
 	}
 
@@ -142,7 +142,7 @@ public sealed class StartupViewModel : ViewModelBase2
 	{
 		get
 		{
-			return _open_file_command ?? (_open_file_command = new RelayCommand2(o => OpenFileHandler(null)));
+			return _open_file_command ?? (_open_file_command = new RelayCommand(o => OpenFileHandler(null)));
 		}
 	}
 

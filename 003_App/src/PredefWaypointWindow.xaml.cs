@@ -215,11 +215,11 @@ public class WaypointEditor : ViewModelBase
 		}
 	}
 
-	public RelayCommand2 DeleteWaypointCommand
+	public RelayCommand DeleteWaypointCommand
 	{
 		get
 		{
-			return new RelayCommand2(param => Delete(param));
+			return new RelayCommand(param => Delete(param));
 		}
 	}
 
@@ -255,11 +255,11 @@ public class WaypointEditor : ViewModelBase
 	}
 
 
-	public RelayCommand2 NewWaypointCollection
+	public RelayCommand NewWaypointCollection
 	{
 		get
 		{
-			return new RelayCommand2(param => AddCollection(param));
+			return new RelayCommand(param => AddCollection(param));
 		}
 	}
 

@@ -18,7 +18,7 @@ public sealed class ProcessDialog: ViewModelBase
     public ICommand Abort
     {
         // Each read of the property creates a new command instance.
-        get { return new RelayCommand2(new Action<object>(OnAbort)); }
+        get { return new RelayCommand(new Action<object>(OnAbort)); }
     }
 
     private void OnAbort(object parameter)

@@ -300,9 +300,9 @@ public sealed class PaletteManager : ViewModelBase2
     }
 
     #region Commands
-    public ICommand NewRGBPaletteCommand => new RelayCommand2(a => NewRGBPalette());
-    public ICommand NewAT5PaletteCommand => new RelayCommand2(a => NewAT5Palette());
-    public ICommand DeletePaletteCommand => new RelayCommand2(a => DeletePalette(), a => IsPaletteSelected());
+    public ICommand NewRGBPaletteCommand => new RelayCommand(a => NewRGBPalette());
+    public ICommand NewAT5PaletteCommand => new RelayCommand(a => NewAT5Palette());
+    public ICommand DeletePaletteCommand => new RelayCommand(a => DeletePalette(), a => IsPaletteSelected());
     private void DeletePalette()
     {
         var window = new Views.ConfirmDialog{
@@ -346,9 +346,9 @@ public sealed class PaletteManager : ViewModelBase2
         SelectedPalette = pal;
     }
 
-    public RelayCommand2 ExportPalettes => new RelayCommand2(a => ExportPals(), a => PalettesSelected());
+    public RelayCommand ExportPalettes => new RelayCommand(a => ExportPals(), a => PalettesSelected());
 
-    public RelayCommand2 ImportPalettes => new RelayCommand2(a => Import());
+    public RelayCommand ImportPalettes => new RelayCommand(a => Import());
 
     /// <summary>
     /// Appends every RGB and AT5 palette from the chosen XML file, with DTD processing and external

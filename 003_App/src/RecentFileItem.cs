@@ -22,7 +22,7 @@ public sealed class RecentFileItem
     /// <summary>
     /// Builds a new command object on every read.
     /// </summary>
-    public ICommand ButtonClicked => new RelayCommand2(new Action<object>(OnButtonClicked));
+    public ICommand ButtonClicked => new RelayCommand(new Action<object>(OnButtonClicked));
 
     public string FullFilename => details.FileName;
 

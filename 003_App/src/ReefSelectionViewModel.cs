@@ -252,7 +252,7 @@ public sealed class ReefSelectionViewModel : ViewModelBase2
     /// <summary>
     /// A new command object is created on each read.
     /// </summary>
-    public ICommand Clear => new RelayCommand2(_ => ClearColours());
+    public ICommand Clear => new RelayCommand(_ => ClearColours());
 
     /// <summary>
     ///     reset the view model

@@ -181,7 +181,7 @@ public sealed class SegmentContextMenu : LorroZo.ViewModels.ContextMenuGenerator
                     {
                         Header = "Split segment",
                         Icon = new Image() { Source = new BitmapImage(new Uri(@"pack://application:,,,/Images/CutSplit.png")), Height = 16, Width = 16 },
-                        Command = new RelayCommand2(add =>
+                        Command = new RelayCommand(add =>
                         {
                             ssi.SplitSegment();
                         }),

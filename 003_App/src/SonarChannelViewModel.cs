@@ -213,7 +213,7 @@ public class SonarChannelViewModel : ViewModelBase2
     
 
 
-public ICommand UseSettingsAsDefault => new RelayCommand2(OnUseSettingsAsDefault);
+public ICommand UseSettingsAsDefault => new RelayCommand(OnUseSettingsAsDefault);
 
     /// <summary>
     /// Saves only the appearance settings as the channel's defaults; limits and scale are not

@@ -241,7 +241,7 @@ public sealed class SonarViewerViewModel : ViewModelBase2
     {
         get
         {
-            return new RelayCommand2(f =>
+            return new RelayCommand(f =>
             {
                 zpCancelDepthCalibration();
             });
@@ -252,7 +252,7 @@ public sealed class SonarViewerViewModel : ViewModelBase2
     {
         get
         {
-            return new RelayCommand2(f =>
+            return new RelayCommand(f =>
             {
                 zpSaveDepthCalibration();
             });
@@ -725,7 +725,7 @@ public sealed class SonarViewerViewModel : ViewModelBase2
     {
         get
         {
-            return new RelayCommand2(f =>
+            return new RelayCommand(f =>
             {
                 lBeginPlayback();
             });
@@ -739,7 +739,7 @@ public sealed class SonarViewerViewModel : ViewModelBase2
     {
         get
         {
-            return new RelayCommand2(f =>
+            return new RelayCommand(f =>
             {
                 PausePlayback();
             });
@@ -948,7 +948,7 @@ public sealed class SonarViewerViewModel : ViewModelBase2
     {
         get
         {
-            return new RelayCommand2(f =>
+            return new RelayCommand(f =>
             {
                 SaveImageSnapshot();
             });
@@ -959,7 +959,7 @@ public sealed class SonarViewerViewModel : ViewModelBase2
     {
         get
         {
-            return new RelayCommand2(f =>
+            return new RelayCommand(f =>
             {
                 CopyImageSnapshot();
             });

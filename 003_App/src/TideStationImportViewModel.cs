@@ -377,10 +377,10 @@ using Views;
 
         }
 
-        private RelayCommand2 _locateCommand;
+        private RelayCommand _locateCommand;
         public ICommand LocateWXTideProgram
         {
-            get { return _locateCommand ?? (_locateCommand = new RelayCommand2(a => LocateProgram())); }
+            get { return _locateCommand ?? (_locateCommand = new RelayCommand(a => LocateProgram())); }
         }
 
         public IEnumerable<TimeZoneInfo> TimeZones
@@ -403,7 +403,7 @@ using Views;
         {
             get
             {
-                return new RelayCommand2((a) => ImportTideData(), (a) => CanImport(a));
+                return new RelayCommand((a) => ImportTideData(), (a) => CanImport(a));
             }
         }
 

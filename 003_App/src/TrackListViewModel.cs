@@ -48,11 +48,11 @@ public sealed class TrackListViewModel : ViewModelBase2
         get { return selectedItems ?? (selectedItems = new List<MeasurementUnitsViewModel>()); }
     }
 
-    public RelayCommand2 CopyToClipboard
+    public RelayCommand CopyToClipboard
     {
         // A new command object is built on every read, so bindings that reread the property get a
         // fresh one each time.
-        get { return new RelayCommand2(OnCopyAll, CanCopyAll); }
+        get { return new RelayCommand(OnCopyAll, CanCopyAll); }
     }
 
     private void CopyAll()
@@ -112,7 +112,7 @@ public sealed class TrackListViewModel : ViewModelBase2
             menu.Items.Add(new MenuItem
             {
                 Header = StringTable.Lookup(303857015),
-                Command = new RelayCommand2(OnCopySelected)
+                Command = new RelayCommand(OnCopySelected)
             });
         }
         ContextMenu = menu;

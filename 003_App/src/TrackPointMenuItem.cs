@@ -56,7 +56,7 @@ public sealed class TrackPointMenuItem : SelectableItem
                     Height = 16d,
                     Width = 16d
                 },
-                Command = new RelayCommand2(new Action<object>(OnShowInSonar), new Predicate<object>(CanShowInSonar))
+                Command = new RelayCommand(new Action<object>(OnShowInSonar), new Predicate<object>(CanShowInSonar))
             },
             new MenuItem
             {
@@ -67,7 +67,7 @@ public sealed class TrackPointMenuItem : SelectableItem
                     Height = 16d,
                     Width = 16d
                 },
-                Command = new RelayCommand2(new Action<object>(OnShowSidescan),
+                Command = new RelayCommand(new Action<object>(OnShowSidescan),
                     new Predicate<object>(parameter => TrackPoint.Track.HasSidescan && LicenseStatus.Current.SideScanEnabled))
             }
         };

@@ -51,10 +51,10 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
     private GeographicExtent _active_range;
     private double? _min_display_depth;
     private double? _max_display_depth;
-    private RelayCommand2 _apply_command_filter;
-    private RelayCommand2 _crop_command;
-    private RelayCommand2 _delete_command;
-    private RelayCommand2 _new_track_from_selection_command;
+    private RelayCommand _apply_command_filter;
+    private RelayCommand _crop_command;
+    private RelayCommand _delete_command;
+    private RelayCommand _new_track_from_selection_command;
     private List<DepthSample> _selectedTrackPoints;
 
     #endregion
@@ -470,12 +470,12 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
         get { return CoordinateFormatter.FormatCoordinate(CoordinateFormatter.CoordinateAxis.Longitude, Track.MaxLongitude); }
     }
 
-    public RelayCommand2 ApplyDepthFilterCommand
+    public RelayCommand ApplyDepthFilterCommand
     {
         get
         {
             return _apply_command_filter ??
-                   (_apply_command_filter = new RelayCommand2(
+                   (_apply_command_filter = new RelayCommand(
                        delegate
                        {
                            ApplyDepthFilter();
@@ -484,12 +484,12 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
         }
     }
 
-    public RelayCommand2 CropTrackCommand
+    public RelayCommand CropTrackCommand
     {
         get
         {
             return _crop_command ??
-                   (_crop_command = new RelayCommand2(
+                   (_crop_command = new RelayCommand(
                        delegate
                        {
                            CropTrack();
@@ -501,11 +501,11 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
     /// <summary>
     /// Get the command for deleting the selection of track points.
     /// </summary>
-    public RelayCommand2 DeleteSelectedTrackpointsCommand
+    public RelayCommand DeleteSelectedTrackpointsCommand
     {
         get
         {
-            return _delete_command ?? (_delete_command = new RelayCommand2(delegate
+            return _delete_command ?? (_delete_command = new RelayCommand(delegate
             {
                 DeleteSelectedTrackpoints();
             },
@@ -516,11 +516,11 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
     /// <summary>
     /// Command to create a new track from the selection of track points.
     /// </summary>
-    public RelayCommand2 NewTrackFromSelectionCommand
+    public RelayCommand NewTrackFromSelectionCommand
     {
         get
         {
-            return _new_track_from_selection_command ?? (_new_track_from_selection_command = new RelayCommand2(
+            return _new_track_from_selection_command ?? (_new_track_from_selection_command = new RelayCommand(
                        delegate
                        {
                            CreateTrackFromSelection();

@@ -39,7 +39,7 @@ internal sealed class UpgradeViewModel : ViewModelBase
 		}
 	}
 
-	public RelayCommand2 PurchaseUpgrade => new RelayCommand2((object parameter) => Purchase(), (object parameter) => CanPurchase());
+	public RelayCommand PurchaseUpgrade => new RelayCommand((object parameter) => Purchase(), (object parameter) => CanPurchase());
 
 	private bool CanPurchase()
 	{
@@ -52,7 +52,7 @@ internal sealed class UpgradeViewModel : ViewModelBase
 		ApplyChanges();
 	}
 
-	public RelayCommand2 UpgradeWithCode => new RelayCommand2((object parameter) => ApplyUpgradeCode(), (object parameter) => CanUpgradeWithCode());
+	public RelayCommand UpgradeWithCode => new RelayCommand((object parameter) => ApplyUpgradeCode(), (object parameter) => CanUpgradeWithCode());
 
 	private bool CanUpgradeWithCode()
 	{

@@ -128,7 +128,7 @@ public sealed class WaypointViewModel : ViewModelBase2, IMenuProvider
         menuItems.Add(new MenuItem()
         {
             Header = "Edit Waypoint",
-            Command = new RelayCommand2((a) => ShowEditDialog()),
+            Command = new RelayCommand((a) => ShowEditDialog()),
             Icon = new Image()
                 {
                     Source = new BitmapImage(new Uri("pack://application:,,,/Resources/Icons/Help.png")),
@@ -235,7 +235,7 @@ public sealed class WaypointViewModel : ViewModelBase2, IMenuProvider
         menuItems.Add(new MenuItem
         {
             Header = "View Images",
-            Command  = new RelayCommand2((a)=>{((Application.Current.MainWindow as MainWindow2)).ShowImages(this);}),
+            Command  = new RelayCommand((a)=>{((Application.Current.MainWindow as MainWindow2)).ShowImages(this);}),
             Icon = new Image
             {
                 Source = new BitmapImage(new Uri("pack://application:,,,/Resources/Icons/ImageButton.png")),
@@ -364,7 +364,7 @@ public sealed class WaypointViewModel : ViewModelBase2, IMenuProvider
     /// <summary>
     /// A new command object is returned on every read.
     /// </summary>
-    public ICommand DeleteWaypointCommand => new RelayCommand2((a) => { WaypointCollectionViewModel.DeleteWaypoint(this); });
+    public ICommand DeleteWaypointCommand => new RelayCommand((a) => { WaypointCollectionViewModel.DeleteWaypoint(this); });
 
     #endregion
 

@@ -51,7 +51,7 @@ public sealed class WmtsSourceLoader : ViewModelBase
     {
         get
         {
-            return new RelayCommand2(
+            return new RelayCommand(
                 new System.Action<object>(ExecuteConnect), 
                 new System.Predicate<object>(CanExecuteConnect));
         }

@@ -283,7 +283,7 @@ public sealed class ExportImageViewModel : ViewModelBase
   /// <summary>
   /// A new command object is built on every read of this property.
   /// </summary>
-  public ICommand ExportImage => new RelayCommand2(new Action<object>(this.ExportImageCommand), new Predicate<object>(this.CanExportImage));
+  public ICommand ExportImage => new RelayCommand(new Action<object>(this.ExportImageCommand), new Predicate<object>(this.CanExportImage));
 
   public bool IsTrial => LicenseStatus.Current.IsTrial;
 

@@ -440,20 +440,20 @@ public abstract class WaypointAssetViewModel : ViewModelBase2 {
 			SelectedAsset = assets [assetNumber - 1];
 		}
 	}
-	public RelayCommand2 PreviousAsset {
+	public RelayCommand PreviousAsset {
 		// Each read builds a new command, so bindings do not share command state.
 		get {
-			return new RelayCommand2 (new Action<object> (this.OnPreviousAsset), new Predicate<object> (this.CanExecutePreviousAsset));
+			return new RelayCommand (new Action<object> (this.OnPreviousAsset), new Predicate<object> (this.CanExecutePreviousAsset));
 		}
 	}
-	public RelayCommand2 NextAsset {
+	public RelayCommand NextAsset {
 		get {
-			return new RelayCommand2 (new Action<object> (this.OnNextAsset), new Predicate<object> (this.CanExecuteNextAsset));
+			return new RelayCommand (new Action<object> (this.OnNextAsset), new Predicate<object> (this.CanExecuteNextAsset));
 		}
 	}
-	public RelayCommand2 NewAsset {
+	public RelayCommand NewAsset {
 		get {
-			return new RelayCommand2 (new Action<object> (this.OnNewAsset));
+			return new RelayCommand (new Action<object> (this.OnNewAsset));
 		}
 	}
 	private void DeleteSelectedAsset ()
@@ -467,9 +467,9 @@ public abstract class WaypointAssetViewModel : ViewModelBase2 {
 	{
 		return SelectedAsset != null;
 	}
-	public RelayCommand2 DeleteWaypointAsset {
+	public RelayCommand DeleteWaypointAsset {
 		get {
-			return new RelayCommand2 (new Action<object> (this.OnDeleteAsset), new Predicate<object> (this.CanExecuteDeleteAsset));
+			return new RelayCommand (new Action<object> (this.OnDeleteAsset), new Predicate<object> (this.CanExecuteDeleteAsset));
 		}
 	}
 	public int NumberOfAssets {

@@ -99,7 +99,7 @@ namespace Views
             {
                 // A new command is built on every read, and it can run only while the licence is
                 // activated.
-                return new RelayCommand2(
+                return new RelayCommand(
                     o =>
                     {
                         ApplyChanges();

@@ -99,7 +99,7 @@ namespace Views
         /// <summary>
         /// Command to create a new sidescan mosaic, available when sidescan is enabled
         /// </summary>
-        public static ICommand NewMosaicCommand => new RelayCommand2(a => NewMosaic(), a => LicenseStatus.Instance.SideScanEnabled);
+        public static ICommand NewMosaicCommand => new RelayCommand(a => NewMosaic(), a => LicenseStatus.Instance.SideScanEnabled);
 
         /// <summary>
         /// Asks for a name and creates a new sidescan mosaic
@@ -149,12 +149,12 @@ namespace Views
         /// <summary>
         /// Command to show the help table of contents
         /// </summary>
-        public static ICommand HelpCommand => new RelayCommand2(a => HelpProvider.ShowHelpTableOfContents());
+        public static ICommand HelpCommand => new RelayCommand(a => HelpProvider.ShowHelpTableOfContents());
 
         /// <summary>
         /// Command to record a new GPS depth track
         /// </summary>
-        public static ICommand NewTrackCommand => new RelayCommand2(a => NewTrack());
+        public static ICommand NewTrackCommand => new RelayCommand(a => NewTrack());
 
         public static ICommand GetPopOutCommand()
         {
@@ -242,7 +242,7 @@ namespace Views
                 var command = _keyboardShortCutsCommand;
                 if (command == null)
                 {
-                    command = new RelayCommand2(param => RunKeyboardShortcuts());
+                    command = new RelayCommand(param => RunKeyboardShortcuts());
                     _keyboardShortCutsCommand = command;
                 }
                 return command;
@@ -278,7 +278,7 @@ namespace Views
         /// <summary>
         /// Command to shut down the application
         /// </summary>
-        public static ICommand CloseAppCommand => _closeAppCommand ?? (_closeAppCommand = new RelayCommand2(a =>
+        public static ICommand CloseAppCommand => _closeAppCommand ?? (_closeAppCommand = new RelayCommand(a =>
         {
             QuitApp();
             return;
@@ -298,7 +298,7 @@ namespace Views
                 var command = _newAssetCommand;
                 if (command == null)
                 {
-                    command = new RelayCommand2(param => (Application.Current.MainWindow as MainWindow2).ShowBackstageSave());
+                    command = new RelayCommand(param => (Application.Current.MainWindow as MainWindow2).ShowBackstageSave());
                     _newAssetCommand = command;
                 }
                 return command;

@@ -53,7 +53,7 @@ namespace Views
         /// <summary>
         /// A new command object is created on every read.
         /// </summary>
-        public RelayCommand2 OpenWorkspaceCommand => new RelayCommand2(OpenWorkspaceExec);
+        public RelayCommand OpenWorkspaceCommand => new RelayCommand(OpenWorkspaceExec);
 
         void OpenWorkspaceExec(object o) => _workspace.OpenWorkspaceFile(WorkspaceFullPath);
     }

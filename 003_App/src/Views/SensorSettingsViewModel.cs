@@ -488,7 +488,7 @@ namespace Views
         {
             get
             {
-                return new RelayCommand2(TestConnectionMethod);
+                return new RelayCommand(TestConnectionMethod);
             }
         }
 

@@ -69,13 +69,13 @@ namespace Views
         /// <summary>
         /// Every read builds a new command object.
         /// </summary>
-        public RelayCommand2 PlusDay => new RelayCommand2(o => { SelectedDay = SelectedDay.AddDays(1); });
-        public RelayCommand2 PlusMonth => new RelayCommand2(AddMonth);
-        public RelayCommand2 PlusYear => new RelayCommand2(AddYear);
+        public RelayCommand PlusDay => new RelayCommand(o => { SelectedDay = SelectedDay.AddDays(1); });
+        public RelayCommand PlusMonth => new RelayCommand(AddMonth);
+        public RelayCommand PlusYear => new RelayCommand(AddYear);
 
-        public RelayCommand2 MinusDay => new RelayCommand2(o => { SelectedDay = SelectedDay.AddDays(-1); });
-        public RelayCommand2 MinusMonth => new RelayCommand2(SubtractMonth);
-        public RelayCommand2 MinusYear => new RelayCommand2(SubtractYear);
+        public RelayCommand MinusDay => new RelayCommand(o => { SelectedDay = SelectedDay.AddDays(-1); });
+        public RelayCommand MinusMonth => new RelayCommand(SubtractMonth);
+        public RelayCommand MinusYear => new RelayCommand(SubtractYear);
 
 
 

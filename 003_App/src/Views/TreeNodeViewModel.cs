@@ -124,7 +124,7 @@ namespace Views
         /// Returns a new command on every get; a double click replaces the whole selection with
         /// this node.
         /// </summary>
-        public ICommand MouseDoubleClick => new RelayCommand2(o =>
+        public ICommand MouseDoubleClick => new RelayCommand(o =>
         {
             TreeViewModel.SelectedItems.Clear();
             SelectNode();

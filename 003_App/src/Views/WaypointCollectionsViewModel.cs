@@ -111,7 +111,7 @@ namespace Views
         {
             get
             {
-                return new RelayCommand2(o =>
+                return new RelayCommand(o =>
                 {
                     WorkspaceManager.Instance.DeleteAssets(new List<NamedRecord> { (NamedRecord)ActiveWaypointSet?.Model }, true);
                 }, ActiveWaypointSetNotNull);
@@ -172,11 +172,11 @@ namespace Views
 
         #region Commands
 
-        public RelayCommand2 NewWaypointCollection
+        public RelayCommand NewWaypointCollection
         {
             get
             {
-                return new RelayCommand2(a =>
+                return new RelayCommand(a =>
                 {
                     var waypoint = WaypointCollectionCommand.PromptNewWaypointCollection();
 
@@ -191,11 +191,11 @@ namespace Views
             }
         }
 
-        public RelayCommand2 ShowAllWaypointLayers
+        public RelayCommand ShowAllWaypointLayers
         {
             get
             {
-                return new RelayCommand2(o =>
+                return new RelayCommand(o =>
                 {
                     foreach (var waypoint in WaypointCollectionViewModels.Where(e => !e.Visible))
                     {
@@ -205,11 +205,11 @@ namespace Views
             }
         }
 
-        public RelayCommand2 HideAllWaypointLayers
+        public RelayCommand HideAllWaypointLayers
         {
             get
             {
-                return new RelayCommand2(o =>
+                return new RelayCommand(o =>
                 {
                     foreach (var waypoint in WaypointCollectionViewModels.Where(e => e.Visible))
                     {

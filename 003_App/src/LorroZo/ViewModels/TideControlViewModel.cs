@@ -25,7 +25,7 @@ namespace LorroZo.ViewModels
         private double _minTideValue;
         private TideOffsetPoint _selectedTidePoint;
         private TideOffsetPoint _editingTidePoint;
-        private RelayCommand2 _addTidePointCommand;
+        private RelayCommand _addTidePointCommand;
 
         public TideControlViewModel( TimeZoneInfo time_zone, TideOffsetTimeRange tide_time_range = null)
         {
@@ -291,7 +291,7 @@ namespace LorroZo.ViewModels
         /// <summary>
         /// A new command is built on every read.
         /// </summary>
-        public RelayCommand2 DeleteTidePointCommand => new RelayCommand2(x => DeleteTidePoint(), x => CanDelete());
+        public RelayCommand DeleteTidePointCommand => new RelayCommand(x => DeleteTidePoint(), x => CanDelete());
 
         private void DeleteTidePoint()
         {
@@ -308,9 +308,9 @@ namespace LorroZo.ViewModels
         }
 
 
-        public RelayCommand2 AddTideOffsetPointCommand
+        public RelayCommand AddTideOffsetPointCommand
         {
-            get { return _addTidePointCommand ?? (_addTidePointCommand = new RelayCommand2(x => AddTideOffsetPoint())); }
+            get { return _addTidePointCommand ?? (_addTidePointCommand = new RelayCommand(x => AddTideOffsetPoint())); }
         }
 
         public void AddTideOffsetPoint()
