@@ -176,7 +176,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         w.ShowDialog();
     }
 
-    public ICommand ConfigureLiveData => new RelayCommand2(a => DisplayNewLiveDataConfig());
+    public ICommand ConfigureLiveData => new RelayCommand(a => DisplayNewLiveDataConfig());
 
     PaletteManager _paletteEditorViewModel;
     public PaletteManager PaletteEditorViewModel =>
@@ -194,11 +194,11 @@ public sealed class AppSettingsViewModel : ViewModelBase
     public string HelpfileLocation
     {
         get { return _helpfileLocation; }
-        set { _helpfileLocation = value; NotifyPropertyChanged("HelpfileLocation"); }
+        set { _helpfileLocation = value; OnPropertyChanged("HelpfileLocation"); }
     }
 
-    public ICommand ClearHelpfileLocation => new RelayCommand2(a => HelpfileLocation = string.Empty);
-    public ICommand BrowseHelpfileLocation => new RelayCommand2(a => BrowseForHelpFile());
+    public ICommand ClearHelpfileLocation => new RelayCommand(a => HelpfileLocation = string.Empty);
+    public ICommand BrowseHelpfileLocation => new RelayCommand(a => BrowseForHelpFile());
 
     void BrowseForHelpFile()
     {
@@ -247,7 +247,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         private set { _tideStationSettingsViewModel = value; }
     }
 
-    public ICommand ManageMapSourcesCommand => new RelayCommand2(a => ManageMapSources());
+    public ICommand ManageMapSourcesCommand => new RelayCommand(a => ManageMapSources());
 
     void ManageMapSources()
     {
@@ -299,7 +299,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         set
         {
             _selectedMapSource = value;
-            NotifyPropertyChanged("SelectedMapSource");
+            OnPropertyChanged("SelectedMapSource");
         }
     }
 
@@ -321,7 +321,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         get { return _equipmentProfileListboxViewModel ?? (_equipmentProfileListboxViewModel = new EquipmentProfilesViewModel()); }
     }
 
-    public ICommand EditEquipmentProfilesCommand => new RelayCommand2(a => LaunchEquipmentProfileConfig());
+    public ICommand EditEquipmentProfilesCommand => new RelayCommand(a => LaunchEquipmentProfileConfig());
 
     void LaunchEquipmentProfileConfig()
     {
@@ -342,7 +342,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
     /// If the live data settings have changes that fail to apply, the method returns before
     /// anything else is saved. The dialog then stays unapplied as a whole.
     /// </summary>
-    protected override void ApplySettings()
+    protected override void ApplyChanges()
     {
         if (LiveDataConfigViewModel.HasChanges() && !LiveDataConfigViewModel.TryApplySettings())
         {
@@ -398,17 +398,17 @@ public sealed class AppSettingsViewModel : ViewModelBase
             restartReqdWindow.ShowDialog();
             SettingsStore.SetRequestFlag(UseHardwareAcceleration);
         }
-        base.ApplySettings();
+        base.ApplyChanges();
     }
 
     string _backgroundMapPath;
     public string BackgroundMapPath
     {
         get { return _backgroundMapPath; }
-        set { _backgroundMapPath = value; NotifyPropertyChanged("BackgroundMapPath"); }
+        set { _backgroundMapPath = value; OnPropertyChanged("BackgroundMapPath"); }
     }
 
-    public ICommand EditPalettes => new RelayCommand2(a =>
+    public ICommand EditPalettes => new RelayCommand(a =>
     {
         var wnd = new PaletteEditorWindow();
         wnd.DataContext = new PaletteManager();
@@ -424,11 +424,11 @@ public sealed class AppSettingsViewModel : ViewModelBase
         set
         {
             _showBackgroundMap = value;
-            NotifyPropertyChanged("ShowBackgroundMap");
+            OnPropertyChanged("ShowBackgroundMap");
         }
     }
 
-    public ICommand EnglishSettings => new RelayCommand2(a =>
+    public ICommand EnglishSettings => new RelayCommand(a =>
     {
         DistanceUnitsSetting = DistanceUnitsSetting.English;
         DepthUnitsSetting = eDepthUnitsSetting.English;
@@ -436,7 +436,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         SpeedUnitsSetting = SpeedUnitsSetting.Knots;
     });
 
-    public ICommand MetricSettings => new RelayCommand2(a =>
+    public ICommand MetricSettings => new RelayCommand(a =>
     {
         DistanceUnitsSetting = DistanceUnitsSetting.Metric;
         DepthUnitsSetting = eDepthUnitsSetting.Metric;
@@ -454,7 +454,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         set
         {
             _timeDisplaySettingField = value;
-            NotifyPropertyChanged("TimeDisplaySetting");
+            OnPropertyChanged("TimeDisplaySetting");
         }
     }
     GPSDisplaySettings _gPSDisplaySettingField;
@@ -468,7 +468,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         set
         {
             _gPSDisplaySettingField = value;
-            NotifyPropertyChanged("GPSDisplaySetting");
+            OnPropertyChanged("GPSDisplaySetting");
         }
     }
     DistanceUnitsSetting _distanceUnitsSettingField;
@@ -482,7 +482,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         set
         {
             _distanceUnitsSettingField = value;
-            NotifyPropertyChanged("DistanceUnitsSetting");
+            OnPropertyChanged("DistanceUnitsSetting");
         }
     }
     eDepthUnitsSetting _depthUnitsSettingField;
@@ -496,7 +496,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         set
         {
             _depthUnitsSettingField = value;
-            NotifyPropertyChanged("DepthUnitsSetting");
+            OnPropertyChanged("DepthUnitsSetting");
         }
     }
     TemperatureUnitsSetting _temperatureUnitsSettingField;
@@ -510,7 +510,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         set
         {
             _temperatureUnitsSettingField = value;
-            NotifyPropertyChanged("TemperatureUnitsSetting");
+            OnPropertyChanged("TemperatureUnitsSetting");
         }
     }
     SpeedUnitsSetting _speedUnitsSettingField;
@@ -524,7 +524,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         set
         {
             _speedUnitsSettingField = value;
-            NotifyPropertyChanged("SpeedUnitsSetting");
+            OnPropertyChanged("SpeedUnitsSetting");
         }
     }
     eLowranceColor _aT5Compatibility;
@@ -538,7 +538,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         set
         {
             _aT5Compatibility = value;
-            NotifyPropertyChanged("AT5Compatibility");
+            OnPropertyChanged("AT5Compatibility");
         }
     }
 
@@ -574,7 +574,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         set
         {
             _defaultEquipmentProfile = value;
-            NotifyPropertyChanged("DefaultEquipmentProfile");
+            OnPropertyChanged("DefaultEquipmentProfile");
         }
     }
     string _wXTideLocation;
@@ -588,11 +588,11 @@ public sealed class AppSettingsViewModel : ViewModelBase
         set
         {
             _wXTideLocation = value;
-            NotifyPropertyChanged("WXTideLocation");
+            OnPropertyChanged("WXTideLocation");
         }
     }
 
-    public ICommand LocateWXTide => new RelayCommand2(a => AttemptWXTideLocate());
+    public ICommand LocateWXTide => new RelayCommand(a => AttemptWXTideLocate());
 
     private static string LocateDefault()
     {
@@ -630,7 +630,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         }
     }
 
-    public ICommand LocateIMC => new RelayCommand2(a => AttemptIMCLocate());
+    public ICommand LocateIMC => new RelayCommand(a => AttemptIMCLocate());
 
     void AttemptIMCLocate()
     {
@@ -684,11 +684,11 @@ public sealed class AppSettingsViewModel : ViewModelBase
         set
         {
             _iMCLocation = value;
-            NotifyPropertyChanged("IMCLocation");
+            OnPropertyChanged("IMCLocation");
         }
     }
 
-    public ICommand ExportSettings => new RelayCommand2(a => ExportSettingsToFile());
+    public ICommand ExportSettings => new RelayCommand(a => ExportSettingsToFile());
 
     void ExportSettingsToFile()
     {
@@ -711,7 +711,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         }
     }
 
-    public ICommand ImportSettings => new RelayCommand2(a => ImportSettingsFromFile());
+    public ICommand ImportSettings => new RelayCommand(a => ImportSettingsFromFile());
 
     void ImportSettingsFromFile()
     {
@@ -751,7 +751,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
                         PaletteFactory.Reload();
                         MessageBoxHelper.ShowMessage(StringTable.Lookup(303846268), StringTable.Lookup(303846148),
                             StringTable.Lookup(303846177), null, false);
-                        RequestClose();
+                        CloseDialog();
                     }
                     catch (Exception)
                     {

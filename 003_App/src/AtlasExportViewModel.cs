@@ -115,7 +115,7 @@ public sealed class AtlasExportViewModel : ViewModelBase
     {
         get
         {
-            return new RelayCommand2(s => ExportFile(),
+            return new RelayCommand(s => ExportFile(),
                 s => SelectedMapStyle != null &&
                      !SelectedMapStyle.CannotExportMap &&
                      !SelectedMapStyle.MapStyleNotAvailable);
@@ -133,9 +133,9 @@ public sealed class AtlasExportViewModel : ViewModelBase
         set
         {
             _selectedMapStyleViewModel = value;
-            NotifyPropertyChanged("MapStyle");
-            NotifyPropertyChanged("MapStyleNotAvailable");
-            NotifyPropertyChanged("CannotExportMap");
+            OnPropertyChanged("MapStyle");
+            OnPropertyChanged("MapStyleNotAvailable");
+            OnPropertyChanged("CannotExportMap");
         }
     }
 
@@ -455,7 +455,7 @@ public sealed class AtlasExportViewModel : ViewModelBase
         {
             // Save new atlas setting to settings
             AppState.SetAtlasVersionPreference(AtlasVersion);
-            ExecuteExport();
+            ApplyChanges();
         }
 
         return mapCreationSuccessful;

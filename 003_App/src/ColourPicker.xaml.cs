@@ -32,7 +32,7 @@ public abstract class ColourSwatchBase : ViewModelBase2
 		set
 		{
 			_selected_col = value;
-			RaisePropertyChanged("SelectedColor");
+			OnPropertyChanged("SelectedColor");
 
 			if (_cols != null) _cols.RefreshColours();
 		}
@@ -47,7 +47,7 @@ public abstract class ColourSwatchBase : ViewModelBase2
 		set
 		{
 			_interp = value;
-			RaisePropertyChanged("InterpolatedColor");
+			OnPropertyChanged("InterpolatedColor");
 		}
 	}
 
@@ -61,7 +61,7 @@ public abstract class ColourSwatchBase : ViewModelBase2
 		get
 		{
 			// Remove is enabled only while a colour is selected.
-			return new RelayCommand2((param) => ClearSelectedColor(), (param) => OnRemoveOrSimilar(param));
+			return new RelayCommand((param) => ClearSelectedColor(), (param) => OnRemoveOrSimilar(param));
 		}
 	}
 

@@ -282,12 +282,12 @@ internal sealed class LabeledItem : ViewModelBase
 
     public LabeledItem() {}
 
-    public string Name { get => _name; set { _name = value; Changed(StringTable.Lookup(303940424)); } }
+    public string Name { get => _name; set { _name = value; OnPropertyChanged(StringTable.Lookup(303940424)); } }
 
     /// <summary>
     /// Throws if Name is null.
     /// </summary>
-    protected override bool IsValid() { return Name.Length > 0; }
+    protected override bool CanApplyChanges() { return Name.Length > 0; }
 
     public string Title { get => _title; set => _title = value; }
     public string Header { get => _header; set => _header = value; }

@@ -95,14 +95,14 @@ public sealed class MapLayerListController : ViewModelBase2
             Header = StringTable.Lookup("IDS_STRING1408") + (SelectedComponents.Count > 1 ? StringTable.Lookup("IDS_STRING1409") : string.Empty) + StringTable.Lookup("IDS_STRING747"),
             Icon = new Image { Source = new BitmapImage(new Uri(StringTable.Lookup("IDI_SEND"), UriKind.RelativeOrAbsolute)), Height = 16, Width = 16 }
         };
-        exportLayersMenu.Items.Add(new MenuItem() { Header = StringTable.Lookup("IDS_STRING1412"), Command = new RelayCommand2(new Action<object>(NewProject)), Icon = new Image { Source = new BitmapImage(new Uri("Icons/icons8-shutdown-project-16.png", UriKind.RelativeOrAbsolute)), Height = 16, Width = 16 } });
+        exportLayersMenu.Items.Add(new MenuItem() { Header = StringTable.Lookup("IDS_STRING1412"), Command = new RelayCommand(new Action<object>(NewProject)), Icon = new Image { Source = new BitmapImage(new Uri("Icons/icons8-shutdown-project-16.png", UriKind.RelativeOrAbsolute)), Height = 16, Width = 16 } });
 
         IEnumerable<Project> projects = WorkspaceManager.Instance.WorkspaceAssets[typeof(Project)].Cast<Project>().ToList();
         foreach (Project project in projects)
         {
             // The current project is left out of the export targets.
             if (project != ProjectViewModel?.Model)
-                exportLayersMenu.Items.Add(new MenuItem() { Header = project.Name, Command = new RelayCommand2(new Action<object>((a) => ExportSelectedLayerToProject(project))) });
+                exportLayersMenu.Items.Add(new MenuItem() { Header = project.Name, Command = new RelayCommand(new Action<object>((a) => ExportSelectedLayerToProject(project))) });
         }
 
         return new List<object>
@@ -118,7 +118,7 @@ public sealed class MapLayerListController : ViewModelBase2
             new Separator(),
             new MenuItem()
             {
-                Command = new RelayCommand2(new Action<object>((a) => ProjectMapLayerManagerViewModel?.DuplicateLayer(SelectedMapLayer?.MapLayerViewModel?.MapLayer))
+                Command = new RelayCommand(new Action<object>((a) => ProjectMapLayerManagerViewModel?.DuplicateLayer(SelectedMapLayer?.MapLayerViewModel?.MapLayer))
                     , new Predicate<object>((a) => SelectedComponents.Count == 1)), Header = StringTable.Lookup("IDS_STRING1411")
             },
             CommandIconCatalog.CreateMenuItem(ApplicationCommands.Delete, null),
@@ -173,7 +173,7 @@ public sealed class MapLayerListController : ViewModelBase2
         set
         {
             contextMenu = value;
-            NotifyOfPropertyChange("ContextMenu");
+            OnPropertyChanged("ContextMenu");
         }
     }
 
@@ -254,7 +254,7 @@ public sealed class MapLayerListController : ViewModelBase2
             if (ProjectViewModel != null)
             {
                 ProjectViewModel.Model.DepthDisplayRange = value;
-                NotifyOfPropertyChange(nameof(DepthDisplayRange));
+                OnPropertyChanged(nameof(DepthDisplayRange));
                 // The range is written to the model first; the command then runs with the updated
                 // model.
                 new DepthDisplayRangeCommand(ProjectViewModel.Model).CreateAction().Invoke();
@@ -275,7 +275,7 @@ public sealed class MapLayerListController : ViewModelBase2
                 // The value is converted from display units to centimetres and cut to an int
                 // before storing; DepthDisplayMaximum does the same.
                 ProjectViewModel.Model.DepthDisplayMinimumCM = (int)DepthUnitConverter.ParseDepthValue(value);
-                NotifyOfPropertyChange(nameof(DepthDisplayMinimum));
+                OnPropertyChanged(nameof(DepthDisplayMinimum));
                 new DepthDisplayRangeCommand(ProjectViewModel.Model).CreateAction().Invoke();
             }
         }
@@ -289,7 +289,7 @@ public sealed class MapLayerListController : ViewModelBase2
             if (ProjectViewModel != null)
             {
                 ProjectViewModel.Model.DepthDisplayMaximumCM = (int)DepthUnitConverter.ParseDepthValue(value);
-                NotifyOfPropertyChange(nameof(DepthDisplayMaximum));
+                OnPropertyChanged(nameof(DepthDisplayMaximum));
                 new DepthDisplayRangeCommand(ProjectViewModel.Model).CreateAction().Invoke();
             }
         }
@@ -518,7 +518,7 @@ public sealed class MapLayerListController : ViewModelBase2
 
             if (selectedMapLayer != null)
                 selectedMapLayer.IsEditing = true;
-            NotifyOfPropertyChange(nameof(SelectedMapLayer));
+            OnPropertyChanged(nameof(SelectedMapLayer));
         }
     }
 
@@ -565,7 +565,7 @@ public sealed class MapLayerListController : ViewModelBase2
         VisualProvider.GeoPlotterVisualMouseMoved += LayerEditor_MouseMove;
         VisualProvider.GeoPlotterVisualMouseLeave += LayerEditor_MouseLeave;
 
-        NotifyOfPropertyChange(nameof(IsEditing));
+        OnPropertyChanged(nameof(IsEditing));
     }
 
     private void LayerEditor_MouseLeave(object sender, EventArgs args)
@@ -616,7 +616,7 @@ public sealed class MapLayerListController : ViewModelBase2
         // afterwards.
         editableLayerEditor = null;
 
-        NotifyOfPropertyChange(nameof(IsEditing));
+        OnPropertyChanged(nameof(IsEditing));
         
     }
 

@@ -39,7 +39,7 @@ public class MapLayerViewModelBase : ViewModelBase2, IGeographicExtentProvider
         set
         {
             editing = value;
-            NotifyPropertyChanged(nameof(IsEditing));
+            OnPropertyChanged(nameof(IsEditing));
         }
     }
 
@@ -58,7 +58,7 @@ public class MapLayerViewModelBase : ViewModelBase2, IGeographicExtentProvider
         set
         {
             mapLayer.Name = value;
-            NotifyPropertyChanged(nameof(Name));
+            OnPropertyChanged(nameof(Name));
             SaveLayer();
         }
     }
@@ -94,7 +94,7 @@ public class MapLayerViewModelBase : ViewModelBase2, IGeographicExtentProvider
         set
         {
             mapLayer.IsVisible = value;
-            NotifyPropertyChanged(nameof(IsVisible));
+            OnPropertyChanged(nameof(IsVisible));
             SaveLayer();
         }
     }
@@ -102,7 +102,7 @@ public class MapLayerViewModelBase : ViewModelBase2, IGeographicExtentProvider
     /// <summary>
     /// Each read makes a new command object.
     /// </summary>
-    public ICommand DetachLayer => new RelayCommand2(DetachLayerCommand);
+    public ICommand DetachLayer => new RelayCommand(DetachLayerCommand);
 
     public bool IsGenerated => mapLayer.IsGenerated;
 
@@ -114,7 +114,7 @@ public class MapLayerViewModelBase : ViewModelBase2, IGeographicExtentProvider
         set
         {
             mapLayer.Opacity = value;
-            NotifyPropertyChanged(nameof(Opacity));
+            OnPropertyChanged(nameof(Opacity));
             SaveLayer();
         }
     }
@@ -147,7 +147,7 @@ public class MapLayerViewModelBase : ViewModelBase2, IGeographicExtentProvider
             new Separator(),
             new MenuItem
             {
-                Command = new RelayCommand2(DuplicateLayerCommand),
+                Command = new RelayCommand(DuplicateLayerCommand),
                 Header = "_ExportAreas"
             },
             CommandIconCatalog.CreateMenuItem(ApplicationCommands.Delete, null),
@@ -193,7 +193,7 @@ public class MapLayerViewModelBase : ViewModelBase2, IGeographicExtentProvider
         set
         {
             _itemTempContextMenu = value;
-            NotifyPropertyChanged(nameof(ItemsContextMenu));
+            OnPropertyChanged(nameof(ItemsContextMenu));
         }
     }
 
@@ -207,7 +207,7 @@ public class MapLayerViewModelBase : ViewModelBase2, IGeographicExtentProvider
         mapLayer.IsGenerated = false;
         SaveLayer();
 
-        NotifyPropertyChanged(nameof(MapLayer));
+        OnPropertyChanged(nameof(MapLayer));
     }
 
     private void DuplicateLayerCommand(object obj)

@@ -190,7 +190,7 @@ public class WaypointEditor : ViewModelBase
 		set
 		{
 			_ShowFullEdit = value;
-			RaisePropertyChanged("ShowFullEdit");
+			OnPropertyChanged("ShowFullEdit");
 		}
 	}
 
@@ -211,15 +211,15 @@ public class WaypointEditor : ViewModelBase
 		set
 		{
 			GetEditedWaypoint().WaypointCollection = value;
-			RaisePropertyChanged("WaypointCollection");
+			OnPropertyChanged("WaypointCollection");
 		}
 	}
 
-	public RelayCommand2 DeleteWaypointCommand
+	public RelayCommand DeleteWaypointCommand
 	{
 		get
 		{
-			return new RelayCommand2(param => Delete(param));
+			return new RelayCommand(param => Delete(param));
 		}
 	}
 
@@ -255,11 +255,11 @@ public class WaypointEditor : ViewModelBase
 	}
 
 
-	public RelayCommand2 NewWaypointCollection
+	public RelayCommand NewWaypointCollection
 	{
 		get
 		{
-			return new RelayCommand2(param => AddCollection(param));
+			return new RelayCommand(param => AddCollection(param));
 		}
 	}
 
@@ -379,7 +379,7 @@ public class WaypointEditor : ViewModelBase
 			{
 				_symbol_colour = value;
 				Symbol = _symbol_colour.SymbolId;
-				RaisePropertyChanged("SymbolColour");
+				OnPropertyChanged("SymbolColour");
 			}
 		}
 	}
@@ -395,7 +395,7 @@ public class WaypointEditor : ViewModelBase
 			if (value != GetEditedWaypoint().Symbol)
 			{
 				GetEditedWaypoint().Symbol = value;
-				RaisePropertyChanged("Symbol");
+				OnPropertyChanged("Symbol");
 			}
 		}
 	}

@@ -51,10 +51,10 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
     private GeographicExtent _active_range;
     private double? _min_display_depth;
     private double? _max_display_depth;
-    private RelayCommand2 _apply_command_filter;
-    private RelayCommand2 _crop_command;
-    private RelayCommand2 _delete_command;
-    private RelayCommand2 _new_track_from_selection_command;
+    private RelayCommand _apply_command_filter;
+    private RelayCommand _crop_command;
+    private RelayCommand _delete_command;
+    private RelayCommand _new_track_from_selection_command;
     private List<DepthSample> _selectedTrackPoints;
 
     #endregion
@@ -101,7 +101,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
         // before TrackChanged fires, so listeners see the refreshed state.
         _weakTrackChangedListener = new WeakEventListener<EventArgs>((sender, args) =>
         {
-            RaisePropertyChanged(StringTable.Lookup(303852814));
+            OnPropertyChanged(StringTable.Lookup(303852814));
             SelectTrackPoint(null);
             trackpoint_grid?.Reload(Track);
             TrackChanged?.Invoke(this, EventArgs.Empty);
@@ -159,7 +159,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
         // through the PaletteSelector property.
         _paletteSelector = new PaletteSelector(MapLayer.eVectorColourScheme.Both, palette, false);
         _weakPalettePropertyChangedListener = new WeakEventListener<PropertyChangedEventArgs>(
-            (sender, args) => { RaisePropertyChanged(StringTable.Lookup(303899107)); });
+            (sender, args) => { OnPropertyChanged(StringTable.Lookup(303899107)); });
         PropertyChangedEventManager.AddListener((INotifyPropertyChanged) PaletteSelector,
             _weakPalettePropertyChangedListener, "SelectedPalette");
     }
@@ -206,7 +206,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
         set
         {
             _selectedTrackPoint = value;
-            RaisePropertyChanged(StringTable.Lookup(303895750));
+            OnPropertyChanged(StringTable.Lookup(303895750));
         }
     }
 
@@ -233,7 +233,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
             if (hardness_manager_view_model != null)
             {
                 hardness_manager_view_model.Selected = value;
-                RaisePropertyChanged("ShowBottomType");
+                OnPropertyChanged("ShowBottomType");
             }
         }
     }
@@ -345,7 +345,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
         set
         {
             _active_range = value;
-            RaisePropertyChanged(StringTable.Lookup(303906376));
+            OnPropertyChanged(StringTable.Lookup(303906376));
         }
     }
 
@@ -399,8 +399,8 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
             {
                 _min_display_depth = value;
             }
-            RaisePropertyChanged("MinDisplayDepth");
-            RaisePropertyChanged("MinDisplayDepthString");
+            OnPropertyChanged("MinDisplayDepth");
+            OnPropertyChanged("MinDisplayDepthString");
         }
     }
 
@@ -429,8 +429,8 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
             {
                 _max_display_depth = value;
             }
-            RaisePropertyChanged("MaxDisplayDepth");
-            RaisePropertyChanged("MaxDisplayDepthString");
+            OnPropertyChanged("MaxDisplayDepth");
+            OnPropertyChanged("MaxDisplayDepthString");
         }
     }
 
@@ -470,12 +470,12 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
         get { return CoordinateFormatter.FormatCoordinate(CoordinateFormatter.CoordinateAxis.Longitude, Track.MaxLongitude); }
     }
 
-    public RelayCommand2 ApplyDepthFilterCommand
+    public RelayCommand ApplyDepthFilterCommand
     {
         get
         {
             return _apply_command_filter ??
-                   (_apply_command_filter = new RelayCommand2(
+                   (_apply_command_filter = new RelayCommand(
                        delegate
                        {
                            ApplyDepthFilter();
@@ -484,12 +484,12 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
         }
     }
 
-    public RelayCommand2 CropTrackCommand
+    public RelayCommand CropTrackCommand
     {
         get
         {
             return _crop_command ??
-                   (_crop_command = new RelayCommand2(
+                   (_crop_command = new RelayCommand(
                        delegate
                        {
                            CropTrack();
@@ -501,11 +501,11 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
     /// <summary>
     /// Get the command for deleting the selection of track points.
     /// </summary>
-    public RelayCommand2 DeleteSelectedTrackpointsCommand
+    public RelayCommand DeleteSelectedTrackpointsCommand
     {
         get
         {
-            return _delete_command ?? (_delete_command = new RelayCommand2(delegate
+            return _delete_command ?? (_delete_command = new RelayCommand(delegate
             {
                 DeleteSelectedTrackpoints();
             },
@@ -516,11 +516,11 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
     /// <summary>
     /// Command to create a new track from the selection of track points.
     /// </summary>
-    public RelayCommand2 NewTrackFromSelectionCommand
+    public RelayCommand NewTrackFromSelectionCommand
     {
         get
         {
-            return _new_track_from_selection_command ?? (_new_track_from_selection_command = new RelayCommand2(
+            return _new_track_from_selection_command ?? (_new_track_from_selection_command = new RelayCommand(
                        delegate
                        {
                            CreateTrackFromSelection();
@@ -549,25 +549,25 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
 
     private void SettingsChanged(object sender, EventArgs e)
     {
-        RaisePropertyChanged(StringTable.Lookup(303864571));
-        RaisePropertyChanged(StringTable.Lookup(303864491));
-        RaisePropertyChanged(StringTable.Lookup(303864451));
-        RaisePropertyChanged(StringTable.Lookup(303864496));
-        RaisePropertyChanged("MaxDisplayDepthString");
-        RaisePropertyChanged("MinDisplayDepthString");
-        RaisePropertyChanged(StringTable.Lookup(303841613));
-        RaisePropertyChanged(StringTable.Lookup(303841464));
-        RaisePropertyChanged(StringTable.Lookup(303868347));
+        OnPropertyChanged(StringTable.Lookup(303864571));
+        OnPropertyChanged(StringTable.Lookup(303864491));
+        OnPropertyChanged(StringTable.Lookup(303864451));
+        OnPropertyChanged(StringTable.Lookup(303864496));
+        OnPropertyChanged("MaxDisplayDepthString");
+        OnPropertyChanged("MinDisplayDepthString");
+        OnPropertyChanged(StringTable.Lookup(303841613));
+        OnPropertyChanged(StringTable.Lookup(303841464));
+        OnPropertyChanged(StringTable.Lookup(303868347));
     }
 
     private void TrackPropertyChanged(object sender, PropertyChangedEventArgs e)
     {
         if (e.PropertyName == StringTable.Lookup(303955362))
         {
-            RaisePropertyChanged(StringTable.Lookup(303864571));
-            RaisePropertyChanged(StringTable.Lookup(303864491));
-            RaisePropertyChanged(StringTable.Lookup(303864451));
-            RaisePropertyChanged(StringTable.Lookup(303864496));
+            OnPropertyChanged(StringTable.Lookup(303864571));
+            OnPropertyChanged(StringTable.Lookup(303864491));
+            OnPropertyChanged(StringTable.Lookup(303864451));
+            OnPropertyChanged(StringTable.Lookup(303864496));
             return;
         }
         if (e.PropertyName == StringTable.Lookup(303927267) || e.PropertyName == StringTable.Lookup(303927171) ||
@@ -583,14 +583,14 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
             {
                 MinDisplayDepth = MinDepth;
             }
-            RaisePropertyChanged(StringTable.Lookup(303927280));
-            RaisePropertyChanged(StringTable.Lookup(303927171));
-            RaisePropertyChanged("MinDisplayDepth");
-            RaisePropertyChanged("MaxDisplayDepth");
-            RaisePropertyChanged(StringTable.Lookup(303841464));
-            RaisePropertyChanged(StringTable.Lookup(303841613));
-            RaisePropertyChanged("MaxDisplayDepthString");
-            RaisePropertyChanged("MinDisplayDepthString");
+            OnPropertyChanged(StringTable.Lookup(303927280));
+            OnPropertyChanged(StringTable.Lookup(303927171));
+            OnPropertyChanged("MinDisplayDepth");
+            OnPropertyChanged("MaxDisplayDepth");
+            OnPropertyChanged(StringTable.Lookup(303841464));
+            OnPropertyChanged(StringTable.Lookup(303841613));
+            OnPropertyChanged("MaxDisplayDepthString");
+            OnPropertyChanged("MinDisplayDepthString");
         }
     }
 
@@ -629,7 +629,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
         }
         if (ShowBottomType)
         {
-            RaisePropertyChanged("ShowBottomType");
+            OnPropertyChanged("ShowBottomType");
         }
     }
 
@@ -638,7 +638,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
         // A change of Selected is forwarded only while bottom type is shown.
         if ((ShowBottomType && e.PropertyName == "Selected") || e.PropertyName == "SelectedPalette" ||
             e.PropertyName == ("SelectedLayer"))
-            RaisePropertyChanged("ShowBottomType");
+            OnPropertyChanged("ShowBottomType");
     }
 
     /// <summary>
@@ -894,7 +894,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
                     ViewModelServiceProvider.CreateTrackViewModels(new_track, true);
 
                 _selectedTrackPoints.Clear();
-                RaisePropertyChanged("TrackpointsSelected");
+                OnPropertyChanged("TrackpointsSelected");
             }
             ((MainWindow2) Application.Current.MainWindow).EndBusy();
         }
@@ -946,7 +946,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
         {
             _selectedTrackPoints.Add(w);
         }
-        RaisePropertyChanged("TrackpointsSelected");
+        OnPropertyChanged("TrackpointsSelected");
     }
 
     private void _map_viz_provider_GeoPlotterVisualSelectionChanged(object sender, ExtentChangedArgs e)

@@ -39,7 +39,7 @@ internal sealed class UpgradeViewModel : ViewModelBase
 		}
 	}
 
-	public RelayCommand2 PurchaseUpgrade => new RelayCommand2((object parameter) => Purchase(), (object parameter) => CanPurchase());
+	public RelayCommand PurchaseUpgrade => new RelayCommand((object parameter) => Purchase(), (object parameter) => CanPurchase());
 
 	private bool CanPurchase()
 	{
@@ -49,10 +49,10 @@ internal sealed class UpgradeViewModel : ViewModelBase
 	private void Purchase()
 	{
 		ClosedWithPurchase = true;
-		ApplySettings();
+		ApplyChanges();
 	}
 
-	public RelayCommand2 UpgradeWithCode => new RelayCommand2((object parameter) => ApplyUpgradeCode(), (object parameter) => CanUpgradeWithCode());
+	public RelayCommand UpgradeWithCode => new RelayCommand((object parameter) => ApplyUpgradeCode(), (object parameter) => CanUpgradeWithCode());
 
 	private bool CanUpgradeWithCode()
 	{
@@ -64,7 +64,7 @@ internal sealed class UpgradeViewModel : ViewModelBase
 	private void ApplyUpgradeCode()
 	{
 		ClosedWithCode = true;
-		ApplySettings();
+		ApplyChanges();
 	}
 
 	public string UpgradeCode
@@ -85,7 +85,7 @@ internal sealed class UpgradeViewModel : ViewModelBase
 			{
 				upgradeCode = value;
 			}
-			RaisePropertyChanged(StringTable.Lookup(303856887));
+			OnPropertyChanged(StringTable.Lookup(303856887));
 		}
 	}
 }

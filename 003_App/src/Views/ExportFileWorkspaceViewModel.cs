@@ -25,21 +25,21 @@ namespace Views
 
         private ObservableCollection<ComponentViewModel> components;
 
-        private ObservableList<IDeletable> trackModels;
+        private NotifyingCollection<IDeletable> trackModels;
 
-        private ObservableList<IDeletable> waypointModels;
+        private NotifyingCollection<IDeletable> waypointModels;
 
-        private ObservableList<IDeletable> userMapModels;
+        private NotifyingCollection<IDeletable> userMapModels;
 
-        private readonly WeakEventHandler<System.Collections.Specialized.NotifyCollectionChangedEventArgs> exportCollectionHandler;
+        private readonly WeakEventListener<System.Collections.Specialized.NotifyCollectionChangedEventArgs> exportCollectionHandler;
 
-        private readonly WeakEventHandler<System.Collections.Specialized.NotifyCollectionChangedEventArgs> workspaceCollectionHandler;
+        private readonly WeakEventListener<System.Collections.Specialized.NotifyCollectionChangedEventArgs> workspaceCollectionHandler;
 
-        private ObservableList<IModelCandidate> candidateWaypointCollections;
+        private NotifyingCollection<IModelCandidate> candidateWaypointCollections;
 
-        private ObservableList<IModelCandidate> candidateTracks;
+        private NotifyingCollection<IModelCandidate> candidateTracks;
 
-        private ObservableList<IModelCandidate> candidateUserMaps;
+        private NotifyingCollection<IModelCandidate> candidateUserMaps;
 
         private IVisualProvider visualProvider;
 
@@ -50,7 +50,7 @@ namespace Views
             // It is kept in a readonly field because the weak event manager holds the listener
             // only weakly; without a strong reference here the handler could be collected and
             // updates would stop.
-            exportCollectionHandler = new WeakEventHandler<System.Collections.Specialized.NotifyCollectionChangedEventArgs>(delegate (object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs args)
+            exportCollectionHandler = new WeakEventListener<System.Collections.Specialized.NotifyCollectionChangedEventArgs>(delegate (object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs args)
             {
                 // NewItems are handled before OldItems, so a Replace adds the new item before
                 // dropping the old one. A Reset fills neither list, so nothing is mirrored for it.
@@ -77,7 +77,7 @@ namespace Views
 
             // Keeps the candidate lists in step with the workspace assets, held strongly here for
             // the same weak-listener reason as the export handler.
-            workspaceCollectionHandler = new WeakEventHandler<System.Collections.Specialized.NotifyCollectionChangedEventArgs>(delegate (object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs args)
+            workspaceCollectionHandler = new WeakEventListener<System.Collections.Specialized.NotifyCollectionChangedEventArgs>(delegate (object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs args)
             {
                 // A workspace item that is already a component is skipped by AddCandidate, so a
                 // new asset only becomes a candidate when the export lacks it.
@@ -276,29 +276,29 @@ namespace Views
             }
         }
 
-        private ObservableList<IDeletable> GetTrackModels()
+        private NotifyingCollection<IDeletable> GetTrackModels()
         {
             if (trackModels == null)
             {
-                trackModels = new ObservableList<IDeletable>();
+                trackModels = new NotifyingCollection<IDeletable>();
             }
             return trackModels;
         }
 
-        private ObservableList<IDeletable> GetWaypointModels()
+        private NotifyingCollection<IDeletable> GetWaypointModels()
         {
             if (waypointModels == null)
             {
-                waypointModels = new ObservableList<IDeletable>();
+                waypointModels = new NotifyingCollection<IDeletable>();
             }
             return waypointModels;
         }
 
-        private ObservableList<IDeletable> GetUserMapModels()
+        private NotifyingCollection<IDeletable> GetUserMapModels()
         {
             if (userMapModels == null)
             {
-                userMapModels = new ObservableList<IDeletable>();
+                userMapModels = new NotifyingCollection<IDeletable>();
             }
             return userMapModels;
         }
@@ -331,37 +331,37 @@ namespace Views
             }
         }
 
-        public ObservableList<IModelCandidate> CandidateWaypointCollections
+        public NotifyingCollection<IModelCandidate> CandidateWaypointCollections
         {
             get
             {
                 if (candidateWaypointCollections == null)
                 {
-                    candidateWaypointCollections = new ObservableList<IModelCandidate>();
+                    candidateWaypointCollections = new NotifyingCollection<IModelCandidate>();
                 }
                 return candidateWaypointCollections;
             }
         }
 
-        public ObservableList<IModelCandidate> CandidateTracks
+        public NotifyingCollection<IModelCandidate> CandidateTracks
         {
             get
             {
                 if (candidateTracks == null)
                 {
-                    candidateTracks = new ObservableList<IModelCandidate>();
+                    candidateTracks = new NotifyingCollection<IModelCandidate>();
                 }
                 return candidateTracks;
             }
         }
 
-        public ObservableList<IModelCandidate> CandidateUserMaps
+        public NotifyingCollection<IModelCandidate> CandidateUserMaps
         {
             get
             {
                 if (candidateUserMaps == null)
                 {
-                    candidateUserMaps = new ObservableList<IModelCandidate>();
+                    candidateUserMaps = new NotifyingCollection<IModelCandidate>();
                 }
                 return candidateUserMaps;
             }

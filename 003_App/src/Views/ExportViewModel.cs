@@ -52,7 +52,7 @@ namespace Views
         /// The format is remembered and the options saved only after the chosen export reports
         /// success; a failed or cancelled export leaves the stored options unchanged.
         /// </summary>
-        protected override void ExecuteExport()
+        protected override void ApplyChanges()
         {
             if (!ExportGuard.CanExport())
             {
@@ -64,14 +64,14 @@ namespace Views
             }
             exportOptions.SelectedExportFormat = ExportFormat;
             AppState.SetExportOptions(exportOptions);
-            base.ExecuteExport();
+            base.ApplyChanges();
         }
 
         /// <summary>
         /// A new command object is built on every read. Whether it can run depends only on
         /// activation, so the export guard is checked again inside the export.
         /// </summary>
-        public System.Windows.Input.ICommand WriteFile => new RelayCommand2(new System.Action<object>(OnWriteFile), new System.Predicate<object>((object parameter) => { return ActivationStatus.GetIsActivated(); }));
+        public System.Windows.Input.ICommand WriteFile => new RelayCommand(new System.Action<object>(OnWriteFile), new System.Predicate<object>((object parameter) => { return ActivationStatus.GetIsActivated(); }));
 
         public LorroZo.ViewModels.eExportFormat ExportFormat
         {
@@ -195,7 +195,7 @@ namespace Views
 
         private void OnWriteFile(object parameter)
         {
-            ExecuteExport();
+            ApplyChanges();
         }
     }
 }

@@ -84,13 +84,13 @@ namespace Views
         #endregion // Properties
 
         #region Commands
-        protected override void ExecuteExport()
+        protected override void ApplyChanges()
         {
             // The base export runs only when the user confirmed a file. A null format view model
             // counts as cancelled.
             if (SelectedFormatViewModel?.PromptAndSave() ?? false)
             {
-                base.ExecuteExport();
+                base.ApplyChanges();
             }
         }
         public ICommand WriteFile
@@ -99,10 +99,10 @@ namespace Views
             {
                 // A new command is built on every read, and it can run only while the licence is
                 // activated.
-                return new RelayCommand2(
+                return new RelayCommand(
                     o =>
                     {
-                        ExecuteExport();
+                        ApplyChanges();
                     },
                     o => LicenceState.GetIsActivated());
             }
@@ -118,8 +118,8 @@ namespace Views
                 _exportOptions.SelectedExportFormat = value;
                 // The format view models are cached, so switching back to a format returns the
                 // same instance with its earlier settings.
-                NotifyOfPropertyChange("SelectedFormatIndex");
-                NotifyOfPropertyChange("SelectedFormatViewModel");
+                OnPropertyChanged("SelectedFormatIndex");
+                OnPropertyChanged("SelectedFormatViewModel");
             }
         }
 

@@ -21,7 +21,7 @@ namespace Views
             set
             {
                 workspaceName = value;
-                NotifyOfPropertyChange("WorkspaceName");
+                OnPropertyChanged("WorkspaceName");
             }
         }
 
@@ -40,7 +40,7 @@ namespace Views
             set
             {
                 _workspaceFullPath = value;
-                NotifyOfPropertyChange("WorkspaceFullPath");
+                OnPropertyChanged("WorkspaceFullPath");
             }
         }
 
@@ -53,7 +53,7 @@ namespace Views
         /// <summary>
         /// A new command object is created on every read.
         /// </summary>
-        public RelayCommand2 OpenWorkspaceCommand => new RelayCommand2(OpenWorkspaceExec);
+        public RelayCommand OpenWorkspaceCommand => new RelayCommand(OpenWorkspaceExec);
 
         void OpenWorkspaceExec(object o) => _workspace.OpenWorkspaceFile(WorkspaceFullPath);
     }

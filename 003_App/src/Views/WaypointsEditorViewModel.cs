@@ -29,23 +29,23 @@ namespace Views
         public static ImageSource UnlockedImage = new BitmapImage(new Uri("pack://application:,,,/BraleZo.GUI;component/Resources/LockImg_State2.png"));
 
         // Weak events for appropriate binding
-        private readonly WeakEventHandler<PropertyChangedEventArgs> _propertyChangedEventArgsWeakEventHandler;
+        private readonly WeakEventListener<PropertyChangedEventArgs> _propertyChangedEventArgsWeakEventHandler;
         /// <summary>
         /// Mirrors the model's collection changes into Waypoints, so added and removed models gain
         /// or lose their view models.
         /// </summary>
-        private readonly WeakEventHandler<NotifyCollectionChangedEventArgs> _collectionChangedWeakEventHandler;
+        private readonly WeakEventListener<NotifyCollectionChangedEventArgs> _collectionChangedWeakEventHandler;
         /// <summary>
         /// Clears are handled separately, because a cleared collection gives no OldItems to match
         /// view models against.
         /// </summary>
-        private readonly WeakEventHandler<EventArgs> _collectionClearedWeakEventHandler;
-        private readonly WeakEventHandler<EventArgs> _mediaChangedWeakEventHandler;
+        private readonly WeakEventListener<EventArgs> _collectionClearedWeakEventHandler;
+        private readonly WeakEventListener<EventArgs> _mediaChangedWeakEventHandler;
         /// <summary>
         /// Created only when the manager has a SelectionManager, so this field stays null when that
         /// manager is null.
         /// </summary>
-        private readonly WeakEventHandler<PropertyChangedEventArgs> _selectedAssetChangedWeakEventHandler;
+        private readonly WeakEventListener<PropertyChangedEventArgs> _selectedAssetChangedWeakEventHandler;
 
         private SelectionManager _selectionManager;
         private WaypointManager _waypointManager;
@@ -55,7 +55,7 @@ namespace Views
         private bool _lockWaypoints = true;
         private List<int> _waypointColors;
 
-        private ObservableList<WaypointViewModel> _waypoints;
+        private NotifyingCollection<WaypointViewModel> _waypoints;
         private WaypointCollection _wpCollection;
         private IVisualProvider _visualProvider;
         private bool _forImageExport = false;
@@ -75,18 +75,18 @@ namespace Views
             this._selectionManager = waypointManager.SelectionManager;
             this._waypointManager = waypointManager;
 
-            this._propertyChangedEventArgsWeakEventHandler = new WeakEventHandler<PropertyChangedEventArgs>(this.OnPropertyChanged);
+            this._propertyChangedEventArgsWeakEventHandler = new WeakEventListener<PropertyChangedEventArgs>(this.OnPropertyChanged);
             PropertyChangedEventManager.AddListener(this.Model, this._propertyChangedEventArgsWeakEventHandler, string.Empty);
 
-            this._collectionChangedWeakEventHandler = new WeakEventHandler<NotifyCollectionChangedEventArgs>(this.OnWaypointsChanged);
+            this._collectionChangedWeakEventHandler = new WeakEventListener<NotifyCollectionChangedEventArgs>(this.OnWaypointsChanged);
             CollectionChangedEventManager.AddListener(Model.Waypoints, this._collectionChangedWeakEventHandler);
 
-            this._collectionClearedWeakEventHandler = new WeakEventHandler<EventArgs>(this.OnWaypointsCleared);
+            this._collectionClearedWeakEventHandler = new WeakEventListener<EventArgs>(this.OnWaypointsCleared);
             EventHelper<WaypointModel>.AddListener(this.Model.Waypoints, this._collectionClearedWeakEventHandler);
 
             if (this._selectionManager != null)
             {
-                this._selectedAssetChangedWeakEventHandler = new WeakEventHandler<PropertyChangedEventArgs>(
+                this._selectedAssetChangedWeakEventHandler = new WeakEventListener<PropertyChangedEventArgs>(
                     (sender, e) =>
                         {
                             // Only SelectedAsset changes matter; every other property raised by
@@ -116,15 +116,15 @@ namespace Views
             this.PopulateWaypointObservableCollection();
 
             this._mediaChangedWeakEventHandler =
-                new WeakEventHandler<EventArgs>(
+                new WeakEventListener<EventArgs>(
                     (s, e) =>
                         {
                             // After a media change every waypoint-derived binding is refreshed,
                             // since the set's contents may differ without a collection event.
-                            this.RaisePropertyChanged("Waypoints");
-                            this.RaisePropertyChanged("SelectedWaypoints");
-                            this.RaisePropertyChanged("SelectedWaypoint");
-                            this.RaisePropertyChanged("Extent");
+                            this.OnPropertyChanged("Waypoints");
+                            this.OnPropertyChanged("SelectedWaypoints");
+                            this.OnPropertyChanged("SelectedWaypoint");
+                            this.OnPropertyChanged("Extent");
                         });
 
             EventRegistry.AddMediaChangedListener(this._mediaChangedWeakEventHandler);
@@ -153,8 +153,8 @@ namespace Views
             set
             {
                 this._selectedWaypoints = value;
-                this.RaisePropertyChanged("SelectedWaypoints");
-                this.RaisePropertyChanged("Model");
+                this.OnPropertyChanged("SelectedWaypoints");
+                this.OnPropertyChanged("Model");
             }
         }
 
@@ -176,8 +176,8 @@ namespace Views
                     // Keeps the shared manager's selection in step with this editor before
                     // bindings are told of the change.
                     this._waypointManager.SelectedWaypoint = this._selectedWaypoint;
-                    this.RaisePropertyChanged("SelectedWaypoint");
-                    this.RaisePropertyChanged("Model");
+                    this.OnPropertyChanged("SelectedWaypoint");
+                    this.OnPropertyChanged("Model");
                 }
             }
         }
@@ -300,8 +300,8 @@ namespace Views
                 // Raises the image property as well, because LockWaypointsButtonImage is derived
                 // from this flag.
                 this._lockWaypoints = value;
-                this.RaisePropertyChanged("LockWaypoints");
-                this.RaisePropertyChanged("LockWaypointsButtonImage");
+                this.OnPropertyChanged("LockWaypoints");
+                this.OnPropertyChanged("LockWaypointsButtonImage");
             }
         }
 
@@ -360,7 +360,7 @@ namespace Views
 
             set
             {
-                this._pinSize = value; this.RaisePropertyChanged("PinSize");
+                this._pinSize = value; this.OnPropertyChanged("PinSize");
             }
         }
 
@@ -377,7 +377,7 @@ namespace Views
             set
             {
                 this._showLabels = value;
-                this.RaisePropertyChanged("ShowLabels");
+                this.OnPropertyChanged("ShowLabels");
             }
         }
 
@@ -460,17 +460,17 @@ namespace Views
             // is refreshed too.
             if (e.PropertyName == "ColourID")
             {
-                this.RaisePropertyChanged("ColourID");
-                this.RaisePropertyChanged("Waypoints");
-                this.RaisePropertyChanged("SelectedWaypoints");
-                this.RaisePropertyChanged("SelectedWaypoint");
-                this.RaisePropertyChanged("Extent");
+                this.OnPropertyChanged("ColourID");
+                this.OnPropertyChanged("Waypoints");
+                this.OnPropertyChanged("SelectedWaypoints");
+                this.OnPropertyChanged("SelectedWaypoint");
+                this.OnPropertyChanged("Extent");
                 return;
             }
 
             if (e.PropertyName == "Name")
             {
-                this.RaisePropertyChanged("Name");
+                this.OnPropertyChanged("Name");
                 return;
             }
 
@@ -478,29 +478,29 @@ namespace Views
             // ShowLabels are not raised by this step.
             if (e.PropertyName == "Pinsize")
             {
-                this.RaisePropertyChanged("Pinsize");
+                this.OnPropertyChanged("Pinsize");
                 return;
             }
 
             if (e.PropertyName == "Showlabel")
             {
-                this.RaisePropertyChanged("Showlabel");
+                this.OnPropertyChanged("Showlabel");
                 return;
             }
 
             if (e.PropertyName == "Extent")
             {
-                this.RaisePropertyChanged("Extent");
+                this.OnPropertyChanged("Extent");
             }
         }
 
-        public ObservableList<WaypointViewModel> Waypoints
+        public NotifyingCollection<WaypointViewModel> Waypoints
         {
             get
             {
                 if (this._waypoints == null)
                 {
-                    this._waypoints = new ObservableList<WaypointViewModel>();
+                    this._waypoints = new NotifyingCollection<WaypointViewModel>();
                 }
 
                 return this._waypoints;
@@ -552,7 +552,7 @@ namespace Views
 
             // Raised for adds and removes alike, because the count is read straight from the
             // model.
-            this.RaisePropertyChanged("NumWaypoints");
+            this.OnPropertyChanged("NumWaypoints");
         }
 
         /// <summary>

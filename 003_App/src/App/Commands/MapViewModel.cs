@@ -32,9 +32,9 @@ namespace App.Commands
         BackgroundMapViewModel _visual_provider;
         UndoStack _UndoManager;
 
-        private readonly WeakPropertyChangedListener<PlotterMouseEventArgs> _mouseDownListener;
-        private readonly WeakPropertyChangedListener<PlotterMouseEventArgs> _mouseMoveListener;
-        private readonly WeakPropertyChangedListener<PlotterMouseEventArgs> _mouseUpListener;
+        private readonly WeakEventListener<PlotterMouseEventArgs> _mouseDownListener;
+        private readonly WeakEventListener<PlotterMouseEventArgs> _mouseMoveListener;
+        private readonly WeakEventListener<PlotterMouseEventArgs> _mouseUpListener;
 
         /// <summary>
         /// Order matters here. Both stacks must exist before the provider is built from them. The
@@ -74,9 +74,9 @@ namespace App.Commands
             }
             // The listeners are kept in readonly fields so they live exactly as long as this view
             // model.
-            _mouseDownListener = new WeakPropertyChangedListener<PlotterMouseEventArgs>(new EventHandler<PlotterMouseEventArgs>(draw_down));
-            _mouseMoveListener = new WeakPropertyChangedListener<PlotterMouseEventArgs>(new EventHandler<PlotterMouseEventArgs>(draw_moved));
-            _mouseUpListener = new WeakPropertyChangedListener<PlotterMouseEventArgs>(new EventHandler<PlotterMouseEventArgs>(draw_up));
+            _mouseDownListener = new WeakEventListener<PlotterMouseEventArgs>(new EventHandler<PlotterMouseEventArgs>(draw_down));
+            _mouseMoveListener = new WeakEventListener<PlotterMouseEventArgs>(new EventHandler<PlotterMouseEventArgs>(draw_moved));
+            _mouseUpListener = new WeakEventListener<PlotterMouseEventArgs>(new EventHandler<PlotterMouseEventArgs>(draw_up));
             MouseDownEventManager.AddListener(VisualProvider, _mouseDownListener);
             MouseMoveEventManager.AddListener(VisualProvider, _mouseMoveListener);
             MouseUpEventManager.AddListener(VisualProvider, _mouseUpListener);
@@ -214,7 +214,7 @@ namespace App.Commands
             set
             {
                 _EditingPath = value;
-                NotifyPropertyChanged(ResourceStrings.Lookup(1109134829));
+                OnPropertyChanged(ResourceStrings.Lookup(1109134829));
             }
         }
 
@@ -227,8 +227,8 @@ namespace App.Commands
             set
             {
                 _editingcomponent = value;
-                NotifyPropertyChanged("EditingComponent");
-                NotifyPropertyChanged(ResourceStrings.Lookup(1109134648));
+                OnPropertyChanged("EditingComponent");
+                OnPropertyChanged(ResourceStrings.Lookup(1109134648));
             }
         }
 
@@ -269,7 +269,7 @@ namespace App.Commands
                 if (EditingComponent == null || EditingComponent != model)
                 {
                     EditingComponent = model;
-                    NotifyPropertyChanged(ResourceStrings.Lookup(1109134648));
+                    OnPropertyChanged(ResourceStrings.Lookup(1109134648));
                 }
 
                 // One editor is reused across items by refreshing it, instead of building a new
@@ -372,7 +372,7 @@ namespace App.Commands
             set
             {
                 _SelectedGroup = value;
-                NotifyPropertyChanged("SelectedGroup");
+                OnPropertyChanged("SelectedGroup");
                 if(SelectedGroup != null)
                     SelectedGroup.SetVisible(true);
             }
@@ -467,7 +467,7 @@ namespace App.Commands
                 t.Add(shape);
             }
             progressWindow.Close();
-            NotifyPropertyChanged("MapGroups");
+            OnPropertyChanged("MapGroups");
             (Application.Current.MainWindow as MainWindow2).EndBusy();
         }
 

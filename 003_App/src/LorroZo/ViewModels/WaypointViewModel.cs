@@ -24,10 +24,10 @@ namespace LorroZo.ViewModels
         /// The handler objects are kept in fields so they stay reachable for as long as this view
         /// model exists. The weak event managers hold them only weakly.
         /// </summary>
-        private readonly WeakEventHandler<PropertyChangedEventArgs> observableObject_PropertyChangedEventWeakEventListener;
-        private readonly WeakEventHandler<PropertyChangedEventArgs> waypointCollection_PropertyChangedEventWeakEventListener;
-        private readonly WeakEventHandler<NotifyCollectionChangedEventArgs> imageCollection_CollectionChangedEventWeakEventListener;
-        private readonly WeakEventHandler<EventArgs> eventHub_ChangedEventWeakEventListener;
+        private readonly WeakEventListener<PropertyChangedEventArgs> observableObject_PropertyChangedEventWeakEventListener;
+        private readonly WeakEventListener<PropertyChangedEventArgs> waypointCollection_PropertyChangedEventWeakEventListener;
+        private readonly WeakEventListener<NotifyCollectionChangedEventArgs> imageCollection_CollectionChangedEventWeakEventListener;
+        private readonly WeakEventListener<EventArgs> eventHub_ChangedEventWeakEventListener;
 
         public WaypointViewModel(AssetInfo model, WaypointCollectionViewModel waypoint_collection)
         {
@@ -35,22 +35,22 @@ namespace LorroZo.ViewModels
             WaypointCollectionViewModel = waypoint_collection;
             // listen for specific property change events
             observableObject_PropertyChangedEventWeakEventListener =
-                new WeakEventHandler<PropertyChangedEventArgs>(WaypointCollectionViewModel_PropertyChanged);
+                new WeakEventListener<PropertyChangedEventArgs>(WaypointCollectionViewModel_PropertyChanged);
             // With an empty property name, PropertyChangedEventManager delivers every property
             // change, and the handler switch picks the ones it needs. The weak manager does not
             // keep this view model alive through the collection or the model.
             PropertyChangedEventManager.AddListener(WaypointCollectionViewModel, observableObject_PropertyChangedEventWeakEventListener, string.Empty);
             waypointCollection_PropertyChangedEventWeakEventListener =
-                new WeakEventHandler<PropertyChangedEventArgs>(ObservableObject_PropertyChangedEventHandler);
+                new WeakEventListener<PropertyChangedEventArgs>(ObservableObject_PropertyChangedEventHandler);
             PropertyChangedEventManager.AddListener(Model, waypointCollection_PropertyChangedEventWeakEventListener, string.Empty);
             imageCollection_CollectionChangedEventWeakEventListener =
-                new WeakEventHandler<NotifyCollectionChangedEventArgs>(ImageCollectionViewModel_CollectionChangedEventHandler);
+                new WeakEventListener<NotifyCollectionChangedEventArgs>(ImageCollectionViewModel_CollectionChangedEventHandler);
             // One handler serves both the Notes and the Images collections, because the same three
             // summary properties depend on both counts.
             CollectionChangedEventManager.AddListener(Model.Notes, imageCollection_CollectionChangedEventWeakEventListener);
             CollectionChangedEventManager.AddListener(Model.Images, imageCollection_CollectionChangedEventWeakEventListener);
             eventHub_ChangedEventWeakEventListener =
-                new WeakEventHandler<EventArgs>(EventHub_ChangedEventHandler);
+                new WeakEventListener<EventArgs>(EventHub_ChangedEventHandler);
             EventHub.AddListener(eventHub_ChangedEventWeakEventListener);
         }
 
@@ -60,18 +60,18 @@ namespace LorroZo.ViewModels
         /// </summary>
         private void EventHub_ChangedEventHandler(object sender, EventArgs e)
         {
-            RaisePropertyChanged(() => LatitudeString);
-            RaisePropertyChanged(() => LatitudeLongitude);
-            RaisePropertyChanged(() => LongitudeString);
-            RaisePropertyChanged(() => LatitudeLongitude);
-            RaisePropertyChanged(() => DepthString);
+            OnPropertyChanged(nameof(LatitudeString));
+            OnPropertyChanged(nameof(LatitudeLongitude));
+            OnPropertyChanged(nameof(LongitudeString));
+            OnPropertyChanged(nameof(LatitudeLongitude));
+            OnPropertyChanged(nameof(DepthString));
         }
 
         private void ImageCollectionViewModel_CollectionChangedEventHandler(object sender, EventArgs e)
         {
-            RaisePropertyChanged(() => NumNotesString);
-            RaisePropertyChanged(() => HasImages);
-            RaisePropertyChanged(() => HasNotes);
+            OnPropertyChanged(nameof(NumNotesString));
+            OnPropertyChanged(nameof(HasImages));
+            OnPropertyChanged(nameof(HasNotes));
         }
 
         private void ObservableObject_PropertyChangedEventHandler(object sender, PropertyChangedEventArgs e)
@@ -79,21 +79,21 @@ namespace LorroZo.ViewModels
             switch (e.PropertyName)
             {
                 case "Latitude":
-                    RaisePropertyChanged(() => LatitudeString);
-                    RaisePropertyChanged(() => LatitudeLongitude);
+                    OnPropertyChanged(nameof(LatitudeString));
+                    OnPropertyChanged(nameof(LatitudeLongitude));
                     break;
                 case "Longitude":
-                    RaisePropertyChanged(() => LongitudeString);
-                    RaisePropertyChanged(() => LatitudeLongitude);
+                    OnPropertyChanged(nameof(LongitudeString));
+                    OnPropertyChanged(nameof(LatitudeLongitude));
                     break;
                 case "Name":
-                    RaisePropertyChanged(() => Name);
+                    OnPropertyChanged(nameof(Name));
                     break;
                 case "Symbol":
-                    RaisePropertyChanged(() => Symbol);
+                    OnPropertyChanged(nameof(Symbol));
                     // WaypointImageSmall is built from the collection colour and the symbol
                     // together, so it is raised here and again when ColourID changes.
-                    RaisePropertyChanged("WaypointImageSmall");
+                    OnPropertyChanged("WaypointImageSmall");
                     break;
             }
         }
@@ -105,14 +105,14 @@ namespace LorroZo.ViewModels
                 // These are collection-level settings shared by every waypoint in the collection.
                 // The waypoint's own properties only forward them.
                 case "ColourID":
-                    RaisePropertyChanged(() => ColourID);
-                    RaisePropertyChanged("WaypointImageSmall");
+                    OnPropertyChanged(nameof(ColourID));
+                    OnPropertyChanged("WaypointImageSmall");
                     break;
                 case "ShowLabels":
-                    RaisePropertyChanged(() => ShowLabels);
+                    OnPropertyChanged(nameof(ShowLabels));
                     break;
                 case "PinSize":
-                    RaisePropertyChanged(() => PinSize);
+                    OnPropertyChanged(nameof(PinSize));
                     break;
             }
         }
@@ -149,8 +149,8 @@ namespace LorroZo.ViewModels
             set
             {
                 (Application.Current.MainWindow as MainWindow2).ShowImages(this);
-                RaisePropertyChanged("ReefImagePopupDescription");
-                RaisePropertyChanged("ReefImagePopupImage");
+                OnPropertyChanged("ReefImagePopupDescription");
+                OnPropertyChanged("ReefImagePopupImage");
             }
         }
 
