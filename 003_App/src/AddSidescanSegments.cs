@@ -17,7 +17,7 @@ public sealed class AddSidescanSegments : UndoableAction
 		// on every execution.
 		IList<SidescanTrackView> segmentList = segments as IList<SidescanTrackView> ?? segments.ToList();
 		_segments = segmentList;
-		addAction(delegate
+		SetExecuteHandler(delegate
 		{
 			var dB = WorkspaceManager.Instance.DB;
 			SegmentRepository persistDB = new SegmentRepository(dB);

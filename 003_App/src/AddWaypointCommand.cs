@@ -23,7 +23,7 @@ public sealed class AddWaypointCommand : UndoableAction
         // waypoint again and overwrites Id and waypoint.Id with the new value.
         Description = ResourceProvider.GetString("LID_RM_AddWaypoint");
         // this is the method that will be executed and do the addwaypoint
-        SetExecute(() => 
+        SetExecuteHandler(() => 
         {
             //add the waypoint to the waypoint collection
             waypoints.AddWaypoint(waypoint);

@@ -9,7 +9,7 @@ public sealed class AssignPointsToTrack : UndoableAction
 {
 	public AssignPointsToTrack(GPSDepthTrack track, IEnumerable<DepthSample> points)
 	{
-		addAction(delegate
+		SetExecuteHandler(delegate
 		{
 			// Reassigns the points to the track through the database service only; no in-memory
 			// model is changed here.

@@ -4,9 +4,9 @@ public sealed class BackgroundImageSaver : UndoableAction
 {
     public BackgroundImageSaver(BackgroundImage backgroundImage, string newName)
     {
-        // The rename and its database update are handed to ksh together, so both run as one
+        // The rename and its database update are handed to SetExecuteHandler together, so both run as one
         // undoable step.
-        ksh(() =>
+        SetExecuteHandler(() =>
         {
             backgroundImage.Name = newName;
             new ImageRepository(WorkspaceManager.Instance.DB).UpdateName(backgroundImage);

@@ -14,13 +14,13 @@ public sealed class ComponentHost<T> : UndoableAction where T : LorroZo.Models.P
         _newComponent = newComponent;
         _oldComponent = oldComponent;
         this.Description = "Add temporal ruler";
-        this.AddAction(() =>
+        this.SetExecuteHandler(() =>
         {
             // Removing before adding keeps redo from adding a duplicate.
             collection.RemoveComponent(_newComponent);
             collection.AddComponents(new List<T> { _newComponent });
         });
-        this.UndoAction(() =>
+        this.SetUndoHandler(() =>
         {
             collection.RemoveComponent(_newComponent);
             collection.AddComponents(new List<T> { _oldComponent });

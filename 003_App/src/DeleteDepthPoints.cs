@@ -13,7 +13,7 @@ public sealed class DeleteDepthPoints : UndoableAction
 	public DeleteDepthPoints(IEnumerable<DepthSample> depth)
 	{
 		Description = StringTable.Lookup(303925268);
-		addAction(delegate
+		SetExecuteHandler(delegate
 		{
 			new DepthDataService(WorkspaceManager.Instance.DB).GPSDepthTrackPoints(depth);
 		});

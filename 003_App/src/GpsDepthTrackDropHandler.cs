@@ -49,7 +49,7 @@ public sealed class GpsDepthTrackDropHandler
         // nothing.
         if (tracks.Count > 0)
         {
-            new TrackCommand(projectMapViewModel.ProjectViewModel.Model, tracks).CreateAction().Invoke();
+            new TrackCommand(projectMapViewModel.ProjectViewModel.Model, tracks).getExecute().Invoke();
         }
     }
 

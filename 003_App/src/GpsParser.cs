@@ -189,7 +189,7 @@ internal sealed class MapAreaDragTool : ExtentSelectionVisual
     {
         base.DragEnd();
         // Hardness generation runs once per completed drag, over the final extent.
-        new HardnessGenerationCommand(_map.project.Model, Extent).Build().Invoke();
+        new HardnessGenerationCommand(_map.project.Model, Extent).getExecute().Invoke();
 
     }
 

@@ -84,7 +84,7 @@ public sealed class HardnessContourViewModel : BottomTypeLayerBase
             OnPropertyChanged("IsVirtual");
             OnPropertyChanged("ShowQueryThreshold");
 
-            new ProjectAction(m_pvm.Model).CreateAction().Invoke();
+            new ProjectAction(m_pvm.Model).getExecute().Invoke();
             RegeneratePending = true;
         }
 
@@ -137,7 +137,7 @@ public sealed class HardnessContourViewModel : BottomTypeLayerBase
         {
             m_hardnessVM.Smoothing = value;
             RegeneratePending = true;
-            new ProjectAction(m_pvm.Model).CreateAction().Invoke();
+            new ProjectAction(m_pvm.Model).getExecute().Invoke();
         }
     }
 
@@ -152,7 +152,7 @@ public sealed class HardnessContourViewModel : BottomTypeLayerBase
         {
             m_hardnessVM.NumContours = value;
             RegeneratePending = true;
-            new ProjectAction(m_pvm.Model).CreateAction().Invoke();
+            new ProjectAction(m_pvm.Model).getExecute().Invoke();
         }
     }
 
@@ -218,7 +218,7 @@ public sealed class HardnessContourViewModel : BottomTypeLayerBase
             {
                 m_hardnessVM.ContourUpperLimit = value;
                 OnPropertyChanged(nameof(ContourUpperLimit));
-                new ProjectAction(m_pvm.Model).CreateAction().Invoke();
+                new ProjectAction(m_pvm.Model).getExecute().Invoke();
             }
         }
     }
@@ -233,7 +233,7 @@ public sealed class HardnessContourViewModel : BottomTypeLayerBase
             {
                 m_hardnessVM.ContourLowerLimit = value;
                 OnPropertyChanged(nameof(ContourLowerLimit));
-                new ProjectAction(m_pvm.Model).CreateAction().Invoke();
+                new ProjectAction(m_pvm.Model).getExecute().Invoke();
             }
         }
     }
@@ -245,7 +245,7 @@ public sealed class HardnessContourViewModel : BottomTypeLayerBase
         {
             m_hardnessVM.ContourOpacity = value;
             OnPropertyChanged(nameof(ContourOpacity));
-            new ProjectAction(m_pvm.Model).CreateAction().Invoke();
+            new ProjectAction(m_pvm.Model).getExecute().Invoke();
         }
     }
 

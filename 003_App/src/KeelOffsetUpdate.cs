@@ -4,7 +4,7 @@ public sealed class KeelOffsetUpdate : UndoableAction
 {
     public KeelOffsetUpdate(GPSDepthTrack track, int keelOffset)
     {
-        ksh(() =>
+        SetExecuteHandler(() =>
         {
             track.KeelOffset_cm = keelOffset;
             // Depths are reprocessed right after the offset, in centimetres, is stored.

@@ -13,8 +13,8 @@ public sealed class LayerVisibilityToggle : UndoableAction
         Description = string.Format("Toggles {0} for Selected Items", target ? "Visible" : "Hidden");
         _layers = appPadTabItems;
         _showTarget = target;
-        PrimaryMethodDelegate = primaryMethod;
-        SecondaryMethodDelegate = secondaryMethod;
+        SetExecuteHandler(primaryMethod);
+        SetUndoHandler(secondaryMethod);
     }
 
     private void primaryMethod()

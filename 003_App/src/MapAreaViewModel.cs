@@ -63,7 +63,7 @@ public sealed class MapAreaViewModel : ViewModelBase2
             // already rejects a value that would invert its own pair.
             if (minLat < maxLat && minLon < maxLon)
             {
-                new HardnessGenerationCommand(m_pvm.Model, new GeographicExtent(minLon.Value, minLat.Value, maxLon.Value, maxLat.Value)).CreateAction().Invoke();
+                new HardnessGenerationCommand(m_pvm.Model, new GeographicExtent(minLon.Value, minLat.Value, maxLon.Value, maxLat.Value)).getExecute().Invoke();
             }
         }
     }

@@ -400,7 +400,7 @@ public class MapLayerComponentsViewModel<T> : VectorMapLayerViewModel, IEnumerab
         // The edit action receives the pre-edit clone and the edited component, so undo can move
         // between the two states.
         new ComponentHost<T>(this, _currentEditingComponent, editingComponent.Component as T)
-            .CreateEditAction().Invoke();
+            .getExecute().Invoke();
 
         FinishEditingComponent();
     }

@@ -257,7 +257,7 @@ public sealed class MapLayerListController : ViewModelBase2
                 NotifyOfPropertyChange(nameof(DepthDisplayRange));
                 // The range is written to the model first; the command then runs with the updated
                 // model.
-                new DepthDisplayRangeCommand(ProjectViewModel.Model).CreateAction().Invoke();
+                new DepthDisplayRangeCommand(ProjectViewModel.Model).getExecute().Invoke();
             }
         }
     }
@@ -276,7 +276,7 @@ public sealed class MapLayerListController : ViewModelBase2
                 // before storing; DepthDisplayMaximum does the same.
                 ProjectViewModel.Model.DepthDisplayMinimumCM = (int)DepthUnitConverter.ParseDepthValue(value);
                 NotifyOfPropertyChange(nameof(DepthDisplayMinimum));
-                new DepthDisplayRangeCommand(ProjectViewModel.Model).CreateAction().Invoke();
+                new DepthDisplayRangeCommand(ProjectViewModel.Model).getExecute().Invoke();
             }
         }
     }
@@ -290,7 +290,7 @@ public sealed class MapLayerListController : ViewModelBase2
             {
                 ProjectViewModel.Model.DepthDisplayMaximumCM = (int)DepthUnitConverter.ParseDepthValue(value);
                 NotifyOfPropertyChange(nameof(DepthDisplayMaximum));
-                new DepthDisplayRangeCommand(ProjectViewModel.Model).CreateAction().Invoke();
+                new DepthDisplayRangeCommand(ProjectViewModel.Model).getExecute().Invoke();
             }
         }
     }

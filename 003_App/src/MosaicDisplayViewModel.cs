@@ -194,7 +194,7 @@ public sealed class MosaicDisplayViewModel : ViewModelBase2
             // The timer is cleared before the action runs, so a change made during the refresh
             // schedules a new one.
             m_refreshTimer = null;
-            new ReportMenuItem(m_settings).GetAction().Invoke();
+            new ReportMenuItem(m_settings).getExecute().Invoke();
         }, Application.Current.MainWindow.Dispatcher);
     }
 

@@ -14,7 +14,7 @@ public sealed class ExtentImageEditor : UndoableAction
 		// passed-in object do not reach this copy.
 		_originalExtent = extents.Clone();
 		
-		AddOperation(() =>
+		SetExecuteHandler(() =>
 		{
 			// The extent is assigned first so that UpdateExtent saves the new value.
 			backgroundImage.Extent = extents;

@@ -9,7 +9,7 @@ public sealed class ProjectActionItem : UndoableAction
     {
         base.Description = "Export BIAs";
         m_TrackView = trackView;
-        ksh(() => new SegmentRepository(WorkspaceManager.Instance.DB).kmc(trackView));
-        ksj(() => { });
+        SetExecuteHandler(() => new SegmentRepository(WorkspaceManager.Instance.DB).kmc(trackView));
+        SetUndoHandler(() => { });
     }
 }

@@ -9,7 +9,7 @@ public sealed class TideSourceBinding : UndoableAction
         // The prior source is kept so the step can be reverted.
         previousSource = track.TideInfoSource;
 
-        ksh(() =>
+        SetExecuteHandler(() =>
         {
             track.TideInfoSource = source;
             // Depth data is recomputed after the source changes so the track reflects the new tide

@@ -12,7 +12,7 @@ public sealed class TideStationAssignment : UndoableAction
     {
         _originalStation = cl.TideStation;
 
-        AddAction(() =>
+        SetExecuteHandler(() =>
         {
             cl.TideStation = station;
             new DepthDataService(WorkspaceManager.Instance.DB).upsertGPSDepthTrack(cl);

@@ -452,15 +452,15 @@ using Views;
                     TideStation = repository.GetById(repository.Insert(TideStation)) as TideStation;
                     WorkspaceManager.Instance.AddAsset(TideStation);
 
-                    new TideOffsetUpdate(TideStation, tides).CreateAction().Invoke();
+                    new TideOffsetUpdate(TideStation, tides).getExecute().Invoke();
 
                 }
                 else
                 {
 
-                    new TideStationUpdater(TideStation).CreateAction().Invoke();
+                    new TideStationUpdater(TideStation).getExecute().Invoke();
 
-                    new TideOffsetUpdate(TideStation, tides).CreateAction().Invoke();
+                    new TideOffsetUpdate(TideStation, tides).getExecute().Invoke();
                 }
                 NotifyAllPropertiesChanged();
             }

@@ -265,7 +265,7 @@ public sealed class TrackContextMenuGenerator : ContextMenuGenerator
             }
             if (project_ != null)
             {
-                new TrackCommand(project_, tracks_).GetAction().Invoke();
+                new TrackCommand(project_, tracks_).getExecute().Invoke();
             }
         }
     }

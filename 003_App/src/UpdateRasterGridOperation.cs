@@ -6,7 +6,7 @@ public sealed class UpdateRasterGridOperation : UndoableAction
 	{
 		Description = description;
 		// The insert runs as the do step of this undoable action.
-		Do(delegate
+		SetExecuteHandler(delegate
 		{
 			new SegmentRepository(WorkspaceManager.Instance.DB).Insert(MosaicRaster);
 		});

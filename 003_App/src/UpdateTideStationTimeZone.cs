@@ -12,7 +12,7 @@ public sealed class UpdateTideStationTimeZone : UndoableAction
 	/// </summary>
 	public UpdateTideStationTimeZone(TideStation tideStation, TimeZoneInfo timeZone)
 	{
-		addAction(delegate
+		SetExecuteHandler(delegate
 		{
 			tideStation.TimeZone = timeZone;
 			new TideStationRepository(WorkspaceManager.Instance.DB).UpdateTideStation(tideStation);

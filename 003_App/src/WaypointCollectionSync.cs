@@ -21,7 +21,7 @@ public sealed class WaypointCollectionSync : UndoableAction
 			dictionary[waypoint.WaypointCollection].Add(waypoint);
 		}
 		Description = StringTable.Lookup(303925616);
-		addAction(delegate
+		SetExecuteHandler(delegate
 		{
 			// Iterates the caller's sequence again, so that sequence must be stable and
 			// re-enumerable.
@@ -31,7 +31,7 @@ public sealed class WaypointCollectionSync : UndoableAction
 			}
 			new WaypointCollectionRepository(WorkspaceManager.Instance.DB).DeleteWaypoints(waypoints.ToList());
 		});
-		addUndoAction(delegate
+		SetUndoHandler(delegate
 		{
 			foreach (KeyValuePair<WaypointCollection, List<Waypoint>> item in dictionary)
 			{

@@ -12,7 +12,7 @@ public sealed class WaypointDeleteDialog : WaypointEditor
     protected override void ApplyChanges()
     {
         var command = new AddWaypointCommand(GetEditedWaypoint().WaypointCollection, GetEditedWaypoint());
-        command.GetAction().Invoke();
+        command.getExecute().Invoke();
         // Selects the waypoint's collection so the new point shows up in the list.
         if (GetEditedWaypoint() != null)
         {

@@ -230,7 +230,7 @@ namespace AssetViews
                     MaxLongitude = minLong + Model.Extent.Width,
                     MinLatitude = maxLat - Model.Extent.Height,
                     MaxLatitude = maxLat
-                }).Do();
+                }).getExecute();
             }
              else if (CalibrationPoints.Count == 2)
             {
@@ -266,7 +266,7 @@ namespace AssetViews
                     MaxLongitude = minLong + hPerPixel,
                     MinLatitude = maxLat - vPerPixel,
                     MaxLatitude = maxLat
-                }).Do();
+                }).getExecute();
                 
             }
         }

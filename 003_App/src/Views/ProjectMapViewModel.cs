@@ -93,9 +93,9 @@ namespace Views
             {
                 if (VisualProvider.VisualPlotterMouseMode == LorroZo.ViewModels.eVisualPlotterMouseMode.DefineMap && VisualProvider.SelectionBox != null && Model.Extent != null)
                 {
-                    // GetExecuteAction runs the command directly, outside UndoManager, so this
+                    // getExecute runs the command directly, outside UndoManager, so this
                     // step is not undoable from the map's undo menu.
-                    new HardnessGenerationCommand(Model, VisualProvider.SelectionBox).GetExecuteAction()();
+                    new HardnessGenerationCommand(Model, VisualProvider.SelectionBox).getExecute()();
                     VisualProvider.SelectionBox = null;
                 }
                 DefineMapArea = false;

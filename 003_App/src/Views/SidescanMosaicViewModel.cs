@@ -290,7 +290,7 @@ namespace Views
                 // The model's name is set before the command runs, so the command acts on the new
                 // name.
                 NameChangeCommand2 op = new NameChangeCommand2(_Mosaic, "Name Change");
-                op.GetExecuteAction().Invoke();
+                op.getExecute().Invoke();
 
                 OnPropertyChanged(nameof(Name));
             }

@@ -393,7 +393,7 @@ namespace Views
                 this.Model.Name = value;
                 // Invoking the notifier lets listeners of the model's Name see the change, and
                 // OnPropertyChanged then raises Name back to this view model's bindings.
-                new ChangeNotifier(this.Model, "Name").CreateAction().Invoke();
+                new ChangeNotifier(this.Model, "Name").getExecute().Invoke();
             }
         }
 
@@ -422,7 +422,7 @@ namespace Views
             {
                 this.Model.ColourID = value;
                 ChangeNotifier notifier = new ChangeNotifier(this.Model, "ColourID???");
-                notifier.CreateAction().Invoke();
+                notifier.getExecute().Invoke();
             }
         }
 
@@ -621,7 +621,7 @@ namespace Views
             {
                 // Goes through a command action and not a direct assignment, so the time zone
                 // change is handled by that command.
-                new TimeZoneChangeCommand(this.Model, value).CreateAction().Invoke();
+                new TimeZoneChangeCommand(this.Model, value).getExecute().Invoke();
             }
         }
 

@@ -76,7 +76,7 @@ namespace Views
                         this.MapView.visual_layer_visual_area_assets.AddLayer(this.GetMapLevel(this.Level), this.VisualLayer);
                     }
 
-                    new MapPathsUpdateCommand(this.LayerModel).GetExecuteAction().Invoke();
+                    new MapPathsUpdateCommand(this.LayerModel).getExecute().Invoke();
                 }
             }
         }
@@ -307,7 +307,7 @@ namespace Views
                 undoCommands.Add(mp.CaptureStyleState());
             }
 
-            new FixMapComponentsCommand(undoCommands).GetExecuteAction().Invoke();
+            new FixMapComponentsCommand(undoCommands).getExecute().Invoke();
             this.ResumeUpdates();
         }
 

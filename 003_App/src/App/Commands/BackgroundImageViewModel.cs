@@ -271,7 +271,7 @@ namespace App.Commands
                 double imageTopGPS = calibrationPoint.GPSPosition.Y + (Extent.Height) * ratioAlongHeightOfImage;
                 double imageBottomGPS = imageTopGPS - (Extent.Height);
 
-                // Goes through ExtentCommand so the move can be undone; Do() returns an action
+                // Goes through ExtentCommand so the move can be undone; getExecute() returns an action
                 // that is invoked at once.
                 new ExtentCommand(Model, new GeographicExtent()
                 {
@@ -279,7 +279,7 @@ namespace App.Commands
                     MaxLongitude = imageLHSGPS + (Extent.Width),
                     MinLatitude = imageBottomGPS,
                     MaxLatitude = imageTopGPS
-                }).Do().Invoke();
+                }).getExecute().Invoke();
             }
             else if (CalibrationPoints.Count == 2)
             {
@@ -316,7 +316,7 @@ namespace App.Commands
                        MaxLongitude = imageWidthGPS + gpsPixelWidth,
                        MinLatitude = imageTopGPS - gpsPixelHeight,
                        MaxLatitude = imageTopGPS
-                   }).Do().Invoke();
+                   }).getExecute().Invoke();
             }
         }
 

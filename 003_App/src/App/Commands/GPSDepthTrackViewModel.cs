@@ -310,7 +310,7 @@ namespace App.Commands
             {
                 // Time zone, cone angle, keel offset and source changes run their command
                 // directly, so unlike rename and tide station changes they cannot be undone.
-                new ChangeTimeZone(Model, value).GetAction().Invoke();
+                new ChangeTimeZone(Model, value).getExecute().Invoke();
             }
         }
 
@@ -367,7 +367,7 @@ namespace App.Commands
                     // The command runs only when the source actually changes. The tide chart is
                     // refreshed every time because Model_PropertyChanged calls this setter again
                     // after the model changes.
-                    new ChangeTideSource(Model, value).GetAction().Invoke();
+                    new ChangeTideSource(Model, value).getExecute().Invoke();
                 }
                 TideControlViewModel.ShowUserControl = Model.TideInfoSource == eTideInfoSource.User;
                 TideControlViewModel.TideTimeRange = Model.TideInfo == null ? null : new TideTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1), Model.EndTime.AddHours(1)); 
@@ -405,7 +405,7 @@ namespace App.Commands
                 // zone and turned into UTC. Otherwise it is passed through unchanged.
                 var t = AppSettings.TimeDisplaySetting == TimeReference.Local ? TimeZoneInfo.ConvertTimeToUtc(value, Model.TimeZone) : value;
                 var cmd = new ChangeStartTime(Model, t);
-                cmd.GetAction().Invoke();
+                cmd.getExecute().Invoke();
             }
         }
 
@@ -460,7 +460,7 @@ namespace App.Commands
             get { return Model.ConeAngle; }
             set
             {
-                new ChangeConeAngle(Model, value).GetAction().Invoke();
+                new ChangeConeAngle(Model, value).getExecute().Invoke();
             }
         }
 
@@ -471,7 +471,7 @@ namespace App.Commands
             set
             {
                 // The value is cast to int after conversion, so the fractional part is dropped.
-                new ChangeKeelOffset(Model, (int)DepthUnitsHelper.MetricToImperial(value, eDepthUnitsSetting.Undefined)).GetAction().Invoke();
+                new ChangeKeelOffset(Model, (int)DepthUnitsHelper.MetricToImperial(value, eDepthUnitsSetting.Undefined)).getExecute().Invoke();
             }
         }
 
@@ -562,7 +562,7 @@ namespace App.Commands
                     // onto the undo stack.
                     m.OriginalFilename = openFileDialog1.FileName;
                     _relocate_singles(m, openFileDialog1.FileName);
-                    new ChangeSourceFile(m, openFileDialog1.FileName).GetAction().Invoke();
+                    new ChangeSourceFile(m, openFileDialog1.FileName).getExecute().Invoke();
                     return true;
                 }
                 else MessageService.Show("File size is incorrect", "File size is incorrect", "OK", null);

@@ -500,7 +500,7 @@ namespace App.Commands
                 // Renames go through the rename command, run at once. The getter reads straight
                 // from the model.
                 RenameMapCommand rename = new RenameMapCommand(Model, value);
-                rename.GetExecuteAction().Invoke();
+                rename.getExecute().Invoke();
             }
         }
 

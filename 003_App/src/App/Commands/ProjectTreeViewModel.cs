@@ -135,7 +135,7 @@ namespace App.Commands
                 // empty is pushed for undo.
                 if (assetsToAddTosurvey.Count > 0)
                 {
-                    new AddTracksCommand(project, assetsToAddTosurvey).Do().Invoke();
+                    new AddTracksCommand(project, assetsToAddTosurvey).getExecute().Invoke();
                 }
             }
         }

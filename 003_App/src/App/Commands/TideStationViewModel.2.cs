@@ -401,7 +401,7 @@ namespace App.Commands
                 if (value != Model.Name)
                 {
                     StationRename renameAction = new StationRename(Model, value);
-                    renameAction.Redo();
+                    renameAction.getExecute().Invoke();
                 }
             }
         }
@@ -425,7 +425,7 @@ namespace App.Commands
             {
                 // An action is created on every set, even when the same zone is chosen again.
                 TimeZoneChange changeAction = new TimeZoneChange(Model, value);
-                changeAction.Redo();
+                changeAction.getExecute().Invoke();
             }
         }
 
@@ -607,7 +607,7 @@ namespace App.Commands
                     }
 
                     TideImport act = new TideImport(Model, tidePoints);
-                    act.Redo();
+                    act.getExecute().Invoke();
                     ApplicationShell.StatusBarViewModel.StatusText = string.Format("{0} points imported", tidePoints.Count);
                 }
             }
@@ -704,10 +704,10 @@ namespace App.Commands
                 {
 
                 }
-                // The import runs through an action object with Redo instead of changing the model
+                // The import runs through an action object with getExecute instead of changing the model
                 // directly, the same way as renames and time zone changes.
                 TideImport act = new TideImport(Model, tidePoints);
-                act.Redo();
+                act.getExecute().Invoke();
                 ApplicationShell.StatusBarViewModel.StatusText = string.Format("{0} points imported", tidePoints.Count);
             }
 

@@ -161,7 +161,7 @@ namespace App.Commands {
                 // An unchanged name runs no rename command.
                 if (value != Model.Name) {
                     var command = new RenameStationCommand(Model,value);
-                    command.GetAction().Invoke();
+                    command.getExecute().Invoke();
                 }
             }
         }
