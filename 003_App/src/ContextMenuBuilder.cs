@@ -86,7 +86,7 @@ public sealed class ContextMenuBuilder : ContextMenuGenerator
 			{
 				Header = StringTable.Lookup(303857670),
 				Command =
-					new RelayCommand2(_ => _tcDocumentFactory.UndoManager.AddAndExecute(new ProjectTrackRemoval(_tcDocumentFactory.Model, track))),
+					new RelayCommand2(_ => _tcDocumentFactory.UndoManager.Execute(new ProjectTrackRemoval(_tcDocumentFactory.Model, track))),
 				Icon = new Image
 				{
 					Source = new BitmapImage(new Uri(StringTable.Lookup(303857703))),

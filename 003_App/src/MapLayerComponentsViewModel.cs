@@ -486,13 +486,13 @@ public class MapLayerComponentsViewModel<T> : VectorMapLayerViewModel, IEnumerab
     public override void DeleteSelectedComponents()
     {
         // Delete and cut go through the undo manager, so they can be undone.
-        MapLayerViewModelDisplayManager.UndoManager.PushAction(new ComponentDeleteCommand<T>(
+        MapLayerViewModelDisplayManager.UndoManager.Execute(new ComponentDeleteCommand<T>(
             this, SelectedComponents.Select(x => x.Component).Cast<T>(), "Delete"));
     }
 
     public override void AddComponents(IEnumerable<VectorMapLayerComponent> components)
     {
-        MapLayerViewModelDisplayManager.UndoManager.PushAction(new AddComponentsAction<T>(this, components.Cast<T>(), "Add"));
+        MapLayerViewModelDisplayManager.UndoManager.Execute(new AddComponentsAction<T>(this, components.Cast<T>(), "Add"));
     }
 
     public override bool ComponentsSelected()
@@ -509,7 +509,7 @@ public class MapLayerComponentsViewModel<T> : VectorMapLayerViewModel, IEnumerab
     public override void DropComponents(IEnumerable<VectorMapLayerComponent> components)
     {
         if (components != null)
-            MapLayerViewModelDisplayManager.UndoManager.PushAction(new AddComponentsAction<T>(this, components.Cast<T>(), "Drop Components"));
+            MapLayerViewModelDisplayManager.UndoManager.Execute(new AddComponentsAction<T>(this, components.Cast<T>(), "Drop Components"));
     }
 
     public override bool CanPasteComponents()
@@ -524,7 +524,7 @@ public class MapLayerComponentsViewModel<T> : VectorMapLayerViewModel, IEnumerab
         var components = SelectedComponents.Select(x => x.Component).Cast<T>()
             .ToList();
         ClipboardObjectStore.Store(typeof(T), components);
-        MapLayerViewModelDisplayManager.UndoManager.PushAction(new ComponentDeleteCommand<T>(this, SelectedComponents.Select(x => x.Component).Cast<T>(), "Cut"));
+        MapLayerViewModelDisplayManager.UndoManager.Execute(new ComponentDeleteCommand<T>(this, SelectedComponents.Select(x => x.Component).Cast<T>(), "Cut"));
     }
 
     public override void PasteComponents()
@@ -537,7 +537,7 @@ public class MapLayerComponentsViewModel<T> : VectorMapLayerViewModel, IEnumerab
                 // Pasted items are clones, so pasting twice does not put the same instance into
                 // the layer twice.
                 var components = data.Select(x => x.Clone() as T).ToList();
-                MapLayerViewModelDisplayManager.UndoManager.PushAction(new AddComponentsAction<T>(this, components, "Drop Components"));
+                MapLayerViewModelDisplayManager.UndoManager.Execute(new AddComponentsAction<T>(this, components, "Drop Components"));
             }
         }
     }

@@ -102,7 +102,7 @@ public sealed class WaypointVisual : DrawingVisualComponentAsset
             // The undo command is given the start position, so undo returns the waypoint to where
             // the drag began. This reads _repositionStartPosition.Value, so DragEnd with waypoints
             // unlocked needs a DragStart made while unlocked.
-            WaypointLayerViewModel.GetUndoManager().AddUndoCommand(new MoveWaypointCommand(GetWaypoint().WaypointCollectionViewModel.Model, GetWaypoint().Model, _repositionStartPosition.Value.X, _repositionStartPosition.Value.Y));
+            WaypointLayerViewModel.GetUndoManager().Execute(new MoveWaypointCommand(GetWaypoint().WaypointCollectionViewModel.Model, GetWaypoint().Model, _repositionStartPosition.Value.X, _repositionStartPosition.Value.Y));
         }
         // Cleared after the undo command is built so a later Dragging without a new DragStart
         // moves nothing.

@@ -15,7 +15,7 @@ namespace AssetViews
         PlotLayerCollection layer;
         private WaypointManager waypointViewModelManager;
         private readonly CommandBinder commandSink;
-        private UndoHistoryManager undoManager;
+        private UndoRedoManager undoManager;
 
         private BackgroundImage model;
         private GeoPlotterVisualProvider visualProvider;
@@ -59,8 +59,8 @@ namespace AssetViews
             commandSink = new CommandBinder();
             commandSink.Add(ApplicationCommands.Delete, (o) => CanExecute(o), _ => Delete(_));
             // The undo history is created on first use, through UndoManager.
-            commandSink.Add(ApplicationCommands.Undo, (s) => UndoManager.IsUndo(), s => UndoManager.Undo());
-            commandSink.Add(ApplicationCommands.Redo, s => UndoManager.IsRedo(), s => UndoManager.Redo());
+            commandSink.Add(ApplicationCommands.Undo, (s) => UndoManager.CanUndo(), s => UndoManager.Undo());
+            commandSink.Add(ApplicationCommands.Redo, s => UndoManager.CanRedo(), s => UndoManager.Redo());
         }
 
 
@@ -74,10 +74,10 @@ namespace AssetViews
             get { return commandSink; }
         }
 
-        public UndoHistoryManager UndoManager
+        public UndoRedoManager UndoManager
         {
             // Built lazily from the undo action that WaypointManager supplies.
-            get { return undoManager ?? (undoManager = new UndoHistoryManager(WaypointManager.GetUndoAction())); }
+            get { return undoManager ?? (undoManager = new UndoRedoManager(WaypointManager.GlobalUndoManager)); }
         }
 
         /// <summary>
@@ -301,7 +301,7 @@ namespace AssetViews
             List<object> items = new List<object>();
 
             // Undo/redo
-            items.AddRange(UndoManager.GetUndoRedoMenuItems());
+            items.AddRange(UndoManager.CreateMenuItems());
 
             return items;
         }

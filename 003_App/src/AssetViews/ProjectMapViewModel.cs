@@ -50,7 +50,7 @@ namespace AssetViews
             Model = projectViewModel.Model;
             // The undo history is created before the display manager and track view, which take it
             // as their shared history. Edits in every layer then undo through one stack.
-            UndoManager = new UndoHistoryManager(WaypointManager.CreateUndoContext());
+            UndoManager = new UndoRedoManager(WaypointManager.GlobalUndoManager);
             _plotLayers = new PlotLayerCollection();
             VisualProvider = new GeoPlotterVisualProvider(_plotLayers, true, 2, false, default(Color?), true, false)
             {
@@ -192,7 +192,7 @@ namespace AssetViews
             }
         }
         public WaypointManager WaypointViewModelManager => _waypointViewModelManager;
-        public UndoHistoryManager UndoManager { get; private set; }
+        public UndoRedoManager UndoManager { get; private set; }
         public TrackPointDisplayViewModel TrackPointDisplayVm => _trackPointDisplayVm;
         public MapLayerDisplayManager MapLayerViewModelDisplayManager => _layerDisplayManager;
         public MapBoundaryMapLayerViewModel MapBoundaryPolyLineViewModel => _mapBoundaryMapLayerViewModel;
@@ -626,7 +626,7 @@ namespace AssetViews
             ret.Add(CommandMenuItems.CreateMenuItem(ApplicationCommands.SelectAll, null));
             ret.Add(CommandMenuItems.CreateMenuItem(ApplicationCommands.Paste, null));
             ret.Add(new Separator());
-            ret.AddRange(UndoManager.GetMenuItems());
+            ret.AddRange(UndoManager.CreateMenuItems());
             return ret;
         }
 

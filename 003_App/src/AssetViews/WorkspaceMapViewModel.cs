@@ -26,7 +26,7 @@ namespace AssetViews
         private readonly WaypointManager waypointManager;
         private TrackAssetProvider trackLayer;
         private readonly CommandBinder commandSink;
-        private UndoHistoryManager undoManager;
+        private UndoRedoManager undoManager;
         private bool openRegionSelectToolbar;
         private LorroZo.UserControls.GeoPlotterVisualProvider visualProvider;
         public WorkspaceMapViewModel()
@@ -61,7 +61,7 @@ namespace AssetViews
             // single selected asset.
             CommandSink.emq(ApplicationCommands.Delete, a => CanDelete(a), a => DeleteSelection());
             CommandSink.emq(ApplicationCommands.Undo, a => CanUndo(a), a => Undo(a));
-            CommandSink.emq(ApplicationCommands.Redo, a => CanRedo(a), a => UndoManager.jip());
+            CommandSink.emq(ApplicationCommands.Redo, a => CanRedo(a), a => UndoManager.Redo());
             CommandSink.emq(LorroZo.RoutedCommands.RoutedUICommands.Edit, a => CanEdit(a), a => EditSelectedAsset());
             CommandSink.emq(ApplicationCommands.Save, a => HasSelection(), a => Save(a));
         }
@@ -98,7 +98,7 @@ namespace AssetViews
         /// <summary>
         /// Built lazily on first use by commands or menus.
         /// </summary>
-        public UndoHistoryManager UndoManager => undoManager ?? (undoManager = new UndoHistoryManager(WaypointManager.ktu()));
+        public UndoRedoManager UndoManager => undoManager ?? (undoManager = new UndoRedoManager(WaypointManager.GlobalUndoManager));
 
         private void SaveSelection()
         {
@@ -362,17 +362,17 @@ namespace AssetViews
             });
             l.Add(new Separator());
             // Undo history entries are appended last, after the second separator.
-            l.AddRange(UndoManager.jiu());
+            l.AddRange(UndoManager.CreateMenuItems());
             return l;
         }
 
         private bool CanDelete(object a) => HasSelection();
 
-        private bool CanUndo(object a) => UndoManager.jis();
+        private bool CanUndo(object a) => UndoManager.CanUndo();
 
-        private void Undo(object a) => UndoManager.jio();
+        private void Undo(object a) => UndoManager.Undo();
 
-        private bool CanRedo(object a) => UndoManager.jit();
+        private bool CanRedo(object a) => UndoManager.CanRedo();
 
         private bool CanEdit(object a) => HasSelectedAsset();
 

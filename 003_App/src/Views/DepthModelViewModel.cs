@@ -72,7 +72,7 @@ namespace Views
 
         public IEnumerable<object> GetContextMenuItems(ContextMenu contextMenu)
         {
-            return WaypointLayerViewModel.GetUndoManager().GetCommands().ToList<object>();
+            return WaypointLayerViewModel.GetUndoManager().CreateMenuItems().ToList<object>();
         }
 
         public ActionHandler FitWindowEvent

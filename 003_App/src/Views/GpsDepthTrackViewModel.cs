@@ -205,13 +205,13 @@ namespace Views
 			}
 		}
 
-		public UndoStack UndoManager
+		public UndoRedoManager UndoManager
 		{
 			get
 			{
 				if (this.undoStack == null)
 				{
-					this.undoStack = new UndoStack();
+					this.undoStack = new UndoRedoManager(null);
 				}
 				return this.undoStack;
 			}
@@ -453,7 +453,7 @@ namespace Views
 				{
 					// Tide station changes go through the track's undo stack. Tide source, time,
 					// cone angle and keel changes below are invoked directly instead.
-					UndoManager.ezd(new TideStationChangeCommand(Model, value));
+					UndoManager.Execute(new TideStationChangeCommand(Model, value));
 					TideControlViewModel.TideTimeRange = ((Model.TideInfo != null) ? new TideTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1.0), Model.EndTime.AddHours(1.0)) : null);
 					__n3073d642455807b1758cc5da("SelectedTideStation");
 				}
@@ -516,7 +516,7 @@ namespace Views
 			}
 			set
 			{
-				UndoManager.ezd(new NameChangeCommand(Model, value));
+				UndoManager.Execute(new NameChangeCommand(Model, value));
 			}
 		}
 
@@ -764,15 +764,15 @@ namespace Views
 				list.Add(item);
 			}
 			list.Add(new Separator());
-			foreach (object item2 in UndoManager.ezg())
+			foreach (object item2 in UndoManager.CreateMenuItems())
 			{
 				list.Add(item2);
 			}
 			// Global waypoint undo entries appear only when there is something to undo or redo.
-			if (WaypointManager.GlobalUndoManager.CanRedo || WaypointManager.GlobalUndoManager.CanUndo)
+			if (WaypointManager.GlobalUndoManager.CanRedo() || WaypointManager.GlobalUndoManager.CanUndo())
 			{
 				list.Add(new Separator());
-				foreach (object item3 in WaypointManager.GlobalUndoManager.ezg())
+				foreach (object item3 in WaypointManager.GlobalUndoManager.CreateMenuItems())
 				{
 					list.Add(item3);
 				}
@@ -1053,7 +1053,7 @@ namespace Views
 
 		private WaypointManager waypointManager;
 
-		private UndoStack undoStack;
+		private UndoRedoManager undoStack;
 
 		private readonly WeakEventHandler<PropertyChangedEventArgs> modelChangedListener;
 

@@ -20,7 +20,7 @@ namespace Views {
         private readonly WeakEventHandler<ox> drawCompleteHandler;
         private readonly WeakEventHandler<ox> drawPointHandler;
         private readonly WeakEventHandler<ox> drawDragHandler;
-        private UndoStack undoManager;
+        private UndoRedoManager undoManager;
         private nv editingPath;
         private ajs editingComponent;
         private ajs editingTarget;
@@ -193,10 +193,10 @@ namespace Views {
             return null;
         }
 
-        public UndoStack UndoManager {
+        public UndoRedoManager UndoManager {
             get {
                 if (undoManager == null) {
-                    undoManager = new UndoStack();
+                    undoManager = new UndoRedoManager(null);
                 }
                 return undoManager;
             }
@@ -373,7 +373,7 @@ namespace Views {
                 items.Add(providerItem);
             }
             items.Add(new Separator());
-            foreach (var undoItem in UndoManager.ezg()) {
+            foreach (var undoItem in UndoManager.CreateMenuItems()) {
                 items.Add(undoItem);
             }
             return items;

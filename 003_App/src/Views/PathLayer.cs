@@ -132,7 +132,7 @@ namespace Views
             }
             if (d.Count > 0)
             {
-                jbv.UndoManager.ezd(new ani(jbv.Model, dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd.ePathType.CustomPath, d));
+                jbv.UndoManager.Execute(new ani(jbv.Model, dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd.ePathType.CustomPath, d));
             }
         }
         protected override void AddCustomPath()
@@ -145,7 +145,7 @@ namespace Views
             s.targetPath.AT5Style = new amm();
             // Recording the undo entry is expected to add the path to the stored collection, which
             // fires the listener that creates its rd item.
-            jbv.UndoManager.ezd(new ani(jbv.Model, dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd.ePathType.CustomPath, new List<object>() { s.targetPath }));
+            jbv.UndoManager.Execute(new ani(jbv.Model, dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd.ePathType.CustomPath, new List<object>() { s.targetPath }));
             // If no item was created for the new path, FirstOrDefault yields null and null is
             // passed on.
             jbv.kzi(Items.FirstOrDefault(s.MatchesPathItem), this);
@@ -212,7 +212,7 @@ namespace Views
             }
             // Paths are collected before the undo entry so the entry holds the stored paths, not
             // the rd items.
-            jbv.UndoManager.ezd(new lp(pathCollection, c));
+            jbv.UndoManager.Execute(new lp(pathCollection, c));
             jbv.kzh(SelectedItems);
         }
         private sealed class VisualAssetFilter

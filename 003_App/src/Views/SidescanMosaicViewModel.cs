@@ -40,14 +40,14 @@ namespace Views
         WaypointManager _waypointViewModelManager;
         
         ChannelHost mWaveformManager;
-        UndoStack _multipleEditsUndoManager;
-        public UndoStack UndoManager
+        UndoRedoManager _multipleEditsUndoManager;
+        public UndoRedoManager UndoManager
         {
             get
             {
                 if (_multipleEditsUndoManager == null)
                 {
-                    _multipleEditsUndoManager = new UndoStack();
+                    _multipleEditsUndoManager = new UndoRedoManager(null);
                 }
                 return _multipleEditsUndoManager;
             }
@@ -517,7 +517,7 @@ namespace Views
             {
                 item.GetFilteredSegments(oldSegments, newSegments);
             }
-            UndoManager.AddUndoCommand(new MosaicEditUndo(Mosaic, newSegments, oldSegments));
+            UndoManager.Execute(new MosaicEditUndo(Mosaic, newSegments, oldSegments));
         }
 
 
@@ -590,7 +590,7 @@ namespace Views
         /// </summary>
         public void RemoveSegments(List<SidescanSegment> segments)
         {
-            UndoManager.AddUndoCommand(new SegmentRemoveUndo(Mosaic, segments));
+            UndoManager.Execute(new SegmentRemoveUndo(Mosaic, segments));
            
         }
         /// <summary>
@@ -804,17 +804,17 @@ namespace Views
             }
             contextMenu.Add(new Separator());
 
-            foreach (var item in UndoManager.GetUndoItems())
+            foreach (var item in UndoManager.CreateMenuItems())
             {
                 contextMenu.Add(item);
             }
 
             // Waypoint undo items are shared across the application and are listed only when there
             // is something to undo or redo.
-            if (WaypointManager.GlobalUndoManager.CanRedo || WaypointManager.GlobalUndoManager.CanUndo)
+            if (WaypointManager.GlobalUndoManager.CanRedo() || WaypointManager.GlobalUndoManager.CanUndo())
             {
                 contextMenu.Add(new Separator());
-                foreach (var item in WaypointManager.GlobalUndoManager.GetUndoItems())
+                foreach (var item in WaypointManager.GlobalUndoManager.CreateMenuItems())
                 {
                     contextMenu.Add(item);
                 }

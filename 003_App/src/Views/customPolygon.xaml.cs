@@ -139,7 +139,7 @@ namespace Views
 
             if (commands.Count > 0)
             {
-                this.MapView.UndoManager.Add(new AddPathsCommand(this.MapView.Model, AreaPolygon.ePathType.CustomPolygon, commands));
+                this.MapView.UndoManager.Execute(new AddPathsCommand(this.MapView.Model, AreaPolygon.ePathType.CustomPolygon, commands));
             }            
         }
 
@@ -149,7 +149,7 @@ namespace Views
             newpath.SetAttributes(new PathAttributes());
 
             // undo/redo
-            this.MapView.UndoManager.Add(new AddPathsCommand(this.MapView.Model, AreaPolygon.ePathType.CustomPolygon, new List<object> { newpath }));
+            this.MapView.UndoManager.Execute(new AddPathsCommand(this.MapView.Model, AreaPolygon.ePathType.CustomPolygon, new List<object> { newpath }));
 
             // add polygon, change and display editing and selected layers
             this.MapView.SelectMapComponent(this.Items.FirstOrDefault(c => c.Area == newpath), this);
@@ -267,7 +267,7 @@ namespace Views
                 components.Add(cpr.Area);
             }
 
-            this.MapView.UndoManager.Add(new DeletePathsCommand(this.areaCollection, components));
+            this.MapView.UndoManager.Execute(new DeletePathsCommand(this.areaCollection, components));
             this.MapView.SelectionCleanup(this.SelectedItems);
         }
 

@@ -20,7 +20,7 @@ namespace App.Commands
         private MapSurface mapSurface;
         private WaypointManager waypointsViewModel;
         private readonly CommandBinder commandSink;
-        private UndoRedoViewModel undoManager;
+        private UndoRedoManager undoManager;
         private CalibrationPopup calibratePopupViewModel;
         private CalibrationMode calibrateMode;
         private List<CalibrationPoint> calibrationPoints;
@@ -105,7 +105,7 @@ namespace App.Commands
         /// <summary>
         /// Created on first use so every caller shares one wrapper around the global undo manager.
         /// </summary>
-        public UndoRedoViewModel UndoManager => undoManager ?? (undoManager = new UndoRedoViewModel(WaypointManager.GlobalUndoManager));
+        public UndoRedoManager UndoManager => undoManager ?? (undoManager = new UndoRedoManager(WaypointManager.GlobalUndoManager));
 
         private bool DeleteCanExecute()
         {
@@ -371,7 +371,7 @@ namespace App.Commands
         {
             var toReturn = new List<object>();
 
-            toReturn.AddRange(UndoManager.CheckToAddRemainingToContext());
+            toReturn.AddRange(UndoManager.CreateMenuItems());
 
             return toReturn;
 

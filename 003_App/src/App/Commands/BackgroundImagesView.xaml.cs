@@ -311,10 +311,10 @@ namespace App.Commands
 
             // Undo and redo entries come from a shared global manager and are added only when one
             // of them is available.
-            if (WaypointManager.GlobalUndoManager.CanRedo || WaypointManager.GlobalUndoManager.CanUndo)
+            if (WaypointManager.GlobalUndoManager.CanRedo() || WaypointManager.GlobalUndoManager.CanUndo())
             {
                 items.Add(new System.Windows.Controls.Separator());
-                foreach (var item in WaypointManager.GlobalUndoManager.ProvideMenuItems())
+                foreach (var item in WaypointManager.GlobalUndoManager.CreateMenuItems())
                 {
                     items.Add(item);
                 }

@@ -48,7 +48,7 @@ namespace App.Commands
         {
             _project_view_model = c;
             this.Model = c.Model;
-            UndoManager = new UndoStack();
+            UndoManager = new UndoRedoManager(null);
             _visual_asset_collection = new LayerStack();
             var image_layer = new ImageOverlayLayer(ImageAggregator.Assets, null, false);
             image_layer.ExtentProvider = false;
@@ -216,17 +216,17 @@ namespace App.Commands
 
 
             options.Add(new Separator());
-            foreach (var item in UndoManager.GetMenuItems())
+            foreach (var item in UndoManager.CreateMenuItems())
             {
                 options.Add(item);
             }
 
             // Global undo and redo entries appear only when there is something to undo or redo.
-            if (AppServices.GlobalUndoManager.CanRedo || AppServices.GlobalUndoManager.CanUndo)
+            if (AppServices.GlobalUndoManager.CanRedo() || AppServices.GlobalUndoManager.CanUndo())
             {
                 options.Add(new Separator());
 
-                foreach (var item in AppServices.GlobalUndoManager.GetMenuItems())
+                foreach (var item in AppServices.GlobalUndoManager.CreateMenuItems())
                 {
                     options.Add(item);
                 }
@@ -271,7 +271,7 @@ namespace App.Commands
 
         #region Public Properties
 
-        public UndoStack UndoManager { get; private set; }
+        public UndoRedoManager UndoManager { get; private set; }
         public TrackPointDisplayViewModel track_point_display_vm
         {
             get { return _track_point_display_vm; }
@@ -502,7 +502,7 @@ namespace App.Commands
         }
         public void DeleteBoundary(MapBoundary path)
         {
-            UndoManager.Invoke(new UndoableDeleteBoundary(this.Model, path));
+            UndoManager.Execute(new UndoableDeleteBoundary(this.Model, path));
             // After a delete, the selection moves on. The deleted boundary is no longer in the
             // list, so its index is -1 and the first boundary becomes selected.
             NextPath();
@@ -815,7 +815,7 @@ namespace App.Commands
                     models.Add(item as MapBoundary);
                 }
                 if (models.Count > 0)
-                    UndoManager.Invoke(new UndoableDeleteBoundary(Model, models));
+                    UndoManager.Execute(new UndoableDeleteBoundary(Model, models));
             }
         }
         private void ImportMapBoundary(object param)

@@ -24,7 +24,7 @@ namespace App.Commands
     {
         DepthAdjusterViewModel _adjuster_vm;
         WaypointManager _waypoint_viewmodel_manager;
-        UndoStack _undo_manager;
+        UndoRedoManager _undo_manager;
         readonly WeakEventHandler<PropertyChangedEventArgs> _model_listener;
         readonly WeakEventHandler<EventArgs> _modified_listener;
         LayerCollection _layers;
@@ -144,12 +144,12 @@ namespace App.Commands
             get { return _waypoint_viewmodel_manager; }
         }
 
-        public UndoStack UndoManager
+        public UndoRedoManager UndoManager
         {
             get
             {
                 if (_undo_manager == null)
-                    _undo_manager = new UndoStack();
+                    _undo_manager = new UndoRedoManager(null);
                 return _undo_manager;
             }
         }
@@ -350,7 +350,7 @@ namespace App.Commands
                     // The command is pushed before the tide range is rebuilt because the range
                     // reads Model.TideInfo, which the station change updates. Here the range has
                     // no check for a missing start time, unlike the constructor.
-                    UndoManager.AddCommand(new ChangeTideStation(Model, value));
+                    UndoManager.Execute(new ChangeTideStation(Model, value));
                     TideControlViewModel.TideTimeRange = Model.TideInfo == null ? null : new TideTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1), Model.EndTime.AddHours(1));
                     NotifyPropertyChanged("SelectedTideStation");
                 }
@@ -389,7 +389,7 @@ namespace App.Commands
             get { return Model.Name; }
             set
             {
-                UndoManager.AddCommand(new RenameTrack(Model, value));
+                UndoManager.Execute(new RenameTrack(Model, value));
             }
         }
 
@@ -646,14 +646,14 @@ namespace App.Commands
             foreach (object g in VisualProvider.ProvideMenuItems())
                 items.Add(g);
             items.Add(new Separator());
-            foreach (object g in UndoManager.ProvideMenuItems())
+            foreach (object g in UndoManager.CreateMenuItems())
                 items.Add(g);
             // The global waypoint undo items are shown only when there is something to undo or
             // redo.
-            if (WaypointManager.GlobalUndoManager.CanRedo || WaypointManager.GlobalUndoManager.CanUndo)
+            if (WaypointManager.GlobalUndoManager.CanRedo() || WaypointManager.GlobalUndoManager.CanUndo())
             {
                 items.Add(new Separator());
-                foreach (object o in WaypointManager.GlobalUndoManager.ProvideMenuItems())
+                foreach (object o in WaypointManager.GlobalUndoManager.CreateMenuItems())
                     items.Add(o);
             }
             return items;

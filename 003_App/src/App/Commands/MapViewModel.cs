@@ -30,7 +30,7 @@ namespace App.Commands
         LayerStack _visual_layer_visual_area_assets;
         LayerStack _visual_layer_visual_line_assets;
         BackgroundMapViewModel _visual_provider;
-        UndoStack _UndoManager;
+        UndoRedoManager _UndoManager;
 
         private readonly WeakPropertyChangedListener<PlotterMouseEventArgs> _mouseDownListener;
         private readonly WeakPropertyChangedListener<PlotterMouseEventArgs> _mouseMoveListener;
@@ -394,13 +394,13 @@ namespace App.Commands
         }
         #endregion
 
-        public UndoStack UndoManager
+        public UndoRedoManager UndoManager
         {
             get
             {
                 if (_UndoManager == null)
                 {
-                    _UndoManager = new UndoStack();
+                    _UndoManager = new UndoRedoManager(null);
                 }
                 return _UndoManager;
             }
@@ -573,7 +573,7 @@ namespace App.Commands
 
             items.Add(new Separator());
 
-            foreach (var item in UndoManager.GetNavigationBindings())
+            foreach (var item in UndoManager.CreateMenuItems())
             {
                 items.Add(item);
             }

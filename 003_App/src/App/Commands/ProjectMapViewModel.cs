@@ -67,7 +67,7 @@ namespace App.Commands
 
             temp.Add(new Separator());
 
-            foreach (var q in AppServices.GlobalUndoManager.GetUndoRedoCommands())
+            foreach (var q in AppServices.GlobalUndoManager.CreateMenuItems())
             {
                 temp.Add(q);
             }

@@ -24,14 +24,14 @@ namespace App.Commands
 {
 	public sealed class SidescanMosaicViewModel : ViewModelBase3, IDisplayable, IExtentSource
 	{
-		private UndoStack _undoManager;
-		public UndoStack UndoManager
+		private UndoRedoManager _undoManager;
+		public UndoRedoManager UndoManager
 		{
 			get
 			{
 				if (_undoManager == null)
 				{
-					_undoManager = new UndoStack();
+					_undoManager = new UndoRedoManager(null);
 				}
 				return _undoManager;
 			}
@@ -72,7 +72,7 @@ namespace App.Commands
 			}
 			// The old and new filter lists are filled by each segment and applied as one undo
 			// step.
-			UndoManager.Do(new SidescanMosaicSegmentFilterAction(Mosaic, newSegments, oldSegments));
+			UndoManager.Execute(new SidescanMosaicSegmentFilterAction(Mosaic, newSegments, oldSegments));
 		}
 
 		public SidescanMosaicViewModel(SidescanMosaic model, LayerCollection visualLayer = null, MapVisualProvider visualProvider = null, bool addActive = true, PositionInfo sharedPositionInfo = null)
@@ -519,7 +519,7 @@ namespace App.Commands
 
 		public void RemoveSegments(List<SidescanSegment> segments)
 		{
-			UndoManager.Do(new SidescanMosaicSegmentRemoveAction(Mosaic, segments));
+			UndoManager.Execute(new SidescanMosaicSegmentRemoveAction(Mosaic, segments));
 		}
 
 		private GPSMapExtent GetOverallExtent()
@@ -674,14 +674,14 @@ namespace App.Commands
 				rv.Add(visU);
 			}
 			rv.Add(new Separator());
-			foreach (object item in UndoManager.GetMenuItems())
+			foreach (object item in UndoManager.CreateMenuItems())
 			{
 				rv.Add(item);
 			}
-			if (WaypointManager.GlobalUndoManager.CanRedo || WaypointManager.GlobalUndoManager.CanUndo)
+			if (WaypointManager.GlobalUndoManager.CanRedo() || WaypointManager.GlobalUndoManager.CanUndo())
 			{
 				rv.Add(new Separator());
-				foreach (object item in WaypointManager.GlobalUndoManager.GetMenuItems())
+				foreach (object item in WaypointManager.GlobalUndoManager.CreateMenuItems())
 				{
 					rv.Add(item);
 				}
