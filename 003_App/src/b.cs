@@ -913,30 +913,6 @@ public sealed class PolyLineAsset2 : SelectableItem
   }
 }
 
-public sealed partial class LayerChangedEventArgs : EventArgs
-{
-  private readonly ChangeKind _changeType;
-  private readonly UndoableAction _layer;
-
-  public LayerChangedEventArgs(
-    ChangeKind changeType,
-    UndoableAction layer = null)
-  {
-    this._layer = layer;
-    this._changeType = changeType;
-  }
-
-  public ChangeKind GetChangeKind()
-  {
-    return this._changeType;
-  }
-
-  public UndoableAction GetLayer()
-  {
-    return this._layer;
-  }
-}
-
 public sealed class DepthHistogram
 {
   private double _averageDepth;
