@@ -1,0 +1,7 @@
+/// <summary>
+/// Effect applied to an icon named by ResourceIdentifierCreator.
+/// </summary>
+public enum BlurEffectTypeEnum
+{
+    Standard
+}
