@@ -36,7 +36,7 @@ public sealed class UndoRedoManager
     /// <summary>
     /// weak event listening to the changes of another manager
     /// </summary>
-    private readonly WeakEventListener<LayerChangedEventArgs> m_onCommandWeakEventHandler;
+    private WeakEventListener<LayerChangedEventArgs> m_onCommandWeakEventHandler;
 
     /// <summary>
     /// Constructor
@@ -54,12 +54,21 @@ public sealed class UndoRedoManager
         //if it is not there nothing is listened to
         if (undoEventSource != null)
         {
-            // create method that  delegate (argument 2) 
-            m_onCommandWeakEventHandler = new WeakEventListener<LayerChangedEventArgs>(OnCommandExecuted);
-
-            //this method will listen to the undoevent source(argument 1) and run onCommandexecuted (argument 2)
-            UndoCommandEventManager.AddListener(undoEventSource, m_onCommandWeakEventHandler);
+            Follow(undoEventSource);
         }
+    }
+
+    /// <summary>
+    /// Starts following a manager. Kept out of the constructor, so a manager that follows nothing
+    /// never loads the WPF weak-event types.
+    /// </summary>
+    private void Follow(UndoRedoManager undoEventSource)
+    {
+        // create method that  delegate (argument 2) 
+        m_onCommandWeakEventHandler = new WeakEventListener<LayerChangedEventArgs>(OnCommandExecuted);
+
+        //this method will listen to the undoevent source(argument 1) and run onCommandexecuted (argument 2)
+        UndoCommandEventManager.AddListener(undoEventSource, m_onCommandWeakEventHandler);
     }
 
     /// <summary>
@@ -137,8 +146,9 @@ public sealed class UndoRedoManager
                 break;
             //there is a new undo command
             case LayerChangedEventArgs.ChangeKind.NewCommand:
-                // push it to the undo stack
+                // push it to the undo stack and drop the redos, as the followed manager does
                 GetUndoStack().Push(e.GetLayer());
+                GetRedoStack().Clear();
                 break;
             // Any other change kind is treated as an error rather than being ignored.
             default:
