@@ -20,7 +20,7 @@ namespace App.Commands
         private MapSurface mapSurface;
         private WaypointManager waypointsViewModel;
         private readonly CommandSink commandSink;
-        private UndoRedoViewModel undoManager;
+        private UndoRedoManager undoManager;
         private CalibrationPopup calibratePopupViewModel;
         private CalibrationMode calibrateMode;
         private List<CalibrationPoint> calibrationPoints;
@@ -105,7 +105,7 @@ namespace App.Commands
         /// <summary>
         /// Created on first use so every caller shares one wrapper around the global undo manager.
         /// </summary>
-        public UndoRedoViewModel UndoManager => undoManager ?? (undoManager = new UndoRedoViewModel(WaypointManager.GlobalUndoManager));
+        public UndoRedoManager UndoManager => undoManager ?? (undoManager = new UndoRedoManager(WaypointManager.GlobalUndoManager));
 
         private bool DeleteCanExecute()
         {
@@ -271,7 +271,7 @@ namespace App.Commands
                 double imageTopGPS = calibrationPoint.GPSPosition.Y + (Extent.Height) * ratioAlongHeightOfImage;
                 double imageBottomGPS = imageTopGPS - (Extent.Height);
 
-                // Goes through ExtentCommand so the move can be undone; Do() returns an action
+                // Goes through ExtentCommand so the move can be undone; getExecute() returns an action
                 // that is invoked at once.
                 new ExtentCommand(Model, new GeographicExtent()
                 {
@@ -279,7 +279,7 @@ namespace App.Commands
                     MaxLongitude = imageLHSGPS + (Extent.Width),
                     MinLatitude = imageBottomGPS,
                     MaxLatitude = imageTopGPS
-                }).Do().Invoke();
+                }).getExecute().Invoke();
             }
             else if (CalibrationPoints.Count == 2)
             {
@@ -316,7 +316,7 @@ namespace App.Commands
                        MaxLongitude = imageWidthGPS + gpsPixelWidth,
                        MinLatitude = imageTopGPS - gpsPixelHeight,
                        MaxLatitude = imageTopGPS
-                   }).Do().Invoke();
+                   }).getExecute().Invoke();
             }
         }
 
@@ -371,7 +371,7 @@ namespace App.Commands
         {
             var toReturn = new List<object>();
 
-            toReturn.AddRange(UndoManager.CheckToAddRemainingToContext());
+            toReturn.AddRange(UndoManager.CreateMenuItems());
 
             return toReturn;
 

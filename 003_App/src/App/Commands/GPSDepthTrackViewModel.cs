@@ -24,7 +24,7 @@ namespace App.Commands
     {
         DepthAdjusterViewModel _adjuster_vm;
         WaypointManager _waypoint_viewmodel_manager;
-        UndoStack _undo_manager;
+        UndoRedoManager _undo_manager;
         readonly WeakEventListener<PropertyChangedEventArgs> _model_listener;
         readonly WeakEventListener<EventArgs> _modified_listener;
         LayerCollection _layers;
@@ -144,12 +144,12 @@ namespace App.Commands
             get { return _waypoint_viewmodel_manager; }
         }
 
-        public UndoStack UndoManager
+        public UndoRedoManager UndoManager
         {
             get
             {
                 if (_undo_manager == null)
-                    _undo_manager = new UndoStack();
+                    _undo_manager = new UndoRedoManager(null);
                 return _undo_manager;
             }
         }
@@ -310,7 +310,7 @@ namespace App.Commands
             {
                 // Time zone, cone angle, keel offset and source changes run their command
                 // directly, so unlike rename and tide station changes they cannot be undone.
-                new ChangeTimeZone(Model, value).GetAction().Invoke();
+                new ChangeTimeZone(Model, value).getExecute().Invoke();
             }
         }
 
@@ -350,7 +350,7 @@ namespace App.Commands
                     // The command is pushed before the tide range is rebuilt because the range
                     // reads Model.TideInfo, which the station change updates. Here the range has
                     // no check for a missing start time, unlike the constructor.
-                    UndoManager.AddCommand(new ChangeTideStation(Model, value));
+                    UndoManager.Execute(new ChangeTideStation(Model, value));
                     TideControlViewModel.TideTimeRange = Model.TideInfo == null ? null : new TideTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1), Model.EndTime.AddHours(1));
                     OnPropertyChanged("SelectedTideStation");
                 }
@@ -367,7 +367,7 @@ namespace App.Commands
                     // The command runs only when the source actually changes. The tide chart is
                     // refreshed every time because Model_PropertyChanged calls this setter again
                     // after the model changes.
-                    new ChangeTideSource(Model, value).GetAction().Invoke();
+                    new ChangeTideSource(Model, value).getExecute().Invoke();
                 }
                 TideControlViewModel.ShowUserControl = Model.TideInfoSource == eTideInfoSource.User;
                 TideControlViewModel.TideTimeRange = Model.TideInfo == null ? null : new TideTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1), Model.EndTime.AddHours(1)); 
@@ -389,7 +389,7 @@ namespace App.Commands
             get { return Model.Name; }
             set
             {
-                UndoManager.AddCommand(new RenameTrack(Model, value));
+                UndoManager.Execute(new RenameTrack(Model, value));
             }
         }
 
@@ -405,7 +405,7 @@ namespace App.Commands
                 // zone and turned into UTC. Otherwise it is passed through unchanged.
                 var t = AppSettings.TimeDisplaySetting == TimeReference.Local ? TimeZoneInfo.ConvertTimeToUtc(value, Model.TimeZone) : value;
                 var cmd = new ChangeStartTime(Model, t);
-                cmd.GetAction().Invoke();
+                cmd.getExecute().Invoke();
             }
         }
 
@@ -460,7 +460,7 @@ namespace App.Commands
             get { return Model.ConeAngle; }
             set
             {
-                new ChangeConeAngle(Model, value).GetAction().Invoke();
+                new ChangeConeAngle(Model, value).getExecute().Invoke();
             }
         }
 
@@ -471,7 +471,7 @@ namespace App.Commands
             set
             {
                 // The value is cast to int after conversion, so the fractional part is dropped.
-                new ChangeKeelOffset(Model, (int)DepthUnitsHelper.MetricToImperial(value, eDepthUnitsSetting.Undefined)).GetAction().Invoke();
+                new ChangeKeelOffset(Model, (int)DepthUnitsHelper.MetricToImperial(value, eDepthUnitsSetting.Undefined)).getExecute().Invoke();
             }
         }
 
@@ -562,7 +562,7 @@ namespace App.Commands
                     // onto the undo stack.
                     m.OriginalFilename = openFileDialog1.FileName;
                     _relocate_singles(m, openFileDialog1.FileName);
-                    new ChangeSourceFile(m, openFileDialog1.FileName).GetAction().Invoke();
+                    new ChangeSourceFile(m, openFileDialog1.FileName).getExecute().Invoke();
                     return true;
                 }
                 else MessageService.Show("File size is incorrect", "File size is incorrect", "OK", null);
@@ -646,14 +646,14 @@ namespace App.Commands
             foreach (object g in VisualProvider.ProvideMenuItems())
                 items.Add(g);
             items.Add(new Separator());
-            foreach (object g in UndoManager.ProvideMenuItems())
+            foreach (object g in UndoManager.CreateMenuItems())
                 items.Add(g);
             // The global waypoint undo items are shown only when there is something to undo or
             // redo.
-            if (WaypointManager.GlobalUndoManager.CanRedo || WaypointManager.GlobalUndoManager.CanUndo)
+            if (WaypointManager.GlobalUndoManager.CanRedo() || WaypointManager.GlobalUndoManager.CanUndo())
             {
                 items.Add(new Separator());
-                foreach (object o in WaypointManager.GlobalUndoManager.ProvideMenuItems())
+                foreach (object o in WaypointManager.GlobalUndoManager.CreateMenuItems())
                     items.Add(o);
             }
             return items;
