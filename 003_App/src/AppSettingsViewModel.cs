@@ -432,16 +432,16 @@ public sealed class AppSettingsViewModel : ViewModelBase
     {
         DistanceUnitsSetting = DistanceUnitsSetting.English;
         DepthUnitsSetting = eDepthUnitsSetting.English;
-        TemperatureUnitsSetting = TemperatureUnitsSetting.Farenheit;
-        SpeedUnitsSetting = SpeedUnitsSetting.Knots;
+        TemperatureUnitsSetting = TemperatureUnit.Farenheit;
+        SpeedUnitsSetting = SpeedUnit.Knots;
     });
 
     public ICommand MetricSettings => new RelayCommand2(a =>
     {
         DistanceUnitsSetting = DistanceUnitsSetting.Metric;
         DepthUnitsSetting = eDepthUnitsSetting.Metric;
-        TemperatureUnitsSetting = TemperatureUnitsSetting.Centigrade;
-        SpeedUnitsSetting = SpeedUnitsSetting.KMPH;
+        TemperatureUnitsSetting = TemperatureUnit.Centigrade;
+        SpeedUnitsSetting = SpeedUnit.KMPH;
     });
     eTimeDisplaySetting _timeDisplaySettingField;
 
@@ -499,9 +499,9 @@ public sealed class AppSettingsViewModel : ViewModelBase
             NotifyPropertyChanged("DepthUnitsSetting");
         }
     }
-    TemperatureUnitsSetting _temperatureUnitsSettingField;
+    TemperatureUnit _temperatureUnitsSettingField;
 
-    public TemperatureUnitsSetting TemperatureUnitsSetting
+    public TemperatureUnit TemperatureUnitsSetting
     {
         get
         {
@@ -513,9 +513,9 @@ public sealed class AppSettingsViewModel : ViewModelBase
             NotifyPropertyChanged("TemperatureUnitsSetting");
         }
     }
-    SpeedUnitsSetting _speedUnitsSettingField;
+    SpeedUnit _speedUnitsSettingField;
 
-    public SpeedUnitsSetting SpeedUnitsSetting
+    public SpeedUnit SpeedUnitsSetting
     {
         get
         {

@@ -31,11 +31,11 @@ public static class AppState
 
 	public static LorroZo.Core.Geo.Display.eGPSDisplaySetting GetGPSDisplaySetting() => (LorroZo.Core.Geo.Display.eGPSDisplaySetting)S.GPSUnitsDisplay;
 
-	public static void SetGPSDisplaySetting(LorroZo.Core.Geo.Display.eGPSDisplaySetting value) { S.GPSUnitsDisplay = (Views.CoordinateDisplayFormat)value; Save(); }
+	public static void SetGPSDisplaySetting(LorroZo.Core.Geo.Display.eGPSDisplaySetting value) { S.GPSUnitsDisplay = (Views.CoordinateFormat)value; Save(); }
 
 	public static LorroZo.Core.Geo.Display.eDistanceUnitsSetting GetDistanceUnitsSetting() => (LorroZo.Core.Geo.Display.eDistanceUnitsSetting)S.DistanceUnitsDisplay;
 
-	public static void SetDistanceUnitsSetting(LorroZo.Core.Geo.Display.eDistanceUnitsSetting value) { S.DistanceUnitsDisplay = (Views.DistanceUnits)value; Save(); }
+	public static void SetDistanceUnitsSetting(LorroZo.Core.Geo.Display.eDistanceUnitsSetting value) { S.DistanceUnitsDisplay = (Views.UnitSystem)value; Save(); }
 
 	public static eDepthUnitsSetting GetDepthUnitsSetting() => S.DepthUnitsDisplay;
 
@@ -72,6 +72,32 @@ public static class AppState
 	public static SerialPortInfo GetSecondarySerialPort() => S.NMEAPositionPort;
 
 	public static void SetSecondarySerialPort(SerialPortInfo value) { S.NMEAPositionPort = value; Save(); }
+
+	/// <summary>SettingsStore reads the temperature units as its position format.</summary>
+	public static Views.TemperatureUnit GetPositionFormat() => S.TemperatureUnitsDisplay;
+
+	public static void SetPositionFormat(Views.TemperatureUnit value) { S.TemperatureUnitsDisplay = value; Save(); }
+
+	/// <summary>SettingsStore reads the speed units as its heading format.</summary>
+	public static Views.SpeedUnit GetHeadingFormat() => S.SpeedUnitsDisplay;
+
+	public static void SetHeadingFormat(Views.SpeedUnit value) { S.SpeedUnitsDisplay = value; Save(); }
+
+	public static bool GetRequestFlag() => S.HardwareAcceleration;
+
+	public static void SetRequestFlag(bool value) { S.HardwareAcceleration = value; Save(); }
+
+	public static bool GetAutoConnect() => S.NMEAApplyLatency;
+
+	public static void SetAutoConnect(bool value) { S.NMEAApplyLatency = value; Save(); }
+
+	public static double GetDepthOffset() => S.NMEAForwardAftOffset;
+
+	public static void SetDepthOffset(double value) { S.NMEAForwardAftOffset = value; Save(); }
+
+	public static double GetSpeedOffset() => S.NMEAPortStarboardOffset;
+
+	public static void SetSpeedOffset(double value) { S.NMEAPortStarboardOffset = value; Save(); }
 
 	public static string HelpfileLocation
 	{

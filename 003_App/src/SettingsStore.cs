@@ -2,6 +2,8 @@
 
 using System;
 using LorroZo;
+using eDistanceUnitsSetting = LorroZo.Core.Geo.Display.eDistanceUnitsSetting;
+using eGPSDisplaySetting = LorroZo.Core.Geo.Display.eGPSDisplaySetting;
 using LorroZo.FileHandling.Lowrance;
 using LorroZo.Models;
 using Views;
@@ -24,9 +26,9 @@ public static class SettingsStore
 
 	private static eGPSDisplaySetting _gpsDisplaySetting;
 
-	private static ePositionFormat _positionFormat;
+	private static TemperatureUnit _positionFormat;
 
-	private static eHeadingFormat _headingFormat;
+	private static SpeedUnit _headingFormat;
 
 	private static int _precision;
 
@@ -154,23 +156,23 @@ public static class SettingsStore
 		}
 	}
 
-	public static ePositionFormat GetPositionFormat()
+	public static TemperatureUnit GetPositionFormat()
 	{
 		return _positionFormat;
 	}
 
-	public static void SetPositionFormat(ePositionFormat value)
+	public static void SetPositionFormat(TemperatureUnit value)
 	{
 		_positionFormat = value;
 		AppState.SetPositionFormat(value);
 	}
 
-	public static eHeadingFormat GetHeadingFormat()
+	public static SpeedUnit GetHeadingFormat()
 	{
 		return _headingFormat;
 	}
 
-	public static void SetHeadingFormat(eHeadingFormat value)
+	public static void SetHeadingFormat(SpeedUnit value)
 	{
 		_headingFormat = value;
 		AppState.SetHeadingFormat(value);

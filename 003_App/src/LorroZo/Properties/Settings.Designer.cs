@@ -87,9 +87,9 @@ namespace LorroZo.Properties {
         [global::System.Configuration.DefaultSettingValueAttribute("DegreesMinutesDecimal")]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.UserScopedSettingAttribute()]
-        public global::Views.CoordinateDisplayFormat GPSUnitsDisplay {
+        public global::Views.CoordinateFormat GPSUnitsDisplay {
             get {
-                return ((global::Views.CoordinateDisplayFormat)(this[global::StringTable.Lookup(303892473)]));
+                return ((global::Views.CoordinateFormat)(this[global::StringTable.Lookup(303892473)]));
             }
             set {
                 this[global::StringTable.Lookup(303892473)] = value;
@@ -111,9 +111,9 @@ namespace LorroZo.Properties {
         [global::System.Configuration.DefaultSettingValueAttribute("Metric")]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.UserScopedSettingAttribute()]
-        public global::Views.DistanceUnits DistanceUnitsDisplay {
+        public global::Views.UnitSystem DistanceUnitsDisplay {
             get {
-                return ((global::Views.DistanceUnits)(this[global::StringTable.Lookup(303892395)]));
+                return ((global::Views.UnitSystem)(this[global::StringTable.Lookup(303892395)]));
             }
             set {
                 this[global::StringTable.Lookup(303892395)] = value;
@@ -311,9 +311,9 @@ namespace LorroZo.Properties {
         
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.UserScopedSettingAttribute()]
-        public global::LorroZo.UserPaletteCollection UserPalettes {
+        public global::LorroZo.PaletteCollection UserPalettes {
             get {
-                return ((global::LorroZo.UserPaletteCollection)(this[global::StringTable.Lookup(303891915)]));
+                return ((global::LorroZo.PaletteCollection)(this[global::StringTable.Lookup(303891915)]));
             }
             set {
                 this[global::StringTable.Lookup(303891915)] = value;
@@ -347,9 +347,9 @@ namespace LorroZo.Properties {
         [global::System.Configuration.DefaultSettingValueAttribute("Centigrade")]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.UserScopedSettingAttribute()]
-        public global::Views.TemperatureUnits TemperatureUnitsDisplay {
+        public global::Views.TemperatureUnit TemperatureUnitsDisplay {
             get {
-                return ((global::Views.TemperatureUnits)(this[global::StringTable.Lookup(303891847)]));
+                return ((global::Views.TemperatureUnit)(this[global::StringTable.Lookup(303891847)]));
             }
             set {
                 this[global::StringTable.Lookup(303891847)] = value;
@@ -359,9 +359,9 @@ namespace LorroZo.Properties {
         [global::System.Configuration.DefaultSettingValueAttribute("Knots")]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.UserScopedSettingAttribute()]
-        public global::Views.SpeedUnits SpeedUnitsDisplay {
+        public global::Views.SpeedUnit SpeedUnitsDisplay {
             get {
-                return ((global::Views.SpeedUnits)(this[global::StringTable.Lookup(303891873)]));
+                return ((global::Views.SpeedUnit)(this[global::StringTable.Lookup(303891873)]));
             }
             set {
                 this[global::StringTable.Lookup(303891873)] = value;
