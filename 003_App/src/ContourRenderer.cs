@@ -116,7 +116,7 @@ public sealed partial class IsobathBuilder
 
     public static List<Isobath> CreateIsobathLayer(gridded_depth_data depthGrid, float level, List<PolygonNode> emptyContours, List<PolygonNode> isobaths, List<Polygon> exclusions, GeographicExtent extent)
     {
-        return IsobathAssembler.CreateIsobaths(isobaths, emptyContours, exclusions, DepthUnitConverter.ConvertDepth(level, null), extent);
+        return IsobathAssembler.CreateIsobaths(isobaths, emptyContours, exclusions, DepthUnitConverter.ToCentimetres(level, null), extent);
     }
 
     static private double linearinterp(double valueBottomLeft, double valueBottomRight, double valueTarget)

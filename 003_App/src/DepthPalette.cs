@@ -104,7 +104,7 @@ public abstract class DepthPalette : ViewModelBase2
         {
             // The value typed in display units is converted for storage; the getter converts it
             // back for display.
-            this.currentPalette.FixedMinDepth = (float)DepthUnitConverter.ConvertDepth(value, this.Units);
+            this.currentPalette.FixedMinDepth = (float)DepthUnitConverter.ToCentimetres(value, this.Units);
             this.PaletteChanged = true;
         }
     }
@@ -121,7 +121,7 @@ public abstract class DepthPalette : ViewModelBase2
         }
         set
         {
-            this.currentPalette.FixedMaxDepth = (float)DepthUnitConverter.ConvertDepth(value, this.Units);
+            this.currentPalette.FixedMaxDepth = (float)DepthUnitConverter.ToCentimetres(value, this.Units);
             this.PaletteChanged = true;
         }
     }
@@ -130,7 +130,7 @@ public abstract class DepthPalette : ViewModelBase2
     {
         get
         {
-            return DepthUnitConverter.GetSortDepthSuffix(this.Units);
+            return DepthUnitConverter.GetDepthSuffix(this.Units);
         }
     }
 

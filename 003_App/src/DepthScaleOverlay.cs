@@ -186,7 +186,7 @@ public sealed class DepthScaleOverlay : VisualAssetBase
                     new Point(point2X, rect.TopLeft.Y - yYPos));
 
                 var distanceText = string.Format("{0} {1}",
-                    DepthUnitConverter.FormatDepthValue(yAxisPixelsPerMetre*100, null), DepthUnitConverter.GetDepthUnitLabel(null));
+                    DepthUnitConverter.FormatDepthValue(yAxisPixelsPerMetre*100, null), DepthUnitConverter.GetDepthSuffix(null));
                 // The 7 px matches the left text inset, so the label fits inside the bar.
                 distanceText = FitText(distanceText, rectWidth - 7);
 

@@ -89,7 +89,7 @@ public sealed class DepthScaleViewModel : ViewModelBase2
         get
         {
             // The legend is empty when no unit is set.
-            return Units != eDepthUnitsSetting.None ? StringTable.Lookup(303845226) + DepthUnitConverter.GetCurrentDepthUnitShort(Units) : string.Empty;
+            return Units != eDepthUnitsSetting.None ? StringTable.Lookup(303845226) + DepthUnitConverter.GetDepthSuffix(Units) : string.Empty;
         }
     }
 

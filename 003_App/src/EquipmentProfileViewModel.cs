@@ -69,7 +69,7 @@ public sealed class EquipmentProfileViewModel : ViewModelBase
             Notify(nameof(TrackpointTimeSpacing));
         }
     }
-    public string DepthSuffix => DepthUnitConverter.DepthSuffix();
+    public string DepthSuffix => DepthUnitConverter.GetDepthSuffix();
     public double KeelOffset
     {
         get => DepthUnitConverter.FormatDepthValue(EquipmentProfile.KeelOffset);
@@ -77,7 +77,7 @@ public sealed class EquipmentProfileViewModel : ViewModelBase
         {
             // The display value is converted back to storage units and truncated to int, so any
             // fractional part of the converted value is dropped.
-            EquipmentProfile.KeelOffset = (int)DepthUnitConverter.DepthForStorage(value);
+            EquipmentProfile.KeelOffset = (int)DepthUnitConverter.ToCentimetres(value);
             Notify(nameof(KeelOffset));  
         }
     }

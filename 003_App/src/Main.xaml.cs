@@ -298,7 +298,7 @@ public sealed class HeadingPanel : ViewModelBase2
     /// <summary>
     /// Bound to compass label.
     /// </summary>
-    public string SpeedString => $"{DepthUnitConverter.FormatSpeed(gpsSOG)} ({DepthUnitConverter.GetSpeedUnit()})";
+    public string SpeedString => $"{DepthUnitConverter.ConvertSpeed(gpsSOG)} ({DepthUnitConverter.GetSpeedUnit()})";
 
     /// <summary>
     /// Gets or sets the boat rotate transform

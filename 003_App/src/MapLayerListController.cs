@@ -274,7 +274,7 @@ public sealed class MapLayerListController : ViewModelBase2
             {
                 // The value is converted from display units to centimetres and cut to an int
                 // before storing; DepthDisplayMaximum does the same.
-                ProjectViewModel.Model.DepthDisplayMinimumCM = (int)DepthUnitConverter.ParseDepthValue(value);
+                ProjectViewModel.Model.DepthDisplayMinimumCM = (int)DepthUnitConverter.ToCentimetres(value);
                 NotifyOfPropertyChange(nameof(DepthDisplayMinimum));
                 new DepthDisplayRangeCommand(ProjectViewModel.Model).CreateAction().Invoke();
             }
@@ -288,7 +288,7 @@ public sealed class MapLayerListController : ViewModelBase2
         {
             if (ProjectViewModel != null)
             {
-                ProjectViewModel.Model.DepthDisplayMaximumCM = (int)DepthUnitConverter.ParseDepthValue(value);
+                ProjectViewModel.Model.DepthDisplayMaximumCM = (int)DepthUnitConverter.ToCentimetres(value);
                 NotifyOfPropertyChange(nameof(DepthDisplayMaximum));
                 new DepthDisplayRangeCommand(ProjectViewModel.Model).CreateAction().Invoke();
             }

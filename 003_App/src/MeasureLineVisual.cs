@@ -144,7 +144,7 @@ public sealed class MeasureLineVisual : VisualAssetBase
             context.DrawRectangle(_backgroundBrush, null, background);
             context.DrawLine(_linePen, start.Value, new Point(start.Value.X + length, start.Value.Y));
 
-            string text = string.Format(StringTable.Lookup(303895575), distance, DepthUnitConverter.GetUnitSymbol(null), bearing);
+            string text = string.Format(StringTable.Lookup(303895575), distance, DepthUnitConverter.GetDepthSuffix(null), bearing);
             // Leaves room for the 7 pixel left margin of the label.
             text = TruncateToWidth(text, length - 7d);
             FormattedText label = CreateLabel(text);

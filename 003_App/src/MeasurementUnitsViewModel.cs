@@ -20,7 +20,7 @@ public sealed class MeasurementUnitsViewModel
     {
         return string.Format(StringTable.Lookup(303851944),
             DepthUnitConverter.FormatDepthValue(depth, default(eDepthUnitsSetting?)),
-            DepthUnitConverter.GetDepthUnitSymbol(default(eDepthUnitsSetting?)));
+            DepthUnitConverter.GetDepthSuffix(default(eDepthUnitsSetting?)));
     }
 
     public double LowerLimitInUnits => DepthUnitConverter.FormatDepthValue(_depthBand.GetLowerLimit(), default(eDepthUnitsSetting?));

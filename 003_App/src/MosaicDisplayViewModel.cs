@@ -117,7 +117,7 @@ public sealed class MosaicDisplayViewModel : ViewModelBase2
             // units.
             return string.Format(StringTable.Lookup(303871064),
                 DepthUnitConverter.FormatDepthValue(MinCurveRadius * 100, null),
-                DepthUnitConverter.GetDepthUnit(null));
+                DepthUnitConverter.GetDepthSuffix(null));
         }
     }
 

@@ -58,7 +58,7 @@ public sealed class SpotDepthMapItem : MapComponentBase
     public double DepthInUnit
     {
         get { return DepthUnitConverter.FormatDepthValue(SpotDepth.GetDepth(), null); }
-        set { DepthCm = (float)DepthUnitConverter.GetCmFromDepth(value, null); }
+        set { DepthCm = (float)DepthUnitConverter.ToCentimetres(value, null); }
     }
 
     public override void UpdateDragText(IEnumerable<ComponentViewModel> hitTestResults)

@@ -107,7 +107,7 @@ using Views;
         {
             get
             {
-                var localTime = DepthUnitConverter.ToTimeZone(_programBeginDate, SelectedTimeZone);
+                var localTime = DepthUnitConverter.ToDisplayTime(_programBeginDate, SelectedTimeZone);
                 return localTime;
             }
             set
@@ -121,7 +121,7 @@ using Views;
         {
             get
             {
-                var localTime = DepthUnitConverter.ToTimeZone(_programEndDate, SelectedTimeZone);
+                var localTime = DepthUnitConverter.ToDisplayTime(_programEndDate, SelectedTimeZone);
                 return localTime;
             }
             set
@@ -354,7 +354,7 @@ using Views;
 
                                     // The height goes through the converter and the result is
                                     // truncated to whole centimetres.
-                                    height = DepthUnitConverter.NormalizeDepth(height, TextFileDepthUnits == DepthUnit.English ? LorroZo.eDepthUnitsSetting.English : LorroZo.eDepthUnitsSetting.Metric);
+                                    height = DepthUnitConverter.ToCentimetres(height, TextFileDepthUnits == DepthUnit.English ? LorroZo.eDepthUnitsSetting.English : LorroZo.eDepthUnitsSetting.Metric);
                                     tideEvents.Add(new TideOffsetPoint { Time = eventTime, Depth_cm = (int)height });
                                 }
                             }

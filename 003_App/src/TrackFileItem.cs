@@ -157,7 +157,7 @@ public abstract class TrackFileItem : ViewModelBase2
     /// <summary>
     /// Gets the time converted to the time zone of the user's preferences.
     /// </summary>
-    public string TimeLocalUtc => DepthUnitConverter.ToLocalTime(Time, SettingsStore.GetTimeZone()).ToString(StringTable.Lookup(303926342));
+    public string TimeLocalUtc => DepthUnitConverter.ToDisplayTime(Time, SettingsStore.GetTimeZone()).ToString(StringTable.Lookup(303926342));
 
     /// <summary>
     /// Gets or sets model of the file which contains the actual data for the file (either a depthtrack or waypoints file)

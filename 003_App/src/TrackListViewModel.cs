@@ -20,12 +20,12 @@ public sealed class TrackListViewModel : ViewModelBase2
 
     public string LowerLimitHeader
     {
-        get { return StringTable.Lookup(303851916) + DepthUnitConverter.DepthUnitAbbreviation(null) + StringTable.Lookup(303939858); }
+        get { return StringTable.Lookup(303851916) + DepthUnitConverter.GetDepthSuffix(null) + StringTable.Lookup(303939858); }
     }
 
     public string UpperLimitHeader
     {
-        get { return StringTable.Lookup(303851934) + DepthUnitConverter.DepthUnitAbbreviation(null) + StringTable.Lookup(303939858); }
+        get { return StringTable.Lookup(303851934) + DepthUnitConverter.GetDepthSuffix(null) + StringTable.Lookup(303939858); }
     }
 
     public string VolumeHeader

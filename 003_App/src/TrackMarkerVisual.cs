@@ -48,7 +48,7 @@ public sealed class TrackMarkerVisual : DrawingVisualComponentAsset
         // time and converted to local time. For example, order 90500 on a track that starts at
         // 12:00:00 gives 12:01:30.500 before that conversion.
         var time =
-            $"{DepthUnitConverter.GetLocalTimeFromUTCTime(GetTrackPoint().Track.StartTime + TimeSpan.FromMilliseconds(GetTrackPoint().GetOrder()), GetTrackPoint().Track.TimeZone).ToString("HH:mm:ss.fff")}{(SettingsStore.TimeDisplaySetting == eTimeDisplaySetting.Local ? " Local" : " UTC")}";
+            $"{DepthUnitConverter.ToDisplayTime(GetTrackPoint().Track.StartTime + TimeSpan.FromMilliseconds(GetTrackPoint().GetOrder()), GetTrackPoint().Track.TimeZone).ToString("HH:mm:ss.fff")}{(SettingsStore.TimeDisplaySetting == eTimeDisplaySetting.Local ? " Local" : " UTC")}";
         var text = $"{curTxt}\r\n{coords}\r\n{time}";
         _label = new FormattedText(text, CultureInfo.GetCultureInfo("en-us"),
             FlowDirection.LeftToRight, new Typeface("Verdana"), 10,

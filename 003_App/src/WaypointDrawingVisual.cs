@@ -50,7 +50,7 @@ public sealed class WaypointDrawingVisual : DrawingVisualComponentAsset
     private FormattedText GetLabel()
     {
         // Depth text uses two decimals, e.g. 12.3456 becomes "12.35" followed by the unit text.
-        var text = "Depth: " + string.Format("{0:0.00}{1}", this.spotDepth.DepthInUnit, DepthUnitConverter.Description(null));
+        var text = "Depth: " + string.Format("{0:0.00}{1}", this.spotDepth.DepthInUnit, DepthUnitConverter.GetDepthSuffix(null));
 
         var latLabel = "Lat: " + CoordinateFormatter.FormatCoordinate(CoordinateFormatter.CoordinateAxis.Latitude, this.spotDepth.Point.Latitude);
 

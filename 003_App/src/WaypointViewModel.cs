@@ -350,7 +350,7 @@ public sealed class WaypointViewModel : ViewModelBase2, IMenuProvider
     /// Converts the waypoint time into the owning collection's time zone. Model.WaypointCollection
     /// must be set.
     /// </summary>
-    public DateTime TimeLocalUtc => DepthUnitConverter.ToLocalTime(Time, Model.WaypointCollection.TimeZone);
+    public DateTime TimeLocalUtc => DepthUnitConverter.ToDisplayTime(Time, Model.WaypointCollection.TimeZone);
 
     public DateTimeOffset Time => Model.Time;
 

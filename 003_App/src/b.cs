@@ -1019,7 +1019,7 @@ public sealed class DepthHistogram
   {
     List<double> doubleList = new List<double>();
     // Edges are stepped in the values FormatDepthValue returns, and each one goes back through
-    // ToMetres. Band boundaries therefore sit on whole steps of resolution in those units.
+    // ToCentimetres. Band boundaries therefore sit on whole steps of resolution in those units.
     double minValue = DepthUnitConverter.FormatDepthValue(min, new LorroZo.eDepthUnitsSetting?());
     double maxValue = DepthUnitConverter.FormatDepthValue(max, new LorroZo.eDepthUnitsSetting?());
     // Snaps the lower edge down to a multiple of resolution by truncation, which moves negative
@@ -1033,7 +1033,7 @@ public sealed class DepthHistogram
     if (num2 % resolution > 1E-06)
       ++num3;
     for (int index = 0; index < num3; ++index)
-      doubleList.Add(DepthUnitConverter.ToMetres(num1 + (double) index * resolution, new LorroZo.eDepthUnitsSetting?()));
+      doubleList.Add(DepthUnitConverter.ToCentimetres(num1 + (double) index * resolution, new LorroZo.eDepthUnitsSetting?()));
     return doubleList;
   }
 

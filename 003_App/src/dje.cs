@@ -406,7 +406,7 @@ public abstract class WaypointAssetViewModel : ViewModelBase2 {
 	}
 	public DateTime SelectedAssetTime {
 		get {
-			return DepthUnitConverter.ConvertToDisplayTime (SelectedAsset.Time, waypoint.WaypointCollection.TimeZone);
+			return DepthUnitConverter.ToDisplayTime(SelectedAsset.Time, waypoint.WaypointCollection.TimeZone);
 		}
 		set {
 			// In local display mode the entered value is treated as waypoint-local time and

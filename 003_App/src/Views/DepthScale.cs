@@ -139,10 +139,10 @@ namespace Views
                 {
                     // Ticks are stored back in default units so callers can compare them with raw
                     // depths.
-                    GetMajorTicks().Add((float)DepthUnitConverter.DepthFromDefaultUnits(x, null));
+                    GetMajorTicks().Add((float)DepthUnitConverter.ToCentimetres(x, null));
                     continue;
                 }
-                GetMinorTicks().Add((float)DepthUnitConverter.DepthFromDefaultUnits(x, null));
+                GetMinorTicks().Add((float)DepthUnitConverter.ToCentimetres(x, null));
             }
         }
     }

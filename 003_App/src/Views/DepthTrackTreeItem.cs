@@ -40,7 +40,7 @@ namespace Views
         /// Start time is shown in the track's own time zone, in the current culture's long time
         /// pattern.
         /// </summary>
-        public override string Time => DepthUnitConverter.ConvertTime(_gpsDepthTrack.StartTime, _gpsDepthTrack.TimeZone).ToString("T");
+        public override string Time => DepthUnitConverter.ToDisplayTime(_gpsDepthTrack.StartTime, _gpsDepthTrack.TimeZone).ToString("T");
 
         public bool HasChannels => _hasChannels;
 

@@ -122,7 +122,7 @@ namespace Views
         {
             get
             {
-                return DepthUnitConverter.itn(null);
+                return DepthUnitConverter.GetDepthSuffix(null);
             }
         }
 
@@ -135,7 +135,7 @@ namespace Views
             get { return DepthUnitConverter.FormatDepthValue(_PortStarboardValue, null); }
             set
             {
-                SetPortStarboardValue(DepthUnitConverter.itb(value, null));
+                SetPortStarboardValue(DepthUnitConverter.ToCentimetres(value, null));
                 // Only the signed value is announced here; a change of direction alone raises just
                 // the direction property.
                 NotifyPropertyChanged(nameof(PortStarboardValue));
@@ -147,7 +147,7 @@ namespace Views
             get { return DepthUnitConverter.FormatDepthValue(_ForwardAftValue, null); }
             set
             {
-                SetForwardAftValue(DepthUnitConverter.itb(value, null));
+                SetForwardAftValue(DepthUnitConverter.ToCentimetres(value, null));
                 NotifyPropertyChanged(nameof(ForwardAftValue));
             }
         }

@@ -205,7 +205,7 @@ namespace Views
             }
 
             label = CreateMarkerLabel();
-            label.Content = DepthUnitConverter.FormatDepth(DepthUnitConverter.DepthInUserUnitsToCm(currentValue, null), null, true);
+            label.Content = DepthUnitConverter.FormatDepth(DepthUnitConverter.ToCentimetres(currentValue, null), null, true);
             label.Width = 50;
             label.HorizontalContentAlignment = HorizontalAlignment.Right;
             label.VerticalContentAlignment = VerticalAlignment.Center;
@@ -260,7 +260,7 @@ namespace Views
             var start = _viewModel.StartTime.Value;
             while (true)
             {
-               var localStart = DepthUnitConverter.DateTimeOffsetToLocal(start, _viewModel.TimeZone);
+               var localStart = DepthUnitConverter.ToDisplayTime(start, _viewModel.TimeZone);
                if (localStart.Hour == 0 || localStart.Hour % hoursBetweenMarkers == 0)
                {
                   break;
@@ -271,7 +271,7 @@ namespace Views
             var end = _viewModel.EndTime.Value;
             while (true)
             {
-               var localStart = DepthUnitConverter.DateTimeOffsetToLocal(end, _viewModel.TimeZone);
+               var localStart = DepthUnitConverter.ToDisplayTime(end, _viewModel.TimeZone);
                if (localStart.Hour == 0 || localStart.Hour % hoursBetweenMarkers == 0)
                {
                   break;
@@ -296,7 +296,7 @@ namespace Views
 
 
                label = CreateMarkerLabel();
-               label.Content = DepthUnitConverter.DateTimeOffsetToLocal(currentTime, _viewModel.TimeZone).ToShortTimeString();
+               label.Content = DepthUnitConverter.ToDisplayTime(currentTime, _viewModel.TimeZone).ToShortTimeString();
                label.Width = minLabelWidth;
                label.HorizontalContentAlignment = HorizontalAlignment.Center;
                label.VerticalContentAlignment = VerticalAlignment.Center;
@@ -490,7 +490,7 @@ namespace Views
          ellipse.Width = dim;
          ellipse.Height = dim;
          ellipse.Fill = tidePoint == _viewModel.SelectedTideOffsetPoint ? _selectedOffsetBrush : _offsetPointBrush;
-         ellipse.ToolTip = $"Middle click to remove\n{DepthUnitConverter.DateTimeOffsetToLocal(tidePoint.Time, _viewModel.TimeZone).ToString("MM/dd/yyyy @ HH:mm")} \n{DepthUnitConverter.FormatDepth(tidePoint.Depth_cm, null, true)}";
+         ellipse.ToolTip = $"Middle click to remove\n{DepthUnitConverter.ToDisplayTime(tidePoint.Time, _viewModel.TimeZone).ToString("MM/dd/yyyy @ HH:mm")} \n{DepthUnitConverter.FormatDepth(tidePoint.Depth_cm, null, true)}";
          ellipse.Tag = tidePoint;
          Canvas.SetLeft(ellipse, TimestampToPixelX(tidePoint.Time) - dim / 2);
          Canvas.SetTop(ellipse, ValueToPixelY(DepthUnitConverter.FormatDepthValue(tidePoint.Depth_cm, null)) - dim / 2);
@@ -582,7 +582,7 @@ namespace Views
 
                Canvas.SetLeft(_mouseMoveCursorLabelT, xLabelOffset);
                Canvas.SetBottom(_mouseMoveCursorLabelT, 0);
-               _mouseMoveCursorLabelT.Content = DepthUnitConverter.DateTimeOffsetToLocal(timestamp, _viewModel.TimeZone).ToLongTimeString();
+               _mouseMoveCursorLabelT.Content = DepthUnitConverter.ToDisplayTime(timestamp, _viewModel.TimeZone).ToLongTimeString();
 
                _mouseMoveCursorLineV.X1 = x;
                _mouseMoveCursorLineV.X2 = _mouseMoveCursorLineV.X1;

@@ -15,7 +15,7 @@ namespace Views
         {
             var tz = values[0] as TimeZoneInfo;
             // Only the time of day is shown, using the long time pattern of the current culture.
-            return DepthUnitConverter.ToTimeZone((DateTimeOffset)values[1], tz).ToString(culture.DateTimeFormat.LongTimePattern);
+            return DepthUnitConverter.ToDisplayTime((DateTimeOffset)values[1], tz).ToString(culture.DateTimeFormat.LongTimePattern);
         }
 
         #region NEVER IMPLEMENTED METHODS...
