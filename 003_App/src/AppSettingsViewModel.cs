@@ -81,21 +81,21 @@ public sealed class AppSettingsViewModel : ViewModelBase
                     SonarChannel2.PrimarySonarChannel,
                     new ChannelDefaults
                     (StringTable.Lookup(303896958),
-                        AppState.GetSessionSonarSettings().DefaultsForChannel(SonarChannel2.PrimarySonarChannel),
+                        AppState.GetSessionSonarSettings().DefaultsForChannel(LorroZo.Core.eSonarChannel.Primary),
                         PaletteFactory.GetPrimarySonarPalette(), false)
                 },
                 {
                     SonarChannel2.SecondarySonarChannel,
                     new ChannelDefaults
                     (StringTable.Lookup(303896840),
-                        AppState.GetSessionSonarSettings().DefaultsForChannel(SonarChannel2.SecondarySonarChannel),
+                        AppState.GetSessionSonarSettings().DefaultsForChannel(LorroZo.Core.eSonarChannel.Secondary),
                         PaletteFactory.GetSecondarySonarPalette(), false)
                 },
                 {
                     SonarChannel2.DownScanChannel,
                     new ChannelDefaults
                     (StringTable.Lookup(303847286),
-                        AppState.GetSessionSonarSettings().DefaultsForChannel(SonarChannel2.DownScanChannel),
+                        AppState.GetSessionSonarSettings().DefaultsForChannel(LorroZo.Core.eSonarChannel.Downscan),
                         PaletteFactory.GetDownscanPalette(), false)
                 },
                 {
@@ -103,7 +103,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
                     new ChannelDefaults
                     (
                         StringTable.Lookup(303847174),
-                        AppState.GetSessionSonarSettings().DefaultsForChannel(SonarChannel2.SideScanChannel),
+                        AppState.GetSessionSonarSettings().DefaultsForChannel(LorroZo.Core.eSonarChannel.SidescanBoth),
                         PaletteFactory.GetSidescanPalette(), true)
                 },
             });

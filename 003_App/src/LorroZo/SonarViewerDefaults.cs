@@ -1,4 +1,5 @@
 using System;
+using LorroZo.Core;
 
 namespace LorroZo
 {
@@ -24,39 +25,39 @@ namespace LorroZo
         /// Replaces the stored object rather than copying into it; later changes to the passed
         /// object show through here.
         /// </summary>
-        public void SetDefaultsForChannel(SonarChannelId channel, SonarChannelDefaults defaults)
+        public void SetDefaultsForChannel(eSonarChannel channel, SonarChannelDefaults defaults)
         {
             switch (channel)
             {
-                case SonarChannelId.Primary:
+                case eSonarChannel.Primary:
                     Primary = defaults;
                     break;
-                case SonarChannelId.Secondary:
+                case eSonarChannel.Secondary:
                     Secondary = defaults;
                     break;
-                case SonarChannelId.DownScan:
+                case eSonarChannel.Downscan:
                     Downscan = defaults;
                     break;
-                case SonarChannelId.SideScan:
+                case eSonarChannel.SidescanBoth:
                     Sidescan = defaults;
                     break;
-                // Any SonarChannelId other than the four handled ones throws instead of being
+                // Any eSonarChannel other than the four handled ones throws instead of being
                 // ignored.
                 default:
                     throw new Exception(eMessagingError.InvalidEnum.ToString());
             }
         }
-        public SonarChannelDefaults DefaultsForChannel(SonarChannelId channel)
+        public SonarChannelDefaults DefaultsForChannel(eSonarChannel channel)
         {
             switch (channel)
             {
-                case SonarChannelId.Primary:
+                case eSonarChannel.Primary:
                     return Primary;
-                case SonarChannelId.Secondary:
+                case eSonarChannel.Secondary:
                     return Secondary;
-                case SonarChannelId.DownScan:
+                case eSonarChannel.Downscan:
                     return Downscan;
-                case SonarChannelId.SideScan:
+                case eSonarChannel.SidescanBoth:
                     return Sidescan;
                 default:
                     // Unhandled channel ids throw rather than returning null.

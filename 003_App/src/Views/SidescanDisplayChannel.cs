@@ -17,8 +17,8 @@ public class SidescanDisplayChannel : ChannelViewModelBase
     public SidescanDisplayChannel(ChannelKey key, ChannelHost host)
         : base(key, SonarChannel.Sidescan, host)
     {
-        GainByDistCorrection = SettingsStore.GetSonarViewerDefaults().DefaultsForChannel(SonarChannel.Sidescan).GainAdjust;
-        SlantRangeCorrect = SettingsStore.GetSonarViewerDefaults().DefaultsForChannel(SonarChannel.Sidescan).SlantRangeCorrect;
+        GainByDistCorrection = SettingsStore.GetSonarViewerDefaults().DefaultsForChannel(LorroZo.Core.eSonarChannel.SidescanBoth).GainAdjust;
+        SlantRangeCorrect = SettingsStore.GetSonarViewerDefaults().DefaultsForChannel(LorroZo.Core.eSonarChannel.SidescanBoth).SlantRangeCorrect;
     }
 
     /// <summary>

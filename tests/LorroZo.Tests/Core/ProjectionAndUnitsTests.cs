@@ -7,6 +7,9 @@ using Xunit;
 
 namespace LorroZo.Tests.Core
 {
+    // The App declares LorroZo.eDepthUnitsSetting too, which would win inside namespace LorroZo.
+    using eDepthUnitsSetting = LorroZo.Core.Geo.Display.eDepthUnitsSetting;
+
     public class ProjectionAndUnitsTests
     {
         [Fact]

@@ -1,0 +1,7 @@
+namespace LorroZo
+{
+    public enum eMessagingError
+    {
+        InvalidEnum
+    }
+}
