@@ -111,8 +111,8 @@ public sealed class LineStyle2 : ICloneable
         // through their own method.
         clone.SetParent(GetParent());
         clone.LineWidth = LineWidth;
-        clone.SetOwnOutline(GetOwnOutline()?.__nf6caae68b9e8e9e91a9c2ebe());
-        clone.SetOwnFill(GetOwnFill()?.__nf6caae68b9e8e9e91a9c2ebe());
+        clone.SetOwnOutline(GetOwnOutline()?.Clone());
+        clone.SetOwnFill(GetOwnFill()?.Clone());
         return clone;
     }
 
@@ -159,10 +159,10 @@ public sealed class LineStyle2 : ICloneable
         var pairs = new List<Tuple<string, string>>();
 
         if (GetOwnFill() != null)
-            pairs.Add(new Tuple<string, string>(StringTable.Lookup(303923277), GetOwnFill().__ne5e612e2d1cd63d4c965b35b()));
+            pairs.Add(new Tuple<string, string>(StringTable.Lookup(303923277), GetOwnFill().ToString()));
 
         if (GetOwnOutline() != null)
-            pairs.Add(new Tuple<string, string>(StringTable.Lookup(303923310), GetOwnOutline().__ne5e612e2d1cd63d4c965b35b()));
+            pairs.Add(new Tuple<string, string>(StringTable.Lookup(303923310), GetOwnOutline().ToString()));
 
         if (LineWidth.HasValue)
             pairs.Add(new Tuple<string, string>(StringTable.Lookup(303923211), LineWidth.Value.ToString(CultureInfo.InvariantCulture)));
