@@ -199,7 +199,7 @@ public sealed class ProjectRepository : RepositoryBase
             "WHERE Id IN (SELECT ProjectMapBoundaryId FROM ProjectMapBoundaryLinks WHERE ParentProjectId = " + id.ToString(CultureInfo.InvariantCulture) + StringTable.Lookup(303951837));
         foreach (DataRow spbound in mapBoundaries.Rows)
         {
-            var polys = PolyLineStore.ReadObjects(Database, new List<long> { (long)spbound["PolyLineId"] });
+            var polys = PolyLineStore.LoadPolyLines(Database, new List<long> { (long)spbound["PolyLineId"] });
             // A boundary whose polyline cannot be read is dropped from the loaded project, while
             // its row stays in the database.
             if (polys.Count > 0)
@@ -503,7 +503,7 @@ public sealed class ProjectRepository : RepositoryBase
         {
             return;
         }
-        var polylinesnumbs = PolyLineStore.WriteObjects(Database, spboundaries.Select(a => a.PolyLine).ToList());
+        var polylinesnumbs = PolyLineStore.InsertPolyLines(Database, spboundaries.Select(a => a.PolyLine).ToList());
         // Polyline Ids are matched to boundaries by index, so a short result would link boundaries
         // to the wrong polylines. Failing here happens before any boundary row is written.
         if (polylinesnumbs.Item1.Count != spboundaries.Count)

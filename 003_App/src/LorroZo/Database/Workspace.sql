@@ -38,3 +38,10 @@ CREATE TABLE waypoint_waypoint_images (Id INTEGER PRIMARY KEY, timestamp TEXT, w
 
 CREATE TABLE background_images (id INTEGER PRIMARY KEY, name TEXT, originalFileName TEXT,
     lat1 REAL, lat2 REAL, long1 REAL, long2 REAL, tiled INTEGER);
+
+-- PolyLineStore: one row per polyline (created in UTC ticks), its points in row order.
+CREATE TABLE PolyLines (id INTEGER PRIMARY KEY, created INTEGER);
+CREATE TABLE PolyLinePoints (id INTEGER PRIMARY KEY, polyLineId INTEGER, latitude REAL, longitude REAL);
+-- PolyLineComponentStore: a polyline component's id is a MapLayerComponentData id, which also keys
+-- its style rows.
+CREATE TABLE PolyLineComponents (id INTEGER PRIMARY KEY, polyLineId INTEGER);
