@@ -94,7 +94,7 @@ public sealed class ContourLayer : ComponentList<Contour>
     public override object Clone()
     {
         var items = this.GetItems();
-        var newObject = new ContourLayer(this.lineStyle?.CloneStyle(), this.Name, this.Type, this.IsGenerated, items == null ? null : CloneObject.Clone(items), this.IsVisible);
+        var newObject = new ContourLayer(this.Attributes?.CloneStyle(), this.Name, this.Type, this.IsGenerated, items == null ? null : CloneObject.Clone(items), this.IsVisible);
         newObject.Id = this.Id;
         newObject.ColourScheme = this.ColourScheme;
         newObject.ShowLabels = this.ShowLabels;
@@ -136,5 +136,5 @@ public sealed class ContourLayer : ComponentList<Contour>
     /// <summary>
     /// The new contour starts with an empty polyline and a copy of this layer's line style.
     /// </summary>
-    public override VectorMapLayerComponent CreateVectorComponent() { return new Contour(new PolyLine((IEnumerable<LorroZo.Core.Geo.Geometry.Point>)null), new LineStyle2(this.lineStyle), 0.0f); }
+    public override VectorMapLayerComponent CreateComponent() { return new Contour(new PolyLine((IEnumerable<LorroZo.Core.Geo.Geometry.Point>)null), new LineStyle2(this.Attributes), 0.0f); }
 }

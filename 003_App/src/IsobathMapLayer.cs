@@ -40,7 +40,7 @@ public sealed class IsobathMapLayer : ComponentList<Isobath>
         {
             if (ld.Item1 == StringTable.Lookup(303924576))
             {
-                selectedPalette = PaletteFactory.jyb(ld.Item2, PaletteFactory.jxg().UniqueIdentifier);
+                selectedPalette = PaletteFactory.FindPalette(ld.Item2, PaletteFactory.DefaultPalette().UniqueIdentifier);
             }
             if (ld.Item1 == StringTable.Lookup(303924482))
             {
@@ -95,11 +95,11 @@ public sealed class IsobathMapLayer : ComponentList<Isobath>
     /// </summary>
     public override Object Clone()
     {
-        LineStyle2 newDatabase = lxc?.CloneStyle();
+        LineStyle2 newDatabase = Attributes?.CloneStyle();
         String name = Name;
         MapLayer.eProjectMapLayerType type = Type;
         Boolean locked = IsGenerated;
-        List<Isobath> list = isn();
+        List<Isobath> list = GetItems();
         List<Isobath> clonedList = (list == null) ? null : DevComponents.WPF.Controls.CloneObject.Clone(list);
 
         IsobathMapLayer isobathLayer = new IsobathMapLayer(newDatabase, name, type, locked, clonedList, IsVisible, Opacity) { Id = Id, ColourScheme = ColourScheme };
@@ -170,10 +170,10 @@ public sealed class IsobathMapLayer : ComponentList<Isobath>
     /// </summary>
     private void UpdateColours()
     {
-        MaxDisplayDepth = isn().Aggregate(Double.MinValue, (ls, a) => (Math.Max(ls, a.sbz())));
-        MinDisplayDepth = isn().Aggregate(Double.MaxValue, (ls, a) => (Math.Min(ls, a.sby())));
+        MaxDisplayDepth = GetItems().Aggregate(Double.MinValue, (ls, a) => (Math.Max(ls, a.sbz())));
+        MinDisplayDepth = GetItems().Aggregate(Double.MaxValue, (ls, a) => (Math.Min(ls, a.sby())));
         ColourCache.Clear();
-        foreach (Isobath ld in isn())
+        foreach (Isobath ld in GetItems())
         {
             ColourCache[ld.sby()] = SelectedPalette?.VectorColourForDepth(ld.sby(), MaxDisplayDepth, MinDisplayDepth);
         }
@@ -193,9 +193,9 @@ public sealed class IsobathMapLayer : ComponentList<Isobath>
         base.OnItemRemoved(a);
         UpdateColours();
     }
-    public override void __n0fa0faddcae6252e4e069f21(IEnumerable<Isobath> a)
+    public override void OnItemsRemoved(IEnumerable<Isobath> a)
     {
-        base.__n0fa0faddcae6252e4e069f21(a);
+        base.OnItemsRemoved(a);
         UpdateColours();
     }
     public override void OnCleared()
@@ -215,6 +215,6 @@ public sealed class IsobathMapLayer : ComponentList<Isobath>
     }
     public override VectorMapLayerComponent CreateComponent()
     {
-        return new Isobath(new LorroZo.Core.Geo.Geometry.Polygon(new LorroZo.Core.Geo.Geometry.PolyLine((IEnumerable<LorroZo.Core.Geo.Geometry.Point>)null), null), new LineStyle2(lxc), 0, 0);
+        return new Isobath(new LorroZo.Core.Geo.Geometry.Polygon(new LorroZo.Core.Geo.Geometry.PolyLine((IEnumerable<LorroZo.Core.Geo.Geometry.Point>)null), null), new LineStyle2(Attributes), 0, 0);
     }
 }

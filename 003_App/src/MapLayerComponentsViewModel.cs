@@ -37,7 +37,7 @@ public class MapLayerComponentsViewModel<T> : VectorMapLayerViewModel, IEnumerab
     public MapLayerComponentsViewModel(ComponentList<T> mapLayer, MapLayerManager mapLayerDisplayManager, MapLayerListController undoManager, bool editable) : base(mapLayer, mapLayerDisplayManager, undoManager, editable)
     {
         _vectorMapLayer = mapLayer;
-        _style = new LayerContext(null, VectorMapLayer.LayerDefinition, ColourScheme, Opacity);
+        _style = new LayerContext(null, VectorMapLayer.Attributes, ColourScheme, Opacity);
         _componentChangedHandler = new WeakEventListener<EventArgs>(OnMapLayerComponentChanged);
         _onSelectionManagerSelectionChanged = new WeakEventListener<ItemSelectionArgs>((sender, e) => this.OnSelectionManagerSelectionChanged());
         // View models are built in parallel. AsParallel without AsOrdered does not promise order,
@@ -432,7 +432,7 @@ public class MapLayerComponentsViewModel<T> : VectorMapLayerViewModel, IEnumerab
     {
         // The new component is added first, so its view model exists and can be found for
         // BeginEditingComponent. A null backup marks it as an add, and cancelling removes it.
-        var c = VectorMapLayer.CreateAddingComponent();
+        var c = VectorMapLayer.CreateComponent();
         AddComponents(new List<T> {c as T});
         BeginEditingComponent(ViewModelComponents.FirstOrDefault(x => x.Component == c), null);
         OnPropertyChanged(nameof(IsAddingComponent));

@@ -77,33 +77,33 @@ public sealed class MapLayerRepository
         {
                 case MapLayer.eProjectMapLayerType.MajorContour:
                 case MapLayer.eProjectMapLayerType.MinorContour:
-                    (layer as ComponentList<Contour>)?.AddComponentRange(PolyLineComponentStore.LoadComponents(database, layer.Type, DbMapLayerComponentAttributeIdsGet(database, layer.Id, MapLayerComponentType(layer.Type))).Cast<Contour>());
+                    (layer as ComponentList<Contour>)?.AddComponents(PolyLineComponentStore.LoadComponents(database, layer.Type, DbMapLayerComponentAttributeIdsGet(database, layer.Id, MapLayerComponentType(layer.Type))).Cast<Contour>());
                     break;
                 case MapLayer.eProjectMapLayerType.Shoreline:
                 case MapLayer.eProjectMapLayerType.PolyLine:
-                    (layer as PolyLineMapLayer)?.AddComponentRange(PolyLineComponentStore.LoadComponents(database, layer.Type, DbMapLayerComponentAttributeIdsGet(database, layer.Id, MapLayerComponentType(layer.Type))));
+                    (layer as PolyLineMapLayer)?.AddComponents(PolyLineComponentStore.LoadComponents(database, layer.Type, DbMapLayerComponentAttributeIdsGet(database, layer.Id, MapLayerComponentType(layer.Type))));
                     break;
                 case MapLayer.eProjectMapLayerType.WaterBody:
                 case MapLayer.eProjectMapLayerType.LandArea:
                 case MapLayer.eProjectMapLayerType.Polygon:
-                    (layer as ComponentList<PolygonMapLayerComponent>)?.AddComponentRange(PolygonLayerRepository.LoadComponents(database, layer.Type, DbMapLayerComponentAttributeIdsGet(database, layer.Id, MapLayerComponentType(layer.Type))));
+                    (layer as ComponentList<PolygonMapLayerComponent>)?.AddComponents(PolygonLayerRepository.LoadComponents(database, layer.Type, DbMapLayerComponentAttributeIdsGet(database, layer.Id, MapLayerComponentType(layer.Type))));
                     break;
                 case MapLayer.eProjectMapLayerType.Isobath:
                 case MapLayer.eProjectMapLayerType.HardnessE1:
                 case MapLayer.eProjectMapLayerType.HardnessE2:
                 case MapLayer.eProjectMapLayerType.HardnessPSV:
                 case MapLayer.eProjectMapLayerType.HardnessComposite:
-                    (layer as ComponentList<Isobath>)?.AddComponentRange(PolygonLayerRepository.LoadComponents(database, layer.Type, DbMapLayerComponentAttributeIdsGet(database, layer.Id, MapLayerComponentType(layer.Type))).Cast<Isobath>());
+                    (layer as ComponentList<Isobath>)?.AddComponents(PolygonLayerRepository.LoadComponents(database, layer.Type, DbMapLayerComponentAttributeIdsGet(database, layer.Id, MapLayerComponentType(layer.Type))).Cast<Isobath>());
                     break;
                 case MapLayer.eProjectMapLayerType.ShadedRelief:
                 case MapLayer.eProjectMapLayerType.FlatRaster:
                     (layer as PolygonMapLayer)?.ReplaceComponents(PolygonLayerRepository.LoadComponents(database, layer.Type, DbMapLayerComponentAttributeIdsGet(database, layer.Id, MapLayerComponentType(layer.Type))));
                     break;
                 case MapLayer.eProjectMapLayerType.Point:
-                    (layer as ComponentList<PointMapLayerComponent>)?.AddComponentRange(FeatureStore.LoadFeatures(database, layer.Type, DbMapLayerComponentAttributeIdsGet(database, layer.Id, MapLayerComponentType(layer.Type))));
+                    (layer as ComponentList<PointMapLayerComponent>)?.AddComponents(FeatureStore.LoadFeatures(database, layer.Type, DbMapLayerComponentAttributeIdsGet(database, layer.Id, MapLayerComponentType(layer.Type))));
                     break;
                 case MapLayer.eProjectMapLayerType.SpotDepths:
-                    (layer as SpotDepthsLayer)?.AddComponentRange(FeatureStore.LoadFeatures(database, layer.Type, DbMapLayerComponentAttributeIdsGet(database, layer.Id, MapLayerComponentType(layer.Type))).Cast<SpotDepthComponent>());
+                    (layer as SpotDepthsLayer)?.AddComponents(FeatureStore.LoadFeatures(database, layer.Type, DbMapLayerComponentAttributeIdsGet(database, layer.Id, MapLayerComponentType(layer.Type))).Cast<SpotDepthComponent>());
                 break;
             // Image layers have no components to load.
             case MapLayer.eProjectMapLayerType.Image:

@@ -29,7 +29,7 @@ public class PolygonMapLayer : MapLayer
         string name, MapLayer.eProjectMapLayerType type, bool generated, bool visible, float opacity )
         : base( name, type, generated, visible, opacity )
     {
-        SetLinkedDataSource( PaletteFactory.jxg( ) );
+        SetLinkedDataSource( PaletteFactory.DefaultPalette( ) );
         // Components are not loaded here; LoadComponents must run before they are used.
         RequiresComponentLoad = true;
         // Without attributes the component list is never created, so it stays null until
@@ -40,7 +40,7 @@ public class PolygonMapLayer : MapLayer
             if( x.Item1 == StringTable.Lookup(303924646) ) SetSourceFileName( x.Item2 );
             // Palette is resolved from the stored identifier, with the default palette's
             // identifier passed in as well.
-            if( x.Item1 == StringTable.Lookup(303923799) ) SetLinkedDataSource( PaletteFactory.jyb( x.Item2, PaletteFactory.jxg( ).UniqueIdentifier ) );
+            if( x.Item1 == StringTable.Lookup(303923799) ) SetLinkedDataSource( PaletteFactory.FindPalette( x.Item2, PaletteFactory.DefaultPalette( ).UniqueIdentifier ) );
             if( x.Item1 == StringTable.Lookup(303923768) ) SetDisplayLabel( x.Item2 );
             if( x.Item1 == StringTable.Lookup(303923719) ) extent = GeographicExtent.FromSerializationString( x.Item2 );
             // bool.Parse throws on text other than True or False.
