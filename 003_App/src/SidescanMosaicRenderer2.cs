@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using LorroZo.Core.Geo.Geometry;
+using LorroZo.Core.Geo.Operations;
 using LorroZo.ViewModels.Mosaic;
 using SharpDX.Direct3D11;
 
@@ -66,7 +67,7 @@ public sealed class SidescanMosaicRenderer2 : DrawingVisual, IDisposable
     public void RenderMosaic(GeographicExtent extent, Size size, DrawingContext context)
     {
         // Sample scale is pixels per metre. For example, 1000 px across 500 m gives 2.
-        mProcessMosaic.SetSampleScale((float)(size.Width / extent.WidthMetres()));
+        mProcessMosaic.SetSampleScale((float)(size.Width / extent.WidthInMetres()));
         mProcessMosaic.SetExtent(extent);
 
         // The render surface is rebuilt and the device reset only on the first call or when the

@@ -83,7 +83,7 @@ public sealed class SurveyGridOverlay : ExtentSelectionVisual
 		Point gridBottomRight = GeoProjection.ToScreen(size, origin, corner, new Point(plan.SurveyGridExtent.MaxLongitude, plan.SurveyGridExtent.MinLatitude));
 		// Example: an extent 1000 m wide across 500 px gives 2 m per pixel, so 50 m spacing is a
 		// 25 px step.
-		double metresPerPixel = GeographicExtentExtensions.WidthMetres(plan.SurveyGridExtent) / (gridBottomRight.X - gridTopLeft.X);
+		double metresPerPixel = GeographicExtentExtensions.WidthInMetres(plan.SurveyGridExtent) / (gridBottomRight.X - gridTopLeft.X);
 		double step = plan.Spacing / metresPerPixel;
 		// Extra lines on each side, sized from half the extent diagonal, keep the rotated grid
 		// covering every corner of the clip rectangle.

@@ -214,8 +214,8 @@ public sealed class SurveyGridOverlay2 : SelectableItem
 
             // get centre of extent when rotated
             System.Windows.Size size = new System.Windows.Size(
-                GeographicExtentExtensions.WidthMetres(SurveyGridExtent),
-                GeographicExtentExtensions.HeightMetres(SurveyGridExtent));
+                LorroZo.Core.Geo.Operations.GeographicExtentExtensions.WidthInMetres(SurveyGridExtent),
+                LorroZo.Core.Geo.Operations.GeographicExtentExtensions.HeightInMetres(SurveyGridExtent));
 
             System.Windows.Point topLeft =
                 GeoProjection.ToScreenPoint(size, projectionOrigin, projectionScale, new System.Windows.Point(
@@ -245,7 +245,7 @@ public sealed class SurveyGridOverlay2 : SelectableItem
                 (this.Spacing * 2.0));
 
             // calculate spacing in projected units using extent width
-            double metresPerUnit = GeographicExtentExtensions.WidthMetres(SurveyGridExtent) /
+            double metresPerUnit = LorroZo.Core.Geo.Operations.GeographicExtentExtensions.WidthInMetres(SurveyGridExtent) /
                 (bottomRight.X - topLeft.X);
 
             // One spacing in projected units, e.g. 30 m over 2 m per unit gives a step of 15. A

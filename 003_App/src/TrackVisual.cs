@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using LorroZo.Core.Geo.Geometry;
+using LorroZo.Core.Geo.Operations;
 using LorroZo.UserControls;
 using LorroZo.ViewModels.Mosaic;
 
@@ -217,7 +218,7 @@ internal sealed class MosaicTileRenderer : IDisposable, IExtentRenderer
     /// </summary>
     internal static Size ComputeTileSize(GeographicExtent renderExtent, double zoom)
     {
-        return new Size(GeographicExtentExtensions.WidthMetres(renderExtent) * zoom, GeographicExtentExtensions.HeightMetres(renderExtent) * zoom);
+        return new Size(GeographicExtentExtensions.WidthInMetres(renderExtent) * zoom, GeographicExtentExtensions.HeightInMetres(renderExtent) * zoom);
     }
 
     public void Dispose()

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Media;
 using Microsoft.Win32;
 using LorroZo.Core.Geo.Geometry;
+using LorroZo.Core.Geo.Operations;
 using LorroZo.FileHandling;
 
 namespace Views
@@ -64,8 +65,8 @@ namespace Views
             if (IncludeFrameAndScale)
             {
                 //calculate chart  width and height of charts in metres
-                double _eastingWidth = GeographicExtentExtensions.WidthMetres(selectedExtent);
-                double _northingHeight = GeographicExtentExtensions.HeightMetres(selectedExtent);
+                double _eastingWidth = GeographicExtentExtensions.WidthInMetres(selectedExtent);
+                double _northingHeight = GeographicExtentExtensions.HeightInMetres(selectedExtent);
 
                 //extra chart extent necessary to include the grid and scale bar in the final image
                 //at least 100 pixels each of the width and height of the final image are required
