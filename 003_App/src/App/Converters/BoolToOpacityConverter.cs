@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Media.Media3D;
 using LorroZo.Core;
-using DotSpatial.Topology;
 
 namespace App.Converters
 {
