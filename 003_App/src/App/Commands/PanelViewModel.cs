@@ -6,7 +6,7 @@ namespace App.Commands
     /// Pairs a view model with a visibility flag that raises change notification whenever it is
     /// set.
     /// </summary>
-    public sealed class PanelViewModel : ObservableObject
+    public sealed class PanelViewModel : ViewModelBase2
     {
         public PanelViewModel(ViewModelBase viewModel, bool show = true)
         {

@@ -3,7 +3,7 @@ using LorroZo.MVVM;
 
 namespace App.Commands
 {
-    public sealed class RelativePositionControl : ObservableObject
+    public sealed class RelativePositionControl : ViewModelBase2
     {
         public enum ForwardAftPosition { Forward = 0, Aft = 1 }
         public enum PortStarboardSide { Port = 0, Starboard = 1 }

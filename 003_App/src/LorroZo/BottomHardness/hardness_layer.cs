@@ -11,7 +11,7 @@ namespace LorroZo.BottomHardness
     /// Base class for one bottom-type hardness layer. It adjusts raw values with the shared
     /// settings and raises an update whenever those settings or the bottom type change.
     /// </summary>
-    public abstract class hardness_layer : ObservableObject, IEnumerable<HardnessCell>
+    public abstract class hardness_layer : ViewModelBase2, IEnumerable<HardnessCell>
     {
         #region members
         private long _id;

@@ -8,7 +8,7 @@ namespace LorroZo.BottomHardness
     /// Holds the hardness layers keyed by bottom type and turns a layer's change callback into a
     /// manager-level HardnessUpdated event that carries that layer's bottom type.
     /// </summary>
-    public abstract class hardness_layer_manager : ObservableObject
+    public abstract class hardness_layer_manager : ViewModelBase2
     {
         public hardness_layer_manager()
         {
