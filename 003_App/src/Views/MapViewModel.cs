@@ -1,5 +1,6 @@
 namespace Views {
     using LorroZo.Models;
+    using LorroZo.Core.Geo.Geometry;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
@@ -286,7 +287,7 @@ namespace Views {
             }
         }
 
-        public GPSMapExtent Extent {
+        public GeographicExtent Extent {
             get {
                 return Model.Extent;
             }
@@ -379,7 +380,7 @@ namespace Views {
             return items;
         }
 
-        private void ZoomToExtent(GPSMapExtent extent) {
+        private void ZoomToExtent(GeographicExtent extent) {
             // A null extent is ignored, so images without an extent do nothing.
             if (extent != null && VisualProvider != null) {
                 VisualProvider.DesiredExtent = extent;

@@ -18,6 +18,7 @@ using LorroZo.Models;
 using LorroZo.Models.Mosaic;
 using LorroZo.Models.Serialization;
 using LorroZo.Utils;
+using LorroZo.Core.Geo.Geometry;
 
 namespace Views
 {
@@ -596,9 +597,9 @@ namespace Views
         /// <summary>
         /// Gets the combined extent of all SegmentViewModels
         /// </summary>
-        private GPSMapExtent GetExtentFromSegmentViewModels()
+        private GeographicExtent GetExtentFromSegmentViewModels()
         {
-            GPSMapExtent extent = null;
+            GeographicExtent extent = null;
             foreach (var item in SegmentViewModels)
             {
                 if (extent == null)
@@ -660,8 +661,8 @@ namespace Views
             }
         }
 
-        GPSMapExtent _Extent;
-        public GPSMapExtent Extent
+        GeographicExtent _Extent;
+        public GeographicExtent Extent
         {
             get
             {
@@ -837,9 +838,9 @@ namespace Views
         /// Only visible segments contribute. Hidden segments are left out of the region selection,
         /// the export clipping and all rendering.
         /// </summary>
-        public List<GPSMapExtent> GetExtents()
+        public List<GeographicExtent> GetExtents()
         {
-            List<GPSMapExtent> extents = new List<GPSMapExtent>();
+            List<GeographicExtent> extents = new List<GeographicExtent>();
             foreach (var item in SegmentViewModels)
             {
                 if (item.Visible)
@@ -849,10 +850,10 @@ namespace Views
             }
             return extents;
         }
-        internal GPSMapExtent GetExtentFromSegments()
+        internal GeographicExtent GetExtentFromSegments()
         {
             var list = GetExtents();
-            GPSMapExtent result = null;
+            GeographicExtent result = null;
             foreach (var item in list)
             {
                 if (result == null)
@@ -871,7 +872,7 @@ namespace Views
         /// IsLoading is set first, so the export commands are disabled until the tiling process
         /// exits. If no threshold file is chosen, it is cleared again before the throw.
         /// </summary>
-        internal void ProcessGridExportCommand(string outDir, GPSMapExtent selectedRegion, bool compress)
+        internal void ProcessGridExportCommand(string outDir, GeographicExtent selectedRegion, bool compress)
         {
             IsLoading = true;
             // Validate the threshold file
@@ -978,7 +979,7 @@ namespace Views
             }
         }
 
-        internal void ExportResampled(string filename, double cellSize, GPSMapExtent selectedRegion, bool compress)
+        internal void ExportResampled(string filename, double cellSize, GeographicExtent selectedRegion, bool compress)
         {
             IsLoading = true;
             MainViewModel.StatusBarViewModel.IsIndeterminate = true;
@@ -995,11 +996,11 @@ namespace Views
             }, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
-        internal void ExportImage(string filename, double resolution, GPSMapExtent selectRegion, bool exportCurrentViewSettings, bool handleDateRange, bool compress)
+        internal void ExportImage(string filename, double resolution, GeographicExtent selectRegion, bool exportCurrentViewSettings, bool handleDateRange, bool compress)
         {
             string file = filename;
             double size = resolution;
-            GPSMapExtent region = selectRegion;
+            GeographicExtent region = selectRegion;
             bool useViewSettings = exportCurrentViewSettings;
             bool handleDateFilter = handleDateRange;
             bool compressOutput = compress;
@@ -1020,7 +1021,7 @@ namespace Views
             }, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
-        internal void ExportRegion(string filename, GPSMapExtent selectedRegion, bool openWhenDone, bool compress)
+        internal void ExportRegion(string filename, GeographicExtent selectedRegion, bool openWhenDone, bool compress)
         {
             IsLoading = true;
 
@@ -1043,7 +1044,7 @@ namespace Views
         /// A null selection exports the full extent of the visible segments. The dialog opens only
         /// for a result with positive width.
         /// </summary>
-        private void ApplyMosaicToSelectedRegion(GPSMapExtent selected)
+        private void ApplyMosaicToSelectedRegion(GeographicExtent selected)
         {
             var thisextent = GetExtentFromSegments();
             if (thisextent != null && selected != null)
@@ -1069,7 +1070,7 @@ namespace Views
         private WeakEventListener<PropertyChangedEventArgs> Weak_SelectionPropertyChanged;
         private WeakEventListener<PropertyChangedEventArgs> Weak_VisualProviderPropertyChanged;
         private WeakEventListener<NotifyCollectionChangedEventArgs> Weak_SegmentsCollectionChanged;
-        GPSMapExtent selectedRegion;
+        GeographicExtent selectedRegion;
 
         private void SelectionManager_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {

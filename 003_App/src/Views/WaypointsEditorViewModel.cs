@@ -1,4 +1,5 @@
 using LorroZo.Models;
+using LorroZo.Core.Geo.Geometry;
 namespace Views
 {
     using System;
@@ -400,7 +401,7 @@ namespace Views
         /// <summary>
         /// Gets the Extent of the waypoint data set.
         /// </summary>
-        public GPSMapExtent Extent
+        public GeographicExtent Extent
         {
             get
             {
@@ -748,7 +749,7 @@ namespace Views
             // 10 gives a box from about 9.99667 to 10.00333, a total of 1/150 degree on each axis.
             var margin = 1 / 300.0;
             var master = MainViewModel.Instance.MasterViewViewModel;
-            var e = new GPSMapExtent();
+            var e = new GeographicExtent();
             e.MinLongitude = selectedTreeviewItem.Model.Longitude - margin;
             e.MaxLongitude = selectedTreeviewItem.Model.Longitude + margin;
             e.MinLatitude = selectedTreeviewItem.Model.Latitude - margin;

@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Xml.Serialization;
 using System.Windows.Media;
 using LorroZo.Models;
+using LorroZo.Core.Geo.Geometry;
 
 namespace App.Commands
 {
@@ -214,7 +215,7 @@ namespace App.Commands
                 {
                     // Width and Height are read from the old extent before the new one is
                     // assigned, so the span stays the same.
-                    model.Extent = new GPSMapExtent()
+                    model.Extent = new GeographicExtent()
                     {
                         MinLongitude = extentlat,
                         MaxLongitude = extentlat + model.Extent.Width,
@@ -252,7 +253,7 @@ namespace App.Commands
                 var model = Model;
                 void applyExtent()
                 {
-                    model.Extent = new GPSMapExtent()
+                    model.Extent = new GeographicExtent()
                     {
                         MinLongitude = extentlat,
                         MaxLongitude = extentlat + latitudeSpan,
@@ -276,7 +277,7 @@ namespace App.Commands
             }
         }
 
-        public GPSMapExtent Extent
+        public GeographicExtent Extent
         {
             get
             {

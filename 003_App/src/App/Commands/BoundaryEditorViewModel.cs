@@ -17,6 +17,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Path = System.IO.Path;
+using LorroZo.Core.Geo.Geometry;
 
 
 namespace App.Commands
@@ -586,7 +587,7 @@ namespace App.Commands
         {
             var latest = _my_location();
 
-            var extent = new GPSMapExtent();
+            var extent = new GeographicExtent();
             // The integer division halves the size, so 5000 gives 2500 metres each way from the
             // centroid.
             extent.MinLatitude = Math.Max(Model.Extent.MinLatitude, GPSCoordinate.latitude_at_distance_from_origin_metres(latest, MapSizeMetres / 2));
@@ -602,18 +603,18 @@ namespace App.Commands
         /// least three points, IsBoundary and UseDepth set. The value is null when there is neither
         /// a project extent nor any such boundary.
         /// </summary>
-        public GPSMapExtent Extent
+        public GeographicExtent Extent
         {
             get
             {
-                GPSMapExtent retval = null;
+                GeographicExtent retval = null;
 
                 // add project extent
                 if (Model.Extent != null)
                 {
                     // This clones the project extent so that the Union calls below do not change
                     // Model.Extent.
-                    retval = Model.Extent.Clone() as GPSMapExtent;
+                    retval = Model.Extent.Clone() as GeographicExtent;
                 }
 
                 // add inner bounds
@@ -625,7 +626,7 @@ namespace App.Commands
                         {
                             if (retval == null)
                             {
-                                retval = item.Extent.Clone() as GPSMapExtent;
+                                retval = item.Extent.Clone() as GeographicExtent;
                             }
                             else
                             {

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
+using LorroZo.Core.Geo.Geometry;
 
 namespace App.Commands
 {
@@ -504,7 +505,7 @@ namespace App.Commands
             }
         }
 
-        public LorroZo.Models.GPSMapExtent Extent
+        public LorroZo.Models.GeographicExtent Extent
         {
             get
             {
@@ -585,7 +586,7 @@ namespace App.Commands
         /// Sets the desired extent of the map to the given extent
         /// </summary>
         /// <param name="extent"></param>
-        private void FloatMapToTopAndZoomTo( LorroZo.Models.GPSMapExtent extent)
+        private void FloatMapToTopAndZoomTo( LorroZo.Models.GeographicExtent extent)
         {
 
             // A null extent, or no provider, leaves the view unchanged.

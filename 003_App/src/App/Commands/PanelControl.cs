@@ -10,6 +10,7 @@ using System.Windows.Media.Animation;
 using LorroZo.Models;
 using LorroZo.Utils;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
+using GeographicExtent = LorroZo.Core.Geo.Geometry.GeographicExtent;
 
 namespace App.Commands
 {
@@ -24,19 +25,19 @@ namespace App.Commands
         private readonly WeakEventListener<VisualsChangedArgs> visualsChangedHandler;
         private readonly WeakEventListener<ComponentsChangedArgs> componentsChangedHandler;
         private readonly WeakEventListener<PropertyChangedEventArgs> propertyChangedHandler;
-        private GPSMapExtent _anim;
-        private GPSMapExtent _finalExtent;
+        private GeographicExtent _anim;
+        private GeographicExtent _finalExtent;
         private HoverDelayToken _lastContextMenuTimer;
         private double xScale;
         private double yScale;
-        private GPSMapExtent _currentExtent;
+        private GeographicExtent _currentExtent;
         private MapElement hover;
         private MapElement _overlayElement;
         private MapElement PointString;
         private Point MouseLastDown;
         public bool IsAnimating;
         private Point? MoveStart;
-        private GPSMapExtent _anim2;
+        private GeographicExtent _anim2;
         private Point? selectStart;
         private Point? zoomStart;
         private Point? rulerStart;
@@ -83,14 +84,14 @@ namespace App.Commands
 
         public static readonly DependencyProperty BackgroundProperty = Panel.BackgroundProperty.AddOwner(typeof(PanelControl));
 
-        public static DependencyProperty TargetExtentProperty = DependencyProperty.Register(StringTable.Lookup(1109251152), typeof(GPSMapExtent), typeof(PanelControl), new UIPropertyMetadata(null, OnTargetExtentChanged));
+        public static DependencyProperty TargetExtentProperty = DependencyProperty.Register(StringTable.Lookup(1109251152), typeof(GeographicExtent), typeof(PanelControl), new UIPropertyMetadata(null, OnTargetExtentChanged));
 
         /// <summary>
         /// Gets or sets the extent the view is showing or animating towards.
         /// </summary>
-        public GPSMapExtent TargetExtent
+        public GeographicExtent TargetExtent
         {
-            get { return (GPSMapExtent)GetValue(TargetExtentProperty); }
+            get { return (GeographicExtent)GetValue(TargetExtentProperty); }
             set
             {
                 SetValue(TargetExtentProperty, value);
@@ -187,7 +188,7 @@ namespace App.Commands
                 }
                 else if (VisualProvider.DesiredExtent != null)
                 {
-                    TargetExtent = VisualProvider.DesiredExtent.Clone() as GPSMapExtent;
+                    TargetExtent = VisualProvider.DesiredExtent.Clone() as GeographicExtent;
                 }
                 VisualProvider.RefreshDrawings();
                 this.InvalidateVisual();
@@ -202,18 +203,18 @@ namespace App.Commands
                 if (VisualProvider.DesiredExtent != null && !VisualProvider.DesiredExtent.Overlaps(CurrentExtent()))
                 {
                     //Zoom out to show both extents, then zoom in on the new one
-                    GPSMapExtent union = VisualProvider.DesiredExtent.Union(CurrentExtent());
+                    GeographicExtent union = VisualProvider.DesiredExtent.Union(CurrentExtent());
                     // From is read through GetValue, so a change that arrives mid-animation starts
                     // from what is on screen rather than from the last destination.
                     var zoomOutAnimation = new ExtentAnimation
                     {
-                        From = TargetExtent.Clone() as GPSMapExtent,
+                        From = TargetExtent.Clone() as GeographicExtent,
                         To = union,
                         Duration = TimeSpan.FromMilliseconds(450),
                         FillBehavior = FillBehavior.Stop
                     };
                     zoomOutAnimation.SetEasingFunction(new QuarticEase() { EasingMode = EasingMode.EaseOut });
-                    _finalExtent = VisualProvider.DesiredExtent.Clone() as GPSMapExtent;
+                    _finalExtent = VisualProvider.DesiredExtent.Clone() as GeographicExtent;
                     // The zoom-in stage starts only when the zoom-out stage ends.
                     // OnAnimationComplete is attached to the second stage only, so IsAnimating
                     // stays true through both stages and _anim is cleared only at the very end.
@@ -221,7 +222,7 @@ namespace App.Commands
                     {
                         var zoomInAnimation = new ExtentAnimation
                         {
-                            From = TargetExtent.Clone() as GPSMapExtent,
+                            From = TargetExtent.Clone() as GeographicExtent,
                             To = _finalExtent,
                             Duration = TimeSpan.FromMilliseconds(350),
                             FillBehavior = FillBehavior.Stop
@@ -230,7 +231,7 @@ namespace App.Commands
                         zoomInAnimation.Completed += OnAnimationComplete;
                         BeginAnimation(TargetExtentProperty, zoomInAnimation, HandoffBehavior.Compose);
                         _finalExtent = null;
-                        TargetExtent = VisualProvider.DesiredExtent.Clone() as GPSMapExtent;
+                        TargetExtent = VisualProvider.DesiredExtent.Clone() as GeographicExtent;
                     };
 
                     IsAnimating = true;
@@ -240,15 +241,15 @@ namespace App.Commands
                     // destination. Animated frames never pass through the CLR setter, so only this
                     // assignment writes the provider's DisplayedExtent.
                     BeginAnimation(TargetExtentProperty, zoomOutAnimation, HandoffBehavior.Compose);
-                    TargetExtent = union.Clone() as GPSMapExtent;
+                    TargetExtent = union.Clone() as GeographicExtent;
                     return;
                 }
 
                 //Set up animation
                 var extentAnimation = new ExtentAnimation
                 {
-                    From = TargetExtent.Clone() as GPSMapExtent,
-                    To = VisualProvider.DesiredExtent.Clone() as GPSMapExtent,
+                    From = TargetExtent.Clone() as GeographicExtent,
+                    To = VisualProvider.DesiredExtent.Clone() as GeographicExtent,
                     Duration = TimeSpan.FromMilliseconds(350),
                     FillBehavior = FillBehavior.Stop
                 };
@@ -258,11 +259,11 @@ namespace App.Commands
                 //Start animation
                 IsAnimating = true;
                 BeginAnimation(TargetExtentProperty, extentAnimation, HandoffBehavior.Compose);
-                TargetExtent = VisualProvider.DesiredExtent.Clone() as GPSMapExtent;
+                TargetExtent = VisualProvider.DesiredExtent.Clone() as GeographicExtent;
             }
             else if (d.PropertyName == "Extent" && TargetExtent == null)
             {
-                TargetExtent = VisualProvider.Extent.Clone() as GPSMapExtent;
+                TargetExtent = VisualProvider.Extent.Clone() as GeographicExtent;
             }
             else if (d.PropertyName == "VisualPlotterMouseMode")
             {
@@ -466,7 +467,7 @@ namespace App.Commands
         /// <param name="zoomfactor"></param>
         /// <param name="p"></param>
         /// <returns>The scaled extent.</returns>
-        public static GPSMapExtent ZoomExtentAbout(GPSMapExtent extent, double zoomfactor, Point p)
+        public static GeographicExtent ZoomExtentAbout(GeographicExtent extent, double zoomfactor, Point p)
         {
             // A zero width or height would divide by zero in the ratios, so such an extent is
             // returned unchanged.
@@ -483,7 +484,7 @@ namespace App.Commands
             double growY = extent.Height * zoomfactor - extent.Height;
             double ratioY = (p.Y - extent.MinLatitude) / extent.Height;
 
-            GPSMapExtent result = new GPSMapExtent();
+            GeographicExtent result = new GeographicExtent();
             result.MinLongitude = extent.MinLongitude - growX * ratioX;
             result.MaxLongitude = extent.MaxLongitude + growX * (1 - ratioX);
             result.MinLatitude = extent.MinLatitude - growY * ratioY;
@@ -615,7 +616,7 @@ namespace App.Commands
                 deltaLon = (CurrentExtent().MaxLongitude - 180) / xScale;
             }
 
-            GPSMapExtent newExtent = new GPSMapExtent();
+            GeographicExtent newExtent = new GeographicExtent();
             newExtent.MinLongitude = CurrentExtent().MinLongitude - (deltaLon * xScale);
             newExtent.MaxLongitude = CurrentExtent().MaxLongitude - (deltaLon * xScale);
             newExtent.MinLatitude = CurrentExtent().MinLatitude + (deltaLat * yScale);
@@ -645,7 +646,7 @@ namespace App.Commands
             {
                 double deltaH = TargetExtent.Width;
                 double deltaV = TargetExtent.Height;
-                GPSMapExtent newExtent = new GPSMapExtent();
+                GeographicExtent newExtent = new GeographicExtent();
                 newExtent.MinLatitude = d.GetLatitude() - (deltaV / 2);
                 newExtent.MaxLatitude = d.GetLatitude() + (deltaV / 2);
                 newExtent.MinLongitude = d.GetLongitude() - (deltaH / 2);
@@ -655,7 +656,7 @@ namespace App.Commands
                 if (GPSCoordinate.CoordinatesWithinRange(newExtent.MinLatitude, newExtent.MinLongitude) &&
                     GPSCoordinate.CoordinatesWithinRange(newExtent.MaxLatitude, newExtent.MaxLongitude))
                 {
-                    TargetExtent = newExtent.Clone() as GPSMapExtent;
+                    TargetExtent = newExtent.Clone() as GeographicExtent;
                 }
             }
         }
@@ -717,7 +718,7 @@ namespace App.Commands
                 MoveStart = d.GetPosition(this);
                 // Middle-button panning works in every tool. The snapshot is the base for all
                 // offsets of this drag.
-                _anim2 = TargetExtent.Clone() as GPSMapExtent;
+                _anim2 = TargetExtent.Clone() as GeographicExtent;
             }
         }
 
@@ -775,7 +776,7 @@ namespace App.Commands
                             // Min and Max normalise the box, so a drag in any direction gives the
                             // same extent. The constructor order is min longitude, min latitude,
                             // max longitude, max latitude.
-                            VisualProvider.BoxSelect(new GPSMapExtent(Math.Min(selectStart.Value.X, p.Value.X),
+                            VisualProvider.BoxSelect(new GeographicExtent(Math.Min(selectStart.Value.X, p.Value.X),
                                 Math.Min(selectStart.Value.Y, p.Value.Y),
                                 Math.Max(selectStart.Value.X, p.Value.X),
                                 Math.Max(selectStart.Value.Y, p.Value.Y)));
@@ -806,8 +807,8 @@ namespace App.Commands
 
                             var gpsMapExtentAnimation = new ExtentAnimation
                             {
-                                From = TargetExtent.Clone() as GPSMapExtent,
-                                To = VisualProvider.ZoomBox.Clone() as GPSMapExtent,
+                                From = TargetExtent.Clone() as GeographicExtent,
+                                To = VisualProvider.ZoomBox.Clone() as GeographicExtent,
                                 Duration = TimeSpan.FromMilliseconds(350),
                                 FillBehavior = FillBehavior.Stop
                             };
@@ -842,7 +843,7 @@ namespace App.Commands
         /// Sets the target extent from a mouse wheel zoom.
         /// </summary>
         /// <param name="extent"></param>
-        private void ApplyExtentToTarget(GPSMapExtent extent)
+        private void ApplyExtentToTarget(GeographicExtent extent)
         {
             TargetExtent = extent;
             _anim = null;
@@ -852,7 +853,7 @@ namespace App.Commands
         /// Sets the target extent from a keyboard or provider zoom.
         /// </summary>
         /// <param name="extent"></param>
-        private void ApplyZoomExtent(GPSMapExtent extent)
+        private void ApplyZoomExtent(GeographicExtent extent)
         {
             TargetExtent = extent;
             _anim = null;
@@ -879,7 +880,7 @@ namespace App.Commands
                         CaptureMouse();
                         Mouse.OverrideCursor = ((FrameworkElement)Application.Current.Resources["CursorClosedHand"]).Cursor;
                         MoveStart = clickedpt;
-                        _anim2 = TargetExtent.Clone() as GPSMapExtent;
+                        _anim2 = TargetExtent.Clone() as GeographicExtent;
                         break;
 
                     case MapTool.RegionSelect:
@@ -1015,7 +1016,7 @@ namespace App.Commands
                             deltaLon = (_anim2.MaxLongitude - 180) / xScale;
                         }
 
-                        GPSMapExtent tempExtent = new GPSMapExtent();
+                        GeographicExtent tempExtent = new GeographicExtent();
                         tempExtent.MinLongitude = _anim2.MinLongitude - (deltaLon * xScale);
                         tempExtent.MaxLongitude = _anim2.MaxLongitude - (deltaLon * xScale);
                         tempExtent.MinLatitude = _anim2.MinLatitude + (deltaLat * yScale);
@@ -1026,7 +1027,7 @@ namespace App.Commands
                     {
                         if (pos.HasValue)
                         {
-                            VisualProvider.DragRegion(new GPSMapExtent(Math.Min(selectStart.Value.X, pos.Value.X),
+                            VisualProvider.DragRegion(new GeographicExtent(Math.Min(selectStart.Value.X, pos.Value.X),
                                 Math.Min(selectStart.Value.Y, pos.Value.Y),
                                 Math.Max(selectStart.Value.X, pos.Value.X),
                                 Math.Max(selectStart.Value.Y, pos.Value.Y)));
@@ -1036,7 +1037,7 @@ namespace App.Commands
                     {
                         if (pos.HasValue)
                         {
-                            VisualProvider.ZoomBox = new GPSMapExtent(
+                            VisualProvider.ZoomBox = new GeographicExtent(
                                 Math.Min(zoomStart.Value.X, pos.Value.X),
                                 Math.Min(zoomStart.Value.Y, pos.Value.Y),
                                 Math.Max(zoomStart.Value.X, pos.Value.X),
@@ -1226,7 +1227,7 @@ namespace App.Commands
         /// Computes the extent shown on screen from the target extent and the aspect ratio of the control.
         /// </summary>
         /// <returns>The view extent, or null when nothing can be shown.</returns>
-        public GPSMapExtent ComputeViewExtent()
+        public GeographicExtent ComputeViewExtent()
         {
             // Trap for a render height or width of zero
             if (RenderSize.Width == 0 || RenderSize.Height == 0)
@@ -1237,7 +1238,7 @@ namespace App.Commands
             // TargetExtent is read through GetValue, so during an animation this is the animated
             // frame. OnTargetExtentChanged invalidates on every frame, so OnRender recomputes this
             // every frame.
-            GPSMapExtent returnVal = TargetExtent;
+            GeographicExtent returnVal = TargetExtent;
 
             if (returnVal != null)
             {
@@ -1246,7 +1247,7 @@ namespace App.Commands
                 {
                     // A zero-size target extent shows the whole world within the same limits the
                     // zoom and pan code use.
-                    returnVal = new GPSMapExtent { MinLongitude = -180, MaxLongitude = 180, MinLatitude = -75, MaxLatitude = 80 };
+                    returnVal = new GeographicExtent { MinLongitude = -180, MaxLongitude = 180, MinLatitude = -75, MaxLatitude = 80 };
                 }
             }
 
@@ -1301,7 +1302,7 @@ namespace App.Commands
                 yScale = (renderHeight == 0) ? 0 : returnVal.Height / renderHeight;
 
                 // return the new set of extents adjusted for blank space around the display
-                return new GPSMapExtent(returnVal.MinLongitude - (xScale * (GetHorizontalPadding() / 2)),
+                return new GeographicExtent(returnVal.MinLongitude - (xScale * (GetHorizontalPadding() / 2)),
                     GPSCoordinate.RadiansToDegrees(v3[1]),
                     returnVal.MaxLongitude + (xScale * (GetHorizontalPadding() / 2)),
                     GPSCoordinate.RadiansToDegrees(v3[3]));
@@ -1314,7 +1315,7 @@ namespace App.Commands
         /// Gets the extent currently shown on screen, computing it when not yet known.
         /// </summary>
         /// <returns>The current extent.</returns>
-        public GPSMapExtent CurrentExtent()
+        public GeographicExtent CurrentExtent()
         {
             // _currentExtent is refreshed only in OnRender or by a direct ApplyExtent call. Code
             // that reads CurrentExtent() right after setting TargetExtent still sees the previous
@@ -1330,7 +1331,7 @@ namespace App.Commands
         /// Sets the extent shown on screen.
         /// </summary>
         /// <param name="extent"></param>
-        public void ApplyExtent(GPSMapExtent extent)
+        public void ApplyExtent(GeographicExtent extent)
         {
             _currentExtent = extent;
             UpdateProjectedBounds();

@@ -8,6 +8,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Windows.Media.Media3D;
+using GeographicExtent = LorroZo.Core.Geo.Geometry.GeographicExtent;
 
 namespace App.Commands
 {
@@ -671,13 +672,13 @@ namespace App.Commands
         private MaterialGroup _frontMaterial;
         private ModelVisual3D _surfaceVisual;
         private MeshGeometry3D _mesh;
-        private GPSMapExtent _globalExtent;
+        private GeographicExtent _globalExtent;
         private PointCollection _mapTextureCoordinatesCore;
         private readonly object _lock3dmodel = new object();
         private double _modelOffsetX;
         private double _modelOffsetY;
 
-        public GPSMapExtent ModelExtent
+        public GeographicExtent ModelExtent
         {
             get
             {
@@ -747,7 +748,7 @@ namespace App.Commands
                 var minLat = Model.DepthGrid.extent.MinLatitude + (1.0 - (offsetrect.Y + offsetrect.Height)) * Model.DepthGrid.extent.Height;
                 var maxLat = minLat + offsetrect.Height * Model.DepthGrid.extent.Height;
 
-                _globalExtent = new GPSMapExtent(minLon, minLat, maxLon, maxLat);
+                _globalExtent = new GeographicExtent(minLon, minLat, maxLon, maxLat);
 
                 ModelCenterX = Bounds.X + Bounds.SizeX / 2.0;
                 ModelCenterY = Bounds.Y + Bounds.SizeY / 2.0;

@@ -19,6 +19,7 @@ using LorroZo.Models.Serialization;
 using LorroZo.Utils;
 using Color = System.Windows.Media.Color;
 using System.Windows.Media.Imaging;
+using GeographicExtent = LorroZo.Core.Geo.Geometry.GeographicExtent;
 
 namespace App.Commands
 {
@@ -51,10 +52,10 @@ namespace App.Commands
 		private WaypointManager _waypointViewModelManager;
 		private SidescanRenderer _renderer;
 		private bool _sidescanRegionSelected = false;
-		private GPSMapExtent _selectedRegion;
+		private GeographicExtent _selectedRegion;
 		private SegmentViewModel _selectedSegment;
 		private AssetCollection<SegmentViewModel> _segments;
-		private GPSMapExtent _extent;
+		private GeographicExtent _extent;
 		private bool _isOperationInProgress;
 		private SidescanMosaicPropertiesFolder _properties;
 
@@ -522,9 +523,9 @@ namespace App.Commands
 			UndoManager.Execute(new SidescanMosaicSegmentRemoveAction(Mosaic, segments));
 		}
 
-		private GPSMapExtent GetOverallExtent()
+		private GeographicExtent GetOverallExtent()
 		{
-			GPSMapExtent rv = null;
+			GeographicExtent rv = null;
 			foreach (var svm in SegmentViewModels)
 			{
 				if (rv == null)
@@ -576,7 +577,7 @@ namespace App.Commands
 			}
 		}
 
-		public GPSMapExtent Extent
+		public GeographicExtent Extent
 		{
 			get { return _extent; }
 			set
@@ -700,9 +701,9 @@ namespace App.Commands
 			}
 		}
 
-		public List<GPSMapExtent> GetVisibleExtents()
+		public List<GeographicExtent> GetVisibleExtents()
 		{
-			List<GPSMapExtent> rv = new List<GPSMapExtent>();
+			List<GeographicExtent> rv = new List<GeographicExtent>();
 			foreach (var svm in SegmentViewModels)
 			{
 				if (svm.Visible)
@@ -713,10 +714,10 @@ namespace App.Commands
 			return rv;
 		}
 
-		internal GPSMapExtent GetVisibleExtent()
+		internal GeographicExtent GetVisibleExtent()
 		{
 			var extents = GetVisibleExtents();
-			GPSMapExtent rv = null;
+			GeographicExtent rv = null;
 			foreach (var extent in extents)
 			{
 				if (rv == null)
@@ -731,7 +732,7 @@ namespace App.Commands
 			return rv;
 		}
 
-		internal void ExportMosaic(string mosaicName, GPSMapExtent area, bool includeRaw)
+		internal void ExportMosaic(string mosaicName, GeographicExtent area, bool includeRaw)
 		{
 			_isOperationInProgress = true;
 			string toolPath = AppState.GetToolPath();
@@ -841,7 +842,7 @@ namespace App.Commands
 			}
 		}
 
-		internal void ExportGeoReferenced(string path, double depth, GPSMapExtent area, bool includeRaw)
+		internal void ExportGeoReferenced(string path, double depth, GeographicExtent area, bool includeRaw)
 		{
 			_isOperationInProgress = true;
 			ApplicationShell.StatusBarViewModel.IsIndeterminate = true;
@@ -857,7 +858,7 @@ namespace App.Commands
 			}, TaskScheduler.FromCurrentSynchronizationContext());
 		}
 
-		internal void ExportRawMosaic(string path, double tileSize, GPSMapExtent area, bool includeDepth, bool useCompression, bool includeRaw)
+		internal void ExportRawMosaic(string path, double tileSize, GeographicExtent area, bool includeDepth, bool useCompression, bool includeRaw)
 		{
 			_isOperationInProgress = true;
 			ApplicationShell.StatusBarViewModel.UpdateProgress(String.Format("Tiling mosaic into folder {0}", Path.GetFileName(path)), 0);
@@ -874,7 +875,7 @@ namespace App.Commands
 			}, TaskScheduler.FromCurrentSynchronizationContext());
 		}
 
-		internal void SaveMosaicCopy(string path, GPSMapExtent area, bool showFolder, bool includeRaw)
+		internal void SaveMosaicCopy(string path, GeographicExtent area, bool showFolder, bool includeRaw)
 		{
 			_isOperationInProgress = true;
 			Task.Factory.StartNew(() =>
@@ -891,9 +892,9 @@ namespace App.Commands
 			}, TaskScheduler.FromCurrentSynchronizationContext());
 		}
 
-		private void ShowExportDialog(GPSMapExtent region)
+		private void ShowExportDialog(GeographicExtent region)
 		{
-			GPSMapExtent area = GetVisibleExtent();
+			GeographicExtent area = GetVisibleExtent();
 			// A null region means the whole visible coverage is exported.
 			if (area != null && region != null)
 			{

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
+using LorroZo.Core.Geo.Geometry;
 
 namespace LorroZo.UserControls
 {
@@ -101,7 +102,7 @@ namespace LorroZo.UserControls
         /// </summary>
         /// <param name="extent"></param>
         /// <returns></returns>
-        public override bool MultiSelect(GPSMapExtent extent)
+        public override bool MultiSelect(GeographicExtent extent)
         {
             // A null extent means there is no selection rectangle, so the result is false.
             if (extent != null)

@@ -8,6 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Media3D;
 using System.Windows.Media.Imaging;
 using System.ComponentModel;
+using LorroZo.Core.Geo.Geometry;
 
 namespace LorroZo.UserControls
 {
@@ -67,7 +68,7 @@ namespace LorroZo.UserControls
         /// </summary>
         /// <param name="extent"></param>
         /// <returns></returns>
-        public override bool MultiSelect(GPSMapExtent extent)
+        public override bool MultiSelect(GeographicExtent extent)
         {
             // Only the map's corner at maximum latitude and minimum longitude is tested. A map
             // that overlaps the extent without that corner inside is not selected. A missing map

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Media3D;
+using LorroZo.Core.Geo.Geometry;
 
 namespace LorroZo.UserControls
 {
@@ -49,7 +50,7 @@ namespace LorroZo.UserControls
         /// </summary>
         /// <param name="extent"></param>
         /// <returns></returns>
-        public override bool MultiSelect(GPSMapExtent extent)
+        public override bool MultiSelect(GeographicExtent extent)
         {
             // Selected only when the waypoint's own position lies inside the extent. A null extent
             // gives false.

@@ -4,6 +4,7 @@ using LorroZo.Models;
 using System.Windows;
 using DotSpatial.Positioning;
 using ClipperLib;
+using LorroZo.Core.Geo.Geometry;
 
 namespace LorroZo.Utils
 {
@@ -23,7 +24,7 @@ namespace LorroZo.Utils
         public const double KM_TO_METRES = 1000;
         public const double METRES_TO_KM = 0.001;
 
-        public static GPSMapExtent WHOLE_WORLD = new GPSMapExtent { MinLatitude = MIN_LATITUDE, MaxLatitude = MAX_LATITUDE, MinLongitude = MIN_LONGITUDE, MaxLongitude = MAX_LONGITUDE };
+        public static GeographicExtent WHOLE_WORLD = new GeographicExtent { MinLatitude = MIN_LATITUDE, MaxLatitude = MAX_LATITUDE, MinLongitude = MIN_LONGITUDE, MaxLongitude = MAX_LONGITUDE };
 
         public double Latitude { get; set; }
 
@@ -209,7 +210,7 @@ namespace LorroZo.Utils
                 Math.Round(((distance_from_origin_y_metres(origin, latitude) - scale/2) / scale)), 0);
         }
 
-        public static Int32Rect map_extent_to_int32_rect(GPSCoordinate origin, GPSMapExtent extent)
+        public static Int32Rect map_extent_to_int32_rect(GPSCoordinate origin, GeographicExtent extent)
         {
             int x = (int)distance_from_origin_x_metres(origin, extent.MinLongitude);
             int x2 = (int)distance_from_origin_x_metres(origin, extent.MaxLongitude);
