@@ -121,11 +121,11 @@ public class WaypointEditor : ViewModelBase
 		}
 
 		// Removed items belong to the clone, so the matching asset on the original is found by Id.
-		// Types other than NoteItem and PhotoItem find no match and are ignored.
+		// Types other than SonarNote and PhotoItem find no match and are ignored.
 		foreach(var i in _removed_assets)
 		{
 			AssetBase match = null;
-			if (i is NoteItem)
+			if (i is SonarNote)
 			{
 				match = GetOriginalWaypoint().Notes.FirstOrDefault<AssetBase>(x => x.Id == i.Id);
 			}

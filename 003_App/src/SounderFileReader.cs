@@ -81,7 +81,7 @@ internal sealed class SounderFileReader {
             Time = time
         };
         if (!string.IsNullOrEmpty(note)) {
-            waypoint.Notes.Add(new Views.WaypointNote() { Id = -1L, Time = time, Note = note });
+            waypoint.Notes.Add(new Views.SonarNote() { Id = -1L, Time = time, Note = note });
         }
         return waypoint;
     }

@@ -266,7 +266,7 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
                             {
                                 while (innerCmdReader.Read())
                                 {
-                                    WaypointNote note = new WaypointNote()
+                                    SonarNote note = new SonarNote()
                                     {
                                         Id = innerCmdReader.GetInt64(0),
                                         Time = DateTimeOffset.Parse(innerCmdReader.GetString(1)),
@@ -508,7 +508,7 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
         return Database.LastInsertedID("waypoint_waypoint_waypoints");
     }
 
-    public void DeleteNote(WaypointNote waypointNote)
+    public void DeleteNote(SonarNote waypointNote)
     {
         Database.ExecuteNonQuery($@"DELETE FROM waypoint_waypoint_notes WHERE Id = ""{waypointNote.Id}""", false);
     }
@@ -518,7 +518,7 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
         Database.ExecuteNonQuery($@"DELETE FROM waypoint_waypoint_images WHERE Id = ""{waypointImage.Id}""", false);
     }
 
-    public long InsertNote(LorroZo.Models.Waypoint waypoint, WaypointNote waypointNote)
+    public long InsertNote(LorroZo.Models.Waypoint waypoint, SonarNote waypointNote)
     {
         Dictionary<string, string> map = new Dictionary<string, string>();
         map["waypoint_id"] = waypoint.Id.ToString(CultureInfo.InvariantCulture);
@@ -566,7 +566,7 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
         return waypointImage.Id;
     }
 
-    public void UpdateNote(WaypointNote a)
+    public void UpdateNote(SonarNote a)
     {
         Dictionary<String, String> map = new Dictionary<String, String>();
         map["timestamp"] = a.Time.ToString("yyyy-MM-dd HH:mm:ss.fff zzz");

@@ -12,10 +12,10 @@ public sealed class WaypointAttachmentAction : UndoableAction
         this.attachment = note;
         this.SetExecuteHandler(() =>
         {
-            if (attachment is Views.NoteItem)
+            if (attachment is Views.SonarNote)
             {
-                this.attachment.Id = new WaypointCollectionRepository(WorkspaceManager.Instance.DB).InsertNote(waypoint, (this.attachment as Views.NoteItem));
-                waypoint.Notes.Add(this.attachment as Views.NoteItem);
+                this.attachment.Id = new WaypointCollectionRepository(WorkspaceManager.Instance.DB).InsertNote(waypoint, (this.attachment as Views.SonarNote));
+                waypoint.Notes.Add(this.attachment as Views.SonarNote);
             }
             else if (attachment is Views.PhotoItem)
             {

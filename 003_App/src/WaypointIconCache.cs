@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media.Imaging;
 using System.Windows.Media;
-using LorroZo.Models.WaypointSymbol;
+using static LorroZo.Models.WaypointSymbol;
 
 public sealed class WaypointIconCache
 {

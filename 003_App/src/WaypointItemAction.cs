@@ -15,7 +15,7 @@ public sealed class WaypointItemAction : UndoableAction
     /// </summary>
     private static void RemoveItem(Waypoint waypoint, AssetBase item)
     {
-        var note = item as WaypointNote;
+        var note = item as SonarNote;
         if (note != null)
         {
             // A note returns here, so an item is never handled as both a note and a photo.

@@ -8,7 +8,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using LorroZo.Models;
-using LorroZo.Models.WaypointSymbol;
+using static LorroZo.Models.WaypointSymbol;
 using Views;
 
 /// <summary>

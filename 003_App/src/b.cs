@@ -1079,34 +1079,6 @@ public sealed class DepthHistogram
   }
 }
 
-public abstract class AssetBase : ViewModelBase2, ICloneable
-{
-  private long _id;
-  private DateTimeOffset _time;
-
-  public abstract object Clone();
-
-  protected AssetBase()
-  {
-  }
-
-  public long Id
-  {
-    get => this._id;
-    internal set => this._id = value;
-  }
-
-  public DateTimeOffset Time
-  {
-    get => this._time;
-    set
-    {
-      this._time = value;
-      this.RaisePropertyChangedEvent(nameof (Time));
-    }
-  }
-}
-
 internal static class SonarProfileFactory
 {
   public static SonarRecorder Create(eSonarType sonarType)

@@ -1,4 +1,4 @@
-using LorroZo.Models.WaypointSymbol;
+using static LorroZo.Models.WaypointSymbol;
 using System;
 using System.Globalization;
 using System.Windows.Data;

@@ -137,8 +137,8 @@ namespace LorroZo.Models
         }
 
         /// <summary>
-        /// Notes and images are cloned item by item, so the copy gets its own lists. Id and the
-        /// owning collection are kept, so the copy still matches the source by Id.
+        /// Notes, images and the symbol are copied, so the copy gets its own. Id and the owning
+        /// collection are kept, so the copy still matches the source by Id.
         /// </summary>
         public object Clone()
         {
@@ -163,7 +163,7 @@ namespace LorroZo.Models
                 Latitude = this.Latitude,
                 Longitude = this.Longitude,
                 Name = this.Name,
-                WaypointSymbol = this.WaypointSymbol,
+                WaypointSymbol = new WaypointSymbol { LorrozoSymbol = Symbol, OriginalName = WaypointSymbol.OriginalName, OriginalNumber = WaypointSymbol.OriginalNumber, OriginalType = WaypointSymbol.OriginalType },
                 Time = this.Time,
                 Depth_cm = this.Depth_cm,
                 notes = clonedNotes,
