@@ -51,12 +51,12 @@ public sealed class ContourGeneratorViewModel : ViewModelBase2
         {
             // Only contour limits and grid resolution mark the depth layers stale; grid resolution
             // also marks hardness stale because hardness is resampled to that same resolution.
-            if (e.PropertyName == nameof(ProjectFile.MinorContourMinimum) || e.PropertyName == nameof(ProjectFile.MinorContourMaximum)
-            || e.PropertyName == nameof(ProjectFile.MapGridResolution))
+            if (e.PropertyName == nameof(Project.MinorContourMinimum) || e.PropertyName == nameof(Project.MinorContourMaximum)
+            || e.PropertyName == nameof(Project.MapGridResolution))
             {
                 _projectViewModel.RegeneratePending = true;
 
-                if (_projectViewModel.hardness_manager_view_model != null && (e.PropertyName == nameof(ProjectFile.MapGridResolution))) 
+                if (_projectViewModel.hardness_manager_view_model != null && (e.PropertyName == nameof(Project.MapGridResolution))) 
                     _projectViewModel.hardness_manager_view_model.RegeneratePending = true;
             }
         });
@@ -92,7 +92,7 @@ public sealed class ContourGeneratorViewModel : ViewModelBase2
 
         _trackChangeEventListener = new WeakEventListener<PropertyChangedEventArgs>((_, _) => _projectViewModel.RegeneratePending = true);
         
-        PropertyChangedEventManager.AddListener(_projectViewModel.Model.CompositeTrack, _trackChangeEventListener, nameof(ProjectFile.CompositeTrack));
+        PropertyChangedEventManager.AddListener(_projectViewModel.Model.CompositeTrack, _trackChangeEventListener, nameof(Project.CompositeTrack));
 
         _colour_change_event_listener = new WeakEventListener<ColourChangeArgs>((_, _) => _projectViewModel.RegeneratePending = true);
 

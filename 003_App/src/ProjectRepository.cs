@@ -9,7 +9,6 @@ using LorroZo.Models;
 using LorroZo.Core.Geo.Geometry;
 using LorroZo.Models.ProjectLayers;
 using System.ComponentModel;
-using LorroZo.Core.Geo.Helpers;
 
 public sealed class ProjectRepository : RepositoryBase
 {
@@ -173,7 +172,7 @@ public sealed class ProjectRepository : RepositoryBase
         // which has not been filled yet at this point because tracks are added further down.
         ReadProjectHardnessLayers(id, cp);
         ReadHardnessLayerSettings(cp);
-        cp.MapLayerManager.GetMapLayers().AddRange(MapLayerRepository.LoadLayers(Database, id, ReadObjects));
+        cp.MapLayerManager.GetLayers().AddRange(MapLayerRepository.LoadLayers(Database, id, ReadObjects));
         //read the linked gps tracks
         DataTable tracks = Database.GetDataTable(string.Format("SELECT TrackId FROM ProjectTracks WHERE ProjectId = {0}", id));
         // Tracks are linked only when a preloaded set of objects was passed in; without it the

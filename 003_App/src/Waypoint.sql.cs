@@ -341,7 +341,7 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
     public void DeleteWaypoint(LorroZo.Models.WaypointCollection waypointCollection, LorroZo.Models.Waypoint waypoint)
     {
         Database.ExecuteNonQuery(
-            $@"DELETE FROM waypoint_waypoint_waypoints WHERE Waypoint_id = ""{waypoint.Id}""", false);
+            $@"DELETE FROM waypoint_waypoint_waypoints WHERE Id = ""{waypoint.Id}""", false);
     }
 
     public void SaveWaypointRows(IEnumerable<LorroZo.Models.Waypoint> waypoints, long collectionId)

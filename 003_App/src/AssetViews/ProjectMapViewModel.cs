@@ -79,7 +79,7 @@ namespace AssetViews
             shorelineStyle.LineWidth = 2;
             _mapBoundaryMapLayerViewModel = new MapBoundaryMapLayerViewModel(
                 new BoundaryLayerSettings(shorelineStyle, ResourceStrings.Get(907084324), MapLayer.eProjectMapLayerType.Shoreline, true,
-                    (IEnumerable<MapBoundary>)projectViewModel.Model.GetBoundaries(), true, 1f),
+                    (IEnumerable<MapBoundary>)projectViewModel.Model.GetMapBoundaries(), true, 1f),
                 null, MapLayerViewModelDisplayManager, this)
             {
                 IsEditing = true,
@@ -335,7 +335,7 @@ namespace AssetViews
             // returns before adding anything back, so the layer stays empty. MapBoundaryPolygons
             // still holds the defined map range, or an empty list when no range is set.
             MapBoundaryPolygonsViewModel.RemoveAllComponents();
-            if (ProjectViewModel.Model.GetBoundaries().Count == 0)
+            if (ProjectViewModel.Model.GetMapBoundaries().Count == 0)
             {
                 if (ProjectViewModel.Model.DefinedMapRange != null)
                 {
@@ -352,10 +352,10 @@ namespace AssetViews
             // Only boundaries that are both marked as boundaries and set to Include count as
             // shorelines. Those set to Exclude form the holes. Boundaries with IsBoundary false
             // take part in neither list.
-            List<PolyLine> shorelines = ProjectViewModel.Model.GetBoundaries().Where(a => a.IncludeExclude == 
+            List<PolyLine> shorelines = ProjectViewModel.Model.GetMapBoundaries().Where(a => a.IncludeExclude == 
                     MapBoundary.eMapBoundaryIncludeExclude.Include && a.IsBoundary).Select(a => a.PolyLine).ToList();
 
-            List<PolyLine> exclusions = ProjectViewModel.Model.GetBoundaries().Where(
+            List<PolyLine> exclusions = ProjectViewModel.Model.GetMapBoundaries().Where(
                 a => a.IncludeExclude == 
                 MapBoundary.eMapBoundaryIncludeExclude.Exclude && a.IsBoundary).Select(a => a.PolyLine).ToList();
             MapBoundaryPolygons = PolygonBuilder.GenerateMapBoundaryPolygons(shorelines, exclusions, 
@@ -439,7 +439,7 @@ namespace AssetViews
         /// <summary>
         /// Any boundary set to Include counts, whether or not IsBoundary is set.
         /// </summary>
-        public bool HasShoreline => Model.GetBoundaries().Any(a => a.IncludeExclude == MapBoundary.eMapBoundaryIncludeExclude.Include);
+        public bool HasShoreline => Model.GetMapBoundaries().Any(a => a.IncludeExclude == MapBoundary.eMapBoundaryIncludeExclude.Include);
 
         /// <summary>
         /// The extent covers the project plus every boundary, so shorelines outside the recorded
@@ -450,7 +450,7 @@ namespace AssetViews
             get
             {
                 var sources = new List<IGeographicExtentProvider> { Model };
-                sources.AddRange(Model.GetBoundaries());
+                sources.AddRange(Model.GetMapBoundaries());
                 return new CompositeGeographicExtent(sources).Extent;
             }
         }

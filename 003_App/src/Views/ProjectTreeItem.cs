@@ -70,7 +70,7 @@ namespace Views
 
             var mapLayerDrops = DropTarget.GetDragInfo(dropInfo.DragInfo);
             // Map layers are accepted if at least one of them is not already in this project.
-            if (mapLayerDrops.Any(layer => !((Project)Model).MapLayerManager.Layers().Contains(layer)))
+            if (mapLayerDrops.Any(layer => !((Project)Model).MapLayerManager.GetLayers().Contains(layer)))
                 return true;
 
             // With no parent, anything else is refused.
