@@ -106,12 +106,12 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
             // loop above.
             waypoint.Id = ++id;
 
-            foreach (var waypointNote in waypoint.Notes)
+            foreach (SonarNote waypointNote in waypoint.Notes)
             {
                 waypointNote.Id = InsertNote(waypoint, waypointNote);
             }
 
-            foreach (var image in waypoint.Images)
+            foreach (PhotoItem image in waypoint.Images)
             {
                 image.Id = InsertImage(waypoint, image);
             }
@@ -493,12 +493,12 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
         Database.Insert("waypoint_waypoint_waypoints", map);
         waypoint.Id = Database.LastInsertedID("waypoint_waypoint_waypoints");
 
-        foreach (var waypointNote in waypoint.Notes)
+        foreach (SonarNote waypointNote in waypoint.Notes)
         {
             waypointNote.Id = InsertNote(waypoint, waypointNote);
         }
 
-        foreach (var image in waypoint.Images)
+        foreach (PhotoItem image in waypoint.Images)
         {
             image.Id = InsertImage(waypoint, image);
         }

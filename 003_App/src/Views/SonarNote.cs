@@ -22,7 +22,7 @@ namespace Views
             // Change notification reports the text property, so listeners bound to that key see
             // note edits.
             _note = value;
-            OnChanged(ModelProps._text);
+            OnPropertyChanged(ModelProps._text);
          }
       }
 
