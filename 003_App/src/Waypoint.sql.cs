@@ -106,12 +106,12 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
             // loop above.
             waypoint.Id = ++id;
 
-            foreach (var waypointNote in waypoint.Notes)
+            foreach (SonarNote waypointNote in waypoint.Notes)
             {
                 waypointNote.Id = InsertNote(waypoint, waypointNote);
             }
 
-            foreach (var image in waypoint.Images)
+            foreach (PhotoItem image in waypoint.Images)
             {
                 image.Id = InsertImage(waypoint, image);
             }
@@ -266,7 +266,7 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
                             {
                                 while (innerCmdReader.Read())
                                 {
-                                    WaypointNote note = new WaypointNote()
+                                    SonarNote note = new SonarNote()
                                     {
                                         Id = innerCmdReader.GetInt64(0),
                                         Time = DateTimeOffset.Parse(innerCmdReader.GetString(1)),
@@ -341,7 +341,7 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
     public void DeleteWaypoint(LorroZo.Models.WaypointCollection waypointCollection, LorroZo.Models.Waypoint waypoint)
     {
         Database.ExecuteNonQuery(
-            $@"DELETE FROM waypoint_waypoint_waypoints WHERE Waypoint_id = ""{waypoint.Id}""", false);
+            $@"DELETE FROM waypoint_waypoint_waypoints WHERE Id = ""{waypoint.Id}""", false);
     }
 
     public void SaveWaypointRows(IEnumerable<LorroZo.Models.Waypoint> waypoints, long collectionId)
@@ -493,12 +493,12 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
         Database.Insert("waypoint_waypoint_waypoints", map);
         waypoint.Id = Database.LastInsertedID("waypoint_waypoint_waypoints");
 
-        foreach (var waypointNote in waypoint.Notes)
+        foreach (SonarNote waypointNote in waypoint.Notes)
         {
             waypointNote.Id = InsertNote(waypoint, waypointNote);
         }
 
-        foreach (var image in waypoint.Images)
+        foreach (PhotoItem image in waypoint.Images)
         {
             image.Id = InsertImage(waypoint, image);
         }
@@ -508,7 +508,7 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
         return Database.LastInsertedID("waypoint_waypoint_waypoints");
     }
 
-    public void DeleteNote(WaypointNote waypointNote)
+    public void DeleteNote(SonarNote waypointNote)
     {
         Database.ExecuteNonQuery($@"DELETE FROM waypoint_waypoint_notes WHERE Id = ""{waypointNote.Id}""", false);
     }
@@ -518,7 +518,7 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
         Database.ExecuteNonQuery($@"DELETE FROM waypoint_waypoint_images WHERE Id = ""{waypointImage.Id}""", false);
     }
 
-    public long InsertNote(LorroZo.Models.Waypoint waypoint, WaypointNote waypointNote)
+    public long InsertNote(LorroZo.Models.Waypoint waypoint, SonarNote waypointNote)
     {
         Dictionary<string, string> map = new Dictionary<string, string>();
         map["waypoint_id"] = waypoint.Id.ToString(CultureInfo.InvariantCulture);
@@ -566,7 +566,7 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
         return waypointImage.Id;
     }
 
-    public void UpdateNote(WaypointNote a)
+    public void UpdateNote(SonarNote a)
     {
         Dictionary<String, String> map = new Dictionary<String, String>();
         map["timestamp"] = a.Time.ToString("yyyy-MM-dd HH:mm:ss.fff zzz");
