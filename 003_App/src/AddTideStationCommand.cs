@@ -34,7 +34,7 @@ internal sealed class AddTideStationCommand : ICommand
         // ShowDialog returns a nullable bool, so a closed or cancelled dialog does not match true.
         if (value == result)
         {
-            // Id -1 marks an unsaved station; the station returned by Insert replaces it.
+            // Id -1 marks an unsaved station; Insert gives it its stored id.
             station = new LorroZo.Models.TideStation(-1)
             {
                 Name = vm.Name,
@@ -43,7 +43,7 @@ internal sealed class AddTideStationCommand : ICommand
 
             var dao = new TideStationRepository(WorkspaceManager.Instance.DB);
 
-            station = dao.Insert(dao.Convert(station)) as LorroZo.Models.TideStation;
+            dao.Insert(station);
 
             WorkspaceManager.Instance.AddAsset(station);
 

@@ -45,3 +45,7 @@ CREATE TABLE PolyLinePoints (id INTEGER PRIMARY KEY, polyLineId INTEGER, latitud
 -- PolyLineComponentStore: a polyline component's id is a MapLayerComponentData id, which also keys
 -- its style rows.
 CREATE TABLE PolyLineComponents (id INTEGER PRIMARY KEY, polyLineId INTEGER);
+
+-- TideStationRepository: a station, and its tide points (UTC ticks, offset in cm).
+CREATE TABLE TideStations (Id INTEGER PRIMARY KEY, Name TEXT, TimeZone TEXT);
+CREATE TABLE TideStationPoints (Id INTEGER PRIMARY KEY, TideStationId INTEGER, TimeUtcTicks INTEGER, DepthCM REAL);

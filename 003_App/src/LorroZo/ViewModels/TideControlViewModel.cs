@@ -96,9 +96,9 @@ namespace LorroZo.ViewModels
             {
                 // Only start and end time changes on the range are copied here; other properties
                 // are ignored.
-                if (e.PropertyName == nameof(UserTideOffsetSettings.StartTime)) StartTime = TideTimeRange.StartTime;
+                if (e.PropertyName == nameof(TideOffsetTimeRange.StartTime)) StartTime = TideTimeRange.StartTime;
 
-                if (e.PropertyName == nameof(UserTideOffsetSettings.EndTime)) EndTime = TideTimeRange.EndTime;
+                if (e.PropertyName == nameof(TideOffsetTimeRange.EndTime)) EndTime = TideTimeRange.EndTime;
             }
         }
 
