@@ -5,7 +5,7 @@ using LorroZo.Models;
 /// Base for sources that hold one hardness layer per bottom type and pass layer updates on to a
 /// single subscriber.
 /// </summary>
-public abstract class BottomHardnessSource : ViewModelBase2
+public class BottomHardnessSource : ViewModelBase2
 {
     private ChangeEventHandler hardnessupdated;
     private List<eBottomType> availablehardnesstypes;

@@ -279,7 +279,7 @@ public sealed class GpsTrackCollection : ViewModelBase2, IEnumerable<DepthSample
 
     public TimeZoneInfo TimeZone { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
 
-    public HardnessManager hardness_manager => throw new NotSupportedException();
+    public BottomHardnessSource hardness_manager => throw new NotSupportedException();
 
     /// <summary>
     /// Deletes the specified collection of <see cref="DepthSample"/> from their respective <see cref="GPSDepthTrack"/>s

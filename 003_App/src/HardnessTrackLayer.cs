@@ -164,7 +164,7 @@ public sealed class HardnessTrackLayer : HardnessLayer
     /// Normalises a layer's value to 0..1 against the manager's layer range; e.g. 30 in a range of
     /// 10..50 gives 0.5. -1 stays -1.
     /// </summary>
-    private double _RawHardness(HardnessTrackLayer layer, DepthSample GPSPoint, HardnessManager _h)
+    private double _RawHardness(HardnessTrackLayer layer, DepthSample GPSPoint, BottomHardnessSource _h)
     {
         double theval = layer.AdjustValue(_h.lno(GPSPoint, layer.bottom_type), GPSPoint.GetAdjustedDepth(), true);
 
@@ -187,7 +187,7 @@ public sealed class HardnessTrackLayer : HardnessLayer
     /// <summary>
     /// Gets the reading for a single trackpoint
     /// </summary>
-    public Viewport ComputeSample(DepthSample GPSPoint, HardnessManager hm, bool isWhiteList)
+    public Viewport ComputeSample(DepthSample GPSPoint, BottomHardnessSource hm, bool isWhiteList)
     {
         if (this.bottom_type == eBottomType.Composite)  // If looking at a Composite Hardness Layer
         {

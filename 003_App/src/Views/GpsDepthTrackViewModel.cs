@@ -48,7 +48,7 @@ namespace Views
 					// The tide range is padded by one hour on each side of the track, so a track
 					// from 10:00 to 12:00 shows tides from 09:00 to 13:00. It is null when the
 					// model has no tide info.
-					TideControlViewModel.TideTimeRange = ((Model.TideInfo != null) ? new TideTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1.0), Model.EndTime.AddHours(1.0)) : null);
+					TideControlViewModel.TideTimeRange = ((Model.TideInfo != null) ? new TideOffsetTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1.0), Model.EndTime.AddHours(1.0)) : null);
 					TideControlViewModel.dwb(Model.StartTime, Model.EndTime);
 					__n3073d642455807b1758cc5da(ResourceStrings.gcu(-904177845));
 					__n3073d642455807b1758cc5da(ResourceStrings.gcu(-904178512));
@@ -90,7 +90,7 @@ namespace Views
 			TideControl tideControl = new TideControl(Model.TimeZone, null);
 			// A StartTime of DateTimeOffset.MinValue marks an unset time. AddHours(-1) on it would
 			// throw ArgumentOutOfRangeException, so no range is built in that case.
-			tideControl.TideTimeRange = ((Model.StartTime != DateTimeOffset.MinValue) ? ((Model.TideInfo != null) ? new TideTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1.0), Model.EndTime.AddHours(1.0)) : null) : null);
+			tideControl.TideTimeRange = ((Model.StartTime != DateTimeOffset.MinValue) ? ((Model.TideInfo != null) ? new TideOffsetTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1.0), Model.EndTime.AddHours(1.0)) : null) : null);
 			tideControl.ShowUserControl = (Model.TideInfoSource == LorroZo.Models.eTideInfoSource.User);
 			tideControl.TrackStartTime = new DateTimeOffset?(Model.StartTime);
 			tideControl.TrackEndTime = new DateTimeOffset?(Model.EndTime);
@@ -454,7 +454,7 @@ namespace Views
 					// Tide station changes go through the track's undo stack. Tide source, time,
 					// cone angle and keel changes below are invoked directly instead.
 					UndoManager.Execute(new TideStationChangeCommand(Model, value));
-					TideControlViewModel.TideTimeRange = ((Model.TideInfo != null) ? new TideTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1.0), Model.EndTime.AddHours(1.0)) : null);
+					TideControlViewModel.TideTimeRange = ((Model.TideInfo != null) ? new TideOffsetTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1.0), Model.EndTime.AddHours(1.0)) : null);
 					__n3073d642455807b1758cc5da("SelectedTideStation");
 				}
 			}
@@ -475,12 +475,12 @@ namespace Views
 				// This runs even when the source is unchanged, so setting the same value still
 				// re-syncs the tide control with the model.
 				TideControlViewModel.ShowUserControl = (Model.TideInfoSource == LorroZo.Models.eTideInfoSource.User);
-				TideControlViewModel.TideTimeRange = ((Model.TideInfo != null) ? new TideTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1.0), Model.EndTime.AddHours(1.0)) : null);
+				TideControlViewModel.TideTimeRange = ((Model.TideInfo != null) ? new TideOffsetTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1.0), Model.EndTime.AddHours(1.0)) : null);
 				__n3073d642455807b1758cc5da("TideInfoSource");
 			}
 		}
 
-		public List<LorroZo.Models.TrackPoint> TrackPoints
+		public List<DepthSample> TrackPoints
 		{
 			get
 			{

@@ -369,7 +369,7 @@ namespace Views
         {
             if (GpsDepthTrackViewModel.EnsureSourceFile(track))
             {
-                var sonarFileIndices = new GPSDepthTrackSerializer(WorkspaceManager.Instance.DB).GetSonarFileIndexEntries(track.Id, (int)ChannelConverter.DepthProfileTypeToBGDataTypeMapping(type));
+                var sonarFileIndices = new GPSDepthTrackSerializer(WorkspaceManager.Instance.DB).GetSonarIndexEntries(track.Id, (int)ChannelConverter.DepthProfileTypeToBGDataTypeMapping(type));
                 // When no index is stored for this track and channel, it is built from the sonar
                 // file and saved. Later loads then read it from the database instead of
                 // rescanning.

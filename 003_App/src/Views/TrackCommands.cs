@@ -81,7 +81,7 @@ namespace Views {
             (System.Windows.Application.Current.MainWindow as MainShell).jsg();
             if (dialog.ShowDialog() == true) {
                 LorroZo.Models.Serialization.GPSDepthTrackSerializer serializer = new LorroZo.Models.Serialization.GPSDepthTrackSerializer(WorkspaceManager.Instance.DB);
-                LorroZo.Models.GPSDepthTrack newTrack = new LorroZo.Models.GPSDepthTrack(new List<LorroZo.Models.TrackPoint>(), DateTimeOffset.Now, SettingsStore.imu(), null, null, null, 0L, 0L);
+                LorroZo.Models.GPSDepthTrack newTrack = new LorroZo.Models.GPSDepthTrack(new List<DepthSample>(), DateTimeOffset.Now, SettingsStore.imu(), null, null, null, 0L, 0L);
                 // An emptied name field falls back to a resource string rather than saving a track
                 // with no name.
                 newTrack.Name = request.TrackName.Length == 0 ? ResourceStrings.gcu(-904173415) : request.TrackName;

@@ -134,7 +134,7 @@ namespace App.Commands {
             if (result.GetValueOrDefault() && result.HasValue) {
                 // Create LiveTrack
                 var serializer = new LorroZo.Models.Serialization.GPSDepthTrackSerializer(WorkspaceManager.Instance.DB);
-                LorroZo.Models.GPSDepthTrack newTrack = new LorroZo.Models.GPSDepthTrack(new System.Collections.Generic.List<LorroZo.Models.TrackPoint>(), System.DateTime.Now, AppSettings.GetDefaults(), null, null, null, 0L, 0L);
+                LorroZo.Models.GPSDepthTrack newTrack = new LorroZo.Models.GPSDepthTrack(new System.Collections.Generic.List<DepthSample>(), System.DateTime.Now, AppSettings.GetDefaults(), null, null, null, 0L, 0L);
                 // An empty name falls back to a resource string, so the stored track never has an
                 // empty name.
                 newTrack.Name = settings.TrackName.Length == 0 ? ResourceStrings.GetString(1109202491) : settings.TrackName;

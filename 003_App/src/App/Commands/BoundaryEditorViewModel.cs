@@ -566,7 +566,7 @@ namespace App.Commands
             var accum_long = 0d;
 
             var index = 0;
-            foreach (TrackPoint point in Model.CompositeTrack)
+            foreach (DepthSample point in Model.CompositeTrack)
             {
                 accum_lat += point.Latitude;
                 accum_long += point.Longitude;

@@ -57,7 +57,7 @@ namespace App.Commands
             // The tide range is null when the track has no start time or no tide info. Otherwise
             // it pads the track by one hour each side, so a track from 10:00 to 12:00 shows tide
             // from 09:00 to 13:00.
-            tide_vm.TideTimeRange = Model.StartTime == DateTimeOffset.MinValue ? null : Model.TideInfo == null ? null : new TideTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1), Model.EndTime.AddHours(1));
+            tide_vm.TideTimeRange = Model.StartTime == DateTimeOffset.MinValue ? null : Model.TideInfo == null ? null : new TideOffsetTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1), Model.EndTime.AddHours(1));
             tide_vm.ShowUserControl = Model.TideInfoSource == eTideInfoSource.User;
             tide_vm.TrackStartTime = Model.StartTime;
             tide_vm.TrackEndTime = Model.EndTime;
@@ -351,7 +351,7 @@ namespace App.Commands
                     // reads Model.TideInfo, which the station change updates. Here the range has
                     // no check for a missing start time, unlike the constructor.
                     UndoManager.Execute(new ChangeTideStation(Model, value));
-                    TideControlViewModel.TideTimeRange = Model.TideInfo == null ? null : new TideTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1), Model.EndTime.AddHours(1));
+                    TideControlViewModel.TideTimeRange = Model.TideInfo == null ? null : new TideOffsetTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1), Model.EndTime.AddHours(1));
                     OnPropertyChanged("SelectedTideStation");
                 }
             }
@@ -370,12 +370,12 @@ namespace App.Commands
                     new ChangeTideSource(Model, value).getExecute().Invoke();
                 }
                 TideControlViewModel.ShowUserControl = Model.TideInfoSource == eTideInfoSource.User;
-                TideControlViewModel.TideTimeRange = Model.TideInfo == null ? null : new TideTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1), Model.EndTime.AddHours(1)); 
+                TideControlViewModel.TideTimeRange = Model.TideInfo == null ? null : new TideOffsetTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1), Model.EndTime.AddHours(1)); 
                 OnPropertyChanged("TideInfoSource");
             }
         }
 
-        public List<TrackPoint> TrackPoints { get { return Model.Track_points; } }
+        public List<DepthSample> TrackPoints { get { return Model.Track_points; } }
         GPSDepthTrack _track;
         public GPSDepthTrack Model { get { return _track; } set { _track = value; } }
 
@@ -425,7 +425,7 @@ namespace App.Commands
             }
             else if (e.PropertyName == "StartTime")
             {
-                TideControlViewModel.TideTimeRange = Model.TideInfo == null ? null : new TideTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1), Model.EndTime.AddHours(1));
+                TideControlViewModel.TideTimeRange = Model.TideInfo == null ? null : new TideOffsetTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1), Model.EndTime.AddHours(1));
                 TideControlViewModel.SetTrackTimes(Model.StartTime, Model.EndTime);
                 OnPropertyChanged("StartTime");
                 OnPropertyChanged("EndTime");

@@ -34,7 +34,7 @@ namespace LorroZo.BottomHardness
         /// <summary>
         /// Gets the hardness value for the provided point
         /// </summary>
-        public abstract double ValueAt(TrackPoint p);
+        public abstract double ValueAt(DepthSample p);
 
         /// <summary>
         /// Called when the hardness settings have changed

@@ -36,7 +36,7 @@ public interface ITrackSeries: IEnumerable<DepthSample>, INotifyPropertyChanged,
     DateTimeOffset StartTime { get; }
     DateTimeOffset EndTime { get; }
     TimeZoneInfo TimeZone { get; set; }
-    HardnessManager hardness_manager { get; }
+    BottomHardnessSource hardness_manager { get; }
 
     void DeleteTrackPoints(IList<DepthSample> pings);
 

@@ -274,7 +274,7 @@ namespace LorroZo.Models.Serialization
         /// InsertHardnessValues. The enumerable is walked twice and must give the same points in
         /// the same order both times.
         /// </summary>
-        public void InsertTrackPoints(IEnumerable<TrackPoint> trackPoints, long trackId)
+        public void InsertTrackPoints(IEnumerable<DepthSample> trackPoints, long trackId)
         {
             // Read before the insert, because the id assignment at the end counts up from here.
             // Example: if the last id is 100 and three points are added, they get 101, 102 and
@@ -297,8 +297,8 @@ namespace LorroZo.Models.Serialization
                         cmd.Parameters["@trackId"].Value = trackId.ToString(CultureInfo.InvariantCulture);
                         cmd.Parameters["@Latitude"].Value = trackPoint.Latitude.ToString(CultureInfo.InvariantCulture);
                         cmd.Parameters["@Longitude"].Value = trackPoint.Longitude.ToString(CultureInfo.InvariantCulture);
-                        cmd.Parameters["@DepthCM"].Value = trackPoint.Depth_cm.ToString(CultureInfo.InvariantCulture);
-                        cmd.Parameters["@TimeOffsetMS"].Value = trackPoint.TimeOffsetMS.ToString(CultureInfo.InvariantCulture);
+                        cmd.Parameters["@DepthCM"].Value = trackPoint.GetDepth().ToString(CultureInfo.InvariantCulture);
+                        cmd.Parameters["@TimeOffsetMS"].Value = trackPoint.GetOrder().ToString(CultureInfo.InvariantCulture);
                         cmd.ExecuteNonQuery();
                     }
                     // Commit transaction
@@ -319,7 +319,7 @@ namespace LorroZo.Models.Serialization
         /// InsertTrackPoints runs first. The layers here already have database ids, so no layer
         /// rows are created.
         /// </summary>
-        public void InsertTrackPointsAndHardness(GPSDepthTrack track, IEnumerable<TrackPoint> trackPoints)
+        public void InsertTrackPointsAndHardness(GPSDepthTrack track, IEnumerable<DepthSample> trackPoints)
         {
             InsertTrackPoints(trackPoints, track.Id);
             if (track.hardness_manager != null)
@@ -337,7 +337,7 @@ namespace LorroZo.Models.Serialization
         /// point. The value row uses the point's Id and its depth for the given bottom type, so the
         /// points must already have their database ids.
         /// </summary>
-        public void InsertHardnessValues(IEnumerable<TrackPoint> trackPoints, long trackId, long layerId, eBottomType type)
+        public void InsertHardnessValues(IEnumerable<DepthSample> trackPoints, long trackId, long layerId, eBottomType type)
         {
             var mappingValues = new Dictionary<string, string>();
             mappingValues[TrackPointFieldAndTableNames.TrackIdLayerMapping] = trackId.ToString(CultureInfo.InvariantCulture);
@@ -360,7 +360,7 @@ namespace LorroZo.Models.Serialization
                     {
                         cmd.Parameters["@layer_id"].Value = layerId.ToString(CultureInfo.InvariantCulture);
                         cmd.Parameters["@Id"].Value = trackPoint.Id.ToString(CultureInfo.InvariantCulture);
-                        cmd.Parameters["@DepthCM"].Value = trackPoint.GetDepth(type).ToString(CultureInfo.InvariantCulture);
+                        cmd.Parameters["@DepthCM"].Value = trackPoint.GetStoredHardness(type).ToString(CultureInfo.InvariantCulture);
                         cmd.ExecuteNonQuery();
                     }
                     // Commit transaction
@@ -540,7 +540,7 @@ namespace LorroZo.Models.Serialization
             Database.Update(_tableName, updateValues, string.Format(WhereIdFormat, track.Id)); 
         }
 
-        public void DeleteTrackPoints(IList<TrackPoint> trackPoints)
+        public void DeleteTrackPoints(IList<DepthSample> trackPoints)
         {
             Database.ExecuteNonQuery(string.Format(DeleteTrackPointsSql, string.Join(",", trackPoints.Select(x => x.Id.ToString(CultureInfo.InvariantCulture))).TrimEnd(',')));
         }
@@ -549,7 +549,7 @@ namespace LorroZo.Models.Serialization
         /// Runs one UPDATE for each point in a single transaction, so either all the depth changes
         /// are kept or none.
         /// </summary>
-        public void UpdateDepths(IEnumerable<TrackPoint> trackPoints)
+        public void UpdateDepths(IEnumerable<DepthSample> trackPoints)
         {
             
             using (var con = new SQLiteConnection(Database.dbConnection, true))
@@ -560,7 +560,7 @@ namespace LorroZo.Models.Serialization
                 {
                     foreach (var trackPoint in trackPoints)
                     {
-                        cmd.CommandText = string.Format(UpdateDepthSql, trackPoint.Depth_cm.ToString(CultureInfo.InvariantCulture),
+                        cmd.CommandText = string.Format(UpdateDepthSql, trackPoint.GetDepth().ToString(CultureInfo.InvariantCulture),
                             trackPoint.Id.ToString(CultureInfo.InvariantCulture));
                         cmd.ExecuteNonQuery();
                     }
@@ -572,15 +572,15 @@ namespace LorroZo.Models.Serialization
             
         }
 
-        public void UpdateTrackPointDepth(TrackPoint trackPoint)
+        public void UpdateTrackPointDepth(DepthSample trackPoint)
         {
             var updateValues = new Dictionary<string, string>();
-            updateValues[TrackPointFieldAndTableNames.DepthCM] = trackPoint.Depth_cm.ToString(CultureInfo.InvariantCulture);
+            updateValues[TrackPointFieldAndTableNames.DepthCM] = trackPoint.GetDepth().ToString(CultureInfo.InvariantCulture);
             Database.Update(TrackPointsTable, updateValues,
                              string.Format(WhereIdFormat, trackPoint.Id.ToString(CultureInfo.InvariantCulture)));
         }
 
-        public void UnlinkTrackPoint(GPSDepthTrack track, TrackPoint trackPoint)
+        public void UnlinkTrackPoint(GPSDepthTrack track, DepthSample trackPoint)
         {
             Database.ExecuteNonQuery(
                 string.Format(UnlinkTrackPointSql, track.Id, trackPoint.Id));
@@ -788,9 +788,9 @@ namespace LorroZo.Models.Serialization
             return hardnessLayers;
         }
 
-        private List<TrackPoint> ReadTrackPoints(long trackId, SQLiteConnection dbConnection)
+        private List<DepthSample> ReadTrackPoints(long trackId, SQLiteConnection dbConnection)
         {
-            var retVal = new List<TrackPoint>();
+            var retVal = new List<DepthSample>();
             using (SQLiteCommand cmd = new SQLiteCommand(string.Format(SelectTrackPointsSql, trackId.ToString(CultureInfo.InvariantCulture)), dbConnection))
             using (SQLiteDataReader reader = cmd.ExecuteReader())
             {
@@ -800,15 +800,14 @@ namespace LorroZo.Models.Serialization
                     // is skipped. The track then loads without that point.
                     try
                     {
-                        retVal.Add(new TrackPoint(
-                            reader.GetInt64(0),
-                            trackId)
+                        var point = new DepthSample(reader.GetInt64(0))
                         {
                             Latitude = reader.GetDouble(1),
-                            Longitude = reader.GetDouble(2),
-                            Depth_cm = reader.GetDouble(3),
-                            TimeOffsetMS = (int)reader.GetInt64(4)
-                        });
+                            Longitude = reader.GetDouble(2)
+                        };
+                        point.SetDepth(reader.GetDouble(3));
+                        point.SetOrder((int)reader.GetInt64(4));
+                        retVal.Add(point);
                     }
                     catch (Exception)
                     {}         
@@ -818,9 +817,9 @@ namespace LorroZo.Models.Serialization
             return retVal;
         }
 
-        public List<TrackPoint> LoadTrackPoints(long trackId, List<Tuple<eBottomType, long>> layers, SQLiteConnection dbConnection)
+        public List<DepthSample> LoadTrackPoints(long trackId, List<Tuple<eBottomType, long>> layers, SQLiteConnection dbConnection)
         {
-            List<TrackPoint> retVal = ReadTrackPoints(trackId, dbConnection);
+            List<DepthSample> retVal = ReadTrackPoints(trackId, dbConnection);
            
             LoadHardnessValues(retVal, layers, dbConnection);
             return retVal;
@@ -832,7 +831,7 @@ namespace LorroZo.Models.Serialization
         /// the matching point. A point with no stored value for a layer keeps whatever depth it
         /// already had for that type.
         /// </summary>
-        void LoadHardnessValues(List<TrackPoint> points, 
+        void LoadHardnessValues(List<DepthSample> points, 
                                                           List<Tuple<eBottomType, long>> layers, 
                                                           SQLiteConnection dbConnection)
         {
@@ -875,7 +874,7 @@ namespace LorroZo.Models.Serialization
                     float depthval;
                     if (depthLayer.TryGetValue(points[j].Id, out depthval))
                     {
-                        points[j].SetDepth(layer.Item1, depthval);
+                        points[j].SetStoredHardness(layer.Item1, depthval);
                     }
                 }
             }
@@ -887,14 +886,14 @@ namespace LorroZo.Models.Serialization
         /// Writes the point's depth for each of the track's layers as stored in the database, not
         /// as held in memory, in separate statements with no shared transaction.
         /// </summary>
-        public void UpdatePointHardness(GPSDepthTrack track, TrackPoint trackPoint)
+        public void UpdatePointHardness(GPSDepthTrack track, DepthSample trackPoint)
         {
             var hardnessLayers = LoadHardnessLayers(track.Id);
 
             foreach (var layer in hardnessLayers)
             {
                 var mappingValues = new Dictionary<string, string>();
-                mappingValues[HardnessFieldAndTableNames.DepthCM] = trackPoint.GetDepth(layer.Item1).ToString(CultureInfo.InvariantCulture);
+                mappingValues[HardnessFieldAndTableNames.DepthCM] = trackPoint.GetStoredHardness(layer.Item1).ToString(CultureInfo.InvariantCulture);
                 Database.Update(HardnessFieldAndTableNames.TableName, mappingValues,
                                    string.Format(HardnessValueWhereFormat, layer.Item2, trackPoint.Id));
             }
@@ -904,7 +903,7 @@ namespace LorroZo.Models.Serialization
         /// Rewrites the value of every given point in every stored layer inside one transaction.
         /// The number of statements is the number of layers times the number of points.
         /// </summary>
-        public void UpdateTrackHardness(GPSDepthTrack track, IEnumerable<TrackPoint> trackPoints)
+        public void UpdateTrackHardness(GPSDepthTrack track, IEnumerable<DepthSample> trackPoints)
         {
             var hardnessLayers = Database.GetDataTable(string.Format(SelectHardnessLayersSql,track.Id.ToString(CultureInfo.InvariantCulture)));
             using (var dbConnection = new SQLiteConnection(Database.dbConnection, true))
@@ -920,7 +919,7 @@ namespace LorroZo.Models.Serialization
 
                         foreach (var trackPoint in trackPoints)
                         {
-                            cmd.CommandText = string.Format(UpdateHardnessValueSql, trackPoint.GetDepth(type).ToString(CultureInfo.InvariantCulture), layerId.ToString(CultureInfo.InvariantCulture), trackPoint.Id.ToString(CultureInfo.InvariantCulture));
+                            cmd.CommandText = string.Format(UpdateHardnessValueSql, trackPoint.GetStoredHardness(type).ToString(CultureInfo.InvariantCulture), layerId.ToString(CultureInfo.InvariantCulture), trackPoint.Id.ToString(CultureInfo.InvariantCulture));
                                 
                             cmd.ExecuteNonQuery();
                         }
