@@ -10,7 +10,7 @@ public sealed class IsobathMapLayer : ComponentList<Isobath>
     private LorroZo.eDepthUnitsSetting units;
     private ColorPalette selectedPalette;
     /// <summary>
-    /// Keyed by each isobath's sby value, so isobaths sharing that value share one entry. Entries
+    /// Keyed by each isobath's DepthMm value, so isobaths sharing that value share one entry. Entries
     /// are null while no palette is set.
     /// </summary>
     public readonly Dictionary<float, IColourSource> ColourCache;
@@ -170,12 +170,12 @@ public sealed class IsobathMapLayer : ComponentList<Isobath>
     /// </summary>
     private void UpdateColours()
     {
-        MaxDisplayDepth = GetItems().Aggregate(Double.MinValue, (ls, a) => (Math.Max(ls, a.sbz())));
-        MinDisplayDepth = GetItems().Aggregate(Double.MaxValue, (ls, a) => (Math.Min(ls, a.sby())));
+        MaxDisplayDepth = GetItems().Aggregate(Double.MinValue, (ls, a) => (Math.Max(ls, a.DepthToMm)));
+        MinDisplayDepth = GetItems().Aggregate(Double.MaxValue, (ls, a) => (Math.Min(ls, a.DepthMm)));
         ColourCache.Clear();
         foreach (Isobath ld in GetItems())
         {
-            ColourCache[ld.sby()] = SelectedPalette?.VectorColourForDepth(ld.sby(), MaxDisplayDepth, MinDisplayDepth);
+            ColourCache[ld.DepthMm] = SelectedPalette?.VectorColourForDepth(ld.DepthMm, MaxDisplayDepth, MinDisplayDepth);
         }
     }
     public override void OnItemAdded(Isobath a)
@@ -204,13 +204,13 @@ public sealed class IsobathMapLayer : ComponentList<Isobath>
         UpdateColours();
     }
     /// <summary>
-    /// Returns null when no palette is set or the isobath's sby value was absent at the last
+    /// Returns null when no palette is set or the isobath's DepthMm value was absent at the last
     /// rebuild.
     /// </summary>
     public IColourSource GetColour(Isobath a)
     {
         IColourSource b = null;
-        ColourCache.TryGetValue(a.sby(), out b);
+        ColourCache.TryGetValue(a.DepthMm, out b);
         return b;
     }
     public override VectorMapLayerComponent CreateComponent()

@@ -25,15 +25,15 @@ public sealed class IsobathVisual : PolygonLayer
     {
         get
         {
-            return base.Brush != null ? base.Brush : isoVM.BrushForDepth(Isobath.GetDepthStart());
+            return base.Brush != null ? base.Brush : isoVM.BrushForDepth(Isobath.DepthMm);
         }
     }
 
-    public float Value { get { return Isobath.GetDepthStart(); } }
+    public float Value { get { return Isobath.DepthMm; } }
     /// <summary>
     /// Shows the band as its start and end depth in the layer's units.
     /// </summary>
-    public string ValueString { get { return string.Format("{0} - {1}", DepthUnitConverter.FormatDepthValue(Isobath.GetDepthStart(), isoVM.Units), DepthUnitConverter.FormatDepthValue(Isobath.GetDepthEnd(), isoVM.Units)); } }
+    public string ValueString { get { return string.Format("{0} - {1}", DepthUnitConverter.FormatDepthValue(Isobath.DepthMm, isoVM.Units), DepthUnitConverter.FormatDepthValue(Isobath.DepthToMm, isoVM.Units)); } }
 
     public override void UpdateDragText(IEnumerable<ComponentViewModel> components)
     {

@@ -248,7 +248,7 @@ public sealed class MapLayerBuilder
         };
 
         var depths = new List<double>();
-        foreach (var contour in parent.Contours)
+        foreach (var contour in parent.GetItems())
         {
             // Duplicate depths are skipped so that min, max and step describe distinct bands
             // rather than individual polygons.
@@ -350,7 +350,7 @@ public sealed class MapLayerBuilder
         var depths = new List<double>();
         // Only the extremes are needed here; unlike the isobath legend, no step is derived,
         // because the level is spread linearly between min and max.
-        foreach (var contour in parent.Contours)
+        foreach (var contour in parent.GetItems())
         {
             if (!depths.Contains(contour.DepthMm))
             {

@@ -553,7 +553,7 @@ public abstract class MapLayerManager
                                                ColourScheme = MapLayer.eVectorColourScheme.RGB
                                            };
 
-                shadedReliefMapLayer.SetLinkedDataSource(PaletteFactory.ColorPaletteDictionary(SettingsStore.GetDefaultPalettes().DefaultPalette, StringTable.Lookup(303940111)));
+                shadedReliefMapLayer.SetLinkedDataSource(PaletteFactory.FindPalette(SettingsStore.GetDefaultPalettes().DefaultPalette, StringTable.Lookup(303940111)));
 
                 return shadedReliefMapLayer;
 
@@ -563,7 +563,7 @@ public abstract class MapLayerManager
 
                 flatRasterMapLayer.ColourScheme = MapLayer.eVectorColourScheme.RGB;
 
-                flatRasterMapLayer.SetLinkedDataSource(PaletteFactory.ColorPaletteDictionary(SettingsStore.GetDefaultPalettes().DefaultPalette, StringTable.Lookup(303940111)));
+                flatRasterMapLayer.SetLinkedDataSource(PaletteFactory.FindPalette(SettingsStore.GetDefaultPalettes().DefaultPalette, StringTable.Lookup(303940111)));
 
                 return flatRasterMapLayer;
 

@@ -1,4 +1,3 @@
-using LumenWorks.Framework.IO.Csv;
 using LorroZo.Database;
 using LorroZo.Models;
 using LorroZo.Models.ProjectLayers;

@@ -241,8 +241,8 @@ internal sealed class CsvExporter
 	{
 		if(plmlc == null)
 			return;
-		float convert_shallower = plmlc.GetShallowerDepth();
-		float convert_deeper = plmlc.GetDeeperDepth();
+		float convert_shallower = plmlc.DepthMm;
+		float convert_deeper = plmlc.DepthToMm;
 		// Depths are stored in centimetres: 30.48 cm per foot, 100 cm per metre. Example: 457.2 cm
 		// becomes 15 ft or 4.6 m (format 0.#). Any other setting leaves the centimetre values
 		// unchanged.

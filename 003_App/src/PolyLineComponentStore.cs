@@ -1,16 +1,20 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
+using System.Globalization;
 using System.Linq;
 using LorroZo.Database;
 using LorroZo.Models.ProjectLayers;
 
 /// <summary>
 /// Saves and loads the polyline components of map layers: the line goes to PolyLineStore, the
-/// component row links its id to the line, and the style is kept as rows under the component id.
+/// component row links its id to the line, and the style (and a contour's value) is kept as rows
+/// under the component id.
 /// </summary>
 public static class PolyLineComponentStore
 {
+    private const string ContourValueKey = "ContourValue";
+
     /// <summary>
     /// Writes the components and sets their Id, in input order.
     /// </summary>
@@ -39,7 +43,15 @@ public static class PolyLineComponentStore
         }
 
         SqliteSeriesStore.InsertDetailRows(database,
-            list.Select(c => new Tuple<long, IEnumerable<Tuple<string, string>>>(c.Id, c.Style?.ToPairs() ?? new List<Tuple<string, string>>())).ToList());
+            list.Select(c => new Tuple<long, IEnumerable<Tuple<string, string>>>(c.Id, DetailRows(c))).ToList());
+    }
+
+    private static List<Tuple<string, string>> DetailRows(PolyLineMapLayerComponent component)
+    {
+        var rows = component.Style?.ToPairs() ?? new List<Tuple<string, string>>();
+        if (component is Contour contour)
+            rows.Add(new Tuple<string, string>(ContourValueKey, contour.Value.ToString("R", CultureInfo.InvariantCulture)));
+        return rows;
     }
 
     /// <summary>
@@ -78,6 +90,10 @@ public static class PolyLineComponentStore
             case MapLayer.eProjectMapLayerType.Shoreline:
             case MapLayer.eProjectMapLayerType.PolyLine:
                 return new PolyLineMapLayerComponent(line, LineStyle2.FromPairs(style)) { Id = id };
+            case MapLayer.eProjectMapLayerType.MajorContour:
+            case MapLayer.eProjectMapLayerType.MinorContour:
+                var value = style?.LastOrDefault(s => s.Item1 == ContourValueKey)?.Item2;
+                return new Contour(line, LineStyle2.FromPairs(style), value == null ? 0f : float.Parse(value, CultureInfo.InvariantCulture)) { Id = id };
             default:
                 throw new ArgumentOutOfRangeException(nameof(type), type, null);
         }

@@ -45,3 +45,6 @@ CREATE TABLE PolyLinePoints (id INTEGER PRIMARY KEY, polyLineId INTEGER, latitud
 -- PolyLineComponentStore: a polyline component's id is a MapLayerComponentData id, which also keys
 -- its style rows.
 CREATE TABLE PolyLineComponents (id INTEGER PRIMARY KEY, polyLineId INTEGER);
+-- TrackLayerMapItem: a point component's id is a MapLayerComponentData id, which also keys its
+-- attribute rows; its location is one row here.
+CREATE TABLE PointLocations (id INTEGER PRIMARY KEY, componentId INTEGER, latitude REAL, longitude REAL);
