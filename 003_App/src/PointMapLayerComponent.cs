@@ -5,6 +5,9 @@ using LorroZo.Models.ProjectLayers;
 
 public class PointMapLayerComponent : VectorMapLayerComponent
 {
+    /// <summary>The link table between point-type layers and their components.</summary>
+    public const string TableName = "PointMapLayerComponents";
+
     private readonly Point point;
     private long locationId;
 
