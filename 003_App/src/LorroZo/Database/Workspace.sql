@@ -49,3 +49,7 @@ CREATE TABLE PolyLineComponents (id INTEGER PRIMARY KEY, polyLineId INTEGER);
 -- TideStationRepository: a station, and its tide points (UTC ticks, offset in cm).
 CREATE TABLE TideStations (Id INTEGER PRIMARY KEY, Name TEXT, TimeZone TEXT);
 CREATE TABLE TideStationPoints (Id INTEGER PRIMARY KEY, TideStationId INTEGER, TimeUtcTicks INTEGER, DepthCM REAL);
+
+-- TrackLayerMapItem: a point component's id is a MapLayerComponentData id, which also keys its
+-- attribute rows; its location is one row here.
+CREATE TABLE PointLocations (id INTEGER PRIMARY KEY, componentId INTEGER, latitude REAL, longitude REAL);
