@@ -60,35 +60,35 @@ namespace LorroZo.FileHandling.IMC.Protobuf
       public enum eAtlasVersion
       {
             
-        [global::ProtoBuf.ProtoEnum(Name=@"eAV_6", Value=6)]
+        [global::ProtoBuf.ProtoEnum(Name=@"eAV_6")]
         eAV_6 = 6,
             
-        [global::ProtoBuf.ProtoEnum(Name=@"eAV_7", Value=7)]
+        [global::ProtoBuf.ProtoEnum(Name=@"eAV_7")]
         eAV_7 = 7,
             
-        [global::ProtoBuf.ProtoEnum(Name=@"eAV_10", Value=10)]
+        [global::ProtoBuf.ProtoEnum(Name=@"eAV_10")]
         eAV_10 = 10,
             
-        [global::ProtoBuf.ProtoEnum(Name=@"eAV_12", Value=12)]
+        [global::ProtoBuf.ProtoEnum(Name=@"eAV_12")]
         eAV_12 = 12,
             
-        [global::ProtoBuf.ProtoEnum(Name=@"eAV_13", Value=13)]
+        [global::ProtoBuf.ProtoEnum(Name=@"eAV_13")]
         eAV_13 = 13
       }
       [global::ProtoBuf.ProtoContract(Name=@"eEncryption")]
       public enum eEncryption
       {
             
-        [global::ProtoBuf.ProtoEnum(Name=@"eE_Unencrypted", Value=0)]
+        [global::ProtoBuf.ProtoEnum(Name=@"eE_Unencrypted")]
         eE_Unencrypted = 0,
             
-        [global::ProtoBuf.ProtoEnum(Name=@"eE_EncryptCard", Value=1)]
+        [global::ProtoBuf.ProtoEnum(Name=@"eE_EncryptCard")]
         eE_EncryptCard = 1,
             
-        [global::ProtoBuf.ProtoEnum(Name=@"eE_EncryptStore", Value=2)]
+        [global::ProtoBuf.ProtoEnum(Name=@"eE_EncryptStore")]
         eE_EncryptStore = 2,
             
-        [global::ProtoBuf.ProtoEnum(Name=@"eE_EncryptTestData", Value=3)]
+        [global::ProtoBuf.ProtoEnum(Name=@"eE_EncryptTestData")]
         eE_EncryptTestData = 3
       }
 
@@ -190,32 +190,32 @@ namespace LorroZo.FileHandling.IMC.Protobuf
       public enum eColorDifference
       {
             
-        [global::ProtoBuf.ProtoEnum(Name=@"eCD_CIE76", Value=0)]
+        [global::ProtoBuf.ProtoEnum(Name=@"eCD_CIE76")]
         eCD_CIE76 = 0,
             
-        [global::ProtoBuf.ProtoEnum(Name=@"eCD_CIE94", Value=1)]
+        [global::ProtoBuf.ProtoEnum(Name=@"eCD_CIE94")]
         eCD_CIE94 = 1,
             
-        [global::ProtoBuf.ProtoEnum(Name=@"eCD_CIEDE2000", Value=2)]
+        [global::ProtoBuf.ProtoEnum(Name=@"eCD_CIEDE2000")]
         eCD_CIEDE2000 = 2,
             
-        [global::ProtoBuf.ProtoEnum(Name=@"eCD_CMC1984", Value=3)]
+        [global::ProtoBuf.ProtoEnum(Name=@"eCD_CMC1984")]
         eCD_CMC1984 = 3
       }
       [global::ProtoBuf.ProtoContract(Name=@"eProjection")]
       public enum eProjection
       {
             
-        [global::ProtoBuf.ProtoEnum(Name=@"eP_GeographicWGS84", Value=0)]
+        [global::ProtoBuf.ProtoEnum(Name=@"eP_GeographicWGS84")]
         eP_GeographicWGS84 = 0,
             
-        [global::ProtoBuf.ProtoEnum(Name=@"eP_MercatorLowrance", Value=1)]
+        [global::ProtoBuf.ProtoEnum(Name=@"eP_MercatorLowrance")]
         eP_MercatorLowrance = 1,
             
-        [global::ProtoBuf.ProtoEnum(Name=@"eP_MercatorWeb", Value=2)]
+        [global::ProtoBuf.ProtoEnum(Name=@"eP_MercatorWeb")]
         eP_MercatorWeb = 2,
             
-        [global::ProtoBuf.ProtoEnum(Name=@"eP_MercatorWGS84", Value=3)]
+        [global::ProtoBuf.ProtoEnum(Name=@"eP_MercatorWGS84")]
         eP_MercatorWGS84 = 3
       }
 
@@ -368,22 +368,22 @@ namespace LorroZo.FileHandling.IMC.Protobuf
       public enum eProcessingMode
       {
             
-        [global::ProtoBuf.ProtoEnum(Name=@"ePM_Vector", Value=0)]
+        [global::ProtoBuf.ProtoEnum(Name=@"ePM_Vector")]
         ePM_Vector = 0,
             
-        [global::ProtoBuf.ProtoEnum(Name=@"ePM_Raster", Value=1)]
+        [global::ProtoBuf.ProtoEnum(Name=@"ePM_Raster")]
         ePM_Raster = 1,
             
-        [global::ProtoBuf.ProtoEnum(Name=@"ePM_Keyhole", Value=2)]
+        [global::ProtoBuf.ProtoEnum(Name=@"ePM_Keyhole")]
         ePM_Keyhole = 2,
             
-        [global::ProtoBuf.ProtoEnum(Name=@"ePM_Sonar", Value=3)]
+        [global::ProtoBuf.ProtoEnum(Name=@"ePM_Sonar")]
         ePM_Sonar = 3,
             
-        [global::ProtoBuf.ProtoEnum(Name=@"ePM_Attribute", Value=4)]
+        [global::ProtoBuf.ProtoEnum(Name=@"ePM_Attribute")]
         ePM_Attribute = 4,
             
-        [global::ProtoBuf.ProtoEnum(Name=@"ePM_BaseMap", Value=5)]
+        [global::ProtoBuf.ProtoEnum(Name=@"ePM_BaseMap")]
         ePM_BaseMap = 5
       }
 

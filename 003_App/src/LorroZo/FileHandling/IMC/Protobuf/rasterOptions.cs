@@ -137,56 +137,56 @@ namespace LorroZo.FileHandling.IMC.Protobuf
     [ProtoContract(Name = "eCustomMapType")]
     public enum eCustomMapType
     {
-      [ProtoEnum(Name = "eCMT_Two", Value = 2)]
+      [ProtoEnum(Name = "eCMT_Two")]
       eCMT_Two = 2,
-      [ProtoEnum(Name = "eCMT_ShadedRelief", Value = 3)]
+      [ProtoEnum(Name = "eCMT_ShadedRelief")]
       eCMT_ShadedRelief = 3,
-      [ProtoEnum(Name = "eCMT_Topographic", Value = 4)]
+      [ProtoEnum(Name = "eCMT_Topographic")]
       eCMT_Topographic = 4,
-      [ProtoEnum(Name = "eCMT_Satellite", Value = 5)]
+      [ProtoEnum(Name = "eCMT_Satellite")]
       eCMT_Satellite = 5,
-      [ProtoEnum(Name = "eCMT_RNC", Value = 6)]
+      [ProtoEnum(Name = "eCMT_RNC")]
       eCMT_RNC = 6,
     }
 
     [ProtoContract(Name = "eRasterCaching")]
     public enum eRasterCaching
     {
-      [ProtoEnum(Name = "eRC_Unused", Value = 0)]
+      [ProtoEnum(Name = "eRC_Unused")]
       eRC_Unused = 0,
-      [ProtoEnum(Name = "eRC_10M", Value = 1)]
+      [ProtoEnum(Name = "eRC_10M")]
       eRC_10M = 1,
-      [ProtoEnum(Name = "eRC_50M", Value = 2)]
+      [ProtoEnum(Name = "eRC_50M")]
       eRC_50M = 2,
-      [ProtoEnum(Name = "eRC_100M", Value = 3)]
+      [ProtoEnum(Name = "eRC_100M")]
       eRC_100M = 3,
-      [ProtoEnum(Name = "eRC_200M", Value = 4)]
+      [ProtoEnum(Name = "eRC_200M")]
       eRC_200M = 4,
-      [ProtoEnum(Name = "eRC_500M", Value = 5)]
+      [ProtoEnum(Name = "eRC_500M")]
       eRC_500M = 5,
-      [ProtoEnum(Name = "eRC_Unlimited", Value = 6)]
+      [ProtoEnum(Name = "eRC_Unlimited")]
       eRC_Unlimited = 6,
     }
 
     [ProtoContract(Name = "eProjection")]
     public enum eProjection
     {
-      [ProtoEnum(Name = "eP_GeographicWGS84", Value = 0)]
+      [ProtoEnum(Name = "eP_GeographicWGS84")]
       eP_GeographicWGS84 = 0,
-      [ProtoEnum(Name = "eP_MercatorLowrance", Value = 1)]
+      [ProtoEnum(Name = "eP_MercatorLowrance")]
       eP_MercatorLowrance = 1,
-      [ProtoEnum(Name = "eP_MercatorWeb", Value = 2)]
+      [ProtoEnum(Name = "eP_MercatorWeb")]
       eP_MercatorWeb = 2,
-      [ProtoEnum(Name = "eP_MercatorWGS84", Value = 3)]
+      [ProtoEnum(Name = "eP_MercatorWGS84")]
       eP_MercatorWGS84 = 3,
     }
 
     [ProtoContract(Name = "eCompressFormat")]
     public enum eCompressFormat
     {
-      [ProtoEnum(Name = "eCF_Uncompressed", Value = 0)]
+      [ProtoEnum(Name = "eCF_Uncompressed")]
       eCF_Uncompressed = 0,
-      [ProtoEnum(Name = "eCF_ZLib", Value = 1)]
+      [ProtoEnum(Name = "eCF_ZLib")]
       eCF_ZLib = 1,
     }
   }

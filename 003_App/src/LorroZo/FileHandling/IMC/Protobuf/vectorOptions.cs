@@ -124,13 +124,13 @@ namespace LorroZo.FileHandling.IMC.Protobuf
     [ProtoContract(Name = "eProjection")]
     public enum eProjection
     {
-      [ProtoEnum(Name = "eP_GeographicWGS84", Value = 0)]
+      [ProtoEnum(Name = "eP_GeographicWGS84")]
       eP_GeographicWGS84 = 0,
-      [ProtoEnum(Name = "eP_MercatorLowrance", Value = 1)]
+      [ProtoEnum(Name = "eP_MercatorLowrance")]
       eP_MercatorLowrance = 1,
-      [ProtoEnum(Name = "eP_MercatorWeb", Value = 2)]
+      [ProtoEnum(Name = "eP_MercatorWeb")]
       eP_MercatorWeb = 2,
-      [ProtoEnum(Name = "eP_MercatorWGS84", Value = 3)]
+      [ProtoEnum(Name = "eP_MercatorWGS84")]
       eP_MercatorWGS84 = 3,
     }
   }
