@@ -222,7 +222,7 @@ public sealed class FeatureStore
     }
 }
 
-public sealed class PaletteManager : ViewModelBase2
+public sealed partial class PaletteManager : ViewModelBase2
 {
     private NotifyingCollection<DepthPalette> _palettes;
     private DepthPalette _selectedPalette;
