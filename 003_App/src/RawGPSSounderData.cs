@@ -143,7 +143,7 @@ public struct SpotKey
     }
 }
 
-public sealed class PaletteManager : ViewModelBase2
+public sealed partial class PaletteManager : ViewModelBase2
 {
     private NotifyingCollection<DepthPalette> _palettes;
     private DepthPalette _selectedPalette;
