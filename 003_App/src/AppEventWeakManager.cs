@@ -36,31 +36,31 @@ internal sealed class AppEventWeakManager : WeakEventManager
 
     public static void AddSourceListener( IWeakEventListener listener )
     {
-        GetManager( ).ProtectedAddListener( ApplicationEvents.gpm( ), listener );
+        GetManager( ).ProtectedAddListener( ApplicationEvents.GetInstance( ), listener );
     }
 
     public static void RemoveSourceListener( IWeakEventListener listener )
     {
-        GetManager( ).ProtectedRemoveListener( ApplicationEvents.gpm( ), listener );
+        GetManager( ).ProtectedRemoveListener( ApplicationEvents.GetInstance( ), listener );
     }
     #endregion Public Methods
 
     #region Protected Methods
     protected override void StartListening( object source )
     {
-        ApplicationEvents typed_source = ApplicationEvents.gpm( );
+        ApplicationEvents typed_source = ApplicationEvents.GetInstance( );
 
         // Subscribes OnScaleChanged by combining it into the source's current delegate and storing
         // the result back.
-        typed_source.__ncb40b8a39c620aaa61d4de9e( ( ValueEventHandler ) Delegate.Combine( typed_source.__ncd7ce59f5844246c0c93608e( ), new ValueEventHandler( OnScaleChanged ) ) );
+        typed_source.SetScaleHandler( ( ValueEventHandler ) Delegate.Combine( typed_source.GetScaleHandler( ), new ValueEventHandler( OnScaleChanged ) ) );
     }
     protected override void StopListening( object source )
     {
-        ApplicationEvents typed_source = ApplicationEvents.gpm( );
+        ApplicationEvents typed_source = ApplicationEvents.GetInstance( );
 
         // Removes a newly made delegate; Delegate.Remove matches it by target and method, so the
         // earlier subscription is removed.
-        typed_source.__ncb40b8a39c620aaa61d4de9e( ( ValueEventHandler ) Delegate.Remove( typed_source.__ncd7ce59f5844246c0c93608e( ), new ValueEventHandler( OnScaleChanged ) ) );
+        typed_source.SetScaleHandler( ( ValueEventHandler ) Delegate.Remove( typed_source.GetScaleHandler( ), new ValueEventHandler( OnScaleChanged ) ) );
     }
     #endregion Protected Methods
 

@@ -153,9 +153,9 @@ public sealed class AssetSelectionManager
             }
         }
     }
-    public void HandleExtentChanged(object sender, ExtentChangedArgs e)
+    public void HandleExtentChanged(object sender, ExtentChangedEventArgs e)
     {
-        OnSelection(e.ein);
+        OnSelection(e.extent);
     }
     public void HandleExtentSelected(object sender, ExtentChangedEventArgs e)
     {

@@ -15,7 +15,7 @@ public class BottomHardnessSource : ViewModelBase2
     /// Turns a layer's update into HardnessUpdatedArgs. The sender must be a HardnessLayer, or the
     /// cast yields null and reading bottom_type throws.
     /// </summary>
-    protected void OnHardnessUpdated(object sender, HardnessEventArgs e)
+    protected void OnHardnessUpdated(object sender, HardnessUpdatedArgs e)
     {
         if (hardnessupdated != null)
         {

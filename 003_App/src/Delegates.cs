@@ -34,7 +34,7 @@ public delegate void ActionHandler();
 /// Matches SelectableItem.VisualAssetChanged, which passes the item whose State changed.
 /// </summary>
 public delegate void SelectionChangedHandler(SelectableItem item);
-public delegate void OptionEventHandler(object sender, ExtentChangedArgs e);
-public delegate void ViewModelEventHandler(object sender, ItemChangedEventArgs e);
+public delegate void OptionEventHandler(object sender, ExtentChangedEventArgs e);
+public delegate void ViewModelEventHandler(object sender, HardnessUpdatedArgs e);
 public delegate void HeadingEventHandler(object sender, DoubleValuesEventArgs e);
 public delegate void ErrorEventHandler(object sender, ViewportEventArgs e);

@@ -146,7 +146,7 @@ public sealed class DepthSample : Point, IComparable, ICloneable
             return -100001;
         }
 
-        var interpolatedHardness = Track.hardness_manager.HardnessLayers[hardnesstype]?.GetValueAtDepth(hardness, GetDepth(), true);
+        var interpolatedHardness = Track.hardness_manager.HardnessLayers[hardnesstype]?.AdjustValue(hardness, GetDepth(), true);
         if (interpolatedHardness.HasValue)
         {
             return (float)interpolatedHardness.Value;

@@ -5,7 +5,7 @@
 public sealed class HardnessFilterViewModel : ViewModelBase2
 {
     private bool showBrightness = false;
-    private WeakEventListener<HardnessLayerUpdatedEventArgs> hardnessLayerListener;
+    private WeakEventListener<HardnessUpdatedArgs> hardnessLayerListener;
     private HardnessLayer hardnessLayer;
     private double maxValueSlider;
     private double minValueSlider;
@@ -28,8 +28,8 @@ public sealed class HardnessFilterViewModel : ViewModelBase2
         maxValueSlider = hardnessLayer.max_value_filter;
         minValueSlider = hardnessLayer.min_value_filter;
 
-        this.hardnessLayerListener = new WeakEventListener<HardnessLayerUpdatedEventArgs>(
-            new System.EventHandler<HardnessLayerUpdatedEventArgs>(this.OnHardnessLayerUpdated));
+        this.hardnessLayerListener = new WeakEventListener<HardnessUpdatedArgs>(
+            new System.EventHandler<HardnessUpdatedArgs>(this.OnHardnessLayerUpdated));
 
         // This runs before the null check below, so it is given the layer even when that layer is
         // null.
@@ -181,7 +181,7 @@ public sealed class HardnessFilterViewModel : ViewModelBase2
     /// A layer rebuild can change the hardness bounds, so the histograms are refreshed before
     /// bindings are notified.
     /// </summary>
-    protected void OnHardnessLayerUpdated(object sender, HardnessLayerUpdatedEventArgs e)
+    protected void OnHardnessLayerUpdated(object sender, HardnessUpdatedArgs e)
     {
         RefreshHistograms();
 

@@ -9,7 +9,7 @@ using LorroZo.Models;
 /// notifications and maps raw values through contrast, brightness, depth compensation and an
 /// optional clamp.
 /// </summary>
-public abstract class HardnessLayer : ViewModelBase2, IEnumerable, IEnumerable<Viewport>
+public abstract class HardnessLayer : ViewModelBase2, IEnumerable, IEnumerable<HardnessCell>
 {
     private ViewModelEventHandler m_hardnessLayerUpdated;
     private HardnessSettings m_hardnessSettings;
@@ -24,7 +24,7 @@ public abstract class HardnessLayer : ViewModelBase2, IEnumerable, IEnumerable<V
 
     protected abstract void RaiseChanged();
 
-    public abstract IEnumerator<Viewport> GetEnumerator();
+    public abstract IEnumerator<HardnessCell> GetEnumerator();
 
     protected HardnessLayer(HardnessSettings settings, eBottomType bottomType)
     {
@@ -102,8 +102,8 @@ public abstract class HardnessLayer : ViewModelBase2, IEnumerable, IEnumerable<V
         if (handler == null)
             return;
 
-        var args = new PropertyNameEventArgs();
-        args.SetPropertyName(propertyName);
+        var args = new HardnessUpdatedArgs();
+        args.SetData(propertyName);
         handler.Invoke(this, args);
     }
 

@@ -47,7 +47,7 @@ public sealed class HardnessTrackLayer : HardnessLayer
         if (!Bypass)
         {
             RaiseChanged();
-            if(HardnessLayerUpdated != null) { HardnessLayerUpdated(this, new amv()); }
+            if(HardnessLayerUpdated != null) { HardnessLayerUpdated(this, new HardnessUpdatedArgs()); }
         }
 
         // Set after the refresh, so resuming runs it while suspension is still in effect.
@@ -63,9 +63,9 @@ public sealed class HardnessTrackLayer : HardnessLayer
 
             // Redraws only when the change concerns this layer's bottom type, but the range is
             // recomputed for every change.
-            if (HardnessLayerUpdated != null && changed.nop() == bottom_type)
+            if (HardnessLayerUpdated != null && changed.GetBottomType() == bottom_type)
             {
-                HardnessLayerUpdated(this, new amv());
+                HardnessLayerUpdated(this, new HardnessUpdatedArgs());
             }
         }
     }
@@ -105,7 +105,7 @@ public sealed class HardnessTrackLayer : HardnessLayer
         max_hardness = ApplyValueFilter(filterless_max_hardness);
     }
 
-    public override IEnumerator<Viewport> GetEnumerator()
+    public override IEnumerator<HardnessCell> GetEnumerator()
     {
         foreach (var track in _Tracks)
         {
@@ -113,8 +113,8 @@ public sealed class HardnessTrackLayer : HardnessLayer
             {
                 var current_reading = ComputeSample(point, track.hardness_manager, true);
                 
-                // Only readings for which HasNoDataValue is true are enumerated.
-                if(current_reading.HasNoDataValue())
+                // Only readings that hold a value are enumerated.
+                if(current_reading.HasValue())
                 {
                     yield return current_reading;
                 }
@@ -139,7 +139,7 @@ public sealed class HardnessTrackLayer : HardnessLayer
         //redraw
         if (HardnessLayerUpdated != null)
         {
-            HardnessLayerUpdated(this, new amv());
+            HardnessLayerUpdated(this, new HardnessUpdatedArgs());
         }
 
     }
@@ -156,7 +156,7 @@ public sealed class HardnessTrackLayer : HardnessLayer
         //redraw
         if (HardnessLayerUpdated != null)
         {
-            HardnessLayerUpdated(this, new amv());
+            HardnessLayerUpdated(this, new HardnessUpdatedArgs());
         }
     }
 
@@ -187,7 +187,7 @@ public sealed class HardnessTrackLayer : HardnessLayer
     /// <summary>
     /// Gets the reading for a single trackpoint
     /// </summary>
-    public Viewport ComputeSample(DepthSample GPSPoint, BottomHardnessSource hm, bool isWhiteList)
+    public HardnessCell ComputeSample(DepthSample GPSPoint, BottomHardnessSource hm, bool isWhiteList)
     {
         if (this.bottom_type == eBottomType.Composite)  // If looking at a Composite Hardness Layer
         {
@@ -223,11 +223,11 @@ public sealed class HardnessTrackLayer : HardnessLayer
                 // on.
                 avgloaded = sum / summedValues.Count * 100;
             }
-            return new Viewport((Double)GPSPoint.Latitude, (Double)GPSPoint.Longitude, GPSPoint.GetAdjustedDepth(), AdjustValue(avgloaded, GPSPoint.GetAdjustedDepth(), isWhiteList));
+            return new HardnessCell((Double)GPSPoint.Latitude, (Double)GPSPoint.Longitude, GPSPoint.GetAdjustedDepth(), AdjustValue(avgloaded, GPSPoint.GetAdjustedDepth(), isWhiteList));
         }
         else
         {
-            return new Viewport((Double)GPSPoint.Latitude, (Double)GPSPoint.Longitude, GPSPoint.GetAdjustedDepth(), AdjustValue(hm.lno(GPSPoint, bottom_type), GPSPoint.GetAdjustedDepth(), isWhiteList));
+            return new HardnessCell((Double)GPSPoint.Latitude, (Double)GPSPoint.Longitude, GPSPoint.GetAdjustedDepth(), AdjustValue(hm.lno(GPSPoint, bottom_type), GPSPoint.GetAdjustedDepth(), isWhiteList));
         }
     }
 }

@@ -114,13 +114,6 @@ public interface IRangeValue
     double GetValue();
 }
 
-public interface IItemCollection
-{
-    void AddItems(IEnumerable<ImageHolderBase> items);
-    void Clear();
-    void RemoveItems(IEnumerable<ImageHolderBase> items);
-}
-
 public interface IRenderable
 {
     void Render2();
@@ -132,9 +125,4 @@ public interface IHandlerStore
     void SetChangedHandler(DeviceEventHandler handler);
     ViewEventHandler GetSelectedHandler();
     void SetSelectedHandler(ViewEventHandler handler);
-}
-
-public interface IVisualProviderHost
-{
-    LorroZo.UserControls.GeoPlotterVisualProvider VisualProvider { get; set; }
 }

@@ -71,9 +71,9 @@ public sealed class HeadingPanel : ViewModelBase2
             InvalidateIsPositionValid();
             IntroduceBoatPositionPulse(LivePositionBrush);
 
-            gpsLat = gpsResult.Latitude();
-            gpsLong = gpsResult.Longitude();
-            gpsSOG = gpsResult.SpeedOverGround();
+            gpsLat = gpsResult.GetLatitude();
+            gpsLong = gpsResult.GetLongitude();
+            gpsSOG = gpsResult.GetSpeed();
 
             OnPropertyChanged(nameof(LatitudeString));
             OnPropertyChanged(nameof(LongitudeString));

@@ -141,36 +141,6 @@ public sealed partial class FlattenedCollection<T> : IEnumerable, IEnumerator,
 	}
 }
 
-public sealed class LabelValue
-{
-	private string label;
-	private double value;
-
-	public LabelValue()
-	{
-	}
-
-	public string GetLabel()
-	{
-		return label;
-	}
-
-	public void SetLabel(string value)
-	{
-		label = value;
-	}
-
-	public double GetValue()
-	{
-		return value;
-	}
-
-	public void SetValue(double value)
-	{
-		this.value = value;
-	}
-}
-
 internal sealed class CsvExporter
 {
 	public static void ExportMapLayers(IEnumerable<VectorLayerBase> assets, CSVExportOptions options, string fileName)

@@ -87,10 +87,3 @@ public sealed class RibbonTabManager : ViewModelBase2
                 mapTypeForRibbonTab[vm.GetType()][0]);
     }
 }
-
-public sealed class DepthRangeEventArgs : EventArgs
-{
-    public double StartValue;
-
-    public double EndValue;
-}

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System.Windows;
 using LorroZo.Core.Geo.Geometry;
-using LorroZo.UserControls;
-using LorroZo.UserControls.GeoPlotter;
-using LorroZo.UserControls.GeoPlotter.DrawingVisuals;
 
 /// <summary>
 /// Base class for map items whose selection, hover and drag state is limited by per-item permission

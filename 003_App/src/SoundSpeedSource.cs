@@ -7,7 +7,7 @@ using LorroZo.Models;
 /// Wraps a sonar log file and the sound speed used for it. It tags the file with a format code
 /// taken from its name.
 /// </summary>
-public sealed class SoundSpeedSource : ProfileSourceBase
+public sealed partial class SoundSpeedSource : ProfileSourceBase
 {
     private int typeCode;
     private double speed;
@@ -92,22 +92,6 @@ public sealed class SoundSpeedSource : ProfileSourceBase
             return 12;
         }
         return 0;
-    }
-    
-    /// <summary>
-    /// Fresh water uses salinity 0. Any other type uses 35, which cancels both salinity terms. At
-    /// 20 degrees this gives about 1521.48 for salt water and 1481.75 for fresh.
-    /// </summary>
-    public static double CalculateSoundSpeed(double temperature, eWaterType type)
-    {
-        var salinity = type == eWaterType.Fresh ? 0 : 35;
-        return 1448.96 +
-              (4.591 * temperature) -
-              (5.304E-02 * temperature * temperature) +
-              (2.374E-04 * temperature * temperature * temperature) + 
-              (1.340 * (salinity - 35)) +
-              0.0163 -
-              (1.025E-02 * temperature * (salinity - 35));
     }
 
     public override IEnumerator<SonarRecord> GetEnumerator()

@@ -35,7 +35,7 @@ public abstract class TrackFileItem : ViewModelBase2
         baseName = name;
         // The profile is cloned so that later changes to the caller's profile don't alter this
         // item.
-        fileProfile = profile.Clone();
+        fileProfile = profile.GetCopy();
     }
 
     /// <summary>

@@ -618,8 +618,8 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
     {
         // Only the two listed layers change depth values, so only they make each sub-track
         // recompute its depth range.
-        if ((!String.IsNullOrEmpty(e.GetLayerGuid()) && e.GetLayerGuid() == StringTable.Lookup(303942180)) ||
-            e.GetLayerGuid() == StringTable.Lookup(303942199))
+        if ((!String.IsNullOrEmpty(e.GetData()) && e.GetData() == StringTable.Lookup(303942180)) ||
+            e.GetData() == StringTable.Lookup(303942199))
         {
             // The loop casts each element to GPSDepthTrack, so every entry of Tracks must be one.
             foreach (GPSDepthTrack track in Track.Tracks)
@@ -949,16 +949,16 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
         OnPropertyChanged("TrackpointsSelected");
     }
 
-    private void _map_viz_provider_GeoPlotterVisualSelectionChanged(object sender, ExtentChangedArgs e)
+    private void _map_viz_provider_GeoPlotterVisualSelectionChanged(object sender, ExtentChangedEventArgs e)
     {
         if (_map_viz_provider.VisualPlotterMouseMode == eVisualPlotterMouseMode.RegionSelect && Visible)
         {
-            if (e.SelectionExtent == null || e.SelectionExtent.Width == 0 || e.SelectionExtent.Height == 0)
+            if (e.extent == null || e.extent.Width == 0 || e.extent.Height == 0)
             {
                 ActiveRange = null;
                 return;
             }
-            ActiveRange = e.SelectionExtent;
+            ActiveRange = e.extent;
         }
     }
 

@@ -86,8 +86,8 @@ public sealed class VehiclePositionTracker : ViewModelBase2, IGeographicExtentPr
         }
 
         _lastReceived = DateTimeOffset.Now;
-        Latitude = e.Latitude();
-        Longitude = e.Longitude();
+        Latitude = e.GetLatitude();
+        Longitude = e.GetLongitude();
         // Re-centres only when the boat leaves the middle of the view. The inner box trims one
         // sixth from each edge. For a height of 6°, it keeps positions between min+1° and max−1°.
         if (KeepCentred && _plotControlProvider.RenderExtent != null && !new GeographicExtent

@@ -16,7 +16,7 @@ public sealed class ViewportCursorTracker : IEventHolder
         ApplicationEvents scaleEvents = ApplicationEvents.GetInstance();
         scaleEvents.SetScaleHandler((ValueEventHandler)Delegate.Combine(scaleEvents.GetScaleHandler(), new ValueEventHandler(GetInstance().OnScaleChanged)));
         ApplicationEvents deviceEvents = ApplicationEvents.GetInstance();
-        deviceEvents.SetDeviceHandler((DeviceEventHandler)Delegate.Combine(deviceEvents.GetDeviceHandler(), new DeviceEventHandler(GetInstance().OnDevicePosition)));
+        deviceEvents.SetChangedHandler((DeviceEventHandler)Delegate.Combine(deviceEvents.GetChangedHandler(), new DeviceEventHandler(GetInstance().OnDevicePosition)));
     }
 
     /// <summary>

@@ -64,7 +64,7 @@ public sealed class ZoomLevels
 
     private List<CoordinateRecord> Simplify(List<CoordinateRecord> points, double tolerance)
     {
-        return PointSimplifier.odz(points, tolerance);
+        return PointSimplifier.Simplify(points, tolerance);
     }
 
 }

@@ -306,17 +306,6 @@ public sealed class ExtentTransform {
 		this.SetScaleY ((float)(1.0 / (origin.Y - lowerRight.Y)));
 	}
 }
-public sealed class ValueChangedEventArgs : PropertyChangedEventArgs {
-	private readonly object value;
-	public ValueChangedEventArgs (object obj, string propertyName) : base (propertyName)
-	{
-		value = obj;
-	}
-	public object GetValue ()
-	{
-		return value;
-	}
-}
 internal sealed class BoundsTransform : IRectProvider {
 	private Rect extent;
 	private float left;

@@ -147,14 +147,14 @@ namespace LorroZo
 			double total = 0;
 			count = 0;
 
-			foreach (Viewport item in layer)
+			foreach (HardnessCell item in layer)
 			{
-				total += item.GetNoDataValue();
+				total += item.GetValue();
 				count++;
 
 				// A value maps to a band by its offset from the end value divided by the band
 				// width. Values outside every band are skipped but still count toward the average.
-				bandIndex = (int)((item.GetNoDataValue() - GetEndValue()) / GetStartValue());
+				bandIndex = (int)((item.GetValue() - GetEndValue()) / GetStartValue());
 				if (bandIndex >= 0 && bandIndex < GetItems().Count)
 				{
 					GetItems()[bandIndex].SetValue(0);

@@ -620,9 +620,9 @@ namespace Views
         /// <summary>
         /// A selection box change on the plotter becomes the defined map range extent.
         /// </summary>
-        private void OnVisualSelectionChanged(object a, ExtentChangedArgs d)
+        private void OnVisualSelectionChanged(object a, ExtentChangedEventArgs d)
         {
-            ProjectViewModel.DefinedMapRangeViewModel.SetExtent(d.Extent);
+            ProjectViewModel.DefinedMapRangeViewModel.SetExtent(d.extent);
         }
         /// <summary>
         /// True when any boundary is marked Include, whether or not it is flagged IsBoundary.

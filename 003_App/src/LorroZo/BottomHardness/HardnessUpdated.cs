@@ -3,5 +3,5 @@ namespace LorroZo.BottomHardness
     /// <summary>
     /// Raised when hardness data changes. The argument carries the details.
     /// </summary>
-    public delegate void HardnessUpdated(object sender, HardnessEventArgs e);
+    public delegate void HardnessUpdated(object sender, HardnessUpdatedArgs e);
 }

@@ -129,7 +129,7 @@ namespace LorroZo.BottomHardness
             // values.
             OnHardnessSettingsUpdated();
             if (HardnessLayerUpdated != null)
-                HardnessLayerUpdated(this, new HardnessLayerEventArgs());
+                HardnessLayerUpdated(this, new HardnessUpdatedArgs());
         }
         #region Iterator
         IEnumerator IEnumerable.GetEnumerator()

@@ -52,11 +52,11 @@ namespace LorroZo.BottomHardness
 
         public bool HasHardness { get { return AvailableHardnessTypes.Count > 0; } }
         #endregion
-        protected void OnLayerChanged(object sender, HardnessLayerEventArgs e)
+        protected void OnLayerChanged(object sender, HardnessUpdatedArgs e)
         {
             if (HardnessUpdated != null)
             {
-                HardnessEventArgs args = new HardnessEventArgs();
+                HardnessUpdatedArgs args = new HardnessUpdatedArgs();
                 // The sender must be a hardness_layer. Any other sender makes the cast null, and
                 // reading bottom_type then throws.
                 args.SetBottomType((sender as hardness_layer).bottom_type);

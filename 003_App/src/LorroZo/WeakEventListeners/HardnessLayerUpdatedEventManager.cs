@@ -55,7 +55,7 @@ namespace LorroZo.WeakEventListeners
             ((HardnessLayer)source).HardnessLayerUpdated -= HardnessLayerUpdated;
         }
 
-        void HardnessLayerUpdated(object sender, HardnessLayerUpdatedEventArgs s)
+        void HardnessLayerUpdated(object sender, HardnessUpdatedArgs s)
         {
             DeliverEvent(sender, s);
         }

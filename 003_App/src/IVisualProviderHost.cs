@@ -1,0 +1,4 @@
+public interface IVisualProviderHost
+{
+    LorroZo.UserControls.GeoPlotterVisualProvider VisualProvider { get; set; }
+}

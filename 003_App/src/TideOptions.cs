@@ -1,0 +1,9 @@
+using System;
+
+/// <summary>
+/// The base of the option sets a tide adjustment can apply to (display and Humminbird export).
+/// </summary>
+[Serializable]
+public abstract class TideOptions
+{
+}
