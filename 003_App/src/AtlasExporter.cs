@@ -10,6 +10,7 @@ using System.Windows.Media.Imaging;
 using DotSpatial.Data;
 using LorroZo.Core.Geo.Geometry;
 using Color = System.Windows.Media.Color;
+using Polygon = DotSpatial.Topology.Polygon;
 
 /// <summary>
 /// Helps export map styles (AT5) with pre-defined folder structure

@@ -228,7 +228,7 @@ public sealed class ShapefileBoundaryLoader : VectorLayerConverter
         {
             if (f.BasicGeometry is DotSpatial.Topology.Polygon || f.BasicGeometry is DotSpatial.Topology.MultiPolygon)
             {
-                foreach (var x in ExtractPolygons(f.BasicGeometry, fs.Projection))
+                foreach (var x in ToPolygons(f.BasicGeometry, fs.Projection))
                 {
                     components.Add(new MapBoundary(x.Shell, string.Format(StringTable.Lookup(303955671), baseName, components.Count + 1), -1, -1));
                     foreach (var y in x.Holes)
@@ -239,7 +239,7 @@ public sealed class ShapefileBoundaryLoader : VectorLayerConverter
             }
             else if (f.BasicGeometry is DotSpatial.Topology.LineString || f.BasicGeometry is DotSpatial.Topology.MultiLineString)
             {
-                foreach (var x in ExtractPolyLines(f.BasicGeometry, fs.Projection))
+                foreach (var x in ToPolyLines(f.BasicGeometry, fs.Projection))
                 {
                     components.Add(new MapBoundary(x, string.Format(StringTable.Lookup(303955671), baseName, components.Count + 1), -1, -1));
                 }

@@ -61,6 +61,28 @@ public abstract class VectorLayerConverter
         return null;
     }
 
+    /// <summary>
+    /// One polyline per part of the geometry, in WGS84 and never simplified.
+    /// </summary>
+    protected static List<PolyLine> ToPolyLines(IBasicGeometry geometry, ProjectionInfo proj)
+    {
+        var lines = new List<PolyLine>();
+        for (int i = 0; i < geometry.NumGeometries; i++)
+            lines.Add(ToPolyLine(geometry.GetBasicGeometryN(i).Coordinates, proj, 0F));
+        return lines;
+    }
+
+    /// <summary>
+    /// One polygon per part of the geometry, in WGS84; a part that is no polygon gives null.
+    /// </summary>
+    protected List<LorroZo.Core.Geo.Geometry.Polygon> ToPolygons(IBasicGeometry geometry, ProjectionInfo proj)
+    {
+        var polygons = new List<LorroZo.Core.Geo.Geometry.Polygon>();
+        for (int i = 0; i < geometry.NumGeometries; i++)
+            polygons.Add(ToPolygon(geometry.GetBasicGeometryN(i) as DotSpatial.Topology.Polygon, proj));
+        return polygons;
+    }
+
     #endregion
 
     protected readonly DepthUnitConverter2 settings;
