@@ -11,8 +11,8 @@ namespace DotSpatial.Topology
             Y = y;
         }
 
-        public double X { get; set; }
+        public double X { get; }
 
-        public double Y { get; set; }
+        public double Y { get; }
     }
 }
