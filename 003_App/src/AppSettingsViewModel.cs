@@ -145,7 +145,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
                                                 (_defaultMapPalette =
                                                     new PaletteSelector(
                                                         MapLayer.eVectorColourScheme.Both,
-                                                        PaletteFactory.Get_MapPalette(), false));
+                                                        PaletteFactory.DefaultPalette(), false));
 
     PaletteSelector _defaultTrackPalette;
     public PaletteSelector DefaultTrackPalette => _defaultTrackPalette ??

@@ -23,7 +23,7 @@ public sealed class ChannelDefaults
 		}
 	}
 
-	public IEnumerable<ColorPalette> PaletteCollection => PaletteFactory.GetPalettes();
+	public IEnumerable<ColorPalette> PaletteCollection => PaletteFactory.AvailablePalettes();
 
 	public ColorPalette SelectedPalette
 	{

@@ -23,7 +23,7 @@ public abstract class DepthPalette : ViewModelBase2
         this.Data = data;
     }
 
-    public string DepthTypeString => this.currentPalette.DepthTypeString;
+    public string DepthTypeString => this.currentPalette.PaletteTypeString;
 
     public ColorPalette Palette => this.currentPalette;
 
@@ -140,7 +140,7 @@ public abstract class DepthPalette : ViewModelBase2
     /// </summary>
     public ColorPalette CopyToTarget()
     {
-        this.Data.colors = this.currentPalette.Palette;
+        this.Data.set_colors(this.currentPalette.Palette);
         this.Data.IsFixedDepth = this.currentPalette.IsFixedDepth;
         this.Data.FixedMinDepth = this.currentPalette.FixedMinDepth;
         this.Data.FixedMaxDepth = this.currentPalette.FixedMaxDepth;
@@ -186,7 +186,7 @@ public abstract class DepthPalette : ViewModelBase2
 
     public void RefreshColours()
     {
-        this.currentPalette.colors = GetDepthColoursFromCollection();
+        this.currentPalette.set_colors(GetDepthColoursFromCollection());
         // Assumes SelectedColors has at least as many entries as the palette, with swatches
         // matched by index.
         for (int i = 0; i < this.currentPalette.Palette.Count; i++)

@@ -42,9 +42,9 @@ public sealed class LowranceColourPalette : ColorPalette
     private void _SetLowranceColors(IEnumerable<int> LowranceColors)
     {
         Palette.Clear();
-        // Codes that eb.cht cannot resolve are dropped, so the palette can end up shorter than the
-        // input list.
-        foreach (var lc in LowranceColors.Select(x => eb.cht(x)).Where(x => x != null))
+        // Codes that the device colour table does not hold are dropped, so the palette can end up
+        // shorter than the input list.
+        foreach (var lc in LowranceColors.Select(x => LorroZo.ui.dialogs.LowranceColorSelectViewModel.GetColorById(x)).Where(x => x != null))
         {
             Palette.Add(new LowranceColorItem(lc));
         }
@@ -58,13 +58,13 @@ public sealed class LowranceColourPalette : ColorPalette
         if (IsFixedDepth && currDepth < FixedMinDepth && OutOfRangeMinColour != null) { return OutOfRangeMinColour; }
         if (IsFixedDepth && currDepth > FixedMaxDepth && OutOfRangeMaxColour != null) { return OutOfRangeMaxColour; }
 
-        // The range is passed through jvj/jvi before scaling, so the colour index depends on those
-        // values, not the raw min and max.
-        minDepth = jvj((float)minDepth);
-        maxDepth = jvi((float)maxDepth);
+        // Callers pass the deep end first, so minDepth holds the deep end and maxDepth the shallow
+        // one; a fixed range replaces them before scaling.
+        minDepth = RangeMaxDepth((float)minDepth);
+        maxDepth = RangeMinDepth((float)maxDepth);
 
-        // Maps maxDepth to index 0 and minDepth to the last index; e.g. min 0, max 10, depth 5
-        // with 11 colours gives (1 - 0.5) * 10 = 5.
+        // Maps minDepth (the deep end) to index 0 and maxDepth to the last index; e.g. ends 0 and
+        // 10, depth 5 with 11 colours gives (1 - 0.5) * 10 = 5.
         int ci = (int)((1.0 - (currDepth - maxDepth) / (minDepth - maxDepth)) * (this.Palette.Count - 1));
         // Depths outside the range clamp to the first or last colour instead of indexing out of
         // bounds.
@@ -76,7 +76,7 @@ public sealed class LowranceColourPalette : ColorPalette
     {
         var col = _ColorForDepth(currDepth, minDepth, maxDepth);
 
-        return col?.CreateBrush() ?? ColorPalette.juw;
+        return col?.CreateBrush() ?? ColorPalette.FallbackBrush;
     }
 
     public override IColourSource VectorColourForDepth(double currDepth, double minDepth, double maxDepth)

@@ -581,7 +581,7 @@ public abstract class MapLayerManager
                                             {                                                
                                                 SelectedPalette = e == MapLayer.eVectorColourScheme.AT5 ? 
                                                                   PaletteFactory.GetHardnessT1Color() :
-                                                                  PaletteFactory.GetHardnessColor(),
+                                                                  PaletteFactory.Get_HardnessPalette(),
                                                 ColourScheme = e,
                                                 Units = eDepthUnitsSetting.None
                                             };

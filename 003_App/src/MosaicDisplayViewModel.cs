@@ -63,7 +63,7 @@ public sealed class MosaicDisplayViewModel : ViewModelBase2
 
     public RGBDepthPalette Palette
     {
-        get { return PaletteFactory.GetPalette(m_settings.GetName(), StringTable.Lookup(303940327)) as RGBDepthPalette; }
+        get { return PaletteFactory.FindPalette(m_settings.GetName(), StringTable.Lookup(303940327)) as RGBDepthPalette; }
         set
         {
             if (value != null)

@@ -61,7 +61,7 @@ internal abstract class SonarTrackRendererBase : VisualAssetBase, IRenderable
         // passed before min depth.
         sonarRenderer.UpdateTransform(trackChannel.StartTimeMS / 1000f, trackChannel.EndTimeMS / 1000f,
             (float)(trackChannel.MaxDepth / 100.0), (float)(trackChannel.MinDepth / 100.0), trackChannel.GetRenderParams());
-        sonarRenderer.UploadPalette(trackInfo.SelectedPalette.SonarPalette.ToArray());
+        sonarRenderer.UploadPalette(trackInfo.SelectedPalette.BitmapPalette.ToArray());
         // Opens the shader range to every float so no value is clipped at start.
         sonarRenderer.SetShaderRange(float.MinValue, float.MaxValue);
         trackDataSet = new TileCache(trackInfo.SonarViewerViewModel.Track, 60, sampleCapacity, lineCapacity, trackChannel.GetPoints(), sonarRenderer);
@@ -134,7 +134,7 @@ internal abstract class SonarTrackRendererBase : VisualAssetBase, IRenderable
     {
         if (e.PropertyName == nameof(trackInfo.SelectedPalette))
         {
-            sonarRenderer.UploadPalette(trackInfo.SelectedPalette.SonarPalette.ToArray());
+            sonarRenderer.UploadPalette(trackInfo.SelectedPalette.BitmapPalette.ToArray());
         }
     }
 

@@ -1,22 +1,60 @@
 using System.Collections.Generic;
 using System.Linq;
+using LorroZo;
 
 /// <summary>
-/// The palettes the program knows, found by their unique identifier.
+/// The palettes the program knows, found by their unique identifier, and the default palette for
+/// each use, named by a DefaultPalettes.
 /// </summary>
-public static class PaletteFactory
+public static partial class PaletteFactory
 {
-    private static readonly List<ColorPalette> palettes = new List<ColorPalette>();
+    private static readonly NotifyingCollection<ColorPalette> palettes = new NotifyingCollection<ColorPalette>();
+
+    /// <summary>
+    /// The palette names of each use. The program's own defaults until the user's settings
+    /// (LorroZo/Properties/Settings.Designer.cs, not built yet) are read instead.
+    /// </summary>
+    private static DefaultPalettes Defaults => new DefaultPalettes();
+
+    /// <summary>Every known palette, for the lists that offer a depth palette.</summary>
+    public static NotifyingCollection<ColorPalette> DepthPalettes => palettes;
 
     public static IEnumerable<ColorPalette> AvailablePalettes()
     {
         return palettes;
     }
 
-    /// <summary>The first known palette; null while none is known.</summary>
+    /// <summary>The default map palette, else the first known palette; null while none is known.</summary>
     public static ColorPalette DefaultPalette()
     {
-        return palettes.FirstOrDefault();
+        return FindPalette(Defaults.DefaultPalette, null) ?? palettes.FirstOrDefault();
+    }
+
+    public static ColorPalette DefaultTrackPalette => FindPalette(Defaults.DefaultTrackPalette, PaletteManager.DEFAULT_3D_BOAT_TRACK_PALETTE);
+
+    public static ColorPalette Get_HardnessPalette()
+    {
+        return FindPalette(Defaults.DefaultHardnessPalette, PaletteManager.DEFAULT_HARDNESS_PALETTE);
+    }
+
+    public static ColorPalette GetPrimarySonarPalette()
+    {
+        return FindPalette(Defaults.DefaultPrimarySonarPalette, PaletteManager.DEFAULT_PRIMARY_SONAR_PALETTE);
+    }
+
+    public static ColorPalette GetSecondarySonarPalette()
+    {
+        return FindPalette(Defaults.DefaultSecondarySonarPalette, PaletteManager.DEFAULT_PRIMARY_SONAR_PALETTE);
+    }
+
+    public static ColorPalette GetSidescanPalette()
+    {
+        return FindPalette(Defaults.DefaultSSSonarPalette, PaletteManager.DEFAULT_STRUCTURESCAN_SONAR_PALETTE);
+    }
+
+    public static ColorPalette GetDownscanPalette()
+    {
+        return FindPalette(Defaults.DefaultDSSonarPalette, PaletteManager.DEFAULT_STRUCTURESCAN_SONAR_PALETTE);
     }
 
     /// <summary>

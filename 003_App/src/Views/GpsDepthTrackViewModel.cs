@@ -28,7 +28,7 @@ namespace Views
 			{
 				ShowCrop = true
 			};
-			track_point_display_vm = new TrackPointDisplay(track, UndoManager, VisualProvider, PaletteDefaults.DefaultTrackPalette, extentLayers, null);
+			track_point_display_vm = new TrackPointDisplay(track, UndoManager, VisualProvider, PaletteFactory.DefaultTrackPalette, extentLayers, null);
 			extentLayers.drl(50, track_point_display_vm.visual_asset_collection_trackpoints);
 			waypointManager = new WaypointManager(extentLayers, 900, VisualProvider.SelectionManager, false, null);
 			VisualProvider.GeoPlotterVisualPinDropped += WaypointViewModelManager.ghe;
@@ -158,7 +158,7 @@ namespace Views
 			}
 		}
 
-		public ColourPalette SelectedPalette
+		public ColorPalette SelectedPalette
 		{
 			get
 			{
@@ -185,7 +185,7 @@ namespace Views
 			}
 		}
 
-		public NotifyingCollection<ColourPalette> PaletteCollection
+		public NotifyingCollection<ColorPalette> PaletteCollection
 		{
 			get
 			{
@@ -193,7 +193,7 @@ namespace Views
 				{
 					return this.SidescanMosaicViewModel.PaletteCollection;
 				}
-				return PaletteDefaults.eks.DepthPalettes;
+				return PaletteFactory.DepthPalettes;
 			}
 		}
 
@@ -967,7 +967,7 @@ namespace Views
 			state.show_bottom_hardness = ShowBottomType;
 			state.show_sonar = SonarPaneExpanded;
 			// Only the track-point palette is saved. A sidescan palette choice is not persisted.
-			state.selected_palette = track_point_display_vm.TrackPointPalette.unique_identifier;
+			state.selected_palette = track_point_display_vm.TrackPointPalette.UniqueIdentifier;
 			if (HasSonar)
 			{
 				// Sonar state is saved only when sonar was available, since SonarViewerViewModel
@@ -996,7 +996,7 @@ namespace Views
 			}
 			if (state != null)
 			{
-				track_point_display_vm.TrackPointPalette = PaletteDefaults.eli(state.selected_palette, PaletteDefaults.DefaultTrackPalette.unique_identifier);
+				track_point_display_vm.TrackPointPalette = PaletteFactory.FindPalette(state.selected_palette, PaletteFactory.DefaultTrackPalette.UniqueIdentifier);
 				// A failure restoring the sonar state is swallowed so that the palette and the
 				// rest of the view still restore.
 				if (this.HasSonar && state.sonar_state != null)

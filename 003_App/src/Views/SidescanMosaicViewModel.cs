@@ -224,11 +224,11 @@ namespace Views
             }
         }
 
-        public NotifyingCollection<ColourPalette> PaletteCollection
+        public NotifyingCollection<ColorPalette> PaletteCollection
         {
             get
             {
-                return PaletteDefaults.Instance.RGBPalettes;
+                return PaletteFactory.RGBPalettes;
             }
         }
 

@@ -221,7 +221,7 @@ namespace Views
         /// <summary>
         /// Gets or sets the colour palette
         /// </summary>
-        public ColourPalette Palette
+        public ColorPalette Palette
         {
             get
             {

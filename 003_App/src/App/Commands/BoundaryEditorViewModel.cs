@@ -65,7 +65,7 @@ namespace App.Commands
                 ShowCrop = true
             };
             VisualProvider.ContextMenuGenerator = new VisualContextMenuProvider(this, VisualProvider.SelectionManager);
-            _track_point_display_vm = new TrackPointDisplayViewModel(Model.CompositeTrack, UndoManager, VisualProvider, PaletteCatalog.DefaultTrackPalette, _visual_asset_collection, c.hardness_manager_view_model.hardness_manager as SPIDataSpectraRaw) { hardness_manager_view_model = c.hardness_manager_view_model };
+            _track_point_display_vm = new TrackPointDisplayViewModel(Model.CompositeTrack, UndoManager, VisualProvider, PaletteFactory.DefaultTrackPalette, _visual_asset_collection, c.hardness_manager_view_model.hardness_manager as SPIDataSpectraRaw) { hardness_manager_view_model = c.hardness_manager_view_model };
             _visual_asset_collection.AddCollection(50, track_point_display_vm.visual_asset_collection_trackpoints);
 
             _visual_asset_collection.AddCollection(100, new charted_depthpoint_displayview_model(c));

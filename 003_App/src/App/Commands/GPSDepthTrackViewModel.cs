@@ -42,7 +42,7 @@ namespace App.Commands
             Model = track;
             _layers = new LayerCollection();
             VisualProvider = new MapVisualProvider(_layers, true, 2, false, null) { ShowCrop = true };
-            track_point_display_vm = new TrackPointDisplayViewModel(track, UndoManager, VisualProvider, PaletteCatalog.DefaultTrackPalette, _layers, null);
+            track_point_display_vm = new TrackPointDisplayViewModel(track, UndoManager, VisualProvider, PaletteFactory.DefaultTrackPalette, _layers, null);
             _layers.Add(50, track_point_display_vm.visual_asset_collection_trackpoints);
             _waypoint_viewmodel_manager = new WaypointManager(_layers, 900, VisualProvider.SelectionManager, false, null);
             VisualProvider.GeoPlotterVisualPinDropped += new PinDroppedHandler(WaypointViewModelManager.OnPinDropped);
@@ -136,7 +136,7 @@ namespace App.Commands
 
         public AssetCollection<ColorPalette> PaletteCollection
         {
-            get { return ShowSidescan ? SidescanMosaicViewModel.PaletteCollection : PaletteCatalog.Instance.DepthPalettes; }
+            get { return ShowSidescan ? SidescanMosaicViewModel.PaletteCollection : PaletteFactory.DepthPalettes; }
         }
 
         public WaypointManager WaypointViewModelManager
@@ -810,7 +810,7 @@ namespace App.Commands
             StringWriter sw = new StringWriter();
             // The palette is saved by its identifier. The extent and the pane and bottom type
             // flags are saved, but RestoreViewState does not apply them.
-            var state = new GPSDepthTrackStateSerializer { extent = this.VisualProvider.Extent, show_bottom_hardness = this.ShowBottomType, show_sonar = this.SonarPaneExpanded, selected_palette = this.track_point_display_vm.TrackPointPalette.unique_identifier };
+            var state = new GPSDepthTrackStateSerializer { extent = this.VisualProvider.Extent, show_bottom_hardness = this.ShowBottomType, show_sonar = this.SonarPaneExpanded, selected_palette = this.track_point_display_vm.TrackPointPalette.UniqueIdentifier };
             if (HasSonar)
                 state.sonar_state = this.SonarViewerViewModel.GetSerializedData();
             //not serialising sidescan state since sidescan vm state only relates to display
@@ -828,7 +828,7 @@ namespace App.Commands
             if (state != null)
             {
                 // An unknown palette id falls back to the default track palette.
-                track_point_display_vm.TrackPointPalette = PaletteCatalog.IDToPalette(state.selected_palette, PaletteCatalog.DefaultTrackPalette.unique_identifier);
+                track_point_display_vm.TrackPointPalette = PaletteFactory.FindPalette(state.selected_palette, PaletteFactory.DefaultTrackPalette.UniqueIdentifier);
                 if (HasSonar && state.sonar_state != null)
                 {
                     // Sonar state that is damaged or out of date is ignored so that the rest of

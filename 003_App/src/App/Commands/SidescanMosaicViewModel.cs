@@ -222,7 +222,7 @@ namespace App.Commands
 		{
 			get
 			{
-				return PaletteCatalog.Instance.RGBPalettes;
+				return PaletteFactory.RGBPalettes;
 			}
 		}
 		public PaletteDefinition SelectedPalette
