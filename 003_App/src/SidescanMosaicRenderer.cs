@@ -363,7 +363,7 @@ internal sealed partial class SidescanMosaicRenderer : IDirectXRenderer
             tracksAndRenderers.AddRange(track.Value.Select(a => new Tuple<DepthTrackRenderer, SegmentConstantBuffer>(track.Key, a)));
         // In normal display modes the selected and hovered segments are held back and drawn last
         // so they sit on top; blending and picking keep plain Z order.
-        var buildOrder = !colourPicking && viewModel.Properties.DisplayMode != SidescanMosaic.DisplayMode.Blend;
+        var buildOrder = !colourPicking && viewModel.Properties.DisplayMode != SidescanMosaic.MosaicDisplayMode.Blend;
 
         Tuple<DepthTrackRenderer, SegmentConstantBuffer> nextSegment = null;
         Tuple<DepthTrackRenderer, SegmentConstantBuffer> previousSegment = null;
@@ -398,7 +398,7 @@ internal sealed partial class SidescanMosaicRenderer : IDirectXRenderer
             RenderSegment(previousSegment.Item1, previousSegment.Item2, tracksAndRenderers.Count);
         }
 
-        if (viewModel.Properties.DisplayMode == SidescanMosaic.DisplayMode.Blend)
+        if (viewModel.Properties.DisplayMode == SidescanMosaic.MosaicDisplayMode.Blend)
         {
             blendRenderer.Apply(deviceState.RenderTarget, deviceState.RenderTargetShaderResourceView);
         }
