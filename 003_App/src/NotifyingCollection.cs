@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.ComponentModel;
 
 /// <summary>
@@ -54,5 +56,32 @@ public class NotifyingCollection<T> : ObservableCollection<T>
     private void OnItemPropertyChanged(object sender, PropertyChangedEventArgs e)
     {
         ItemPropertyChanged?.Invoke(this, new ValueChangedEventArgs(sender, e.PropertyName));
+    }
+
+    /// <summary>
+    /// Adds the items and raises one reset for them all, rather than one change per item.
+    /// </summary>
+    public void AddRangeAndNotify(IEnumerable<T> items)
+    {
+        CheckReentrancy();
+        foreach (var item in items)
+        {
+            Items.Add(item);
+            Hook(item);
+        }
+        OnPropertyChanged(new PropertyChangedEventArgs("Count"));
+        OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
+        OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+    }
+
+    /// <summary>
+    /// Removes the items one at a time, so each removal is raised with its item, unlike Clear.
+    /// </summary>
+    public void RemoveAllItems()
+    {
+        while (Count > 0)
+        {
+            RemoveAt(Count - 1);
+        }
     }
 }
