@@ -624,7 +624,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
             // The loop casts each element to GPSDepthTrack, so every entry of Tracks must be one.
             foreach (GPSDepthTrack track in Track.Tracks)
             {
-                track.UpdateTrackDepthRange();
+                track.UpdateTrackMinMaxValues();
             }
         }
         if (ShowBottomType)

@@ -251,6 +251,11 @@ namespace LorroZo.Models
             PointsChanged();
         }
 
+        public void AddTrackPoint(DepthSample p)
+        {
+            AddTrackPoints(new[] { p });
+        }
+
         public void DeleteTrackPoints(IList<DepthSample> pings)
         {
             var toDelete = new HashSet<DepthSample>(pings);
