@@ -263,7 +263,7 @@ public sealed partial class IsobathBuilder
             }
             counter_x += oux;
             counter_y += ouy2;
-            CellStateGrid.CellState cellState = CellStateGrid.CellState.Unvisited;
+            CellStateGrid.CellMark cellState = CellStateGrid.CellMark.Unset;
             if (s_getSquareResult[checkResult].Step(returnside, out returnside, out oux, out ouy2, ref cellState) == Side.NA)
             {
                 return;
@@ -451,7 +451,7 @@ public sealed partial class IsobathBuilder
             {
                 break;
             }
-            CellStateGrid.CellState cellState = excluded_f.GetMark(counter_x, counter_y);
+            CellStateGrid.CellMark cellState = excluded_f.GetMark(counter_x, counter_y);
             Side returnside = prevSide;
             transResult = s_getSquareResult[checkResult].Step(prevSide, out prevSide, out step_x, out step_y, ref cellState);
             ffy = getdepthwithexclusion(gridded_f, counter_x, counter_y, firstres_f, true);
@@ -466,7 +466,7 @@ public sealed partial class IsobathBuilder
             {
                 clockWisePositive = clockWisePosForSegment(checkResult, transResult, returnside);
             }
-            Point p1 = getIsoPoint(DepthConverter.Convert(ffy), DepthConverter.Convert(ffx), DepthConverter.Convert(counter_x_y1), DepthConverter.Convert(counter_x_y), counter_x, counter_y, level, transResult, !@default);
+            Point p1 = getIsoPoint(DepthConverter.convert(ffy), DepthConverter.convert(ffx), DepthConverter.convert(counter_x_y1), DepthConverter.convert(counter_x_y), counter_x, counter_y, level, transResult, !@default);
             if (ref1 == null)
             {
                 ref1 = p1;
@@ -504,7 +504,7 @@ public sealed partial class IsobathBuilder
             excluded_f.SetMark(counter_x, counter_y, cellState);
             counter_x += step_x;
             counter_y += step_y;
-        } while (counter_x >= -1 && counter_x < gridded_f.Width && counter_y >= -1 && counter_y < gridded_f.Height && excluded_f.GetMark(counter_x, counter_y) != CellStateGrid.CellState.Visited);
+        } while (counter_x >= -1 && counter_x < gridded_f.Width && counter_y >= -1 && counter_y < gridded_f.Height && excluded_f.GetMark(counter_x, counter_y) != CellStateGrid.CellMark.Set);
         if (excludedToken != null)
         {
             // ref1 is set on the first pass of the loop, so it is non-null whenever any run
@@ -533,7 +533,7 @@ public sealed partial class IsobathBuilder
         {
             for (int y = 0; y < gridded_f.Height - 1; y++)
             {
-                if (excluded.GetMark(x, y) == CellStateGrid.CellState.Visited)
+                if (excluded.GetMark(x, y) == CellStateGrid.CellMark.Set)
                 {
                     continue;
                 }
@@ -546,10 +546,10 @@ public sealed partial class IsobathBuilder
                 {
                     continue;
                 }
-                int checkVal = calcConfigForSquare(DepthConverter.Convert(level), af, bf, cf, df, false);
+                int checkVal = calcConfigForSquare(DepthConverter.convert(level), af, bf, cf, df, false);
                 if (checkVal > 0 && checkVal < 15)
                 {
-                    PolygonNode thisTokens = calcIso(x, y, DepthConverter.Convert(level), level, gridded_f, excluded, true);
+                    PolygonNode thisTokens = calcIso(x, y, DepthConverter.convert(level), level, gridded_f, excluded, true);
                     if (thisTokens.GetPolygon() != null && thisTokens.GetPolygon().Shell.Any())
                     {
                         thisTokens.Type = AppFeatures.GpsDepthPath.ePathType.Isobath;
@@ -560,7 +560,7 @@ public sealed partial class IsobathBuilder
                 {
                     // Empty or full cells are marked visited so they are not examined again for
                     // this level.
-                    excluded.SetMark(x, y, CellStateGrid.CellState.Visited);
+                    excluded.SetMark(x, y, CellStateGrid.CellMark.Set);
                 }
             }
         }
@@ -578,7 +578,7 @@ public sealed partial class IsobathBuilder
         {
             for (int y = 0; y < gridded_f.Height - 1; y++)
             {
-                if (excluded.GetMark(x, y) == CellStateGrid.CellState.Visited)
+                if (excluded.GetMark(x, y) == CellStateGrid.CellMark.Set)
                 {
                     continue;
                 }
@@ -598,7 +598,7 @@ public sealed partial class IsobathBuilder
                 }
                 else
                 {
-                    excluded.SetMark(x, y, CellStateGrid.CellState.Visited);
+                    excluded.SetMark(x, y, CellStateGrid.CellMark.Set);
                 }
             }
         }
@@ -616,10 +616,10 @@ public sealed partial class IsobathBuilder
             secondTransition = new DirectionTransition(secondA, secondB);
         }
 
-        public Side Step(Side entrySide, out Side nextEntrySide, out int stepX, out int stepY, ref CellStateGrid.CellState state)
+        public Side Step(Side entrySide, out Side nextEntrySide, out int stepX, out int stepY, ref CellStateGrid.CellMark state)
         {
             Side crossedSide;
-            CellStateGrid.CellState ignoredState = CellStateGrid.CellState.Unvisited;
+            CellStateGrid.CellMark ignoredState = CellStateGrid.CellMark.Unset;
             try
             {
                 // A saddle holds two transitions; DirectionTransition throws when the entry side
@@ -632,13 +632,13 @@ public sealed partial class IsobathBuilder
             }
             // The first pass leaves the cell partly visited and a second pass completes it,
             // whatever the inner transition reported.
-            if (state == CellStateGrid.CellState.Unvisited)
+            if (state == CellStateGrid.CellMark.Unset)
             {
-                state = CellStateGrid.CellState.PartiallyVisited;
+                state = CellStateGrid.CellMark.Partial;
             }
             else
             {
-                state = CellStateGrid.CellState.Visited;
+                state = CellStateGrid.CellMark.Set;
             }
             return crossedSide;
         }
@@ -655,7 +655,7 @@ public sealed partial class IsobathBuilder
             secondSide = second;
         }
 
-        public Side Step(Side entrySide, out Side nextEntrySide, out int stepX, out int stepY, ref CellStateGrid.CellState state)
+        public Side Step(Side entrySide, out Side nextEntrySide, out int stepX, out int stepY, ref CellStateGrid.CellMark state)
         {
             Side crossedSide;
             // With no entry side, as at the start of a trace, the second side is taken as the
@@ -698,14 +698,14 @@ public sealed partial class IsobathBuilder
                     stepX = 1;
                     break;
             }
-            state = CellStateGrid.CellState.Visited;
+            state = CellStateGrid.CellMark.Set;
             return crossedSide;
         }
     }
 
     internal interface IMarchStep
     {
-        Side Step(Side entrySide, out Side nextEntrySide, out int stepX, out int stepY, ref CellStateGrid.CellState state);
+        Side Step(Side entrySide, out Side nextEntrySide, out int stepX, out int stepY, ref CellStateGrid.CellMark state);
     }
 }
 

@@ -13,7 +13,7 @@ public sealed class DepthGridAccumulator : DepthOperationBase
     {
     }
 
-    public override void AccumulateSample(double latitude, double longitude, double depth, int tvu_cm, float heave)
+    public override void AddDepthSample(double latitude, double longitude, double depth, int tvu_cm, float heave)
     {
         // Heave is added to the depth before it is converted, so every stored sum already includes
         // heave.
@@ -46,19 +46,19 @@ public sealed class DepthGridAccumulator : DepthOperationBase
         // count is increased, and the cell gets the truncated mean.
         if (DepthGrid.depth_grid[x, y] == Int32.MaxValue)
         {
-            _depth_cm_grid_double[x,y] = _depth_cm_grid_double[x, y] + DepthConverter.Convert(depth);
+            _depth_cm_grid_double[x,y] = _depth_cm_grid_double[x, y] + DepthConverter.convert(depth);
             _count_at_grid_oint[x,y] = _count_at_grid_oint[x, y] + 1;
             // The float sum loses precision once it grows large, which can happen for cells that
             // receive many soundings.
             var ijic = (Int32)(_depth_cm_grid_double[x, y] / (float)_count_at_grid_oint[x, y]);
-            DepthGrid.add_value(x, y, DepthConverter.Convert(ijic));
+            DepthGrid.add_value(x, y, DepthConverter.convert(ijic));
         }
         else
         {
-            _depth_cm_grid_double[x,y] = _depth_cm_grid_double[x, y] + DepthConverter.Convert(depth);
+            _depth_cm_grid_double[x,y] = _depth_cm_grid_double[x, y] + DepthConverter.convert(depth);
             _count_at_grid_oint[x,y] = _count_at_grid_oint[x, y] + 1;
             var ijic = (Int32)(_depth_cm_grid_double[x, y] / (float)_count_at_grid_oint[x, y]);
-            DepthGrid.add_value(x, y, DepthConverter.Convert(ijic));
+            DepthGrid.add_value(x, y, DepthConverter.convert(ijic));
         }
     }
 

@@ -43,7 +43,7 @@ public sealed class DepthSpreader : DepthOperationBase
                 // empty cell. Only the centre cell below can fill an empty cell.
                 if (DepthGrid.depth_grid[y, x] == Int32.MaxValue)
                     continue;
-                DepthGrid.add_value(y, x, DepthGrid.depth_grid[y, x] != Int32.MaxValue ? Math.Max(DepthConverter.linearDataConverter(DepthGrid.depth_grid[y, x]), newPointSize) : newPointSize);
+                DepthGrid.add_value(y, x, DepthGrid.depth_grid[y, x] != Int32.MaxValue ? Math.Max(DepthConverter.convert(DepthGrid.depth_grid[y, x]), newPointSize) : newPointSize);
             }
         }
         // The centre cell always receives the full depth, or the larger of that and its stored
@@ -51,7 +51,7 @@ public sealed class DepthSpreader : DepthOperationBase
         if (!DepthGrid.within_bounds(xStart, yStart))
             return;
         if (DepthGrid.depth_grid[xStart, yStart] != Int32.MaxValue)
-            DepthGrid.add_value(xStart, yStart, Math.Max(DepthConverter.linearDataConverter(DepthGrid.depth_grid[xStart, yStart]), Depth));
+            DepthGrid.add_value(xStart, yStart, Math.Max(DepthConverter.convert(DepthGrid.depth_grid[xStart, yStart]), Depth));
         else
             DepthGrid.add_value(xStart, yStart, Depth);
     }

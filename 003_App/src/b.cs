@@ -1040,7 +1040,7 @@ public sealed class DepthHistogram
         // the volumes, band areas, count or average.
         if (this._grid.depth_grid[index1, index2] != int.MaxValue && this._grid.depth_grid[index1, index2] != 2147483646)
         {
-          double num3 = DepthConverter.FromGridValue(this._grid.depth_grid[index1, index2]);
+          double num3 = DepthConverter.convert(this._grid.depth_grid[index1, index2]);
           // Each cell adds its value divided by 100, times Resolution. Example: value 250 with
           // Resolution 4 adds 10.
           this.SetTotalVolume(this.GetTotalVolume() + num3 / 100.0 * this._grid.Resolution);

@@ -381,7 +381,7 @@ namespace Views
                     // cells as flat land, so land never widens the depth range used for centring.
                     if (depthGridded.depth_grid[x, y] != int.MaxValue && depthGridded.depth_grid[x,y] != 2147483646)
                     {
-                        var z = DepthConverter.ToMeters(depthGridded.depth_grid[x, y]) / 100d * (-1);
+                        var z = DepthConverter.convert(depthGridded.depth_grid[x, y]) / 100d * (-1);
                         min = Math.Min(min, z);
                         max = Math.Max(max, z);
                     }
@@ -422,7 +422,7 @@ namespace Views
                     {
                         if (ignoreLand || depthGridded.depth_grid[x, y] != 2147483646)
                         {
-                            double zLevel = DepthConverter.ToMeters(depthGridded.depth_grid[x, y]) / 100d * (-1);
+                            double zLevel = DepthConverter.convert(depthGridded.depth_grid[x, y]) / 100d * (-1);
                             if(depthGridded.depth_grid[x,y] == 2147483646)
                             {
                                 // Cells marked 2147483646 get a flat height taken from

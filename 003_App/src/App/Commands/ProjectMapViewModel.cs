@@ -557,7 +557,7 @@ namespace App.Commands
                         if (uninterpolatabledata || (dg.depth_grid[x, y] != UninterpolatableDepth))
                         {
                             // Create 3D Point
-                            double depthval = DepthConverter.ConvertDepth(dg.depth_grid[x, y]) / 100.0 * -1;
+                            double depthval = DepthConverter.convert(dg.depth_grid[x, y]) / 100.0 * -1;
 
                             if (dg.depth_grid[x, y] != UninterpolatableDepth)
                             {
