@@ -425,8 +425,8 @@ namespace LorroZo.Models
 
         /// <summary>
         /// A separable box filter, applied horizontally into counts and then vertically into the
-        /// result. Each pass repeats three times, but every repetition restarts from the same
-        /// input.
+        /// result. Each pass repeats three times, each repetition smoothing the previous one's
+        /// output.
         /// </summary>
         private gridded_depth_data running_average_filter(int kernelsizepixels)
         {
@@ -439,12 +439,15 @@ namespace LorroZo.Models
             var kernelwidth = 1 + kernelsizepixels * 2;
             Parallel.For(0, Height, j =>
             {
+                var row = new int[Width];
                 for (var difftime = 0; difftime < 3; difftime++)
                 {
+                    for (var i = 0; i < Width; ++i)
+                        row[i] = difftime == 0 ? _depth_grid[i, j] : counts[i, j];
                     var total_depth = new RunningAverage();
                     for (var i = 0; i < Math.Min(Width, kernelsizepixels + 1); ++i)
                     {
-                        total_depth.AddValue(_depth_grid[i, j]);
+                        total_depth.AddValue(row[i]);
                     }
 
                     var colmid = kernelsizepixels + 1;
@@ -455,19 +458,17 @@ namespace LorroZo.Models
                             counts[i, j] = total_depth.Average();
                         }
 
-                        if (colmid >= kernelwidth && i - kernelsizepixels - 1 >= 0)
+                        if (colmid >= kernelwidth && i - kernelsizepixels >= 0)
                         {
-                            total_depth.RemoveValue(_depth_grid[
-                                i - kernelsizepixels - 1,
-                                j]);
+                            total_depth.RemoveValue(row[
+                                i - kernelsizepixels]);
                         }
 
                         if (i + kernelsizepixels + 1 < Width)
                         {
                             colmid += 1;
-                            total_depth.AddValue(_depth_grid[
-                                i + kernelsizepixels + 1,
-                                j]);
+                            total_depth.AddValue(row[
+                                i + kernelsizepixels + 1]);
                         }
                     }
                 }
@@ -475,12 +476,15 @@ namespace LorroZo.Models
             var buffered = new gridded_depth_data(Extent, Resolution);
             Parallel.For(0, Width, i =>
             {
+                var column = new int[Height];
                 for (var difftime = 0; difftime < 3; difftime++)
                 {
+                    for (var j = 0; j < Height; ++j)
+                        column[j] = counts[i, j];
                     var total_depth = new RunningAverage();
                     for (var j = 0; j < Math.Min(Height, kernelsizepixels + 1); ++j)
                     {
-                        total_depth.AddValue(counts[i, j]);
+                        total_depth.AddValue(column[j]);
                     }
 
                     var rowmid = kernelsizepixels + 1;
@@ -501,20 +505,21 @@ namespace LorroZo.Models
                             buffered.fast_add_value(i, j, total_depth.Average());
                         }
 
+                        if (total_depth.GetCount() > 0)
+                            counts[i, j] = total_depth.Average();
+
                         if (rowmid >= kernelwidth &&
-                            j - kernelsizepixels - 1 >= 0)
+                            j - kernelsizepixels >= 0)
                         {
                             total_depth.RemoveValue(
-                                counts[i,
-                                    j - kernelsizepixels - 1]);
+                                column[j - kernelsizepixels]);
                         }
 
                         if (j + kernelsizepixels + 1 < Height)
                         {
                             rowmid += 1;
                             total_depth.AddValue(
-                                counts[i,
-                                    j + kernelsizepixels + 1]);
+                                column[j + kernelsizepixels + 1]);
                         }
                     }
                 }
