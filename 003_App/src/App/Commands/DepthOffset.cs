@@ -102,18 +102,18 @@ namespace App.Commands
 
 		public enum ForwardAftPosition {Forward,Aft}
 
-		public string UnitsString => TimeZoneConverter.GetUnitsString(null);
+		public string UnitsString => DepthUnitConverter.GetDepthSuffix(null);
 
 		public double PortStarboardValueUnits
 		{
-			get => TimeZoneConverter.ToDisplayUnits(GetPortStarboardDistance(), null);
+			get => DepthUnitConverter.FormatDepthValue(GetPortStarboardDistance(), null);
 			// Converts from display units before storing, so the stored distance stays in one unit
 			// whatever the display setting.
 			set
 			{
 				// Only the signed value is announced; the unit property itself raises no change
 				// notice.
-				SetPortStarboardDistance((TimeZoneConverter.FromDisplayUnits(value, null)));
+				SetPortStarboardDistance((DepthUnitConverter.ToCentimetres(value, null)));
 				OnPropertyChanged(nameof(PortStarboardValue));
 
 			}
@@ -121,10 +121,10 @@ namespace App.Commands
 
 		public double ForwardAftValueUnits
 		{
-			get => TimeZoneConverter.ToDisplayUnits(GetForwardAftDistance() ,null);
+			get => DepthUnitConverter.FormatDepthValue(GetForwardAftDistance() ,null);
 			set
 			{
-				SetForwardAftDistance(TimeZoneConverter.FromDisplayUnits(value, null));
+				SetForwardAftDistance(DepthUnitConverter.ToCentimetres(value, null));
 				OnPropertyChanged(nameof(ForwardAftValue));
 			}
 		}

@@ -108,7 +108,7 @@ namespace App.Commands {
         {
             get
             {
-                return TimeZoneConverter.ToTimeZoneTime(Model.StartDate, Model.TimeZone);
+                return DepthUnitConverter.ToDisplayTime(Model.StartDate, Model.TimeZone);
             }
         }
 
@@ -116,7 +116,7 @@ namespace App.Commands {
         {
             get
             {
-                return TimeZoneConverter.ToTimeZoneTime(Model.EndDate, Model.TimeZone);
+                return DepthUnitConverter.ToDisplayTime(Model.EndDate, Model.TimeZone);
             }
 
         }
@@ -141,7 +141,7 @@ namespace App.Commands {
 
         public DateTime SelectedDayDateTime
         {
-            get { return TimeZoneConverter.ToTimeZoneTime(SelectedDay, Model.TimeZone); }
+            get { return DepthUnitConverter.ToDisplayTime(SelectedDay, Model.TimeZone); }
             set
             {
                 // An earlier value is dropped silently, with no change notification, so a bound

@@ -24,8 +24,8 @@ namespace App.Commands
             // second binding is unset or holds another type.
             var timeZone = values[0] as TimeZoneInfo;
 
-            // TimeZoneConverter here is a type whose code is not in this file, not this converter.
-            var str = TimeZoneConverter.ConvertTimeByOffset(((DateTimeOffset)values[1]), timeZone);
+            // DepthUnitConverter shows the time in the time zone when times are shown as local.
+            var str = DepthUnitConverter.ToDisplayTime(((DateTimeOffset)values[1]), timeZone);
 
             // Fixed 24-hour sortable format; the culture argument is ignored.
             return str.ToString("yyyy-MM-dd HH:mm:ss");
