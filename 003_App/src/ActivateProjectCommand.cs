@@ -23,6 +23,6 @@ public sealed class ActivateProjectCommand : ICommand
         var project = ApplicationProjects.HandleOpenSavedProject(_projAsset, true);
         // A null result leaves the active view unchanged.
         if (project != null)
-            MainViewHost.Default.ActiveViewModel = project;
+            MainViewHost.Instance.ActiveViewModel = project;
     }
 }

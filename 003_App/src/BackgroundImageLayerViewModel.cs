@@ -41,7 +41,7 @@ public sealed class BackgroundImageLayerViewModel : SelectableItem
 
     public override void Edit()
     {
-        MainViewHost.Tabs.ActiveViewModel =
+        MainViewHost.Instance.ActiveViewModel =
             BaseViewModel.GetViewModel(BackgroundImage, true);
     }
 

@@ -66,7 +66,7 @@ public sealed class MapNode : SelectableItem
 
     public override void Edit()
     {
-        MainViewHost.MainWorkspaceController.ActiveViewModel = WorkspaceViewModel.FromModel(Map, true);
+        MainViewHost.Instance.ActiveViewModel = WorkspaceViewModel.FromModel(Map, true);
     }
 
     public override IEnumerable<object> ProvideMenuItems()

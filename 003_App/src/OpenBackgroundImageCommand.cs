@@ -95,7 +95,7 @@ internal sealed class OpenBackgroundImageCommand : ICommand
                 NamedRecord image = SQLStorage.Load(id);
 
                 WorkspaceManager.Instance.AddAsset(image);
-                MainViewHost.Current.ActiveViewModel = DockSite.ShowImageViewer(image, true);
+                MainViewHost.Instance.ActiveViewModel = DockSite.ShowImageViewer(image, true);
             }
 
         }
@@ -116,7 +116,7 @@ internal sealed class OpenBackgroundImageCommand : ICommand
         NamedRecord image = SQLStorage.Load(id);
 
         WorkspaceManager.Instance.AddAsset(image);
-        MainViewHost.Current.ActiveViewModel = DockSite.ShowImageViewer(image, true);
+        MainViewHost.Instance.ActiveViewModel = DockSite.ShowImageViewer(image, true);
     }
 
 

@@ -22,7 +22,7 @@ public sealed class PopOutCommand : ICommand
     {
         // Subscribes to the shared host for the lifetime of the process, so the command follows
         // active view changes while it is full screen.
-        MainViewHost.CurrentInstance.PropertyChanged += _currentInstance_PropertyChanged;
+        MainViewHost.Instance.PropertyChanged += _currentInstance_PropertyChanged;
     }
 
     public bool CanExecute(object parameter)
@@ -68,9 +68,9 @@ public sealed class PopOutCommand : ICommand
             currentFullsScreen = true;
         }
 
-        if (!isFullScreen && !currentFullsScreen && MainViewHost.CurrentInstance.ActiveViewModel != null)
+        if (!isFullScreen && !currentFullsScreen && MainViewHost.Instance.ActiveViewModel != null)
         {
-            pipWindow = MainViewHost.CurrentInstance.GetPipDockWindow(MainViewHost.CurrentInstance.ActiveViewModel);
+            pipWindow = MainViewHost.Instance.GetDockWindow(MainViewHost.Instance.ActiveViewModel);
             presenter = pipWindow.Content as ContentPresenter;
             // Content is detached from the dock window before it is attached elsewhere, because a
             // WPF element can have only one logical parent.
@@ -99,13 +99,13 @@ public sealed class PopOutCommand : ICommand
     /// </summary>
     private void _currentInstance_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
     {
-        if (e.PropertyName == "ActiveViewModel" && isFullScreen && pipWindow2 != null && MainViewHost.CurrentInstance.ActiveViewModel != null)
+        if (e.PropertyName == "ActiveViewModel" && isFullScreen && pipWindow2 != null && MainViewHost.Instance.ActiveViewModel != null)
         {
             pipWindow2.contentHost.Content = null;
             pipWindow.Content = presenter;
             pipWindow.Visibility = Visibility.Visible;
 
-            pipWindow = MainViewHost.CurrentInstance.GetPipDockWindow(MainViewHost.CurrentInstance.ActiveViewModel);
+            pipWindow = MainViewHost.Instance.GetDockWindow(MainViewHost.Instance.ActiveViewModel);
             presenter = pipWindow.Content as ContentPresenter;
             pipWindow.Content = null;
             pipWindow2.contentHost.Content = presenter;

@@ -890,7 +890,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
 
                 WorkspaceManager.Instance.AddAsset(new_track);
 
-                MainViewHost.SoftwareState.ActiveViewModel =
+                MainViewHost.Instance.ActiveViewModel =
                     ViewModelServiceProvider.CreateTrackViewModels(new_track, true);
 
                 _selectedTrackPoints.Clear();
@@ -982,7 +982,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
             ViewModelServiceProvider.CreateTrackViewModels(wpt.Track, true) as GPSDepthTrackViewModel;
         if (selected_track_vm != null)
         {
-            MainViewHost.SoftwareState.ActiveViewModel = selected_track_vm;
+            MainViewHost.Instance.ActiveViewModel = selected_track_vm;
             selected_track_vm.VisualProvider.DesiredExtent = _map_viz_provider.RenderExtent;
             selected_track_vm.track_point_display_vm.SelectTrackPoint(wpt);
         }
@@ -994,7 +994,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
             ViewModelServiceProvider.CreateTrackViewModels(wpt.Track, true) as GPSDepthTrackViewModel;
         if (selected_track_vm != null)
         {
-            MainViewHost.SoftwareState.ActiveViewModel = selected_track_vm;
+            MainViewHost.Instance.ActiveViewModel = selected_track_vm;
             selected_track_vm.VisualProvider.DesiredExtent = _map_viz_provider.RenderExtent;
             selected_track_vm.SonarPaneExpanded = true;
             selected_track_vm.track_point_display_vm.SelectTrackPoint(wpt);
@@ -1010,7 +1010,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
             ViewModelServiceProvider.CreateTrackViewModels(wpt.Track, true) as GPSDepthTrackViewModel;
         if (selected_track_vm != null)
         {
-            MainViewHost.SoftwareState.ActiveViewModel = selected_track_vm;
+            MainViewHost.Instance.ActiveViewModel = selected_track_vm;
             selected_track_vm.VisualProvider.DesiredExtent = _map_viz_provider.RenderExtent;
             selected_track_vm.ShowSidescan = true;
         }

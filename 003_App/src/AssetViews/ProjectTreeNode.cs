@@ -56,7 +56,7 @@ namespace AssetViews
         }
         protected void ShowMasterView()
         {
-            ContentHostViewModel.Instance.ActiveViewModel = GlobalMessageViewModel.Instance.MasterViewViewModel;
+            Views.MainViewHost.Instance.ActiveViewModel = GlobalMessageViewModel.Instance.MasterViewViewModel;
             // Zooms to the depth grid extent when the grid and its extent both exist, otherwise to
             // the project extent.
             GlobalMessageViewModel.Instance.MasterViewViewModel.TryGoToExtent(Model,((Project) Model).DepthGrid == null || ((Project) Model).DepthGrid.Extent == null ? ((Project)Model).Extent : ((Project)Model).DepthGrid.Extent);

@@ -110,7 +110,7 @@ namespace Views {
                         new ProjectActions.AddTrackToProjectCommand(project, track).Execute(null);
                         // The project view is activated first so that the track view activated at
                         // the end finishes as the selected tab.
-                        DockWorkspace.Instance.ActiveViewModel = TrackViewService.ljo(project, true);
+                        MainViewHost.Instance.ActiveViewModel = TrackViewService.ljo(project, true);
                         // SizeToLiveTrack is only set for a project created here, never for an
                         // existing one.
                         if (request.NewProject && request.SizeProjectToTrack) {
@@ -125,7 +125,7 @@ namespace Views {
                 trackView.VisualProvider.ShowBoatPosition = true;
                 trackView.VisualProvider.KeepBoatInView = true;
                 trackView.VisualProvider.ShowDataPanel = true;
-                DockWorkspace.Instance.ActiveViewModel = trackView;
+                MainViewHost.Instance.ActiveViewModel = trackView;
             }
             (System.Windows.Application.Current.MainWindow as MainShell).jsh();
         }

@@ -744,7 +744,7 @@ namespace Views
         public void ZoomTo(WaypointViewModel selectedTreeviewItem)
         {
             // Switches to the master map view first so the new extent applies to the visible map.
-            DockWorkspace.Instance.ActiveViewModel = MainViewModel.Instance.MasterViewViewModel;
+            MainViewHost.Instance.ActiveViewModel = MainViewModel.Instance.MasterViewViewModel;
             // Half-width of the box in degrees. 1/300 is about 0.00333, so a waypoint at latitude
             // 10 gives a box from about 9.99667 to 10.00333, a total of 1/150 degree on each axis.
             var margin = 1 / 300.0;
