@@ -1,5 +1,6 @@
-// Stand-in for DevComponents.WpfDock.DockSite: a plain DockPanel holding the split panels, with the
-// document area as Content, the attached DockSize, the layout string and the colour scheme call.
+// Stand-in for DevComponents.WpfDock.DockSite: a plain DockPanel holding the split panels, the last
+// of them the document area (Content), with the attached DockSize, the layout string and the colour
+// scheme call.
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -8,19 +9,15 @@ namespace DevComponents.WpfDock
 {
     public class DockSite : DockPanel
     {
-        public static readonly DependencyProperty ContentProperty = DependencyProperty.Register(
-            "Content", typeof(object), typeof(DockSite), new PropertyMetadata(null, OnContentChanged));
-
         public static readonly DependencyProperty DockSizeProperty = DependencyProperty.RegisterAttached(
             "DockSize", typeof(double), typeof(DockSite), new PropertyMetadata(double.NaN));
 
         /// <summary>
-        /// The document area; it is shown as the last child, filling the room the docked panels leave.
+        /// The document area: the last child, which fills the room the docked panels leave.
         /// </summary>
         public object Content
         {
-            get { return GetValue(ContentProperty); }
-            set { SetValue(ContentProperty, value); }
+            get { return Children.Count == 0 ? null : Children[Children.Count - 1]; }
         }
 
         /// <summary>
@@ -43,15 +40,6 @@ namespace DevComponents.WpfDock
         /// </summary>
         public void ChangeColorScheme(eDockVisualStyle style, Color baseColor)
         {
-        }
-
-        private static void OnContentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            var site = (DockSite)d;
-            if (e.OldValue is UIElement oldContent)
-                site.Children.Remove(oldContent);
-            if (e.NewValue is UIElement newContent)
-                site.Children.Add(newContent);
         }
     }
 }
