@@ -64,8 +64,8 @@ public sealed class BackgroundImageTreeItem : TreeNodeViewModel
     }
     protected void ShowInMasterView()
     {
-        MainViewHost.dje_zNBARL9H3_ejd.ActiveViewModel = dje_zT3UUD7EEYZE9B576FSK5R_ejd.dje_zNBARL9H3_ejd.MasterViewViewModel;
-        dje_zT3UUD7EEYZE9B576FSK5R_ejd.dje_zNBARL9H3_ejd.MasterViewViewModel.qyz(Model, (Model as BackgroundImage).Extent);
+        MainViewHost.dje_zNBARL9H3_ejd.ActiveViewModel = Views.MainViewModel.Instance.MasterViewViewModel;
+        Views.MainViewModel.Instance.MasterViewViewModel.qyz(Model, (Model as BackgroundImage).Extent);
     }
     public override object ToolTipValue =>   new Image() { Source = VisualAssetImageFactory.GetVisualImageSource(Model) };
 

@@ -180,8 +180,8 @@ public sealed class ContourGeneratorViewModel : ViewModelBase2
 
     private void background_worker_progress_changed(object sender, ProgressChangedEventArgs e)
     {
-        StatusBar.ProgressStatus.StatusText = "Generating Map Layers for " + _projectViewModel.Name + ": " + e.UserState?.ToString();
-        StatusBar.ProgressStatus.ProgressPercentage = e.ProgressPercentage;
+        Views.MainViewModel.StatusBarViewModel.StatusText = "Generating Map Layers for " + _projectViewModel.Name + ": " + e.UserState?.ToString();
+        Views.MainViewModel.StatusBarViewModel.ProgressPercentage = e.ProgressPercentage;
     }
 
     #region background_worker

@@ -113,11 +113,11 @@ public sealed class FolderBrowserModel : ViewModelBase2, IDropTarget, IDragSourc
             OnPropertyChanged("SelectedItem");
             if (selecteditem != null)
             {
-                WorkspaceViewModel.ProgressStatus.StatusText = selecteditem.Path;
+                Views.MainViewModel.StatusBarViewModel.StatusText = selecteditem.Path;
             }
             else
             {
-                WorkspaceViewModel.ProgressStatus.StatusText = string.Empty;
+                Views.MainViewModel.StatusBarViewModel.StatusText = string.Empty;
             }
         }
     }

@@ -89,7 +89,7 @@ internal sealed class ImageRepository : RepositoryBase
         foreach (var dr in a.Rows)
         {
             // Each id is loaded through its own query, so N rows cost N+1 queries.
-            l.Add(LoadImage((long) (dr as DataRow)[@"id"]));
+            l.Add(Load((long) (dr as DataRow)[@"id"]));
             if (ProgressChanged != null)
                 ProgressChanged(this,
                     new ProgressChangedEventArgs((int) ((++i * 100.0) / a.Rows.Count), progressMessage));

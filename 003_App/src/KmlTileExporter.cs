@@ -28,7 +28,7 @@ public sealed class KmlTileExporter
     /// </summary>
     private void SplitHandler()
     {
-        Views.MainViewModel.ProgressStatus.SetStatus(string.Format("Extracting tile ({0} of {1})", ++_currentTile, _tiles), (int)((double)(100*_currentTile)/_tiles));
+        Views.MainViewModel.StatusBarViewModel.SetStatus(string.Format("Extracting tile ({0} of {1})", ++_currentTile, _tiles), (int)((double)(100*_currentTile)/_tiles));
     }
 
     public void ExportKml(string filename, double pixelSpacing, LorroZo.Core.Geo.Geometry.GeographicExtent extent)

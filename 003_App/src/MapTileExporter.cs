@@ -176,12 +176,12 @@ public sealed class MapTileExporter {
                             for (blockRow = 0; blockRow < rowCount; blockRow++) {
                                 CroppedBitmap croppedBitmap = new CroppedBitmap(sourceImage, new Int32Rect(blockColumn * tileSize, blockRow * tileSize, tileSize, tileSize));
                                 WriteTile(croppedBitmap, column + blockColumn, row + blockRow, zoom, command);
-                                StatusBar.ProgressStatus.Update(string.Format(StringTable.Lookup(303945379), tilesetName, zoom), (100 * done++) / total);
+                                Views.MainViewModel.StatusBarViewModel.SetStatus(string.Format(StringTable.Lookup(303945379), tilesetName, zoom), (100 * done++) / total);
                             }
                         }
                     }
                 }
-                StatusBar.ProgressStatus.Update(StringTable.Lookup(303945550) + tilesetName + StringTable.Lookup(303945560), 100);
+                Views.MainViewModel.StatusBarViewModel.SetStatus(StringTable.Lookup(303945550) + tilesetName + StringTable.Lookup(303945560), 100);
                 transaction.Commit();
             } finally {
                 command?.Dispose();
@@ -208,7 +208,7 @@ public sealed class MapTileExporter {
                 int done = 0;
                 for (int column = minX; column <= maxX; column++) {
                     for (int row = minY; row <= maxY; row++) {
-                        StatusBar.ProgressStatus.Update(string.Format(StringTable.Lookup(303945379), tilesetName, zoom), (100 * done++) / total);
+                        Views.MainViewModel.StatusBarViewModel.SetStatus(string.Format(StringTable.Lookup(303945379), tilesetName, zoom), (100 * done++) / total);
                         BitmapSource tile = ComposeFromChildTiles(TileToExtent(column, row, zoom), zoom + 1, connection);
                         if (tile != null) {
                             WriteTile(tile, column, row, zoom, command);
@@ -218,7 +218,7 @@ public sealed class MapTileExporter {
                     // composing.
                     GC.Collect();
                 }
-                StatusBar.ProgressStatus.Update(StringTable.Lookup(303945550) + tilesetName + StringTable.Lookup(303945560), 100);
+                Views.MainViewModel.StatusBarViewModel.SetStatus(StringTable.Lookup(303945550) + tilesetName + StringTable.Lookup(303945560), 100);
                 transaction.Commit();
             } finally {
                 command?.Dispose();

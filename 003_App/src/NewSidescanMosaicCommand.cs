@@ -50,7 +50,7 @@ internal sealed class NewSidescanMosaicCommand : ICommand
             mosaic = ip.Load(ia) as SidescanMosaic;
             WorkspaceManager.Instance.AddAsset(mosaic);
             //Open the mosaic for manipulation
-            Views.MainViewHost.dje_zNBARL9H3_ejd.ActiveViewModel = Views.dje_zT3UUD7EEYZE9B576FSK5R_ejd.quo(mosaic, true);
+            Views.MainViewHost.dje_zNBARL9H3_ejd.ActiveViewModel = Views.MainViewModel.FindViewModel(mosaic, true);
         }
 
         (Application.Current.MainWindow as Views.MainWindow2).EndBusy();

@@ -10,6 +10,6 @@ public sealed class ShowMasterViewCommand : ICommand
     public void Execute(object parameter)
     {
         // Switches the main view host to the master view model.
-        Views.MainViewHost.dje_zNBARL9H3_ejd.ActiveViewModel = Views.dje_zT3UUD7EEYZE9B576FSK5R_ejd.dje_zNBARL9H3_ejd.MasterViewViewModel;
+        Views.MainViewHost.dje_zNBARL9H3_ejd.ActiveViewModel = Views.MainViewModel.Instance.MasterViewViewModel;
     }
 }

@@ -46,7 +46,7 @@ public sealed class TracerOverlay : GeographicExtentHolder
             var converted = context.Convert(GetTracerPoint().Value.X, GetTracerPoint().Value.Y);
             using (var dc = RenderOpen())
             {
-                if (MapDisplay.ProgressStatus.ShowTracer)
+                if (Views.MainViewModel.StatusBarViewModel.ShowTracer)
                 {
                     // Draws a circle with a radius of 10 at the converted screen point, in
                     // translucent black with a white outline.

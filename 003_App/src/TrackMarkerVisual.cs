@@ -82,7 +82,7 @@ public sealed class TrackMarkerVisual : DrawingVisualComponentAsset
                 case SelectableItem.SelectedState.MouseOver:
                     drawingContext.DrawEllipse(_route.BrushForTrackPoint(GetTrackPoint()), null, new Point(position.Value.X, position.Value.Y), 8, 8);
                     // Hovering over the marker also shows this sample's depth in the status bar.
-                    Views.StatusBar.ProgressStatus.Depth = GetTrackPoint().GetAdjustedDepth();
+                    Views.MainViewModel.StatusBarViewModel.Depth = GetTrackPoint().GetAdjustedDepth();
                     break;
                 case SelectableItem.SelectedState.Selected:
                     // With no visible extent, every longitude is less than MaxValue, so the label

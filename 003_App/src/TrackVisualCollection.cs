@@ -82,7 +82,7 @@ public sealed class TrackVisualCollection : VisualAssetLayerBase
     {
         if(tp != null)
         {
-            ApplicationViewModel.ProgressStatus.StatusText = TreeViewModels.Instance.TracksTreeViewModel.GetDates(tp.Track);
+            Views.MainViewModel.StatusBarViewModel.StatusText = TreeViewModels.Instance.TracksTreeViewModel.GetDates(tp.Track);
 
             _lastMouseOverTrackPointVisual = new TrackPointMenuItem(_avm, tp);
             _lastMouseOverTrackPointVisual.PropertyChanged += handle_visual_asset_property_changed;

@@ -18,7 +18,7 @@ public static class VisualAssetImageFactory
         if (value.GetType() == typeof(Project))
         {
             // A project with no open view model gets no thumbnail.
-            if (ApplicationViewModel.FindSelectableByDataObject(value as Project, false) is ProjectViewModel projectViewModel)
+            if (Views.MainViewModel.FindViewModel(value as Project, false) is ProjectViewModel projectViewModel)
             {
                 var r = new ProjectOverlayLayer(projectViewModel);
                 return r.ImageSource;

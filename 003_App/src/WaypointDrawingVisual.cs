@@ -93,12 +93,12 @@ public sealed class WaypointDrawingVisual : DrawingVisualComponentAsset
                 case SelectableItem.SelectedState.MouseOver:
                     renderCtx.DrawEllipse(Brushes.Aqua, null, point.Value, 5, 5);
                     // Hovering or selecting also pushes this depth to the shared status display.
-                    SharedData.ProgressStatus.Depth = this.spotDepth.DepthCm;
+                    Views.MainViewModel.StatusBarViewModel.Depth = this.spotDepth.DepthCm;
                     break;
                 case SelectableItem.SelectedState.Selected:
                 case SelectableItem.SelectedState.MultiSelected:
                     renderCtx.DrawEllipse(Brushes.Yellow, null, point.Value, 7, 7);
-                    SharedData.ProgressStatus.Depth = this.spotDepth.DepthCm;
+                    Views.MainViewModel.StatusBarViewModel.Depth = this.spotDepth.DepthCm;
                     break;
                 case SelectableItem.SelectedState.Dragging:
                     // With no view extent the midpoint is MaxValue, so every point counts as left

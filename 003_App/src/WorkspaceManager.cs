@@ -551,7 +551,7 @@ public sealed class WorkspaceManager : ViewModelBase2
         {
             AppState.AddRecentWorkspaceFile(filename);
 
-            MainViewModel.Instance.WorkspaceStartupDialogViewModel.CreateRecentFiles();
+            MainViewModel.Instance.WorkspaceStartupDialogViewModel.LoadRecentWorkspaces();
 
             System.Windows.Application.Current.MainWindow.Title = "LorroZo - " + Path.GetFileNameWithoutExtension(filename);
 

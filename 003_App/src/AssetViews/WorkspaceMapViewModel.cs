@@ -158,9 +158,9 @@ namespace AssetViews
                 q.Owner = Application.Current.MainWindow;
                 q.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 q.DataContext = DeleteSelectedItemsPopupViewModel;
-                (Application.Current.MainWindow as dje_zXH457ZYCVAXDYQ2L9X8RD_ejd).rhk();
+                (Application.Current.MainWindow as Views.MainWindow2).BeginBusy();
                 q.ShowDialog();
-                (Application.Current.MainWindow as dje_zXH457ZYCVAXDYQ2L9X8RD_ejd).rhl();
+                (Application.Current.MainWindow as Views.MainWindow2).EndBusy();
             }
         }
 

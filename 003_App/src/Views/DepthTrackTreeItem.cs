@@ -109,8 +109,8 @@ namespace Views
         protected void ShowDepthTrackView()
         {
 
-            MainViewHost.Instance.ActiveViewModel = MasterWindow.Instance.MasterViewViewModel;
-            MasterWindow.Instance.MasterViewViewModel.RenderAssetAsync(Model, ((GPSDepthTrack)Model).Extent);
+            MainViewHost.Instance.ActiveViewModel = MainViewModel.Instance.MasterViewViewModel;
+            MainViewModel.Instance.MasterViewViewModel.RenderAssetAsync(Model, ((GPSDepthTrack)Model).Extent);
         }
 
     }

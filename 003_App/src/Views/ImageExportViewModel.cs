@@ -231,8 +231,8 @@ namespace Views
         /// </summary>
         public async void WriteImageFileAsync(string filename)
         {
-            MainViewModel.ProgressStatus.IsIndeterminate = true;
-            MainViewModel.ProgressStatus.SetProgress("Exporting...", 0);
+            MainViewModel.StatusBarViewModel.IsIndeterminate = true;
+            MainViewModel.StatusBarViewModel.SetStatus("Exporting...", 0);
             var busyToken = BusyScope.Begin("Exporting image: " + filename);
             try
             {
@@ -262,8 +262,8 @@ namespace Views
             }
             finally
             {
-                MainViewModel.ProgressStatus.IsIndeterminate = false;
-                MainViewModel.ProgressStatus.SetProgress("Done", 0);
+                MainViewModel.StatusBarViewModel.IsIndeterminate = false;
+                MainViewModel.StatusBarViewModel.SetStatus("Done", 0);
                 // This runs on success and on failure, so the busy state and progress bar are
                 // always released.
                 BusyScope.End(busyToken);

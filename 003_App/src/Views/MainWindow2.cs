@@ -19,8 +19,8 @@ namespace Views {
 
         private void OnLoaded(object sender, System.Windows.RoutedEventArgs e) {
             this.DockHost.ChangeColorScheme((DevComponents.WpfDock.eDockVisualStyle)8, System.Windows.Media.Color.FromRgb(0, 63, 120));
-            ShellState.Instance.RegisterDockSite(this.DockHost);
-            ShellState.Instance.ActiveViewModel = ViewModelLocator.Instance.MasterViewViewModel;
+            MainViewHost.Instance.SetDockSite(this.DockHost);
+            MainViewHost.Instance.ActiveViewModel = MainViewModel.Instance.MasterViewViewModel;
             this.RestoreWindowState();
         }
 
@@ -88,6 +88,19 @@ namespace Views {
         public void ShowImages(WaypointViewModel waypoint) {
             this.imagesPopup.DataContext = waypoint.ImagesCollectionViewModel;
             this.imagesPopup.IsOpen = true;
+        }
+
+        /// <summary>
+        /// An image preview dims the window behind it without disabling it, since the preview
+        /// itself belongs to the window.
+        /// </summary>
+        public void OnPreviewPopupOpened() {
+            this.DimmingGrid.Opacity = 0.7;
+            this.DimmingGrid.Visibility = System.Windows.Visibility.Visible;
+        }
+
+        public void OnPreviewPopupClosed() {
+            this.DimmingGrid.Visibility = System.Windows.Visibility.Collapsed;
         }
 
         /// <summary>

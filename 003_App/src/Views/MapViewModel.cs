@@ -217,7 +217,7 @@ namespace Views {
         /// are skipped. Every item must be of the path type, or the foreach cast throws.
         /// </summary>
         internal void SimplifyPaths(IEnumerable<fe> paths, double level) {
-            ((MainShell)Application.Current.MainWindow).jsg();
+            ((MainWindow2)Application.Current.MainWindow).BeginBusy();
             var toSimplify = new List<dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd>();
             foreach (dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd path in paths) {
                 if (path.SimplifiedLevel < level) {
@@ -254,7 +254,7 @@ namespace Views {
             }
             progressWindow.Close();
             __n3073d642455807b1758cc5da(ResourceStrings.gcu(-904249844));
-            ((MainShell)Application.Current.MainWindow).jsh();
+            ((MainWindow2)Application.Current.MainWindow).EndBusy();
         }
 
         /// <summary>

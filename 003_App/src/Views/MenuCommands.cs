@@ -130,7 +130,7 @@ namespace Views
                 var id = repo.InsertWithOutParentProject(mos);
                 mos = repo.GetById(id) as LorroZo.Models.Mosaic.SidescanMosaic;
                 WorkspaceManager.Instance.AddAsset(mos);
-                ShellState.Instance.ActiveViewModel = TreeBrowserViewModel.GetViewModel(mos, true);
+                MainViewHost.Instance.ActiveViewModel = MainViewModel.FindViewModel(mos, true);
             }
             (Application.Current.MainWindow as MainWindow2).EndBusy();
 
@@ -213,7 +213,7 @@ namespace Views
                     if (project != null)
                     {
                         new TrackContextMenuGenerator.ProjectTracksCommand(project, track).Execute(null);
-                        ShellState.Instance.ActiveViewModel = TreeBrowserViewModel.GetViewModel(project, true);
+                        MainViewHost.Instance.ActiveViewModel = MainViewModel.FindViewModel(project, true);
                         // Sizing to the live track is only applied to a project made for this
                         // track, never to an existing one.
                         if (trackParams.NewProject && trackParams.SizeProjectToTrack)
@@ -225,11 +225,11 @@ namespace Views
 
                 // Selected last so the track, not the project, ends up as the active view with its
                 // boat position and data panel shown.
-                var trackViewModel = TreeBrowserViewModel.GetViewModel(track, true) as GPSDepthTrackViewModel;
+                var trackViewModel = MainViewModel.FindViewModel(track, true) as GPSDepthTrackViewModel;
                 trackViewModel.VisualProvider.ShowBoatPosition = true;
                 trackViewModel.VisualProvider.KeepBoatInView = true;
                 trackViewModel.VisualProvider.ShowDataPanel = true;
-                ShellState.Instance.ActiveViewModel = trackViewModel;
+                MainViewHost.Instance.ActiveViewModel = trackViewModel;
             }
             (Application.Current.MainWindow as MainWindow2).EndBusy();
         }

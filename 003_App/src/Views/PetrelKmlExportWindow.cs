@@ -29,7 +29,7 @@ namespace Views
 
         public async void SaveImageAsync(string kmzFileName)
         {
-            var busyId = BusyScope.enk(StringTable.Lookup(303862658) + kmzFileName);
+            var busyId = BusyScope.Begin(StringTable.Lookup(303862658) + kmzFileName);
             try
             {
                 await BackgroundRunner.nnl(() =>
@@ -45,8 +45,8 @@ namespace Views
                 ExceptionReporter.ReportException(ex);
             }
 
-            BusyScope.enl(busyId);
-            dje_zT3UUD7EEYZE9B576FSK5R_ejd.ProgressStatus.dph(StringTable.Lookup(303862696) + Path.GetFileName(kmzFileName) + StringTable.Lookup(303945560), 100);
+            BusyScope.End(busyId);
+            MainViewModel.StatusBarViewModel.SetStatus(StringTable.Lookup(303862696) + Path.GetFileName(kmzFileName) + StringTable.Lookup(303945560), 100);
         }
 
         #region Overrides of ExportOperation

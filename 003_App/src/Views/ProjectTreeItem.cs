@@ -50,10 +50,10 @@ namespace Views
 
         protected void ShowMasterView()
         {
-            MainViewHost.Instance.ActiveViewModel = MasterWindow.Instance.MasterViewViewModel;
+            MainViewHost.Instance.ActiveViewModel = MainViewModel.Instance.MasterViewViewModel;
             // The depth grid extent is used when a grid with an extent exists; otherwise the
             // project's own extent is used.
-            MasterWindow.Instance.MasterViewViewModel.RenderAssetAsync(Model, (Model as Project).DepthGrid?.Extent != null ? (Model as Project).DepthGrid.Extent : (Model as Project).Extent);
+            MainViewModel.Instance.MasterViewViewModel.RenderAssetAsync(Model, (Model as Project).DepthGrid?.Extent != null ? (Model as Project).DepthGrid.Extent : (Model as Project).Extent);
         }
 
       

@@ -887,7 +887,7 @@ namespace Views
             // the external tiler finishes.
             bool wasIndeterminate = MainViewModel.StatusBarViewModel.IsIndeterminate;
             MainViewModel.StatusBarViewModel.IsIndeterminate = true;
-            MainViewModel.StatusBarViewModel.UpdateStatus("Processing grid", 0);
+            MainViewModel.StatusBarViewModel.SetStatus("Processing grid", 0);
 
             string workingDir;
             string imageDir;
@@ -903,7 +903,7 @@ namespace Views
                 renderer.RenderToFile(Path.Combine(imageDir, ResourceStrings.GetString(-904254489)), selectedRegion, 8, false, false, true);
             }).ContinueWith(task =>
             {
-                MainViewModel.StatusBarViewModel.UpdateStatus(ResourceStrings.GetString(-904254586), 0);
+                MainViewModel.StatusBarViewModel.SetStatus(ResourceStrings.GetString(-904254586), 0);
                 RunProcess(MosaicPaths.CreateTilingProcess(fileThresholds, workingDir, imageDir, 0.125f, 16f, regionFile, imc.imc_options.eAtlasVersion.eAV_12), workingDir, outDir, wasIndeterminate);
             }, TaskScheduler.FromCurrentSynchronizationContext());
         }
@@ -950,7 +950,7 @@ namespace Views
                     {
                         IsLoading = false;
                         MainViewModel.StatusBarViewModel.IsIndeterminate = wasIndeterminate;
-                        MainViewModel.StatusBarViewModel.UpdateStatus(ResourceStrings.GetString(-904254477), 100);
+                        MainViewModel.StatusBarViewModel.SetStatus(ResourceStrings.GetString(-904254477), 100);
                     }
                 };
                 process.Start();
@@ -992,7 +992,7 @@ namespace Views
             {
                 IsLoading = false;
                 MainViewModel.StatusBarViewModel.IsIndeterminate = false;
-                MainViewModel.StatusBarViewModel.UpdateStatus(string.Format(ResourceStrings.GetString(-904254679), Path.GetFileName(filename)), 100);
+                MainViewModel.StatusBarViewModel.SetStatus(string.Format(ResourceStrings.GetString(-904254679), Path.GetFileName(filename)), 100);
             }, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
@@ -1006,7 +1006,7 @@ namespace Views
             bool compressOutput = compress;
 
             IsLoading = true;
-            MainViewModel.StatusBarViewModel.UpdateStatus(string.Format(ResourceStrings.GetString(-904255175), Path.GetFileName(file)), 0);
+            MainViewModel.StatusBarViewModel.SetStatus(string.Format(ResourceStrings.GetString(-904255175), Path.GetFileName(file)), 0);
             MainViewModel.StatusBarViewModel.IsIndeterminate = true;
 
             Task.Factory.StartNew(() =>
@@ -1016,7 +1016,7 @@ namespace Views
             }).ContinueWith(task =>
             {
                 MainViewModel.StatusBarViewModel.IsIndeterminate = false;
-                MainViewModel.StatusBarViewModel.UpdateStatus(string.Format(ResourceStrings.GetString(-904254716), Path.GetFileName(file)), 100);
+                MainViewModel.StatusBarViewModel.SetStatus(string.Format(ResourceStrings.GetString(-904254716), Path.GetFileName(file)), 100);
                 IsLoading = false;
             }, TaskScheduler.FromCurrentSynchronizationContext());
         }
@@ -1035,7 +1035,7 @@ namespace Views
                     ExportTrackCommandSource.OpenExportedFile(filename);
                 }
                 IsLoading = false;
-                MainViewModel.StatusBarViewModel.UpdateStatus(string.Format(ResourceStrings.GetString(-904254619), Path.GetFileName(filename)), 100);
+                MainViewModel.StatusBarViewModel.SetStatus(string.Format(ResourceStrings.GetString(-904254619), Path.GetFileName(filename)), 100);
             }, TaskScheduler.FromCurrentSynchronizationContext());
         }
 

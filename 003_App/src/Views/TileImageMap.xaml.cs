@@ -45,11 +45,11 @@ namespace Views
                 // shown before the size is worked out.
                 PreviewImage.GetBindingExpression(Image.SourceProperty).UpdateTarget();
                 UpdateImageSizeForSource();
-                (Application.Current.MainWindow as MainShell).OnPreviewPopupOpened();
+                (Application.Current.MainWindow as MainWindow2).OnPreviewPopupOpened();
             };
             Closed += (sender, args) =>
             {
-                (Application.Current.MainWindow as MainShell).OnPreviewPopupClosed();
+                (Application.Current.MainWindow as MainWindow2).OnPreviewPopupClosed();
             };
         }
 

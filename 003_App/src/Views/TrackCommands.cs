@@ -78,7 +78,7 @@ namespace Views {
             dialog.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
             dialog.DataContext = request;
 
-            (System.Windows.Application.Current.MainWindow as MainShell).jsg();
+            (System.Windows.Application.Current.MainWindow as MainWindow2).BeginBusy();
             if (dialog.ShowDialog() == true) {
                 LorroZo.Models.Serialization.GPSDepthTrackSerializer serializer = new LorroZo.Models.Serialization.GPSDepthTrackSerializer(WorkspaceManager.Instance.DB);
                 LorroZo.Models.GPSDepthTrack newTrack = new LorroZo.Models.GPSDepthTrack(new List<DepthSample>(), DateTimeOffset.Now, SettingsStore.imu(), null, null, null, 0L, 0L);
@@ -127,7 +127,7 @@ namespace Views {
                 trackView.VisualProvider.ShowDataPanel = true;
                 DockWorkspace.Instance.ActiveViewModel = trackView;
             }
-            (System.Windows.Application.Current.MainWindow as MainShell).jsh();
+            (System.Windows.Application.Current.MainWindow as MainWindow2).EndBusy();
         }
 
         private static void ShowHelp(object parameter) {

@@ -13,6 +13,12 @@ namespace Views
 			InitializeComponent();
 			// Done on Loaded because the box cannot take focus before the window is shown.
 			Loaded += (s, r) => { tbName.SelectAll(); tbName.Focus(); };
+			cbColour.ItemsSource = WaypointIconCache.Palette;
+		}
+
+		private void OnOk(object sender, RoutedEventArgs e)
+		{
+			DialogResult = true;
 		}
 	}
 }

@@ -51,11 +51,11 @@ namespace App.Converters{
 			this.PreviewImage.GetBindingExpression(Image.SourceProperty).UpdateTarget();
             this.PlaceInMiddleOfScreen();
 
-			(System.Windows.Application.Current.MainWindow as HostWindow).pwl();
+			(System.Windows.Application.Current.MainWindow as Views.MainWindow2).OnPreviewPopupOpened();
         }
 
         private void HandlePopupClosedState(object sender, EventArgs e) {
-			(System.Windows.Application.Current.MainWindow as HostWindow).pwm();
+			(System.Windows.Application.Current.MainWindow as Views.MainWindow2).OnPreviewPopupClosed();
 		}
 
         private void UpdatePos(object sender, System.ComponentModel.PropertyChangedEventArgs e) {

@@ -53,3 +53,6 @@ CREATE TABLE TideStationPoints (Id INTEGER PRIMARY KEY, TideStationId INTEGER, T
 -- TrackLayerMapItem: a point component's id is a MapLayerComponentData id, which also keys its
 -- attribute rows; its location is one row here.
 CREATE TABLE PointLocations (id INTEGER PRIMARY KEY, componentId INTEGER, latitude REAL, longitude REAL);
+
+-- RecentFiles: the asset views closed in the workspace, with the state each view saved.
+CREATE TABLE RecentAssets (Id INTEGER PRIMARY KEY, AssetType TEXT, AssetId INTEGER, State TEXT);

@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using LorroZo.Models;
+
+namespace Views
+{
+    /// <summary>
+    /// The application's shared view models: the master map, the start-up workspace list, the
+    /// status bar, and the view model opened for each workspace asset.
+    /// </summary>
+    public sealed class MainViewModel
+    {
+        public static readonly MainViewModel Instance = new MainViewModel();
+
+        private static readonly StatusBarViewModel statusBarViewModel = new StatusBarViewModel();
+
+        /// <summary>
+        /// The view model made for each asset, so an asset opens in the same view each time.
+        /// </summary>
+        private static readonly Dictionary<NamedRecord, ViewModelBase3> viewModels = new Dictionary<NamedRecord, ViewModelBase3>();
+
+        private GeoPlotterViewModel masterViewViewModel;
+
+        private StartupViewModel workspaceStartupDialogViewModel;
+
+        private MainViewModel()
+        {
+        }
+
+        public static StatusBarViewModel StatusBarViewModel => statusBarViewModel;
+
+        /// <summary>
+        /// Made on first use, after a workspace has registered its asset lists.
+        /// </summary>
+        public GeoPlotterViewModel MasterViewViewModel => masterViewViewModel ?? (masterViewViewModel = new GeoPlotterViewModel());
+
+        public StartupViewModel WorkspaceStartupDialogViewModel => workspaceStartupDialogViewModel ?? (workspaceStartupDialogViewModel = new StartupViewModel());
+
+        /// <summary>
+        /// Returns the view model of the asset; with create set, one is made for an asset that has
+        /// none yet. Null for an asset without one.
+        /// </summary>
+        public static ViewModelBase3 FindViewModel(NamedRecord model, bool create)
+        {
+            ViewModelBase3 viewModel;
+            if (!viewModels.TryGetValue(model, out viewModel) && create)
+            {
+                viewModel = CreateViewModel(model);
+                if (viewModel != null)
+                {
+                    viewModels[model] = viewModel;
+                }
+            }
+            return viewModel;
+        }
+
+        private static ViewModelBase3 CreateViewModel(NamedRecord model)
+        {
+            if (model is TideStation)
+            {
+                return new TideStationItem((TideStation)model);
+            }
+            if (model is BackgroundImage)
+            {
+                return new BackgroundImageViewModel((BackgroundImage)model);
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Drops the asset view models and the live track, so none holds on to the records of a
+        /// workspace being closed.
+        /// </summary>
+        public static void DeleteAllLiveData()
+        {
+            viewModels.Clear();
+            WorkspaceManager.Instance.LiveTrack = null;
+        }
+    }
+}
