@@ -287,7 +287,7 @@ namespace Views
             try
             {
                 var retCode = _client.lis(30u, 14u, true, false);
-                if (retCode == LicenseStatus.TrialExpired || retCode == LicenseStatus.TrialOverLocalMax)
+                if (retCode == LicenseClient.LicenseStatus.TrialExpired || retCode == LicenseClient.LicenseStatus.TrialOverLocalMax)
                 {
                     if (_client.liq())
                     {
@@ -295,7 +295,7 @@ namespace Views
                     }
                 }
 
-                SetIsActivated(retCode == LicenseStatus.Licensed || retCode == LicenseStatus.ExistingUser || retCode == LicenseStatus.NewUser);
+                SetIsActivated(retCode == LicenseClient.LicenseStatus.Licensed || retCode == LicenseClient.LicenseStatus.ExistingUser || retCode == LicenseClient.LicenseStatus.NewUser);
             }
             catch (MapDataException ex)
             {
