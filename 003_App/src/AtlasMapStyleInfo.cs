@@ -24,7 +24,7 @@ public sealed class AtlasMapStyleInfo
         MapStyleName = mapStyleName;
         CannotExportMap = !canExportMap;
         // A style is unavailable only when it needs a licence and the licence check fails.
-        _mapStyleNotAvailable = !availableWithoutLicense && !AppFeatures.LicenseStatus.dje_zNBARL9H3_ejd.IsLicensed;
+        _mapStyleNotAvailable = !availableWithoutLicense && !Views.LicenseStatus.Instance.IsLicensed;
     }
 
     /// <summary>

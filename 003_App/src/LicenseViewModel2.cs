@@ -130,7 +130,7 @@ internal sealed class LicenseViewModel2 : ViewModelBase
     {
         get
         {
-            if (LicenseStatus.HasVolumes() && LicenseStatus.Current.IsLicensed)
+            if (LicenseStatus.HasVolumes() && LicenseStatus.Instance.IsLicensed)
                 return StringTable.Lookup(303860518);
             return StringTable.Lookup(303860534);
         }
@@ -170,7 +170,7 @@ internal sealed class LicenseViewModel2 : ViewModelBase
     {
         get
         {
-            if (LicenseStatus.HasBluetooth() && LicenseStatus.Current.IsLicensed)
+            if (LicenseStatus.HasBluetooth() && LicenseStatus.Instance.IsLicensed)
                 return StringTable.Lookup(303860518);
             return StringTable.Lookup(303860534);
         }
@@ -181,7 +181,7 @@ internal sealed class LicenseViewModel2 : ViewModelBase
         get
         {
             // Side scan can be offered only on a licensed copy, unlike the other upgrades.
-            return new RelayCommand(a => ShowUpgradeDialog(UpgradeTarget.SideScan), a => !LicenseStatus.HasSideScan() && LicenseStatus.Current.IsLicensed);
+            return new RelayCommand(a => ShowUpgradeDialog(UpgradeTarget.SideScan), a => !LicenseStatus.HasSideScan() && LicenseStatus.Instance.IsLicensed);
         }
     }
 
@@ -195,7 +195,7 @@ internal sealed class LicenseViewModel2 : ViewModelBase
     {
         get
         {
-            if (LicenseStatus.HasSideScan() && LicenseStatus.Current.IsLicensed)
+            if (LicenseStatus.HasSideScan() && LicenseStatus.Instance.IsLicensed)
                 return StringTable.Lookup(303860518);
             return StringTable.Lookup(303860534);
         }
@@ -266,7 +266,7 @@ internal sealed class LicenseViewModel2 : ViewModelBase
 
     private void RefreshLicenseProperties()
     {
-        LicenseStatus.Current.RefreshEntitlements();
+        LicenseStatus.Instance.RefreshEntitlements();
         OnPropertyChanged(StringTable.Lookup(303926887));
         OnPropertyChanged(StringTable.Lookup(303926869));
         OnPropertyChanged(StringTable.Lookup(303860170));

@@ -10,7 +10,7 @@ internal sealed class NewSidescanMosaicCommand : ICommand
 {
     public event EventHandler CanExecuteChanged;
 
-    public bool CanExecute(object parameter) { return Views.LicenseStatus.dje_zNBARL9H3_ejd.SideScanEnabled; }
+    public bool CanExecute(object parameter) { return Views.LicenseStatus.Instance.SideScanEnabled; }
 
     public void Execute(object parameter)
     {

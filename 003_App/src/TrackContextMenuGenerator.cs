@@ -97,12 +97,12 @@ public sealed class TrackContextMenuGenerator : ContextMenuGenerator
 
         // The mosaic submenu exists only under a sidescan licence; without one the menu holds just
         // the project and contour entries.
-        if (Views.LicenseStatus.Current.SideScanEnabled)
+        if (Views.LicenseStatus.Instance.SideScanEnabled)
         {
             // Only tracks with sidescan data go to the mosaic commands; the other selected tracks
             // are left out.
             var sidescanTracks = tracks.Where(t => t.HasSidescan).ToList();
-            var mosaicEnabled = sidescanTracks.Count > 0 && Views.LicenseStatus.Current.SideScanEnabled;
+            var mosaicEnabled = sidescanTracks.Count > 0 && Views.LicenseStatus.Instance.SideScanEnabled;
 
             var mosaicMenu = new MenuItem
             {

@@ -68,7 +68,7 @@ public sealed class TrackPointMenuItem : SelectableItem
                     Width = 16d
                 },
                 Command = new RelayCommand(new Action<object>(OnShowSidescan),
-                    new Predicate<object>(parameter => TrackPoint.Track.HasSidescan && LicenseStatus.Current.SideScanEnabled))
+                    new Predicate<object>(parameter => TrackPoint.Track.HasSidescan && LicenseStatus.Instance.SideScanEnabled))
             }
         };
 

@@ -285,7 +285,7 @@ public sealed class ExportImageViewModel : ViewModelBase
   /// </summary>
   public ICommand ExportImage => new RelayCommand(new Action<object>(this.ExportImageCommand), new Predicate<object>(this.CanExportImage));
 
-  public bool IsTrial => LicenseStatus.Current.IsTrial;
+  public bool IsTrial => LicenseStatus.Instance.IsTrial;
 
 
   private void ExportImageCommand()

@@ -88,7 +88,7 @@ namespace AssetViews
             }
         }
 
-        public ICommand WriteFile => new RelayCommand(OnWriteFile, a => dje_zA3T4J5BJ9VD7BTZ46VGYE_ejd.pls());
+        public ICommand WriteFile => new RelayCommand(OnWriteFile, a => Views.LicenseManager.GetIsActivated());
 
         public eExportFormat ExportFormat
         {

@@ -67,7 +67,7 @@ namespace Views
         /// The command is enabled only while the product is activated. Save still checks
         /// ExportGuard on its own, and each get creates a new command object.
         /// </summary>
-        public ICommand WriteFile => new RelayCommand(a => Save(), a => Activation.GetIsActivated());
+        public ICommand WriteFile => new RelayCommand(a => Save(), a => LicenseManager.GetIsActivated());
 
         public eExportFormat ExportFormat
         {

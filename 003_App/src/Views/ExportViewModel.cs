@@ -71,7 +71,7 @@ namespace Views
         /// A new command object is built on every read. Whether it can run depends only on
         /// activation, so the export guard is checked again inside the export.
         /// </summary>
-        public System.Windows.Input.ICommand WriteFile => new RelayCommand(new System.Action<object>(OnWriteFile), new System.Predicate<object>((object parameter) => { return ActivationStatus.GetIsActivated(); }));
+        public System.Windows.Input.ICommand WriteFile => new RelayCommand(new System.Action<object>(OnWriteFile), new System.Predicate<object>((object parameter) => { return LicenseManager.GetIsActivated(); }));
 
         public LorroZo.ViewModels.eExportFormat ExportFormat
         {

@@ -104,7 +104,7 @@ namespace Views
                     {
                         ApplyChanges();
                     },
-                    o => LicenceState.GetIsActivated());
+                    o => LicenseManager.GetIsActivated());
             }
         }
         #endregion

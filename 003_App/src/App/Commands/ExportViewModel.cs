@@ -75,7 +75,7 @@ namespace App.Commands
 			get
 			{
 				// A new command each read; it can run only while licensed.
-				return new RelayCommand(OnWriteFile, (object parameter) => LicenseManager.IsLicensed());
+				return new RelayCommand(OnWriteFile, (object parameter) => Views.LicenseManager.GetIsActivated());
 			}
 		}
 		public LorroZo.ViewModels.eExportFormat ExportFormat

@@ -88,7 +88,7 @@ namespace App.Commands
             {
                 // A new command is built on every get. It is enabled only while the licence check
                 // passes.
-                return new RelayCommand(_ => WriteToFile(), _ => LicenseManager.IsLicensed());
+                return new RelayCommand(_ => WriteToFile(), _ => Views.LicenseManager.GetIsActivated());
             }
         }
 
