@@ -9,7 +9,17 @@ using LorroZo.Database;
 /// </summary>
 public abstract class RepositoryBase
 {
+    /// <summary>
+    /// Dates are stored as UTC text in the round-trip format, which DateTimeOffset.Parse reads back.
+    /// </summary>
+    protected const string UTCDateStorageFormat = "o";
+
     protected readonly SQLiteDatabase Database;
+
+    /// <summary>
+    /// The table of the repository's own rows, for those that name it.
+    /// </summary>
+    protected readonly string _tableName;
 
     /// <summary>
     /// Set by the caller to hear the progress of LoadAll.
@@ -19,6 +29,11 @@ public abstract class RepositoryBase
     protected RepositoryBase(SQLiteDatabase database)
     {
         Database = database;
+    }
+
+    protected RepositoryBase(SQLiteDatabase database, string tableName) : this(database)
+    {
+        _tableName = tableName;
     }
 
     /// <summary>

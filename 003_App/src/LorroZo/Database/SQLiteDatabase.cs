@@ -43,6 +43,11 @@ namespace LorroZo.Database
             return table;
         }
 
+        public int ExecuteNonQuery(string sql)
+        {
+            return ExecuteNonQuery(sql, false);
+        }
+
         /// <summary>
         /// Runs one or more statements; with inTransaction they are committed together.
         /// </summary>

@@ -53,3 +53,12 @@ CREATE TABLE TideStationPoints (Id INTEGER PRIMARY KEY, TideStationId INTEGER, T
 -- TrackLayerMapItem: a point component's id is a MapLayerComponentData id, which also keys its
 -- attribute rows; its location is one row here.
 CREATE TABLE PointLocations (id INTEGER PRIMARY KEY, componentId INTEGER, latitude REAL, longitude REAL);
+
+-- GPSDepthTrackSerializer: a track row, the links from a track to its hardness layers, and each
+-- track's own set of tide points (UTC ticks, offset in cm).
+CREATE TABLE GPSDepthTracks (Id INTEGER PRIMARY KEY, Name TEXT, StartTimeUTC TEXT, TimeZone TEXT,
+    OriginalFilename TEXT, ConeAngle INTEGER, KeelOffset INTEGER, TideInfoSource TEXT, TideStationId INTEGER,
+    UserTidePointsId INTEGER);
+CREATE TABLE TrackHardnessLayers (Id INTEGER PRIMARY KEY, TrackId INTEGER, HardnessLayerId INTEGER);
+CREATE TABLE UserTidePointSets (Id INTEGER PRIMARY KEY);
+CREATE TABLE UserTidePoints (Id INTEGER PRIMARY KEY, SetId INTEGER, TimeUtcTicks INTEGER, DepthCM REAL);

@@ -1,10 +1,11 @@
 namespace LorroZo.Models.Serialization
 {
     /// <summary>
-    /// The column names of the depth track table, as the serializer's plain SQL writes and reads them.
+    /// The depth track table and its column names, as the serializer's plain SQL writes and reads them.
     /// </summary>
     internal static class DBFieldAndTableNames
     {
+        public const string TableName = "GPSDepthTracks";
         public const string ID = "Id";
         public const string Name = "Name";
         public const string StartTimeUTC = "StartTimeUTC";
