@@ -64,4 +64,14 @@ public class BottomHardnessSource : ViewModelBase2
     {
         get { return AvailableHardnessTypes.Count > 0; }
     }
+
+    public void AddHardnessLayer(HardnessLayer hardnessLayer)
+    {
+        if (!HardnessLayers.ContainsKey(hardnessLayer.bottom_type))
+        {
+            // A bottom type already present is ignored, so its handler is never attached twice.
+            hardnessLayer.HardnessLayerUpdated += OnHardnessUpdated;
+            HardnessLayers[hardnessLayer.bottom_type] = hardnessLayer;
+        }
+    }
 }

@@ -62,16 +62,6 @@ public sealed class HardnessLayerManager : BottomHardnessSource
         }
     }
 
-    public void AddHardnessLayer(HardnessTrackLayer hardnessLayer)
-    {
-        if (!HardnessLayers.ContainsKey(hardnessLayer.bottom_type))
-        {
-            // A bottom type already present is ignored, so its handler is never attached twice.
-            hardnessLayer.HardnessLayerUpdated += OnHardnessUpdated;
-            HardnessLayers[hardnessLayer.bottom_type] = hardnessLayer;
-        }
-    }
-
     private void GenerateLayersWithCurrentHardnessDataSets()
     {
         // Only types without a layer get one, so repeated collection changes never rebuild or

@@ -89,7 +89,7 @@ public sealed class HardnessTrackLayer : HardnessLayer
             {
                 // Unfiltered values (isWhiteList false) give the raw range before the filter is
                 // applied.
-                _th = ComputeSample(point, track.hardness_manager, false).GetNoDataValue();
+                _th = ComputeSample(point, track.hardness_manager, false).GetValue();
                 
                 //skip points that aren't on a hardness layer - their raw value will be -1
                 if(_th != -1)
@@ -166,7 +166,7 @@ public sealed class HardnessTrackLayer : HardnessLayer
     /// </summary>
     private double _RawHardness(HardnessTrackLayer layer, DepthSample GPSPoint, BottomHardnessSource _h)
     {
-        double theval = layer.AdjustValue(_h.lno(GPSPoint, layer.bottom_type), GPSPoint.GetAdjustedDepth(), true);
+        double theval = layer.AdjustValue(GPSPoint.GetStoredHardness(layer.bottom_type), GPSPoint.GetAdjustedDepth(), true);
 
         // Equal min and max hardness on the managed layer divides by zero.
         return theval == -1 ? -1 : (theval - _HardnessLayers.HardnessLayers[layer.bottom_type].min_hardness) / (_HardnessLayers.HardnessLayers[layer.bottom_type].max_hardness - _HardnessLayers.HardnessLayers[layer.bottom_type].min_hardness);
@@ -179,7 +179,7 @@ public sealed class HardnessTrackLayer : HardnessLayer
     {
         if (GPSPoint.Track.hardness_manager != null)
         {
-            return ComputeSample(GPSPoint, GPSPoint.Track.hardness_manager, true).GetNoDataValue();
+            return ComputeSample(GPSPoint, GPSPoint.Track.hardness_manager, true).GetValue();
         }
         else { return -1; }
     }
@@ -227,7 +227,7 @@ public sealed class HardnessTrackLayer : HardnessLayer
         }
         else
         {
-            return new HardnessCell((Double)GPSPoint.Latitude, (Double)GPSPoint.Longitude, GPSPoint.GetAdjustedDepth(), AdjustValue(hm.lno(GPSPoint, bottom_type), GPSPoint.GetAdjustedDepth(), isWhiteList));
+            return new HardnessCell((Double)GPSPoint.Latitude, (Double)GPSPoint.Longitude, GPSPoint.GetAdjustedDepth(), AdjustValue(GPSPoint.GetStoredHardness(bottom_type), GPSPoint.GetAdjustedDepth(), isWhiteList));
         }
     }
 }

@@ -35,7 +35,7 @@ public sealed class ProjectRepository : RepositoryBase
         lookupvalues["GridResolutionMode"] = type.GridResolutionMode.ToString();
         lookupvalues["GridResolution"] = type.MapGridResolution.ToString(CultureInfo.InvariantCulture);
         lookupvalues["SmoothingVal"] = type.SmoothingKernelSize.ToString(CultureInfo.InvariantCulture);
-        // Booleans are stored as 1 or 0 and read back with a bool cast in LoadProject.
+        // Booleans are stored as 1 or 0 and read back with a bool cast in Load.
         lookupvalues["ShowMinorContours"] = (type.ShowMinorContourLevels ? 1 : 0).ToString(CultureInfo.InvariantCulture);
         lookupvalues["ContourSpacingIndex"] = type.ContourSpacingIndex.ToString(CultureInfo.InvariantCulture);
         lookupvalues["MaxInterpolation"] = type.MaxInterpolation.ToString(CultureInfo.InvariantCulture);
@@ -72,7 +72,7 @@ public sealed class ProjectRepository : RepositoryBase
     public void SetItemsByType(Dictionary<Type, List<NamedRecord>> rd) => ReadObjects = rd;
     public override List<NamedRecord> LoadAll(Dictionary<Type, List<NamedRecord>> readObjects)
     {
-        // The object set passed in is kept so that LoadProject can resolve track Ids against it.
+        // The object set passed in is kept so that Load can resolve track Ids against it.
         // GetItemsByType and SetItemsByType expose this same reference.
         ReadObjects = readObjects;
         var outstring = "Reading Projects";
@@ -82,7 +82,7 @@ public sealed class ProjectRepository : RepositoryBase
         int counter = 0;
         foreach (DataRow row in select.Rows)
         {
-            outval.Add(LoadProject((long)row["Id"]));
+            outval.Add(Load((long)row["Id"]));
             // Progress is reported as a whole percentage after each project is loaded. Example:
             // after the 3rd of 8 projects, 3 * 100.0 / 8 = 37.5, which is reported as 37. When
             // there are no projects, only the initial 0 is reported.
@@ -155,7 +155,7 @@ public sealed class ProjectRepository : RepositoryBase
             NeedsGenerate = (bool)t.Rows[0]["NeedsGenerate"]
         };
         // The map range is restored only when all four bounds are present. A partial set leaves
-        // DefinedMapRange null, which matches how InsertProject writes either all four columns or
+        // DefinedMapRange null, which matches how Insert writes either all four columns or
         // none.
         if (!t.Rows[0].IsNull("DefinedRangeMinLong") && !t.Rows[0].IsNull("DefinedRangeMinLat") &&
                  !t.Rows[0].IsNull("DefinedRangeMaxLong") && !t.Rows[0].IsNull("DefinedRangeMaxLat"))
@@ -280,7 +280,7 @@ public sealed class ProjectRepository : RepositoryBase
         {
             polyid = (long)((DataRow)row)["HardnessPolyLineId"];
             eBottomType ebt = plgetter.GetBottomType(polyid);
-            var bpl = new HardnessTrackLayer(plgetter.GetPolyLine(polyid),
+            var bpl = new HardnessTrackLayer(plgetter.GetSettings(polyid),
                     cp.ComponentTracks,
                     ebt, cp.hardness_manager)
             { Id = polyid };
@@ -427,7 +427,7 @@ public sealed class ProjectRepository : RepositoryBase
     public void UpdateName(Project project)
     {
         Dictionary<string, string> lookupvalues = new Dictionary<string, string>();
-        // Unlike InsertProject, the name is stored here without TextEscaper.Sanitize.
+        // Unlike Insert, the name is stored here without TextEscaper.Sanitize.
         lookupvalues["Name"] = project.Name;
         Database.Update("Projects", lookupvalues, string.Format("ID = {0}", project.Id.ToString(CultureInfo.InvariantCulture)));
     }

@@ -9,11 +9,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows;
 using DotSpatial.Topology;
-using LorroZo.BottomHardness;
 using LorroZo.Database;
-using LorroZo.FileHandling.NativeImporters;
-using LorroZo.MVVM;
-using LorroZo.Utilities;
 using Point = System.Windows.Point;
 
 namespace LorroZo.Models.Serialization
@@ -53,7 +49,7 @@ namespace LorroZo.Models.Serialization
         private static readonly string SelectProfilePointsSql = StringTable.cen(1109227819);
 
         private Dictionary<Type, List<NamedRecord>> _assets;
-        public GPSDepthTrackSerializer(SQLiteDatabase database) : base(database) { }
+        public GPSDepthTrackSerializer(SQLiteDatabase database) : base(database, DBFieldAndTableNames.TableName) { }
 
          private static string GetFilename (string fullpath)
          {
@@ -95,12 +91,12 @@ namespace LorroZo.Models.Serialization
 
             if (track.hardness_manager != null)
             {
-                var hardnessSerializer = new HardnessLayerLoader(Database);
+                var hardnessSerializer = new HardnessLayerRepository(Database);
                 foreach (var hardnessLayer in track.hardness_manager.HardnessLayers)
                 {
                     // Each layer gets a new id here, and that id is used for both the mapping row
                     // and the values.
-                    long id = hardnessSerializer.gvy(hardnessLayer.Value);
+                    long id = hardnessSerializer.WriteObject(hardnessLayer.Value);
                     InsertHardnessValues(track.Track_points, tmpTrackID, id, hardnessLayer.Key);
                 }
             }
@@ -376,7 +372,7 @@ namespace LorroZo.Models.Serialization
         /// </summary>
         public override List<NamedRecord> LoadAll(Dictionary<Type, List<NamedRecord>> assets)
         {
-            // LoadTrack reads this field to look up tide stations, so it must be set before any
+            // Load reads this field to look up tide stations, so it must be set before any
             // work item starts.
             _assets = assets;
             string message = "Importing Tracks...";
@@ -402,7 +398,7 @@ namespace LorroZo.Models.Serialization
                                 // row is the loop variable. Each iteration of a foreach gets its
                                 // own variable in C# 5 and later, so each work item loads its own
                                 // row.
-                                retVal.Add(LoadTrack((long)row[DBFieldAndTableNames.ID]));
+                                retVal.Add(Load((long)row[DBFieldAndTableNames.ID]));
                             }
                             catch (Exception ex)
                             {
@@ -506,8 +502,8 @@ namespace LorroZo.Models.Serialization
                 // track itself.
                 foreach (var layer in layers)
                 {
-                    var layerSettings = HardnessLayerLoader.gvx(layer.Item2, dbConnection);
-                    retVal.hardness_manager.lzh(new HardnessLayerEntry(layerSettings, retVal, layer.Item1) { Id = layer.Item2 });
+                    var layerSettings = new HardnessLayerRepository(Database).GetSettings(layer.Item2);
+                    retVal.hardness_manager.AddHardnessLayer(new HardnessLayerEntry(layerSettings, retVal, layer.Item1) { Id = layer.Item2 });
                 }
                 dbConnection.Close();
                 return retVal;
