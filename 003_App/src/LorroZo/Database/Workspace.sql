@@ -62,3 +62,6 @@ CREATE TABLE GPSDepthTracks (Id INTEGER PRIMARY KEY, Name TEXT, StartTimeUTC TEX
 CREATE TABLE TrackHardnessLayers (Id INTEGER PRIMARY KEY, TrackId INTEGER, HardnessLayerId INTEGER);
 CREATE TABLE UserTidePointSets (Id INTEGER PRIMARY KEY);
 CREATE TABLE UserTidePoints (Id INTEGER PRIMARY KEY, SetId INTEGER, TimeUtcTicks INTEGER, DepthCM REAL);
+-- HardnessLayerRepository: a hardness layer's bottom type and settings (no filter end stored as NULL).
+CREATE TABLE HardnessLayers (Id INTEGER PRIMARY KEY, HardnessType TEXT, MinValueFilter REAL, MaxValueFilter REAL,
+    ApplyFilterValues BOOLEAN, Contrast REAL, Brightness REAL, DepthCompensation REAL);
