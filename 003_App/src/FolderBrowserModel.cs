@@ -113,11 +113,11 @@ public sealed class FolderBrowserModel : ViewModelBase2, IDropTarget, IDragSourc
             OnPropertyChanged("SelectedItem");
             if (selecteditem != null)
             {
-                WorkspaceViewModel.ProgressStatus.StatusText = selecteditem.Path;
+                Views.MainViewModel.StatusBarViewModel.StatusText = selecteditem.Path;
             }
             else
             {
-                WorkspaceViewModel.ProgressStatus.StatusText = string.Empty;
+                Views.MainViewModel.StatusBarViewModel.StatusText = string.Empty;
             }
         }
     }
@@ -207,7 +207,7 @@ public sealed class FolderBrowserModel : ViewModelBase2, IDropTarget, IDragSourc
         // view in turn, so the last one ends up shown.
         foreach (TreeNodeViewModel item in SelectedItems.Where(a => (!(a is WorkspaceFolderNode) && a.ShowEdit)))
         {
-            MainViewHost.MainWorkspaceController.ActiveViewModel = WorkspaceViewModel.FromModel(item.Model, true);
+            MainViewHost.Instance.ActiveViewModel = WorkspaceViewModel.FromModel(item.Model, true);
         }
     }
 

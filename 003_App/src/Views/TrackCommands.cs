@@ -78,7 +78,7 @@ namespace Views {
             dialog.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
             dialog.DataContext = request;
 
-            (System.Windows.Application.Current.MainWindow as MainShell).jsg();
+            (System.Windows.Application.Current.MainWindow as MainWindow2).BeginBusy();
             if (dialog.ShowDialog() == true) {
                 LorroZo.Models.Serialization.GPSDepthTrackSerializer serializer = new LorroZo.Models.Serialization.GPSDepthTrackSerializer(WorkspaceManager.Instance.DB);
                 LorroZo.Models.GPSDepthTrack newTrack = new LorroZo.Models.GPSDepthTrack(new List<DepthSample>(), DateTimeOffset.Now, SettingsStore.imu(), null, null, null, 0L, 0L);
@@ -110,7 +110,7 @@ namespace Views {
                         new ProjectActions.AddTrackToProjectCommand(project, track).Execute(null);
                         // The project view is activated first so that the track view activated at
                         // the end finishes as the selected tab.
-                        DockWorkspace.Instance.ActiveViewModel = TrackViewService.ljo(project, true);
+                        MainViewHost.Instance.ActiveViewModel = TrackViewService.ljo(project, true);
                         // SizeToLiveTrack is only set for a project created here, never for an
                         // existing one.
                         if (request.NewProject && request.SizeProjectToTrack) {
@@ -125,9 +125,9 @@ namespace Views {
                 trackView.VisualProvider.ShowBoatPosition = true;
                 trackView.VisualProvider.KeepBoatInView = true;
                 trackView.VisualProvider.ShowDataPanel = true;
-                DockWorkspace.Instance.ActiveViewModel = trackView;
+                MainViewHost.Instance.ActiveViewModel = trackView;
             }
-            (System.Windows.Application.Current.MainWindow as MainShell).jsh();
+            (System.Windows.Application.Current.MainWindow as MainWindow2).EndBusy();
         }
 
         private static void ShowHelp(object parameter) {

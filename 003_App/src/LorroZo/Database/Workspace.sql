@@ -65,3 +65,5 @@ CREATE TABLE UserTidePoints (Id INTEGER PRIMARY KEY, SetId INTEGER, TimeUtcTicks
 -- HardnessLayerRepository: a hardness layer's bottom type and settings (no filter end stored as NULL).
 CREATE TABLE HardnessLayers (Id INTEGER PRIMARY KEY, HardnessType TEXT, MinValueFilter REAL, MaxValueFilter REAL,
     ApplyFilterValues BOOLEAN, Contrast REAL, Brightness REAL, DepthCompensation REAL);
+-- RecentFiles: the asset views closed in the workspace, with the state each view saved.
+CREATE TABLE RecentAssets (Id INTEGER PRIMARY KEY, AssetType TEXT, AssetId INTEGER, State TEXT);
