@@ -54,5 +54,16 @@ CREATE TABLE TideStationPoints (Id INTEGER PRIMARY KEY, TideStationId INTEGER, T
 -- attribute rows; its location is one row here.
 CREATE TABLE PointLocations (id INTEGER PRIMARY KEY, componentId INTEGER, latitude REAL, longitude REAL);
 
+-- GPSDepthTrackSerializer: a track row, the links from a track to its hardness layers, and each
+-- track's own set of tide points (UTC ticks, offset in cm).
+CREATE TABLE GPSDepthTracks (Id INTEGER PRIMARY KEY, Name TEXT, StartTimeUTC TEXT, TimeZone TEXT,
+    OriginalFilename TEXT, ConeAngle INTEGER, KeelOffset INTEGER, TideInfoSource TEXT, TideStationId INTEGER,
+    UserTidePointsId INTEGER);
+CREATE TABLE TrackHardnessLayers (Id INTEGER PRIMARY KEY, TrackId INTEGER, HardnessLayerId INTEGER);
+CREATE TABLE UserTidePointSets (Id INTEGER PRIMARY KEY);
+CREATE TABLE UserTidePoints (Id INTEGER PRIMARY KEY, SetId INTEGER, TimeUtcTicks INTEGER, DepthCM REAL);
+-- HardnessLayerRepository: a hardness layer's bottom type and settings (no filter end stored as NULL).
+CREATE TABLE HardnessLayers (Id INTEGER PRIMARY KEY, HardnessType TEXT, MinValueFilter REAL, MaxValueFilter REAL,
+    ApplyFilterValues BOOLEAN, Contrast REAL, Brightness REAL, DepthCompensation REAL);
 -- RecentFiles: the asset views closed in the workspace, with the state each view saved.
 CREATE TABLE RecentAssets (Id INTEGER PRIMARY KEY, AssetType TEXT, AssetId INTEGER, State TEXT);
