@@ -18,175 +18,190 @@ using LorroZo.Properties;
 /// </summary>
 public static class AppState
 {
-	private static Settings S => Settings.GetInstance();
+	/// <summary>
+	/// Reads a setting by its property name, the key ApplicationSettingsBase gives it (the generated
+	/// properties look their keys up through the hidden string table).
+	/// </summary>
+	private static T Get<T>(string name)
+	{
+		return (T)Settings.GetInstance()[name];
+	}
+
+	private static void Set(string name, object value)
+	{
+		Settings.GetInstance()[name] = value;
+	}
 
 	private static void Save()
 	{
-		S.Save();
+		Settings.GetInstance().Save();
 	}
 
-	public static eTimeDisplaySetting GetTimeDisplaySetting() => S.TimeDisplay;
+	public static eTimeDisplaySetting GetTimeDisplaySetting() => Get<eTimeDisplaySetting>(nameof(Settings.TimeDisplay));
 
-	public static void SetTimeDisplaySetting(eTimeDisplaySetting value) { S.TimeDisplay = value; Save(); }
+	public static void SetTimeDisplaySetting(eTimeDisplaySetting value) { Set(nameof(Settings.TimeDisplay), value); Save(); }
 
-	public static LorroZo.Core.Geo.Display.eGPSDisplaySetting GetGPSDisplaySetting() => (LorroZo.Core.Geo.Display.eGPSDisplaySetting)S.GPSUnitsDisplay;
+	public static LorroZo.Core.Geo.Display.eGPSDisplaySetting GetGPSDisplaySetting() => (LorroZo.Core.Geo.Display.eGPSDisplaySetting)Get<Views.CoordinateFormat>(nameof(Settings.GPSUnitsDisplay));
 
-	public static void SetGPSDisplaySetting(LorroZo.Core.Geo.Display.eGPSDisplaySetting value) { S.GPSUnitsDisplay = (Views.CoordinateFormat)value; Save(); }
+	public static void SetGPSDisplaySetting(LorroZo.Core.Geo.Display.eGPSDisplaySetting value) { Set(nameof(Settings.GPSUnitsDisplay), (Views.CoordinateFormat)value); Save(); }
 
-	public static LorroZo.Core.Geo.Display.eDistanceUnitsSetting GetDistanceUnitsSetting() => (LorroZo.Core.Geo.Display.eDistanceUnitsSetting)S.DistanceUnitsDisplay;
+	public static LorroZo.Core.Geo.Display.eDistanceUnitsSetting GetDistanceUnitsSetting() => (LorroZo.Core.Geo.Display.eDistanceUnitsSetting)Get<Views.UnitSystem>(nameof(Settings.DistanceUnitsDisplay));
 
-	public static void SetDistanceUnitsSetting(LorroZo.Core.Geo.Display.eDistanceUnitsSetting value) { S.DistanceUnitsDisplay = (Views.UnitSystem)value; Save(); }
+	public static void SetDistanceUnitsSetting(LorroZo.Core.Geo.Display.eDistanceUnitsSetting value) { Set(nameof(Settings.DistanceUnitsDisplay), (Views.UnitSystem)value); Save(); }
 
-	public static eDepthUnitsSetting GetDepthUnitsSetting() => S.DepthUnitsDisplay;
+	public static eDepthUnitsSetting GetDepthUnitsSetting() => Get<eDepthUnitsSetting>(nameof(Settings.DepthUnitsDisplay));
 
-	public static void SetDepthUnitsSetting(eDepthUnitsSetting value) { S.DepthUnitsDisplay = value; Save(); }
+	public static void SetDepthUnitsSetting(eDepthUnitsSetting value) { Set(nameof(Settings.DepthUnitsDisplay), value); Save(); }
 
-	public static string GetTimeZone() => S.DefaultTimeZoneId;
+	public static string GetTimeZone() => Get<string>(nameof(Settings.DefaultTimeZoneId));
 
-	public static void SetTimeZone(string value) { S.DefaultTimeZoneId = value; Save(); }
+	public static void SetTimeZone(string value) { Set(nameof(Settings.DefaultTimeZoneId), value); Save(); }
 
-	public static bool GetShowMap() => S.ShowBackgroundMap;
+	public static bool GetShowMap() => Get<bool>(nameof(Settings.ShowBackgroundMap));
 
-	public static void SetShowMap(bool value) { S.ShowBackgroundMap = value; Save(); }
+	public static void SetShowMap(bool value) { Set(nameof(Settings.ShowBackgroundMap), value); Save(); }
 
-	public static BackgroundMapDirectoryCollection GetRecentMapDirectories() => S.BackgroundMapDirectories;
+	public static BackgroundMapDirectoryCollection GetRecentMapDirectories() => Get<BackgroundMapDirectoryCollection>(nameof(Settings.BackgroundMapDirectories));
 
-	public static void SetRecentMapDirectories(BackgroundMapDirectoryCollection value) { S.BackgroundMapDirectories = value; Save(); }
+	public static void SetRecentMapDirectories(BackgroundMapDirectoryCollection value) { Set(nameof(Settings.BackgroundMapDirectories), value); Save(); }
 
-	public static SonarViewerDefaults GetSessionSonarSettings() => S.SonarViewerDefaults;
+	public static SonarViewerDefaults GetSessionSonarSettings() => Get<SonarViewerDefaults>(nameof(Settings.SonarViewerDefaults));
 
-	public static void SetSessionSonarSettings(SonarViewerDefaults value) { S.SonarViewerDefaults = value; Save(); }
+	public static void SetSessionSonarSettings(SonarViewerDefaults value) { Set(nameof(Settings.SonarViewerDefaults), value); Save(); }
 
-	public static DefaultPalettes GetSessionColourPalette() => S.DefaultPalettes;
+	public static DefaultPalettes GetSessionColourPalette() => Get<DefaultPalettes>(nameof(Settings.DefaultPalettes));
 
-	public static void SetSessionColourPalette(DefaultPalettes value) { S.DefaultPalettes = value; Save(); }
+	public static void SetSessionColourPalette(DefaultPalettes value) { Set(nameof(Settings.DefaultPalettes), value); Save(); }
 
-	public static bool GetSerialFlag() => S.UseTwoNMEAPorts;
+	public static bool GetSerialFlag() => Get<bool>(nameof(Settings.UseTwoNMEAPorts));
 
-	public static void SetSerialFlag(bool value) { S.UseTwoNMEAPorts = value; Save(); }
+	public static void SetSerialFlag(bool value) { Set(nameof(Settings.UseTwoNMEAPorts), value); Save(); }
 
-	public static SerialPortInfo GetPrimarySerialPort() => S.NMEADepthPort;
+	public static SerialPortInfo GetPrimarySerialPort() => Get<SerialPortInfo>(nameof(Settings.NMEADepthPort));
 
-	public static void SetPrimarySerialPort(SerialPortInfo value) { S.NMEADepthPort = value; Save(); }
+	public static void SetPrimarySerialPort(SerialPortInfo value) { Set(nameof(Settings.NMEADepthPort), value); Save(); }
 
-	public static SerialPortInfo GetSecondarySerialPort() => S.NMEAPositionPort;
+	public static SerialPortInfo GetSecondarySerialPort() => Get<SerialPortInfo>(nameof(Settings.NMEAPositionPort));
 
-	public static void SetSecondarySerialPort(SerialPortInfo value) { S.NMEAPositionPort = value; Save(); }
+	public static void SetSecondarySerialPort(SerialPortInfo value) { Set(nameof(Settings.NMEAPositionPort), value); Save(); }
 
 	/// <summary>SettingsStore reads the temperature units as its position format.</summary>
-	public static Views.TemperatureUnit GetPositionFormat() => S.TemperatureUnitsDisplay;
+	public static Views.TemperatureUnit GetPositionFormat() => Get<Views.TemperatureUnit>(nameof(Settings.TemperatureUnitsDisplay));
 
-	public static void SetPositionFormat(Views.TemperatureUnit value) { S.TemperatureUnitsDisplay = value; Save(); }
+	public static void SetPositionFormat(Views.TemperatureUnit value) { Set(nameof(Settings.TemperatureUnitsDisplay), value); Save(); }
 
 	/// <summary>SettingsStore reads the speed units as its heading format.</summary>
-	public static Views.SpeedUnit GetHeadingFormat() => S.SpeedUnitsDisplay;
+	public static Views.SpeedUnit GetHeadingFormat() => Get<Views.SpeedUnit>(nameof(Settings.SpeedUnitsDisplay));
 
-	public static void SetHeadingFormat(Views.SpeedUnit value) { S.SpeedUnitsDisplay = value; Save(); }
+	public static void SetHeadingFormat(Views.SpeedUnit value) { Set(nameof(Settings.SpeedUnitsDisplay), value); Save(); }
 
-	public static bool GetRequestFlag() => S.HardwareAcceleration;
+	public static bool GetRequestFlag() => Get<bool>(nameof(Settings.HardwareAcceleration));
 
-	public static void SetRequestFlag(bool value) { S.HardwareAcceleration = value; Save(); }
+	public static void SetRequestFlag(bool value) { Set(nameof(Settings.HardwareAcceleration), value); Save(); }
 
-	public static bool GetAutoConnect() => S.NMEAApplyLatency;
+	public static bool GetAutoConnect() => Get<bool>(nameof(Settings.NMEAApplyLatency));
 
-	public static void SetAutoConnect(bool value) { S.NMEAApplyLatency = value; Save(); }
+	public static void SetAutoConnect(bool value) { Set(nameof(Settings.NMEAApplyLatency), value); Save(); }
 
-	public static double GetDepthOffset() => S.NMEAForwardAftOffset;
+	public static double GetDepthOffset() => Get<double>(nameof(Settings.NMEAForwardAftOffset));
 
-	public static void SetDepthOffset(double value) { S.NMEAForwardAftOffset = value; Save(); }
+	public static void SetDepthOffset(double value) { Set(nameof(Settings.NMEAForwardAftOffset), value); Save(); }
 
-	public static double GetSpeedOffset() => S.NMEAPortStarboardOffset;
+	public static double GetSpeedOffset() => Get<double>(nameof(Settings.NMEAPortStarboardOffset));
 
-	public static void SetSpeedOffset(double value) { S.NMEAPortStarboardOffset = value; Save(); }
+	public static void SetSpeedOffset(double value) { Set(nameof(Settings.NMEAPortStarboardOffset), value); Save(); }
 
 	public static string HelpfileLocation
 	{
-		get { return S.HelpfileLocation; }
-		set { S.HelpfileLocation = value; Save(); }
+		get { return Get<string>(nameof(Settings.HelpfileLocation)); }
+		set { Set(nameof(Settings.HelpfileLocation), value); Save(); }
 	}
 
 	public static Views.RasterFormat PolygonColourScheme
 	{
-		get { return S.PolygonColourScheme; }
-		set { S.PolygonColourScheme = value; Save(); }
+		get { return Get<Views.RasterFormat>(nameof(Settings.PolygonColourScheme)); }
+		set { Set(nameof(Settings.PolygonColourScheme), value); Save(); }
 	}
 
 	public static Views.RasterFormat PolyLineColourScheme
 	{
-		get { return S.PolyLineColourScheme; }
-		set { S.PolyLineColourScheme = value; Save(); }
+		get { return Get<Views.RasterFormat>(nameof(Settings.PolyLineColourScheme)); }
+		set { Set(nameof(Settings.PolyLineColourScheme), value); Save(); }
 	}
 
 	/// <summary>The tide predictor the App starts.</summary>
-	public static string GetWXTideLocation() => S.WXTidePath;
+	public static string GetWXTideLocation() => Get<string>(nameof(Settings.WXTidePath));
 
-	public static void SetWXTideLocation(string value) { S.WXTidePath = value; Save(); }
+	public static void SetWXTideLocation(string value) { Set(nameof(Settings.WXTidePath), value); Save(); }
 
 	/// <summary>The chart compiler the App starts (ExportProcessBuilder passes it --imcfile).</summary>
-	public static string GetIMCLocation() => S.IMCPath;
+	public static string GetIMCLocation() => Get<string>(nameof(Settings.IMCPath));
 
-	public static void SetIMCLocation(string value) { S.IMCPath = value; Save(); }
+	public static void SetIMCLocation(string value) { Set(nameof(Settings.IMCPath), value); Save(); }
 
-	public static MapStyle GetMapExportStyle() => S.LastPresetMapStyle;
+	public static MapStyle GetMapExportStyle() => Get<MapStyle>(nameof(Settings.LastPresetMapStyle));
 
-	public static atlasOptions.eAtlasVersion GetAtlasVersion() => (atlasOptions.eAtlasVersion)S.PresetAtlasVersion;
+	public static atlasOptions.eAtlasVersion GetAtlasVersion() => (atlasOptions.eAtlasVersion)Get<int>(nameof(Settings.PresetAtlasVersion));
 
-	public static void SetAtlasVersionPreference(atlasOptions.eAtlasVersion value) { S.PresetAtlasVersion = (int)value; Save(); }
+	public static void SetAtlasVersionPreference(atlasOptions.eAtlasVersion value) { Set(nameof(Settings.PresetAtlasVersion), (int)value); Save(); }
 
-	public static ApplicationWindowState GetWindowState() => S.ApplicationWindowState;
+	public static ApplicationWindowState GetWindowState() => Get<ApplicationWindowState>(nameof(Settings.ApplicationWindowState));
 
-	public static void SetWindowState(ApplicationWindowState value) { S.ApplicationWindowState = value; Save(); }
+	public static void SetWindowState(ApplicationWindowState value) { Set(nameof(Settings.ApplicationWindowState), value); Save(); }
 
-	public static ApplicationLayout GetLayout() => S.ApplicationLayout;
+	public static ApplicationLayout GetLayout() => Get<ApplicationLayout>(nameof(Settings.ApplicationLayout));
 
-	public static void SetLayout(ApplicationLayout value) { S.ApplicationLayout = value; Save(); }
+	public static void SetLayout(ApplicationLayout value) { Set(nameof(Settings.ApplicationLayout), value); Save(); }
 
-	public static SerializableMapSourceCollection GetMapSourceCollection() => S.MapTileSources;
+	public static SerializableMapSourceCollection GetMapSourceCollection() => Get<SerializableMapSourceCollection>(nameof(Settings.MapTileSources));
 
-	public static void SetMapSourceCollection(SerializableMapSourceCollection value) { S.MapTileSources = value; Save(); }
+	public static void SetMapSourceCollection(SerializableMapSourceCollection value) { Set(nameof(Settings.MapTileSources), value); Save(); }
 
-	public static string GetDefaultMapSource() => S.DefaultMapSource;
+	public static string GetDefaultMapSource() => Get<string>(nameof(Settings.DefaultMapSource));
 
-	public static void SetDefaultMapSource(string value) { S.DefaultMapSource = value; Save(); }
+	public static void SetDefaultMapSource(string value) { Set(nameof(Settings.DefaultMapSource), value); Save(); }
 
-	public static NMEAImportSentences GetNmeaImportSentences() => S.NMEAImportSettings;
+	public static NMEAImportSentences GetNmeaImportSentences() => Get<NMEAImportSentences>(nameof(Settings.NMEAImportSettings));
 
-	public static void SetNmeaImportSentences(NMEAImportSentences value) { S.NMEAImportSettings = value; Save(); }
+	public static void SetNmeaImportSentences(NMEAImportSentences value) { Set(nameof(Settings.NMEAImportSettings), value); Save(); }
 
-	public static GPSSounderProfileCollection GetProfiles() => S.EquipmentProfiles;
+	public static GPSSounderProfileCollection GetProfiles() => Get<GPSSounderProfileCollection>(nameof(Settings.EquipmentProfiles));
 
 	/// <summary>The stored index picks the profile; an index out of range (-1 by default) gives null.</summary>
 	public static GPSSounderProfile DefaultProfile()
 	{
-		int index = S.DefaultEquipmentProfile;
-		return S.EquipmentProfiles != null && index >= 0 && index < S.EquipmentProfiles.Count ? S.EquipmentProfiles[index] : null;
+		int index = Get<int>(nameof(Settings.DefaultEquipmentProfile));
+		var profiles = GetProfiles();
+		return profiles != null && index >= 0 && index < profiles.Count ? profiles[index] : null;
 	}
 
 	public static void SetDefaultProfile(GPSSounderProfile profile)
 	{
-		S.DefaultEquipmentProfile = profile == null || S.EquipmentProfiles == null ? -1 : S.EquipmentProfiles.IndexOf(profile);
+		var profiles = GetProfiles();
+		Set(nameof(Settings.DefaultEquipmentProfile), profile == null || profiles == null ? -1 : profiles.IndexOf(profile));
 		Save();
 	}
 
 	/// <summary>Most recent first; existingOnly leaves out files no longer on disk.</summary>
 	public static IEnumerable<string> RecentWorkspaces(bool existingOnly)
 	{
-		IEnumerable<string> files = S.RecentWorkspaces?.Cast<string>() ?? Enumerable.Empty<string>();
+		IEnumerable<string> files = Get<StringCollection>(nameof(Settings.RecentWorkspaces))?.Cast<string>() ?? Enumerable.Empty<string>();
 		return existingOnly ? files.Where(File.Exists).ToList() : files.ToList();
 	}
 
 	public static void AddRecentWorkspaceFile(string path)
 	{
-		if (S.RecentWorkspaces == null)
-			S.RecentWorkspaces = new StringCollection();
-		S.RecentWorkspaces.Remove(path);
-		S.RecentWorkspaces.Insert(0, path);
+		var files = Get<StringCollection>(nameof(Settings.RecentWorkspaces));
+		if (files == null)
+			Set(nameof(Settings.RecentWorkspaces), files = new StringCollection());
+		files.Remove(path);
+		files.Insert(0, path);
 		Save();
 	}
 
 	public static void RemoveWorkspaceFromHistory(string path)
 	{
-		S.RecentWorkspaces?.Remove(path);
+		Get<StringCollection>(nameof(Settings.RecentWorkspaces))?.Remove(path);
 		Save();
 	}
 }
