@@ -333,7 +333,7 @@ public sealed class MapLayerListController : ViewModelBase2
     {
         foreach (var item in layerRenderings)
         {
-            layerRenderProvider.RemoveLayerRenderer(item.Value);
+            layerRenderProvider.Remove(item.Value);
         }
 
         layerRenderings.Clear();
@@ -448,7 +448,7 @@ public sealed class MapLayerListController : ViewModelBase2
         // The list position orders layers inside each band, for example index 3 gives 1003 or
         // 2003.
         int isEditable = IsPolylineType(mapLayerItem.MapLayerViewModel.Type) ? 2000 : 1000;
-        layerRenderProvider.InsertLayerRenderer(isEditable + MapLayerListItems.IndexOf(mapLayerItem), layerRenderer);
+        layerRenderProvider.Add(isEditable + MapLayerListItems.IndexOf(mapLayerItem), layerRenderer);
         InsertDepthScaleForLayer(layer);
     }
 
@@ -456,7 +456,7 @@ public sealed class MapLayerListController : ViewModelBase2
     {
         if (!layerRenderings.ContainsKey(layer))
             throw new Exception("Layer is not being displayed.");
-        layerRenderProvider.RemoveLayerRenderer(layerRenderings[layer]);
+        layerRenderProvider.Remove(layerRenderings[layer]);
         layerRenderings.Remove(layer);
         RemoveDepthScaleForLayer(layer);
     }
@@ -558,7 +558,7 @@ public sealed class MapLayerListController : ViewModelBase2
         editableLayerEditor = new PolyLineEditingLayer(layerRenderProvider, layerViewModel, editVM, SelectionManager);
         // The editing layer goes in at 10000, above both layer bands, so points being edited are
         // drawn over every layer.
-        layerRenderProvider.InsertLayerRenderer(10000, editableLayerEditor);
+        layerRenderProvider.Add(10000, editableLayerEditor);
 
         VisualProvider.GeoPlotterVisualMouseDown += LayerEditor_MouseDown;
         VisualProvider.GeoPlotterVisualMouseUp += LayerEditor_MouseUp;
@@ -610,7 +610,7 @@ public sealed class MapLayerListController : ViewModelBase2
             VisualProvider.GeoPlotterVisualMouseLeave -= LayerEditor_MouseLeave;
 
         if (editableLayerEditor != null)
-            layerRenderProvider.RemoveLayerRenderer(editableLayerEditor);
+            layerRenderProvider.Remove(editableLayerEditor);
 
         // The editor is always cleared, so HasSelectedEditingPoint and IsEditing report false
         // afterwards.

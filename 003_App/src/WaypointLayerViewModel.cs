@@ -169,7 +169,7 @@ public sealed class WaypointLayerViewModel : ViewModelBase2
         // removed here.
         foreach (var pair in Assets)
         {
-            AssetManager.ClearAssets(pair.Value);
+            AssetManager.Remove(pair.Value);
             PropertyChangedEventManager.RemoveListener((INotifyPropertyChanged)pair.Key, WaypointPropertyChangedWeakWeakEvenHander, string.Empty);
 
         }
@@ -184,7 +184,7 @@ public sealed class WaypointLayerViewModel : ViewModelBase2
         if (AssetManager != null)
         {
             var wlayer = new WaypointOverlay(waypoints) { ExtentProvider = this.ExtentProvider };
-            AssetManager.AddAsset(ZOrder, wlayer);
+            AssetManager.Add(ZOrder, wlayer);
             // The indexer replaces an earlier entry for the same folder rather than throwing, but
             // the old overlay is not cleared from the asset manager.
             Assets[waypoints] = wlayer;
@@ -201,7 +201,7 @@ public sealed class WaypointLayerViewModel : ViewModelBase2
     {
         if (this.AssetManager != null && Assets.ContainsKey(waypoints))
         {
-            AssetManager.ClearAssets(Assets[waypoints]);
+            AssetManager.Remove(Assets[waypoints]);
             Assets.Remove(waypoints);
         }
 

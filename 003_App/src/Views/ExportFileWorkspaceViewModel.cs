@@ -19,7 +19,7 @@ namespace Views
     {
         public ExportFile Export;
 
-        private ExtentLayerSet extentLayers;
+        private AssetCollectionSet extentLayers;
 
         private WaypointManager waypointManager;
 
@@ -104,7 +104,7 @@ namespace Views
                 workspaceCollectionHandler);
             System.Collections.Specialized.CollectionChangedEventManager.AddListener(WorkspaceManager.Instance.WorkspaceAssets[typeof(UserMap)], workspaceCollectionHandler);
 
-            extentLayers = new ExtentLayerSet();
+            extentLayers = new AssetCollectionSet();
 
             // The extent sources and the waypoint manager keep the same list instances that the
             // Get methods return. The lists are therefore created once, and LoadComponents clears
@@ -120,8 +120,8 @@ namespace Views
 
             userMapExtents.ExtentProvider = true;
 
-            extentLayers.drl(50, trackExtents);
-            extentLayers.drl(60, userMapExtents);
+            extentLayers.Add(50, trackExtents);
+            extentLayers.Add(60, userMapExtents);
 
             IVisualProvider mapProvider = new IVisualProvider(extentLayers, true, 2, false, null);
 

@@ -23,13 +23,13 @@ namespace Views
 		public GpsDepthTrackViewModel(LorroZo.Models.GPSDepthTrack track)
 		{
 			Model = track;
-			extentLayers = new ExtentLayerSet();
+			extentLayers = new AssetCollectionSet();
 			VisualProvider = new IVisualProvider(extentLayers, true, 2, false, null)
 			{
 				ShowCrop = true
 			};
 			track_point_display_vm = new TrackPointDisplay(track, UndoManager, VisualProvider, PaletteFactory.DefaultTrackPalette, extentLayers, null);
-			extentLayers.drl(50, track_point_display_vm.visual_asset_collection_trackpoints);
+			extentLayers.Add(50, track_point_display_vm.visual_asset_collection_trackpoints);
 			waypointManager = new WaypointManager(extentLayers, 900, VisualProvider.SelectionManager, false, null);
 			VisualProvider.GeoPlotterVisualPinDropped += WaypointViewModelManager.ghe;
 			VisualProvider.SelectionManager.MultiSelectionManager.WaypointViewModelManager = waypointManager;
@@ -279,10 +279,10 @@ namespace Views
 				{
 					// The track points are re-added at layer 50, the same order they were given in
 					// the constructor.
-					extentLayers.drl(50, track_point_display_vm.visual_asset_collection_trackpoints);
+					extentLayers.Add(50, track_point_display_vm.visual_asset_collection_trackpoints);
 					return;
 				}
-				extentLayers.drk(track_point_display_vm.visual_asset_collection_trackpoints);
+				extentLayers.Remove(track_point_display_vm.visual_asset_collection_trackpoints);
 			}
 		}
 
@@ -299,7 +299,7 @@ namespace Views
 			// Disabling with no active refresher does nothing.
 			if (!enabled && this.depthRefresher != null)
 			{
-				extentLayers.drk(this.depthRefresher);
+				extentLayers.Remove(this.depthRefresher);
 				this.depthRefresher = null;
 				return;
 			}
@@ -307,7 +307,7 @@ namespace Views
 			{
 				this.depthRefresher = new PeriodicRefresher(this);
 				// The refresher sits at layer 2500, above the track points at 50.
-				extentLayers.drl(2500, this.depthRefresher);
+				extentLayers.Add(2500, this.depthRefresher);
 			}
 		}
 
@@ -1059,7 +1059,7 @@ namespace Views
 
 		private readonly WeakEventListener<EventArgs> metricsChangedListener;
 
-		private ExtentLayerSet extentLayers;
+		private AssetCollectionSet extentLayers;
 
 		private bool showSidescan;
 

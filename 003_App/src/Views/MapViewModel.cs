@@ -26,15 +26,15 @@ namespace Views {
         private ajs editingComponent;
         private ajs editingTarget;
         private UserMap model;
-        private ExtentLayerSet areaLayer;
-        private ExtentLayerSet lineLayer;
+        private AssetCollectionSet areaLayer;
+        private AssetCollectionSet lineLayer;
         private IVisualProvider visualProvider;
 
         public MapViewModel(UserMap map) {
             Model = map;
             // The layer sets must exist before the provider is built, because the provider's layer
             // source is made from them.
-            visual_layer_visual_area_assets = new ExtentLayerSet();
+            visual_layer_visual_area_assets = new AssetCollectionSet();
             var areaAssets = visual_layer_visual_area_assets;
             var imagePriority = 10;
             // Image layer built from the shared background-image assets, added at priority 10.
@@ -42,8 +42,8 @@ namespace Views {
                 ExtentProvider = false
             };
             areaAssets.drl(imagePriority, imageSource);
-            visual_layer_visual_line_assets = new ExtentLayerSet();
-            var layers = new List<ExtentLayerSet>() {
+            visual_layer_visual_line_assets = new AssetCollectionSet();
+            var layers = new List<AssetCollectionSet>() {
                 visual_layer_visual_line_assets,
                 visual_layer_visual_area_assets
             };
@@ -131,7 +131,7 @@ namespace Views {
             }
         }
 
-        public ExtentLayerSet visual_layer_visual_area_assets {
+        public AssetCollectionSet visual_layer_visual_area_assets {
             get {
                 return areaLayer;
             }
@@ -140,7 +140,7 @@ namespace Views {
             }
         }
 
-        public ExtentLayerSet visual_layer_visual_line_assets {
+        public AssetCollectionSet visual_layer_visual_line_assets {
             get {
                 return lineLayer;
             }

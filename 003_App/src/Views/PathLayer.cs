@@ -31,7 +31,7 @@ namespace Views
             jbu = lineAssetLayer;
             // The line-asset layer is placed 100 above this layer's computed level at
             // construction; the Level setter re-adds it at jcf(Level) without the offset.
-            d.visual_layer_visual_line_assets.drl(jcf(Level) + 100, lineAssetLayer);
+            d.visual_layer_visual_line_assets.Add(jcf(Level) + 100, lineAssetLayer);
             // A weak handler is used so the stored collection does not keep this layer alive.
             collectionChangedHandler = new WeakEventListener<NotifyCollectionChangedEventArgs>(delegate (object v, NotifyCollectionChangedEventArgs x)
             {
@@ -79,8 +79,8 @@ namespace Views
                     // position.
                     if (jbu != null && jbv != null && jbv.visual_layer_visual_line_assets != null)
                     {
-                        jbv.visual_layer_visual_line_assets.drk(jbu);
-                        jbv.visual_layer_visual_line_assets.drl(jcf(Level), jbu);
+                        jbv.visual_layer_visual_line_assets.Remove(jbu);
+                        jbv.visual_layer_visual_line_assets.Add(jcf(Level), jbu);
                     }
                     new tt(jbw).__n794bd7c4bcdf470b7a808923().Invoke();
                 }

@@ -68,9 +68,9 @@ namespace Views
             TrackPointsViewModel trackPoints = new TrackPointsViewModel(Model.CompositeTrack, UndoManager, VisualProvider, PaletteFactory.DefaultTrackPalette, assetCollections, projectViewModel, projectViewModel.hardness_manager_view_model.hardness_manager as HardnessLayerManager);
             trackPoints.hardness_manager_view_model = projectViewModel.hardness_manager_view_model;
             trackPointDisplayVm = trackPoints;
-            // The numbers given to AddCollection here and below (1500, 2000, 4000) set the draw
+            // The numbers given to Add here and below (1500, 2000, 4000) set the draw
             // order of the track points, map area layer and waypoints.
-            assetCollections.AddCollection(1500, TrackPointDisplayVm.visual_asset_collection_trackpoints);
+            assetCollections.Add(1500, TrackPointDisplayVm.visual_asset_collection_trackpoints);
             // Spot depths are loaded before their layer view model is built, so it starts from
             // loaded components.
             if (Model.SpotDepthsLayer.RequiresComponentLoad)
@@ -83,7 +83,7 @@ namespace Views
                 IsEditing = false
             };
             spotDepthLayerController.AddLayer(this.spotDepthsViewModel = spotDepthLayerViewModel);
-            assetCollections.AddCollection(2000, new ProjectMapAreaLayer(projectViewModel));
+            assetCollections.Add(2000, new ProjectMapAreaLayer(projectViewModel));
             waypointViewModelManager = new WaypointLayerViewModel(assetCollections, 4000, VisualProvider.SelectionManager, false);
             VisualProvider.SelectionManager.WaypointViewModelManager = WaypointViewModelManager;
             // When a drag ends in DefineMap mode with a box and a known project extent, the box

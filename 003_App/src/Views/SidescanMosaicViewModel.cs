@@ -32,7 +32,7 @@ namespace Views
         bool isShowing;
 
 
-        ExtentLayerSet _VisualLayer;
+        AssetCollectionSet _VisualLayer;
         IVisualProvider _AssetManager;
         OverlayController _TileCache;
         ExtentSource _ExtentSource;
@@ -56,7 +56,7 @@ namespace Views
 
         MosaicProperties mProperties;
 
-        public SidescanMosaicViewModel(SidescanMosaic mosaic, ExtentLayerSet visualLayer = null, IVisualProvider manager = null, bool show = true, ChannelHost manager1 = null)
+        public SidescanMosaicViewModel(SidescanMosaic mosaic, AssetCollectionSet visualLayer = null, IVisualProvider manager = null, bool show = true, ChannelHost manager1 = null)
         {
             _Mosaic = mosaic;
             mWaveformManager = manager1;
@@ -69,7 +69,7 @@ namespace Views
             }
             else
             {
-                _VisualLayer = new ExtentLayerSet();
+                _VisualLayer = new AssetCollectionSet();
             }
             _TileCache = new OverlayController(_VisualLayer, this, 500, show);
             _ExtentSource = new ExtentSource(this) { ExtentProvider = true };
@@ -79,7 +79,7 @@ namespace Views
             {
                 // The extent source is registered only while shown. SetVisibility adds it again or
                 // removes it by tag as visibility changes.
-                _VisualLayer.AddCache(1000, _ExtentSource);
+                _VisualLayer.Add(1000, _ExtentSource);
             }
             if (manager != null)
             {
@@ -216,11 +216,11 @@ namespace Views
             {
                 // The cache priority here is 600, while the constructor uses 1000. Showing the
                 // mosaic again after hiding it therefore registers it with a different value.
-                _VisualLayer.AddCache(600, _ExtentSource);
+                _VisualLayer.Add(600, _ExtentSource);
             }
             else
             {
-                _VisualLayer.RemoveCachesWithTag(_ExtentSource);
+                _VisualLayer.Remove(_ExtentSource);
             }
         }
 
@@ -469,7 +469,7 @@ namespace Views
             }
         }
 
-        public ExtentLayerSet VisualLayer => _VisualLayer;
+        public AssetCollectionSet VisualLayer => _VisualLayer;
 
         public IVisualProvider VisualProvider
         {
