@@ -12,7 +12,7 @@ namespace LorroZo.UserControls
     /// <summary>
     /// Renderable contour line
     /// </summary>
-    public class VisualAssetContourLine : VisualAsset
+    public class VisualAssetContourLine : SelectableItem
     {
         /// <summary>
         /// Coordinates whose PathPoint entries are tested for selection.

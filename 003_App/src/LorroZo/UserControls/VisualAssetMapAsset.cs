@@ -15,7 +15,7 @@ namespace LorroZo.UserControls
     /// <summary>
     /// Represents one map rendered
     /// </summary>
-    public class VisualAssetMapAsset : VisualAsset
+    public class VisualAssetMapAsset : SelectableItem
     {
         private LorroZo.Models.UserMap _map;
         /// <summary>
@@ -91,9 +91,8 @@ namespace LorroZo.UserControls
         /// <summary>
         /// Provide menu items
         /// </summary>
-        /// <param name="context_menu"></param>
         /// <returns></returns>
-        public override IEnumerable<object> ProvideMenuItems(ContextMenu context_menu)
+        public override IEnumerable<object> ProvideMenuItems()
         {
             List<object> result = new List<object>();
 

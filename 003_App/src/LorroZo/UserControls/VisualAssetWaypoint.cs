@@ -12,7 +12,7 @@ namespace LorroZo.UserControls
     /// <summary>
     /// Represents one waypoint rendered
     /// </summary>
-    public class VisualAssetWaypoint : VisualAsset
+    public class VisualAssetWaypoint : SelectableItem
     {
         private WaypointViewModel _waypoint;
 
