@@ -2,8 +2,11 @@
 
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.ComponentModel;
+using System.Configuration;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using LorroZo;
 using LorroZo.FileHandling.IMC.Protobuf;
 using LorroZo.MapTiles;
@@ -19,22 +22,47 @@ using LorroZo.Properties;
 public static class AppState
 {
 	/// <summary>
+	/// Set when a setting's type needs an assembly this machine lacks (WPF off Windows): the
+	/// settings can't be loaded, so every setting keeps its declared default and nothing is saved.
+	/// </summary>
+	private static bool _unavailable;
+
+	/// <summary>
 	/// Reads a setting by its property name, the key ApplicationSettingsBase gives it (the generated
 	/// properties look their keys up through the hidden string table).
 	/// </summary>
 	private static T Get<T>(string name)
 	{
-		return (T)Settings.GetInstance()[name];
+		if (!_unavailable)
+		{
+			try
+			{
+				return (T)Settings.GetInstance()[name];
+			}
+			catch (FileNotFoundException)
+			{
+				_unavailable = true;
+			}
+		}
+		string text = typeof(Settings).GetProperty(name)?.GetCustomAttribute<DefaultSettingValueAttribute>()?.Value;
+		TypeConverter converter = TypeDescriptor.GetConverter(typeof(T));
+		return text != null && converter.CanConvertFrom(typeof(string)) ? (T)converter.ConvertFromInvariantString(text) : default(T);
 	}
 
 	private static void Set(string name, object value)
 	{
-		Settings.GetInstance()[name] = value;
+		if (!_unavailable)
+		{
+			Settings.GetInstance()[name] = value;
+		}
 	}
 
 	private static void Save()
 	{
-		Settings.GetInstance().Save();
+		if (!_unavailable)
+		{
+			Settings.GetInstance().Save();
+		}
 	}
 
 	public static eTimeDisplaySetting GetTimeDisplaySetting() => Get<eTimeDisplaySetting>(nameof(Settings.TimeDisplay));
