@@ -13,7 +13,7 @@ public sealed class LayerGroup : MapPath
     private ObservableCollection<GpsDepthPath>? _items;
     private double _minSimplification;
 
-    public LayerGroup(string name, GpsDepthPath.ePathType pathType, int order, LineStyle? lineStyle = null, IEnumerable<GpsDepthPath>? items = null, long id = 0L)
+    public LayerGroup(string name, GpsDepthPath.ePathType pathType, int order, LineStyle2? lineStyle = null, IEnumerable<GpsDepthPath>? items = null, long id = 0L)
         : base(name, pathType, order, lineStyle, id)
     {
         if (items != null)

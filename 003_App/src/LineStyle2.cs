@@ -12,6 +12,7 @@ public sealed class LineStyle2 : ICloneable
     private LineStyle2 parent;
     private IColourSource ownOutline;
     private IColourSource ownFill;
+    private int? borderColor;
 
     static LineStyle2()
     {
@@ -83,6 +84,24 @@ public sealed class LineStyle2 : ICloneable
     }
 
     public int? LineWidth { get; set; }
+
+    public int? LineOpacity { get; set; }
+
+    public int? FillOpacity { get; set; }
+
+    public int? DashLength { get; set; }
+
+    public int? MarkerSize { get; set; }
+
+    public int? GetBorderColor()
+    {
+        return borderColor;
+    }
+
+    public void SetBorderColor(int? value)
+    {
+        borderColor = value;
+    }
 
     public IColourSource GetOwnOutline()
     {

@@ -1,8 +1,6 @@
 using LorroZo.Core.Geo.Geometry;
 using LorroZo.Models;
-using LorroZo.Data;
 using LorroZo.Core;
-using LorroZo.Core.Drawing;
 
 public sealed class ExtentImageEditor : UndoableAction
 {

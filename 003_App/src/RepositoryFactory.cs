@@ -28,6 +28,10 @@ public static class RepositoryFactory
         {
             return new ImageRepository(database);
         }
+        if (assetType == typeof(UserMap))
+        {
+            return new MapRepository(database);
+        }
         if (assetType == typeof(Project))
         {
             return new ProjectRepository(database);

@@ -9,9 +9,9 @@ public sealed class SurveyTrack : MapPath
 {
     private System.Collections.ObjectModel.ObservableCollection<RoutePath> _items;
 
-    public SurveyTrack(string name, Views.GpsDepthPath.ePathType type, int id, LineStyle col = null, IEnumerable<RoutePath> items = null, long size = 0) : base(name, type, id, col, size)
+    public SurveyTrack(string name, Views.GpsDepthPath.ePathType type, int id, LineStyle2 col = null, IEnumerable<RoutePath> items = null, long size = 0) : base(name, type, id, col, size)
     {
-        Palette = PaletteFactory.GetColorPalette();
+        Palette = PaletteFactory.DefaultPalette();
         if (items != null)
         {
             _items = new System.Collections.ObjectModel.ObservableCollection<RoutePath>(items);
@@ -77,8 +77,8 @@ public sealed class SurveyTrack : MapPath
 
     public int? border_width
     {
-        get { return AT5Style.GetBorderWidth(); }
-        set { AT5Style.SetBorderWidth(value); }
+        get { return AT5Style.GetLineWidth(); }
+        set { AT5Style.LineWidth = value; }
     }
 
     public int? border_color

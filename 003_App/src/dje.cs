@@ -70,7 +70,7 @@ internal sealed class CreateSidescanMosaicCommand : ICommand {
 			long id = repository.Insert (mosaic);
 			mosaic = (repository.GetById (id) as SidescanMosaic);
 			WorkspaceManager.Instance.AddAsset (mosaic);
-			MainViewHost.Instance.ActiveViewModel = ViewModelFactory.Create (mosaic, true);
+			MainViewHost.Instance.ActiveViewModel = MainViewModel.FindViewModel (mosaic, true);
 		}
 		(Application.Current.MainWindow as MainWindow2).EndBusy ();
 		return mosaic;
@@ -641,9 +641,9 @@ internal sealed class CreateUserMapCommand : ICommand {
 			userMap = new UserMap (item.Name, (IEnumerable<object>)null);
 			MapRepository repository = new MapRepository (WorkspaceManager.Instance.DB);
 			long id = repository.Insert (userMap);
-			userMap = (repository.GetById (id) as UserMap);
+			userMap = (repository.Load (id) as UserMap);
 			WorkspaceManager.Instance.AddAsset (userMap);
-			MainViewHost.Instance.ActiveViewModel = ViewModelFactory.Create (userMap, true);
+			MainViewHost.Instance.ActiveViewModel = MainViewModel.FindViewModel (userMap, true);
 		}
 		(Application.Current.MainWindow as MainWindow2).EndBusy ();
 		return userMap;

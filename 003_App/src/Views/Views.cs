@@ -29,10 +29,14 @@ namespace Views
             Isobath,
             Empty,
             CustomPath,
-            CustomPolygon
+            CustomPolygon,
+            PlotPolygon,
+            ProfilePath,
+            IslandOutline,
+            CustomPoint
         }
 
-        private LineStyle qpt;
+        private LineStyle2 qpt;
         private GpsDepthPath.ePathType qpu;
 
         /// <summary>
@@ -60,7 +64,7 @@ namespace Views
         {
         }
 
-        public LineStyle AT5Style
+        public LineStyle2 AT5Style
         {
             get
             {
@@ -199,7 +203,7 @@ namespace Views
             {
                 ShowCalibrate = !backgroundImage.Tiled
             };
-            this.VisualProvider.ContextMenuGenerator = new ContextMenuGenerator(this);
+            this.VisualProvider.ContextMenuGenerator = new AssetContextMenuGenerator(this);
             // This is created after VisualProvider because it needs the provider's
             // SelectionManager, and it must exist before the pin-drop subscription below.
             this.waypointLayer = new WaypointLayerViewModel(this.assets, 100, this.VisualProvider.SelectionManager, false);
@@ -421,7 +425,7 @@ namespace Views
                     MaxLongitude = num + this.Model.Extent.Width,
                     MinLatitude = num2 - this.Model.Extent.Height,
                     MaxLatitude = num2
-                }).CreateApplyAction()();
+                }).getExecute()();
             }
             else
             {
@@ -453,7 +457,7 @@ namespace Views
                         MaxLongitude = num7 + num3,
                         MinLatitude = num8 - num4,
                         MaxLatitude = num8
-                    }).CreateApplyAction()();
+                    }).getExecute()();
                 }
             }
         }

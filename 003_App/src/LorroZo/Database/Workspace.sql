@@ -56,3 +56,11 @@ CREATE TABLE PointLocations (id INTEGER PRIMARY KEY, componentId INTEGER, latitu
 
 -- RecentFiles: the asset views closed in the workspace, with the state each view saved.
 CREATE TABLE RecentAssets (Id INTEGER PRIMARY KEY, AssetType TEXT, AssetId INTEGER, State TEXT);
+
+-- MapRepository: a user map, its groups (path type, drawing order, whether it holds areas, line
+-- style), and their paths, whose points are a PolyLines row.
+CREATE TABLE UserMaps (Id INTEGER PRIMARY KEY, Name TEXT);
+CREATE TABLE UserMapGroups (Id INTEGER PRIMARY KEY, UserMapId INTEGER, Name TEXT, PathType INTEGER, DrawOrder INTEGER,
+    IsArea BOOLEAN, LineWidth INTEGER, LineOpacity INTEGER, FillOpacity INTEGER, DashLength INTEGER, MarkerSize INTEGER);
+CREATE TABLE UserMapPaths (Id INTEGER PRIMARY KEY, GroupId INTEGER, PolyLineId INTEGER, PathType INTEGER, DepthCM REAL,
+    SecondaryDepthCM REAL);

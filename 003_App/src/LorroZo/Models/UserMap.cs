@@ -63,7 +63,7 @@ namespace LorroZo.Models
         {
             System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
             MapRepository c = new MapRepository(WorkspaceManager.Instance.DB);
-            UserMap u = c.GetById(Id) as UserMap;
+            UserMap u = c.Load(Id) as UserMap;
             // The suffix is appended each time, so cloning a clone gives a name ending in
             // "_v2_v2".
             u.Name += @"_v2";
@@ -74,7 +74,7 @@ namespace LorroZo.Models
             WorkspaceManager.Instance.AddAsset(u);
             if (open_for_editing)
             {
-                MainViewHost.Instance.ActiveViewModel = MapCloneViewModel.Create(u,
+                MainViewHost.Instance.ActiveViewModel = MainViewModel.FindViewModel(u,
                true);
             }
             // The wait cursor is cleared only on this path; an exception above leaves it set.
@@ -96,24 +96,24 @@ namespace LorroZo.Models
             // order here, which decides the order of the Groups list.
             _groupsByType = new Dictionary<ePathType, MapPath>();
             _groupsByType[ePathType.Hardness] = new SurveyTrack(Translation.Instance.Hardness, ePathType.Hardness, 70,
-                new LineStyle() { LineOpacity = 255, LineWidth = 0, DashLength = 0, FillOpacity = 15 }, null, 0L);
+                new LineStyle2() { LineOpacity = 255, LineWidth = 0, DashLength = 0, FillOpacity = 15 }, null, 0L);
             _groupsByType[ePathType.Island] = new SurveyTrack(Translation.Instance.Island, ePathType.Island, 60,
-                new LineStyle() { LineOpacity = 255, LineWidth = 0, DashLength = 0, FillOpacity = 15 }, null, 0L);
+                new LineStyle2() { LineOpacity = 255, LineWidth = 0, DashLength = 0, FillOpacity = 15 }, null, 0L);
             _groupsByType[ePathType.CustomPolygon] = new LayerGroup(Translation.Instance.Polygons, ePathType.CustomPolygon, 50,
-                 new LineStyle() { LineWidth = 1, DashLength = 0, MarkerSize = 15 }, null, 0L);
+                 new LineStyle2() { LineWidth = 1, DashLength = 0, MarkerSize = 15 }, null, 0L);
             _groupsByType[ePathType.PlotPolygon] = new LayerGroup(Translation.Instance.Polygons, ePathType.PlotPolygon, 50,
-                 new LineStyle() { LineWidth = 1, DashLength = 8, MarkerSize = 0 }, null, 0L);
+                 new LineStyle2() { LineWidth = 1, DashLength = 8, MarkerSize = 0 }, null, 0L);
             _groupsByType[ePathType.ProfilePath] = new LayerGroup(Translation.Instance.ProfilePaths, ePathType.ProfilePath, 40,
-                 new LineStyle() { LineWidth = 2, DashLength = 12, MarkerSize = 0 }, null, 0L);
+                 new LineStyle2() { LineWidth = 2, DashLength = 12, MarkerSize = 0 }, null, 0L);
             _groupsByType[ePathType.IslandOutline] = new SurveyTrack(Translation.Instance.IslandOutline, ePathType.IslandOutline, 80,
-               new LineStyle() { LineWidth = 1, DashLength = 0, FillOpacity = 15, LineOpacity = 255 }, null, 0L);
+               new LineStyle2() { LineWidth = 1, DashLength = 0, FillOpacity = 15, LineOpacity = 255 }, null, 0L);
             _groupsByType[ePathType.Shoreline] = new SurveyTrack(Translation.Instance.Shoreline, ePathType.Shoreline, 30,
-                new LineStyle() { LineWidth = 1, DashLength = 0, FillOpacity = 24, LineOpacity = 255 }, null, 0L);
+                new LineStyle2() { LineWidth = 1, DashLength = 0, FillOpacity = 24, LineOpacity = 255 }, null, 0L);
             _groupsByType[ePathType.CustomPath] = new LayerGroup(Translation.Instance.CustomPaths, ePathType.CustomPath, 20,
-                new LineStyle() { LineWidth = 1, DashLength = 0, MarkerSize = 0 }, null, 0L)
+                new LineStyle2() { LineWidth = 1, DashLength = 0, MarkerSize = 0 }, null, 0L)
             { IsEditable = true };
             _groupsByType[ePathType.CustomPoint] = new SurveyTrack(Translation.Instance.CustomPoints, ePathType.CustomPoint, 20,
-                new LineStyle() { LineWidth = 1, DashLength = 0, FillOpacity = 15, LineOpacity = 255 }, null, 0L)
+                new LineStyle2() { LineWidth = 1, DashLength = 0, FillOpacity = 15, LineOpacity = 255 }, null, 0L)
             { IsEditable = true };
             // Appends to Groups instead of replacing it, so calling this when groups already exist
             // adds a second set to the list.
