@@ -9,7 +9,7 @@ public sealed class TideStationRename : UndoableAction
             gauge.Name = newName;
             // The name is changed before the repository update, so the stored record gets the new
             // name.
-            new TideStationRepository(WorkspaceManager.Current2.DB).UpdateTideStation(gauge);
+            new TideStationRepository(WorkspaceManager.Instance.DB).UpdateTideStation(gauge);
         }));
     }
 }

@@ -148,7 +148,7 @@ namespace Views
                 if (value != Model.Name)
                 {
                     // Equal names skip the rename.
-                    new TideStationRename(Model, value).GetRedoAction().Invoke();
+                    new TideStationRename(Model, value).getExecute().Invoke();
                 }
             }
         }

@@ -152,7 +152,7 @@ namespace LorroZo.ViewModels
                     return string.Empty;
 
                 // Times are shown in the panel's time zone, for example from 10:00 to 14:00 local.
-                return $"Height vs. Time from {StartTime.Value.ToLocal(TimeZone)} to {EndTime.Value.ToLocal(TimeZone)}";
+                return $"Height vs. Time from {DepthUnitConverter.ToDisplayTime(StartTime.Value, TimeZone)} to {DepthUnitConverter.ToDisplayTime(EndTime.Value, TimeZone)}";
             }
         }
 
@@ -249,7 +249,7 @@ namespace LorroZo.ViewModels
         {
             get
             {
-                if (EditingTideOffsetPoint != null) return EditingTideOffsetPoint.Time.ToLocal(TimeZone);
+                if (EditingTideOffsetPoint != null) return DepthUnitConverter.ToDisplayTime(EditingTideOffsetPoint.Time, TimeZone);
 
                 return DateTime.MinValue;
             }
@@ -298,7 +298,7 @@ namespace LorroZo.ViewModels
             if (_tideTimeRange.TideInfo is UserTidePoints && SelectedTideOffsetPoint != null)
             {
                 var cmd = new TideOffsetPointAction(_tideTimeRange.TideInfo as UserTidePoints, SelectedTideOffsetPoint);
-                cmd.Execute();
+                cmd.getExecute().Invoke();
             }
         }
 
@@ -325,7 +325,7 @@ namespace LorroZo.ViewModels
                         Time = EditingTideOffsetPoint.Time,
                         Depth_cm = EditingTideOffsetPoint.Depth_cm
                     });
-                cmd.Execute();
+                cmd.getExecute().Invoke();
             }
         }
 
