@@ -112,7 +112,7 @@ public sealed class BackgroundImageVisual : DrawingVisualComponentAsset
     /// Called on every view change; each call cancels the pending fetch and redraws the current
     /// tiles at once at their new screen positions.
     /// </summary>
-    public override void UpdateVisual(MapRenderContext visualAsset)
+    public override void Render(App.Commands.PanelControl visualAsset)
     {
         if (_updateTilesTimer != null)
         {

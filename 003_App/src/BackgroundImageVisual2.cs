@@ -43,7 +43,7 @@ public sealed class BackgroundImageVisual2 : DrawingVisualComponentAsset
     }
 
 
-    public override void Render(MapRenderContext e)
+    public override void Render(App.Commands.PanelControl e)
     {
         // Without a controller there is no view to map coordinates into, so nothing is drawn and
         // the previous drawing stays.

@@ -41,7 +41,7 @@ public sealed class BackgroundLayerVisual : DrawingVisualComponentAsset
         // handler.
         PropertyChangedEventManager.AddListener(map, mapPropertyListener, string.Empty);
     }
-    public override void Render(MapRenderContext renderer)
+    public override void Render(App.Commands.PanelControl renderer)
     {
         using (DrawingContext dc = RenderOpen())
         {

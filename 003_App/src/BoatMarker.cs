@@ -86,7 +86,7 @@ public sealed class BoatMarker : IVisualComponent
         symbolPosition = value;
     }
 
-    public override void Render(MapRenderContext bounds)
+    public override void Render(App.Commands.PanelControl bounds)
     {
         var start = bounds.GetScreenPoint(GetBoatPosition().Longitude, GetBoatPosition().Latitude);
         if (start.HasValue)

@@ -385,7 +385,7 @@ internal sealed class PolyLineDrawingVisual : LorroZo.UserControls.GeoPlotter.Dr
         return System.Math.Sqrt((((first.X - second.X) * (first.X - second.X)) + ((first.Y - second.Y) * (first.Y - second.Y))));
     }
 
-    public override void Render(Views.MapRenderContext context)
+    public override void Render(App.Commands.PanelControl context)
     {
         // If the contour is outside the view, or either extent is missing, the visual is still
         // opened and closed empty. This clears whatever it drew last frame.
@@ -409,7 +409,7 @@ internal sealed class PolyLineDrawingVisual : LorroZo.UserControls.GeoPlotter.Dr
         }
     }
 
-    private void RenderEditing(Views.MapRenderContext context)
+    private void RenderEditing(App.Commands.PanelControl context)
     {
         using (System.Windows.Media.DrawingContext drawingContext = RenderOpen())
         {
@@ -428,7 +428,7 @@ internal sealed class PolyLineDrawingVisual : LorroZo.UserControls.GeoPlotter.Dr
         }
     }
 
-    private void RenderLines(Views.MapRenderContext context)
+    private void RenderLines(App.Commands.PanelControl context)
     {
         // The builder picks a geometry for the current view height in map units against the pixel
         // height. Only a transform update is applied here, so the path is not rebuilt on pan.
@@ -457,7 +457,7 @@ internal sealed class PolyLineDrawingVisual : LorroZo.UserControls.GeoPlotter.Dr
     /// widths of screen travel, and each later one after sixty. The gap under each label is left
     /// undrawn so the text does not sit on the stroke.
     /// </summary>
-    private void RenderWithLabels(Views.MapRenderContext context)
+    private void RenderWithLabels(App.Commands.PanelControl context)
     {
         System.Windows.Media.Brush labelBrush = component.Style.Pen?.Brush;
 

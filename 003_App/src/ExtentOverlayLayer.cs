@@ -39,7 +39,7 @@ public sealed class ExtentOverlayLayer : GeographicExtentHolder
     /// Draws nothing when either corner fails to project. A Rect built from two points covers both
     /// in any order.
     /// </summary>
-    public override void DrawExtent(MapRenderContext context)
+    public override void Render(App.Commands.PanelControl context)
     {
         System.Windows.Point? start = context.pry(GetExtent().MinLongitude, GetExtent().MaxLatitude);
         System.Windows.Point? end = context.pry(GetExtent().MaxLongitude, GetExtent().MinLatitude);

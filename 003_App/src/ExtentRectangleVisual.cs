@@ -25,7 +25,7 @@ public sealed class ExtentRectangleVisual : DrawingVisualComponentAsset
     /// Opens a new drawing only when both corners project to pixels; otherwise the previous drawing
     /// is left as it was.
     /// </summary>
-    public override void RenderVisual(MapRenderContext DCContext)
+    public override void Render(App.Commands.PanelControl DCContext)
     {
         if (GetComponent().Extent != null)
         {

@@ -175,7 +175,7 @@ public class ExtentSelectionVisual : DrawingVisualComponentAsset {
 
     private HandlePosition DragTransformer;
 
-    private MapRenderContext _renderContext;
+    private App.Commands.PanelControl _renderContext;
 
     public override void DragStart() {
         // Snapshot is null when there is no extent, which makes Dragging a no-op for the whole
@@ -351,13 +351,13 @@ public class ExtentSelectionVisual : DrawingVisualComponentAsset {
         }
     }
 
-    public override void Render(MapRenderContext context) {
+    public override void Render(App.Commands.PanelControl context) {
         using (var dc = RenderOpen()) {
             DrawSelection(context, dc, Extent);
         }
     }
 
-    protected virtual void DrawSelection(MapRenderContext context, DrawingContext dc, GeographicExtent extent) {
+    protected virtual void DrawSelection(App.Commands.PanelControl context, DrawingContext dc, GeographicExtent extent) {
         if (extent == null) {
             return;
         }

@@ -94,7 +94,7 @@ public sealed class GeoMapRenderer
     {
         _visual.DesiredExtent = extent;
 
-        var drawingControl = new MapRenderContext
+        var drawingControl = new App.Commands.PanelControl
         {
             Background = new SolidColorBrush(_backgroundColor),
             SnapsToDevicePixels = true,

@@ -199,7 +199,7 @@ internal sealed class MapAreaDragTool : ExtentSelectionVisual
         _map.DefinedMapArea = Extent;
     }
 
-    public override void Render(Views.MapRenderContext context)
+    public override void Render(App.Commands.PanelControl context)
     {
         // Cloned so the base class's edits don't touch the map's area until Dragging writes it
         // back.

@@ -352,7 +352,7 @@ public class GpuTrackVisual : DrawingVisualComponentAsset, IRenderable
   /// Samples the primary GPS track every 250 depth records, up to the order of the last track
   /// point, and builds the sample list only once. routeOverLay2 stays empty here.
   /// </summary>
-  private void DrawOverlayTrackLine(MapRenderContext pb)
+  private void DrawOverlayTrackLine(App.Commands.PanelControl pb)
   {
     if (routeOverLay == null)
     {
@@ -422,7 +422,7 @@ public class GpuTrackVisual : DrawingVisualComponentAsset, IRenderable
   /// The extent must be set before the first GPU setup, because change handlers use it. The surface
   /// is rebuilt only when the pixel size changes or no timing data exists yet.
   /// </summary>
-  public override void RenderFrame(MapRenderContext mapProjectionInfo)
+  public override void Render(App.Commands.PanelControl mapProjectionInfo)
   {
     _mapExtent = mapProjectionInfo.UpdateViewPort();
 

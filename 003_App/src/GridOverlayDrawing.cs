@@ -26,7 +26,7 @@ internal sealed class GridOverlayDrawing : IVisualComponent
         borderPen = new Pen( borderBrush, 1 );
     }
     
-    public override void RenderGrid( AppFeatures.MapRenderContext rtm)
+    public override void Render(App.Commands.PanelControl rtm)
     {
         // Each stripe spans one fifth of the grid resolution.
         double dl = gridResolution / 5;

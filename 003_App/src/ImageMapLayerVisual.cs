@@ -66,7 +66,7 @@ public sealed class ImageMapLayerVisual : DrawingVisualComponentAsset
 		context.VisualAssetChanged?.Invoke(context);
 	}
 
-	public override void Render(MapRenderContext renderContext)
+	public override void Render(App.Commands.PanelControl renderContext)
 	{
 		if (renderContext.GetViewport() == null)
 		{

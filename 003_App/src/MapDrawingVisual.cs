@@ -91,7 +91,7 @@ public sealed class MapDrawingVisual : DrawingVisualComponentAsset
     /// Redraws everything; nothing is drawn when the extent is missing or either corner does not
     /// project to a screen point.
     /// </summary>
-    public override void RenderContent(Views.MapRenderContext mapPlotter)
+    public override void Render(App.Commands.PanelControl mapPlotter)
     {
         using (var dc = RenderOpen())
         {

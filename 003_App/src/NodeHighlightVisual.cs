@@ -19,7 +19,7 @@ public sealed class NodeHighlightVisual : DrawingVisualComponentAsset
         this.nodeViewModel = n;
     }
 
-    public override void Draw(Views.MapRenderContext dc)
+    public override void Render(App.Commands.PanelControl dc)
     {
         var nodePoint = dc.ToScreenPoint(nodeViewModel.Node.Longitude, nodeViewModel.Node.Latitude);
         var mousePoint = dc.ToScreenPoint(nodeViewModel.MousePosition.Longitude, nodeViewModel.MousePosition.Latitude);

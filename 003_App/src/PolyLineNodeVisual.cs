@@ -67,7 +67,7 @@ public sealed class PolyLineNodeVisual : DrawingVisualComponentAsset
         return null;
     }
 
-    public override void Render(Views.MapRenderContext args)
+    public override void Render(App.Commands.PanelControl args)
     {
         VisualBitmapScalingMode = BitmapScalingMode.LowQuality;
 

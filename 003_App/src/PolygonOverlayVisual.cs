@@ -90,7 +90,7 @@ public sealed class PolygonOverlayVisual : DrawingVisualComponentAsset
         aqua_pen.Freeze();
     }
 
-    public override void Render(MapRenderContext scene)
+    public override void Render(App.Commands.PanelControl scene)
     {
         using (DrawingContext dc = RenderOpen())
         {

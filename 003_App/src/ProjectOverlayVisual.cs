@@ -61,7 +61,7 @@ public sealed class ProjectOverlayVisual : DrawingVisualComponentAsset
     /// Renders this asset; it draws nothing.
     /// </summary>
     /// <param name="renderContext">The render context.</param>
-    public override void OnRender(MapRenderContext renderContext)
+    public override void Render(App.Commands.PanelControl renderContext)
     {
     }
 

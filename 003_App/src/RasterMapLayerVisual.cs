@@ -18,7 +18,7 @@ public sealed class RasterMapLayerVisual : DrawingVisualComponentAsset
         _polygonCache = new ClipPolygonGeometry(asset.RasterMapLayerViewModel.MultiScalePolygons);
     }
 
-    public override void RenderContent(Views.MapRenderContext layerCanvas)
+    public override void Render(App.Commands.PanelControl layerCanvas)
     {
         // With no extent there are no corners to place the image, so nothing is drawn.
         if (_asset.RasterMapLayerViewModel.Extent == null) return;

@@ -92,7 +92,7 @@ public sealed class RasterTileOverlay
         }
     }
 
-    private void UpdateVisualAssetContent(MapRenderContext bounds)
+    private void UpdateVisualAssetContent(App.Commands.PanelControl bounds)
     {
         var visualAssetContent = vacProvider.GetVisualAssetContent(bounds.GetExtent(), bounds.RenderSize);
         SetTiles(visualAssetContent.Select(c => new RasterTileVisual(c) { AnimateOpacity = false, Opacity = Opacity }).ToList());
@@ -103,7 +103,7 @@ public sealed class RasterTileOverlay
         }
     }
 
-    public void OnRender(MapRenderContext bounds, DrawingContext dc)
+    public void OnRender(App.Commands.PanelControl bounds, DrawingContext dc)
     {
         if (isOnlineFetchable)
         {

@@ -110,7 +110,7 @@ using Size = System.Windows.Size;
         /// Places the bar at a fixed pixel offset from the lower-left of the extent, then widens it
         /// to a whole multiple of five ticks and draws the labels, logo and legends.
         /// </summary>
-        public override void Render(MapRenderContext mapBuilder)
+        public override void Render(App.Commands.PanelControl mapBuilder)
         {
             const double x = 250;
             const double y = 100;

@@ -123,7 +123,7 @@ public sealed class SurveyGridOverlay : ExtentSelectionVisual
 		}
 	}
 
-	public override void Render(Views.MapRenderContext renderContext)
+	public override void Render(App.Commands.PanelControl renderContext)
 	{
 		using (DrawingContext drawingContext = RenderOpen())
 		{

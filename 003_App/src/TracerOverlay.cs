@@ -39,7 +39,7 @@ public sealed class TracerOverlay : GeographicExtentHolder
     /// Nothing is drawn until a tracer point has been set. When ShowTracer is off, the visual is
     /// cleared.
     /// </summary>
-    public override void OnRender(MapRenderContext context)
+    public override void Render(App.Commands.PanelControl context)
     {
         if (GetTracerPoint().HasValue)
         {

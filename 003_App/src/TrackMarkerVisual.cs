@@ -65,7 +65,7 @@ public sealed class TrackMarkerVisual : DrawingVisualComponentAsset
         return new Point(labelspacewidth + labelspaceheight, 8 + 36);
     }
 
-    public override void Render(Views.MapRenderContext args)
+    public override void Render(App.Commands.PanelControl args)
     {
         var position = args.ToScreenPoint(GetTrackPoint().Longitude, GetTrackPoint().Latitude);
         if (position.HasValue)

@@ -75,7 +75,7 @@ public sealed class TrackPointHeatmapVisual : DrawingVisualComponentAsset
 		return _overlayItem.GetItemOverlay(nearest);
 	}
 
-	public override void RenderTrackPoints(MapRenderContext context)
+	public override void Render(App.Commands.PanelControl context)
 	{
 		VisualBitmapScalingMode = BitmapScalingMode.LowQuality;
 		GeographicExtent visible = context.GetVisibleExtent();

@@ -323,7 +323,7 @@ internal sealed class GeoImageVisual : DrawingVisualComponentAsset
 	/// the rest open to the left. With no view extent the middle is double.MaxValue, so every box
 	/// opens to the right.
 	/// </summary>
-	private void drawAssetMarker(ControlPoint gpsCoord, MapRenderContext projector, DrawingContext context)
+	private void drawAssetMarker(ControlPoint gpsCoord, App.Commands.PanelControl projector, DrawingContext context)
 	{
 		const string locationTemplate = @"Lat: {0} | Long: {1}";
 		var locationText = string.Format(locationTemplate, CoordinateFormatter.FormatCoordinate(CoordinateFormatter.CoordinateAxis.Latitude, gpsCoord.GPSPosition.Y), CoordinateFormatter.FormatCoordinate(CoordinateFormatter.CoordinateAxis.Longitude, gpsCoord.GPSPosition.X));
@@ -365,7 +365,7 @@ internal sealed class GeoImageVisual : DrawingVisualComponentAsset
 	/// outside the projection, nothing is drawn and the previous plotter and content are kept. The
 	/// corners are also kept for MapToImagePoint.
 	/// </summary>
-	public override void Render(MapRenderContext sender)
+	public override void Render(App.Commands.PanelControl sender)
 	{
 		estimtedTopLatLong = sender.pointForLongLat(m_backgroundImage.Extent.MinLongitude, m_backgroundImage.Extent.MaxLatitude);
 
@@ -527,7 +527,7 @@ internal sealed class GeoImageVisual : DrawingVisualComponentAsset
 
 	private GeographicExtent m_dragStartExtent;
 
-	private MapRenderContext m_lastPlotter;
+	private App.Commands.PanelControl m_lastPlotter;
 
 	private HandlePosition m_selection = HandlePosition.NotSelected;
 

@@ -75,7 +75,7 @@ public sealed class WaypointDrawingVisual : DrawingVisualComponentAsset
         return new Point(width + height, 40.0);
     }
 
-    public override void Render(MapRenderContext mapDrawingCtx)
+    public override void Render(App.Commands.PanelControl mapDrawingCtx)
     {
         var point = mapDrawingCtx.ToDrawingPoint(this.spotDepth.Point.Longitude, this.spotDepth.Point.Latitude);
         if (point != null)

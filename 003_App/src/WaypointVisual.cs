@@ -344,7 +344,7 @@ public sealed class WaypointVisual : DrawingVisualComponentAsset
         ctx.Pop();
     }
 
-    public override void DrawWaypoint(MapRenderContext context)
+    public override void Render(App.Commands.PanelControl context)
     {
         // Name is the only input the cached text and glyph objects depend on, so a rename drops
         // all three caches and they rebuild on next use.

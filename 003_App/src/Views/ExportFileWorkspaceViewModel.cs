@@ -123,7 +123,7 @@ namespace Views
             extentLayers.Add(50, trackExtents);
             extentLayers.Add(60, userMapExtents);
 
-            IVisualProvider mapProvider = new IVisualProvider(extentLayers, true, 2, false, null);
+            IVisualProvider mapProvider = new LorroZo.UserControls.GeoPlotterVisualProvider(extentLayers, true, 2, false, null);
 
             mapProvider.ShowCrop = true;
 
@@ -752,7 +752,7 @@ namespace Views
             });
             // The provider's own map items follow the file actions, after a separator.
             menuItems.Add(new Separator());
-            foreach (object item in VisualProvider.hsp())
+            foreach (object item in VisualProvider.ProvideMenuItems())
             {
                 menuItems.Add(item);
             }

@@ -24,7 +24,7 @@ namespace Views
 		{
 			Model = track;
 			extentLayers = new AssetCollectionSet();
-			VisualProvider = new IVisualProvider(extentLayers, true, 2, false, null)
+			VisualProvider = new LorroZo.UserControls.GeoPlotterVisualProvider(extentLayers, true, 2, false, null)
 			{
 				ShowCrop = true
 			};
@@ -145,7 +145,7 @@ namespace Views
 				{
 					KeepCentred = true
 				};
-				VisualProvider.htg(2000, this.rotationAnimator);
+				VisualProvider.AddVisualLayer(2000, this.rotationAnimator);
 			}
 		}
 
@@ -153,7 +153,7 @@ namespace Views
 		{
 			if (this.rotationAnimator != null)
 			{
-				VisualProvider.hth(this.rotationAnimator);
+				VisualProvider.RemoveVisualLayer(this.rotationAnimator);
 				this.rotationAnimator = null;
 			}
 		}
@@ -759,7 +759,7 @@ namespace Views
 				}
 			});
 			list.Add(new Separator());
-			foreach (object item in VisualProvider.hsp())
+			foreach (object item in VisualProvider.ProvideMenuItems())
 			{
 				list.Add(item);
 			}

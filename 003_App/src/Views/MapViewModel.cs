@@ -48,13 +48,13 @@ namespace Views {
                 visual_layer_visual_area_assets
             };
             var layerSource = new dw(layers);
-            VisualProvider = new IVisualProvider(layerSource, true, 2, false, null) {
+            VisualProvider = new LorroZo.UserControls.GeoPlotterVisualProvider(layerSource, true, 2, false, null) {
                 ShowCrop = true,
                 ShowDraw = true,
                 ShowDropPin = true
             };
-            VisualProvider.htg(105, visual_layer_visual_area_assets);
-            VisualProvider.htg(110, visual_layer_visual_line_assets);
+            VisualProvider.AddVisualLayer(105, visual_layer_visual_area_assets);
+            VisualProvider.AddVisualLayer(110, visual_layer_visual_line_assets);
             // Created after the provider because it needs the provider's selection manager. The
             // pin-drop subscription below also depends on it.
             waypointManager = new WaypointManager(visual_layer_visual_line_assets, 300, VisualProvider.SelectionManager, false, null);
@@ -370,7 +370,7 @@ namespace Views {
             items.Add(importItem);
             // Separators are added even when the provider or undo lists are empty.
             items.Add(new Separator());
-            foreach (var providerItem in VisualProvider.hsp()) {
+            foreach (var providerItem in VisualProvider.ProvideMenuItems()) {
                 items.Add(providerItem);
             }
             items.Add(new Separator());

@@ -89,7 +89,7 @@ namespace Views
             {
                 // A provider built here also gets its own context menu builder and waypoint
                 // manager. With a provider passed in, WaypointViewModelManager stays null.
-                _AssetManager = new IVisualProvider(_VisualLayer, true, 2, false, null) { ShowCrop = true };
+                _AssetManager = new LorroZo.UserControls.GeoPlotterVisualProvider(_VisualLayer, true, 2, false, null) { ShowCrop = true };
                 VisualProvider.ContextMenuGenerator = new ContextMenuBuilder(this, VisualProvider.SelectionManager);
                 _waypointViewModelManager = new WaypointManager(_VisualLayer, 2000, VisualProvider.SelectionManager, false, null);
                 VisualProvider.GeoPlotterVisualPinDropped += _waypointViewModelManager.HandleWaypointCreated;
@@ -490,7 +490,7 @@ namespace Views
 
         internal void AddTransformPoint(System.Windows.Point point)
         {
-            _AssetManager.AddTransformPoint(point.Y, point.X);
+            _AssetManager.center_on_position(point.Y, point.X);
         }
 
 
@@ -799,7 +799,7 @@ namespace Views
                 },
             });
             contextMenu.Add(new Separator());
-            foreach (var item in VisualProvider.GetContextMenu())
+            foreach (var item in VisualProvider.ProvideMenuItems())
             {
                 contextMenu.Add(item);
             }

@@ -25,7 +25,7 @@ namespace App.Commands
 
         private LayerCollection _layers;
         private BackgroundImage _model;
-        private MapVisualProvider _visualProvider;
+        private LorroZo.UserControls.GeoPlotterVisualProvider _visualProvider;
 
         public BackgroundImageViewModel(BackgroundImage m)
         {
@@ -36,7 +36,7 @@ namespace App.Commands
             var extentSettings = new VisualExtentSettings(this);
             extentSettings.ExtentProvider = true;
             _layers.AddLayer(50, extentSettings);
-            var visualProvider = new MapVisualProvider(_layers, true, 2, false, default(Color?));
+            var visualProvider = new LorroZo.UserControls.GeoPlotterVisualProvider(_layers, true, 2, false, default(Color?));
             visualProvider.ShowCalibrate = !m.Tiled;
             VisualProvider = visualProvider;
 
@@ -292,7 +292,7 @@ namespace App.Commands
 
         public BackgroundImage Model { get { return _model; } set { _model = value; } }
 
-        public MapVisualProvider VisualProvider { get { return _visualProvider; } set { _visualProvider = value; } }
+        public LorroZo.UserControls.GeoPlotterVisualProvider VisualProvider { get { return _visualProvider; } set { _visualProvider = value; } }
 
         public override string ImageSource
         {

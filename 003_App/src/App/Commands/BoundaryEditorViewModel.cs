@@ -58,7 +58,7 @@ namespace App.Commands
             {
                 ExtentProvider = true
             });
-            VisualProvider = new MapVisualProvider(_visual_asset_collection, true, 2, false, null)
+            VisualProvider = new LorroZo.UserControls.GeoPlotterVisualProvider(_visual_asset_collection, true, 2, false, null)
             {
                 ShowGenerateMap = true,
                 ShowDraw = true,
@@ -162,7 +162,7 @@ namespace App.Commands
             }
 
             // Add all the cut, copy etc menu items from the visual provider:
-            foreach (var item in VisualProvider.GetMenuItems())
+            foreach (var item in VisualProvider.ProvideMenuItems())
             {
                 options.Add(item);
             }
@@ -639,7 +639,7 @@ namespace App.Commands
                 return retval;
             }
         }
-        public MapVisualProvider VisualProvider { get; set; }
+        public LorroZo.UserControls.GeoPlotterVisualProvider VisualProvider { get; set; }
 
         public static List<IntPoint> ToClipperPoints(IEnumerable<PathPoint> tls)
         {

@@ -31,7 +31,7 @@ namespace App.Commands
         SidescanMosaicViewModel _sidescan_vm;
         bool _is_creating_tiled_mosaic;
         bool _sonar_pane_expanded;
-        MapVisualProvider _visual_provider;
+        LorroZo.UserControls.GeoPlotterVisualProvider _visual_provider;
         HardnessViewModel _hardness_vm;
         TrackPlayback _play_method;
         int _speed = 1;
@@ -41,7 +41,7 @@ namespace App.Commands
         {
             Model = track;
             _layers = new LayerCollection();
-            VisualProvider = new MapVisualProvider(_layers, true, 2, false, null) { ShowCrop = true };
+            VisualProvider = new LorroZo.UserControls.GeoPlotterVisualProvider(_layers, true, 2, false, null) { ShowCrop = true };
             track_point_display_vm = new TrackPointDisplayViewModel(track, UndoManager, VisualProvider, PaletteFactory.DefaultTrackPalette, _layers, null);
             _layers.Add(50, track_point_display_vm.visual_asset_collection_trackpoints);
             _waypoint_viewmodel_manager = new WaypointManager(_layers, 900, VisualProvider.SelectionManager, false, null);
@@ -105,14 +105,14 @@ namespace App.Commands
             if (_centred_follower == null)
             {
                 _centred_follower = new CentredTrackFollower(VisualProvider, manager, transform) { KeepCentred = true };
-                VisualProvider.Add(2000, _centred_follower);
+                VisualProvider.AddVisualLayer(2000, _centred_follower);
             }
         }
         internal void StopCentredFollow()
         {
             if (_centred_follower != null)
             {
-                VisualProvider.Remove(_centred_follower);
+                VisualProvider.RemoveVisualLayer(_centred_follower);
                 _centred_follower = null;
             }
         }
@@ -475,7 +475,7 @@ namespace App.Commands
             }
         }
 
-        public MapVisualProvider VisualProvider
+        public LorroZo.UserControls.GeoPlotterVisualProvider VisualProvider
         {
             get
             {

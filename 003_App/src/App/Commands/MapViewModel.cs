@@ -60,8 +60,8 @@ namespace App.Commands
             provider.ShowDraw = true;
             provider.ShowDropPin = true;
             VisualProvider = provider;
-            VisualProvider.AddLayer(105, visual_layer_visual_area_assets);
-            VisualProvider.AddLayer(110, visual_layer_visual_line_assets);
+            VisualProvider.AddVisualLayer(105, visual_layer_visual_area_assets);
+            VisualProvider.AddVisualLayer(110, visual_layer_visual_line_assets);
             // The multi-selection manager gets this same waypoint manager, so both work on
             // waypoints in the line stack.
             _WaypointViewModelManager = new WaypointManager(visual_layer_visual_line_assets, 300, VisualProvider.SelectionManager, false, null);
@@ -567,7 +567,7 @@ namespace App.Commands
             items.Add(itemMapChooser);
             items.Add(new Separator());
 
-            foreach (var item in this.VisualProvider.ContextMenuCommands())
+            foreach (var item in this.VisualProvider.ProvideMenuItems())
             {
                 items.Add(item);
             }

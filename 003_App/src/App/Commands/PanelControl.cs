@@ -15,7 +15,7 @@ using GeographicExtent = LorroZo.Core.Geo.Geometry.GeographicExtent;
 namespace App.Commands
 {
     /// <summary>
-    /// A map display surface that hosts the plotted visual components of a <see cref="MapVisualProvider"/>.
+    /// A map display surface that hosts the plotted visual components of a <see cref="LorroZo.UserControls.GeoPlotterVisualProvider"/>.
     /// </summary>
     public sealed class PanelControl : FrameworkElement
     {
@@ -42,7 +42,7 @@ namespace App.Commands
         private Point? zoomStart;
         private Point? rulerStart;
         private bool IsOverSelected;
-        private MapVisualProvider visualProvider;
+        private LorroZo.UserControls.GeoPlotterVisualProvider visualProvider;
         private double verticalPadding;
         private double horizontalPadding;
         public Point? ProjectedMin;
@@ -134,7 +134,7 @@ namespace App.Commands
         /// <summary>
         /// Gets the provider of the plotted visual components.
         /// </summary>
-        public MapVisualProvider VisualProvider
+        public LorroZo.UserControls.GeoPlotterVisualProvider VisualProvider
         {
             get { return visualProvider; }
             internal set { visualProvider = value; }
@@ -169,7 +169,7 @@ namespace App.Commands
                 VisualProvider.GeoPlotterVisualCenterView -= CenterView;
             }
 
-            VisualProvider = d.NewValue as MapVisualProvider;
+            VisualProvider = d.NewValue as LorroZo.UserControls.GeoPlotterVisualProvider;
 
             if (VisualProvider != null)
             {
@@ -330,7 +330,7 @@ namespace App.Commands
             {
                 for (int i = 0; i < VisualProvider.VisualComponentCount; i++)
                 {
-                    VisualProvider.GetVisualComponent(i).Redraw(this);
+                    VisualProvider.GetVisualComponent(i).Render(this);
                 }
                 return;
             }
@@ -1152,7 +1152,7 @@ namespace App.Commands
             {
                 for (int i = 0; i < VisualProvider.VisualComponentCount; i++)
                 {
-                    VisualProvider.GetVisualComponent(i).Redraw(this);
+                    VisualProvider.GetVisualComponent(i).Render(this);
                 }
             }
         }

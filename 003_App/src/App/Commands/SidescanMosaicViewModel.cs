@@ -43,7 +43,7 @@ namespace App.Commands
 		private Dictionary<GPSDepthTrack, Dictionary<DepthLevel, CachedSections>> _renderedImages;
 		private SidescanMosaic _mosaic;
 		private LayerCollection _visualLayer;
-		private MapVisualProvider _visualProvider;
+		private LorroZo.UserControls.GeoPlotterVisualProvider _visualProvider;
 		private PositionInfo _sharedPositionInfo;
 		private ExtentProvider _extentProvider;
 		private readonly WeakEventListener<PropertyChangedEventArgs> _visualProviderPropertyChangedEventHandler;
@@ -76,7 +76,7 @@ namespace App.Commands
 			UndoManager.Execute(new SidescanMosaicSegmentFilterAction(Mosaic, newSegments, oldSegments));
 		}
 
-		public SidescanMosaicViewModel(SidescanMosaic model, LayerCollection visualLayer = null, MapVisualProvider visualProvider = null, bool addActive = true, PositionInfo sharedPositionInfo = null)
+		public SidescanMosaicViewModel(SidescanMosaic model, LayerCollection visualLayer = null, LorroZo.UserControls.GeoPlotterVisualProvider visualProvider = null, bool addActive = true, PositionInfo sharedPositionInfo = null)
 		{
 			_mosaic = model;
 			_sharedPositionInfo = sharedPositionInfo;
@@ -105,7 +105,7 @@ namespace App.Commands
 				// Without a shared provider, this view model creates its own provider, context
 				// menu and waypoint manager. With a shared provider, WaypointViewModelManager
 				// stays null.
-				var provider = new MapVisualProvider(_visualLayer, true, 2, false, null);
+				var provider = new LorroZo.UserControls.GeoPlotterVisualProvider(_visualLayer, true, 2, false, null);
 				provider.ShowCrop = true;
 				_visualProvider = provider;
 				VisualProvider.ContextMenuGenerator = new MosaicContextMenuGenerator(this, VisualProvider.SelectionManager);
@@ -427,7 +427,7 @@ namespace App.Commands
 			get { return _visualLayer; }
 		}
 
-		public MapVisualProvider VisualProvider
+		public LorroZo.UserControls.GeoPlotterVisualProvider VisualProvider
 		{
 			get { return _visualProvider; }
 			set
@@ -449,7 +449,7 @@ namespace App.Commands
 
 		internal void SelectPoint(Point p)
 		{
-			_visualProvider.VisualGoTo(p.Y, p.X);
+			_visualProvider.center_on_position(p.Y, p.X);
 		}
 
 		public bool SidescanRegionSelected
