@@ -1,0 +1,82 @@
+using System.Windows;
+
+namespace LorroZo.UserControls.GeoPlotter.DrawingVisuals
+{
+    /// <summary>
+    /// A map drawing that stands for one selectable item: hover, selection and drag go to the item,
+    /// whose State the drawing shows.
+    /// </summary>
+    public abstract class DrawingVisualComponentAsset : IVisualComponent
+    {
+        private readonly SelectableItem _asset;
+
+        protected DrawingVisualComponentAsset(SelectableItem asset)
+        {
+            _asset = asset;
+        }
+
+        public SelectableItem GetModel()
+        {
+            return _asset;
+        }
+
+        public bool Visible { get; set; }
+
+        public void Visibility(bool visible)
+        {
+            Visible = visible;
+        }
+
+        public void SetSelectable(bool selectable)
+        {
+            _asset.CanSelect = selectable;
+        }
+
+        public void SetMovable(bool movable)
+        {
+            _asset.CanDrag = movable;
+        }
+
+        public virtual SelectableItem.SelectedState State
+        {
+            get { return _asset.State; }
+            set { _asset.State = value; }
+        }
+
+        /// <summary>
+        /// Subclasses hit-test the position (longitude X, latitude Y) first and call this only on a
+        /// hit. A hovered item shows MouseOver unless it is selected or dragged.
+        /// </summary>
+        public virtual SelectableItem MouseOver(Point position)
+        {
+            if (!Visible || !_asset.CanMouseOver)
+                return null;
+            if (State == SelectableItem.SelectedState.Normal)
+                State = SelectableItem.SelectedState.MouseOver;
+            return _asset;
+        }
+
+        public virtual void MouseLeave()
+        {
+            if (State == SelectableItem.SelectedState.MouseOver)
+                State = SelectableItem.SelectedState.Normal;
+        }
+
+        public virtual void DragStart()
+        {
+            State = SelectableItem.SelectedState.Dragging;
+        }
+
+        /// <summary>
+        /// The offset is geographic (longitude X, latitude Y) from where the drag began.
+        /// </summary>
+        public virtual void Dragging(Point offset)
+        {
+        }
+
+        public virtual void DragEnd()
+        {
+            State = _asset.CanSelect ? SelectableItem.SelectedState.Selected : SelectableItem.SelectedState.Normal;
+        }
+    }
+}
