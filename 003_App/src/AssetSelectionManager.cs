@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using LorroZo.Models;
 using LorroZo.UserControls.GeoPlotter;
-using LorroZo.UserControls.GeoPlotter.VisualAssets;
+using LorroZo.UserControls;
 using LorroZo.Core.Geo.Geometry;
 
 /// <summary>

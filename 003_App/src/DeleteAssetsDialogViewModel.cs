@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using LorroZo.UserControls;
-using LorroZo.UserControls.GeoPlotter.VisualAssets;
 
 /// <summary>
 /// Groups the current selection by asset type into deletable items for the dialog, one item per

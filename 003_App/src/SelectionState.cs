@@ -1,6 +1,5 @@
 using LorroZo.Models;
 using LorroZo.UserControls;
-using LorroZo.UserControls.GeoPlotter.VisualAssets;
 using LorroZo.WeakEventListeners;
 using System;
 using System.Collections.Generic;

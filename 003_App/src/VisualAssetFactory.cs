@@ -27,7 +27,7 @@ public static class VisualAssetFactory
             return projectItem;
         }
 
-        if (type == typeof(LorroZo.UserControls.GeoPlotter.VisualAssets.VisualAssetWaypoint))
+        if (type == typeof(LorroZo.UserControls.VisualAssetWaypoint))
         {
             var waypointItem = new WaypointRegrouper();
             waypointItem.SetAssetName("View on Waypoint...");

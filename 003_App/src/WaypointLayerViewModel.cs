@@ -1,6 +1,6 @@
 using LorroZo.Core.Geo.Geometry;
 using LorroZo.Models;
-using LorroZo.UserControls.GeoPlotter.VisualAssets;
+using LorroZo.UserControls;
 using Views;
 
 using System;

@@ -3,7 +3,7 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using LorroZo.Core.Geo.Geometry;
-using LorroZo.UserControls.GeoPlotter.VisualAssets;
+using LorroZo.UserControls;
 using Views;
 
 /// <summary>

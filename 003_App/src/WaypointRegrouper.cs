@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using LorroZo.UserControls.GeoPlotter.VisualAssets;
+using LorroZo.UserControls;
 using Views;
 
 public sealed class WaypointRegrouper : AssetItem

@@ -5,7 +5,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using LorroZo.Core.Geo.Geometry;
 using LorroZo.UserControls.GeoPlotter.DrawingVisuals;
-using LorroZo.UserControls.GeoPlotter.VisualAssets;
+using LorroZo.UserControls;
 using Views;
 using Point = LorroZo.Core.Geo.Geometry.Point;
 using SysPoint = System.Windows.Point;

@@ -12,7 +12,6 @@ namespace AssetViews
     using LorroZo.Models;
     using LorroZo.UserControls;
     using LorroZo.UserControls.GeoPlotter;
-    using LorroZo.UserControls.GeoPlotter.VisualAssets;
     using LorroZo.ViewModels;
 
     /// <summary>

@@ -172,12 +172,12 @@ namespace Views
             ZScale = 1;
         }
 
-        public DelegateCommand ZScaleEqualsOneCommand
+        public RelayCommand ZScaleEqualsOneCommand
         {
             get
             {
                 // Returns a new command instance on each read.
-                return new DelegateCommand((x) =>
+                return new RelayCommand((x) =>
                 {
                     AnimateZScaleToOne();
                 });

@@ -75,7 +75,7 @@ namespace Views
                 ContextMenu.Items.Add(new MenuItem
                 {
                     Header = "Render Extent",
-                    Command = new DelegateCommand(o => ShowDepthTrackView()),
+                    Command = new RelayCommand(o => ShowDepthTrackView()),
                     Icon = new Image
                     {
                         Source = new BitmapImage(new System.Uri(

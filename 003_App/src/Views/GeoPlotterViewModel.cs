@@ -11,7 +11,6 @@ using LorroZo.Core.Geo.Geometry;
 using LorroZo.Models;
 using LorroZo.RoutedCommands;
 using LorroZo.UserControls;
-using LorroZo.UserControls.GeoPlotter.VisualAssets;
 
 namespace Views
 {
@@ -350,7 +349,7 @@ namespace Views
         {
             get
             {
-                return new DelegateCommand((o) => ItemActionCommand.ExecuteForItems(VisualProvider.SelectionManager.MultiSelectionManager.GetSelectedAssets(), null));
+                return new RelayCommand((o) => ItemActionCommand.ExecuteForItems(VisualProvider.SelectionManager.MultiSelectionManager.GetSelectedAssets(), null));
             }
         }
 

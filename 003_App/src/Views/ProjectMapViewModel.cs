@@ -180,7 +180,7 @@ namespace Views
                         Color = ((handler.Candidate.TrackOverlapStatus == LorroZo.ViewModels.ProjectViewModel.CandidateTrack.eTrackOverlapStatus.NoOverlap) ? System.Windows.Media.Colors.LightGreen : System.Windows.Media.Colors.Orange),
                         Opacity = 0.7
                     },
-                    Command = new DelegateCommand(new System.Action<object>(handler.ExecuteAddCandidateTrack)),
+                    Command = new RelayCommand(new System.Action<object>(handler.ExecuteAddCandidateTrack)),
                     Icon = new System.Windows.Controls.Image
                     {
                         Source = new System.Windows.Media.Imaging.BitmapImage(new System.Uri(LocalizedStrings.Get(303857934))),
@@ -213,7 +213,7 @@ namespace Views
                 menuItem.Items.Add(new System.Windows.Controls.MenuItem
                 {
                     Header = handler.componentTrack.Track.Name,
-                    Command = new DelegateCommand(new System.Action<object>(handler.ExecuteAddComponentTrack)),
+                    Command = new RelayCommand(new System.Action<object>(handler.ExecuteAddComponentTrack)),
                     Icon = new System.Windows.Controls.Image
                     {
                         Source = new System.Windows.Media.Imaging.BitmapImage(new System.Uri(LocalizedStrings.Get(303857934))),
@@ -332,7 +332,7 @@ namespace Views
         {
             get
             {
-                return new DelegateCommand(new System.Action<object>(ExecuteEditSpotDepths), (object a) => CanEditSpotDepths);
+                return new RelayCommand(new System.Action<object>(ExecuteEditSpotDepths), (object a) => CanEditSpotDepths);
             }
         }
 
@@ -348,7 +348,7 @@ namespace Views
         {
             get
             {
-                return new DelegateCommand(new System.Action<object>(ExecuteCancelSpotDepthEditing));
+                return new RelayCommand(new System.Action<object>(ExecuteCancelSpotDepthEditing));
             }
         }
 
@@ -365,7 +365,7 @@ namespace Views
         {
             get
             {
-                return new DelegateCommand(delegate (object a)
+                return new RelayCommand(delegate (object a)
                 {
                     CommitSpotDepthEditing();
                 });

@@ -40,7 +40,7 @@ namespace Views
                     ContextMenu.Items.Add(new MenuItem
                     {
                         Header = "Clone Project",
-                        Command = new DelegateCommand(o => project.clone_project(false))
+                        Command = new RelayCommand(o => project.clone_project(false))
                     });
                 }
             }

@@ -150,7 +150,7 @@ namespace Views
             }
         }
 
-        public ICommand AddWMTSServerCommand => new DelegateCommand((a) => AddWMTSSource());
+        public ICommand AddWMTSServerCommand => new RelayCommand((a) => AddWMTSSource());
 
         private void AddWMTSSource()
         {
@@ -207,7 +207,7 @@ namespace Views
             }
         }
 
-        public ICommand ConnectCommand => new DelegateCommand(
+        public ICommand ConnectCommand => new RelayCommand(
                 a => { var task = ReadWMTSLayers(); },
                 a => SelectedWMTSServer != null);
 

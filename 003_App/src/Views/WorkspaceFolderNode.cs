@@ -276,11 +276,11 @@ namespace Views
             if(TreeViewModel.SelectedItems.Count<2)
             {
                 conctxtMenu.Items.Add(new Separator());
-                conctxtMenu.Items.Add(new MenuItem { Header = LocalizedStrings.Lookup(303893819), Command = new DelegateCommand(OnRenameCommand) });
+                conctxtMenu.Items.Add(new MenuItem { Header = LocalizedStrings.Lookup(303893819), Command = new RelayCommand(OnRenameCommand) });
                 conctxtMenu.Items.Add(new MenuItem
                 {
                     Header = LocalizedStrings.Lookup(303893967),
-                    Command = new DelegateCommand((a) => { CreateSubfolder(); }),
+                    Command = new RelayCommand((a) => { CreateSubfolder(); }),
                     Icon = new Image { Source = new BitmapImage(new Uri(LocalizedStrings.Lookup(303893980))), Height = 16, Width = 16 }
                 });
 

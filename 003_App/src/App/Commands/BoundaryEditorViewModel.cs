@@ -24,7 +24,7 @@ namespace App.Commands
 {
     public sealed class BoundaryEditorViewModel : ViewModelBase, IDisplayable, IExtentSource
     {
-        public NotifyingCollection<LorroZo.MVVM.Model> AssetCollection;
+        public NotifyingCollection<NamedRecord> AssetCollection;
         private LayerStack _visual_asset_collection;
         private ImageAggregatorService _image_aggregator;
         private WaypointManager _waypoint_manager;
@@ -240,12 +240,12 @@ namespace App.Commands
 
         #endregion
 
-        public NotifyingCollection<LorroZo.MVVM.Model> Assets
+        public NotifyingCollection<NamedRecord> Assets
         {
             get
             {
                 if (AssetCollection == null)
-                    AssetCollection = new NotifyingCollection<LorroZo.MVVM.Model>();
+                    AssetCollection = new NotifyingCollection<NamedRecord>();
                 return AssetCollection;
             }
             internal set

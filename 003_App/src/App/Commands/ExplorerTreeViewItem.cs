@@ -8,7 +8,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using LorroZo.MVVM;
 using LorroZo.Models;
 
 namespace App.Commands
@@ -104,7 +103,7 @@ namespace App.Commands
             }
             return null;
         }
-        public TreeNodeViewModel FindByModel(LorroZo.MVVM.Model property)
+        public TreeNodeViewModel FindByModel(NamedRecord property)
         {
             // Unlike FindById, this can match folder nodes too, because it compares models with ==
             // rather than by Id.
@@ -149,7 +148,7 @@ namespace App.Commands
             // A folder with Id -1 changes only in the tree and is never written to the store.
             if (_folder.Id != -1)
             {
-                List<LorroZo.MVVM.Model> models = new List<LorroZo.MVVM.Model>();
+                List<NamedRecord> models = new List<NamedRecord>();
                 List<WorkspaceFolder> folders = new List<WorkspaceFolder>();
 
                 // items is enumerated twice, once to attach and once to persist, so it should be a
@@ -182,7 +181,7 @@ namespace App.Commands
 
             if (_folder.Id != -1)
             {
-                List<LorroZo.MVVM.Model> models = new List<LorroZo.MVVM.Model>();
+                List<NamedRecord> models = new List<NamedRecord>();
                 List<WorkspaceFolder> folders = new List<WorkspaceFolder>();
                 foreach (TreeNodeViewModel fi in items)
                 {
@@ -207,7 +206,7 @@ namespace App.Commands
             RemoveChildren(list);
         }
 
-        private void CollectModels(List<LorroZo.MVVM.Model> models, bool includeSelf)
+        private void CollectModels(List<NamedRecord> models, bool includeSelf)
         {
             if (includeSelf)
                 models.Add(Model);
@@ -220,9 +219,9 @@ namespace App.Commands
             }
         }
 
-        public List<LorroZo.MVVM.Model> GetModels(bool includeSelf)
+        public List<NamedRecord> GetModels(bool includeSelf)
         {
-            List<LorroZo.MVVM.Model> models = new List<LorroZo.MVVM.Model>();
+            List<NamedRecord> models = new List<NamedRecord>();
             CollectModels(models, includeSelf);
             // Distinct drops a model that was collected more than once.
             return models.Distinct().ToList();
@@ -335,7 +334,7 @@ namespace App.Commands
             cm.Items.Add(miDelete);
             IEnumerable<object> orderv = null;
             // The model list comes from the whole selection, not just this folder.
-            List<LorroZo.MVVM.Model> mdl = WorkspaceTreeView.GetSelectedModels(false);
+            List<NamedRecord> mdl = WorkspaceTreeView.GetSelectedModels(false);
             if (_folder.AssetType == typeof(GPSDepthTrack))
             {
                 cm.Items.Add(new Separator());
@@ -377,7 +376,7 @@ namespace App.Commands
         /// The command captures the list as it was when the menu was built. Later changes to the
         /// selection do not affect it.
         /// </summary>
-        protected MenuItem CreateDeleteMenuItem(List<LorroZo.MVVM.Model> list)
+        protected MenuItem CreateDeleteMenuItem(List<NamedRecord> list)
         {
             MenuItem miAddTo = new MenuItem
             {
@@ -397,7 +396,7 @@ namespace App.Commands
             miAddTo.IsEnabled = list.Count > 0;
             return miAddTo;
         }
-        protected void DeleteModels(List<LorroZo.MVVM.Model> property)
+        protected void DeleteModels(List<NamedRecord> property)
         {
             ModelFieldEditor.ShowMapProperties(property, null);
         }

@@ -1,7 +1,6 @@
 namespace App.Commands
 {
     using LorroZo;
-    using LorroZo.MVVM;
     using LorroZo.ViewModels.ViewModelStateSerializers;
     using LorroZo.Models.Mosaic;
     using System;
@@ -324,7 +323,7 @@ namespace App.Commands
             }
         }
 
-        public AssetCollection<LorroZo.MVVM.Model> TideStations
+        public AssetCollection<NamedRecord> TideStations
         {
             get { return WorkspaceManager.Instance.WorkspaceAssets[typeof(TideStation)]; }
         }
@@ -636,7 +635,7 @@ namespace App.Commands
                 Header = "Export to Survey/Gridview",
                 Command = new RelayCommand((tp) =>
                 {
-                    var models = new List<LorroZo.MVVM.Model>();
+                    var models = new List<NamedRecord>();
                     models.Add(Model);
                     WorkspaceManager.Instance.ExportToSurvey(models, true);
                 }),

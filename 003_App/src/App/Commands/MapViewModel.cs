@@ -540,7 +540,7 @@ namespace App.Commands
 
             MenuItem itemDeleteArea = new MenuItem();
             itemDeleteArea.Header = ResourceStrings.Lookup(1109261561);
-            itemDeleteArea.Command = new RelayCommand(o => WorkspaceManager.Instance.DeleteModels(new List<LorroZo.MVVM.Model>() { Model }, true));
+            itemDeleteArea.Command = new RelayCommand(o => WorkspaceManager.Instance.DeleteModels(new List<NamedRecord>() { Model }, true));
             itemDeleteArea.Icon = new Image() { Source = new BitmapImage(new System.Uri(ResourceStrings.Lookup(1109242468))), Height = 16, Width = 16 };
             items.Add(itemDeleteArea);
 

@@ -1,4 +1,3 @@
-using LorroZo.MVVM;
 using System;
 using System.CodeDom.Compiler;
 using System.ComponentModel;

@@ -1,4 +1,3 @@
-using LorroZo.MVVM;
 
 namespace App.Commands
 {

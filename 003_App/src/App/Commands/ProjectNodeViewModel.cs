@@ -1,5 +1,4 @@
 using LorroZo.Models;
-using LorroZo.MVVM;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using LorroZo.MVVM;
 
 namespace App.Commands
 {

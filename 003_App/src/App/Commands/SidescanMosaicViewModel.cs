@@ -12,7 +12,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using LorroZo.FileHandling.NativeImporters;
-using LorroZo.MVVM;
 using LorroZo.Models;
 using LorroZo.Models.Mosaic;
 using LorroZo.Models.Serialization;
@@ -663,7 +662,7 @@ namespace App.Commands
 			rv.Add(new MenuItem { Header = "Save",
 				Command = new RelayCommand(
 								(object c) => {
-									WorkspaceManager.Instance.SaveModels(new List<LorroZo.MVVM.Model> { Mosaic }, true);
+									WorkspaceManager.Instance.SaveModels(new List<NamedRecord> { Mosaic }, true);
 								} )
 				 ,
 				Icon = new Image()

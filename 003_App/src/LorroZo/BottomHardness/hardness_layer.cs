@@ -1,6 +1,5 @@
 namespace LorroZo.BottomHardness
 {
-    using LorroZo.MVVM;
     using LorroZo.Models;
     using System;
     using System.Collections;

@@ -1,4 +1,3 @@
-using LorroZo.MVVM;
 using LorroZo.Models;
 using System.Collections.Generic;
 using System.Windows;

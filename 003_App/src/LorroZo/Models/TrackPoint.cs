@@ -1,12 +1,11 @@
 using System;
-using LorroZo.MVVM;
 using App.Commands;
 namespace LorroZo.Models
 {
     /// <summary>
     /// Model for trackpoints
     /// </summary>
-    public sealed class TrackPoint : Model, System.ICloneable, IComparable
+    public sealed class TrackPoint : NamedRecord, System.ICloneable, IComparable
     {
         /// <summary>
         /// One score per eBottomType name, indexed by the enum value cast to int. A score of zero

@@ -1,4 +1,3 @@
-using LorroZo.MVVM;
 using LorroZo.Models;
 using LorroZo.ViewModels;
 using App.Commands;

@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using App.Commands;
-using LorroZo.MVVM;
 using LorroZo.Models;
 
 namespace LorroZo.ViewModels
@@ -366,7 +365,7 @@ namespace LorroZo.ViewModels
 
         private void ShowFieldEditor(object parameter)
         {
-            ModelFieldEditor.Show((LorroZo.MVVM.Model)Model, (FieldSelection)null);
+            ModelFieldEditor.Show((NamedRecord)Model, (FieldSelection)null);
         }
 
         /// <summary>
