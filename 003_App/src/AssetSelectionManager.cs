@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LorroZo.Models;
-using LorroZo.UserControls.GeoPlotter;
 using LorroZo.UserControls;
 using LorroZo.Core.Geo.Geometry;
 

@@ -69,7 +69,7 @@ public sealed class AtlasExporter
                     throw new Exception(StringTable.Lookup(303946636) + geographicExtentPath);
 #endif
                 if (!Directory.Exists(Path.Combine(fullRasterFilePath, StringTable.Lookup(303946671))) ||
-                    !CollectionHelper.bko<string>(Directory.GetFiles(Path.Combine(fullRasterFilePath, StringTable.Lookup(303946671)))))
+                    !CollectionHelper.HasItems<string>(Directory.GetFiles(Path.Combine(fullRasterFilePath, StringTable.Lookup(303946671)))))
                     throw new Exception(StringTable.Lookup(303946687));
 
                 foreach (var file in Directory.GetFiles(Path.Combine(fullRasterFilePath, StringTable.Lookup(303946671))))

@@ -33,7 +33,7 @@ public sealed class LayerSettings : ViewModelBase
         foreach (var t in types.Where(x => all.Contains(x)))
             all.Remove(t);
         ExcludeTypes = all;
-        if (CollectionHelper.IsNotEmpty(types))
+        if (CollectionHelper.HasItems(types))
             Type = types[0];
     }
 

@@ -86,7 +86,7 @@ public sealed class PolyLineEditingLayer : VisualAssetLayerBase
 
         if (_NearestNode != null)
         {
-            RemoveVisualAsset(_NearestNode);
+            RemoveVisual(_NearestNode);
             _NearestNode = null;
         }
 
@@ -140,7 +140,7 @@ public sealed class PolyLineEditingLayer : VisualAssetLayerBase
         if (point != null)
         {
             point.PropertyChanged -= EditingPoint_PropertyChanged;
-            RemoveVisualAsset(point);
+            RemoveVisual(point);
         }
     }
 
@@ -149,7 +149,7 @@ public sealed class PolyLineEditingLayer : VisualAssetLayerBase
     {
         if (_NearestNode != null)
         {
-            RemoveVisualAsset(_NearestNode);
+            RemoveVisual(_NearestNode);
             _NearestNode = null;
         }
     }
@@ -200,7 +200,7 @@ public sealed class PolyLineEditingLayer : VisualAssetLayerBase
         {
             if (_NearestNode != null)
             {
-                RemoveVisualAsset(_NearestNode);
+                RemoveVisual(_NearestNode);
                 _NearestNode = null;
                 return;
             }

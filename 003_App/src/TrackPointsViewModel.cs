@@ -823,7 +823,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
         set_desire_state_suspend_track_updates(true);
         // An empty or missing selection still resumes updates and clears the region.
         if (_selectedTrackPoints != null &&
-            CollectionHelper.AnyObjects(_selectedTrackPoints))
+            CollectionHelper.HasItems(_selectedTrackPoints))
         {
             _undo_redo_manager.Execute(new DeleteTrackpointsRequest(Track, _selectedTrackPoints));
         }

@@ -83,7 +83,7 @@ public sealed class VisualAssetCollection : VisualAssetLayerBase
         var values = new List<SelectableItem>(VisualAssets);
         foreach (var source in values)
         {
-            RemoveVisualAsset(source);
+            RemoveVisual(source);
             // Reverse lookup by value, which is linear in the number of entries.
             var item = dict.FirstOrDefault(x => x.Value == source).Key;
 
@@ -104,7 +104,7 @@ public sealed class VisualAssetCollection : VisualAssetLayerBase
                 if (!dict.ContainsKey(item))
                     throw new Exception("collection does not contain item removed.  Thats weird.  Project Asset Collection");
 
-                RemoveVisualAsset(dict[item]);
+                RemoveVisual(dict[item]);
                 dict.Remove(item);
             }
             UpdateFullExtent();

@@ -92,7 +92,7 @@ internal sealed class WaypointOverlay : VisualAssetLayerBase
                 // Matches by reference on the wrapped waypoint; assets of other kinds yield null
                 // and never match, and a missing match is ignored.
                 var visualAsset = VisualAssets.FirstOrDefault(p => (object)(p as VisualAssetWaypoint)?.Waypoint == i);
-                if (visualAsset != null) RemoveVisualAsset(visualAsset);
+                if (visualAsset != null) RemoveVisual(visualAsset);
             }
         }
 

@@ -11,7 +11,6 @@ namespace AssetViews
     using LorroZo;
     using LorroZo.Models;
     using LorroZo.UserControls;
-    using LorroZo.UserControls.GeoPlotter;
     using LorroZo.ViewModels;
 
     /// <summary>

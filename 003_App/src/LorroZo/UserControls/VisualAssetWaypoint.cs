@@ -70,13 +70,12 @@ namespace LorroZo.UserControls
         /// <summary>
         /// Provide menu items
         /// </summary>
-        /// <param name="context_menu"></param>
         /// <returns></returns>
-        public override IEnumerable<object> ProvideMenuItems(ContextMenu context_menu)
+        public override IEnumerable<object> ProvideMenuItems()
         {
             // The menu is built entirely by the waypoint view model, so this asset adds no items
-            // of its own.
-            return Waypoint.ProvideMenuItems(context_menu);
+            // of its own; the view model does not use the menu it is given.
+            return Waypoint.ProvideMenuItems(null);
         }
     }
 }
