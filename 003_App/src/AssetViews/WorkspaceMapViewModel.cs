@@ -11,8 +11,6 @@ namespace AssetViews
     using LorroZo;
     using LorroZo.Models;
     using LorroZo.UserControls;
-    using LorroZo.UserControls.GeoPlotter;
-    using LorroZo.UserControls.GeoPlotter.VisualAssets;
     using LorroZo.ViewModels;
 
     /// <summary>
