@@ -583,11 +583,11 @@ public sealed class ContourGeneratorViewModel : ViewModelBase2
                     _projectViewModel.Model.ShadedReliefDepthGrid = result.generated_shaded_relief_layer;
                     if(_projectViewModel.Model.DepthGrid.Width > 0 && _projectViewModel.Model.DepthGrid.Height > 0)
                     {
-                        _projectViewModel._3DModelViewModel.project_filegdb();
+                        _projectViewModel._3DModelViewModel.RefreshModel();
                     }
                     else
                     {
-                        _projectViewModel._3DModelViewModel.project_no_data();
+                        _projectViewModel._3DModelViewModel.ClearModel();
                     }
                     
                     _projectViewModel.Model.updated();

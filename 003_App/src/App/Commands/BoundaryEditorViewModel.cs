@@ -38,14 +38,14 @@ namespace App.Commands
         private readonly WeakEventListener<GeoPlotterMouseEventArgs> _selection_begin_handler;
         private readonly WeakEventListener<GeoPlotterMouseEventArgs> _mouse_down_handler;
         private TrackPointDisplayViewModel _track_point_display_vm;
-        private ProjectEditorViewModel _project_view_model;
+        private LorroZo.ViewModels.ProjectViewModel _project_view_model;
         private EditingPathInfo _editing_path;
         private MapBoundaryViewModel _editing_map_boundary;
         private MapBoundary _last_selected_boundary_path;
         private List<WaterPolygon> _map_boundary_polygons;
         private int _map_size_metres = 5000;
 
-        public BoundaryEditorViewModel(ProjectEditorViewModel c)
+        public BoundaryEditorViewModel(LorroZo.ViewModels.ProjectViewModel c)
         {
             _project_view_model = c;
             this.Model = c.Model;
@@ -327,7 +327,7 @@ namespace App.Commands
             }
         }
 
-        public ProjectEditorViewModel ProjectViewModel
+        public LorroZo.ViewModels.ProjectViewModel ProjectViewModel
         {
             get { return _project_view_model; }
         }

@@ -22,7 +22,7 @@ namespace App.Commands
 
         private readonly WeakEventListener<PropertyChangedEventArgs> _projectListener;
 
-        public ProjectMapViewModel(ProjectEditorViewModel projectViewModel)
+        public ProjectMapViewModel(LorroZo.ViewModels.ProjectViewModel projectViewModel)
         {
             Model = projectViewModel.Model;
             ProjectViewModel = projectViewModel;
@@ -240,8 +240,8 @@ namespace App.Commands
 
 
 
-        private ProjectEditorViewModel _projectViewModel;
-        public ProjectEditorViewModel ProjectViewModel
+        private LorroZo.ViewModels.ProjectViewModel _projectViewModel;
+        public LorroZo.ViewModels.ProjectViewModel ProjectViewModel
         {
             get { return _projectViewModel; }
             private set { _projectViewModel = value; }
