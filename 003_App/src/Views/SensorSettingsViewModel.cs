@@ -505,7 +505,7 @@ namespace Views
         {
             if (TryApplySettings())
             {
-                ConnectionTestWindow connectionTest = new ConnectionTestWindow();
+                AssetSelectionDialog connectionTest = new AssetSelectionDialog();
                 connectionTest.SetTitle("Connection Test");
                 connectionTest.Title = "Testing Connection";
                 connectionTest.SetSubtitle("Testing Connection");
@@ -560,7 +560,7 @@ namespace Views
             // zero delay even when ApplyLatency is on.
             if (!UseDualCOMPorts)
             {
-                NmeaConnectionManager.Instance.ConnectProviders(ConnectionMode.Combined, // mode
+                NmeaConnectionManager.Instance.ConnectProviders(ConnectionMode.All, // mode
                                                                 this.PositionCOMPort, // commPort
                                                                 this.PositionBaudRate, //baudRate
                                                                 0,
@@ -575,7 +575,7 @@ namespace Views
                 var positionDelay = this.PositionDepth == MeasurementKind.Position ? this.DelayMilliseconds : 0;
                 var depthDelay = this.PositionDepth == MeasurementKind.Depth ? this.DelayMilliseconds : 0;
 
-                NmeaConnectionManager.Instance.ConnectProviders(ConnectionMode.Position, // mode
+                NmeaConnectionManager.Instance.ConnectProviders(ConnectionMode.Positional, // mode
                                                                 this.PositionCOMPort, // commPort
                                                                 this.PositionBaudRate, //baudRate
                                                                 positionDelay,
