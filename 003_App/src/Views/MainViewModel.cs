@@ -53,6 +53,21 @@ namespace Views
             return viewModel;
         }
 
+        /// <summary>
+        /// Forgets the view model, so its asset gets a new one the next time it opens.
+        /// </summary>
+        public static void RemoveViewModel(ViewModelBase3 viewModel)
+        {
+            foreach (KeyValuePair<NamedRecord, ViewModelBase3> entry in viewModels)
+            {
+                if (entry.Value == viewModel)
+                {
+                    viewModels.Remove(entry.Key);
+                    return;
+                }
+            }
+        }
+
         private static ViewModelBase3 CreateViewModel(NamedRecord model)
         {
             if (model is TideStation)
