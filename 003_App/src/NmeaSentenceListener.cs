@@ -47,7 +47,7 @@ public abstract class NmeaSentenceListener
     {
         // Every line reaches HandleSentence through the filter helper, together with the current
         // identifier set.
-        HandleSentence(SentenceFilterHelper.kqy( line, sentenceFilter )
+        HandleSentence(SentenceFilterHelper.ExtractTimeLatLonDepth( line, sentenceFilter )
         );
     }
 }
