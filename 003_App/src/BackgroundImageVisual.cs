@@ -120,13 +120,13 @@ public sealed class BackgroundImageVisual : DrawingVisualComponentAsset
             _updateTilesTimer = null;
         }
 
-        if (visualAsset.GetGeographicExtent() == null)
+        if (visualAsset.CurrentExtent() == null)
             return;
         // If extent has changed, we need to draw its background image
-        if ((_pendingExtent == null) || (_pendingExtent.MinLatitude != visualAsset.GetGeographicExtent().MinLatitude) ||
-            (_pendingExtent.MaxLatitude != visualAsset.GetGeographicExtent().MaxLatitude) ||
-            (_pendingExtent.MinLongitude != visualAsset.GetGeographicExtent().MinLongitude) ||
-            (_pendingExtent.MaxLongitude != visualAsset.GetGeographicExtent().MaxLongitude) ||
+        if ((_pendingExtent == null) || (_pendingExtent.MinLatitude != visualAsset.CurrentExtent().MinLatitude) ||
+            (_pendingExtent.MaxLatitude != visualAsset.CurrentExtent().MaxLatitude) ||
+            (_pendingExtent.MinLongitude != visualAsset.CurrentExtent().MinLongitude) ||
+            (_pendingExtent.MaxLongitude != visualAsset.CurrentExtent().MaxLongitude) ||
             (Tiles.Count == 0))
         {
             _updateTilesTimer = new DispatcherTimer(TimeSpan.FromMilliseconds(250), DispatcherPriority.Background, _updateTilesTimer_Tick,
@@ -137,7 +137,7 @@ public sealed class BackgroundImageVisual : DrawingVisualComponentAsset
 
         // The extent is cloned so later changes to the context's extent can't alter what the tick
         // requests.
-        _pendingExtent = visualAsset.GetGeographicExtent().Clone();
+        _pendingExtent = visualAsset.CurrentExtent().Clone();
         _pendingRenderSize = visualAsset.RenderSize;
 
 
@@ -149,10 +149,10 @@ public sealed class BackgroundImageVisual : DrawingVisualComponentAsset
                 var tileExtent = tileRectangle.RasterTile.GetExtent();
 
                 var constrainingBoxTopLeft =
-                    visualAsset.GetScreenPositionFromGeographicPosition(tileExtent.MinLongitude,
+                    visualAsset.GeoToScreen(tileExtent.MinLongitude,
                         tileExtent.MaxLatitude);
                 var constrainingBoxBottomRight =
-                    visualAsset.GetScreenPositionFromGeographicPosition(tileExtent.MaxLongitude,
+                    visualAsset.GeoToScreen(tileExtent.MaxLongitude,
                         tileExtent.MinLatitude);
 
 

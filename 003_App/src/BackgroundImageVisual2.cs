@@ -47,10 +47,10 @@ public sealed class BackgroundImageVisual2 : DrawingVisualComponentAsset
     {
         // Without a controller there is no view to map coordinates into, so nothing is drawn and
         // the previous drawing stays.
-        if (e.GetController() == null) return;
+        if (e.CurrentExtent() == null) return;
 
         //get the list of sorted rasters
-        var images = _bitmapTileProvider.GetBitmaps(e.GetController(), e.RenderSize);
+        var images = _bitmapTileProvider.GetBitmaps(e.CurrentExtent(), e.RenderSize);
         var list = images
             .Select(GetRasterTileVisual)
             .ToList();
@@ -74,14 +74,14 @@ public sealed class BackgroundImageVisual2 : DrawingVisualComponentAsset
                 // Picks the outline detail level that suits the current zoom, from controller
                 // height against render height.
                 var poly =
-                    _multiscaleContext.GetZoomPolygonForCurrentScale(e.GetController().Height, e.RenderSize.Height, true);
+                    _multiscaleContext.GetZoomPolygonForCurrentScale(e.CurrentExtent().Height, e.RenderSize.Height, true);
 
                 if (poly != null)
                 {
-                    var ul = e.ptToPoint(poly.GetExtent().Center.Longitude,
+                    var ul = e.GeoToScreen(poly.GetExtent().Center.Longitude,
                         poly.GetExtent().Center.Latitude);
 
-                    var bottomRight = e.ptToPoint(poly.GetExtent().MinLongitude,
+                    var bottomRight = e.GeoToScreen(poly.GetExtent().MinLongitude,
                         poly.GetExtent().MaxLatitude);
 
                     // If either corner cannot be projected, the method returns without drawing any
@@ -99,8 +99,8 @@ public sealed class BackgroundImageVisual2 : DrawingVisualComponentAsset
             {
                 // Top-left is west/north and bottom-right is east/south, since screen Y grows
                 // downward.
-                var dest = e.ptToPoint(item.RasterTile.GetExtent().MinLongitude, item.RasterTile.GetExtent().MaxLatitude);
-                var to = e.ptToPoint(item.RasterTile.GetExtent().MaxLongitude, item.RasterTile.GetExtent().MinLatitude);
+                var dest = e.GeoToScreen(item.RasterTile.GetExtent().MinLongitude, item.RasterTile.GetExtent().MaxLatitude);
+                var to = e.GeoToScreen(item.RasterTile.GetExtent().MaxLongitude, item.RasterTile.GetExtent().MinLatitude);
 
                 if (dest.HasValue && to.HasValue)
                     dc.DrawRectangle(item.GetBrush(), null,

@@ -88,7 +88,7 @@ public sealed class BoatMarker : IVisualComponent
 
     public override void Render(App.Commands.PanelControl bounds)
     {
-        var start = bounds.GetScreenPoint(GetBoatPosition().Longitude, GetBoatPosition().Latitude);
+        var start = bounds.GeoToScreen(GetBoatPosition().Longitude, GetBoatPosition().Latitude);
         if (start.HasValue)
         {
             var dc = RenderOpen();

@@ -389,7 +389,7 @@ internal sealed class PolyLineDrawingVisual : LorroZo.UserControls.GeoPlotter.Dr
     {
         // If the contour is outside the view, or either extent is missing, the visual is still
         // opened and closed empty. This clears whatever it drew last frame.
-        if ((context.GetViewExtent() == null) || (component.PolyLine.Extent == null) || !context.GetViewExtent().Overlaps(component.PolyLine.Extent))
+        if ((context.CurrentExtent() == null) || (component.PolyLine.Extent == null) || !context.CurrentExtent().Overlaps(component.PolyLine.Extent))
         {
             RenderOpen().Close();
             return;
@@ -432,7 +432,7 @@ internal sealed class PolyLineDrawingVisual : LorroZo.UserControls.GeoPlotter.Dr
     {
         // The builder picks a geometry for the current view height in map units against the pixel
         // height. Only a transform update is applied here, so the path is not rebuilt on pan.
-        LayerGeometry layerGeometry = geometryBuilder.BuildForScale(context.GetViewExtent().Height, context.RenderSize.Height, component.ForImageExport);
+        LayerGeometry layerGeometry = geometryBuilder.BuildForScale(context.CurrentExtent().Height, context.RenderSize.Height, component.ForImageExport);
 
         using (System.Windows.Media.DrawingContext drawingContext = RenderOpen())
         {
@@ -463,7 +463,7 @@ internal sealed class PolyLineDrawingVisual : LorroZo.UserControls.GeoPlotter.Dr
 
         System.Windows.Media.FormattedText labelText = new System.Windows.Media.FormattedText(DepthUnitConverter.FormatDepth(component.Value, component.Units, false), System.Globalization.CultureInfo.GetCultureInfo("en-us"), System.Windows.FlowDirection.LeftToRight, new System.Windows.Media.Typeface(new System.Windows.Media.FontFamily("Arial"), System.Windows.FontStyles.Normal, System.Windows.FontWeights.Bold, System.Windows.FontStretches.Normal), component.FontSize, labelBrush);
 
-        System.Collections.Generic.List<LorroZo.Core.Geo.Geometry.PolyLine> polyLines = component.MultiScalePolylines.GetPolylinesForScale(context.GetViewExtent().Height, context.RenderSize.Height, component.ForImageExport);
+        System.Collections.Generic.List<LorroZo.Core.Geo.Geometry.PolyLine> polyLines = component.MultiScalePolylines.GetPolylinesForScale(context.CurrentExtent().Height, context.RenderSize.Height, component.ForImageExport);
 
         using (System.Windows.Media.DrawingContext drawingContext = RenderOpen())
         {

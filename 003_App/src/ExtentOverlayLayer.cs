@@ -41,8 +41,8 @@ public sealed class ExtentOverlayLayer : GeographicExtentHolder
     /// </summary>
     public override void Render(App.Commands.PanelControl context)
     {
-        System.Windows.Point? start = context.pry(GetExtent().MinLongitude, GetExtent().MaxLatitude);
-        System.Windows.Point? end = context.pry(GetExtent().MaxLongitude, GetExtent().MinLatitude);
+        System.Windows.Point? start = context.GeoToScreen(GetExtent().MinLongitude, GetExtent().MaxLatitude);
+        System.Windows.Point? end = context.GeoToScreen(GetExtent().MaxLongitude, GetExtent().MinLatitude);
 
         if (start.HasValue && end.HasValue)
         {

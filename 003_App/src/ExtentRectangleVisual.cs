@@ -31,8 +31,8 @@ public sealed class ExtentRectangleVisual : DrawingVisualComponentAsset
         {
             // The top-left corner pairs minimum longitude with maximum latitude, because pixel Y
             // grows downward as latitude falls.
-            Point? pStart = DCContext.GLToPixel(GetComponent().Extent.MinLongitude, GetComponent().Extent.MaxLatitude);
-            Point? pEnd = DCContext.GLToPixel(GetComponent().Extent.MaxLongitude, GetComponent().Extent.MinLatitude);
+            Point? pStart = DCContext.GeoToScreen(GetComponent().Extent.MinLongitude, GetComponent().Extent.MaxLatitude);
+            Point? pEnd = DCContext.GeoToScreen(GetComponent().Extent.MaxLongitude, GetComponent().Extent.MinLatitude);
 
             if (pStart != null && pEnd != null)
             {

@@ -16,7 +16,7 @@ public class ExtentSelectionVisual : DrawingVisualComponentAsset {
     public override SelectableItem MouseOver(Point worldPos) {
         if (this._renderContext != null) {
             var pixelPos = 
-                this._renderContext.WorldToPixel(worldPos.X, worldPos.Y);
+                this._renderContext.GeoToScreen(worldPos.X, worldPos.Y);
             foreach (var overGrip in _dragGrips) {
                 // Grips are pixel rects rebuilt on each render, so hit testing follows the last
                 // drawn position of the extent.
@@ -367,8 +367,8 @@ public class ExtentSelectionVisual : DrawingVisualComponentAsset {
 
         // Latitude grows northward while pixel Y grows downward, so MaxLatitude gives the top edge
         // and MinLatitude the bottom.
-        var topLeft = context.WorldToPixel(extent.MinLongitude, extent.MaxLatitude);
-        var bottomRight = context.WorldToPixel(extent.MaxLongitude, extent.MinLatitude);
+        var topLeft = context.GeoToScreen(extent.MinLongitude, extent.MaxLatitude);
+        var bottomRight = context.GeoToScreen(extent.MaxLongitude, extent.MinLatitude);
         // If either corner cannot be projected nothing is drawn and the grips keep their previous
         // rects.
         if (!topLeft.HasValue || !bottomRight.HasValue) {
@@ -392,8 +392,8 @@ public class ExtentSelectionVisual : DrawingVisualComponentAsset {
         dc.DrawRectangle(null, _borderDraggingPen,
             new Rect(new Point((int)tl.X, (int)tl.Y), new Point((int)br.X, (int)br.Y)));
 
-        topLeft = context.WorldToPixel(extent.MinLongitude, extent.MaxLatitude);
-        bottomRight = context.WorldToPixel(extent.MaxLongitude, extent.MinLatitude);
+        topLeft = context.GeoToScreen(extent.MinLongitude, extent.MaxLatitude);
+        bottomRight = context.GeoToScreen(extent.MaxLongitude, extent.MinLatitude);
         // Uses the unrounded corners, so grips and glyphs can sit up to a pixel off the drawn
         // border.
         var bounds = new Rect(topLeft.Value, bottomRight.Value);

@@ -378,7 +378,7 @@ public class GpuTrackVisual : DrawingVisualComponentAsset, IRenderable
       foreach (var pt in routeOverLay)
       {
         // Value assumes every point projects; a null projection throws.
-        _routeOverLaySceenPoints.Add(pb.LatLongToScreenCoords(pt.Longitude, pt.Latitude).Value);
+        _routeOverLaySceenPoints.Add(pb.GeoToScreen(pt.Longitude, pt.Latitude).Value);
       }
 
       var routeOverLayLine = new StreamGeometry();
@@ -396,7 +396,7 @@ public class GpuTrackVisual : DrawingVisualComponentAsset, IRenderable
       List<Point> _routeOverLaySceenPoints2 = new List<Point>();
       foreach (var pt in routeOverLay2)
       {
-        _routeOverLaySceenPoints2.Add(pb.LatLongToScreenCoords(pt.Longitude, pt.Latitude).Value);
+        _routeOverLaySceenPoints2.Add(pb.GeoToScreen(pt.Longitude, pt.Latitude).Value);
       }
 
       var routeOverLayLine2 = new StreamGeometry();
@@ -424,15 +424,15 @@ public class GpuTrackVisual : DrawingVisualComponentAsset, IRenderable
   /// </summary>
   public override void Render(App.Commands.PanelControl mapProjectionInfo)
   {
-    _mapExtent = mapProjectionInfo.UpdateViewPort();
+    _mapExtent = mapProjectionInfo.CurrentExtent();
 
     if (!GPUUpdated)
     {
       TryInitializeD3D11();
     }
 
-    drawingPanel.UpdateViewPort(mapProjectionInfo.UpdateViewPort());
-    drawingPanel.UpdateActiveRange(_viewModel.Options.ActiveRange, mapProjectionInfo.UpdateViewPort());
+    drawingPanel.UpdateViewPort(mapProjectionInfo.CurrentExtent());
+    drawingPanel.UpdateActiveRange(_viewModel.Options.ActiveRange, mapProjectionInfo.CurrentExtent());
 
 
     PixelWidth = (int)Math.Ceiling(mapProjectionInfo.RenderSize.Width);

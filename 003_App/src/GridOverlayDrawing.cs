@@ -37,7 +37,7 @@ internal sealed class GridOverlayDrawing : IVisualComponent
             lon_start -= dl;
         bool last = true;
         Point tl, br;
-        GeoProjection.mfn(rtm.prv(), out tl, out br);
+        GeoProjection.mfn(rtm.CurrentExtent(), out tl, out br);
         DrawingContext dc = RenderOpen();
         // Pixels per degree of latitude; 7 / sy is a band about 7 image pixels thick.
         double sy = imageSize.Height / extent.Height;
@@ -59,7 +59,7 @@ internal sealed class GridOverlayDrawing : IVisualComponent
             last = !last;
             
             lon_start += dl;
-        } while (lon_start <= rtm.prv().MaxLongitude);
+        } while (lon_start <= rtm.CurrentExtent().MaxLongitude);
 
         double lat_start = extent.MinLatitude;
         lat_start = (int) ( lat_start / dl ) * dl;

@@ -68,7 +68,7 @@ public sealed class ImageMapLayerVisual : DrawingVisualComponentAsset
 
 	public override void Render(App.Commands.PanelControl renderContext)
 	{
-		if (renderContext.GetViewport() == null)
+		if (renderContext.CurrentExtent() == null)
 		{
 			return;
 		}
@@ -76,11 +76,11 @@ public sealed class ImageMapLayerVisual : DrawingVisualComponentAsset
 		{
 			if (clipGeometry?.GetPolygons() != null)
 			{
-				LayerGeometry layerGeometry = clipGeometry.GetGeometryForScale(renderContext.GetViewport().Height, renderContext.RenderSize.Height, false);
+				LayerGeometry layerGeometry = clipGeometry.GetGeometryForScale(renderContext.CurrentExtent().Height, renderContext.RenderSize.Height, false);
 				if (layerGeometry != null)
 				{
-					Point? center = renderContext.ToScreenPoint(layerGeometry.GetExtent().Center.Longitude, layerGeometry.GetExtent().Center.Latitude);
-					Point? topLeft = renderContext.ToScreenPoint(layerGeometry.GetExtent().MinLongitude, layerGeometry.GetExtent().MaxLatitude);
+					Point? center = renderContext.GeoToScreen(layerGeometry.GetExtent().Center.Longitude, layerGeometry.GetExtent().Center.Latitude);
+					Point? topLeft = renderContext.GeoToScreen(layerGeometry.GetExtent().MinLongitude, layerGeometry.GetExtent().MaxLatitude);
 					if (!center.HasValue || !topLeft.HasValue)
 					{
 						return;
@@ -94,8 +94,8 @@ public sealed class ImageMapLayerVisual : DrawingVisualComponentAsset
 				tileOverlay.OnRender(renderContext, drawingContext);
 				return;
 			}
-			Point? imageTopLeft = renderContext.ToScreenPoint(context.ImageMapLayerViewModel.BackgroundImage.Extent.MinLongitude, context.ImageMapLayerViewModel.BackgroundImage.Extent.MaxLatitude);
-			Point? imageBottomRight = renderContext.ToScreenPoint(context.ImageMapLayerViewModel.BackgroundImage.Extent.MaxLongitude, context.ImageMapLayerViewModel.BackgroundImage.Extent.MinLatitude);
+			Point? imageTopLeft = renderContext.GeoToScreen(context.ImageMapLayerViewModel.BackgroundImage.Extent.MinLongitude, context.ImageMapLayerViewModel.BackgroundImage.Extent.MaxLatitude);
+			Point? imageBottomRight = renderContext.GeoToScreen(context.ImageMapLayerViewModel.BackgroundImage.Extent.MaxLongitude, context.ImageMapLayerViewModel.BackgroundImage.Extent.MinLatitude);
 			if (imageTopLeft.HasValue && imageBottomRight.HasValue)
 			{
 				Rect rectangle = new Rect(imageTopLeft.Value, imageBottomRight.Value);

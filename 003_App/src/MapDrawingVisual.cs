@@ -97,8 +97,8 @@ public sealed class MapDrawingVisual : DrawingVisualComponentAsset
         {
             if (mapAsset.Map.Extent != null)
             {
-                Point? ul = mapPlotter.GetPoint(mapAsset.Map.Extent.MinLongitude, mapAsset.Map.Extent.MaxLatitude);
-                Point? lr = mapPlotter.GetPoint(mapAsset.Map.Extent.MaxLongitude, mapAsset.Map.Extent.MinLatitude);
+                Point? ul = mapPlotter.GeoToScreen(mapAsset.Map.Extent.MinLongitude, mapAsset.Map.Extent.MaxLatitude);
+                Point? lr = mapPlotter.GeoToScreen(mapAsset.Map.Extent.MaxLongitude, mapAsset.Map.Extent.MinLatitude);
                 if (!ul.HasValue || !lr.HasValue)
                     return;
                 Rect r = new Rect(ul.Value, lr.Value);
@@ -121,7 +121,7 @@ public sealed class MapDrawingVisual : DrawingVisualComponentAsset
                             {
                                 // Assumes every path point projects; a null result throws here,
                                 // unlike the corner check above.
-                                points.Add(mapPlotter.GetPoint(pathPoint.GetLongitude(), pathPoint.GetLatitude()).Value);
+                                points.Add(mapPlotter.GeoToScreen(pathPoint.GetLongitude(), pathPoint.GetLatitude()).Value);
                             }
                             StreamGeometry geometry = new StreamGeometry();
                             if (points.Count > 0)
@@ -178,7 +178,7 @@ public sealed class MapDrawingVisual : DrawingVisualComponentAsset
                 // Stores the icon's area in geographic terms, from the extent's upper-left corner
                 // to the icon's lower-right corner converted back, so hit testing follows later
                 // pans and zooms without re-rendering.
-                mapAssetHitRegion = new GeographicExtent(mapAsset.Map.Extent.MinLongitude, mapPlotter.ScreenToGeographicCoordinates(marker.BottomRight).Value.Y, mapPlotter.ScreenToGeographicCoordinates(marker.BottomRight).Value.X, mapAsset.Map.Extent.MaxLatitude);
+                mapAssetHitRegion = new GeographicExtent(mapAsset.Map.Extent.MinLongitude, mapPlotter.ScreenToGeo(marker.BottomRight).Value.Y, mapPlotter.ScreenToGeo(marker.BottomRight).Value.X, mapAsset.Map.Extent.MaxLatitude);
                 dc.Close();
             }
         }

@@ -21,8 +21,8 @@ public sealed class NodeHighlightVisual : DrawingVisualComponentAsset
 
     public override void Render(App.Commands.PanelControl dc)
     {
-        var nodePoint = dc.ToScreenPoint(nodeViewModel.Node.Longitude, nodeViewModel.Node.Latitude);
-        var mousePoint = dc.ToScreenPoint(nodeViewModel.MousePosition.Longitude, nodeViewModel.MousePosition.Latitude);
+        var nodePoint = dc.GeoToScreen(nodeViewModel.Node.Longitude, nodeViewModel.Node.Latitude);
+        var mousePoint = dc.GeoToScreen(nodeViewModel.MousePosition.Longitude, nodeViewModel.MousePosition.Latitude);
 
         // The mouse point and the next node's screen point are dereferenced without null checks.
         // Only the node point is checked.
@@ -42,7 +42,7 @@ public sealed class NodeHighlightVisual : DrawingVisualComponentAsset
 
                     if (nodeViewModel.NextNode != null)
                     {
-                        var np = dc.ToScreenPoint(nodeViewModel.NextNode.Longitude, nodeViewModel.NextNode.Latitude);
+                        var np = dc.GeoToScreen(nodeViewModel.NextNode.Longitude, nodeViewModel.NextNode.Latitude);
                         var p11 = new System.Windows.Point(System.Math.Round(np.Value.X) - 3, System.Math.Round(np.Value.Y) - 3);
                         var p22 = new System.Windows.Point(System.Math.Round(np.Value.X) + 3, System.Math.Round(np.Value.Y) + 3);
 

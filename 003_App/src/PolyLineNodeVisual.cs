@@ -71,19 +71,19 @@ public sealed class PolyLineNodeVisual : DrawingVisualComponentAsset
     {
         VisualBitmapScalingMode = BitmapScalingMode.LowQuality;
 
-        if (args.GetVisibleExtent() != null && _polyline.Extent != null)
+        if (args.CurrentExtent() != null && _polyline.Extent != null)
         {
             // Nodes are drawn only above 250 screen pixels per degree of visible longitude. Below
             // that, the visual is cleared.
-            if (args.RenderSize.Width / args.GetVisibleExtent().Width > 250)
+            if (args.RenderSize.Width / args.CurrentExtent().Width > 250)
             {
-                _mapExtent = args.GetVisibleExtent();
+                _mapExtent = args.CurrentExtent();
                 _pixelWidth = (int)Math.Ceiling(args.RenderSize.Width);
                 _pixelHeight = (int)Math.Ceiling(args.RenderSize.Height);
 
                 var screenExtents = new LorroZo.Core.Geo.Geometry.Point(_polyline.Extent.MaxLatitude, _polyline.Extent.MinLongitude);
-                var mapX = DistanceCalculations.distance_from_origin_x_metres(screenExtents, args.GetVisibleExtent().MinLongitude);
-                var mapxRight = DistanceCalculations.distance_from_origin_x_metres(screenExtents, args.GetVisibleExtent().MaxLongitude);
+                var mapX = DistanceCalculations.distance_from_origin_x_metres(screenExtents, args.CurrentExtent().MinLongitude);
+                var mapxRight = DistanceCalculations.distance_from_origin_x_metres(screenExtents, args.CurrentExtent().MaxLongitude);
                 // This gives metres per pixel across the visible width, measured from the
                 // polyline's north-west corner. MouseOver uses it for its hit radius.
                 _scientificMetresPerPixelPrecise = (mapxRight - mapX) / _pixelWidth;

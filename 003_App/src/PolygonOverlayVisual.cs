@@ -95,7 +95,7 @@ public sealed class PolygonOverlayVisual : DrawingVisualComponentAsset
         using (DrawingContext dc = RenderOpen())
         {
             Point min, max;
-            GeoProjection.scene_min_max(scene.GetViewport(), out min, out max);
+            GeoProjection.scene_min_max(scene.CurrentExtent(), out min, out max);
 
             var geometries = GetGeometry(scene.RenderSize, min, max, Source.SegmentBoundary);
 

@@ -25,9 +25,9 @@ public sealed class RasterMapLayerVisual : DrawingVisualComponentAsset
 
         using (DrawingContext dc = RenderOpen())
         {
-            var topLeft = layerCanvas.LatLonToScreen(_asset.RasterMapLayerViewModel.Extent.MinLongitude, 
+            var topLeft = layerCanvas.GeoToScreen(_asset.RasterMapLayerViewModel.Extent.MinLongitude, 
                 _asset.RasterMapLayerViewModel.Extent.MaxLatitude);
-            var bottomRight = layerCanvas.LatLonToScreen(_asset.RasterMapLayerViewModel.Extent.MaxLongitude
+            var bottomRight = layerCanvas.GeoToScreen(_asset.RasterMapLayerViewModel.Extent.MaxLongitude
                 , _asset.RasterMapLayerViewModel.Extent.MinLatitude);
 
             // Either corner can fail to project; the rectangle needs both, so the render stops
@@ -40,13 +40,13 @@ public sealed class RasterMapLayerVisual : DrawingVisualComponentAsset
             if (_polygonCache.GetPolygons() != null)
             {
                 var optimizedPolygon =
-                    _polygonCache.GetBestFitPolygon(layerCanvas.GetViewSize().Height, layerCanvas.RenderSize.Height,
+                    _polygonCache.GetBestFitPolygon(layerCanvas.CurrentExtent().Height, layerCanvas.RenderSize.Height,
                         _asset.ForImageExport);
 
-                var centerPoint = layerCanvas.LatLonToScreen(optimizedPolygon.GetExtent().Center.Longitude,
+                var centerPoint = layerCanvas.GeoToScreen(optimizedPolygon.GetExtent().Center.Longitude,
                     optimizedPolygon.GetExtent().Center.Latitude);
 
-                var westPoint = layerCanvas.LatLonToScreen(optimizedPolygon.GetExtent().MinLongitude,
+                var westPoint = layerCanvas.GeoToScreen(optimizedPolygon.GetExtent().MinLongitude,
                     optimizedPolygon.GetExtent().MaxLatitude);
 
                 if (centerPoint == null || westPoint == null)

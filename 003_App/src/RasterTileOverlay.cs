@@ -94,7 +94,7 @@ public sealed class RasterTileOverlay
 
     private void UpdateVisualAssetContent(App.Commands.PanelControl bounds)
     {
-        var visualAssetContent = vacProvider.GetVisualAssetContent(bounds.GetExtent(), bounds.RenderSize);
+        var visualAssetContent = vacProvider.GetVisualAssetContent(bounds.CurrentExtent(), bounds.RenderSize);
         SetTiles(visualAssetContent.Select(c => new RasterTileVisual(c) { AnimateOpacity = false, Opacity = Opacity }).ToList());
         GetTiles().Sort(new RasterTileComparer());
         if (visualAssetContent?.Count > 0)
@@ -115,7 +115,7 @@ public sealed class RasterTileOverlay
             timer = null;
             // The timer is restarted on every render. A refresh is scheduled only when the extent
             // changed or no tiles are loaded.
-            if ((lastExtent == null) || !lastExtent.Equals(bounds.GetExtent()) || (GetTiles().Count == 0))
+            if ((lastExtent == null) || !lastExtent.Equals(bounds.CurrentExtent()) || (GetTiles().Count == 0))
             {
                 timer = new System.Windows.Threading.DispatcherTimer(TimeSpan.FromMilliseconds(100),
                     System.Windows.Threading.DispatcherPriority.Background,
@@ -124,17 +124,17 @@ public sealed class RasterTileOverlay
                 timer.Start();
             }
             // The extent is stored as a clone and compared on the next render.
-            lastExtent = bounds.GetExtent().Clone();
+            lastExtent = bounds.CurrentExtent().Clone();
             previousSize = bounds.RenderSize;
         }
 
-        if (bounds.GetExtent() == null)
+        if (bounds.CurrentExtent() == null)
             return;
 
         foreach (var content in GetTiles())
         {
-            var start = bounds.GetScreenPoint(content.RasterTile.GetExtent().MinLongitude, content.RasterTile.GetExtent().MaxLatitude);
-            var end = bounds.GetScreenPoint(content.RasterTile.GetExtent().MaxLongitude, content.RasterTile.GetExtent().MinLatitude);
+            var start = bounds.GeoToScreen(content.RasterTile.GetExtent().MinLongitude, content.RasterTile.GetExtent().MaxLatitude);
+            var end = bounds.GeoToScreen(content.RasterTile.GetExtent().MaxLongitude, content.RasterTile.GetExtent().MinLatitude);
             if (start != null && end != null)
             {
                 // The far corner is rounded up so each tile reaches the next whole pixel.

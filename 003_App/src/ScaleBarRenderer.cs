@@ -116,7 +116,7 @@ using Size = System.Windows.Size;
             const double y = 100;
             var lowerLeftCoordinate = _extent.MinLongitude + x / _size.Width * _extent.Width;
             var lowerLeftY = _extent.MinLatitude + y / _size.Height * _extent.Height;
-            var origin = mapBuilder.CoordsToPixelPoint(lowerLeftCoordinate, lowerLeftY).Value;
+            var origin = mapBuilder.GeoToScreen(lowerLeftCoordinate, lowerLeftY).Value;
 
             // The first bar is one eighth of the image width, capped at 350 pixels; it only serves
             // to measure scale.
@@ -128,8 +128,8 @@ using Size = System.Windows.Size;
                 Point barPoint2 = new Point(origin.X + barWidth2In, origin.Y);
 
                 var pwidth = barPoint2.X - origin.X;
-                var p0 = mapBuilder.PixelToCoords(origin).Value;
-                var p1 = mapBuilder.PixelToCoords(barPoint2).Value;
+                var p0 = mapBuilder.ScreenToGeo(origin).Value;
+                var p1 = mapBuilder.ScreenToGeo(barPoint2).Value;
                 // "metres" holds local units here (feet under English settings), and every later
                 // value follows that unit.
                 var metres = MetresToLocalUnits(DistanceCalculations.distance_point_to_point_metres(p0.Y, p0.X, p1.Y, p1.X));
@@ -146,7 +146,7 @@ using Size = System.Windows.Size;
                 // Finds the longitude at the rounded distance and maps it back to pixels, so the
                 // bar length matches the labelled distance at this latitude.
                 var longitude = DistanceCalculations.longitude_at_distance_from_origin_metres(new LorroZo.Core.Geo.Geometry.Point(p0.Y, p0.X), LocalToMetres(idealBarSplitWidth));
-                barPoint2 = mapBuilder.CoordsToPixelPoint(longitude, p0.Y).Value;
+                barPoint2 = mapBuilder.GeoToScreen(longitude, p0.Y).Value;
 
                 pwidth = barPoint2.X - origin.X;
                 // Tick spacing in pixels uses the scale of the first bar, not the re-projected
@@ -217,7 +217,7 @@ using Size = System.Windows.Size;
                 lowerLeftCoordinate = _extent.MinLongitude + 50/ _size.Width * _extent.Width;
 
                 lowerLeftY = _extent.MinLatitude  + 200/ _size.Height* _extent.Height;
-                origin = mapBuilder.CoordsToPixelPoint(lowerLeftCoordinate, lowerLeftY).Value;
+                origin = mapBuilder.GeoToScreen(lowerLeftCoordinate, lowerLeftY).Value;
                var imgsource = new BitmapImage(new Uri("maui.wpf.controls;component/Resources/ExportMap/Banana2.png", UriKind.Relative));
               
                 var image1Size = 150;
@@ -228,7 +228,7 @@ using Size = System.Windows.Size;
                 lowerLeftCoordinate = _extent.MaxLongitude - (50 + pwidth)/ _size.Width * _extent.Width;
 
                 lowerLeftY = _extent.MinLatitude  + 100/ _size.Height* _extent.Height;
-                origin = mapBuilder.CoordsToPixelPoint(lowerLeftCoordinate, lowerLeftY).Value;
+                origin = mapBuilder.GeoToScreen(lowerLeftCoordinate, lowerLeftY).Value;
                 var i = 0;
                 foreach (var palette in _colormaps)
                 {

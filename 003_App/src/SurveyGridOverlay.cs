@@ -127,7 +127,7 @@ public sealed class SurveyGridOverlay : ExtentSelectionVisual
 	{
 		using (DrawingContext drawingContext = RenderOpen())
 		{
-			DrawSurveyGrid(drawingContext, renderContext.GetExtent(), renderContext.RenderSize);
+			DrawSurveyGrid(drawingContext, renderContext.CurrentExtent(), renderContext.RenderSize);
 			if (plan.SurveyGridExtent != null)
 			{
 				base.DrawSelection(renderContext, drawingContext, plan.SurveyGridExtent);

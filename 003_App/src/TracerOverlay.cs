@@ -43,7 +43,7 @@ public sealed class TracerOverlay : GeographicExtentHolder
     {
         if (GetTracerPoint().HasValue)
         {
-            var converted = context.Convert(GetTracerPoint().Value.X, GetTracerPoint().Value.Y);
+            var converted = context.GeoToScreen(GetTracerPoint().Value.X, GetTracerPoint().Value.Y);
             using (var dc = RenderOpen())
             {
                 if (Views.MainViewModel.StatusBarViewModel.ShowTracer)

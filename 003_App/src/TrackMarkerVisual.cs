@@ -67,7 +67,7 @@ public sealed class TrackMarkerVisual : DrawingVisualComponentAsset
 
     public override void Render(App.Commands.PanelControl args)
     {
-        var position = args.ToScreenPoint(GetTrackPoint().Longitude, GetTrackPoint().Latitude);
+        var position = args.GeoToScreen(GetTrackPoint().Longitude, GetTrackPoint().Latitude);
         if (position.HasValue)
         {
             // Snapping to the middle of a pixel keeps the 1-pixel outlines sharp.
@@ -88,9 +88,9 @@ public sealed class TrackMarkerVisual : DrawingVisualComponentAsset
                     // With no visible extent, every longitude is less than MaxValue, so the label
                     // goes on the left-hand branch.
                     var center = double.MaxValue;
-                    if (args.GetVisibleExtent() != null)
+                    if (args.CurrentExtent() != null)
                     {
-                        center = (args.GetVisibleExtent().MinLongitude + args.GetVisibleExtent().MaxLongitude) / 2;
+                        center = (args.CurrentExtent().MinLongitude + args.CurrentExtent().MaxLongitude) / 2;
                     }
                     double textXPos;
                     // The box flips to the opposite side of the marker from the screen centre so

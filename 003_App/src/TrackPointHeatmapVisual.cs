@@ -78,7 +78,7 @@ public sealed class TrackPointHeatmapVisual : DrawingVisualComponentAsset
 	public override void Render(App.Commands.PanelControl context)
 	{
 		VisualBitmapScalingMode = BitmapScalingMode.LowQuality;
-		GeographicExtent visible = context.GetVisibleExtent();
+		GeographicExtent visible = context.CurrentExtent();
 		// Points are drawn only when zoomed in past 250 pixels per unit of extent width; otherwise
 		// the visual is cleared below.
 		if (visible != null && _viewModel.Extent != null && context.RenderSize.Width / visible.Width > 250d)

@@ -8,7 +8,7 @@ using LorroZo.UserControls.GeoPlotter.DrawingVisuals;
 using LorroZo.ViewModels;
 using Views;
 
-internal sealed class GeoImageVisual : DrawingVisualComponentAsset
+internal sealed class GeoImageVisual : DrawingVisualComponentAsset, App.Commands.CalibrationPoint2
 {
 	static GeoImageVisual()
 	{
@@ -206,7 +206,7 @@ internal sealed class GeoImageVisual : DrawingVisualComponentAsset
 	{
 		if (m_lastPlotter != null)
 		{
-			var translated = m_lastPlotter.pointForLongLat(mousePosition.X, mousePosition.Y);
+			var translated = m_lastPlotter.GeoToScreen(mousePosition.X, mousePosition.Y);
 			if (translated.HasValue)
 			{
 				if (m_lastPlotter.VisualProvider.VisualPlotterMouseMode == eVisualPlotterMouseMode.Calibrate || m_focusExtent != null && m_focusExtent.Contains(mousePosition.Y, mousePosition.X))
@@ -337,12 +337,12 @@ internal sealed class GeoImageVisual : DrawingVisualComponentAsset
 			System.Windows.Media.Brushes.Black);
 
 		var minLongX = double.MaxValue;
-		if (projector.GetExtent() != null)
+		if (projector.CurrentExtent() != null)
 		{
-			minLongX = (projector.GetExtent().MinLongitude + projector.GetExtent().MaxLongitude) / 2;
+			minLongX = (projector.CurrentExtent().MinLongitude + projector.CurrentExtent().MaxLongitude) / 2;
 		}
 
-		var lookUpPoint = (projector.pointForLongLat(gpsCoord.GPSPosition.X, gpsCoord.GPSPosition.Y).Value);
+		var lookUpPoint = (projector.GeoToScreen(gpsCoord.GPSPosition.X, gpsCoord.GPSPosition.Y).Value);
 
 		// 34 = the 30-pixel icon plus 2 pixels of padding on each side; the label width and
 		// another 2 pixels are added to that.
@@ -367,9 +367,9 @@ internal sealed class GeoImageVisual : DrawingVisualComponentAsset
 	/// </summary>
 	public override void Render(App.Commands.PanelControl sender)
 	{
-		estimtedTopLatLong = sender.pointForLongLat(m_backgroundImage.Extent.MinLongitude, m_backgroundImage.Extent.MaxLatitude);
+		estimtedTopLatLong = sender.GeoToScreen(m_backgroundImage.Extent.MinLongitude, m_backgroundImage.Extent.MaxLatitude);
 
-		estimatedBottomLatLong = sender.pointForLongLat(m_backgroundImage.Extent.MaxLongitude, m_backgroundImage.Extent.MinLatitude);
+		estimatedBottomLatLong = sender.GeoToScreen(m_backgroundImage.Extent.MaxLongitude, m_backgroundImage.Extent.MinLatitude);
 
 		if (!estimtedTopLatLong.HasValue || !estimatedBottomLatLong.HasValue)
 		{
@@ -443,10 +443,10 @@ internal sealed class GeoImageVisual : DrawingVisualComponentAsset
 
 		// Stores the icon's area in geographic terms so MouseOver can test mouse positions, which
 		// are in longitude and latitude, against it.
-		m_focusExtent = new GeographicExtent(sender.pointForLocation(iconBoundingRect.TopLeft).Value.X,
-			sender.pointForLocation(iconBoundingRect.BottomLeft).Value.Y,
-			sender.pointForLocation(iconBoundingRect.BottomRight).Value.X,
-			sender.pointForLocation(iconBoundingRect.TopRight).Value.Y);
+		m_focusExtent = new GeographicExtent(sender.ScreenToGeo(iconBoundingRect.TopLeft).Value.X,
+			sender.ScreenToGeo(iconBoundingRect.BottomLeft).Value.Y,
+			sender.ScreenToGeo(iconBoundingRect.BottomRight).Value.X,
+			sender.ScreenToGeo(iconBoundingRect.TopRight).Value.Y);
 
 
 		content.Close();

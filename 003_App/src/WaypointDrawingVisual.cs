@@ -77,7 +77,7 @@ public sealed class WaypointDrawingVisual : DrawingVisualComponentAsset
 
     public override void Render(App.Commands.PanelControl mapDrawingCtx)
     {
-        var point = mapDrawingCtx.ToDrawingPoint(this.spotDepth.Point.Longitude, this.spotDepth.Point.Latitude);
+        var point = mapDrawingCtx.GeoToScreen(this.spotDepth.Point.Longitude, this.spotDepth.Point.Latitude);
         if (point != null)
         {
             // Rounding and adding half a pixel aligns the ellipse to the pixel grid so edges stay
@@ -104,9 +104,9 @@ public sealed class WaypointDrawingVisual : DrawingVisualComponentAsset
                     // With no view extent the midpoint is MaxValue, so every point counts as left
                     // of centre and the box opens to the right.
                     var halfScreen = double.MaxValue;
-                    if (mapDrawingCtx.GetViewExtent() != null)
+                    if (mapDrawingCtx.CurrentExtent() != null)
                     {
-                        halfScreen = (mapDrawingCtx.GetViewExtent().MinLongitude + mapDrawingCtx.GetViewExtent().MaxLongitude) / 2;
+                        halfScreen = (mapDrawingCtx.CurrentExtent().MinLongitude + mapDrawingCtx.CurrentExtent().MaxLongitude) / 2;
                     }
 
                     // Points left of the view centre get the box on the right side, others on the

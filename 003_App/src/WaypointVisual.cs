@@ -359,7 +359,7 @@ public sealed class WaypointVisual : DrawingVisualComponentAsset
 
         // LatLongToScreen is given longitude first; a null result means the waypoint has no screen
         // position, so nothing is drawn and the previous drawing stays.
-        SysPoint? point = context.LatLongToScreen(GetWaypoint().Model.Longitude, GetWaypoint().Model.Latitude);
+        SysPoint? point = context.GeoToScreen(GetWaypoint().Model.Longitude, GetWaypoint().Model.Latitude);
         if (point == null)
         {
             return;
@@ -376,7 +376,7 @@ public sealed class WaypointVisual : DrawingVisualComponentAsset
         {
             // Extent.Contains takes latitude first, the reverse of LatLongToScreen above; swapping
             // either order breaks the visibility test.
-            if (!context.GetScaledExtent().Contains(new Point(GetWaypoint().Model.Latitude, GetWaypoint().Model.Longitude)))
+            if (!context.CurrentExtent().Contains(new Point(GetWaypoint().Model.Latitude, GetWaypoint().Model.Longitude)))
             {
                 ctx.Close();
                 return; //Need this because the above point stays on screen if changing layout
@@ -397,7 +397,7 @@ public sealed class WaypointVisual : DrawingVisualComponentAsset
             }
 
             //Determine if the label should draw to the left or right of pin
-            double extentCentre = (context.GetScaledExtent().MinLongitude + context.GetScaledExtent().MaxLongitude) / 2;
+            double extentCentre = (context.CurrentExtent().MinLongitude + context.CurrentExtent().MaxLongitude) / 2;
             // Labels face the centre of the view: waypoints east of the middle longitude put their
             // label on the left.
             bool labelLeft = GetWaypoint().Model.Longitude > extentCentre;
@@ -409,10 +409,10 @@ public sealed class WaypointVisual : DrawingVisualComponentAsset
             // maximum because screen Y grows downward while latitude grows upward.
             _latLongExtent = new GeographicExtent
             {
-                MinLongitude = context.ScreenToLatLong(bargraphHitArea.BottomLeft).Value.X,
-                MinLatitude = context.ScreenToLatLong(bargraphHitArea.BottomLeft).Value.Y,
-                MaxLongitude = context.ScreenToLatLong(bargraphHitArea.TopRight).Value.X,
-                MaxLatitude = context.ScreenToLatLong(bargraphHitArea.TopRight).Value.Y
+                MinLongitude = context.ScreenToGeo(bargraphHitArea.BottomLeft).Value.X,
+                MinLatitude = context.ScreenToGeo(bargraphHitArea.BottomLeft).Value.Y,
+                MaxLongitude = context.ScreenToGeo(bargraphHitArea.TopRight).Value.X,
+                MaxLatitude = context.ScreenToGeo(bargraphHitArea.TopRight).Value.Y
             };
 
             SelectableItem.SelectedState state = State;
@@ -454,10 +454,10 @@ public sealed class WaypointVisual : DrawingVisualComponentAsset
 
                     _latLongExtent = new GeographicExtent
                     {
-                        MinLongitude = context.ScreenToLatLong(bargraphHitArea.BottomLeft).Value.X,
-                        MinLatitude = context.ScreenToLatLong(bargraphHitArea.BottomLeft).Value.Y,
-                        MaxLongitude = context.ScreenToLatLong(bargraphHitArea.TopRight).Value.X,
-                        MaxLatitude = context.ScreenToLatLong(bargraphHitArea.TopRight).Value.Y
+                        MinLongitude = context.ScreenToGeo(bargraphHitArea.BottomLeft).Value.X,
+                        MinLatitude = context.ScreenToGeo(bargraphHitArea.BottomLeft).Value.Y,
+                        MaxLongitude = context.ScreenToGeo(bargraphHitArea.TopRight).Value.X,
+                        MaxLatitude = context.ScreenToGeo(bargraphHitArea.TopRight).Value.Y
                     };
 
                     if (_pinType.GetVariant() == IconSet.AnchorMode.Origin)

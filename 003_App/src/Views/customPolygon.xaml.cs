@@ -1,5 +1,6 @@
 namespace Views
 {
+    using LorroZo.ViewModels;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
@@ -121,9 +122,9 @@ namespace Views
             }
         }
 
-        protected override MapTool GetDefaultTool()
+        protected override eVisualPlotterMouseMode GetDefaultTool()
         {
-            return MapTool.Select;
+            return eVisualPlotterMouseMode.Select;
         }
 
         protected override void CreatePolygonsWithUndo(List<AreaPolygon> c)

@@ -1,3 +1,4 @@
+using LorroZo.ViewModels;
 using ClipperLib;
 using Microsoft.Win32;
 using LorroZo.Models;
@@ -78,7 +79,7 @@ namespace App.Commands
             {
                 // this event will supply the common VisualProvider.SelectionBox which can be used
                 // in the define map mode to aid the setting the map extent
-                if (VisualProvider.VisualPlotterMouseMode == MapTool.DefineMap &&
+                if (VisualProvider.VisualPlotterMouseMode == eVisualPlotterMouseMode.DefineMap &&
                     VisualProvider.SelectionBox != null && Model.Extent != null)
                 {
                     var command = new UndoableDefineMapExtent(Model, VisualProvider.SelectionBox);
@@ -301,14 +302,14 @@ namespace App.Commands
         }
         private void _mouse_down_weak_manager(object s, GeoPlotterMouseEventArgs d)
         {
-            if (VisualProvider.VisualPlotterMouseMode == MapTool.Draw && d.IsMouseDown && EditingPath != null)
+            if (VisualProvider.VisualPlotterMouseMode == eVisualPlotterMouseMode.Draw && d.IsMouseDown && EditingPath != null)
             {
                 this.EditingPath.AddTrackPoint(d.VMouseCoord_Long, d.VMouseCoord_Lat);
             }
         }
         private void _mouse_selection_begin_weak_manager(object s, GeoPlotterMouseEventArgs d)
         {
-            if (VisualProvider.VisualPlotterMouseMode == MapTool.Draw)
+            if (VisualProvider.VisualPlotterMouseMode == eVisualPlotterMouseMode.Draw)
             {
                 // Starting a drag in Draw mode with no boundary selected first selects or creates
                 // one, so EditingPath exists before a point is set on it.
@@ -321,7 +322,7 @@ namespace App.Commands
         }
         private void _mouse_selection_finish_weak_manager(object s, GeoPlotterMouseEventArgs d)
         {
-            if (VisualProvider.VisualPlotterMouseMode == MapTool.Draw && EditingPath != null)
+            if (VisualProvider.VisualPlotterMouseMode == eVisualPlotterMouseMode.Draw && EditingPath != null)
             {
                 this.EditingPath.MarkAsComplete();
             }

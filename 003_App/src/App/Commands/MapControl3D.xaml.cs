@@ -1,3 +1,4 @@
+using LorroZo.ViewModels;
 using System;
 using System.ComponentModel;
 using System.Windows;
@@ -104,7 +105,7 @@ namespace App.Commands {
 					// handed to the trackball.
 					Point3D? plane = line.PointFromZ(0);
 
-					trackball.OnMouseDown(sender, e, MapTool.Move, plane, viewModel.SurfaceMesh.Bounds, viewModel.Model.DepthGrid.resolution);
+					trackball.OnMouseDown(sender, e, eVisualPlotterMouseMode.Move, plane, viewModel.SurfaceMesh.Bounds, viewModel.Model.DepthGrid.resolution);
 					plotBorder.Cursor = ((FrameworkElement)System.Windows.Application.Current.Resources[ResourceStrings.Get(1109251952)]).Cursor;
 					isMiddleDragging = true;
 				}
@@ -149,10 +150,10 @@ namespace App.Commands {
 
 		private void UpdateCursor() {
 			switch (viewModel.VisualPlotterMouseMode) {
-				case MapTool.Move:
+				case eVisualPlotterMouseMode.Move:
 					plotBorder.Cursor = ((FrameworkElement)System.Windows.Application.Current.Resources[ResourceStrings.Get(1109251988)]).Cursor;
 					return;
-				case MapTool.DropPin:
+				case eVisualPlotterMouseMode.DropPin:
 					plotBorder.Cursor = ((FrameworkElement)System.Windows.Application.Current.Resources[ResourceStrings.Get(1109251974)]).Cursor;
 					return;
 				default:
@@ -319,7 +320,7 @@ namespace App.Commands {
 				return;
 			}
 
-			else if (viewModel.VisualPlotterMouseMode == MapTool.DropPin) {
+			else if (viewModel.VisualPlotterMouseMode == eVisualPlotterMouseMode.DropPin) {
 				viewModel.AddWaypointAtMouse();
 				return;
 			}
@@ -335,7 +336,7 @@ namespace App.Commands {
 
 				trackball.OnMouseDown(sender, e, viewModel.VisualPlotterMouseMode, plane, viewModel.SurfaceMesh.Bounds, viewModel.Model.DepthGrid.resolution);
 
-				if (viewModel.VisualPlotterMouseMode == MapTool.Move) {
+				if (viewModel.VisualPlotterMouseMode == eVisualPlotterMouseMode.Move) {
 					plotBorder.Cursor = ((FrameworkElement)System.Windows.Application.Current.Resources[ResourceStrings.Get(1109251952)]).Cursor;
 				}
 			}
@@ -411,7 +412,7 @@ namespace App.Commands {
 		}
 
 		private void OnPlotMouseUp(object sender, MouseEventArgs e) {
-			if (viewModel.VisualPlotterMouseMode == MapTool.Move || isMiddleDragging) {
+			if (viewModel.VisualPlotterMouseMode == eVisualPlotterMouseMode.Move || isMiddleDragging) {
 				UpdateCursor();
 				isMiddleDragging = false;
 			}
@@ -471,9 +472,9 @@ namespace App.Commands {
 				trackball.OnMouseMove(sender, e, plane);
 			}
 
-			if (viewModel.VisualPlotterMouseMode == MapTool.GrabRotate ||
-				viewModel.VisualPlotterMouseMode == MapTool.Move ||
-				viewModel.VisualPlotterMouseMode == MapTool.DropPin) {
+			if (viewModel.VisualPlotterMouseMode == eVisualPlotterMouseMode.GrabRotate ||
+				viewModel.VisualPlotterMouseMode == eVisualPlotterMouseMode.Move ||
+				viewModel.VisualPlotterMouseMode == eVisualPlotterMouseMode.DropPin) {
 				// Hover tracking is skipped during a marker drag, so the hovered waypoint does not
 				// change under the one being dragged.
 				if (dragState == null) {

@@ -1,3 +1,4 @@
+using LorroZo.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -313,7 +314,7 @@ namespace App.Commands
         /// </summary>
         private void draw_up(object s, PlotterMouseEventArgs e)
         {
-            if (this.VisualProvider.VisualPlotterMouseMode == MapTool.Draw)
+            if (this.VisualProvider.VisualPlotterMouseMode == eVisualPlotterMouseMode.Draw)
             {
                 if (e.LeftButton && this.EditingPath != null)
                 {
@@ -324,7 +325,7 @@ namespace App.Commands
 
         private void draw_moved(object s, PlotterMouseEventArgs e)
         {
-            if (VisualProvider.VisualPlotterMouseMode == MapTool.Draw)
+            if (VisualProvider.VisualPlotterMouseMode == eVisualPlotterMouseMode.Draw)
             {
                 if (this.EditingPath != null)
                 {
@@ -335,7 +336,7 @@ namespace App.Commands
 
         private void draw_down(object s, PlotterMouseEventArgs e)
         {
-            if (VisualProvider.VisualPlotterMouseMode == MapTool.Draw)
+            if (VisualProvider.VisualPlotterMouseMode == eVisualPlotterMouseMode.Draw)
             {
                 if (EditingPath != null)
                 {

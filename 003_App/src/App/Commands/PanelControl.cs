@@ -9,6 +9,8 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using LorroZo.Models;
 using LorroZo.Utils;
+using LorroZo.UserControls.GeoPlotter.DrawingVisuals;
+using LorroZo.ViewModels;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 using GeographicExtent = LorroZo.Core.Geo.Geometry.GeographicExtent;
 
@@ -22,8 +24,8 @@ namespace App.Commands
         #region Private Variables
 
         private VisualCollection visuals;
-        private readonly WeakEventListener<VisualsChangedArgs> visualsChangedHandler;
-        private readonly WeakEventListener<ComponentsChangedArgs> componentsChangedHandler;
+        private readonly WeakEventListener<AssetsChangedEventArgs> visualsChangedHandler;
+        private readonly WeakEventListener<AssetListEventArgs> componentsChangedHandler;
         private readonly WeakEventListener<PropertyChangedEventArgs> propertyChangedHandler;
         private GeographicExtent _anim;
         private GeographicExtent _finalExtent;
@@ -31,9 +33,9 @@ namespace App.Commands
         private double xScale;
         private double yScale;
         private GeographicExtent _currentExtent;
-        private MapElement hover;
-        private MapElement _overlayElement;
-        private MapElement PointString;
+        private DrawingVisualComponentAsset hover;
+        private DrawingVisualComponentAsset _overlayElement;
+        private DrawingVisualComponentAsset PointString;
         private Point MouseLastDown;
         public bool IsAnimating;
         private Point? MoveStart;
@@ -47,7 +49,7 @@ namespace App.Commands
         private double horizontalPadding;
         public Point? ProjectedMin;
         public Point? ProjectedMax;
-        private List<MapElement> GeoList = new List<MapElement>();
+        private List<DrawingVisualComponentAsset> GeoList = new List<DrawingVisualComponentAsset>();
         #endregion
 
         #region Constructor
@@ -73,8 +75,8 @@ namespace App.Commands
             UseLayoutRounding = true;
             SnapsToDevicePixels = true;
 
-            visualsChangedHandler = new WeakEventListener<VisualsChangedArgs>(OnVisualsChanged);
-            componentsChangedHandler = new WeakEventListener<ComponentsChangedArgs>(OnComponentsChanged);
+            visualsChangedHandler = new WeakEventListener<AssetsChangedEventArgs>(OnVisualsChanged);
+            componentsChangedHandler = new WeakEventListener<AssetListEventArgs>(OnComponentsChanged);
             propertyChangedHandler = new WeakEventListener<PropertyChangedEventArgs>(VisualProviderPropertyChanged);
         }
 
@@ -164,7 +166,7 @@ namespace App.Commands
                 }
                 PropertyChangedEventManager.RemoveListener(VisualProvider, propertyChangedHandler, string.Empty);
                 SubscriptionHelper.Unsubscribe(VisualProvider, componentsChangedHandler);
-                CollectionBinder.Unbind(VisualProvider, visualsChangedHandler);
+                VisualComponentsChangedWeakManager.RemoveListener(VisualProvider, visualsChangedHandler);
                 VisualProvider.GeoPlotterVisualZoomChanged -= Zoom;
                 VisualProvider.GeoPlotterVisualCenterView -= CenterView;
             }
@@ -176,7 +178,7 @@ namespace App.Commands
                 // An empty property name listens to every property of the provider.
                 PropertyChangedEventManager.AddListener(VisualProvider, propertyChangedHandler, string.Empty);
                 SubscriptionHelper.Subscribe(VisualProvider, componentsChangedHandler);
-                CollectionBinder.Bind(VisualProvider, visualsChangedHandler);
+                VisualComponentsChangedWeakManager.AddListener(VisualProvider, visualsChangedHandler);
                 VisualProvider.GeoPlotterVisualZoomChanged += Zoom;
                 VisualProvider.GeoPlotterVisualCenterView += CenterView;
 
@@ -206,7 +208,7 @@ namespace App.Commands
                     GeographicExtent union = VisualProvider.DesiredExtent.Union(CurrentExtent());
                     // From is read through GetValue, so a change that arrives mid-animation starts
                     // from what is on screen rather than from the last destination.
-                    var zoomOutAnimation = new ExtentAnimation
+                    var zoomOutAnimation = new GeographicExtentAnimation
                     {
                         From = TargetExtent.Clone() as GeographicExtent,
                         To = union,
@@ -220,7 +222,7 @@ namespace App.Commands
                     // stays true through both stages and _anim is cleared only at the very end.
                     zoomOutAnimation.Completed += (sender, args) =>
                     {
-                        var zoomInAnimation = new ExtentAnimation
+                        var zoomInAnimation = new GeographicExtentAnimation
                         {
                             From = TargetExtent.Clone() as GeographicExtent,
                             To = _finalExtent,
@@ -246,7 +248,7 @@ namespace App.Commands
                 }
 
                 //Set up animation
-                var extentAnimation = new ExtentAnimation
+                var extentAnimation = new GeographicExtentAnimation
                 {
                     From = TargetExtent.Clone() as GeographicExtent,
                     To = VisualProvider.DesiredExtent.Clone() as GeographicExtent,
@@ -269,13 +271,13 @@ namespace App.Commands
             {
                 // The selection box survives only in the tools that draw it, and the ruler only in
                 // the ruler tool.
-                if (VisualProvider.VisualPlotterMouseMode != MapTool.RegionSelect &&
-                    VisualProvider.VisualPlotterMouseMode != MapTool.DefineMap)
+                if (VisualProvider.VisualPlotterMouseMode != eVisualPlotterMouseMode.RegionSelect &&
+                    VisualProvider.VisualPlotterMouseMode != eVisualPlotterMouseMode.DefineMap)
                 {
                     ClearSelectionRegionBox();
                 }
 
-                if (VisualProvider.VisualPlotterMouseMode != MapTool.Ruler)
+                if (VisualProvider.VisualPlotterMouseMode != eVisualPlotterMouseMode.Ruler)
                 {
                     rulerStart = null;
                     VisualProvider.VisualLayerRuler.SetUserPoints(null, null);
@@ -283,32 +285,32 @@ namespace App.Commands
 
                 switch (VisualProvider.VisualPlotterMouseMode)
                 {
-                    case MapTool.Move:
+                    case eVisualPlotterMouseMode.Move:
                         // Each cursor resource is a FrameworkElement whose Cursor is used.
                         Cursor = ((FrameworkElement)Application.Current.Resources["CursorHand"]).Cursor;
                         break;
 
-                    case MapTool.DropPin:
+                    case eVisualPlotterMouseMode.DropPin:
                         Cursor = ((FrameworkElement)Application.Current.Resources["CursorPin"]).Cursor;
                         break;
 
-                    case MapTool.Ruler:
+                    case eVisualPlotterMouseMode.Ruler:
                         Cursor = ((FrameworkElement)Application.Current.Resources["CursorRuler"]).Cursor;
                         break;
 
-                    case MapTool.Zoom:
+                    case eVisualPlotterMouseMode.Zoom:
                         Cursor = ((FrameworkElement)Application.Current.Resources["CursorMagnifier"]).Cursor;
                         break;
 
-                    case MapTool.RegionSelect:
-                    case MapTool.DefineMap:
+                    case eVisualPlotterMouseMode.RegionSelect:
+                    case eVisualPlotterMouseMode.DefineMap:
                         Cursor = ((FrameworkElement)Application.Current.Resources["CursorCrosshairs"]).Cursor;
                         break;
 
-                    case MapTool.Calibrate:
+                    case eVisualPlotterMouseMode.Calibrate:
                         Cursor = ((FrameworkElement)Application.Current.Resources["CursorCalibrate"]).Cursor;
                         break;
-                    case MapTool.Draw:
+                    case eVisualPlotterMouseMode.Draw:
                         Cursor = ((FrameworkElement)Application.Current.Resources["CursorPen"]).Cursor;
                         break;
                     default:
@@ -323,10 +325,10 @@ namespace App.Commands
         /// </summary>
         /// <param name="c"></param>
         /// <param name="d"></param>
-        public void OnComponentsChanged(object c, ComponentsChangedArgs d)
+        public void OnComponentsChanged(object c, AssetListEventArgs d)
         {
             // A null list means every component must redraw.
-            if (d.GetComponents() == null)
+            if (d.GetAssets() == null)
             {
                 for (int i = 0; i < VisualProvider.VisualComponentCount; i++)
                 {
@@ -335,14 +337,14 @@ namespace App.Commands
                 return;
             }
 
-            foreach (IMapComponent component in d.GetComponents())
+            foreach (IVisualComponent component in d.GetAssets())
             {
                 // The last overlay element in the list becomes the tracked overlay.
-                if (component is MapElement && (component as MapElement).GetComponentType() == VisualAsset.ComponentType.Overlay && !ReferenceEquals(_overlayElement, component))
+                if (component is DrawingVisualComponentAsset && (component as DrawingVisualComponentAsset).GetComponentType() == DrawingVisualComponentAsset.ComponentType.Overlay && !ReferenceEquals(_overlayElement, component))
                 {
-                    _overlayElement = component as MapElement;
+                    _overlayElement = component as DrawingVisualComponentAsset;
                 }
-                component.Redraw(this);
+                component.Render(this);
             }
         }
 
@@ -351,11 +353,11 @@ namespace App.Commands
         /// </summary>
         /// <param name="c"></param>
         /// <param name="d"></param>
-        public void OnVisualsChanged(object c, VisualsChangedArgs d)
+        public void OnVisualsChanged(object c, AssetsChangedEventArgs d)
         {
-            if (d.GetAdded() != null)
+            if (d.GetAddedAssets() != null)
             {
-                foreach (IMapComponent component in d.GetAdded())
+                foreach (IVisualComponent component in d.GetAddedAssets())
                 {
                     try
                     {
@@ -364,13 +366,13 @@ namespace App.Commands
                     catch (Exception)
                     {
                     }
-                    component.Redraw(this);
+                    component.Render(this);
                 }
             }
 
-            if (d.GetRemoved() != null)
+            if (d.GetRemovedAssets() != null)
             {
-                foreach (IMapComponent component in d.GetRemoved())
+                foreach (IVisualComponent component in d.GetRemovedAssets())
                 {
                     visuals.Remove((Visual)component);
                 }
@@ -640,7 +642,7 @@ namespace App.Commands
         /// </summary>
         /// <param name="c"></param>
         /// <param name="d"></param>
-        private void CenterView(object c, CenterViewArgs d)
+        private void CenterView(object c, DeviceArgs d)
         {
             if (TargetExtent != null)
             {
@@ -736,13 +738,13 @@ namespace App.Commands
                 // is.
                 if (hover == null && VisualProvider.SelectionManager != null)
                 {
-                    VisualProvider.SelectionManager.ApplySelection(null, false);
+                    VisualProvider.SelectionManager.SelectAsset(null, false);
                 }
 
-                if (hover != null && hover.GetComponentType() != VisualAsset.ComponentType.PointCloud)
+                if (hover != null && hover.GetComponentType() != DrawingVisualComponentAsset.ComponentType.PointCloud)
                 {
                     if (VisualProvider.SelectionManager != null)
-                        VisualProvider.SelectionManager.ApplySelection(hover.GetModel(), false);
+                        VisualProvider.SelectionManager.SelectAsset(hover.GetModel(), false);
                 }
                 if (VisualProvider.ContextMenuGenerator != null)
                     ContextMenu = VisualProvider.ContextMenuGenerator.CreateContextMenu();
@@ -764,13 +766,13 @@ namespace App.Commands
                 Point? p = ScreenToGeo(d.GetPosition(this));
                 switch (VisualProvider.VisualPlotterMouseMode)
                 {
-                    case MapTool.Move:
+                    case eVisualPlotterMouseMode.Move:
                         MoveStart = null;
                         _anim2 = null;
                         break;
 
-                    case MapTool.RegionSelect:
-                    case MapTool.DefineMap:
+                    case eVisualPlotterMouseMode.RegionSelect:
+                    case eVisualPlotterMouseMode.DefineMap:
                         if (selectStart.HasValue && p.HasValue)
                         {
                             // Min and Max normalise the box, so a drag in any direction gives the
@@ -784,7 +786,7 @@ namespace App.Commands
                         }
                         break;
 
-                    case MapTool.Select:
+                    case eVisualPlotterMouseMode.Select:
 
                         // IsOverSelected is set by a double click on press, so editing happens on
                         // the release of that double click.
@@ -793,7 +795,7 @@ namespace App.Commands
                         IsOverSelected = false;
                         break;
 
-                    case MapTool.Zoom:
+                    case eVisualPlotterMouseMode.Zoom:
 
                         zoomStart = null;
                         //Animate the map extents to the value of the Zoom box
@@ -805,7 +807,7 @@ namespace App.Commands
                             VisualProvider.ZoomBox.MinLatitude = Math.Max(VisualProvider.ZoomBox.MinLatitude, -75);
                             VisualProvider.ZoomBox.MaxLatitude = Math.Min(VisualProvider.ZoomBox.MaxLatitude, 80);
 
-                            var gpsMapExtentAnimation = new ExtentAnimation
+                            var gpsMapExtentAnimation = new GeographicExtentAnimation
                             {
                                 From = TargetExtent.Clone() as GeographicExtent,
                                 To = VisualProvider.ZoomBox.Clone() as GeographicExtent,
@@ -828,7 +830,7 @@ namespace App.Commands
                 // Any element drag ends on left release, whatever the tool.
                 if (PointString != null)
                 {
-                    PointString.ReleasePt();
+                    PointString.DragEnd();
                     PointString = null;
                 }
 
@@ -873,32 +875,32 @@ namespace App.Commands
 
                 switch (VisualProvider.VisualPlotterMouseMode)
                 {
-                    case MapTool.Draw:
+                    case eVisualPlotterMouseMode.Draw:
                         CaptureMouse();
                         break;
-                    case MapTool.Move:
+                    case eVisualPlotterMouseMode.Move:
                         CaptureMouse();
                         Mouse.OverrideCursor = ((FrameworkElement)Application.Current.Resources["CursorClosedHand"]).Cursor;
                         MoveStart = clickedpt;
                         _anim2 = TargetExtent.Clone() as GeographicExtent;
                         break;
 
-                    case MapTool.RegionSelect:
-                    case MapTool.DefineMap:
+                    case eVisualPlotterMouseMode.RegionSelect:
+                    case eVisualPlotterMouseMode.DefineMap:
                         CaptureMouse();
                         Mouse.OverrideCursor = Cursors.Cross;
                         VisualProvider.SelectionBox = null;
                         selectStart = p;
                         break;
 
-                    case MapTool.Ruler:
+                    case eVisualPlotterMouseMode.Ruler:
                         CaptureMouse();
                         Mouse.OverrideCursor = Cursors.Cross;
                         rulerStart = ScreenToGeo(clickedpt);
                         VisualProvider.VisualLayerRuler.SetUserPoints(p, null);
                         break;
 
-                    case MapTool.Select:
+                    case eVisualPlotterMouseMode.Select:
                         CaptureMouse();
                         if (d.ClickCount == 1)
                         {
@@ -906,10 +908,10 @@ namespace App.Commands
                             if (hover != null)
                             {
                                 if (VisualProvider.SelectionManager != null)
-                                    VisualProvider.SelectionManager.ApplySelection(hover.GetModel(), Keyboard.Modifiers.HasFlag(ModifierKeys.Control));
+                                    VisualProvider.SelectionManager.SelectAsset(hover.GetModel(), Keyboard.Modifiers.HasFlag(ModifierKeys.Control));
                             }
                             else if (VisualProvider.SelectionManager != null)
-                                VisualProvider.SelectionManager.ApplySelection(null, false);
+                                VisualProvider.SelectionManager.SelectAsset(null, false);
                         }
                         else if (d.ClickCount == 2)
                         {
@@ -917,7 +919,7 @@ namespace App.Commands
                         }
                         break;
 
-                    case MapTool.Zoom:
+                    case eVisualPlotterMouseMode.Zoom:
                         CaptureMouse();
                         // No zoom box is started while animating, but capture is still taken so
                         // the release arrives here.
@@ -929,7 +931,7 @@ namespace App.Commands
                         }
                         break;
 
-                    case MapTool.DropPin:
+                    case eVisualPlotterMouseMode.DropPin:
                         ClearSelectionRegionBox();
                         Point? p2 = ScreenToGeo(clickedpt);
                         if (p2.HasValue)
@@ -942,13 +944,13 @@ namespace App.Commands
                         }
                         break;
 
-                    case MapTool.Calibrate:
+                    case eVisualPlotterMouseMode.Calibrate:
                         ClearSelectionRegionBox();
                         // Calibration starts only when the press is over a CalibrationPoint2 and
                         // ClickOnPoint returns a point for the screen position.
                         if (hover is CalibrationPoint2)
                         {
-                            Point? p3 = (hover as CalibrationPoint2).ClickOnPoint(clickedpt);
+                            Point? p3 = (hover as CalibrationPoint2).MapToImagePoint(clickedpt);
                             if (p3.HasValue)
                                 VisualProvider.Calibrate(p3.Value, p);
                         }
@@ -1056,14 +1058,14 @@ namespace App.Commands
                         {
                             PointString = hover;
                             MouseLastDown = pos.Value;
-                            PointString.SelectPt();
+                            PointString.DragStart();
                         }
                         if (PointString != null)
                         {
                             var pos2 = pos.Value;
                             // MovePt gets the total offset from where the drag began, not the step
                             // since the last move.
-                            PointString.MovePt(new Point(pos2.X - MouseLastDown.X, pos2.Y - MouseLastDown.Y));
+                            PointString.Dragging(new Point(pos2.X - MouseLastDown.X, pos2.Y - MouseLastDown.Y));
                             // Returning here skips the provider's MouseMove while an element is
                             // dragged.
                             return;
@@ -1084,15 +1086,15 @@ namespace App.Commands
                     VisualTreeHelper.HitTest(this, FilterHitTest, AddHitResult, new PointHitTestParameters(d.GetPosition(c as UIElement)));
                     if (GeoList.Count > 0)
                     {
-                        foreach (MapElement fsd in GeoList)
+                        foreach (DrawingVisualComponentAsset fsd in GeoList)
                         {
                             if (hover != null && hover != fsd)
                             {
-                                hover.DeSelectPt();
+                                hover.MouseLeave();
                             }
                             if (fsd != null)
                             {
-                                VisualAsset p2 = fsd.CheckSelect(ScreenToGeo(d.GetPosition(this)).Value);
+                                SelectableItem p2 = fsd.MouseOver(ScreenToGeo(d.GetPosition(this)).Value);
                                 if (p2 != null)
                                 {
                                     // The first collected element whose CheckSelect returns an
@@ -1106,7 +1108,7 @@ namespace App.Commands
                     }
                     // Nothing under the pointer: the previous hover is deselected and cleared.
                     if (hover != null)
-                        hover.DeSelectPt();
+                        hover.MouseLeave();
                     hover = null;
                 }
 
@@ -1119,13 +1121,13 @@ namespace App.Commands
 
         public HitTestResultBehavior AddHitResult(HitTestResult result)
         {
-            GeoList.Add(result.VisualHit as MapElement);
+            GeoList.Add(result.VisualHit as DrawingVisualComponentAsset);
             return HitTestResultBehavior.Continue;
         }
 
         public HitTestFilterBehavior FilterHitTest(DependencyObject o)
         {
-            if (o is MapElement && (o as MapElement).IsCheckable())
+            if (o is DrawingVisualComponentAsset && (o as DrawingVisualComponentAsset).IsCheckable())
             {
                 return HitTestFilterBehavior.Continue;
             }
@@ -1258,7 +1260,7 @@ namespace App.Commands
                                 GPSCoordinate.DegreesToRadians(returnVal.MaxLongitude), GPSCoordinate.DegreesToRadians(returnVal.MinLatitude) };
 
                 // Project the requested extent
-                MapProjection.ToXy(v2, 0, 2);
+                MercatorProjection.ProjectMercator(v2, 0, 2);
 
                 // Calculate the aspect ratio of the requested extent
                 double aspect = (v2[2] - v2[0]) / (v2[1] - v2[3]);
@@ -1296,7 +1298,7 @@ namespace App.Commands
                 // the blank bands are even on screen. delta is projected units per pixel. Each row
                 // of v3 keeps v2[0] as its longitude only so ToLonLat has a full pair.
                 double[] v3 = { v2[0], deltaX - ((GetVerticalPadding() / 2) * delta), v2[0], deltaY + ((GetVerticalPadding() / 2) * delta) };
-                MapProjection.ToLonLat(v3, 0, 2);
+                MercatorProjection.UnprojectMercator(v3, 0, 2);
 
                 // Degrees per pixel, averaged over the rendered height; only the pan code uses it.
                 yScale = (renderHeight == 0) ? 0 : returnVal.Height / renderHeight;
@@ -1354,7 +1356,7 @@ namespace App.Commands
             // the bottom-right.
             double[] bounds = { GPSCoordinate.DegreesToRadians(CurrentExtent().MinLongitude), GPSCoordinate.DegreesToRadians(CurrentExtent().MaxLatitude),
                                 GPSCoordinate.DegreesToRadians(CurrentExtent().MaxLongitude), GPSCoordinate.DegreesToRadians(CurrentExtent().MinLatitude) };
-            MapProjection.ToXy(bounds, 0, 2);
+            MercatorProjection.ProjectMercator(bounds, 0, 2);
             ProjectedMin = new Point(bounds[0], bounds[1]);
             ProjectedMax = new Point(bounds[2], bounds[3]);
         }
@@ -1373,7 +1375,7 @@ namespace App.Commands
             }
 
             double[] projected = { GPSCoordinate.DegreesToRadians(longitude), GPSCoordinate.DegreesToRadians(latitude) };
-            MapProjection.ToXy(projected, 0, 1);
+            MercatorProjection.ProjectMercator(projected, 0, 1);
             // The current extent already includes padding, so the full RenderSize is used. Y is
             // flipped: a point at the maximum latitude maps to 0, one at the minimum latitude maps
             // to RenderSize.Height.
@@ -1404,7 +1406,7 @@ namespace App.Commands
             }
 
             double[] projected = { GPSCoordinate.DegreesToRadians(longitude), GPSCoordinate.DegreesToRadians(latitude) };
-            MapProjection.ToXy(projected, 0, 1);
+            MercatorProjection.ProjectMercator(projected, 0, 1);
             double screenX = (projected[0] - ProjectedMin.Value.X) / (ProjectedMax.Value.X - ProjectedMin.Value.X) * RenderSize.Width;
             double screenY = (1 - (projected[1] - ProjectedMax.Value.Y) / (ProjectedMin.Value.Y - ProjectedMax.Value.Y)) * RenderSize.Height;
             if (double.IsNaN(screenX) || double.IsNaN(screenY))
@@ -1434,12 +1436,12 @@ namespace App.Commands
             {
                 double[] bounds = { GPSCoordinate.DegreesToRadians(CurrentExtent().MinLongitude), GPSCoordinate.DegreesToRadians(CurrentExtent().MaxLatitude),
                                     GPSCoordinate.DegreesToRadians(CurrentExtent().MaxLongitude), GPSCoordinate.DegreesToRadians(CurrentExtent().MinLatitude) };
-                MapProjection.ToXy(bounds, 0, 2);
+                MercatorProjection.ProjectMercator(bounds, 0, 2);
                 // Inverse of GeoToScreen: screen Y is flipped before being scaled into projected
                 // units between the bottom (bounds[3]) and the top (bounds[1]).
                 double[] projected = { screenPoint.X / RenderSize.Width * (bounds[2] - bounds[0]) + bounds[0],
                                        (1 - screenPoint.Y / RenderSize.Height) * (bounds[1] - bounds[3]) + bounds[3] };
-                MapProjection.ToLonLat(projected, 0, 1);
+                MercatorProjection.UnprojectMercator(projected, 0, 1);
                 Point geo = new Point(GPSCoordinate.RadiansToDegrees(projected[0]), GPSCoordinate.RadiansToDegrees(projected[1]));
                 if (double.IsNaN(geo.X) || double.IsNaN(geo.Y))
                 {

@@ -1,3 +1,4 @@
+using LorroZo.ViewModels;
 using LorroZo.Models;
 using System;
 using System.Collections.Generic;
@@ -159,8 +160,8 @@ namespace App.Commands
             get { return false; }
         }
 
-        private MapTool _visualPlotterMouseMode;
-        public MapTool VisualPlotterMouseMode
+        private eVisualPlotterMouseMode _visualPlotterMouseMode;
+        public eVisualPlotterMouseMode VisualPlotterMouseMode
         {
             get { return _visualPlotterMouseMode; }
             set

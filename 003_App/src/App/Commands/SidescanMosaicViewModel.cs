@@ -1,3 +1,4 @@
+using LorroZo.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -123,7 +124,7 @@ namespace App.Commands
 			{
 				// Region selection is ignored while an export is running, so the export area
 				// cannot change under it.
-				if (VisualProvider.VisualPlotterMouseMode == MapTool.RegionSelect && _addActive && !_isOperationInProgress)
+				if (VisualProvider.VisualPlotterMouseMode == eVisualPlotterMouseMode.RegionSelect && _addActive && !_isOperationInProgress)
 				{
 					// A click without a drag gives an empty rectangle, which clears the current
 					// region instead of selecting one.

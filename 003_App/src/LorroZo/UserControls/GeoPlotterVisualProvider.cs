@@ -27,6 +27,7 @@ namespace LorroZo.UserControls
         private readonly Stack<eVisualPlotterMouseMode> _mouseModes = new Stack<eVisualPlotterMouseMode>();
         private readonly Dictionary<object, DispatcherTimer> _timers = new Dictionary<object, DispatcherTimer>();
         private readonly ExtentBoxVisual _boxVisual;
+        private readonly RulerVisual _ruler = new RulerVisual();
         private readonly AssetSelectionManager _selectionManager;
         private ContextMenuGenerator _contextMenuGenerator;
         private eVisualPlotterMouseMode _mouseMode;
@@ -167,7 +168,9 @@ namespace LorroZo.UserControls
                     _components.Add(layer.GetVisualComponent(i));
             }
             _components.Add(_boxVisual);
-            VisualComponentsChangedEvent?.Invoke(this, new AssetsChangedEventArgs(_components, removed));
+            _components.Add(_ruler);
+            // Only the real differences go out: the surface adds the added and then removes the removed.
+            VisualComponentsChangedEvent?.Invoke(this, new AssetsChangedEventArgs(_components.Except(removed).ToList(), removed.Except(_components).ToList()));
         }
 
         private void OnLayerComponentsChanged(object sender, AssetsChangedEventArgs args)
@@ -199,6 +202,14 @@ namespace LorroZo.UserControls
                     return component;
             }
             return null;
+        }
+
+        /// <summary>
+        /// The drawing that stands for the item, or null.
+        /// </summary>
+        public DrawingVisualComponentAsset FindComponent(SelectableItem asset)
+        {
+            return _components.OfType<DrawingVisualComponentAsset>().FirstOrDefault(c => ReferenceEquals(c.GetModel(), asset));
         }
 
         /// <summary>
@@ -280,6 +291,11 @@ namespace LorroZo.UserControls
             get { return _zoomBox; }
             set { _zoomBox = value; OnBoxChanged(); }
         }
+
+        /// <summary>
+        /// The line the ruler tool measures.
+        /// </summary>
+        public RulerVisual VisualLayerRuler => _ruler;
 
         public GeographicExtent SelectionBox
         {
@@ -453,6 +469,51 @@ namespace LorroZo.UserControls
                 new MenuItem { Command = ApplicationCommands.Paste },
                 new MenuItem { Command = ApplicationCommands.Delete },
             };
+        }
+
+        /// <summary>
+        /// Draws the measured line between two positions (longitude X, latitude Y) with its length
+        /// in metres.
+        /// </summary>
+        public sealed class RulerVisual : IVisualComponent
+        {
+            private static readonly Pen LinePen = CreatePen();
+            private Point? _start;
+            private Point? _end;
+            private App.Commands.PanelControl _surface;
+
+            private static Pen CreatePen()
+            {
+                var pen = new Pen(Brushes.OrangeRed, 2);
+                pen.Freeze();
+                return pen;
+            }
+
+            public void SetUserPoints(Point? start, Point? end)
+            {
+                _start = start;
+                _end = end;
+                if (_surface != null)
+                    Render(_surface);
+            }
+
+            public override void Render(App.Commands.PanelControl context)
+            {
+                _surface = context;
+                using (DrawingContext dc = RenderOpen())
+                {
+                    if (!_start.HasValue || !_end.HasValue)
+                        return;
+                    Point? a = context.GeoToScreen(_start.Value.X, _start.Value.Y);
+                    Point? b = context.GeoToScreen(_end.Value.X, _end.Value.Y);
+                    if (!a.HasValue || !b.HasValue)
+                        return;
+                    dc.DrawLine(LinePen, a.Value, b.Value);
+                    double metres = LorroZo.Utils.GPSCoordinate.distance_point_to_point_metres(_start.Value.Y, _start.Value.X, _end.Value.Y, _end.Value.X);
+                    var label = new FormattedText(string.Format("{0:0} m", metres), System.Globalization.CultureInfo.GetCultureInfo("en-us"), FlowDirection.LeftToRight, new Typeface("Arial"), 12, Brushes.Black);
+                    dc.DrawText(label, new Point(b.Value.X + 6, b.Value.Y - label.Height));
+                }
+            }
         }
 
         /// <summary>

@@ -8,6 +8,15 @@ namespace LorroZo.UserControls.GeoPlotter.DrawingVisuals
     /// </summary>
     public abstract class DrawingVisualComponentAsset : IVisualComponent
     {
+        /// <summary>
+        /// What the drawing stands for on the surface: an overlay is tracked by it, and right-clicking
+        /// a point cloud leaves the selection as it is.
+        /// </summary>
+        public enum ComponentType
+        {
+            Normal, Overlay, PointCloud
+        }
+
         private readonly SelectableItem _asset;
 
         protected DrawingVisualComponentAsset(SelectableItem asset)
@@ -20,7 +29,20 @@ namespace LorroZo.UserControls.GeoPlotter.DrawingVisuals
             return _asset;
         }
 
-        public bool Visible { get; set; }
+        public virtual ComponentType GetComponentType()
+        {
+            return ComponentType.Normal;
+        }
+
+        public bool Visible { get; set; } = true;
+
+        /// <summary>
+        /// Whether the surface's hit test tries this drawing itself.
+        /// </summary>
+        public bool IsCheckable()
+        {
+            return Visible && _asset.CanMouseOver;
+        }
 
         public void Visibility(bool visible)
         {
