@@ -3,7 +3,7 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using LorroZo.Core.Geo.Geometry;
-using LorroZo.UserControls.GeoPlotter.VisualAssets;
+using LorroZo.UserControls;
 using Views;
 
 /// <summary>
@@ -92,7 +92,7 @@ internal sealed class WaypointOverlay : VisualAssetLayerBase
                 // Matches by reference on the wrapped waypoint; assets of other kinds yield null
                 // and never match, and a missing match is ignored.
                 var visualAsset = VisualAssets.FirstOrDefault(p => (object)(p as VisualAssetWaypoint)?.Waypoint == i);
-                if (visualAsset != null) RemoveVisualAsset(visualAsset);
+                if (visualAsset != null) RemoveVisual(visualAsset);
             }
         }
 
