@@ -738,13 +738,13 @@ namespace App.Commands
                 // is.
                 if (hover == null && VisualProvider.SelectionManager != null)
                 {
-                    VisualProvider.SelectionManager.SelectAsset(null, false);
+                    VisualProvider.SelectionManager.SelectAsset(null, false, true);
                 }
 
                 if (hover != null && hover.GetComponentType() != DrawingVisualComponentAsset.ComponentType.PointCloud)
                 {
                     if (VisualProvider.SelectionManager != null)
-                        VisualProvider.SelectionManager.SelectAsset(hover.GetModel(), false);
+                        VisualProvider.SelectionManager.SelectAsset(hover.GetModel(), false, true);
                 }
                 if (VisualProvider.ContextMenuGenerator != null)
                     ContextMenu = VisualProvider.ContextMenuGenerator.CreateContextMenu();
@@ -908,10 +908,10 @@ namespace App.Commands
                             if (hover != null)
                             {
                                 if (VisualProvider.SelectionManager != null)
-                                    VisualProvider.SelectionManager.SelectAsset(hover.GetModel(), Keyboard.Modifiers.HasFlag(ModifierKeys.Control));
+                                    VisualProvider.SelectionManager.SelectAsset(hover.GetModel(), Keyboard.Modifiers.HasFlag(ModifierKeys.Control), true);
                             }
                             else if (VisualProvider.SelectionManager != null)
-                                VisualProvider.SelectionManager.SelectAsset(null, false);
+                                VisualProvider.SelectionManager.SelectAsset(null, false, true);
                         }
                         else if (d.ClickCount == 2)
                         {
