@@ -60,7 +60,7 @@ public sealed class GeoMapRenderer
         {
             foreach (var collection in WaypointCollectionsViewModel.Default.WaypointCollectionViewModels.Where(x=>x.Visible))
             {
-                var model = new WaypointOverlay(new RouteViewModel(collection.Model, null){ForImageExport = true});
+                var model = new WaypointOverlay(new WaypointsEditorViewModel(collection.Model, null){ForImageExport = true});
                 // Kept out of extent calculation so waypoints do not widen the exported area.
                 model.ExtentProvider = false;
                 // These are added after _visual was built from the same collection object.

@@ -175,7 +175,7 @@ public class WaypointEditor : ViewModelBase
 			{
 				_assets = new List<WaypointAssetViewModel>();
 				_assets.Add(new WaypointExportTab(GetEditedWaypoint(), GetEditedWaypoint().Notes));
-				_assets.Add(new ImagesAssetCollection(GetEditedWaypoint(), GetEditedWaypoint().Images));
+				_assets.Add(new App.Commands.ImageImportPage(GetEditedWaypoint(), GetEditedWaypoint().Images));
 			}
 			return _assets;
 		}

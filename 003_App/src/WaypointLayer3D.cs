@@ -43,7 +43,7 @@ public sealed class WaypointLayer3D : ViewModelBase2
         _routesListener = new WeakEventListener<NotifyCollectionChangedEventArgs>(OnRoutesCollectionChanged);
         // The weak listeners keep routes and waypoints from holding this layer alive.
         CollectionChangedEventManager.AddListener(WaypointViewModelManager.VisibleWaypointCollectionViewModels, _routesListener);
-        foreach (RouteViewModel route in WaypointViewModelManager.VisibleWaypointCollectionViewModels)
+        foreach (WaypointsEditorViewModel route in WaypointViewModelManager.VisibleWaypointCollectionViewModels)
         {
             SubscribeRoute(route);
         }
@@ -137,7 +137,7 @@ public sealed class WaypointLayer3D : ViewModelBase2
             ModelVisualWaypoints.Children.Remove(item.Model3D);
             GetWaypointItems().Remove(item);
         }
-        foreach (RouteViewModel route in WaypointViewModelManager.VisibleWaypointCollectionViewModels)
+        foreach (WaypointsEditorViewModel route in WaypointViewModelManager.VisibleWaypointCollectionViewModels)
         {
             foreach (WaypointViewModel waypoint in route.Waypoints)
             {
@@ -223,21 +223,21 @@ public sealed class WaypointLayer3D : ViewModelBase2
     {
         if (e.OldItems != null)
         {
-            foreach (RouteViewModel route in e.OldItems)
+            foreach (WaypointsEditorViewModel route in e.OldItems)
             {
                 UnsubscribeRoute(route);
             }
         }
         if (e.NewItems != null)
         {
-            foreach (RouteViewModel route in e.NewItems)
+            foreach (WaypointsEditorViewModel route in e.NewItems)
             {
                 SubscribeRoute(route);
             }
         }
     }
 
-    private void UnsubscribeRoute(RouteViewModel route)
+    private void UnsubscribeRoute(WaypointsEditorViewModel route)
     {
         CollectionChangedEventManager.RemoveListener(route.Waypoints, _waypointsListener);
         WeakPropertyChangedManager<WaypointViewModel>.Unsubscribe(route.Waypoints, _waypointPropertyListener);
@@ -248,7 +248,7 @@ public sealed class WaypointLayer3D : ViewModelBase2
         }
     }
 
-    private void SubscribeRoute(RouteViewModel route)
+    private void SubscribeRoute(WaypointsEditorViewModel route)
     {
         CollectionChangedEventManager.AddListener(route.Waypoints, _waypointsListener);
         WeakPropertyChangedManager<WaypointViewModel>.Subscribe(route.Waypoints, _waypointPropertyListener);

@@ -19,7 +19,7 @@ using System.Windows.Media.Imaging;
 /// </summary>
 public sealed class WaypointLayerViewModel : ViewModelBase2
 {
-    Dictionary<RouteViewModel, WaypointOverlay> DictAssets;
+    Dictionary<WaypointsEditorViewModel, WaypointOverlay> DictAssets;
 
     List<VisualAssetWaypoint> multiSelectedWaypoints;
 
@@ -40,7 +40,7 @@ public sealed class WaypointLayerViewModel : ViewModelBase2
         this.zOrder = zOrder;
         selectionManager = selectionManger;
 
-        VisibleWaypointCollectionViewModels = new ObservableCollection<RouteViewModel>();
+        VisibleWaypointCollectionViewModels = new ObservableCollection<WaypointsEditorViewModel>();
 
         // The handlers are kept in fields because the weak event managers hold them only weakly; a
         // handler with no other reference could be collected and stop firing.
@@ -49,14 +49,14 @@ public sealed class WaypointLayerViewModel : ViewModelBase2
         {
             if (x.OldItems != null)
             {
-                foreach (RouteViewModel item in x.OldItems)
+                foreach (WaypointsEditorViewModel item in x.OldItems)
                 {
                     StopListenToWaypointCollection(item);
                 }
             }
             if (x.NewItems != null)
             {
-                foreach (RouteViewModel item in x.NewItems)
+                foreach (WaypointsEditorViewModel item in x.NewItems)
                 {
                     StartListenToWaypointCollection(item);
                 }
@@ -65,7 +65,7 @@ public sealed class WaypointLayerViewModel : ViewModelBase2
         WaypointSetClearedWeakWeakEvenHander = new WeakEventListener<EventArgs>(WaypointCollectionViewModels_CollectionCleared);
 
 
-        DictAssets = new Dictionary<RouteViewModel, WaypointOverlay>();
+        DictAssets = new Dictionary<WaypointsEditorViewModel, WaypointOverlay>();
 
         // Folders that already exist get hooked up here, since the collection change listener
         // linked below only reports later changes.
@@ -74,8 +74,8 @@ public sealed class WaypointLayerViewModel : ViewModelBase2
             StartListenToWaypointCollection(wvm);
         }
 
-        CollectionChangeTracker<RouteViewModel>.Link(WaypointCollectionsViewModel.Instance.WaypointCollectionViewModels, CollectionChangedWeakWeakEvenHander);
-        WeakPropertyChangedManager<RouteViewModel>.Subscribe(WaypointCollectionsViewModel.Instance.WaypointCollectionViewModels, WaypointSetClearedWeakWeakEvenHander);
+        CollectionChangeTracker<WaypointsEditorViewModel>.Link(WaypointCollectionsViewModel.Instance.WaypointCollectionViewModels, CollectionChangedWeakWeakEvenHander);
+        WeakPropertyChangedManager<WaypointsEditorViewModel>.Subscribe(WaypointCollectionsViewModel.Instance.WaypointCollectionViewModels, WaypointSetClearedWeakWeakEvenHander);
     }
 
 
@@ -85,7 +85,7 @@ public sealed class WaypointLayerViewModel : ViewModelBase2
     }
 
 
-    Dictionary<RouteViewModel, WaypointOverlay> Assets
+    Dictionary<WaypointsEditorViewModel, WaypointOverlay> Assets
     {
         get { return DictAssets; }
 
@@ -114,7 +114,7 @@ public sealed class WaypointLayerViewModel : ViewModelBase2
         }
     }
 
-    public ObservableCollection<RouteViewModel> VisibleWaypointCollectionViewModels { get;  }
+    public ObservableCollection<WaypointsEditorViewModel> VisibleWaypointCollectionViewModels { get;  }
 
 
 
@@ -128,7 +128,7 @@ public sealed class WaypointLayerViewModel : ViewModelBase2
     {
         if (e.PropertyName == AppConstants.PNVisible)
         {
-            var vm = sender as RouteViewModel;
+            var vm = sender as WaypointsEditorViewModel;
 
             if (vm.Visible)
             {
@@ -141,7 +141,7 @@ public sealed class WaypointLayerViewModel : ViewModelBase2
         }
     }
 
-    private void StopListenToWaypointCollection(RouteViewModel waypoints)
+    private void StopListenToWaypointCollection(WaypointsEditorViewModel waypoints)
     {
         // Unhooks the visibility listener before the overlay is dropped, so a removed folder no
         // longer brings its overlay back when its visibility changes.
@@ -153,7 +153,7 @@ public sealed class WaypointLayerViewModel : ViewModelBase2
         }
     }
 
-    private void StartListenToWaypointCollection(RouteViewModel waypointVm)
+    private void StartListenToWaypointCollection(WaypointsEditorViewModel waypointVm)
     {
         PropertyChangedEventManager.AddListener((INotifyPropertyChanged)waypointVm, WaypointPropertyChangedWeakWeakEvenHander, string.Empty);
 
@@ -179,7 +179,7 @@ public sealed class WaypointLayerViewModel : ViewModelBase2
     /// <summary>
     /// Without an asset manager no overlay is made, but the folder is still listed as visible.
     /// </summary>
-    private void AddWaypoints(RouteViewModel waypoints)
+    private void AddWaypoints(WaypointsEditorViewModel waypoints)
     {
         if (AssetManager != null)
         {
@@ -197,7 +197,7 @@ public sealed class WaypointLayerViewModel : ViewModelBase2
         }
     }
 
-    private void RemoveWaypoints(RouteViewModel waypoints)
+    private void RemoveWaypoints(WaypointsEditorViewModel waypoints)
     {
         if (this.AssetManager != null && Assets.ContainsKey(waypoints))
         {

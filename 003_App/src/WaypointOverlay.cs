@@ -13,7 +13,7 @@ using Views;
 internal sealed class WaypointOverlay : VisualAssetLayerBase
 {
     #region Constructors
-    public WaypointOverlay(RouteViewModel viewModel)
+    public WaypointOverlay(WaypointsEditorViewModel viewModel)
     {
         WaypointViewModel = viewModel;
 
@@ -47,7 +47,7 @@ internal sealed class WaypointOverlay : VisualAssetLayerBase
 
 
     #region Properties
-    public RouteViewModel WaypointViewModel { get; private set; }
+    public WaypointsEditorViewModel WaypointViewModel { get; private set; }
     public override GeographicExtent Extent => WaypointViewModel.Model.Extent;
     #endregion Properties
 

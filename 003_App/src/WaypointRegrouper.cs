@@ -12,7 +12,7 @@ public sealed class WaypointRegrouper : AssetItem
     /// </summary>
     public override void Update()
     {
-        var groups = new Dictionary<RouteViewModel, List<WaypointViewModel>>();
+        var groups = new Dictionary<WaypointsEditorViewModel, List<WaypointViewModel>>();
         foreach (var asset in Items.Cast<VisualAssetWaypoint>())
         {
             if (!groups.ContainsKey(asset.Waypoint.WaypointCollectionViewModel))

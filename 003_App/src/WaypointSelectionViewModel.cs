@@ -12,9 +12,9 @@ public sealed class WaypointSelectionViewModel : ViewModelBase
 
     private List<Waypoint> waypoints;
 
-    private IEnumerable<RouteViewModel> waypointCollections;
+    private IEnumerable<WaypointsEditorViewModel> waypointCollections;
 
-    private RouteViewModel selectedWaypointCollection;
+    private WaypointsEditorViewModel selectedWaypointCollection;
 
     private bool move;
 
@@ -72,7 +72,7 @@ public sealed class WaypointSelectionViewModel : ViewModelBase
         }
     }
 
-    public IEnumerable<RouteViewModel> WaypointCollections
+    public IEnumerable<WaypointsEditorViewModel> WaypointCollections
     {
         get
         {
@@ -85,7 +85,7 @@ public sealed class WaypointSelectionViewModel : ViewModelBase
         }
     }
 
-    public RouteViewModel SelectedWaypointCollection
+    public WaypointsEditorViewModel SelectedWaypointCollection
     {
         get
         {

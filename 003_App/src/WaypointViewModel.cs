@@ -23,7 +23,7 @@ public sealed class WaypointViewModel : ViewModelBase2, IMenuProvider
     /// <summary>
     /// Both arguments are dereferenced here, so neither may be null.
     /// </summary>
-    public WaypointViewModel(Waypoint waypoint, RouteViewModel wpCollectionViewModel)
+    public WaypointViewModel(Waypoint waypoint, WaypointsEditorViewModel wpCollectionViewModel)
     {
         Model = waypoint;
         WaypointCollectionViewModel = wpCollectionViewModel;
@@ -252,7 +252,7 @@ public sealed class WaypointViewModel : ViewModelBase2, IMenuProvider
     #region Public Properties
     
     public Waypoint Model { get; internal set; }
-    public RouteViewModel WaypointCollectionViewModel { get; internal set; }
+    public WaypointsEditorViewModel WaypointCollectionViewModel { get; internal set; }
     readonly WeakEventListener<PropertyChangedEventArgs> _wpcPropertyChangedWeakEventListener;
     readonly WeakEventListener<PropertyChangedEventArgs> _propertyChangedWeakEventListener;
     readonly WeakEventListener<NotifyCollectionChangedEventArgs> _collectionChangedWeakEventListener;
@@ -261,7 +261,7 @@ public sealed class WaypointViewModel : ViewModelBase2, IMenuProvider
     /// <summary>
     /// Created lazily on first access and then reused.
     /// </summary>
-    public WaypointAssetViewModel ImagesCollectionViewModel => _imagesCollectionViewModel ?? (_imagesCollectionViewModel = new ImagesAssetCollection(Model, Model.Images));
+    public WaypointAssetViewModel ImagesCollectionViewModel => _imagesCollectionViewModel ?? (_imagesCollectionViewModel = new App.Commands.ImageImportPage(Model, Model.Images));
     
     /// <summary>
     /// Each read builds a new ContextMenu with new items.

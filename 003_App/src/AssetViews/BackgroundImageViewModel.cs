@@ -13,7 +13,7 @@ namespace AssetViews
     public sealed partial class BackgroundImageViewModel : LayerViewModel, IMenuProvider, ICommandHost
     {
         PlotLayerCollection layer;
-        private WaypointManager waypointViewModelManager;
+        private WaypointLayerViewModel waypointViewModelManager;
         private readonly CommandSink commandSink;
         private UndoRedoManager undoManager;
 
@@ -38,7 +38,7 @@ namespace AssetViews
 
             VisualProvider.ContextMenuGenerator = new ContextMenuGenerator(this);
 
-            waypointViewModelManager = new WaypointManager(layer, 100, VisualProvider.SelectionManager);
+            waypointViewModelManager = new WaypointLayerViewModel(layer, 100, VisualProvider.SelectionManager);
 
 
             VisualProvider.GeoPlotterVisualPinDropped += WaypointViewModelManager.HandleMapPinDropped;
@@ -64,7 +64,7 @@ namespace AssetViews
         }
 
 
-        public WaypointManager WaypointViewModelManager
+        public WaypointLayerViewModel WaypointViewModelManager
         {
             get { return waypointViewModelManager; }
         }
@@ -76,8 +76,8 @@ namespace AssetViews
 
         public UndoRedoManager UndoManager
         {
-            // Built lazily from the undo action that WaypointManager supplies.
-            get { return undoManager ?? (undoManager = new UndoRedoManager(WaypointManager.GlobalUndoManager)); }
+            // Built lazily from the undo action that WaypointLayerViewModel supplies.
+            get { return undoManager ?? (undoManager = new UndoRedoManager(WaypointLayerViewModel.GetUndoManager())); }
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace AssetViews
     {
         public AssetCollection<ExportableItem> AssetStore;
         private PlotLayerCollection _plotLayers;
-        private readonly WaypointManager _waypointViewModelManager;
+        private readonly WaypointLayerViewModel _waypointViewModelManager;
         protected readonly WeakEventListener<NotifyCollectionChangedEventArgs> AssetsListener;
         protected readonly WeakEventListener<ComponentChangedEventArgs> ComponentChangedListener;
         protected readonly WeakEventListener<PropertyChangedEventArgs> PropertyChangedListener;
@@ -50,7 +50,7 @@ namespace AssetViews
             Model = projectViewModel.Model;
             // The undo history is created before the display manager and track view, which take it
             // as their shared history. Edits in every layer then undo through one stack.
-            UndoManager = new UndoRedoManager(WaypointManager.GlobalUndoManager);
+            UndoManager = new UndoRedoManager(WaypointLayerViewModel.GetUndoManager());
             _plotLayers = new PlotLayerCollection();
             VisualProvider = new GeoPlotterVisualProvider(_plotLayers, true, 2, false, default(Color?), true, false)
             {
@@ -115,7 +115,7 @@ namespace AssetViews
             MapLayerViewModelDisplayManager.AddLayerViewModel(m_SpotDepthLayerViewModel);
 
             _plotLayers.AddLayer(2000, new ProjectTrackSource(projectViewModel));
-            _waypointViewModelManager = new WaypointManager(_plotLayers, 4000, VisualProvider.SelectionManager, false);
+            _waypointViewModelManager = new WaypointLayerViewModel(_plotLayers, 4000, VisualProvider.SelectionManager, false);
             // The selection manager gets the waypoint manager so that selected waypoints can be
             // read back in Delete.
             VisualProvider.SelectionManager.WaypointViewModelManager = WaypointViewModelManager;
@@ -191,7 +191,7 @@ namespace AssetViews
                 OnPropertyChanged();
             }
         }
-        public WaypointManager WaypointViewModelManager => _waypointViewModelManager;
+        public WaypointLayerViewModel WaypointViewModelManager => _waypointViewModelManager;
         public UndoRedoManager UndoManager { get; private set; }
         public TrackPointDisplayViewModel TrackPointDisplayVm => _trackPointDisplayVm;
         public MapLayerDisplayManager MapLayerViewModelDisplayManager => _layerDisplayManager;

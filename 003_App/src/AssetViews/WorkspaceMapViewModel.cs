@@ -23,7 +23,7 @@ namespace AssetViews
     {
         private PlotLayerCollection layers;
         private bool waypointPaneExpanded;
-        private readonly WaypointManager waypointManager;
+        private readonly WaypointLayerViewModel waypointManager;
         private TrackAssetProvider trackLayer;
         private readonly CommandSink commandSink;
         private UndoRedoManager undoManager;
@@ -48,7 +48,7 @@ namespace AssetViews
             VisualProvider.GeoPlotterVisualSelectionComplete += OnSelectionComplete;
             // The waypoint manager needs the selection manager, so it is built only after
             // VisualProvider is assigned.
-            waypointManager = new WaypointManager(layers, 80, VisualProvider.SelectionManager, true);
+            waypointManager = new WaypointLayerViewModel(layers, 80, VisualProvider.SelectionManager, true);
             VisualProvider.SelectionManager.WaypointViewModelManager = waypointManager;
             VisualProvider.SelectionManager.elv().Add(trackLayer);
             VisualProvider.SelectionManager.MultiSelectionManager.PropertyChanged += (a, b) => { };
@@ -91,14 +91,14 @@ namespace AssetViews
             WaypointPaneExpanded = true;
         }
 
-        public WaypointManager WaypointViewModelManager => waypointManager;
+        public WaypointLayerViewModel WaypointViewModelManager => waypointManager;
 
         public CommandSink CommandSink => commandSink;
 
         /// <summary>
         /// Built lazily on first use by commands or menus.
         /// </summary>
-        public UndoRedoManager UndoManager => undoManager ?? (undoManager = new UndoRedoManager(WaypointManager.GlobalUndoManager));
+        public UndoRedoManager UndoManager => undoManager ?? (undoManager = new UndoRedoManager(WaypointLayerViewModel.GetUndoManager()));
 
         private void SaveSelection()
         {

@@ -21,7 +21,7 @@ namespace Views
 
         private AssetCollectionSet extentLayers;
 
-        private WaypointManager waypointManager;
+        private WaypointLayerViewModel waypointManager;
 
         private ObservableCollection<ComponentViewModel> components;
 
@@ -132,7 +132,7 @@ namespace Views
             VisualProvider = mapProvider;
 
             // Waypoints go on layer 80, apart from tracks on 50 and user maps on 60.
-            waypointManager = new WaypointManager(extentLayers, 80, VisualProvider.SelectionManager, true, GetWaypointModels());
+            waypointManager = new WaypointLayerViewModel(extentLayers, 80, VisualProvider.SelectionManager, true, GetWaypointModels());
 
             VisualProvider.ContextMenuGenerator = new ContextMenuFactory(this, VisualProvider.SelectionManager);
 
@@ -256,7 +256,7 @@ namespace Views
             RefreshCandidates();
         }
 
-        public WaypointManager WaypointViewModelManager
+        public WaypointLayerViewModel WaypointViewModelManager
         {
             get
             {

@@ -30,7 +30,7 @@ namespace Views
 			};
 			track_point_display_vm = new TrackPointDisplay(track, UndoManager, VisualProvider, PaletteFactory.DefaultTrackPalette, extentLayers, null);
 			extentLayers.Add(50, track_point_display_vm.visual_asset_collection_trackpoints);
-			waypointManager = new WaypointManager(extentLayers, 900, VisualProvider.SelectionManager, false, null);
+			waypointManager = new WaypointLayerViewModel(extentLayers, 900, VisualProvider.SelectionManager, false, null);
 			VisualProvider.GeoPlotterVisualPinDropped += WaypointViewModelManager.ghe;
 			VisualProvider.SelectionManager.MultiSelectionManager.WaypointViewModelManager = waypointManager;
 			VisualProvider.ContextMenuGenerator = new ContextMenuGenerator(this, VisualProvider.SelectionManager);
@@ -197,7 +197,7 @@ namespace Views
 			}
 		}
 
-		public WaypointManager WaypointViewModelManager
+		public WaypointLayerViewModel WaypointViewModelManager
 		{
 			get
 			{
@@ -769,10 +769,10 @@ namespace Views
 				list.Add(item2);
 			}
 			// Global waypoint undo entries appear only when there is something to undo or redo.
-			if (WaypointManager.GlobalUndoManager.CanRedo() || WaypointManager.GlobalUndoManager.CanUndo())
+			if (WaypointLayerViewModel.GetUndoManager().CanRedo() || WaypointLayerViewModel.GetUndoManager().CanUndo())
 			{
 				list.Add(new Separator());
-				foreach (object item3 in WaypointManager.GlobalUndoManager.CreateMenuItems())
+				foreach (object item3 in WaypointLayerViewModel.GetUndoManager().CreateMenuItems())
 				{
 					list.Add(item3);
 				}
@@ -1051,7 +1051,7 @@ namespace Views
 
 		private CentredRotationAnimator rotationAnimator;
 
-		private WaypointManager waypointManager;
+		private WaypointLayerViewModel waypointManager;
 
 		private UndoRedoManager undoStack;
 

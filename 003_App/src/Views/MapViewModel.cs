@@ -14,7 +14,7 @@ namespace Views {
     /// lines, and tracks which group and path component is being edited.
     /// </summary>
     public sealed class MapViewModel : ViewModelBase, IDisplayable, IExportable {
-        private WaypointManager waypointManager;
+        private WaypointLayerViewModel waypointManager;
         private vp imageAggregator;
         private ObservableCollection<anh> mapGroups;
         private anh selectedGroup;
@@ -57,7 +57,7 @@ namespace Views {
             VisualProvider.htg(110, visual_layer_visual_line_assets);
             // Created after the provider because it needs the provider's selection manager. The
             // pin-drop subscription below also depends on it.
-            waypointManager = new WaypointManager(visual_layer_visual_line_assets, 300, VisualProvider.SelectionManager, false, null);
+            waypointManager = new WaypointLayerViewModel(visual_layer_visual_line_assets, 300, VisualProvider.SelectionManager, false, null);
             VisualProvider.SelectionManager.MultiSelectionManager.WaypointViewModelManager = waypointManager;
             VisualProvider.ContextMenuGenerator = new hu(this, VisualProvider.SelectionManager);
             // On a selection change, the first group that holds the selected asset becomes the
@@ -113,7 +113,7 @@ namespace Views {
             }
         }
 
-        public WaypointManager WaypointViewModelManager {
+        public WaypointLayerViewModel WaypointViewModelManager {
             get {
                 return waypointManager;
             }

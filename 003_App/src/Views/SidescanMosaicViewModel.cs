@@ -38,7 +38,7 @@ namespace Views
         ExtentSource _ExtentSource;
         SegmentViewModel _SelectedSegment;
 
-        WaypointManager _waypointViewModelManager;
+        WaypointLayerViewModel _waypointViewModelManager;
         
         ChannelHost mWaveformManager;
         UndoRedoManager _multipleEditsUndoManager;
@@ -91,7 +91,7 @@ namespace Views
                 // manager. With a provider passed in, WaypointViewModelManager stays null.
                 _AssetManager = new IVisualProvider(_VisualLayer, true, 2, false, null) { ShowCrop = true };
                 VisualProvider.ContextMenuGenerator = new ContextMenuBuilder(this, VisualProvider.SelectionManager);
-                _waypointViewModelManager = new WaypointManager(_VisualLayer, 2000, VisualProvider.SelectionManager, false, null);
+                _waypointViewModelManager = new WaypointLayerViewModel(_VisualLayer, 2000, VisualProvider.SelectionManager, false, null);
                 VisualProvider.GeoPlotterVisualPinDropped += _waypointViewModelManager.HandleWaypointCreated;
                 VisualProvider.SelectionManager.MultiSelectionManager.WaypointViewModelManager=_waypointViewModelManager;
             }
@@ -484,7 +484,7 @@ namespace Views
             }
         }
 
-        public WaypointManager WaypointViewModelManager => _waypointViewModelManager;
+        public WaypointLayerViewModel WaypointViewModelManager => _waypointViewModelManager;
 
         internal OverlayController TileCache => _TileCache;
 
@@ -812,10 +812,10 @@ namespace Views
 
             // Waypoint undo items are shared across the application and are listed only when there
             // is something to undo or redo.
-            if (WaypointManager.GlobalUndoManager.CanRedo() || WaypointManager.GlobalUndoManager.CanUndo())
+            if (WaypointLayerViewModel.GetUndoManager().CanRedo() || WaypointLayerViewModel.GetUndoManager().CanUndo())
             {
                 contextMenu.Add(new Separator());
-                foreach (var item in WaypointManager.GlobalUndoManager.CreateMenuItems())
+                foreach (var item in WaypointLayerViewModel.GetUndoManager().CreateMenuItems())
                 {
                     contextMenu.Add(item);
                 }

@@ -10,17 +10,17 @@ namespace Views
 {
     /// <summary>
     /// Single shared view model mirroring the workspace's waypoint collections as
-    /// WaypointViewModel2 items, with the active set and display options.
+    /// WaypointsEditorViewModel items, with the active set and display options.
     /// </summary>
     public sealed class WaypointCollectionsViewModel : ViewModelBase2
     {
-        private readonly NotifyingCollection<WaypointViewModel2> _waypointCollectionViewModels;
+        private readonly NotifyingCollection<WaypointsEditorViewModel> _waypointCollectionViewModels;
         private UndoRedoManager _undoManager;
         private readonly WeakEventListener<NotifyCollectionChangedEventArgs> _modelsChangedListener;
         private readonly WeakEventListener<EventArgs> _onClearAllListener;
         private readonly NotifyingCollection<NamedRecord> _models;
         private static readonly WaypointCollectionsViewModel _instance;
-        private WaypointViewModel2 _activeWaypointSet;
+        private WaypointsEditorViewModel _activeWaypointSet;
         private bool _pinSize;
         private bool _showLabels;
 
@@ -31,7 +31,7 @@ namespace Views
 
         private WaypointCollectionsViewModel()
         {
-            _waypointCollectionViewModels = new NotifyingCollection<WaypointViewModel2>();
+            _waypointCollectionViewModels = new NotifyingCollection<WaypointsEditorViewModel>();
 
             _models = WorkspaceManager.Instance.WorkspaceAssets[typeof(WaypointCollection)];
             // Keeps view models in step with the workspace models: removed models drop their view
@@ -58,7 +58,7 @@ namespace Views
                 {
                     foreach (WaypointCollection waypointCollection in a.NewItems)
                     {
-                        var vm = new WaypointViewModel2(waypointCollection, null);
+                        var vm = new WaypointsEditorViewModel(waypointCollection, null);
                         WaypointCollectionViewModels.Add(vm);
                     }
                 }
@@ -82,13 +82,13 @@ namespace Views
                 ActiveWaypointSet = newActive;
         }
 
-        public NotifyingCollection<WaypointViewModel2> WaypointCollectionViewModels { get { return _waypointCollectionViewModels; } }
+        public NotifyingCollection<WaypointsEditorViewModel> WaypointCollectionViewModels { get { return _waypointCollectionViewModels; } }
 
         /// <summary>
         /// With nothing chosen, the first set counts as active, so commands act on it; null only
         /// when the list is empty.
         /// </summary>
-        public WaypointViewModel2 ActiveWaypointSet
+        public WaypointsEditorViewModel ActiveWaypointSet
         {
             get
             {
@@ -167,7 +167,7 @@ namespace Views
 
         public ImageSource LockWaypointsButtonImage
         {
-            get { return LockWaypoints ? WaypointViewModel2.LockWaypointDrawingOptionsImageSource : WaypointViewModel2.UnlockWaypointDrawingOptionsImageSource; }
+            get { return LockWaypoints ? WaypointsEditorViewModel.LockedImage : WaypointsEditorViewModel.UnlockedImage; }
         }
 
         #region Commands

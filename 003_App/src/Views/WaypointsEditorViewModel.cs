@@ -48,8 +48,8 @@ namespace Views
         /// </summary>
         private readonly WeakEventListener<PropertyChangedEventArgs> _selectedAssetChangedWeakEventHandler;
 
-        private SelectionManager _selectionManager;
-        private WaypointManager _waypointManager;
+        private AssetSelectionManager _selectionManager;
+        private WaypointLayerViewModel _waypointManager;
         private List<WaypointViewModel> _selectedWaypoints;
 
         private WaypointViewModel _selectedWaypoint;
@@ -70,7 +70,7 @@ namespace Views
         /// registry do not keep this view model alive. Takes the SelectionManager from
         /// waypointManager, so waypointManager must not be null.
         /// </summary>
-        public WaypointsEditorViewModel(WaypointCollection model, WaypointManager waypointManager)
+        public WaypointsEditorViewModel(WaypointCollection model, WaypointLayerViewModel waypointManager)
         {
             this.Model = model;
             this._selectionManager = waypointManager.SelectionManager;
@@ -83,7 +83,7 @@ namespace Views
             CollectionChangedEventManager.AddListener(Model.Waypoints, this._collectionChangedWeakEventHandler);
 
             this._collectionClearedWeakEventHandler = new WeakEventListener<EventArgs>(this.OnWaypointsCleared);
-            EventHelper<WaypointModel>.AddListener(this.Model.Waypoints, this._collectionClearedWeakEventHandler);
+            EventHelper<Waypoint>.AddListener(this.Model.Waypoints, this._collectionClearedWeakEventHandler);
 
             if (this._selectionManager != null)
             {
@@ -225,7 +225,7 @@ namespace Views
                 if (SelectedWaypoints != null && SelectedWaypoints.Count > 1)
                 {
                     ContextMenu cm = new ContextMenu() { Background = new SolidColorBrush() { Color = Colors.White, Opacity = 0.7 }, HasDropShadow = false };
-                    List<WaypointModel> raws = new List<WaypointModel>();
+                    List<Waypoint> raws = new List<Waypoint>();
                     foreach (WaypointViewModel wp in this.SelectedWaypoints)
                     {
                         raws.Add(wp.Model);
@@ -252,7 +252,7 @@ namespace Views
                         Icon = new Image() { Source = new BitmapImage(new Uri("pack://application:,,,/BraleZo.GUI;component/Resources/Thumbnail.png")), Height = 16, Width = 16 }
                     });
                     cm.Items.Add(new Separator());
-                    foreach (var x in WaypointManager.ProvideMenuItemsFor(raws))
+                    foreach (var x in WaypointLayerViewModel.CreateWaypointMenuItems(raws))
                     {
                         cm.Items.Add(x);
                     }
@@ -513,7 +513,7 @@ namespace Views
         /// </summary>
         private void PopulateWaypointObservableCollection()
         {
-            foreach (WaypointModel wp in this.Model.Waypoints)
+            foreach (Waypoint wp in this.Model.Waypoints)
             {
                 var wpVM = new WaypointViewModel(wp, this);
                 this.Waypoints.Add(wpVM);
@@ -530,7 +530,7 @@ namespace Views
             if (e.NewItems != null)
             {
                 // Each added model gets a new view model that holds this editor as its parent.
-                foreach (WaypointModel wp in e.NewItems)
+                foreach (Waypoint wp in e.NewItems)
                 {
                     var viewModel = new WaypointViewModel(wp, this);
                     this.Waypoints.Add(viewModel);
@@ -539,7 +539,7 @@ namespace Views
 
             if (e.OldItems != null)
             {
-                foreach (WaypointModel wp in e.OldItems)
+                foreach (Waypoint wp in e.OldItems)
                 {
                     // Matches view models by model reference; a model with no view model is
                     // skipped without error.
@@ -720,13 +720,13 @@ namespace Views
             if (selectedTreeviewItem != null)
             {
                 // Single deletes go through the global undo manager so they can be undone.
-                WaypointManager.GlobalUndoManager.Execute(new WaypointSelectionUndo(this.Model, selectedTreeviewItem.Model));
+                WaypointLayerViewModel.GetUndoManager().Execute(new WaypointSelectionUndo(this.Model, selectedTreeviewItem.Model));
             }
         }
 
         public void DeleteWaypoints(IEnumerable<WaypointViewModel> waypoints)
         {
-            var cmds = new List<WaypointModel>();
+            var cmds = new List<Waypoint>();
 
             foreach (var wp in waypoints)
             {
@@ -737,7 +737,7 @@ namespace Views
             // so a single undo restores them together.
             if (cmds.Count > 0)
             {
-                WaypointManager.GlobalUndoManager.Execute(new DeleteWaypointsUndo(this.Model, cmds));
+                WaypointLayerViewModel.GetUndoManager().Execute(new DeleteWaypointsUndo(this.Model, cmds));
             }
         }
 

@@ -123,10 +123,4 @@ namespace Views
         Centigrade,
         Farenheit
     }
-
-    public enum ChartScaleClass
-    {
-        Small,
-        Large
-    }
 }

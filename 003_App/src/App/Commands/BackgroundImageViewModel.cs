@@ -18,7 +18,7 @@ namespace App.Commands
     public sealed partial class BackgroundImageViewModel : MapItemViewModel, IMenuProvider, ICommandSinkProvider
     {
         private MapSurface mapSurface;
-        private WaypointManager waypointsViewModel;
+        private WaypointLayerViewModel waypointsViewModel;
         private readonly CommandSink commandSink;
         private UndoRedoManager undoManager;
         private CalibrationPopup calibratePopupViewModel;
@@ -49,7 +49,7 @@ namespace App.Commands
                 ContextMenuGenerator = new ContextMenuGenerator(this)
             };
 
-            waypointsViewModel = new WaypointManager(mapSurface, 100, VisualProvider.SelectionManager, false);
+            waypointsViewModel = new WaypointLayerViewModel(mapSurface, 100, VisualProvider.SelectionManager, false);
 
             //Forward pins dropped on the visual provider to the waypoint manager.
             VisualProvider.GeoPlotterVisualPinDropped += WaypointViewModelManager.VisualDropped;
@@ -98,14 +98,14 @@ namespace App.Commands
             CommandSink.Register(ApplicationCommands.Redo, d => UndoManager.CanRedo(), d => UndoManager.Redo());
         }
 
-        public WaypointManager WaypointViewModelManager => waypointsViewModel;
+        public WaypointLayerViewModel WaypointViewModelManager => waypointsViewModel;
 
         public CommandSink CommandSink => commandSink;
 
         /// <summary>
         /// Created on first use so every caller shares one wrapper around the global undo manager.
         /// </summary>
-        public UndoRedoManager UndoManager => undoManager ?? (undoManager = new UndoRedoManager(WaypointManager.GlobalUndoManager));
+        public UndoRedoManager UndoManager => undoManager ?? (undoManager = new UndoRedoManager(WaypointLayerViewModel.GetUndoManager()));
 
         private bool DeleteCanExecute()
         {

@@ -43,7 +43,7 @@ namespace App.Commands
             VisualProvider.ContextMenuGenerator = new ContextMenuBuilder(this, this.VisualProvider.SelectionManager);
 
 
-            WaypointViewModelManager = new WaypointManager(
+            WaypointViewModelManager = new WaypointLayerViewModel(
                     _layers,
                     100,
                     VisualProvider.SelectionManager,
@@ -81,7 +81,7 @@ namespace App.Commands
             };
         }
 
-        public WaypointManager WaypointViewModelManager { get; }
+        public WaypointLayerViewModel WaypointViewModelManager { get; }
 
         private CalibratePopupViewModel _vm;
         public CalibratePopupViewModel CalibratePopupViewModel { get { return _vm; } set { _vm = value; OnPropertyChanged("CalibratePopupViewModel"); } }
@@ -312,10 +312,10 @@ namespace App.Commands
 
             // Undo and redo entries come from a shared global manager and are added only when one
             // of them is available.
-            if (WaypointManager.GlobalUndoManager.CanRedo() || WaypointManager.GlobalUndoManager.CanUndo())
+            if (WaypointLayerViewModel.GetUndoManager().CanRedo() || WaypointLayerViewModel.GetUndoManager().CanUndo())
             {
                 items.Add(new System.Windows.Controls.Separator());
-                foreach (var item in WaypointManager.GlobalUndoManager.CreateMenuItems())
+                foreach (var item in WaypointLayerViewModel.GetUndoManager().CreateMenuItems())
                 {
                     items.Add(item);
                 }

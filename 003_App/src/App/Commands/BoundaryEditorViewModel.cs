@@ -27,7 +27,7 @@ namespace App.Commands
         public NotifyingCollection<LorroZo.MVVM.Model> AssetCollection;
         private LayerStack _visual_asset_collection;
         private ImageAggregatorService _image_aggregator;
-        private WaypointManager _waypoint_manager;
+        private WaypointLayerViewModel _waypoint_manager;
         protected readonly WeakEventListener<NotifyCollectionChangedEventArgs> trackCollectionChangedHandler;
         protected readonly WeakEventListener<ModelChangedEventArgs> modelChangedHandler;
         protected readonly WeakEventListener<NotifyCollectionChangedEventArgs> componentTracksChangedHandler;
@@ -69,7 +69,7 @@ namespace App.Commands
             _visual_asset_collection.AddCollection(50, track_point_display_vm.visual_asset_collection_trackpoints);
 
             _visual_asset_collection.AddCollection(100, new charted_depthpoint_displayview_model(c));
-            _waypoint_manager = new WaypointManager(_visual_asset_collection, 80, VisualProvider.SelectionManager, false, null);
+            _waypoint_manager = new WaypointLayerViewModel(_visual_asset_collection, 80, VisualProvider.SelectionManager, false, null);
 
             // In DefineMap mode, the box the user drags becomes the project extent. It applies
             // only once an extent already exists, and the box is then cleared so it is not used
@@ -265,7 +265,7 @@ namespace App.Commands
             }
         }
 
-        public WaypointManager WaypointViewModelManager
+        public WaypointLayerViewModel WaypointViewModelManager
         {
             get { return _waypoint_manager; }
         }

@@ -23,7 +23,7 @@ namespace App.Commands
     public sealed class GPSDepthTrackViewModel : ViewModelBase, IDisplayable, IExtentSource
     {
         DepthAdjusterViewModel _adjuster_vm;
-        WaypointManager _waypoint_viewmodel_manager;
+        WaypointLayerViewModel _waypoint_viewmodel_manager;
         UndoRedoManager _undo_manager;
         readonly WeakEventListener<PropertyChangedEventArgs> _model_listener;
         readonly WeakEventListener<EventArgs> _modified_listener;
@@ -44,7 +44,7 @@ namespace App.Commands
             VisualProvider = new MapVisualProvider(_layers, true, 2, false, null) { ShowCrop = true };
             track_point_display_vm = new TrackPointDisplayViewModel(track, UndoManager, VisualProvider, PaletteFactory.DefaultTrackPalette, _layers, null);
             _layers.Add(50, track_point_display_vm.visual_asset_collection_trackpoints);
-            _waypoint_viewmodel_manager = new WaypointManager(_layers, 900, VisualProvider.SelectionManager, false, null);
+            _waypoint_viewmodel_manager = new WaypointLayerViewModel(_layers, 900, VisualProvider.SelectionManager, false, null);
             VisualProvider.GeoPlotterVisualPinDropped += new PinDroppedHandler(WaypointViewModelManager.OnPinDropped);
             VisualProvider.SelectionManager.MultiSelectionManager.WaypointViewModelManager = _waypoint_viewmodel_manager;
             VisualProvider.ContextMenuGenerator = new ContextMenuGenerator(this, VisualProvider.SelectionManager);
@@ -139,7 +139,7 @@ namespace App.Commands
             get { return ShowSidescan ? SidescanMosaicViewModel.PaletteCollection : PaletteFactory.DepthPalettes; }
         }
 
-        public WaypointManager WaypointViewModelManager
+        public WaypointLayerViewModel WaypointViewModelManager
         {
             get { return _waypoint_viewmodel_manager; }
         }
@@ -650,10 +650,10 @@ namespace App.Commands
                 items.Add(g);
             // The global waypoint undo items are shown only when there is something to undo or
             // redo.
-            if (WaypointManager.GlobalUndoManager.CanRedo() || WaypointManager.GlobalUndoManager.CanUndo())
+            if (WaypointLayerViewModel.GetUndoManager().CanRedo() || WaypointLayerViewModel.GetUndoManager().CanUndo())
             {
                 items.Add(new Separator());
-                foreach (object o in WaypointManager.GlobalUndoManager.CreateMenuItems())
+                foreach (object o in WaypointLayerViewModel.GetUndoManager().CreateMenuItems())
                     items.Add(o);
             }
             return items;

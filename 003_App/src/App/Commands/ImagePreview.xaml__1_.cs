@@ -1,14 +1,16 @@
 using Microsoft.Win32;
 using System;
 using System.Windows.Media.Imaging;
+using LorroZo.Models;
+using Views;
 
 namespace App.Commands
 {
-    public sealed class ImageImportPage : AssetPageBase
+    public sealed class ImageImportPage : WaypointAssetViewModel
     {
         private long contentId;
 
-        public ImageImportPage(AssetInfo info, AssetCollection<IAsset> assets) : base(info, assets)
+        public ImageImportPage(Waypoint info, NotifyingCollection<AssetBase> assets) : base(info, assets)
         {
             contentId = info.Id;
         }
@@ -23,7 +25,7 @@ namespace App.Commands
             get => "Images";
         }
 
-        protected override void ImportImages()
+        protected override void CreateNewAsset()
         {
             OpenFileDialog openFileDialog = new OpenFileDialog();
             openFileDialog.Filter = "Image files (*.jpg, *.jpeg, *.jpe, *.jfif, *.png) | *.jpg; *.jpeg; *.jpe; *.jfif; *.png";
@@ -49,9 +51,9 @@ namespace App.Commands
                         bmi.UriSource = new Uri(fileName);
                         bmi.EndInit();
                     
-                        var vm = new ImageViewModel(bmi);
+                        var vm = new PhotoItem(bmi);
                         vm.Time = System.DateTime.Now;
-                        ImagesViewSource.Add(vm);
+                        assets.Add(vm);
                         // Selection moves with every added image, so after a multi-select import
                         // the last file in FileNames is selected.
                         SelectedAsset = vm;

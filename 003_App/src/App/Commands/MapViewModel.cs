@@ -19,7 +19,7 @@ namespace App.Commands
     {
         
         LorroZo.Models.UserMap _Model;
-        WaypointManager _WaypointViewModelManager;
+        WaypointLayerViewModel _WaypointViewModelManager;
 
         ObservableCollection<MapGroup> _MapGroups;
         MapGroup _SelectedGroup;
@@ -64,7 +64,7 @@ namespace App.Commands
             VisualProvider.AddLayer(110, visual_layer_visual_line_assets);
             // The multi-selection manager gets this same waypoint manager, so both work on
             // waypoints in the line stack.
-            _WaypointViewModelManager = new WaypointManager(visual_layer_visual_line_assets, 300, VisualProvider.SelectionManager, false, null);
+            _WaypointViewModelManager = new WaypointLayerViewModel(visual_layer_visual_line_assets, 300, VisualProvider.SelectionManager, false, null);
             VisualProvider.SelectionManager.MultiSelectionManager.WaypointViewModelManager = _WaypointViewModelManager;
             VisualProvider.ContextMenuGenerator = new MapContextMenuGenerator(this, VisualProvider.SelectionManager);
             VisualProvider.SelectionManager.PropertyChanged += new PropertyChangedEventHandler(SelectionManager_PropertyChanged);
@@ -131,7 +131,7 @@ namespace App.Commands
             }
         }
 
-        public WaypointManager WaypointViewModelManager
+        public WaypointLayerViewModel WaypointViewModelManager
         {
             get
             {

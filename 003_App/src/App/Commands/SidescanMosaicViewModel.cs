@@ -49,7 +49,7 @@ namespace App.Commands
 		private readonly WeakEventListener<PropertyChangedEventArgs> _visualProviderPropertyChangedEventHandler;
 		private readonly WeakEventListener<NotifyCollectionChangedEventArgs> _segmentsContainerPropertyChangedEventHandler;
 		private readonly WeakEventListener<PropertyChangedEventArgs> _selectionManagerPropertyChangedEventHandler;
-		private WaypointManager _waypointViewModelManager;
+		private WaypointLayerViewModel _waypointViewModelManager;
 		private SidescanRenderer _renderer;
 		private bool _sidescanRegionSelected = false;
 		private GeographicExtent _selectedRegion;
@@ -109,7 +109,7 @@ namespace App.Commands
 				provider.ShowCrop = true;
 				_visualProvider = provider;
 				VisualProvider.ContextMenuGenerator = new MosaicContextMenuGenerator(this, VisualProvider.SelectionManager);
-				_waypointViewModelManager = new WaypointManager(_visualLayer, 2000, VisualProvider.SelectionManager, false, null);
+				_waypointViewModelManager = new WaypointLayerViewModel(_visualLayer, 2000, VisualProvider.SelectionManager, false, null);
 				VisualProvider.GeoPlotterVisualPinDropped += _waypointViewModelManager.OnPinDropped;
 				VisualProvider.SelectionManager.MultiSelectionManager.WaypointViewModelManager = _waypointViewModelManager;
 			}
@@ -437,7 +437,7 @@ namespace App.Commands
 			}
 		}
 
-		public WaypointManager WaypointViewModelManager
+		public WaypointLayerViewModel WaypointViewModelManager
 		{
 			get { return _waypointViewModelManager; }
 		}
@@ -679,10 +679,10 @@ namespace App.Commands
 			{
 				rv.Add(item);
 			}
-			if (WaypointManager.GlobalUndoManager.CanRedo() || WaypointManager.GlobalUndoManager.CanUndo())
+			if (WaypointLayerViewModel.GetUndoManager().CanRedo() || WaypointLayerViewModel.GetUndoManager().CanUndo())
 			{
 				rv.Add(new Separator());
-				foreach (object item in WaypointManager.GlobalUndoManager.CreateMenuItems())
+				foreach (object item in WaypointLayerViewModel.GetUndoManager().CreateMenuItems())
 				{
 					rv.Add(item);
 				}

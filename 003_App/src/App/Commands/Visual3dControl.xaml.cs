@@ -607,7 +607,7 @@ namespace App.Commands
 
 
 
-                WaypointManager.GlobalUndoManager.Execute(new WaypointMoveUndo(undoState.MouseOverWaypoint.Waypoint.WaypointCollectionViewModel.Model, undoState.MouseOverWaypoint.Waypoint.Model, undoState.Longitude, undoState.Latitude));
+                WaypointLayerViewModel.GetUndoManager().Execute(new WaypointMoveUndo(undoState.MouseOverWaypoint.Waypoint.WaypointCollectionViewModel.Model, undoState.MouseOverWaypoint.Waypoint.Model, undoState.Longitude, undoState.Latitude));
                 undoState = null;
                 Mouse.Capture(null);
                 Mouse.OverrideCursor = null;

@@ -19,7 +19,7 @@ namespace LorroZo.ViewModels
     /// </summary>
     public class WaypointViewModel : ViewModelBase3, IDisplayable
     {
-        private AssetPageBase imagesCollectionViewModel;
+        private WaypointAssetViewModel imagesCollectionViewModel;
         /// <summary>
         /// The handler objects are kept in fields so they stay reachable for as long as this view
         /// model exists. The weak event managers hold them only weakly.
@@ -29,7 +29,7 @@ namespace LorroZo.ViewModels
         private readonly WeakEventListener<NotifyCollectionChangedEventArgs> imageCollection_CollectionChangedEventWeakEventListener;
         private readonly WeakEventListener<EventArgs> eventHub_ChangedEventWeakEventListener;
 
-        public WaypointViewModel(AssetInfo model, WaypointCollectionViewModel waypoint_collection)
+        public WaypointViewModel(Waypoint model, WaypointsEditorViewModel waypoint_collection)
         {
             Model = model;
             WaypointCollectionViewModel = waypoint_collection;
@@ -117,11 +117,11 @@ namespace LorroZo.ViewModels
             }
         }
 
-        public AssetInfo Model { get; internal set; }
+        public Waypoint Model { get; internal set; }
 
-        public WaypointCollectionViewModel WaypointCollectionViewModel { get; internal set; }
+        public WaypointsEditorViewModel WaypointCollectionViewModel { get; internal set; }
 
-        public AssetPageBase ImagesCollectionViewModel
+        public WaypointAssetViewModel ImagesCollectionViewModel
         {
             // The image page is created on first use and then reused for the life of this view
             // model.
@@ -406,7 +406,7 @@ namespace LorroZo.ViewModels
         {
             private readonly Models.WaypointCollection source;
             private readonly Models.WaypointCollection export;
-            private readonly AssetInfo model;
+            private readonly Waypoint model;
 
 
             internal MoveToCollectionCommand(WaypointViewModel vm, Models.WaypointCollection export)
@@ -452,7 +452,7 @@ namespace LorroZo.ViewModels
         internal sealed class CopyToCollectionCommand : ICommand
         {
             private readonly Models.WaypointCollection export;
-            private readonly AssetInfo model;
+            private readonly Waypoint model;
 
             internal CopyToCollectionCommand(WaypointViewModel vm, Models.WaypointCollection export)
             {
@@ -467,11 +467,11 @@ namespace LorroZo.ViewModels
                     // If creating a new collection yields null, nothing is copied.
                     var export_collection = CollectionPicker.MakeNewWaypointCollection();
                     if (export_collection != null)
-                        new WaypointEditCommand(export_collection, model.Clone() as AssetInfo).Execute();
+                        new WaypointEditCommand(export_collection, model.Clone() as Waypoint).Execute();
                 }
                 else
                 {
-                    new WaypointEditCommand(export, model.Clone() as AssetInfo).Execute();
+                    new WaypointEditCommand(export, model.Clone() as Waypoint).Execute();
                 }
             }
 

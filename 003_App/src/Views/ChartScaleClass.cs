@@ -1,0 +1,8 @@
+namespace Views
+{
+    public enum ChartScaleClass
+    {
+        Small,
+        Large
+    }
+}
