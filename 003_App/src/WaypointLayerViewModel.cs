@@ -1,5 +1,6 @@
 using LorroZo.Core.Geo.Geometry;
 using LorroZo.Models;
+using LorroZo.UserControls;
 using LorroZo.UserControls.GeoPlotter.VisualAssets;
 using Views;
 

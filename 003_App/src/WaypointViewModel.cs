@@ -184,7 +184,7 @@ public sealed class WaypointViewModel : ViewModelBase2, IMenuProvider
             }
         });
         // Lists every workspace collection except the one that already holds this waypoint.
-        foreach (WaypointCollection wpc in WorkspaceManager.Current2.WorkspaceAssets[typeof(WaypointCollection)])
+        foreach (WaypointCollection wpc in WorkspaceManager.Instance.WorkspaceAssets[typeof(WaypointCollection)])
         {
             if (wpc != WaypointCollectionViewModel.Model)
             {
@@ -216,7 +216,7 @@ public sealed class WaypointViewModel : ViewModelBase2, IMenuProvider
                 Height = 16, Width = 16
             }
         });
-        foreach (WaypointCollection wpc in WorkspaceManager.Current2.WorkspaceAssets[typeof(WaypointCollection)])
+        foreach (WaypointCollection wpc in WorkspaceManager.Instance.WorkspaceAssets[typeof(WaypointCollection)])
         {
             if (wpc != WaypointCollectionViewModel.Model)
             {
@@ -372,7 +372,7 @@ public sealed class WaypointViewModel : ViewModelBase2, IMenuProvider
 
     public void RemoveWaypoint()
     {
-        WaypointCollectionViewModel.RemoveWaypoint(this);
+        WaypointCollectionViewModel.DeleteWaypoint(this);
     }
 
     /// <summary>

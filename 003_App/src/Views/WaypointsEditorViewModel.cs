@@ -13,6 +13,7 @@ namespace Views
     using System.Windows.Media.Imaging;
     using LorroZo.UserControls;
     using LorroZo.ViewModels;
+    using LorroZo.WeakEventListeners;
 
     /// <summary>
     /// ViewModel for the Waypoint Collection Model - handles observable collection of waypoints.
@@ -46,7 +47,7 @@ namespace Views
         /// Created only when the manager has a SelectionManager, so this field stays null when that
         /// manager is null.
         /// </summary>
-        private readonly WeakEventListener<PropertyChangedEventArgs> _selectedAssetChangedWeakEventHandler;
+        private readonly WeakEventListener<ItemSelectionArgs> _selectedAssetChangedWeakEventHandler;
 
         private AssetSelectionManager _selectionManager;
         private WaypointLayerViewModel _waypointManager;
@@ -64,16 +65,17 @@ namespace Views
 
         private ChartScaleClass _pinSize;
         private bool _showLabels;
+        private bool _visible = true;
 
         /// <summary>
         /// Listeners go through weak event managers, so the model, selection manager and media
-        /// registry do not keep this view model alive. Takes the SelectionManager from
-        /// waypointManager, so waypointManager must not be null.
+        /// registry do not keep this view model alive. The waypoint sets panel passes no
+        /// waypointManager (null); then there is no selection to follow.
         /// </summary>
         public WaypointsEditorViewModel(WaypointCollection model, WaypointLayerViewModel waypointManager)
         {
             this.Model = model;
-            this._selectionManager = waypointManager.SelectionManager;
+            this._selectionManager = waypointManager?.SelectionManager;
             this._waypointManager = waypointManager;
 
             this._propertyChangedEventArgsWeakEventHandler = new WeakEventListener<PropertyChangedEventArgs>(this.OnPropertyChanged);
@@ -87,12 +89,10 @@ namespace Views
 
             if (this._selectionManager != null)
             {
-                this._selectedAssetChangedWeakEventHandler = new WeakEventListener<PropertyChangedEventArgs>(
+                this._selectedAssetChangedWeakEventHandler = new WeakEventListener<ItemSelectionArgs>(
                     (sender, e) =>
                         {
-                            // Only SelectedAsset changes matter; every other property raised by
-                            // the selection manager is ignored.
-                            if (e.PropertyName == "SelectedAsset")
+                            // The selection manager raises this event for every selection change.
                             {
                                 var asset = this._selectionManager.SelectedAsset as VisualAssetWaypoint;
                                 if (asset != null)
@@ -109,7 +109,7 @@ namespace Views
                             }
                         });
 
-                PropertyChangedEventManager.AddListener(this._selectionManager, this._selectedAssetChangedWeakEventHandler, string.Empty);
+                AssetSelectionChangedEventManager.AddListener(this._selectionManager, this._selectedAssetChangedWeakEventHandler);
             }
 
             // Runs after the listeners are attached, so the list is filled from the model as it
@@ -176,7 +176,7 @@ namespace Views
 
                     // Keeps the shared manager's selection in step with this editor before
                     // bindings are told of the change.
-                    this._waypointManager.SelectedWaypoint = this._selectedWaypoint;
+                    if (this._waypointManager != null) this._waypointManager.SelectedWaypoint = this._selectedWaypoint;
                     this.OnPropertyChanged("SelectedWaypoint");
                     this.OnPropertyChanged("Model");
                 }
@@ -267,7 +267,7 @@ namespace Views
 
                         // The waypoint adds its own items first, and the map zoom item goes last
                         // after a separator.
-                        foreach (var x in this.SelectedWaypoint.ProvideMenuItems(cm))
+                        foreach (var x in this.SelectedWaypoint.ProvideMenuItems())
                         {
                             cm.Items.Add(x);
                         }
@@ -275,7 +275,7 @@ namespace Views
                         cm.Items.Add(new MenuItem()
                         {
                             Header = "_View on Map",
-                            Command = new RelayCommand((c) => this.SelectedWaypoint.ZoomTo()),
+                            Command = new RelayCommand((c) => this.ZoomTo(this.SelectedWaypoint)),
                             Icon = new Image() { Source = new BitmapImage(new Uri("pack://application:,,,/BraleZo.GUI;component/Resources/ReefMap_ContextMenu_Icon.png")), Height = 16, Width = 16 }
                         });
                     
@@ -362,6 +362,24 @@ namespace Views
             set
             {
                 this._pinSize = value; this.OnPropertyChanged("PinSize");
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets whether the set is shown on the map; the waypoint layer adds or removes the
+        /// set's overlay when this changes.
+        /// </summary>
+        public bool Visible
+        {
+            get
+            {
+                return this._visible;
+            }
+
+            set
+            {
+                this._visible = value;
+                this.OnPropertyChanged("Visible");
             }
         }
 
