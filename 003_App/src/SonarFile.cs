@@ -17,15 +17,15 @@ public sealed class SonarFile
         TimeZone = zone;
         channels = channelData;
 
-        // The primary channel prefers Port_Primary, then Port_Secondary, then whatever key
+        // The primary channel prefers Primary, then Secondary, then whatever key
         // enumerates first. If channelData is empty, primaryChannel stays at the enum default.
-        if (channelData.ContainsKey(LorroZo.Core.eSonarChannel.Port_Primary))
+        if (channelData.ContainsKey(LorroZo.Core.eSonarChannel.Primary))
         {
-            SetPrimaryChannel(LorroZo.Core.eSonarChannel.Port_Primary);
+            SetPrimaryChannel(LorroZo.Core.eSonarChannel.Primary);
         }
-        else if (channelData.ContainsKey(LorroZo.Core.eSonarChannel.Port_Secondary))
+        else if (channelData.ContainsKey(LorroZo.Core.eSonarChannel.Secondary))
         {
-            SetPrimaryChannel(LorroZo.Core.eSonarChannel.Port_Secondary);
+            SetPrimaryChannel(LorroZo.Core.eSonarChannel.Secondary);
         }
         else if (channelData.Count > 0)
         {
@@ -35,15 +35,15 @@ public sealed class SonarFile
         // Sidescan is flagged only when a starboard channel exists. Without one, secondaryChannel
         // keeps its default, and GetSecondaryData may return data for that default key if it is
         // present.
-        if (channelData.ContainsKey(LorroZo.Core.eSonarChannel.Starboard_Primary))
+        if (channelData.ContainsKey(LorroZo.Core.eSonarChannel.SidescanStarboard))
         {
             hasSidescan = true;
-            SetSecondaryChannel(LorroZo.Core.eSonarChannel.Starboard_Primary);
+            SetSecondaryChannel(LorroZo.Core.eSonarChannel.SidescanStarboard);
         }
-        else if (channelData.ContainsKey(LorroZo.Core.eSonarChannel.Starboard_Secondary))
+        else if (channelData.ContainsKey(LorroZo.Core.eSonarChannel.SidescanPort))
         {
             hasSidescan = true;
-            SetSecondaryChannel(LorroZo.Core.eSonarChannel.Starboard_Secondary);
+            SetSecondaryChannel(LorroZo.Core.eSonarChannel.SidescanPort);
         }
     }
 
@@ -129,34 +129,34 @@ public sealed class SonarFile
     }
 
     /// <summary>
-    /// Swaps the two starboard channels. Each data set is relabelled and rekeyed to the other slot,
+    /// Swaps the two sidescan sides. Each data set is relabelled and rekeyed to the other slot,
     /// and a slot whose partner was missing is removed. Both lookups happen before any write, so
     /// neither value is lost mid-swap. Calling it twice restores the starting layout.
     /// </summary>
     public void NormalizeChannelPair()
     {
-        GetChannels().TryGetValue(LorroZo.Core.eSonarChannel.Starboard_Secondary, out SounderDataSet fromSecondary);
-        GetChannels().TryGetValue(LorroZo.Core.eSonarChannel.Starboard_Primary, out SounderDataSet fromPrimary);
+        GetChannels().TryGetValue(LorroZo.Core.eSonarChannel.SidescanPort, out SounderDataSet fromSecondary);
+        GetChannels().TryGetValue(LorroZo.Core.eSonarChannel.SidescanStarboard, out SounderDataSet fromPrimary);
 
-        fromSecondary?.SetChannel(LorroZo.Core.eSonarChannel.Starboard_Primary);
-        fromPrimary?.SetChannel(LorroZo.Core.eSonarChannel.Starboard_Secondary);
+        fromSecondary?.SetChannel(LorroZo.Core.eSonarChannel.SidescanStarboard);
+        fromPrimary?.SetChannel(LorroZo.Core.eSonarChannel.SidescanPort);
 
         if (fromSecondary != null)
         {
-            GetChannels()[LorroZo.Core.eSonarChannel.Starboard_Primary] = fromSecondary;
+            GetChannels()[LorroZo.Core.eSonarChannel.SidescanStarboard] = fromSecondary;
         }
-        else if (GetChannels().ContainsKey(LorroZo.Core.eSonarChannel.Starboard_Primary))
+        else if (GetChannels().ContainsKey(LorroZo.Core.eSonarChannel.SidescanStarboard))
         {
-            GetChannels().Remove(LorroZo.Core.eSonarChannel.Starboard_Primary);
+            GetChannels().Remove(LorroZo.Core.eSonarChannel.SidescanStarboard);
         }
 
         if (fromPrimary != null)
         {
-            GetChannels()[LorroZo.Core.eSonarChannel.Starboard_Secondary] = fromPrimary;
+            GetChannels()[LorroZo.Core.eSonarChannel.SidescanPort] = fromPrimary;
         }
-        else if (GetChannels().ContainsKey(LorroZo.Core.eSonarChannel.Starboard_Secondary))
+        else if (GetChannels().ContainsKey(LorroZo.Core.eSonarChannel.SidescanPort))
         {
-            GetChannels().Remove(LorroZo.Core.eSonarChannel.Starboard_Secondary);
+            GetChannels().Remove(LorroZo.Core.eSonarChannel.SidescanPort);
         }
     }
 
