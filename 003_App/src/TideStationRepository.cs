@@ -149,4 +149,37 @@ public sealed class TideStationRepository : RepositoryBase
             txn.Commit();
         }
     }
+
+    /// <summary>
+    /// Stores a user tide point in its set; a point already stored at the same time is replaced,
+    /// as UserTidePoints does in memory.
+    /// </summary>
+    public void InsertTidePoint(long setId, TideOffsetPoint point)
+    {
+        ExecuteTidePoint("DELETE FROM UserTidePoints WHERE SetId = @SetId AND TimeUtcTicks = @Time;" +
+                         "INSERT INTO UserTidePoints (SetId, TimeUtcTicks, DepthCM) VALUES (@SetId, @Time, @DepthCM)", setId, point);
+    }
+
+    /// <summary>
+    /// Removes the user tide point of the set stored at the point's time.
+    /// </summary>
+    public void DeleteTidePoint(long setId, TideOffsetPoint point)
+    {
+        ExecuteTidePoint("DELETE FROM UserTidePoints WHERE SetId = @SetId AND TimeUtcTicks = @Time", setId, point);
+    }
+
+    private void ExecuteTidePoint(string sql, long setId, TideOffsetPoint point)
+    {
+        using (var cnn = new SQLiteConnection(Database.dbConnection, true))
+        {
+            cnn.Open();
+            using (var cmd = new SQLiteCommand(sql, cnn))
+            {
+                cmd.Parameters.AddWithValue("@SetId", setId);
+                cmd.Parameters.AddWithValue("@Time", point.Time.UtcTicks);
+                cmd.Parameters.AddWithValue("@DepthCM", point.Depth_cm);
+                cmd.ExecuteNonQuery();
+            }
+        }
+    }
 }
