@@ -111,13 +111,13 @@ public class WaypointEditor : ViewModelBase
 		{
 			if(GetEditedWaypoint().WaypointCollection != null)
 			{
-				new AssignCollectionAction(GetEditedWaypoint().WaypointCollection, GetOriginalWaypoint()).Process()();
+				new AssignCollectionAction(GetEditedWaypoint().WaypointCollection, GetOriginalWaypoint()).getExecute()();
 			}
 		}
 
 		foreach(AssetBase asset in _added_assets)
 		{
-			new WaypointAttachmentAction(GetOriginalWaypoint(), asset).Process()();
+			new WaypointAttachmentAction(GetOriginalWaypoint(), asset).getExecute()();
 		}
 
 		// Removed items belong to the clone, so the matching asset on the original is found by Id.
@@ -135,13 +135,13 @@ public class WaypointEditor : ViewModelBase
 			}
 			if (match != null)
 			{
-				new WaypointItemAction(GetOriginalWaypoint(), match).Process()();
+				new WaypointItemAction(GetOriginalWaypoint(), match).getExecute()();
 			}
 		}
 
 		foreach(var i in _assets_to_delete)
 		{
-			new DeleteAttachmentAction(GetOriginalWaypoint(), i).Process()();
+			new WaypointItemAction(GetOriginalWaypoint(), i).getExecute()();
 		}
 
 		// Only these five fields are copied back; Depth_cm and the other fields of the clone are
@@ -152,7 +152,7 @@ public class WaypointEditor : ViewModelBase
 		GetOriginalWaypoint().Symbol = GetEditedWaypoint().Symbol;
 		GetOriginalWaypoint().Time = GetEditedWaypoint().Time;
 
-		new UpdateWaypointAction(GetOriginalWaypoint().WaypointCollection, GetOriginalWaypoint(), "Modify Waypoint").Process()();
+		new UpdateWaypointAction(GetOriginalWaypoint().WaypointCollection, GetOriginalWaypoint(), "Modify Waypoint").getExecute()();
 
 		// After applying, the edited waypoint's collection is selected in the collections view.
 		if (GetEditedWaypoint() != null)

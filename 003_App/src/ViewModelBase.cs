@@ -42,6 +42,11 @@ public class ViewModelBase : ViewModelBase2
     }
 
     /// <summary>
+    /// The OK button of a dialog's window: applies the changes when they may be applied.
+    /// </summary>
+    public ICommand ApplyChangesCommand => new RelayCommand(p => ApplyChanges(), p => CanApplyChanges());
+
+    /// <summary>
     /// Closes the dialog with true once the user has confirmed.
     /// </summary>
     protected virtual void ConfirmClose()

@@ -25,12 +25,12 @@ public sealed class WaypointCopyCommand : System.Windows.Input.ICommand
 	private void AddWaypoints(WaypointCollection collection, IEnumerable<Waypoint> items)
 	{
 		WaypointSetAction action = new WaypointSetAction(collection, items);
-		action.GetDoAction().Invoke();
+		action.getExecute().Invoke();
 	}
 
 	private void SyncWaypoints(IEnumerable<Waypoint> items)
 	{
-		new WaypointCollectionSync(items).GetDoAction().Invoke();
+		new WaypointCollectionSync(items).getExecute().Invoke();
 	}
 
 	private List<Waypoint> CloneWaypoints(List<Waypoint> items)

@@ -74,7 +74,7 @@ public sealed class WaypointLayerViewModel : ViewModelBase2
             StartListenToWaypointCollection(wvm);
         }
 
-        CollectionChangeTracker<WaypointsEditorViewModel>.Link(WaypointCollectionsViewModel.Instance.WaypointCollectionViewModels, CollectionChangedWeakWeakEvenHander);
+        CollectionChangedEventManager.AddListener(WaypointCollectionsViewModel.Instance.WaypointCollectionViewModels, CollectionChangedWeakWeakEvenHander);
         WeakPropertyChangedManager<WaypointsEditorViewModel>.Subscribe(WaypointCollectionsViewModel.Instance.WaypointCollectionViewModels, WaypointSetClearedWeakWeakEvenHander);
     }
 
@@ -254,7 +254,7 @@ public sealed class WaypointLayerViewModel : ViewModelBase2
             // own colour.
             foreach (WaypointCollection col in WorkspaceManager.Instance.WorkspaceAssets[typeof(WaypointCollection)])
             {
-                moveWaypointTo.Items.Add(new MenuItem { Header = col.Name, Command = new WaypointCopyCommand(wpts, col, true), Icon = new Image() { Source = WaypointIconCache.FindSymbolImage(col.ColourID, WaypointSymbol.eWaypointSymbolId.PushPin).ToImageSource(), Height = 16, Width = 16 } });
+                moveWaypointTo.Items.Add(new MenuItem { Header = col.Name, Command = new WaypointCopyCommand(wpts, col, true), Icon = new Image() { Source = WaypointIconCache.FindSymbolImage(col.ColourID, WaypointSymbol.eWaypointSymbolId.PushPin).GetStandardIcon(), Height = 16, Width = 16 } });
             }
 
             list.Add(moveWaypointTo);
@@ -275,7 +275,7 @@ public sealed class WaypointLayerViewModel : ViewModelBase2
 
             foreach (WaypointCollection col in WorkspaceManager.Instance.WorkspaceAssets[typeof(WaypointCollection)])
             {
-                copyWaypointTo.Items.Add(new MenuItem { Header = col.Name, Command = new WaypointCopyCommand(wpts, col, false), Icon = new Image() { Source = WaypointIconCache.FindSymbolImage(col.ColourID, WaypointSymbol.eWaypointSymbolId.PushPin).ToImageSource(), Height = 16, Width = 16 } });
+                copyWaypointTo.Items.Add(new MenuItem { Header = col.Name, Command = new WaypointCopyCommand(wpts, col, false), Icon = new Image() { Source = WaypointIconCache.FindSymbolImage(col.ColourID, WaypointSymbol.eWaypointSymbolId.PushPin).GetStandardIcon(), Height = 16, Width = 16 } });
             }
 
             list.Add(copyWaypointTo);

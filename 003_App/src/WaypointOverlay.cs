@@ -70,7 +70,7 @@ internal sealed class WaypointOverlay : VisualAssetLayerBase
         if (e.PropertyName == StringTable.Lookup(303883989) || e.PropertyName == StringTable.Lookup(303884007))
         {
             foreach (SelectableItem i in VisualAssets)
-                RefreshVisualAsset(i);
+                OnVisualAssetCollectionAssetChanged(i);
         }
     }
 

@@ -328,7 +328,7 @@ public sealed class WaypointViewModel : ViewModelBase2, IMenuProvider
         {
             var action = new UpdateWaypointAction(WaypointCollectionViewModel.Model, Model, "Change Waypoint Icon");
             Model.Symbol = value;
-            action.GetCommitAction().Invoke();
+            action.getExecute().Invoke();
         }
     }
 
@@ -436,11 +436,11 @@ public sealed class WaypointViewModel : ViewModelBase2, IMenuProvider
             if (_wpc == null)
             {
                 var wpc = WaypointCollectionCommand.PromptNewWaypointCollection();
-                if (wpc != null) new AddWaypointCommand(wpc, _waypoint.Clone() as Waypoint).GetCommitAction().Invoke();
+                if (wpc != null) new AddWaypointCommand(wpc, _waypoint.Clone() as Waypoint).getExecute().Invoke();
             }
             else
             {
-                new AddWaypointCommand(_wpc, _waypoint.Clone() as Waypoint).GetCommitAction().Invoke();                    
+                new AddWaypointCommand(_wpc, _waypoint.Clone() as Waypoint).getExecute().Invoke();                    
             }
         }
 
@@ -471,11 +471,11 @@ public sealed class WaypointViewModel : ViewModelBase2, IMenuProvider
             if (_wpc == null)
             {
                 var wpc = WaypointCollectionCommand.PromptNewWaypointCollection();
-                if (wpc != null) new AssignCollectionAction(wpc, _waypoint).GetCommitAction().Invoke();
+                if (wpc != null) new AssignCollectionAction(wpc, _waypoint).getExecute().Invoke();
             }
             else
             {
-                new AssignCollectionAction(_wpc, _waypoint).GetCommitAction().Invoke();                    
+                new AssignCollectionAction(_wpc, _waypoint).getExecute().Invoke();                    
             }
         }
         

@@ -15,7 +15,7 @@ namespace Views
         /// </summary>
         protected override void CreateNewAsset()
         {
-            var newVm = new P600DTOViewModell { Time = DateTime.Now };
+            var newVm = new SonarNote { Time = DateTime.Now };
             assets.Add(newVm);
             SelectedAsset = newVm;
         }

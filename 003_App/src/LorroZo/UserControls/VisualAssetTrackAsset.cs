@@ -1,4 +1,5 @@
 using LorroZo.Models;
+using LorroZo.ViewModels;
 using System.ComponentModel;
 using LorroZo.Core.Geo.Geometry;
 

@@ -64,7 +64,7 @@ namespace LorroZo.UserControls
         /// </summary>
         public override void Edit()
         {
-            Waypoint.ShowWaypointQuickEditDialog();
+            Waypoint.ShowEditDialog();
         }
 
         /// <summary>
@@ -74,8 +74,8 @@ namespace LorroZo.UserControls
         public override IEnumerable<object> ProvideMenuItems()
         {
             // The menu is built entirely by the waypoint view model, so this asset adds no items
-            // of its own; the view model does not use the menu it is given.
-            return Waypoint.ProvideMenuItems(null);
+            // of its own.
+            return Waypoint.ProvideMenuItems();
         }
     }
 }
