@@ -85,7 +85,7 @@ namespace Views
             CollectionChangedEventManager.AddListener(Model.Waypoints, this._collectionChangedWeakEventHandler);
 
             this._collectionClearedWeakEventHandler = new WeakEventListener<EventArgs>(this.OnWaypointsCleared);
-            EventHelper<Waypoint>.AddListener(this.Model.Waypoints, this._collectionClearedWeakEventHandler);
+            WeakPropertyChangedManager<Waypoint>.Subscribe(this.Model.Waypoints, this._collectionClearedWeakEventHandler);
 
             if (this._selectionManager != null)
             {
@@ -457,7 +457,7 @@ namespace Views
                     this._waypointColors = new List<int>();
                     // Holds one entry per palette index, e.g. a palette of 5 colours gives IDs 0
                     // to 4. Built once and cached, so later palette changes are not reflected.
-                    for (int i = 0; i < Palette.WaypointColours.Length; i++)
+                    for (int i = 0; i < WaypointIconCache.Palette.Length; i++)
                     {
                         this._waypointColors.Add(i);
                     }
@@ -653,7 +653,7 @@ namespace Views
             {
                 // Recomputed on every read from the model's current time zone, so these values
                 // follow a time zone change only when the binding reads them again.
-                return DepthFormatter.Convert(this.StartTime, this.Model.TimeZone);
+                return DepthUnitConverter.ToDisplayTime(this.StartTime, this.Model.TimeZone);
             }
         }
 
@@ -664,7 +664,7 @@ namespace Views
         {
             get
             {
-                return DepthFormatter.Convert(this.EndTime, this.Model.TimeZone);
+                return DepthUnitConverter.ToDisplayTime(this.EndTime, this.Model.TimeZone);
             }
         }
 
@@ -675,7 +675,7 @@ namespace Views
                 // A null extent gives empty text, not an error.
                 if (this.Model.Extent != null)
                 {
-                    return CoordinateFormatter.Convert(CoordinateFormatter.CoordinateAxis.Latitude, this.Model.Extent.MinLatitude, CoordinateFormat.Undefined);
+                    return CoordinateFormatter.FormatCoordinate(CoordinateFormatter.CoordinateAxis.Latitude, this.Model.Extent.MinLatitude);
                 }
 
                 return string.Empty;
@@ -688,7 +688,7 @@ namespace Views
             {
                 if (this.Model.Extent != null)
                 {
-                    return CoordinateFormatter.Convert(CoordinateFormatter.CoordinateAxis.Longitude, this.Model.Extent.MinLongitude, CoordinateFormat.Undefined);
+                    return CoordinateFormatter.FormatCoordinate(CoordinateFormatter.CoordinateAxis.Longitude, this.Model.Extent.MinLongitude);
                 }
 
                 return string.Empty;
@@ -701,7 +701,7 @@ namespace Views
             {
                 if (this.Model.Extent != null)
                 {
-                    return CoordinateFormatter.Convert(CoordinateFormatter.CoordinateAxis.Latitude, this.Model.Extent.MaxLatitude, CoordinateFormat.Undefined);
+                    return CoordinateFormatter.FormatCoordinate(CoordinateFormatter.CoordinateAxis.Latitude, this.Model.Extent.MaxLatitude);
                 }
 
                 return string.Empty;
@@ -714,7 +714,7 @@ namespace Views
             {
                 if (this.Model.Extent != null)
                 {
-                    return CoordinateFormatter.Convert(CoordinateFormatter.CoordinateAxis.Longitude, this.Model.Extent.MaxLongitude, CoordinateFormat.Undefined);
+                    return CoordinateFormatter.FormatCoordinate(CoordinateFormatter.CoordinateAxis.Longitude, this.Model.Extent.MaxLongitude);
                 }
 
                 return string.Empty;
