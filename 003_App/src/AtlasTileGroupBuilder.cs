@@ -100,9 +100,9 @@ internal sealed class AtlasTileGroupBuilder
 
             // Sample values are flattened in point order, so their positions follow the column
             // order.
-            for (int index = 0; index < sample.mwo; index++)
+            for (int index = 0; index < sample.RecordCount; index++)
             {
-                sampleValues.Add((float)sample.mxa(index));
+                sampleValues.Add((float)sample.GetLineOrder(index));
             }
         }
 

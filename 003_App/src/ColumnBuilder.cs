@@ -49,7 +49,7 @@ internal sealed class ColumnBuilder
             throw new Exception(StringTable.Lookup(303897587));
         }
         Columns = BuildColumns(samples, index);
-        _range = (float)sample.Range;
+        _range = (float)sample.MaxRange;
         if (Columns == null)
         {
             throw new Exception(StringTable.Lookup(303897490));
@@ -97,7 +97,7 @@ internal sealed class ColumnBuilder
 
     internal int GetSampleAt(int index)
     {
-        return _sample.GetValueAt(index);
+        return _sample.GetLineOrder(index);
     }
 
     internal float ColumnToMeters(int column)
@@ -132,7 +132,7 @@ internal sealed class ColumnBuilder
             return null;
         }
 
-        float range = (float)samples[index].Range;
+        float range = (float)samples[index].MaxRange;
         var included = new SortedSet<int>();
 
         // Rows before the sample
@@ -142,8 +142,8 @@ internal sealed class ColumnBuilder
         for (int i = index - 1; i >= 0; i--)
         {
             included.Add(i);
-            rows += samples[i].RowCount;
-            SetColumnCount(GetColumnCount() + samples[i].RowCount);
+            rows += samples[i].RecordCount;
+            SetColumnCount(GetColumnCount() + samples[i].RecordCount);
             if (rows >= NeighbourRowLimit)
             {
                 break;
@@ -153,7 +153,7 @@ internal sealed class ColumnBuilder
 
         // The sample itself
         included.Add(index);
-        SetColumnCount(GetColumnCount() + samples[index].RowCount);
+        SetColumnCount(GetColumnCount() + samples[index].RecordCount);
         SetCenterExtent(GetColumnCount());
 
         // Rows after the sample
@@ -161,8 +161,8 @@ internal sealed class ColumnBuilder
         for (int i = index + 1; i < samples.Count; i++)
         {
             included.Add(i);
-            rows += samples[i].RowCount;
-            SetColumnCount(GetColumnCount() + samples[i].RowCount);
+            rows += samples[i].RecordCount;
+            SetColumnCount(GetColumnCount() + samples[i].RecordCount);
             if (rows >= NeighbourRowLimit)
             {
                 break;
@@ -176,7 +176,7 @@ internal sealed class ColumnBuilder
         foreach (int i in included)
         {
             FillColumns(columns, offset, range, samples[i]);
-            offset += samples[i].RowCount;
+            offset += samples[i].RecordCount;
         }
         return columns;
     }
@@ -190,14 +190,14 @@ internal sealed class ColumnBuilder
             return;
         }
 
-        byte[] data = reader.ReadBlock(sample, BinCount, sample.RowCount);
-        for (int row = 0; row < sample.RowCount; row++)
+        byte[] data = reader.ReadBlock(sample, BinCount, sample.RecordCount);
+        for (int row = 0; row < sample.RecordCount; row++)
         {
             for (int bin = 0; bin < BinCount; bin++)
             {
                 // Resamples onto the centre sample's range. For example, with a centre range of 50
                 // and a sample range of 100, bin 200 reads source bin 100.
-                int source = (int)(range / sample.Range * bin);
+                int source = (int)(range / sample.MaxRange * bin);
                 if (source >= 0 && source < BinCount)
                 {
                     byte value = data[row * BinCount + source];

@@ -28,7 +28,7 @@ public sealed class ImageTileExporter
 
             // A ping that would run past the tile edge starts a new row; once every row is used,
             // the full tile is stored and a fresh one started.
-            if (x + ping.ping_length > total)
+            if (x + ping.RecordCount > total)
             {
                 y++; //row count
                 x = 0;
@@ -44,7 +44,7 @@ public sealed class ImageTileExporter
                 }
             }
 
-            for (int i = 0; i < ping.ping_length; i++)
+            for (int i = 0; i < ping.RecordCount; i++)
             {
                 for (var p = 0; p < posturesScale; p++)
                 {
@@ -54,13 +54,13 @@ public sealed class ImageTileExporter
                 }
             }
 
-            // The tile number and position are written back onto the ping; x_value takes the row
-            // offset and y_value takes the column, because the buffer is transposed.
-            ping.tile_number = tile_number;
-            ping.x_value = y * posturesScale;
-            ping.y_value = x;
+            // The tile number and position are written back onto the ping; ColumnOffset takes the row
+            // offset and RangeStart takes the column, because the buffer is transposed.
+            ping.RowIndex = tile_number;
+            ping.ColumnOffset = y * posturesScale;
+            ping.RangeStart = x;
 
-            x = x + ping.ping_length;
+            x = x + ping.RecordCount;
 
         }
         // The last tile is always added, even when it is partly filled or no pings were given.

@@ -61,14 +61,14 @@ internal sealed class SidescanSampleSource : ProfileSourceBase {
 		var blockReader = new BlockReader(_path);
 
 		foreach (var sample in _samples) {
-			byte[] block = blockReader.ReadBlock(sample, sample.SampleCount, sample.LineCount);
+			byte[] block = blockReader.ReadBlock(sample, sample.MinWidth, sample.RecordCount);
 			// One row buffer is reused for every line, so each yielded ping shares it and a
 			// consumer must copy the data before the next ping is read.
-			var row = new byte[sample.SampleCount];
+			var row = new byte[sample.MinWidth];
 
-			for (int line = 0; line < sample.LineCount; line++) {
-				for (int i = 0; i < sample.SampleCount; i++) {
-					row[i] = block[line * sample.SampleCount + i];
+			for (int line = 0; line < sample.RecordCount; line++) {
+				for (int i = 0; i < sample.MinWidth; i++) {
+					row[i] = block[line * sample.MinWidth + i];
 				}
 
 				int order = sample.GetLineOrder(line);
@@ -82,10 +82,10 @@ internal sealed class SidescanSampleSource : ProfileSourceBase {
 				ping.SetDepth(InterpolateDepth(order) / 100d);
 				ping.SetChannel(order);
 				ping.SetRawData(row);
-				ping.SetPosition(sample.Position);
-				ping.SetDistance(sample.Distance);
+				ping.SetPosition(sample.MinRange);
+				ping.SetDistance(sample.MaxRange);
 				ping.SetTimestamp(0L);
-				ping.SetWidth(sample.SampleCount);
+				ping.SetWidth(sample.MinWidth);
 				ping.SetHeight(0);
 				ping.SetSonarType(eSonarType.Sidescan);
 				ping.SetIsValid(true);

@@ -18,12 +18,12 @@ internal sealed class SonarChannelSplitter : SonarRecorder
         foreach (var p in channelSegments)
         {
             // An odd byte count drops its last byte; for example, 1001 gives two halves of 500.
-            int halfSize = p.ByteArraySize / 2;
-            var pulseLow=new SonarSample(p) {Channel = eSonarChannel.downLow, ByteArraySize = halfSize, Depth_m = 0, 
+            int halfSize = p.MinWidth / 2;
+            var pulseLow=new SonarSample(p) {Channel = eSonarChannel.downLow, MinWidth = halfSize, Depth_m = 0, 
                 Altitude_m = Math.Abs(p.Altitude_m)};
-            var pulseHigh =new SonarSample(p) {Channel = eSonarChannel.downHigh, ByteArraySize = halfSize, Depth_m = 0,
+            var pulseHigh =new SonarSample(p) {Channel = eSonarChannel.downHigh, MinWidth = halfSize, Depth_m = 0,
                 Altitude_m = Math.Abs(p.Altitude_m)};
-            foreach (var samples in p.Samples)
+            foreach (var samples in p.RawRecords)
             {
                 var samplesLow = new byte[halfSize];
                 var samplesHigh = new byte[halfSize];
@@ -34,8 +34,8 @@ internal sealed class SonarChannelSplitter : SonarRecorder
                     samplesLow[i] = samples[halfSize-1-i];
                     samplesHigh[i] = samples[i+halfSize];
                 }
-                pulseLow.Samples.Add(samplesLow);
-                pulseHigh.Samples.Add(samplesHigh);
+                pulseLow.RawRecords.Add(samplesLow);
+                pulseHigh.RawRecords.Add(samplesHigh);
             }
             ChannelSegments[eSonarChannel.downLow].Add(pulseLow);
             ChannelSegments[eSonarChannel.downHigh].Add(pulseHigh);

@@ -540,7 +540,7 @@ public ICommand UseSettingsAsDefault => new RelayCommand(OnUseSettingsAsDefault)
 
 
         MaxLowerLimit = TrackChannel.GetSampleSet().MaxRange;
-        MinUpperLimit = TrackChannel.GetSampleSet().GetSlantRange();
+        MinUpperLimit = TrackChannel.GetSampleSet().GetMinimumRange();
 
         UpperLimit = MinUpperLimit;
         LowerLimit = MaxLowerLimit;
@@ -555,12 +555,12 @@ public ICommand UseSettingsAsDefault => new RelayCommand(OnUseSettingsAsDefault)
         minElevation = double.MinValue;
         maxElevation = double.MaxValue;
 
-        var samples = TrackChannel.GetPoints().Where(v => v.StartTimeMS <= SonarViewerViewModel.Position && v.EndTimeMS >= (SonarViewerViewModel.Position - Width_ms));
+        var samples = TrackChannel.GetPoints().Where(v => v.StartTime <= SonarViewerViewModel.Position && v.EndTime >= (SonarViewerViewModel.Position - Width_ms));
 
         foreach (var sample in samples)
         {
-            minElevation = Math.Max(sample.MinTWTT, minElevation);
-            maxElevation = Math.Min(sample.MaxTWTT, maxElevation);
+            minElevation = Math.Max(sample.MinRange, minElevation);
+            maxElevation = Math.Min(sample.MaxRange, maxElevation);
         }
 
         // No overlapping samples leaves both sentinels unchanged, and the result is reported as no

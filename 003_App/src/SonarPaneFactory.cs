@@ -14,7 +14,7 @@ public static class SonarPaneFactory
         SonarChannelViewModel channel)
     {
         // Port, starboard and both share the plain visual; multibeam sides get the sidescan pane.
-        switch (sample.SonarChannel)
+        switch (sample.Channel)
         {
             case eSonarChannel.Port:
             case eSonarChannel.Starboard:

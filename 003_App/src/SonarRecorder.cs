@@ -38,7 +38,7 @@ internal class SonarRecorder : IVisualBinder
         // The channel of the incoming record is saved on the old segment before a new one may
         // start.
         if (currentSegment != null)
-            currentSegment.LastChannel = record.GetChannel();
+            currentSegment.EndTime = record.GetChannel();
 
         // A new segment starts when range or width drifts past tolerance, or after 512 records.
         if (currentSegment == null
@@ -53,7 +53,7 @@ internal class SonarRecorder : IVisualBinder
         currentSegment.MinRange = Math.Min(currentSegment.MinRange, record.GetRange());
         // A channel marker is kept every 16 records: at counts 0, 16, 32 and so on.
         if (currentSegment.RecordCount % 16 == 0)
-            currentSegment.ChannelMarkers.Add(new Tuple<int, int>(currentSegment.RecordCount, record.GetChannel()));
+            currentSegment.Segments.Add(new Tuple<int, int>(currentSegment.RecordCount, record.GetChannel()));
 
         currentSegment.RecordCount++;
         currentSegment.RawRecords.Add(record.GetRawData());

@@ -33,18 +33,18 @@ internal sealed class SonarSweepRenderer : SonarTrackRendererBase
 
         // Only samples that overlap the window are kept; samples that merely touch an edge are
         // excluded.
-        foreach (SonarSample sample in trackChannel.GetSamples().Where(s => s.StartTime < maxTime && s.EndTime > minTime))
+        foreach (SonarSample sample in trackChannel.GetPoints().Where(s => s.StartTime < maxTime && s.EndTime > minTime))
         {
             int textureIndex;
             float textureBottom, textureRight;
             trackDataSet.GetTextureLayout(sample, out textureBottom, out textureRight, out textureIndex);
-            float absoluteRange = (float)Math.Abs(sample.BottomRange);
+            float absoluteRange = (float)Math.Abs(sample.MaxRange);
 
             for (int i = 0; i < sample.Segments.Count; i++)
             {
                 int startColumn = sample.Segments[i].Item1;
                 int startTime = sample.Segments[i].Item2;
-                int endColumn = sample.ColumnCount;
+                int endColumn = sample.RecordCount;
                 int endTime = sample.EndTime;
                 // Each segment runs up to the start of the next one; the last segment runs to the
                 // sample's full column count and end time.
@@ -58,16 +58,16 @@ internal sealed class SonarSweepRenderer : SonarTrackRendererBase
                 float endSeconds = endTime / 1000f;
                 // U is the column fraction scaled by the used texture width; for example, column
                 // 256 of 1024 with textureRight 0.5 gives 0.125.
-                float startU = (float)startColumn / sample.ColumnCount * textureRight;
-                float endU = (float)endColumn / sample.ColumnCount * textureRight;
+                float startU = (float)startColumn / sample.RecordCount * textureRight;
+                float endU = (float)endColumn / sample.RecordCount * textureRight;
 
                 // The four corners are top-start, top-end, bottom-end, bottom-start; V runs from 0
                 // at the top range to textureBottom at the bottom range.
                 echoes.Add(new SonarEcho(textureIndex, startSeconds, ePortStarboard.Port,
-                    new VertexData2(NormaliseTime(startTime), NormaliseRange(sample.TopRange), 0f, 0f, startU, textureIndex, startSeconds, (float)sample.TopRange, absoluteRange),
-                    new VertexData2(NormaliseTime(endTime), NormaliseRange(sample.TopRange), 0f, 0f, endU, textureIndex, endSeconds, (float)sample.TopRange, absoluteRange),
-                    new VertexData2(NormaliseTime(endTime), NormaliseRange(sample.BottomRange), 0f, textureBottom, endU, textureIndex, endSeconds, (float)sample.TopRange, absoluteRange),
-                    new VertexData2(NormaliseTime(startTime), NormaliseRange(sample.BottomRange), 0f, textureBottom, startU, textureIndex, startSeconds, (float)sample.TopRange, absoluteRange)));
+                    new VertexData2(NormaliseTime(startTime), NormaliseRange(sample.MinRange), 0f, 0f, startU, textureIndex, startSeconds, (float)sample.MinRange, absoluteRange),
+                    new VertexData2(NormaliseTime(endTime), NormaliseRange(sample.MinRange), 0f, 0f, endU, textureIndex, endSeconds, (float)sample.MinRange, absoluteRange),
+                    new VertexData2(NormaliseTime(endTime), NormaliseRange(sample.MaxRange), 0f, textureBottom, endU, textureIndex, endSeconds, (float)sample.MinRange, absoluteRange),
+                    new VertexData2(NormaliseTime(startTime), NormaliseRange(sample.MaxRange), 0f, textureBottom, startU, textureIndex, startSeconds, (float)sample.MinRange, absoluteRange)));
             }
         }
 

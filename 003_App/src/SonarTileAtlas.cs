@@ -90,7 +90,7 @@ public sealed class SonarTileAtlas : ProjectedLayout
         // The start of the range as a fraction of the width, plus the position inside the range
         // scaled by range size over width. For example, start 100, size 200, width 1000 at
         // mid-range gives 0.1 + 0.5*0.2 = 0.2.
-        return (float)sample.RangeStart / width + sample.GetRangePosition(time) / sample.RangeSize * ((float)sample.RangeSize / width);
+        return (float)sample.RangeStart / width + sample.GetRangePosition(time) / sample.RecordCount * ((float)sample.RecordCount / width);
     }
     
     public override void GetTileCoordinates(SonarTrackModel s, ShipTrackSegment p, out float startTypeTextureCoord, out float endTypeTextureCoord, out float offsetEndTextureCoord, out float offsetTextureCoord, out int byteIndexInProxyImage, out int proxyImageIndex)

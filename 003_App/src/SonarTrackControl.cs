@@ -377,7 +377,7 @@ public abstract class SonarTrackControl : FrameworkElement
         }
         else
         {
-            foreach (SonarSample sample in GetChannelViewModel().TrackChannel.oic())
+            foreach (SonarSample sample in GetChannelViewModel().TrackChannel.GetPoints())
                 GetChartItems().Add(SonarPaneFactory.CreateSonarPane(this, sample, GetChannelViewModel()));
         }
 

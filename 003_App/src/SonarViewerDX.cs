@@ -46,11 +46,11 @@ internal abstract class SonarTrackRendererBase : VisualAssetBase, IRenderable
         // Skipped for an empty track, which keeps the default 10 ms interval.
         if (trackChannel.GetPoints().Count > 0)
         {
-            var pings = trackChannel.GetPoints().Sum(x => x.NumSamples);
+            var pings = trackChannel.GetPoints().Sum(x => x.RecordCount);
             // Frame interval is 1000 divided by the average time per sample across all points.
             // Example: 2000 samples over 10000 time units gives 5 per sample and 200 ms. Equal
             // first and last times give an interval of zero.
-            frameIntervalMs = 1000.0 / ((trackChannel.GetPoints()[trackChannel.GetPoints().Count - 1].LatestEventTime - trackChannel.GetPoints()[0].EarliestEventTime) / pings);
+            frameIntervalMs = 1000.0 / ((trackChannel.GetPoints()[trackChannel.GetPoints().Count - 1].EndTime - trackChannel.GetPoints()[0].StartTime) / pings);
         }
 
         _deviceState = new GraphicsDeviceState(false, false);

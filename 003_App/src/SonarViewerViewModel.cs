@@ -121,17 +121,17 @@ public sealed class SonarViewerViewModel : ViewModelBase2
                     var sas_model = Track.GetSecondaryData();
 
                     // Starboard samples are kept as they are. Each port sample is cloned with its
-                    // distance negated into PortDistance and Distance zeroed, so one list carries
-                    // both sides. For example, a port sample at distance 12 becomes PortDistance
-                    // -12 and Distance 0.
+                    // far range negated into MinRange and MaxRange zeroed, so one list carries
+                    // both sides. For example, a port sample reaching 12 becomes MinRange -12 and
+                    // MaxRange 0.
                     portal_copy = new List<SonarSample>();
                     portal_copy.AddRange(Track.GetChannels()[eSonarChannel.Starboard].GetPoints());
 
                     foreach (SonarSample port_to_star_i in Track.GetChannels()[eSonarChannel.Portal].GetPoints())
                     {
                         var pti_clone = port_to_star_i.Clone();
-                        pti_clone.PortDistance = pti_clone.Distance * -1d;
-                        pti_clone.Distance = 0d;
+                        pti_clone.MinRange = pti_clone.MaxRange * -1d;
+                        pti_clone.MaxRange = 0d;
                         portal_copy.Add(pti_clone);
                     }
 

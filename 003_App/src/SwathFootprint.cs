@@ -150,12 +150,12 @@ public sealed class SwathFootprint
     #region helper methods
 
     /// <summary>
-    /// Width is the absolute gap between the owner's mwm and mwl, so it is never negative whichever
+    /// Width is the absolute gap between the owner's MaxRange and MinRange, so it is never negative whichever
     /// is larger.
     /// </summary>
     public double GetSwathWidth()
     {
-        return Math.Abs(GetOwnerContext().mwm - GetOwnerContext().mwl);
+        return Math.Abs(GetOwnerContext().MaxRange - GetOwnerContext().MinRange);
     }
 
     /// <summary>
@@ -174,7 +174,7 @@ public sealed class SwathFootprint
         SetSwathSize(new Size(extent_wdith_px, distance_from_start));
 
 
-        if (Channel == eSonarChannel.Left)
+        if (Channel == eSonarChannel.SidescanPort)
             extent_wdith_px *= -1;
 
         double east1Lat, east1Long;
@@ -215,7 +215,7 @@ public sealed class SwathFootprint
 
         // Left channel goes out at bearing minus 90 with a positive width, rather than the
         // negative width used in ComputeExtent; both reach the same side.
-        if (Channel == eSonarChannel.Left)
+        if (Channel == eSonarChannel.SidescanPort)
         {
             double pt1x_lat, pt1x_long;
 

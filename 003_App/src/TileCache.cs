@@ -102,7 +102,7 @@ public sealed class TileCache
         upperLevel = upper_level;
         List<SonarSample> captions_to_get = new List<SonarSample>( );
         // Chooses samples whose level range overlaps [lower_level, upper_level].
-        foreach( var x in samples.Where(c => c.mwj <= upper_level && c.mwk >= lower_level))
+        foreach( var x in samples.Where(c => c.StartTime <= upper_level && c.EndTime >= lower_level))
         {
             if( !GetSlotMap( ).ContainsKey( x ) )
             {
@@ -127,7 +127,7 @@ public sealed class TileCache
                     {
                         // Raises the event only when the sample still overlaps the levels captured
                         // when this load was queued; the continuation runs on the calling context.
-                        if (x.mwj <= upper_level && x.mwk >= lower_level)
+                        if (x.StartTime <= upper_level && x.EndTime >= lower_level)
                         {
                             updated(this, new EventArgs());
                         }
@@ -159,8 +159,8 @@ public sealed class TileCache
             {
                 recentSlots.Touch( caption );
                 u1 = 1.0f;
-                // u2 is the sample's mwo value divided by bytes per pixel.
-                u2 = ( float ) caption.mwo / ( float ) bytesPerPixel;
+                // u2 is the sample's RecordCount divided by bytes per pixel.
+                u2 = ( float ) caption.RecordCount / ( float ) bytesPerPixel;
 
                 return true;
             }
@@ -250,7 +250,7 @@ public sealed class TileCache
     }
     private byte[] ReadCaptionData( SonarSample caption )
     {
-        var png = FileLocator.lsj( caption.mwi, sonarFile.FullFilename );
+        var png = FileLocator.lsj( caption.FileName, sonarFile.FullFilename );
         // Null when no file is found; that entry then stays pending.
         return png?.cwy( caption, tileSize, bytesPerPixel );
     }

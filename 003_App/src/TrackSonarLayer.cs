@@ -58,7 +58,7 @@ internal sealed class TrackSonarLayer : SonarTrackRendererBase
         var selectedTimeMin = (int)Math.Round(trackInfo.SonarViewerViewModel.Position - trackInfo.Width_ms);
         var selectedTimeMax = (int)Math.Round(trackInfo.SonarViewerViewModel.Position);
         List<SonarEcho> gpsData = new List<SonarEcho>();
-        foreach (var b in trackChannel.GetPoints().Where(a=>a.msStart<selectedTimeMax && a.msEnd> selectedTimeMin))
+        foreach (var b in trackChannel.GetPoints().Where(a=>a.StartTime<selectedTimeMax && a.EndTime> selectedTimeMin))
         {
             gpsData.AddRange(ConstructRectanglesFromGPSData(b));
         }
@@ -75,24 +75,24 @@ internal sealed class TrackSonarLayer : SonarTrackRendererBase
         float minRange0, maxRange;
         int gpsRange;
         trackDataSet.GetRangeFromGPSTrack(gpsTrack, out minRange0, out maxRange, out gpsRange);
-        var absDepthTrackMax = (float)Math.Max(Math.Abs(gpsTrack.MaximumDepth), Math.Abs(gpsTrack.MinimumDepth));
+        var absDepthTrackMax = (float)Math.Max(Math.Abs(gpsTrack.MaxRange), Math.Abs(gpsTrack.MinRange));
         var intensityPolygonList = new List<SonarEcho>();
-        for (int index = 0; index < gpsTrack.MaximumDepthRanges.Count; index++)
+        for (int index = 0; index < gpsTrack.Segments.Count; index++)
         {
             // Each range runs from its own start to the next entry's start. The last one falls
             // back to the per-ping maximum range and the sample's end time.
-            int initialDepth = gpsTrack.MaximumDepthRanges[index].Item1, minGpsVal = gpsTrack.MaximumDepthRanges[index].Item2, finalDepth = gpsTrack.MaxRangeCmPerPing, maxGpsVal = gpsTrack.msEnd;
-            if (index < gpsTrack.MaximumDepthRanges.Count - 1)
+            int initialDepth = gpsTrack.Segments[index].Item1, minGpsVal = gpsTrack.Segments[index].Item2, finalDepth = gpsTrack.RecordCount, maxGpsVal = gpsTrack.EndTime;
+            if (index < gpsTrack.Segments.Count - 1)
             {
-                finalDepth = gpsTrack.MaximumDepthRanges[index + 1].Item1;
-                maxGpsVal = gpsTrack.MaximumDepthRanges[index + 1].Item2;
+                finalDepth = gpsTrack.Segments[index + 1].Item1;
+                maxGpsVal = gpsTrack.Segments[index + 1].Item2;
             }
             float minLocation = minGpsVal/1000f;
             float maxLocation = maxGpsVal/1000f;
             // Scales a depth from the per-ping centimetre range into the range reported for the
             // track. With a 5000 cm ping range and a 40 maximum range, 2500 becomes 20.
-            float toBottom = initialDepth/(float)gpsTrack.MaxRangeCmPerPing*maxRange;
-            float toBottomMax = finalDepth/(float)gpsTrack.MaxRangeCmPerPing*maxRange;
+            float toBottom = initialDepth/(float)gpsTrack.RecordCount*maxRange;
+            float toBottomMax = finalDepth/(float)gpsTrack.RecordCount*maxRange;
             // Both channels build the same quad. Only the range coordinate swaps between the inner
             // and outer edges, mirroring the shading direction; channels other than port and
             // starboard add nothing.
@@ -100,17 +100,17 @@ internal sealed class TrackSonarLayer : SonarTrackRendererBase
             {
                 case eSonarChannel.PORT:
                     intensityPolygonList.Add(new SonarEcho(gpsRange, minLocation, ePortStarboard.PORT,
-                        new VertexData2(NormalizedPortLocation(gpsTrack.MinimumDepth), NormalizedStarboardLocation(maxGpsVal), 0f, minRange0, toBottomMax, gpsRange, maxLocation, absDepthTrackMax, 0f),
-                        new VertexData2(NormalizedPortLocation(gpsTrack.MaximumDepth), NormalizedStarboardLocation(maxGpsVal), 0f, 0f, toBottomMax, gpsRange, maxLocation, absDepthTrackMax, 0f),
-                        new VertexData2(NormalizedPortLocation(gpsTrack.MaximumDepth), NormalizedStarboardLocation(minGpsVal), 0f, 0f, toBottom, gpsRange, minLocation, absDepthTrackMax, 0f),
-                        new VertexData2(NormalizedPortLocation(gpsTrack.MinimumDepth), NormalizedStarboardLocation(minGpsVal), 0f, minRange0, toBottom, gpsRange, minLocation, absDepthTrackMax, 0f)));
+                        new VertexData2(NormalizedPortLocation(gpsTrack.MinRange), NormalizedStarboardLocation(maxGpsVal), 0f, minRange0, toBottomMax, gpsRange, maxLocation, absDepthTrackMax, 0f),
+                        new VertexData2(NormalizedPortLocation(gpsTrack.MaxRange), NormalizedStarboardLocation(maxGpsVal), 0f, 0f, toBottomMax, gpsRange, maxLocation, absDepthTrackMax, 0f),
+                        new VertexData2(NormalizedPortLocation(gpsTrack.MaxRange), NormalizedStarboardLocation(minGpsVal), 0f, 0f, toBottom, gpsRange, minLocation, absDepthTrackMax, 0f),
+                        new VertexData2(NormalizedPortLocation(gpsTrack.MinRange), NormalizedStarboardLocation(minGpsVal), 0f, minRange0, toBottom, gpsRange, minLocation, absDepthTrackMax, 0f)));
                     break;
                 case eSonarChannel.STARBOARD:
                     intensityPolygonList.Add(new SonarEcho(gpsRange, minLocation, ePortStarboard.PORT,
-                        new VertexData2(NormalizedPortLocation(gpsTrack.MinimumDepth), NormalizedStarboardLocation(maxGpsVal), 0f, 0f, toBottomMax, gpsRange, maxLocation, absDepthTrackMax, 0f),
-                        new VertexData2(NormalizedPortLocation(gpsTrack.MaximumDepth), NormalizedStarboardLocation(maxGpsVal), 0f, minRange0, toBottomMax, gpsRange, maxLocation, absDepthTrackMax, 0f),
-                        new VertexData2(NormalizedPortLocation(gpsTrack.MaximumDepth), NormalizedStarboardLocation(minGpsVal), 0f, minRange0, toBottom, gpsRange, minLocation, absDepthTrackMax, 0f),
-                        new VertexData2(NormalizedPortLocation(gpsTrack.MinimumDepth), NormalizedStarboardLocation(minGpsVal), 0f, 0f, toBottom, gpsRange, minLocation, absDepthTrackMax, 0f)));
+                        new VertexData2(NormalizedPortLocation(gpsTrack.MinRange), NormalizedStarboardLocation(maxGpsVal), 0f, 0f, toBottomMax, gpsRange, maxLocation, absDepthTrackMax, 0f),
+                        new VertexData2(NormalizedPortLocation(gpsTrack.MaxRange), NormalizedStarboardLocation(maxGpsVal), 0f, minRange0, toBottomMax, gpsRange, maxLocation, absDepthTrackMax, 0f),
+                        new VertexData2(NormalizedPortLocation(gpsTrack.MaxRange), NormalizedStarboardLocation(minGpsVal), 0f, minRange0, toBottom, gpsRange, minLocation, absDepthTrackMax, 0f),
+                        new VertexData2(NormalizedPortLocation(gpsTrack.MinRange), NormalizedStarboardLocation(minGpsVal), 0f, 0f, toBottom, gpsRange, minLocation, absDepthTrackMax, 0f)));
                     break;
             }
         }

@@ -20,7 +20,7 @@ public sealed class PortSwathGeometry : ShipTrackSegment
         double endTime)
         : base(sonarSample, transectID, scanID, ePortStarboard.Port,
                trackInterpolator, flipNW, scanSmoothing, subd, startTime, endTime) { }
-    protected override void RecacheGeometry(bool createQuad = true)
+    protected override void Initialize(bool createQuad = true)
     {
         // Heading and position are sampled at time plus GetDepth(), so both ends use the same
         // shifted times.
@@ -59,7 +59,7 @@ public sealed class StarboardSwathGeometry : ShipTrackSegment
         double endTime)
         : base(sonarSample, transectID, scanID, ePortStarboard.Starboard,
                trackInterpolator, flipNW, scanSmoothing, subd, startTime, endTime) { }
-    protected override void RecacheGeometry(bool createQuad = true)
+    protected override void Initialize(bool createQuad = true)
     {
         var start_heading_rad = MathUtils.to_radians(GetProfile().GetHeadingOrBearing(StartTime + GetDepth()) + 90.0);
         var end_heading_rad = MathUtils.to_radians(GetProfile().GetHeadingOrBearing(EndTime + GetDepth()) + 90.0);

@@ -391,15 +391,15 @@ public sealed class SegmentBuilder {
 		Stopwatch stopwatch = new Stopwatch ();
 		stopwatch.Start ();
 		foreach (SonarSample sample in trackData) {
-			int segmentStart = sample.StartIndex;
-			int lastBreak = sample.StartIndex;
+			int segmentStart = sample.StartTime;
+			int lastBreak = sample.StartTime;
 			// Passing port shifts every lookup index by that amount, for both the initial heading
 			// and the sampled headings.
 			double lastHeading = soundingData.GetHeadingOrBearing (segmentStart + port);
 			// Headings are sampled every 100 indices. A segment ends at a turn of more than 2
 			// degrees or after more than 2000 samples. With DirectX either condition is enough;
 			// without it both must hold, which gives longer segments.
-			for (int i = sample.StartIndex; i < sample.EndIndex; i += 100) {
+			for (int i = sample.StartTime; i < sample.EndTime; i += 100) {
 				double heading = soundingData.GetHeadingOrBearing (i + port);
 				double headingChange = Math.Abs (heading - lastHeading);
 				if (headingChange > 180.0) {
@@ -417,9 +417,9 @@ public sealed class SegmentBuilder {
 					lastBreak = i;
 				}
 			}
-			// The tail from the last break up to EndIndex is always emitted unless it is empty.
-			if (segmentStart != sample.EndIndex) {
-				GetSegments ().Add (SegmentBuilder.CreateSegment (sample, segmentStart, sample.EndIndex, soundingData, acrossTrack, port, (float)lastHeading, SidescanRange.MaxValue, SidescanRange.MaxValue));
+			// The tail from the last break up to EndTime is always emitted unless it is empty.
+			if (segmentStart != sample.EndTime) {
+				GetSegments ().Add (SegmentBuilder.CreateSegment (sample, segmentStart, sample.EndTime, soundingData, acrossTrack, port, (float)lastHeading, SidescanRange.MaxValue, SidescanRange.MaxValue));
 			}
 		}
 		GetSegments ().Sort ((ShipTrackSegment first, ShipTrackSegment second) => first.StartTime.CompareTo (second.StartTime));

@@ -17,14 +17,14 @@ namespace Views
             _channel = info.Channel;
             // Pings are summed over every point, giving the total count even when the set is empty
             // (0).
-            var packets = info.GetPoints().Sum(x => x.Pings);
+            var packets = info.GetPoints().Sum(x => x.RecordCount);
             _pingCount = packets;
             // With no points, rate stays 0 and frequency stays null, so both bindings show nothing
             // useful.
             if (info.GetPoints().Count > 0)
             {
-                var span = info.GetPoints()[info.GetPoints().Count - 1].LatestTimeStamp -
-                           info.GetPoints()[0].EarliestTimeStamp;
+                var span = info.GetPoints()[info.GetPoints().Count - 1].EndTime -
+                           info.GetPoints()[0].StartTime;
                 // Span is in milliseconds: 500 pings over 2000 ms gives 250 per second. A zero
                 // span gives infinity, or NaN when there are no pings.
                 _pingRate = packets / (span / 1000f);
