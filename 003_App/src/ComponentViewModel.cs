@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Media;
 using LorroZo.Models.ProjectLayers;
-using LorroZo.Models.ProjectLayers.MapLayer;
+using static LorroZo.Models.ProjectLayers.MapLayer;
 
 public abstract class ComponentViewModel : MapLayerComponentBase
 {
@@ -41,7 +41,7 @@ public abstract class ComponentViewModel : MapLayerComponentBase
 		set
 		{
 			isEditing = value;
-			RaisePropertyChanged(StringTable.Lookup(303843635));
+			OnPropertyChanged(StringTable.Lookup(303843635));
 		}
 	}
 
@@ -61,12 +61,10 @@ public abstract class ComponentViewModel : MapLayerComponentBase
 		: base(component)
 	{
 		style = new LayerContext(parentStyle, component.Style, colourScheme, scale);
-		Style.AddChangedHandler(new EventHandler<EventArgs>(delegate
+		Style.StyleChanged += new EventHandler<EventArgs>(delegate
 		{
 			OnExtentChanged();
 			LayerStyleExport.SaveLayerStyle(WorkspaceManager.Instance.DB, component);
-		}));
+		});
 	}
-
-	public abstract void ApplyToGroup(IEnumerable<ComponentViewModel> items);
 }

@@ -40,6 +40,6 @@ public sealed class IsobathVisual : PolygonLayer
         int count = components.Count();
         // Pluralises only when count is above one, so zero gives "0 Isobath".
         DragText = string.Format("{0} Isobath{1}", count, count > 1 ? "s" : string.Empty);
-        RaisePropertyChanged("DragText");
+        OnPropertyChanged("DragText");
     }
 }

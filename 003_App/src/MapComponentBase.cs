@@ -3,9 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using LorroZo.Core.Geo.Geometry;
 using LorroZo.Models;
-using LorroZo.Models.ProjectLayers.MapLayer;
+using static LorroZo.Models.ProjectLayers.MapLayer;
 using LorroZo.Core;
-using LorroZo.Core.Enums;
 
 public class MapComponentBase : ComponentViewModel
 {
@@ -22,7 +21,7 @@ public class MapComponentBase : ComponentViewModel
 		var ct = selectedComponents.Count();
 		DragText = string.Format(SR.MapLayer_UpdateDragText, ct, ct > 1 ? SR.Points : string.Empty);
 
-		RaisePropertyChanged(() => DragText);
+		OnPropertyChanged(nameof(DragText));
 	}
 
 	public double Latitude
@@ -33,10 +32,10 @@ public class MapComponentBase : ComponentViewModel
 		set
 			{
 				Point.Latitude = value;
-				RaisePropertyChanged(() => Latitude);
+				OnPropertyChanged(nameof(Latitude));
 				// Also notifies the string-sorting property, which is not raised automatically
 				// when Latitude changes.
-				RaisePropertyChanged("LatitudeStringSorting");
+				OnPropertyChanged("LatitudeStringSorting");
 			}
 	}
 
@@ -48,10 +47,10 @@ public class MapComponentBase : ComponentViewModel
 		set
 			{
 				Point.Longitude = value;
-				RaisePropertyChanged(() => Longitude);
+				OnPropertyChanged(nameof(Longitude));
 				// Also notifies the string-sorting property, which is not raised automatically
 				// when Longitude changes.
-				RaisePropertyChanged("LongitudeStringSorting");
+				OnPropertyChanged("LongitudeStringSorting");
 			}
 	}
 

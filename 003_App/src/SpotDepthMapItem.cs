@@ -40,9 +40,9 @@ public sealed class SpotDepthMapItem : MapComponentBase
         set
         {
             SpotDepth.SetDepth(value);
-            RaisePropertyChanged("Depth");
-            RaisePropertyChanged("DepthInUnitString");
-            RaisePropertyChanged("DepthInUnit");
+            OnPropertyChanged("Depth");
+            OnPropertyChanged("DepthInUnitString");
+            OnPropertyChanged("DepthInUnit");
             this.OnTriangulationCalculationRedraw();
         }
     }
@@ -66,7 +66,7 @@ public sealed class SpotDepthMapItem : MapComponentBase
         int count = hitTestResults.Count();
         DragText = string.Format("Drag {0} Spot Depth{1}",count,count > 1 ? "s":string.Empty);
 
-        RaisePropertyChanged("DragText");
+        OnPropertyChanged("DragText");
     }
 
     /// <summary>

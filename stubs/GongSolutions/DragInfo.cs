@@ -6,6 +6,12 @@ namespace GongSolutions.Wpf.DragDrop
     public interface IDragInfo
     {
         DragDropEffects Effects { get; set; }
+
+        object Data { get; set; }
+
+        object SourceItem { get; }
+
+        System.Collections.IEnumerable SourceItems { get; }
     }
 
     public class DefaultDragHandler
