@@ -6,9 +6,9 @@ using Views;
 public sealed class WaypointRegrouper : AssetItem
 {
     /// <summary>
-    /// Groups the waypoints by their route in item order and hands each route its list. Routes with
-    /// no waypoint here are left untouched. Every item must be a VisualAssetWaypoint, or Cast
-    /// throws.
+    /// Groups the waypoints by their route in item order and deletes each group from its route as
+    /// one undo step; the delete dialog has asked already. Every item must be a
+    /// VisualAssetWaypoint, or Cast throws.
     /// </summary>
     public override void Update()
     {
@@ -23,7 +23,7 @@ public sealed class WaypointRegrouper : AssetItem
         }
         foreach (var group in groups)
         {
-            group.Key.SetWaypoints(group.Value);
+            group.Key.DeleteWaypoints(group.Value);
         }
     }
 }

@@ -128,7 +128,7 @@ namespace Views
                             this.OnPropertyChanged("Extent");
                         });
 
-            EventRegistry.AddMediaChangedListener(this._mediaChangedWeakEventHandler);
+            GlobalEventHub.Register2(this._mediaChangedWeakEventHandler);
         }
 
         /// <summary>
@@ -238,17 +238,15 @@ namespace Views
                     });
 
                     cm.Items.Add(new Separator());
-                    List<IDeletable> wpCollections = new List<IDeletable>();
+                    List<NamedRecord> wpCollections = new List<NamedRecord>();
                     foreach (WaypointViewModel wp in this.SelectedWaypoints)
                     {
-                        // This cast throws if a selected waypoint's model does not implement
-                        // IDeletable.
-                        wpCollections.Add((IDeletable)wp.Model);
+                        wpCollections.Add((NamedRecord)wp.Model);
                     }
                     cm.Items.Add(new MenuItem()
                     {
                         Header = "_Mark selected waypoints as Thumbnail",
-                        Command = new RelayCommand((c) => ExportService.MarkAsThumbnail(wpCollections, null)),
+                        Command = new RelayCommand((c) => ItemActionCommand.ExecuteForItems(wpCollections, null)),
                         Icon = new Image() { Source = new BitmapImage(new Uri("pack://application:,,,/BraleZo.GUI;component/Resources/Thumbnail.png")), Height = 16, Width = 16 }
                     });
                     cm.Items.Add(new Separator());
@@ -738,7 +736,7 @@ namespace Views
             if (selectedTreeviewItem != null)
             {
                 // Single deletes go through the global undo manager so they can be undone.
-                WaypointLayerViewModel.GetUndoManager().Execute(new WaypointSelectionUndo(this.Model, selectedTreeviewItem.Model));
+                WaypointLayerViewModel.GetUndoManager().Execute(new WaypointDeleteAction(this.Model, selectedTreeviewItem.Model));
             }
         }
 
@@ -755,7 +753,7 @@ namespace Views
             // so a single undo restores them together.
             if (cmds.Count > 0)
             {
-                WaypointLayerViewModel.GetUndoManager().Execute(new DeleteWaypointsUndo(this.Model, cmds));
+                WaypointLayerViewModel.GetUndoManager().Execute(new WaypointCollectionSync(cmds));
             }
         }
 
@@ -772,7 +770,7 @@ namespace Views
             e.MaxLongitude = selectedTreeviewItem.Model.Longitude + margin;
             e.MinLatitude = selectedTreeviewItem.Model.Latitude - margin;
             e.MaxLatitude = selectedTreeviewItem.Model.Latitude + margin;
-            master.SetMapExtents(null, e);
+            master.SelectAndFrame(null, e);
         }
 
         private void DeleteWaypointCommand_Execute(object param)
