@@ -42,7 +42,7 @@ public sealed class BackgroundImageLayerViewModel : SelectableItem
     public override void Edit()
     {
         MainViewHost.Instance.ActiveViewModel =
-            BaseViewModel.GetViewModel(BackgroundImage, true);
+            MainViewModel.FindViewModel(BackgroundImage, true);
     }
 
     public bool Show

@@ -65,7 +65,7 @@ public sealed class BackgroundImageTreeItem : TreeNodeViewModel
     protected void ShowInMasterView()
     {
         MainViewHost.Instance.ActiveViewModel = Views.MainViewModel.Instance.MasterViewViewModel;
-        Views.MainViewModel.Instance.MasterViewViewModel.qyz(Model, (Model as BackgroundImage).Extent);
+        Views.MainViewModel.Instance.MasterViewViewModel.SelectAndFrame(Model, (Model as BackgroundImage).Extent);
     }
     public override object ToolTipValue =>   new Image() { Source = VisualAssetImageFactory.GetVisualImageSource(Model) };
 

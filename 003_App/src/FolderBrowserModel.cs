@@ -207,7 +207,7 @@ public sealed class FolderBrowserModel : ViewModelBase2, IDropTarget, IDragSourc
         // view in turn, so the last one ends up shown.
         foreach (TreeNodeViewModel item in SelectedItems.Where(a => (!(a is WorkspaceFolderNode) && a.ShowEdit)))
         {
-            MainViewHost.Instance.ActiveViewModel = WorkspaceViewModel.FromModel(item.Model, true);
+            MainViewHost.Instance.ActiveViewModel = MainViewModel.FindViewModel(item.Model, true);
         }
     }
 

@@ -19,12 +19,12 @@ internal sealed class ItemActionCommand : System.Windows.Input.ICommand
     /// <summary>
     /// Wraps a single item into a list. The list method currently does nothing.
     /// </summary>
-    public static void ExecuteForItem(NamedRecord item, ExportProgress progress)
+    public static void ExecuteForItem(NamedRecord item, ProgressReport progress)
     {
         ExecuteForItems(new List<NamedRecord>() { item }, progress);
     }
 
-    public static void ExecuteForItems(List<NamedRecord> items, ExportProgress progress)
+    public static void ExecuteForItems(List<NamedRecord> items, ProgressReport progress)
     {
     }
 }

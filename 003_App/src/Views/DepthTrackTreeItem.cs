@@ -110,7 +110,7 @@ namespace Views
         {
 
             MainViewHost.Instance.ActiveViewModel = MainViewModel.Instance.MasterViewViewModel;
-            MainViewModel.Instance.MasterViewViewModel.RenderAssetAsync(Model, ((GPSDepthTrack)Model).Extent);
+            MainViewModel.Instance.MasterViewViewModel.SelectAndFrame(Model, ((GPSDepthTrack)Model).Extent);
         }
 
     }

@@ -55,7 +55,7 @@ namespace Views
             // The region select toolbar opens only when a finished selection holds at least one
             // multi-selected asset, and closes again when it holds none.
             VisualProvider.GeoPlotterVisualSelectionComplete += (_, __) =>
-            { OpenRegionSelectToolbar = VisualProvider.SelectionManager.GetMultiSelectedAssets().Count > 0; };
+            { OpenRegionSelectToolbar = VisualProvider.SelectionManager.GetSelectedAssets().Count > 0; };
 
             // The waypoint layer shares the plotter's selection manager, so map clicks and the
             // waypoint pane work on the same selection.
@@ -64,7 +64,7 @@ namespace Views
             VisualProvider.SelectionManager.WaypointViewModelManager = WaypointViewModelManager;
             // Adding the track collection to the over layers lets the selection manager hit-test
             // tracks as well as waypoints.
-            VisualProvider.SelectionManager.GetOverLayers().Add(AssetHolder);
+            VisualProvider.SelectionManager.GetAssetGroups().Add(AssetHolder);
             VisualProvider.SelectionManager.MultiSelectionManager.PropertyChanged +=
                 MultiSelectionManager_PropertyChanged;
 
@@ -131,7 +131,7 @@ namespace Views
         /// </summary>
         private void CopySelectionToClipboard()
         {
-            var selection = VisualProvider.SelectionManager.MultiSelectionManager.GetSelectedAssets();
+            var selection = VisualProvider.SelectionManager.MultiSelectionManager.GetSelectedItems();
 
             if (VisualProvider.SelectionManager.SelectedAsset != null)
             {
@@ -145,11 +145,11 @@ namespace Views
 
             var tracks = selection.OfType<GPSDepthTrack>().ToList();
             if (tracks.Count > 0)
-                ExportGuard.CopyToClipboard(tracks, typeof(GPSDepthTrack));
+                ClipboardObjectStore.Store(typeof(GPSDepthTrack), tracks);
 
             var waypoints = selection.OfType<Waypoint>().ToList();
             if (waypoints.Count > 0)
-                ExportGuard.CopyToClipboard(waypoints, typeof(Waypoint));
+                ClipboardObjectStore.Store(typeof(Waypoint), waypoints);
         }
 
         private bool DeleteCommand_CanExecute()
@@ -223,7 +223,7 @@ namespace Views
                         || (vis is VisualAssetProjectAsset && ReferenceEquals((vis as VisualAssetProjectAsset).Project, asset)));
                     if (visAsset != null)
                     {
-                        VisualProvider.SelectionManager.SelectSingleAsset(visAsset, false, true);
+                        VisualProvider.SelectionManager.SelectAsset(visAsset, false, true);
                         return;
                     }
                 }
@@ -300,7 +300,7 @@ namespace Views
             {
                 if (VisualProvider.SelectionManager.MultiSelectionManager.TrackSelected && LicenseStatus.Instance.SideScanEnabled)
                 {
-                    return VisualProvider.SelectionManager.GetMultiSelectedAssets().Where(a => a is VisualAssetTrackAsset).Cast<VisualAssetTrackAsset>().Any(a => a.Track.HasSidescan);
+                    return VisualProvider.SelectionManager.GetSelectedAssets().Where(a => a is VisualAssetTrackAsset).Cast<VisualAssetTrackAsset>().Any(a => a.Track.HasSidescan);
                 }
 
                 return false;
@@ -349,7 +349,7 @@ namespace Views
         {
             get
             {
-                return new RelayCommand((o) => ItemActionCommand.ExecuteForItems(VisualProvider.SelectionManager.MultiSelectionManager.GetSelectedAssets(), null));
+                return new RelayCommand((o) => ItemActionCommand.ExecuteForItems(VisualProvider.SelectionManager.MultiSelectionManager.GetSelectedItems(), null));
             }
         }
 

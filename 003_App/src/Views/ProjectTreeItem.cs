@@ -53,7 +53,7 @@ namespace Views
             MainViewHost.Instance.ActiveViewModel = MainViewModel.Instance.MasterViewViewModel;
             // The depth grid extent is used when a grid with an extent exists; otherwise the
             // project's own extent is used.
-            MainViewModel.Instance.MasterViewViewModel.RenderAssetAsync(Model, (Model as Project).DepthGrid?.Extent != null ? (Model as Project).DepthGrid.Extent : (Model as Project).Extent);
+            MainViewModel.Instance.MasterViewViewModel.SelectAndFrame(Model, (Model as Project).DepthGrid?.Extent != null ? (Model as Project).DepthGrid.Extent : (Model as Project).Extent);
         }
 
       

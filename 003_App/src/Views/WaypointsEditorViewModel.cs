@@ -772,7 +772,7 @@ namespace Views
             e.MaxLongitude = selectedTreeviewItem.Model.Longitude + margin;
             e.MinLatitude = selectedTreeviewItem.Model.Latitude - margin;
             e.MaxLatitude = selectedTreeviewItem.Model.Latitude + margin;
-            master.SetMapExtents(null, e);
+            master.SelectAndFrame(null, e);
         }
 
         private void DeleteWaypointCommand_Execute(object param)
