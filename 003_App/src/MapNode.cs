@@ -66,7 +66,7 @@ public sealed class MapNode : SelectableItem
 
     public override void Edit()
     {
-        MainViewHost.Instance.ActiveViewModel = WorkspaceViewModel.FromModel(Map, true);
+        MainViewHost.Instance.ActiveViewModel = MainViewModel.FindViewModel(Map, true);
     }
 
     public override IEnumerable<object> ProvideMenuItems()
@@ -82,14 +82,14 @@ public sealed class MapNode : SelectableItem
             new MenuItem()
             {
                 Header = "Save",
-                Command = new RelayCommand(param => WorkspaceManager.Instance.DeleteAssets( new List<UserMap>() { Map }, true)),
+                Command = new RelayCommand(SaveCommandExecuted),
                 Icon = new Image() { Source = new BitmapImage(new System.Uri(@"Icons/save.png", System.UriKind.Relative)), Height = 16, Width = 16 }
             },
             new Separator(),
             new MenuItem()
             {
                 Header = "Delete",
-                Command = new RelayCommand(DeleteCommandExecuted),
+                Command = new RelayCommand(param => WorkspaceManager.Instance.DeleteAssets( new List<UserMap>() { Map }, true)),
                 Icon = new Image(){ Source = new BitmapImage(new System.Uri(@"Icons/delete.png", System.UriKind.Relative)), Height = 16, Width = 16 }
             }
         };
@@ -100,9 +100,9 @@ public sealed class MapNode : SelectableItem
         Edit();
     }
 
-    private void DeleteCommandExecuted(object param)
+    private void SaveCommandExecuted(object param)
     {
-        // Deletion goes through the shared item action with no extra parameter.
+        // Saving goes through the shared item action with no extra parameter.
         ItemActionCommand.ExecuteForItem(Map, null);
     }
 }
