@@ -156,7 +156,7 @@ public sealed class WorkspaceManager : ViewModelBase2
     {
         // Strategies and live data are torn down before the asset lists are cleared, so that
         // nothing holds on to records that are being removed.
-        MainViewHost.Instance.DestroyStrategies();
+        MainViewHost.Instance.CloseAll();
         MainViewModel.DeleteAllLiveData();
 
         var feedbackTypes = new List<Type>()
@@ -268,7 +268,7 @@ public sealed class WorkspaceManager : ViewModelBase2
 
         if (graphic != null)
         {
-            MainViewHost.Instance.RemoveGraphic(graphic);
+            MainViewHost.Instance.RemoveViewModel(graphic);
 
         }
 

@@ -193,7 +193,7 @@ namespace Views
             this.Model = model;
             this.assets = new AssetCollectionSet();
             // The image controller supplies the extent used by the plotter.
-            this.assets.AddController(50, new BackgroundImageVisualController(this)
+            this.assets.Add(50, new BackgroundImageVisualController(this)
             {
                 ExtentProvider = true
             });
