@@ -2,6 +2,7 @@
 
 using System.Collections.Generic;
 using LorroZo.Models;
+using LorroZo.Models.Serialization;
 
 #endregion
 
@@ -11,9 +12,9 @@ public sealed class AssignPointsToTrack : UndoableAction
 	{
 		SetExecuteHandler(delegate
 		{
-			// Reassigns the points to the track through the database service only; no in-memory
-			// model is changed here.
-			new DepthDataService(WorkspaceManager.Instance.DB).DepthPoints_Update(track, points);
+			// Writes the points, with their hardness values, to the track's rows; no in-memory model
+			// is changed here.
+			new GPSDepthTrackSerializer(WorkspaceManager.Instance.DB).InsertTrackPointsAndHardness(track, points);
 		});
 	}
 }

@@ -116,7 +116,7 @@ public sealed class TrackPointBatcher
         }
 
         if(PublishingList.Count > 0)
-            new DepthTrackPointsUpdate(Track, PublishingList).GetDeferralAction()();
+            new AssignPointsToTrack(Track, PublishingList).getExecute()();
     }
 
     /// <summary>
