@@ -63,7 +63,7 @@ public sealed class OpenProjectCommand : ICommand
         // The reloaded project is registered with the workspace before its view model becomes the
         // active view.
         WorkspaceManager.Instance.AddAsset(project);
-        MainViewHost.Instance.ActiveViewModel = ProjectViewModelFactory.Create(project, true);
+        MainViewHost.Instance.ActiveViewModel = MainViewModel.FindViewModel(project, true);
         return project;
     }
 }

@@ -56,7 +56,7 @@ public sealed class SidescanMosaicDropHandler : DefaultDropHandler
             new AddSidescanSegments(
                 this.mosaicViewModel.Mosaic,
                 tracks.Select(t => SidescanTrackView.FromTrack(t, this.mosaicViewModel.Mosaic))
-                ).GetExecuteHandler()();
+                ).getExecute()();
         }
     }
 }

@@ -223,7 +223,7 @@ public sealed class TrackContextMenuGenerator : ContextMenuGenerator
             }
             if (project_ != null)
             {
-                (Views.ProjectViewManager.ShowProject(project_, true) as ProjectViewModel)?.ContourMapViewModel.ProjectMapLayerManagerViewModel.CreateContours(tracks_);
+                (Views.MainViewModel.FindViewModel(project_, true) as ProjectViewModel)?.ContourMapViewModel.ProjectMapLayerManagerViewModel.CreateContours(tracks_);
             }
         }
     }

@@ -33,7 +33,7 @@ namespace Views
         private static readonly CreateUserMapCommand createUserMapCommand = new CreateUserMapCommand();
         private static readonly NewSidescanMosaicCommand newSidescanMosaicCommand = new NewSidescanMosaicCommand();
         private static readonly ItemActionCommand itemActionCommand = new ItemActionCommand();
-        private static readonly ShowDialogCommand dialogCommand = new ShowDialogCommand();
+        private static readonly ShowDialogCommand2 dialogCommand = new ShowDialogCommand2();
 
         private static ICommand _popOutCommand = null;
         private static ICommand _keyboardShortCutsCommand;
