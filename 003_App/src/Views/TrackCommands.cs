@@ -119,9 +119,9 @@ namespace Views {
                     }
                 }
 
-                // The cast assumes the view service returns a GpsDepthTrackViewModel for a depth
+                // The cast assumes the view service returns a LorroZo.ViewModels.GPSDepthTrackViewModel for a depth
                 // track; any other type fails on the next line.
-                GpsDepthTrackViewModel trackView = TrackViewService.ljo(track, true) as GpsDepthTrackViewModel;
+                LorroZo.ViewModels.GPSDepthTrackViewModel trackView = TrackViewService.ljo(track, true) as LorroZo.ViewModels.GPSDepthTrackViewModel;
                 trackView.VisualProvider.ShowBoatPosition = true;
                 trackView.VisualProvider.KeepBoatInView = true;
                 trackView.VisualProvider.ShowDataPanel = true;

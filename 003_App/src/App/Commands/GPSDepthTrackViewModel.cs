@@ -1,6 +1,8 @@
-namespace App.Commands
+namespace LorroZo.ViewModels
 {
-    using LorroZo;
+    using App.Commands;
+    using Views;
+    using LorroZo.ViewModels.Mosaic;
     using LorroZo.ViewModels.ViewModelStateSerializers;
     using LorroZo.Models.Mosaic;
     using System;
@@ -12,36 +14,35 @@ namespace App.Commands
     using System.Windows.Media.Imaging;
     using LorroZo.Models;
     using LorroZo.Models.Serialization;
-    using LorroZo.FileHandling.NativeImporters;
     using System.Windows.Controls;
     using System.Threading;
     using System.Windows.Media;
     using System.Xml;
     using System.Xml.Serialization;
 
-    public sealed class GPSDepthTrackViewModel : ViewModelBase, IDisplayable, IExtentSource
+    public sealed class GPSDepthTrackViewModel : ViewModelBase3, IDisplayable, IVisualProviderHost
     {
         DepthAdjusterViewModel _adjuster_vm;
         WaypointLayerViewModel _waypoint_viewmodel_manager;
         UndoRedoManager _undo_manager;
         readonly WeakEventListener<PropertyChangedEventArgs> _model_listener;
         readonly WeakEventListener<EventArgs> _modified_listener;
-        LayerCollection _layers;
+        AssetCollectionSet _layers;
         SidescanMosaicViewModel _sidescan_vm;
         bool _is_creating_tiled_mosaic;
         bool _sonar_pane_expanded;
         LorroZo.UserControls.GeoPlotterVisualProvider _visual_provider;
         HardnessViewModel _hardness_vm;
-        TrackPlayback _play_method;
+        GpsTrackPlayer _play_method;
         int _speed = 1;
         static WaitCallback _tile_task;
 
         public GPSDepthTrackViewModel(GPSDepthTrack track)
         {
             Model = track;
-            _layers = new LayerCollection();
+            _layers = new AssetCollectionSet();
             VisualProvider = new LorroZo.UserControls.GeoPlotterVisualProvider(_layers, true, 2, false, null) { ShowCrop = true };
-            track_point_display_vm = new TrackPointDisplayViewModel(track, UndoManager, VisualProvider, PaletteFactory.DefaultTrackPalette, _layers, null);
+            track_point_display_vm = new TrackPointsViewModel(track, UndoManager, VisualProvider, PaletteFactory.DefaultTrackPalette, _layers, null);
             _layers.Add(50, track_point_display_vm.visual_asset_collection_trackpoints);
             _waypoint_viewmodel_manager = new WaypointLayerViewModel(_layers, 900, VisualProvider.SelectionManager, false, null);
             VisualProvider.GeoPlotterVisualPinDropped += new PinDroppedHandler(WaypointViewModelManager.OnPinDropped);
@@ -52,7 +53,7 @@ namespace App.Commands
             PropertyChangedEventManager.AddListener(Model, _model_listener, string.Empty);
             _modified_listener = new WeakEventListener<EventArgs>(new EventHandler<EventArgs>(m_Model_Modified));
             EventHub.Subscribe(_modified_listener);
-            var tide_vm = new TideChartViewModel(Model.TimeZone, null);
+            var tide_vm = new TideControlViewModel(Model.TimeZone, null);
             // The tide range is null when the track has no start time or no tide info. Otherwise
             // it pads the track by one hour each side, so a track from 10:00 to 12:00 shows tide
             // from 09:00 to 13:00.
@@ -67,7 +68,7 @@ namespace App.Commands
             if (Model.SonarIndexEntries != null && Model.SonarIndexEntries.Count > 0 && EnsureSourceFilesExist(Model))
             {
                 HasSonar = true;
-                SonarViewerViewModel = new PositionInfo(this);
+                SonarViewerViewModel = new SonarViewerViewModel(this);
                 // HasSidescan on the model is not enough on its own. The view model is made only
                 // when the built mosaic has at least one segment, so SidescanMosaicViewModel can
                 // stay null.
@@ -90,20 +91,20 @@ namespace App.Commands
             }
         }
 
-        public PositionInfo SonarViewerViewModel { get; private set; }
+        public SonarViewerViewModel SonarViewerViewModel { get; private set; }
         public DepthAdjusterViewModel DepthAdjusterViewModel
         {
             get { return _adjuster_vm ?? (_adjuster_vm = new DepthAdjusterViewModel(Model)); }
         }
-        CentredTrackFollower _centred_follower;
+        VehiclePositionTracker _centred_follower;
         /// <summary>
         /// Only one follower is made; later calls while one is active do nothing.
         /// </summary>
-        internal void StartCentredFollow(LoadingBehavior manager, RotateTransform transform)
+        internal void StartCentredFollow(IHandlerStore manager, RotateTransform transform)
         {
             if (_centred_follower == null)
             {
-                _centred_follower = new CentredTrackFollower(VisualProvider, manager, transform) { KeepCentred = true };
+                _centred_follower = new VehiclePositionTracker(VisualProvider, manager, transform) { KeepCentred = true };
                 VisualProvider.AddVisualLayer(2000, _centred_follower);
             }
         }
@@ -133,7 +134,7 @@ namespace App.Commands
 
         }
 
-        public AssetCollection<ColorPalette> PaletteCollection
+        public NotifyingCollection<ColorPalette> PaletteCollection
         {
             get { return ShowSidescan ? SidescanMosaicViewModel.PaletteCollection : PaletteFactory.DepthPalettes; }
         }
@@ -154,7 +155,7 @@ namespace App.Commands
         }
 
 
-        public TrackPointDisplayViewModel track_point_display_vm { get; private set; }
+        public TrackPointsViewModel track_point_display_vm { get; private set; }
 
 
         bool _show_sidescan;
@@ -323,13 +324,13 @@ namespace App.Commands
             }
         }
 
-        public AssetCollection<NamedRecord> TideStations
+        public NotifyingCollection<NamedRecord> TideStations
         {
             get { return WorkspaceManager.Instance.WorkspaceAssets[typeof(TideStation)]; }
         }
 
-        TideChartViewModel _tc_vm;
-        public TideChartViewModel TideControlViewModel
+        TideControlViewModel _tc_vm;
+        public TideControlViewModel TideControlViewModel
         {
             get { return _tc_vm; }
             set
@@ -692,7 +693,7 @@ namespace App.Commands
             // is running.
             if (WorkspaceManager.Instance.LiveTrack != null && WorkspaceManager.Instance.LiveTrack.Track == Model)
                 return false;
-            return _play_method == null || !_play_method.IsPlaying();
+            return _play_method == null || !_play_method.IsRunning();
         }
         public ICommand Play
         {
@@ -721,7 +722,7 @@ namespace App.Commands
         void _stop()
         {
             if (_play_method != null)
-                _play_method.Stop();
+                _play_method.Pause();
         }
 
         void _reset()
@@ -746,7 +747,7 @@ namespace App.Commands
 
         public bool track_playing
         {
-            get { return _play_method != null && this._play_method.IsPlaying(); }
+            get { return _play_method != null && this._play_method.IsRunning(); }
         }
 
         void _play()
@@ -754,7 +755,7 @@ namespace App.Commands
             // The playback object is made once and reused, so Stop and Reset act on the same
             // instance. Later speed changes go through the Speed setter.
             if (_play_method == null)
-                this._play_method = new TrackPlayback(this.Model, Speed);
+                this._play_method = new GpsTrackPlayer(this.Model, Speed);
             PlaybackRegistry.SwitchToLayout(_play_method);
             PlaybackRegistry.NotifyMapsColumnVisibility(_play_method);
             _play_method.Play();
@@ -803,7 +804,7 @@ namespace App.Commands
             }
         }
         #endregion
-        public override string SaveViewState()
+        public override string serialize_state()
         {
             XmlSerializer s = new XmlSerializer(typeof(GPSDepthTrackStateSerializer));
             StringWriter sw = new StringWriter();
@@ -816,7 +817,7 @@ namespace App.Commands
             s.Serialize(sw, state);
             return sw.ToString();
         }
-        public override void RestoreViewState(string serializedstate)
+        public void RestoreViewState(string serializedstate)
         {
             XmlSerializer s = new XmlSerializer(typeof(GPSDepthTrackStateSerializer));
             StringReader sw = new StringReader(serializedstate);
