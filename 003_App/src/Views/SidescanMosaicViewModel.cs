@@ -13,19 +13,19 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using LorroZo.FileHandling.NativeImporters;
 using LorroZo.Models;
 using LorroZo.Models.Mosaic;
 using LorroZo.Models.Serialization;
 using LorroZo.Utils;
 using LorroZo.Core.Geo.Geometry;
+using Views;
 
-namespace Views
+namespace LorroZo.ViewModels.Mosaic
 {
     /// <summary>
     /// ViewModel for managing a SidescanMosaic.
     /// </summary>
-    public sealed class SidescanMosaicViewModel : ViewModelBase, IDisplayable, IExportable
+    public sealed class SidescanMosaicViewModel : ViewModelBase3, IDisplayable, IExportable
     {
 
         SidescanMosaic _Mosaic;
@@ -40,7 +40,7 @@ namespace Views
 
         WaypointLayerViewModel _waypointViewModelManager;
         
-        ChannelHost mWaveformManager;
+        SonarViewerViewModel mWaveformManager;
         UndoRedoManager _multipleEditsUndoManager;
         public UndoRedoManager UndoManager
         {
@@ -56,7 +56,7 @@ namespace Views
 
         MosaicProperties mProperties;
 
-        public SidescanMosaicViewModel(SidescanMosaic mosaic, AssetCollectionSet visualLayer = null, IVisualProvider manager = null, bool show = true, ChannelHost manager1 = null)
+        public SidescanMosaicViewModel(SidescanMosaic mosaic, AssetCollectionSet visualLayer = null, IVisualProvider manager = null, bool show = true, SonarViewerViewModel manager1 = null)
         {
             _Mosaic = mosaic;
             mWaveformManager = manager1;
@@ -618,6 +618,8 @@ namespace Views
 
 
 
+
+        public bool SegmentSelected => SelectedSegment != null;
 
         public SegmentViewModel SelectedSegment
         {
