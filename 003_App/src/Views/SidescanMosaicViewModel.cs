@@ -36,7 +36,7 @@ namespace LorroZo.ViewModels.Mosaic
         IVisualProvider _AssetManager;
         OverlayController _TileCache;
         ExtentSource _ExtentSource;
-        SegmentViewModel _SelectedSegment;
+        MosaicSegmentViewModel _SelectedSegment;
 
         WaypointLayerViewModel _waypointViewModelManager;
         
@@ -132,12 +132,12 @@ namespace LorroZo.ViewModels.Mosaic
                         if (e.OldItems != null)
                         {
                             foreach (var oldItem in e.OldItems)
-                                OnSegmentRemoved((SidescanSegment)oldItem);
+                                OnSegmentRemoved((SidescanTrackView)oldItem);
                         }
                         if (e.NewItems != null)
                         {
                             foreach (var newItem in e.NewItems)
-                                OnSegmentAdded((SidescanSegment)newItem);
+                                OnSegmentAdded((SidescanTrackView)newItem);
                         }
 
                         // Fallback if removed selected
@@ -377,7 +377,7 @@ namespace LorroZo.ViewModels.Mosaic
                 if (sonarFileIndices.Count == 0)
                 {
                     sonarFileIndices = new SonarIndexBuilder().GetSonarFileIndexEntriesFromBG(track, track.Filenames[(int)ChannelConverter.DepthProfileTypeToBGDataTypeMapping(type)], (int)ChannelConverter.DepthProfileTypeToBGDataTypeMapping(type), geometry);
-                    new GPSDepthTrackSerializer(WorkspaceManager.Instance.DB).SaveSonarFileIndices(sonarFileIndices, track.Id, track.Filenames[(int)ChannelConverter.DepthProfileTypeToBGDataTypeMapping(type)], (int)ChannelConverter.DepthProfileTypeToBGDataTypeMapping(type));
+                    new GPSDepthTrackSerializer(WorkspaceManager.Instance.DB).InsertSonarFile(sonarFileIndices, track.Id, track.Filenames[(int)ChannelConverter.DepthProfileTypeToBGDataTypeMapping(type)], (int)ChannelConverter.DepthProfileTypeToBGDataTypeMapping(type));
                 }
                 List<TrackLeg> waveformElevationProfiles = new List<TrackLeg>();
                 // Double.MinValue marks that no earlier leg exists yet. The first leg therefore
@@ -512,8 +512,8 @@ namespace LorroZo.ViewModels.Mosaic
         /// </summary>
         public void OnApplyFilters()
         {
-            List<SidescanSegment> oldSegments = new List<SidescanSegment>();
-            List<SidescanSegment> newSegments = new List<SidescanSegment>();
+            List<SidescanTrackView> oldSegments = new List<SidescanTrackView>();
+            List<SidescanTrackView> newSegments = new List<SidescanTrackView>();
             foreach (var item in SegmentViewModels)
             {
                 item.GetFilteredSegments(oldSegments, newSegments);
@@ -546,7 +546,7 @@ namespace LorroZo.ViewModels.Mosaic
         /// <summary>
         /// Adds a view model for a segment and updates the extent.
         /// </summary>
-        public void OnSegmentAdded(SidescanSegment segment)
+        public void OnSegmentAdded(SidescanTrackView segment)
         {
             // Profiles are shared per track and channel, so several segments on the same track
             // load them only once.
@@ -557,14 +557,14 @@ namespace LorroZo.ViewModels.Mosaic
                     AddProfile(segment.GetGpsTrack(), type, TrackGeometryFactory.GetGeometry(segment.GetGpsTrack()));
                 }
             }
-            SegmentViewModels.Add(new SegmentViewModel(this, segment));
+            SegmentViewModels.Add(new MosaicSegmentViewModel(this, segment));
             // The extent is rebuilt from every segment view model on each add. On removal it is
             // not recomputed, so Extent can still cover removed segments.
             Extent = GetExtentFromSegmentViewModels();
         }
-        public void OnSegmentRemoved(SidescanSegment segment)
+        public void OnSegmentRemoved(SidescanTrackView segment)
         {
-            SegmentViewModel model = SegmentViewModels.FirstOrDefault(v => v.SidescanSegment == segment);
+            MosaicSegmentViewModel model = SegmentViewModels.FirstOrDefault(v => v.SidescanSegment == segment);
             if (model != null)
             {
                 SegmentViewModels.Remove(model);
@@ -578,9 +578,9 @@ namespace LorroZo.ViewModels.Mosaic
         /// <summary>
         /// Removes a segment from the underlying model and this VM's collection.
         /// </summary>
-        public void RemoveSegment(SidescanSegment segment)
+        public void RemoveSegment(SidescanTrackView segment)
         {
-            List<SidescanSegment> result = new List<SidescanSegment>();  
+            List<SidescanTrackView> result = new List<SidescanTrackView>();  
             result.Add(segment);
             RemoveSegments(result);
 
@@ -589,7 +589,7 @@ namespace LorroZo.ViewModels.Mosaic
         /// The removal goes through the undo stack as one command, so removing several segments can
         /// be undone in one step.
         /// </summary>
-        public void RemoveSegments(List<SidescanSegment> segments)
+        public void RemoveSegments(List<SidescanTrackView> segments)
         {
             UndoManager.Execute(new SegmentRemoveUndo(Mosaic, segments));
            
@@ -621,7 +621,7 @@ namespace LorroZo.ViewModels.Mosaic
 
         public bool SegmentSelected => SelectedSegment != null;
 
-        public SegmentViewModel SelectedSegment
+        public MosaicSegmentViewModel SelectedSegment
         {
             get
             {
@@ -650,14 +650,14 @@ namespace LorroZo.ViewModels.Mosaic
                 }
             }
         }
-        NotifyingCollection<SegmentViewModel> _SegmentViewModels;
-        public NotifyingCollection<SegmentViewModel> SegmentViewModels
+        NotifyingCollection<MosaicSegmentViewModel> _SegmentViewModels;
+        public NotifyingCollection<MosaicSegmentViewModel> SegmentViewModels
         {
             get
             {
                 if (_SegmentViewModels == null)
                 {
-                    _SegmentViewModels = new NotifyingCollection<SegmentViewModel>();
+                    _SegmentViewModels = new NotifyingCollection<MosaicSegmentViewModel>();
                 }
                 return _SegmentViewModels;
             }

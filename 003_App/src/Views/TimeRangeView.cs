@@ -1,6 +1,6 @@
 namespace Views {
     public sealed class TimeRangeView : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector {
-        private SegmentViewModel segment;
+        private MosaicSegmentViewModel segment;
         private readonly WeakEventListener<System.ComponentModel.PropertyChangedEventArgs> segmentPropertyChangedHandler;
         internal AC.AvalonControlsLibrary.Controls.RangeSlider rangeSlider;
         private bool contentLoaded;
@@ -8,11 +8,11 @@ namespace Views {
             this.InitializeComponent();
             this.rangeSlider.RangeSelectionChanged += new AC.AvalonControlsLibrary.Controls.RangeSelectionChangedEventHandler(this.OnRangeSelectionChanged);
             this.DataContextChanged += delegate(object sender, System.Windows.DependencyPropertyChangedEventArgs e) {
-                if (e.NewValue is SegmentViewModel) {
+                if (e.NewValue is MosaicSegmentViewModel) {
                     if (segment != null) {
                         System.ComponentModel.PropertyChangedEventManager.RemoveListener(((System.ComponentModel.INotifyPropertyChanged)(segment)), segmentPropertyChangedHandler, string.Empty);
                     }
-                    segment = e.NewValue as SegmentViewModel;
+                    segment = e.NewValue as MosaicSegmentViewModel;
                     rangeSlider.RangeStart = ((long)(segment.StartTimeMS));
                     rangeSlider.RangeStop = ((long)(segment.EndTimeMS));
                     rangeSlider.SetSelectedRange(((long)(segment.VisibleStartTimeMS)), ((long)(segment.VisibleEndTimeMS)));

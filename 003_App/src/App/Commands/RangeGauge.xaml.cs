@@ -25,7 +25,7 @@ namespace App.Commands
         /// <summary>
         /// Sets MaxRange before Range so the slider's stop is known before the selection is placed.
         /// </summary>
-        public SidescanRangeSlider(double MaxRValue, SidescanRange ExistingValues, INotifyPropertyChanged model, string BindingPath, SegmentViewModel datacontext)
+        public SidescanRangeSlider(double MaxRValue, SidescanRange ExistingValues, INotifyPropertyChanged model, string BindingPath, MosaicSegmentViewModel datacontext)
         {
             this.InitializeComponent();
 

@@ -53,8 +53,8 @@ namespace App.Commands
 		private SidescanRenderer _renderer;
 		private bool _sidescanRegionSelected = false;
 		private GeographicExtent _selectedRegion;
-		private SegmentViewModel _selectedSegment;
-		private AssetCollection<SegmentViewModel> _segments;
+		private MosaicSegmentViewModel _selectedSegment;
+		private AssetCollection<MosaicSegmentViewModel> _segments;
 		private GeographicExtent _extent;
 		private bool _isOperationInProgress;
 		private SidescanMosaicPropertiesFolder _properties;
@@ -65,8 +65,8 @@ namespace App.Commands
 		}
 		public void CommitFilterChanges()
 		{
-			var oldSegments = new List<SidescanSegment>();
-			var newSegments = new List<SidescanSegment>();
+			var oldSegments = new List<SidescanTrackView>();
+			var newSegments = new List<SidescanTrackView>();
 			foreach (var rec in SegmentViewModels)
 			{
 				rec.AddSegmentFilters(oldSegments, newSegments);
@@ -115,7 +115,7 @@ namespace App.Commands
 			}
 			// Existing segments are added before the collection listener is attached, so each
 			// segment is added only once.
-			foreach (SidescanSegment segment in model.SidescanSegments)
+			foreach (SidescanTrackView segment in model.SidescanSegments)
 			{
 				AddSidescanSegment(segment);
 			}
@@ -149,7 +149,7 @@ namespace App.Commands
 			{
 				if (args.OldItems != null)
 				{
-					foreach (SidescanSegment item in args.OldItems)
+					foreach (SidescanTrackView item in args.OldItems)
 					{
 						RemoveSidescanSegment(item);
 					}
@@ -157,7 +157,7 @@ namespace App.Commands
 
 				if (args.NewItems != null)
 				{
-					foreach (SidescanSegment item in args.NewItems)
+					foreach (SidescanTrackView item in args.NewItems)
 					{
 						AddSidescanSegment(item);
 					}
@@ -484,7 +484,7 @@ namespace App.Commands
 			}
 		}
 
-		public void AddSidescanSegment(SidescanSegment segment)
+		public void AddSidescanSegment(SidescanTrackView segment)
 		{
 			foreach (DepthLevel mode in segment.getAvailableChannelTypes())
 			{
@@ -493,12 +493,12 @@ namespace App.Commands
 					AddSectionsToCache(segment.getTrackData(), mode, OverlayFactory.GetSamples(segment.getTrackData()));
 				}
 			}
-			SegmentViewModels.Add(new SegmentViewModel(this, segment));
+			SegmentViewModels.Add(new MosaicSegmentViewModel(this, segment));
 			// The extent is recomputed only on add. RemoveSidescanSegment leaves it as it was.
 			Extent = GetOverallExtent();
 		}
 
-		public void RemoveSidescanSegment(SidescanSegment segment)
+		public void RemoveSidescanSegment(SidescanTrackView segment)
 		{
 			var seg = SegmentViewModels.FirstOrDefault(n => n.SidescanSegment == segment);
 			if (seg != null)
@@ -511,14 +511,14 @@ namespace App.Commands
 		}
 
 		//Added methods for history storage system
-		public void RemoveSegment(SidescanSegment segment)
+		public void RemoveSegment(SidescanTrackView segment)
 		{
-			List<SidescanSegment> segments = new List<SidescanSegment>();
+			List<SidescanTrackView> segments = new List<SidescanTrackView>();
 			segments.Add(segment);
 			RemoveSegments(segments);
 		}
 
-		public void RemoveSegments(List<SidescanSegment> segments)
+		public void RemoveSegments(List<SidescanTrackView> segments)
 		{
 			UndoManager.Execute(new SidescanMosaicSegmentRemoveAction(Mosaic, segments));
 		}
@@ -540,7 +540,7 @@ namespace App.Commands
 			return rv;
 		}
 
-		public SegmentViewModel SelectedSegment
+		public MosaicSegmentViewModel SelectedSegment
 		{
 			get
 			{
@@ -565,13 +565,13 @@ namespace App.Commands
 			}
 		}
 
-		public AssetCollection<SegmentViewModel> SegmentViewModels
+		public AssetCollection<MosaicSegmentViewModel> SegmentViewModels
 		{
 			get
 			{
 				if (_segments == null)
 				{
-					_segments = new AssetCollection<SegmentViewModel>();
+					_segments = new AssetCollection<MosaicSegmentViewModel>();
 				}
 				return _segments;
 			}
