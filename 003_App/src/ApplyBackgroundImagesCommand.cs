@@ -40,7 +40,7 @@ internal sealed class ApplyBackgroundImagesCommand : ICommand {
            // The cast can fail, and the null-conditional then skips adding the images silently.
            var pvm = Project.ToViewModel(true) as ProjectViewModel;
            
-           pvm?.ContourMapViewModel.ProjectMapLayerManagerViewModel.AddImages(_images);
+           pvm?.ContourMapViewModel.ProjectMapLayerManagerViewModel.AddBackgroundImages(_images);
         }
     }
 }

@@ -79,7 +79,7 @@ public static class MapLayerImporter
 				long id = item2.Id;
 				if (projectViewModel != null)
 				{
-					list3.Add(projectViewModel.ProjectMapLayerManagerViewModel.AddMapLayer(item2));
+					list3.Add(projectViewModel.ProjectMapLayerManagerViewModel.AddLayer(item2));
 				}
 				else
 				{
