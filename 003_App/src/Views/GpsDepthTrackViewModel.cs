@@ -118,20 +118,20 @@ namespace Views
 			}
 			if (Model.hardness_manager.HasHardness)
 			{
-				hardnessManagerViewModel = new HardnessManagerViewModel(Model.hardness_manager);
+				hardnessManagerViewModel = new BottomHardnessLayers(Model.hardness_manager);
 				track_point_display_vm.hardness_manager_view_model = hardnessManagerViewModel;
 			}
 		}
 
 		public ChannelHost SonarViewerViewModel { get; private set; }
 
-		public DepthAdjuster DepthAdjusterViewModel
+		public DepthAdjusterViewModel DepthAdjusterViewModel
 		{
 			get
 			{
 				if (this.depthAdjuster == null)
 				{
-					this.depthAdjuster = new DepthAdjuster(Model);
+					this.depthAdjuster = new DepthAdjusterViewModel(Model);
 				}
 				return this.depthAdjuster;
 			}
@@ -305,7 +305,7 @@ namespace Views
 			}
 			if (enabled)
 			{
-				this.depthRefresher = new PeriodicRefresher(this);
+				this.depthRefresher = new PeriodicRefresh(this);
 				// The refresher sits at layer 2500, above the track points at 50.
 				extentLayers.Add(2500, this.depthRefresher);
 			}
@@ -806,7 +806,7 @@ namespace Views
 			Model.mhu();
 		}
 
-		public HardnessManagerViewModel track_hardness_manager_view_model
+		public BottomHardnessLayers track_hardness_manager_view_model
 		{
 			get
 			{
@@ -1047,7 +1047,7 @@ namespace Views
 			this.StopLiveLogging();
 		}
 
-		private DepthAdjuster depthAdjuster;
+		private DepthAdjusterViewModel depthAdjuster;
 
 		private CentredRotationAnimator rotationAnimator;
 
@@ -1069,7 +1069,7 @@ namespace Views
 
 		private SidescanMosaicViewModel sidescanMosaicViewModel;
 
-		private PeriodicRefresher depthRefresher;
+		private PeriodicRefresh depthRefresher;
 
 		private bool hasSonar;
 
@@ -1081,7 +1081,7 @@ namespace Views
 
 		private IVisualProvider visualProvider;
 
-		private HardnessManagerViewModel hardnessManagerViewModel;
+		private BottomHardnessLayers hardnessManagerViewModel;
 
 		private TrackPlayer trackPlayer;
 

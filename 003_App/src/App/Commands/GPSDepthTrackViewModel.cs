@@ -32,7 +32,7 @@ namespace LorroZo.ViewModels
         bool _is_creating_tiled_mosaic;
         bool _sonar_pane_expanded;
         LorroZo.UserControls.GeoPlotterVisualProvider _visual_provider;
-        HardnessViewModel _hardness_vm;
+        BottomHardnessLayers _hardness_vm;
         GpsTrackPlayer _play_method;
         int _speed = 1;
         static WaitCallback _tile_task;
@@ -68,7 +68,7 @@ namespace LorroZo.ViewModels
             if (Model.SonarIndexEntries != null && Model.SonarIndexEntries.Count > 0 && EnsureSourceFilesExist(Model))
             {
                 HasSonar = true;
-                SonarViewerViewModel = new SonarViewerViewModel(this);
+                SonarViewerViewModel = new SonarViewerViewModel(this, ResourceCleanup.GetSonarFile(Model));
                 // HasSidescan on the model is not enough on its own. The view model is made only
                 // when the built mosaic has at least one segment, so SidescanMosaicViewModel can
                 // stay null.
@@ -86,7 +86,7 @@ namespace LorroZo.ViewModels
             }
             if (Model.hardness_manager.HasHardness)
             {
-                _hardness_vm = new HardnessViewModel(Model.hardness_manager);
+                _hardness_vm = new BottomHardnessLayers(Model.hardness_manager);
                 track_point_display_vm.hardness_manager_view_model = _hardness_vm;
             }
         }
@@ -685,7 +685,7 @@ namespace LorroZo.ViewModels
             this.Model.ApplyTilt();
         }
 
-        public HardnessViewModel track_hardness_manager_view_model { get { return _hardness_vm; } }
+        public BottomHardnessLayers track_hardness_manager_view_model { get { return _hardness_vm; } }
 
         bool _can_play()
         {
