@@ -82,7 +82,7 @@ public sealed class BackgroundImageTreeItem : TreeNodeViewModel
             Header = "Theme for: " + backgroundImage.Name,
             Name = backgroundImage.Name
         };
-        dje_zW6AKFERDE2KBEGLW95DHTSKTRNAA_ejd dialog = new dje_zW6AKFERDE2KBEGLW95DHTSKTRNAA_ejd
+        NameInputDialog dialog = new NameInputDialog
         {
             Owner = Application.Current.MainWindow,
             WindowStartupLocation = WindowStartupLocation.CenterOwner,

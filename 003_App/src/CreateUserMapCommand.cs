@@ -25,7 +25,7 @@ internal sealed class CreateUserMapCommand : ICommand {
 		item.Title = StringTable.Lookup (303941386);
 		item.Header = StringTable.Lookup (303941401);
 		item.Name = StringTable.Lookup (303941415);
-		NewItemDialog dialog = new NewItemDialog ();
+		NameInputDialog dialog = new NameInputDialog ();
 		dialog.Owner = Application.Current.MainWindow;
 		dialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 		dialog.DataContext = item;

@@ -32,7 +32,7 @@ internal sealed class NewSidescanMosaicCommand : ICommand
         pi.Name = "e.g. My Mosaic";
 
         //Create the naming dialog
-        var wav = new Views.dje_zW6AKFERDE2KBEGLW95DHTSKTRNAA_ejd();
+        var wav = new Views.NameInputDialog();
         wav.Owner = Application.Current.MainWindow;
         wav.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
         wav.DataContext = pi;

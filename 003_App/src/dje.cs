@@ -52,7 +52,7 @@ internal sealed class CreateSidescanMosaicCommand : ICommand {
 		item.Title = StringTable.Lookup (303942582);
 		item.Header = StringTable.Lookup (303941267);
 		item.Name = StringTable.Lookup (303941757);
-		NewItemDialog dialog = new NewItemDialog ();
+		NameInputDialog dialog = new NameInputDialog ();
 		dialog.Owner = Application.Current.MainWindow;
 		dialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 		dialog.DataContext = item;

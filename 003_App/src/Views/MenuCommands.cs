@@ -113,7 +113,7 @@ namespace Views
             // The trailing space is part of the suggested name shown in the dialog.
             params1.Name = "Sidescan Mosaic ";
 
-            var editDialog = new TextInputWindow();
+            var editDialog = new NameInputDialog();
             editDialog.Owner = Application.Current.MainWindow;
             editDialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             editDialog.DataContext = params1;
