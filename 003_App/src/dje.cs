@@ -68,7 +68,7 @@ internal sealed class CreateSidescanMosaicCommand : ICommand {
 			// The inserted object is read back by its new id, so the asset that gets registered
 			// and shown is the stored version.
 			long id = repository.Insert (mosaic);
-			mosaic = (repository.GetById (id) as SidescanMosaic);
+			mosaic = (repository.Load (id) as SidescanMosaic);
 			WorkspaceManager.Instance.AddAsset (mosaic);
 			MainViewHost.Instance.ActiveViewModel = MainViewModel.FindViewModel (mosaic, true);
 		}

@@ -127,8 +127,8 @@ namespace Views
                 // the id the insert returns, so the asset list holds the stored copy.
                 mos = new LorroZo.Models.Mosaic.SidescanMosaic(params1.Name, -1L, null);
                 var repo = new SegmentRepository(WorkspaceManager.Instance.DB);
-                var id = repo.InsertWithOutParentProject(mos);
-                mos = repo.GetById(id) as LorroZo.Models.Mosaic.SidescanMosaic;
+                var id = repo.Insert(mos);
+                mos = repo.Load(id) as LorroZo.Models.Mosaic.SidescanMosaic;
                 WorkspaceManager.Instance.AddAsset(mos);
                 MainViewHost.Instance.ActiveViewModel = MainViewModel.FindViewModel(mos, true);
             }
@@ -179,17 +179,17 @@ namespace Views
             bool? result = trackDialog.ShowDialog();
             if (result == true)
             {
-                var repo = new DepthDataService(WorkspaceManager.Instance.DB);
+                var repo = new LorroZo.Models.Serialization.GPSDepthTrackSerializer(WorkspaceManager.Instance.DB);
                 // The track starts with no samples and a zero last argument; samples arrive later
                 // through the TrackPointBatcher attached as the live track.
-                var id = repo.InsertWithOutParentProject(new GPSDepthTrack(new List<DepthSample>(), DateTime.Now, SettingsStore.GetTimeZone(), null, null, null, 0L)
+                var id = repo.Insert(new GPSDepthTrack(new List<DepthSample>(), DateTime.Now, SettingsStore.GetTimeZone(), null, null, null, 0L)
                 {
                     Name = trackParams.TrackName.Length == 0 ? StringTable.Lookup(303941637) : trackParams.TrackName,
                     ConeAngle = trackParams.SelectedGPSProfile.ConeAngle,
                     KeelOffset_cm = trackParams.SelectedGPSProfile.KeelOffset,
                     Extent = null
                 });
-                var track = repo.GetById(id) as GPSDepthTrack;
+                var track = repo.Load(id) as GPSDepthTrack;
                 WorkspaceManager.Instance.AddAsset(track);
                 // Only one live track is kept; starting a new one replaces whatever batcher was
                 // there.

@@ -12,19 +12,24 @@ namespace Views
 		public NameInputDialog()
 		{
 			InitializeComponent();
-			DataContextChanged += (s, e) =>
-			{
-				if (e.OldValue is ViewModelBase old) old.PropertyChanged -= OnItemPropertyChanged;
-				if (e.NewValue is ViewModelBase item) item.PropertyChanged += OnItemPropertyChanged;
-			};
+			CloseOnDialogResult(this);
 		}
 
-		private void OnItemPropertyChanged(object sender, PropertyChangedEventArgs e)
+		/// <summary>
+		/// Closes the window with the DialogResult its ViewModelBase data context sets.
+		/// </summary>
+		internal static void CloseOnDialogResult(Window window)
 		{
-			if (e.PropertyName == nameof(ViewModelBase.DialogResult))
+			PropertyChangedEventHandler onChanged = (s, e) =>
 			{
-				DialogResult = ((ViewModelBase)sender).DialogResult;
-			}
+				if (e.PropertyName == nameof(ViewModelBase.DialogResult))
+					window.DialogResult = ((ViewModelBase)s).DialogResult;
+			};
+			window.DataContextChanged += (s, e) =>
+			{
+				if (e.OldValue is ViewModelBase old) old.PropertyChanged -= onChanged;
+				if (e.NewValue is ViewModelBase item) item.PropertyChanged += onChanged;
+			};
 		}
 	}
 }

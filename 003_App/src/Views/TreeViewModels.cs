@@ -32,7 +32,7 @@ namespace Views
             {
                 Header = "AssetSelectionDialog_Projects",
                 ImageSource = "AssetSelectionDialog_base_map",
-                NewAssetCommand = MenuCommands.NewProjectCommand,
+                NewAssetCommand = MenuCommands.OpenProjectCommand,
                 NewAssetToolTip = "AssetSelectionDialog_ProjectsHint",
                 NewAssetToolTipBody = "AssetSelectionDialog_ProjectsHint",
             };
@@ -51,7 +51,7 @@ namespace Views
             {
                 Header = "AssetSelectionDialog_Waypoints",
                 ImageSource = "AssetSelectionDialog_monitoring-tower",
-                NewAssetCommand = MenuCommands.NewWaypoiintsCommand,
+                NewAssetCommand = MenuCommands.WaypointCollectionCommand,
                 NewAssetToolTip = "AssetSelectionDialog_WaypointsHint",
                 NewAssetToolTipBody = "AssetSelectionDialog_WaypointsHintBody",
             };
@@ -60,7 +60,7 @@ namespace Views
             {
                 Header = "AssetSelectionDialog_Images",
                 ImageSource = "AssetSelectionDialog_base_map",
-                NewAssetCommand = MenuCommands.NewRasterCommand,
+                NewAssetCommand = MenuCommands.OpenBackgroundImageCommand,
                 NewAssetToolTip = "AssetSelectionDialog_ImagesHintHeader",
                 NewAssetToolTipBody = "AssetSelectionDialog_ImagesHint",
             };
