@@ -52,7 +52,7 @@ internal sealed class CreateSidescanMosaicCommand : ICommand {
 		item.Title = StringTable.Lookup (303942582);
 		item.Header = StringTable.Lookup (303941267);
 		item.Name = StringTable.Lookup (303941757);
-		NewItemDialog dialog = new NewItemDialog ();
+		NameInputDialog dialog = new NameInputDialog ();
 		dialog.Owner = Application.Current.MainWindow;
 		dialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 		dialog.DataContext = item;
@@ -68,7 +68,7 @@ internal sealed class CreateSidescanMosaicCommand : ICommand {
 			// The inserted object is read back by its new id, so the asset that gets registered
 			// and shown is the stored version.
 			long id = repository.Insert (mosaic);
-			mosaic = (repository.GetById (id) as SidescanMosaic);
+			mosaic = (repository.Load (id) as SidescanMosaic);
 			WorkspaceManager.Instance.AddAsset (mosaic);
 			MainViewHost.Instance.ActiveViewModel = MainViewModel.FindViewModel (mosaic, true);
 		}
