@@ -101,6 +101,29 @@ public static class AppState
 
 	public static void SetSessionColourPalette(DefaultPalettes value) { Set(nameof(Settings.DefaultPalettes), value); Save(); }
 
+	/// <summary>
+	/// The setting that keeps a sonar channel's saved display state; the sidescan channels share
+	/// one.
+	/// </summary>
+	private static string DisplayStateSetting(LorroZo.Core.eSonarChannel channel)
+	{
+		switch (channel)
+		{
+			case LorroZo.Core.eSonarChannel.Primary:
+				return nameof(Settings.SonarPrimaryDefaults);
+			case LorroZo.Core.eSonarChannel.Secondary:
+				return nameof(Settings.SonarSecondaryDefaults);
+			case LorroZo.Core.eSonarChannel.Downscan:
+				return nameof(Settings.SonarDownscanDefaults);
+			default:
+				return nameof(Settings.SonarSidescanDefaults);
+		}
+	}
+
+	public static LorroZo.ViewModels.ViewModelStateSerializers.SonarViewerDisplayChannelStateSerializer GetDisplayState(LorroZo.Core.eSonarChannel channel) => Get<LorroZo.ViewModels.ViewModelStateSerializers.SonarViewerDisplayChannelStateSerializer>(DisplayStateSetting(channel));
+
+	public static void PutDisplayState(LorroZo.ViewModels.ViewModelStateSerializers.SonarViewerDisplayChannelStateSerializer value, LorroZo.Core.eSonarChannel channel) { Set(DisplayStateSetting(channel), value); Save(); }
+
 	public static bool GetSerialFlag() => Get<bool>(nameof(Settings.UseTwoNMEAPorts));
 
 	public static void SetSerialFlag(bool value) { Set(nameof(Settings.UseTwoNMEAPorts), value); Save(); }

@@ -76,7 +76,7 @@ public abstract class DepthScaleOverlayBase : VisualAssetBase
     {
         if (SettingsStore.DepthUnitsSetting == LorroZo.eDepthUnitsSetting.Metric)
             return depth;
-        return depth.feet_to_meters();
+        return LorroZo.Core.Utils.UnitsConversion.feet_to_meters(depth);
     }
 
     protected static double ToDisplayDepth(double depth)

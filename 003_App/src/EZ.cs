@@ -8,18 +8,6 @@ using LorroZo.Core;
 using LorroZo.Core.Utils;
 using LorroZo.Models;
 
-public abstract class VisualAssetBase : DrawingVisual
-{
-    protected SonarTrackControl Host;
-
-    public abstract void Render3();
-
-    protected VisualAssetBase(SonarTrackControl host)
-    {
-        Host = host;
-    }
-}
-
 /// <summary>
 /// Reads the OS cursor position directly, so it works even when WPF mouse events aren't arriving.
 /// </summary>

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using LorroZo.Models.ProjectLayers.MapLayer;
+using static LorroZo.Models.ProjectLayers.MapLayer;
 using LorroZo.SonarViewerDX;
 
 /// <summary>
@@ -515,10 +515,10 @@ public ICommand UseSettingsAsDefault => new RelayCommand(OnUseSettingsAsDefault)
     {
         switch (channel)
         {
-            case eSonarChannel.Sidescan: return new Views.SonarChannelViewModel(trackChannel, sonarViewerViewModel, sonarViewerWindowState?.SidescanChannelState);
-            case eSonarChannel.HighSpeed: return new Views.SonarViewerSideDownScanChannelViewModel(trackChannel, eSonarChannel.HighSpeed,sonarViewerViewModel, sonarViewerWindowState?.PrimaryChannelState);
-            case eSonarChannel.LowSpeed: return new Views.SonarViewerSideDownScanChannelViewModel(trackChannel, eSonarChannel.LowSpeed, sonarViewerViewModel, sonarViewerWindowState?.SecondaryChannelState);
-            case eSonarChannel.Downscan: return new Views.SonarViewerSideDownScanChannelViewModel(trackChannel, eSonarChannel.Downscan, sonarViewerViewModel, sonarViewerWindowState?.DownscanChannelState);
+            case eSonarChannel.SidescanBoth: return new Views.SonarChannelViewModel(trackChannel, sonarViewerViewModel, sonarViewerWindowState?.SidescanChannelState);
+            case eSonarChannel.Primary: return new SonarChannelViewModel(trackChannel, eSonarChannel.Primary,sonarViewerViewModel, sonarViewerWindowState?.PrimaryChannelState);
+            case eSonarChannel.Secondary: return new SonarChannelViewModel(trackChannel, eSonarChannel.Secondary, sonarViewerViewModel, sonarViewerWindowState?.SecondaryChannelState);
+            case eSonarChannel.Downscan: return new SonarChannelViewModel(trackChannel, eSonarChannel.Downscan, sonarViewerViewModel, sonarViewerWindowState?.DownscanChannelState);
             default: return null;
         }
     }

@@ -368,9 +368,9 @@ public abstract class SonarTrackControl : FrameworkElement
 
         // With DirectX, a single renderer draws the channel. Without it, one pane is added per
         // sonar sample.
-        if (AppFeatures.DirectXSupport.HasDirectX)
+        if (Views.DirectXSupport.HasDirectX)
         {
-            if (GetChannelViewModel().Channel == eSonarChannel.SidescanNative)
+            if (GetChannelViewModel().Channel == eSonarChannel.SidescanBoth)
                 GetChartItems().Add(new TrackSonarLayer(this, GetChannelViewModel()));
             else
                 GetChartItems().Add(new SonarSweepRenderer(this, GetChannelViewModel()));
@@ -771,7 +771,7 @@ public abstract class SonarTrackControl : FrameworkElement
 
         //Update the scale factors
         if (rectangle.Width / RenderSize.Width >= SonarChannelViewModel.MinHorizontalScale)
-            if (rectangle.Width / RenderSize.Width <= SonarChannelViewModel.dje_zYJY4RGUNGMH8JGQ_ejd)
+            if (rectangle.Width / RenderSize.Width <= SonarChannelViewModel.MaxHorizontalScale)
             {
                 GetSonarViewModel().Position = rectangle.Left;
                 GetChannelViewModel().HorizontalScale = rectangle.Width / RenderSize.Width;
@@ -961,9 +961,9 @@ public abstract class SonarTrackControl : FrameworkElement
                 var gpsPosition = ToGeoPoint(e.GetPosition(this));
 
                 // The screen X is truncated to an int before the depth is looked up.
-                var depthAt = GetChannelViewModel().TrackChannel.ohy().hwz((int) GetScreenX(e.GetPosition(this)));
+                var depthAt = GetChannelViewModel().TrackChannel.GetHeightMap().GetDepthAt((int) GetScreenX(e.GetPosition(this)));
 
-                GetSonarViewModel().TrackViewModel.WaypointViewModelManager.cds(gpsPosition.Latitude,
+                GetSonarViewModel().TrackViewModel.WaypointViewModelManager.ShowNewWaypointDialog(gpsPosition.Latitude,
                     gpsPosition.Longitude, depthAt);
                 break;
 

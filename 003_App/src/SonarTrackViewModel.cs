@@ -98,11 +98,11 @@ public sealed class SonarTrackViewModel : ViewModelBase
                 trackPoint.SetDepth(num2);
             }
         }
-        __n4aac0cd7e2b92bac53d64beb(StringTable.Lookup(303896804));
+        OnPropertyChanged(StringTable.Lookup(303896804));
     }
     public void NotifyPointEdited(DepthSample trackpoint)
     {
-        __n4aac0cd7e2b92bac53d64beb(StringTable.Lookup(303896804));
+        OnPropertyChanged(StringTable.Lookup(303896804));
     }
     /// <summary>
     /// time_span is truncated to int for the search, but both neighbours are compared against the

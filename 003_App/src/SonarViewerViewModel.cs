@@ -12,6 +12,7 @@ using LorroZo;
 using LorroZo.Core;
 using LorroZo.Models;
 using LorroZo.ViewModels;
+using LorroZo.ViewModels.ViewModelStateSerializers;
 using Views;
 
 /// <summary>
@@ -69,7 +70,7 @@ public sealed class SonarViewerViewModel : ViewModelBase2
     /// SidescanBoth channel, then sets the time range from the channels. When state is given, the
     /// position and depth-scale flag are restored from it.
     /// </summary>
-    public SonarViewerViewModel(GPSDepthTrackViewModel gps_track_view_model, SonarFile track, ViewModelStateSerializers.SonarViewerStateSerializer state = null)
+    public SonarViewerViewModel(GPSDepthTrackViewModel gps_track_view_model, SonarFile track, SonarViewerStateSerializer state = null)
     {
         _gpsDepthTrackViewModel = gps_track_view_model;
         _track_model = track;
@@ -96,11 +97,11 @@ public sealed class SonarViewerViewModel : ViewModelBase2
             try
             {
                 // If this is a starboard or portal, check to see if they should be joined
-                if (kvp.Key == eSonarChannel.Portal)
+                if (kvp.Key == eSonarChannel.SidescanPort)
                 {
                     portal_in_sas = true;
                 }
-                else if (kvp.Key == eSonarChannel.Starboard)
+                else if (kvp.Key == eSonarChannel.SidescanStarboard)
                 {
                     starboard_in_sas = true;
                 }
@@ -125,9 +126,9 @@ public sealed class SonarViewerViewModel : ViewModelBase2
                     // both sides. For example, a port sample reaching 12 becomes MinRange -12 and
                     // MaxRange 0.
                     portal_copy = new List<SonarSample>();
-                    portal_copy.AddRange(Track.GetChannels()[eSonarChannel.Starboard].GetPoints());
+                    portal_copy.AddRange(Track.GetChannels()[eSonarChannel.SidescanStarboard].GetPoints());
 
-                    foreach (SonarSample port_to_star_i in Track.GetChannels()[eSonarChannel.Portal].GetPoints())
+                    foreach (SonarSample port_to_star_i in Track.GetChannels()[eSonarChannel.SidescanPort].GetPoints())
                     {
                         var pti_clone = port_to_star_i.Clone();
                         pti_clone.MinRange = pti_clone.MaxRange * -1d;
@@ -152,7 +153,7 @@ public sealed class SonarViewerViewModel : ViewModelBase2
                         sas_model.GetDepthTuples(),
                         null,
                         sas_model.GetRenderParams(),
-                        gsp, TrackViewModel.Model.UseHeadingsIfAvailable);
+                        gsp, gsp.UseHeadings);
                     var avm = SonarChannelViewModel.CreateForChannel(eSonarChannel.SidescanBoth,
                        joined_sas_portal, this, state);
                     SonarChannelViewModels.Add(avm);
@@ -211,7 +212,7 @@ public sealed class SonarViewerViewModel : ViewModelBase2
         set
         {
             _show_depth_scale = value;
-            SignalPropertyChanged(nameof(ShowDepthScale));
+            OnPropertyChanged(nameof(ShowDepthScale));
         }
     }
 
@@ -233,7 +234,7 @@ public sealed class SonarViewerViewModel : ViewModelBase2
             {
                 lEndDepthCalMode();
             }
-            SignalPropertyChanged(nameof(DepthCalibration));
+            OnPropertyChanged(nameof(DepthCalibration));
         }
     }
 
@@ -377,7 +378,7 @@ public sealed class SonarViewerViewModel : ViewModelBase2
             if (value != _selected_track_point)
             {
                 _selected_track_point = value;
-                SignalPropertyChanged(nameof(SelectedTrackPoint));
+                OnPropertyChanged(nameof(SelectedTrackPoint));
             }
         }
     }
@@ -474,22 +475,22 @@ public sealed class SonarViewerViewModel : ViewModelBase2
     public void SetDepthAtPoint(Point sonar_viewer_location_point, double sampled_depth)
     {
         // The sampled depth is stored as an absolute value scaled by 100.
-        ProgressStatus.Depth = Math.Abs(sampled_depth * 100);
-        ProgressStatus.SignalSonarViewerLocationChanged(sonar_viewer_location_point);
+        MainViewModel.StatusBarViewModel.Depth = Math.Abs(sampled_depth * 100);
+        MainViewModel.StatusBarViewModel.SetMousePosition(sonar_viewer_location_point);
     }
 
-    public ViewModelStateSerializers.SonarViewerStateSerializer SaveState()
+    public SonarViewerStateSerializer SaveState()
     {
-        var sz = new ViewModelStateSerializers.SonarViewerStateSerializer()
+        var sz = new SonarViewerStateSerializer()
         {
             Position = Position,
             ShowBoatPosition = ShowBoatPosition,
             ShowDepthScale = ShowDepthScale,
 
-            PrimaryChannelState = SonarChannelViewModels.FirstOrDefault(_ => _.Channel == eSonarChannel.Primary)?.GetSerializableState(SonarChannelList.IndexOfChannel(eSonarChannel.Primary)),
-            SecondaryChannelState = SonarChannelViewModels.FirstOrDefault(_ => _.Channel == eSonarChannel.Secondary)?.GetSerializableState(SonarChannelList.IndexOfChannel(eSonarChannel.Secondary)),
-            DownscanChannelState = SonarChannelViewModels.FirstOrDefault(_ => _.Channel == eSonarChannel.DownScan)?.GetSerializableState(SonarChannelList.IndexOfChannel(eSonarChannel.DownScan)),
-            SidescanChannelState = SonarChannelViewModels.FirstOrDefault(_ => _.Channel == eSonarChannel.SidescanBoth)?.GetSerializableState(SonarChannelList.IndexOfChannel(eSonarChannel.SidescanBoth))
+            PrimaryChannelState = SonarChannelViewModels.FirstOrDefault(_ => _.Channel == eSonarChannel.Primary)?.GetSerializer(SonarChannelList.IndexOfChannel(eSonarChannel.Primary)),
+            SecondaryChannelState = SonarChannelViewModels.FirstOrDefault(_ => _.Channel == eSonarChannel.Secondary)?.GetSerializer(SonarChannelList.IndexOfChannel(eSonarChannel.Secondary)),
+            DownscanChannelState = SonarChannelViewModels.FirstOrDefault(_ => _.Channel == eSonarChannel.Downscan)?.GetSerializer(SonarChannelList.IndexOfChannel(eSonarChannel.Downscan)),
+            SidescanChannelState = SonarChannelViewModels.FirstOrDefault(_ => _.Channel == eSonarChannel.SidescanBoth)?.GetSerializer(SonarChannelList.IndexOfChannel(eSonarChannel.SidescanBoth))
         };
         return sz;
     }
@@ -540,9 +541,9 @@ public sealed class SonarViewerViewModel : ViewModelBase2
     {
         if (e.PropertyName == StringTable.Lookup(303896989))
         {
-            SignalPropertyChanged(StringTable.Lookup(303896989));
-            SignalPropertyChanged(StringTable.Lookup(303895915));
-            SignalPropertyChanged(StringTable.Lookup(303895933));
+            OnPropertyChanged(StringTable.Lookup(303896989));
+            OnPropertyChanged(StringTable.Lookup(303895915));
+            OnPropertyChanged(StringTable.Lookup(303895933));
             // A displayed channel's width change moves MinTimePosition, so Position is pushed up
             // to stay within range.
             Position = Math.Max((double)MinTimePosition, Position);
@@ -572,7 +573,7 @@ public sealed class SonarViewerViewModel : ViewModelBase2
         set
         {
             _lock_horizontal_zoom = value;
-            SignalPropertyChanged(StringTable.Lookup(303895791));
+            OnPropertyChanged(StringTable.Lookup(303895791));
         }
     }
 
@@ -663,17 +664,17 @@ public sealed class SonarViewerViewModel : ViewModelBase2
             _current_position = Math.Max(Math.Min((double)MaxTimePosition, value), (double)MinTimePosition);
             lUpdateAllVisibleData(false);
 
-            SignalPropertyChanged(nameof(TimeString));
+            OnPropertyChanged(nameof(TimeString));
 
-            SignalPropertyChanged(nameof(ScrollbarPosition));
-            SignalPropertyChanged(nameof(Position));
+            OnPropertyChanged(nameof(ScrollbarPosition));
+            OnPropertyChanged(nameof(Position));
 
             // The map recentres only after more than 100 ms of movement since the last recentre,
             // which limits map updates during playback.
             if (ShowBoatPosition && Math.Abs(_previous_scroll_update_position - value) > 100 &&
                 TrackViewModel.SonarPaneExpanded)
             {
-                var point = Track.GetPrimaryData().GetHeightMap().GetPointGivenPosition((int)value);
+                var point = Track.GetPrimaryData().GetHeightMap().GetPointAt((int)value);
                 TrackViewModel.VisualProvider.center_on_position(point.Latitude, point.Longitude);
                 _previous_scroll_update_position = value;
             }
@@ -713,8 +714,8 @@ public sealed class SonarViewerViewModel : ViewModelBase2
             _playback_speed = value;
             PausePlayback();
             lBeginPlayback();
-            SignalPropertyChanged(nameof(PlaybackSpeed));
-            SignalPropertyChanged(nameof(PlaybackSpeedString));
+            OnPropertyChanged(nameof(PlaybackSpeed));
+            OnPropertyChanged(nameof(PlaybackSpeedString));
         }
     }
 
@@ -879,7 +880,7 @@ public sealed class SonarViewerViewModel : ViewModelBase2
             _show_boat_position = value;
             TrackViewModel.show_sonar_boat_position(value);
             lUpdateAllVisibleData(false);
-            SignalPropertyChanged(StringTable.Lookup(303895815));
+            OnPropertyChanged(StringTable.Lookup(303895815));
         }
     }
     #endregion
@@ -900,11 +901,11 @@ public sealed class SonarViewerViewModel : ViewModelBase2
         if (force || Math.Abs(Position - _last_info_position) > 1000d)
         {
             _last_info_position = (int)Math.Round(Position);
-            var point = Track.GetPrimaryData().GetHeightMap().GetPointGivenPosition(_last_info_position);
-            double heading = Track.GetPrimaryData().GetHeightMap().GetHeadingGivenPosition(_last_info_position);
-            double course = Track.GetPrimaryData().GetHeightMap().GetCourseGivenPosition(_last_info_position);
-            double speed = Track.GetPrimaryData().GetHeightMap().GetSpeedGivenPosition(_last_info_position);
-            double depth = Track.GetPrimaryData().GetHeightMap().GetDepthGivenPosition(_last_info_position);
+            var point = Track.GetPrimaryData().GetHeightMap().GetPointAt(_last_info_position);
+            double heading = Track.GetPrimaryData().GetHeightMap().GetHeadingAt(_last_info_position);
+            double course = Track.GetPrimaryData().GetHeightMap().GetBearingAt(_last_info_position);
+            double speed = Track.GetPrimaryData().GetHeightMap().GetTurnRateAt(_last_info_position);
+            double depth = Track.GetPrimaryData().GetHeightMap().GetDepthAt(_last_info_position);
 
             LatitudeString = CoordinateFormatter.FormatCoordinate(CoordinateFormatter.CoordinateAxis.Latitude, point.Latitude);
             LongitudeString = CoordinateFormatter.FormatCoordinate(CoordinateFormatter.CoordinateAxis.Longitude, point.Longitude);
@@ -914,12 +915,12 @@ public sealed class SonarViewerViewModel : ViewModelBase2
             HeadingString = double.IsNaN(heading) ? StringTable.Lookup(303895868) : String.Format(StringTable.Lookup(303895854), heading);
             CourseString = String.Format(StringTable.Lookup(303895854), course);
 
-            SignalPropertyChanged(StringTable.Lookup(303896014));
-            SignalPropertyChanged(StringTable.Lookup(303896019));
-            SignalPropertyChanged(StringTable.Lookup(303896037));
-            SignalPropertyChanged(StringTable.Lookup(303895947));
-            SignalPropertyChanged(StringTable.Lookup(303895961));
-            SignalPropertyChanged(StringTable.Lookup(303895981));
+            OnPropertyChanged(StringTable.Lookup(303896014));
+            OnPropertyChanged(StringTable.Lookup(303896019));
+            OnPropertyChanged(StringTable.Lookup(303896037));
+            OnPropertyChanged(StringTable.Lookup(303895947));
+            OnPropertyChanged(StringTable.Lookup(303895961));
+            OnPropertyChanged(StringTable.Lookup(303895981));
         }
     }
 

@@ -7,6 +7,14 @@ namespace GongSolutions.Wpf.DragDrop
     public interface IDropInfo
     {
         UIElement VisualTargetItem { get; }
+
+        object Data { get; }
+
+        object TargetItem { get; }
+
+        System.Type DropTargetAdorner { get; set; }
+
+        DragDropEffects Effects { get; set; }
     }
 
     public abstract class DropTargetAdorner : Adorner

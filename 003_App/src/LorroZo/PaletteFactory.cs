@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using LorroZo;
+using LorroZo.Core;
 
 /// <summary>
 /// The palettes the program knows, found by their unique identifier, and the default palette for
@@ -55,6 +56,24 @@ public static partial class PaletteFactory
     public static ColorPalette GetDownscanPalette()
     {
         return FindPalette(Defaults.DefaultDSSonarPalette, PaletteManager.DEFAULT_STRUCTURESCAN_SONAR_PALETTE);
+    }
+
+    /// <summary>
+    /// The default palette of a sonar channel; the sidescan channels share the sidescan palette.
+    /// </summary>
+    public static ColorPalette GetChannelPalette(eSonarChannel channel)
+    {
+        switch (channel)
+        {
+            case eSonarChannel.Primary:
+                return GetPrimarySonarPalette();
+            case eSonarChannel.Secondary:
+                return GetSecondarySonarPalette();
+            case eSonarChannel.Downscan:
+                return GetDownscanPalette();
+            default:
+                return GetSidescanPalette();
+        }
     }
 
     /// <summary>

@@ -14,7 +14,7 @@ namespace Views
         private Brush _Background = Brushes.LightGray;
 
         public ChannelItem(eSonarChannel channel, ChannelDropHandler dropHandler,
-            SonarChannelViewModel channelViewModel = null, bool visible = true)
+            global::SonarChannelViewModel channelViewModel = null, bool visible = true)
         {
             Channel = channel;
             ChannelViewModel = channelViewModel;
@@ -40,20 +40,20 @@ namespace Views
         {
             get
             {
-                // Chartview1 to Chartview3 share one display name. Any channel without a case here
+                // The three sidescan channels share one display name. Any channel without a case here
                 // yields an empty string.
                 switch (Channel)
                 {
                     case eSonarChannel.Primary:
                         return StringTable.Lookup(303896958);
 
-                    case eSonarChannel.Sidescan:
+                    case eSonarChannel.Secondary:
                         return StringTable.Lookup(303896840);
                     case eSonarChannel.Downscan:
                         return StringTable.Lookup(303896856);
-                    case eSonarChannel.Chartview1:
-                    case eSonarChannel.Chartview2:
-                    case eSonarChannel.Chartview3:
+                    case eSonarChannel.SidescanBoth:
+                    case eSonarChannel.SidescanPort:
+                    case eSonarChannel.SidescanStarboard:
                         return StringTable.Lookup(303924002);
                 }
 
@@ -61,7 +61,7 @@ namespace Views
             }
         }
 
-        public SonarChannelViewModel ChannelViewModel { get; set; }
+        public global::SonarChannelViewModel ChannelViewModel { get; set; }
 
         public bool Visible
         {

@@ -8,16 +8,16 @@ namespace Views
    public sealed class SonarChannelViewModel : global::SonarChannelViewModel
    {
       private float _AGInfluence = 0.8f;
-      public SonarChannelViewModel(SounderDataSet dataSet, SonarViewerViewModel viewer, SonarViewerDisplayChannelStateSerializer state) : base(dataSet, eSonarChannel.SEcho, viewer, state)
+      public SonarChannelViewModel(SounderDataSet dataSet, SonarViewerViewModel viewer, SonarViewerDisplayChannelStateSerializer state) : base(dataSet, eSonarChannel.SidescanBoth, viewer, state)
       {
          // Distance-based gain correction follows AGInfluence, which starts at 0.8, so a new
          // channel has it enabled.
          GainByDistCorrection = AGInfluence > 0f;
       }
 
-      public override SonarViewerDisplayChannelStateSerializer RequestSerialization(int selectedPalette)
+      public override SonarViewerDisplayChannelStateSerializer GetSerializer(int index)
       {
-         var result = base.RequestSerialization(selectedPalette);
+         var result = base.GetSerializer(index);
          // A null result from the base is passed through unchanged, without AGInfluence.
          if (result != null)
             result.AGInfluence = AGInfluence;
@@ -70,7 +70,7 @@ namespace Views
             // The limits are kept symmetric: a range of 50 gives a lower limit of 50 and an upper
             // limit of -50.
             UpperLimit = -value;
-            OnChanged(ModelProps._lowerlimit);
+            OnPropertyChanged(ModelProps._lowerlimit);
          }
       }
 
@@ -83,7 +83,7 @@ namespace Views
             // Any positive influence enables distance gain correction; zero or negative disables
             // it.
             GainByDistCorrection = value > 0;
-            OnChanged(ModelProps._agInfluence);
+            OnPropertyChanged(ModelProps._agInfluence);
          }
       }
 
@@ -104,8 +104,8 @@ namespace Views
       protected override void SetLowerLimitCore(double e)
       {
          base.SetLowerLimitCore(e);
-         OnChanged(StringTable.Lookup(303896925));
-         OnChanged(ModelProps._lowerlimit);
+         OnPropertyChanged(StringTable.Lookup(303896925));
+         OnPropertyChanged(ModelProps._lowerlimit);
       }
    }
 }

@@ -16,7 +16,7 @@ namespace LorroZo.SonarViewerDX
         /// </summary>
         private SonarLayoutSettings() { }
         /// <summary>
-        /// Always adds the four channels in the order Primary, Secondary, DownScan, SideScan. A
+        /// Always adds the four channels in the order Primary, Secondary, Downscan, SidescanBoth. A
         /// null state, or no state for a channel, gives that channel its fallback index 0 to 3 and
         /// makes it visible.
         /// </summary>
@@ -24,8 +24,8 @@ namespace LorroZo.SonarViewerDX
         {
             SonarChannelLayoutSettings.Add(CreateLayoutSettings(eSonarChannel.Primary, 0, state?.StateForChannel(eSonarChannel.Primary)));
             SonarChannelLayoutSettings.Add(CreateLayoutSettings(eSonarChannel.Secondary, 1, state?.StateForChannel(eSonarChannel.Secondary)));
-            SonarChannelLayoutSettings.Add(CreateLayoutSettings(eSonarChannel.DownScan, 2, state?.StateForChannel(eSonarChannel.DownScan)));
-            SonarChannelLayoutSettings.Add(CreateLayoutSettings(eSonarChannel.SideScan, 3, state?.StateForChannel(eSonarChannel.SideScan)));
+            SonarChannelLayoutSettings.Add(CreateLayoutSettings(eSonarChannel.Downscan, 2, state?.StateForChannel(eSonarChannel.Downscan)));
+            SonarChannelLayoutSettings.Add(CreateLayoutSettings(eSonarChannel.SidescanBoth, 3, state?.StateForChannel(eSonarChannel.SidescanBoth)));
         }
 
         private SonarChannelLayoutSettings CreateLayoutSettings(eSonarChannel channel,int index,SonarViewerDisplayChannelStateSerializer state)

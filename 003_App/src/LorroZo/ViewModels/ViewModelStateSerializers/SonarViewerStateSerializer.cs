@@ -1,5 +1,4 @@
 using System;
-using LorroZo.ViewModels.SonarViewer;
 using LorroZo.Core;
 
 namespace LorroZo.ViewModels.ViewModelStateSerializers
@@ -23,22 +22,22 @@ namespace LorroZo.ViewModels.ViewModelStateSerializers
         public SonarViewerDisplayChannelStateSerializer SidescanChannelState { get; set; }
 
         /// <summary>
-        /// Maps a channel to its saved slot; left and right use primary and secondary, and all
+        /// Maps a channel to its saved slot; primary and secondary keep their own slots, and all
         /// sidescan channels share one slot. Any other value throws.
         /// </summary>
         public SonarViewerDisplayChannelStateSerializer StateForChannel(eSonarChannel channel)
         {
             switch (channel)
             {
-                case eSonarChannel.left:
+                case eSonarChannel.Primary:
                     return PrimaryChannelState;
-                case eSonarChannel.right:
+                case eSonarChannel.Secondary:
                     return SecondaryChannelState;
-                case eSonarChannel.downscan:
+                case eSonarChannel.Downscan:
                     return DownscanChannelState;
-                case eSonarChannel.sidescan_left:
-                case eSonarChannel.sidescan_right:
-                case eSonarChannel.sidescan:
+                case eSonarChannel.SidescanPort:
+                case eSonarChannel.SidescanStarboard:
+                case eSonarChannel.SidescanBoth:
                     return SidescanChannelState;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(channel), channel, null);
