@@ -13,23 +13,24 @@ public static class SonarPaneFactory
     public static RefreshableVisual CreateSonarPane(SonarTrackControl control, SonarSample sample,
         SonarChannelViewModel channel)
     {
-        // Port, starboard and both share the plain visual; multibeam sides get the sidescan pane.
+        // The echogram channels share the plain visual; the two sidescan halves get the sidescan pane.
         switch (sample.Channel)
         {
-            case eSonarChannel.Port:
-            case eSonarChannel.Starboard:
-            case eSonarChannel.Both:
+            case eSonarChannel.Primary:
+            case eSonarChannel.Secondary:
+            case eSonarChannel.Downscan:
                 {
                     return new RefreshableVisual(control, sample, channel);
                 }
-            case eSonarChannel.MultibeamPort:
-            case eSonarChannel.MultibeamStarboard:
+            case eSonarChannel.SidescanPort:
+            case eSonarChannel.SidescanStarboard:
                 {
                     return new SidescanPane(control, sample, channel);
                 }
-            case eSonarChannel.Downward:
+            case eSonarChannel.SidescanBoth:
             default:
-                // Downward and any other channel have no pane here and throw.
+                // The joined sidescan channel (whose samples keep their halves' channels) and any other
+                // channel have no pane here and throw.
                 throw new ArgumentOutOfRangeException();
         }
     }
