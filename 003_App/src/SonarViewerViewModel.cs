@@ -910,7 +910,7 @@ public sealed class SonarViewerViewModel : ViewModelBase2
             LatitudeString = CoordinateFormatter.FormatCoordinate(CoordinateFormatter.CoordinateAxis.Latitude, point.Latitude);
             LongitudeString = CoordinateFormatter.FormatCoordinate(CoordinateFormatter.CoordinateAxis.Longitude, point.Longitude);
             DepthString = DepthUnitConverter.FormatDepth(depth, default(eDepthUnitsSetting?), true);
-            SpeedString = String.Format(StringTable.Lookup(303895558), DepthUnitConverter.ConvertSpeed(speed), DepthUnitConverter.GetSpeedUnit());
+            SpeedString = String.Format(StringTable.Lookup(303895558), DepthUnitConverter.FormatSpeedValue(speed), DepthUnitConverter.GetSpeedUnit());
             // A NaN heading shows a placeholder string.
             HeadingString = double.IsNaN(heading) ? StringTable.Lookup(303895868) : String.Format(StringTable.Lookup(303895854), heading);
             CourseString = String.Format(StringTable.Lookup(303895854), course);
