@@ -22,7 +22,7 @@ internal sealed class AddTideStationCommand : ICommand
         vm.Title = "Add New Tide Station";
         vm.Header = "Station details";
         vm.Name = "Tide station";
-        var v = new Views.TideStationView();
+        var v = new Views.NameInputDialog();
         v.Owner = Application.Current.MainWindow;
         v.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 
@@ -47,7 +47,7 @@ internal sealed class AddTideStationCommand : ICommand
 
             WorkspaceManager.Instance.AddAsset(station);
 
-            Views.MainViewHost.Instance.ActiveViewModel = Views.WorkspaceItem.Create(station, true);
+            Views.MainViewHost.Instance.ActiveViewModel = Views.MainViewModel.FindViewModel(station, true);
         }
         (Application.Current.MainWindow as Views.MainWindow2).EndBusy();
     }

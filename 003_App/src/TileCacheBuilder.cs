@@ -102,7 +102,7 @@ public sealed class TileCacheBuilder
     {
         double num = Math.PI - 2.0 * Math.PI * y / Math.Pow(2.0, z);
         double value = Math.PI - 2.0 * Math.PI * (y + 1) / Math.Pow(2.0, z);
-        GeographicExtent result = default(GeographicExtent);
+        GeographicExtent result = new GeographicExtent();
         result.MinLongitude = (double)x / Math.Pow(2.0, z) * 360.0 - 180.0;
         result.MaxLatitude = 57.29577951308232 * Math.Atan(Math.Sinh(num));
         result.MaxLongitude = (double)(x + 1) / Math.Pow(2.0, z) * 360.0 - 180.0;
@@ -253,8 +253,8 @@ public sealed class TileCacheBuilder
             Size tileSize = new Size(256.0, 256.0);
             // The overlay's corners in this tile's pixel space. They can fall outside 0 to 256
             // when the overlay extends past the tile.
-            Point topLeftPosition = GridProjection.ToScreenPoint(tileSize, geographicExtentFromTileInformation, new Point(resource.GetActualPortionInView().MinLongitude, resource.GetActualPortionInView().MaxLatitude), GridProjection.Corner.TopLeft);
-            Point bottomRightPosition = GridProjection.ToScreenPoint(tileSize, geographicExtentFromTileInformation, new Point(resource.GetActualPortionInView().MaxLongitude, resource.GetActualPortionInView().MinLatitude), GridProjection.Corner.BottomRight);
+            Point topLeftPosition = GridProjection.ToScreenPoint(tileSize, geographicExtentFromTileInformation, new Point(resource.GetActualPortionInView().MinLongitude, resource.GetActualPortionInView().MaxLatitude), GridProjection.ProjectionOptions.TopLeft);
+            Point bottomRightPosition = GridProjection.ToScreenPoint(tileSize, geographicExtentFromTileInformation, new Point(resource.GetActualPortionInView().MaxLongitude, resource.GetActualPortionInView().MinLatitude), GridProjection.ProjectionOptions.BottomRight);
             DrawingVisual drawingVisual = new DrawingVisual();
             RenderOptions.SetBitmapScalingMode(drawingVisual, BitmapScalingMode.HighQuality);
             using (DrawingContext drawingContext = drawingVisual.RenderOpen())
@@ -317,8 +317,8 @@ public sealed class TileCacheBuilder
         List<PlacedImage> list = new List<PlacedImage>();
         foreach (GroundOverlayItem resource in resources)
         {
-            Point item = GridProjection.ToScreenPoint(tileSize, geographicExtentFromTileInformation, new Point(resource.GetActualPortionInView().MinLongitude, resource.GetActualPortionInView().MaxLatitude), GridProjection.Corner.TopLeft);
-            Point item2 = GridProjection.ToScreenPoint(tileSize, geographicExtentFromTileInformation, new Point(resource.GetActualPortionInView().MaxLongitude, resource.GetActualPortionInView().MinLatitude), GridProjection.Corner.BottomRight);
+            Point item = GridProjection.ToScreenPoint(tileSize, geographicExtentFromTileInformation, new Point(resource.GetActualPortionInView().MinLongitude, resource.GetActualPortionInView().MaxLatitude), GridProjection.ProjectionOptions.TopLeft);
+            Point item2 = GridProjection.ToScreenPoint(tileSize, geographicExtentFromTileInformation, new Point(resource.GetActualPortionInView().MaxLongitude, resource.GetActualPortionInView().MinLatitude), GridProjection.ProjectionOptions.BottomRight);
             list.Add(new PlacedImage
             {
                 source = resource,

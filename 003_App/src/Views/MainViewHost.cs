@@ -481,6 +481,22 @@ namespace Views
         }
 
         /// <summary>
+        /// Puts the docking layout of the last SaveLayout back.
+        /// </summary>
+        public void Run()
+        {
+            RestoreLayout();
+        }
+
+        /// <summary>
+        /// Compacts the open workspace's database, giving back the space of deleted rows.
+        /// </summary>
+        public void RunMaintenance()
+        {
+            WorkspaceManager.Instance.DB.ExecuteNonQuery("VACUUM;");
+        }
+
+        /// <summary>
         /// Cancels closing for a window whose view model has CanClose false.
         /// </summary>
         private void DockWindow_Closing(object sender, CancelSourceRoutedEventArgs e)
