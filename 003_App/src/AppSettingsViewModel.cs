@@ -12,6 +12,8 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using eDistanceUnitsSetting = LorroZo.Core.Geo.Display.eDistanceUnitsSetting;
+using eGPSDisplaySetting = LorroZo.Core.Geo.Display.eGPSDisplaySetting;
 
 /// <summary>
 /// This is the settings-screen view model. The constructor loads the current stored values, and
@@ -430,7 +432,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
 
     public ICommand EnglishSettings => new RelayCommand(a =>
     {
-        DistanceUnitsSetting = DistanceUnitsSetting.English;
+        DistanceUnitsSetting = eDistanceUnitsSetting.English;
         DepthUnitsSetting = eDepthUnitsSetting.English;
         TemperatureUnitsSetting = TemperatureUnit.Farenheit;
         SpeedUnitsSetting = SpeedUnit.Knots;
@@ -438,7 +440,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
 
     public ICommand MetricSettings => new RelayCommand(a =>
     {
-        DistanceUnitsSetting = DistanceUnitsSetting.Metric;
+        DistanceUnitsSetting = eDistanceUnitsSetting.Metric;
         DepthUnitsSetting = eDepthUnitsSetting.Metric;
         TemperatureUnitsSetting = TemperatureUnit.Centigrade;
         SpeedUnitsSetting = SpeedUnit.KMPH;
@@ -457,9 +459,9 @@ public sealed class AppSettingsViewModel : ViewModelBase
             OnPropertyChanged("TimeDisplaySetting");
         }
     }
-    GPSDisplaySettings _gPSDisplaySettingField;
+    eGPSDisplaySetting _gPSDisplaySettingField;
 
-    public GPSDisplaySettings GPSDisplaySetting
+    public eGPSDisplaySetting GPSDisplaySetting
     {
         get
         {
@@ -471,9 +473,9 @@ public sealed class AppSettingsViewModel : ViewModelBase
             OnPropertyChanged("GPSDisplaySetting");
         }
     }
-    DistanceUnitsSetting _distanceUnitsSettingField;
+    eDistanceUnitsSetting _distanceUnitsSettingField;
 
-    public DistanceUnitsSetting DistanceUnitsSetting
+    public eDistanceUnitsSetting DistanceUnitsSetting
     {
         get
         {

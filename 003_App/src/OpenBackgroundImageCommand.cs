@@ -95,7 +95,7 @@ internal sealed class OpenBackgroundImageCommand : ICommand
                 NamedRecord image = SQLStorage.Load(id);
 
                 WorkspaceManager.Instance.AddAsset(image);
-                MainViewHost.Instance.ActiveViewModel = DockSite.ShowImageViewer(image, true);
+                MainViewHost.Instance.ActiveViewModel = MainViewModel.FindViewModel(image, true);
             }
 
         }
@@ -116,7 +116,7 @@ internal sealed class OpenBackgroundImageCommand : ICommand
         NamedRecord image = SQLStorage.Load(id);
 
         WorkspaceManager.Instance.AddAsset(image);
-        MainViewHost.Instance.ActiveViewModel = DockSite.ShowImageViewer(image, true);
+        MainViewHost.Instance.ActiveViewModel = MainViewModel.FindViewModel(image, true);
     }
 
 
@@ -322,8 +322,8 @@ internal sealed class OpenBackgroundImageCommand : ICommand
         {
             double ar = width / height;
             GeographicExtent fromExtent = null;
-            if (DockSite.Current.MasterViewViewModel.VisualProvider.Extent != null)
-                fromExtent = DockSite.Current.MasterViewViewModel.VisualProvider.Extent.Clone();
+            if (MainViewModel.Instance.MasterViewViewModel.VisualProvider.Extent != null)
+                fromExtent = MainViewModel.Instance.MasterViewViewModel.VisualProvider.Extent.Clone();
             else fromExtent = new GeographicExtent()
             {
                 MinLatitude = -1,

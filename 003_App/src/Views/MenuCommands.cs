@@ -16,7 +16,7 @@ namespace Views
     /// <summary>
     /// Defines a set of global commands that can be used throughout the application
     /// </summary>
-    public static class MenuCommands
+    public static partial class MenuCommands
     {
         // Workspace and Project Commands
         private static readonly ImportCommand importCommand = new ImportCommand();
