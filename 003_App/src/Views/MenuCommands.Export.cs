@@ -5,6 +5,7 @@ using System.Windows.Input;
 using Microsoft.Win32;
 using LorroZo.FileHandling;
 using LorroZo.Models;
+using LorroZo.UserControls;
 
 namespace Views
 {
