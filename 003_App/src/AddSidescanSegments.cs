@@ -26,7 +26,7 @@ public sealed class AddSidescanSegments : UndoableAction
 				// Indices continue after the mosaic's current segments, so they must be assigned
 				// before AddSegments grows the count.
 				segmentList[i].SetIndex(mosaic.SidescanSegments.Count + i);
-				persistDB.updateDbMosaicSegment(mosaic.Id, segmentList[i]);
+				persistDB.SaveSegment(mosaic.Id, segmentList[i]);
 			}
 			mosaic.AddSegments(segmentList);
 		});

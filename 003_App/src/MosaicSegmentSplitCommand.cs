@@ -58,7 +58,7 @@ public sealed class MosaicSegmentSplitCommand : UndoableAction {
 		// every AddSegment, giving consecutive indices.
 		foreach (var segment in _splitSegments) {
 			segment.SetIndex(_segmentViewModel.SidescanSegment.GetMosaic().SidescanSegments.Count);
-			repository.InsertSegment(_segmentViewModel.SidescanSegment.GetMosaic().Id, segment);
+			repository.SaveSegment(_segmentViewModel.SidescanSegment.GetMosaic().Id, segment);
 			_segmentViewModel.SidescanSegment.GetMosaic().AddSegment(segment);
 		}
 

@@ -1,6 +1,9 @@
 using LorroZo.Models;
 using LorroZo.Models.Mosaic;
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using LorroZo.ViewModels.Mosaic;
 
 /// <summary>
 /// A Collection of SidescanSoundings along with parameters defining the extent of the soundings.
@@ -35,8 +38,8 @@ public sealed class SidescanTrackView : ICloneable
 
         if (track.Track_points.Count > 0)
         {
-            StartTimeMS = Math.Max(startTimeMS, track.Track_points[0].hpk());
-            EndTimeMS = Math.Min(endTimeMS, track.Track_points[track.Track_points.Count - 1].hpk());
+            StartTimeMS = Math.Max(startTimeMS, track.Track_points[0].GetOrder());
+            EndTimeMS = Math.Min(endTimeMS, track.Track_points[track.Track_points.Count - 1].GetOrder());
         }
     }
 
@@ -79,6 +82,15 @@ public sealed class SidescanTrackView : ICloneable
     }
 
     public SidescanMosaicSettings Properties { get => _overrideproperties; }
+
+    /// <summary>
+    /// The sidescan channels the track has a sonar file for.
+    /// </summary>
+    public List<ChannelKey> GetChannelKeys()
+    {
+        return Enum.GetValues(typeof(ChannelKey)).Cast<ChannelKey>()
+            .Where(k => Track.Filenames.ContainsKey((int)ChannelConverter.DepthProfileTypeToBGDataTypeMapping(k))).ToList();
+    }
 
     /// <summary>
     /// The start time of the mosaic in world time.

@@ -18,6 +18,7 @@ using LorroZo.Models.Mosaic;
 using LorroZo.Models.Serialization;
 using LorroZo.Utils;
 using LorroZo.Core.Geo.Geometry;
+using LorroZo.WeakEventListeners;
 using Views;
 
 namespace LorroZo.ViewModels.Mosaic
@@ -33,7 +34,7 @@ namespace LorroZo.ViewModels.Mosaic
 
 
         AssetCollectionSet _VisualLayer;
-        IVisualProvider _AssetManager;
+        LorroZo.UserControls.GeoPlotterVisualProvider _AssetManager;
         OverlayController _TileCache;
         ExtentSource _ExtentSource;
         MosaicSegmentViewModel _SelectedSegment;
@@ -54,14 +55,14 @@ namespace LorroZo.ViewModels.Mosaic
             }
         }
 
-        MosaicProperties mProperties;
+        MosaicDisplayViewModel mProperties;
 
-        public SidescanMosaicViewModel(SidescanMosaic mosaic, AssetCollectionSet visualLayer = null, IVisualProvider manager = null, bool show = true, SonarViewerViewModel manager1 = null)
+        public SidescanMosaicViewModel(SidescanMosaic mosaic, AssetCollectionSet visualLayer = null, LorroZo.UserControls.GeoPlotterVisualProvider manager = null, bool show = true, SonarViewerViewModel manager1 = null)
         {
             _Mosaic = mosaic;
             mWaveformManager = manager1;
-            Properties = new MosaicProperties(mosaic.Properties, null, mosaic.TrackReview);
-            Properties.ApplyFilters += new FiltersChangedHandler(OnApplyFilters); 
+            Properties = new MosaicDisplayViewModel(mosaic.Properties, null, mosaic.TrackReview);
+            Properties.ApplyFilters += new MosaicDisplayViewModel.FilterRefreshHandler(OnApplyFilters); 
         
             if (visualLayer != null)
             {
@@ -90,10 +91,10 @@ namespace LorroZo.ViewModels.Mosaic
                 // A provider built here also gets its own context menu builder and waypoint
                 // manager. With a provider passed in, WaypointViewModelManager stays null.
                 _AssetManager = new LorroZo.UserControls.GeoPlotterVisualProvider(_VisualLayer, true, 2, false, null) { ShowCrop = true };
-                VisualProvider.ContextMenuGenerator = new ContextMenuBuilder(this, VisualProvider.SelectionManager);
-                _waypointViewModelManager = new WaypointLayerViewModel(_VisualLayer, 2000, VisualProvider.SelectionManager, false, null);
-                VisualProvider.GeoPlotterVisualPinDropped += _waypointViewModelManager.HandleWaypointCreated;
-                VisualProvider.SelectionManager.MultiSelectionManager.WaypointViewModelManager=_waypointViewModelManager;
+                VisualProvider.ContextMenuGenerator = new SegmentContextMenu(this);
+                _waypointViewModelManager = new WaypointLayerViewModel(_VisualLayer, 2000, VisualProvider.SelectionManager, false);
+                VisualProvider.GeoPlotterVisualPinDropped += _waypointViewModelManager.OnNewWaypointRequested;
+                VisualProvider.SelectionManager.WaypointViewModelManager=_waypointViewModelManager;
             }
             foreach (var segment in mosaic.SidescanSegments)
             {
@@ -104,20 +105,20 @@ namespace LorroZo.ViewModels.Mosaic
             // unchanged.
             VisualProvider.GeoPlotterVisualSelectionComplete += (db, evt) =>
             {
-                if (VisualProvider.VisualPlotterMouseMode == MousePlotterMode.RegionSelect && isShowing && !IsLoading)
+                if (VisualProvider.VisualPlotterMouseMode == eVisualPlotterMouseMode.RegionSelect && isShowing && !IsLoading)
                 {
-                    if (evt.selectedExtent == null || evt.selectedExtent.Width == 0 || evt.selectedExtent.Height == 0)
+                    if (evt.extent == null || evt.extent.Width == 0 || evt.extent.Height == 0)
                     {
                         selectedRegion = null;
                         SidescanRegionSelected = false;
                         return;
                     }
                     var thisextent = GetExtentFromSegments();
-                    if (thisextent != null && thisextent.Overlaps(evt.selectedExtent))
+                    if (thisextent != null && thisextent.Overlaps(evt.extent))
                     {
                         // The stored region is clipped to the visible segments, so an export never
                         // covers area outside them.
-                        selectedRegion = thisextent.Intersection(evt.selectedExtent);
+                        selectedRegion = thisextent.Intersection(evt.extent);
                         SidescanRegionSelected = true;
                     }
                 }
@@ -151,14 +152,12 @@ namespace LorroZo.ViewModels.Mosaic
                 Weak_SegmentsCollectionChanged);
             if (VisualProvider.SelectionManager != null)
             {
-                Weak_SelectionPropertyChanged = new WeakEventListener<PropertyChangedEventArgs>(
+                Weak_SelectionPropertyChanged = new WeakEventListener<ItemSelectionArgs>(
                     SelectionManager_PropertyChanged
                 );
-                PropertyChangedEventManager.AddListener(
-                    (INotifyPropertyChanged)VisualProvider.SelectionManager,
-                    Weak_SelectionPropertyChanged,
-                    string.Empty  // Empty for property name means ALL properties
-                );
+                AssetSelectionChangedEventManager.AddListener(
+                    VisualProvider.SelectionManager,
+                    Weak_SelectionPropertyChanged);
             }
             Weak_VisualProviderPropertyChanged = new WeakEventListener<PropertyChangedEventArgs>(
                 VisualProvider_PropertyChanged
@@ -240,7 +239,7 @@ namespace LorroZo.ViewModels.Mosaic
             }
             set
             {
-                Properties.Palette = value;
+                Properties.Palette = value as RGBDepthPalette;
                 _Colors = GenerateColors(value);
                 OnPropertyChanged(nameof(Properties));
             }
@@ -290,7 +289,7 @@ namespace LorroZo.ViewModels.Mosaic
                 _Mosaic.Name = value;
                 // The model's name is set before the command runs, so the command acts on the new
                 // name.
-                NameChangeCommand2 op = new NameChangeCommand2(_Mosaic, "Name Change");
+                UpdateRasterGridOperation op = new UpdateRasterGridOperation(_Mosaic, "Name Change");
                 op.getExecute().Invoke();
 
                 OnPropertyChanged(nameof(Name));
@@ -308,7 +307,7 @@ namespace LorroZo.ViewModels.Mosaic
             return WaveformVisualizationManagers;
         }
 
-        public TrackGeometry GetTrackGeometry(GPSDepthTrack track)
+        public TrackInterpolator GetTrackGeometry(GPSDepthTrack track)
         {
             return TrackGeometryFactory.GetGeometry(track);
         }
@@ -335,7 +334,7 @@ namespace LorroZo.ViewModels.Mosaic
         /// Otherwise HasProfile stays false, and the load is retried the next time a segment with
         /// this track and channel is added.
         /// </summary>
-        private void AddProfile(GPSDepthTrack track, ChannelKey type, TrackGeometry geometry)
+        private void AddProfile(GPSDepthTrack track, ChannelKey type, TrackInterpolator geometry)
         {
             var profiles = LoadProfiles(track, type, geometry);
             if (profiles != null && geometry != null && profiles.Count > 0)
@@ -366,9 +365,9 @@ namespace LorroZo.ViewModels.Mosaic
         /// Builds one leg per sonar index entry along the track geometry. It returns null when the
         /// source file cannot be ensured, and an empty list when no entry spans any time.
         /// </summary>
-        private List<TrackLeg> LoadProfiles(GPSDepthTrack track, ChannelKey type, TrackGeometry geometry)
+        private List<TrackLeg> LoadProfiles(GPSDepthTrack track, ChannelKey type, TrackInterpolator geometry)
         {
-            if (GpsDepthTrackViewModel.EnsureSourceFile(track))
+            if (GPSDepthTrackViewModel.EnsureSourceFilesExist(track))
             {
                 var sonarFileIndices = new GPSDepthTrackSerializer(WorkspaceManager.Instance.DB).GetSonarIndexEntries(track.Id, (int)ChannelConverter.DepthProfileTypeToBGDataTypeMapping(type));
                 // When no index is stored for this track and channel, it is built from the sonar
@@ -396,18 +395,18 @@ namespace LorroZo.ViewModels.Mosaic
                     // leg joins the last valid one.
                     if (entry.time_offset_ms != entry.end_time)
                     {
-                        var p1 = geometry.getPositionAtTimeOffset(entry.time_offset_ms);
-                        var p2 = geometry.getPositionAtTimeOffset(entry.end_time);
+                        var p1 = geometry.GetPointAt(entry.time_offset_ms);
+                        var p2 = geometry.GetPointAt(entry.end_time);
 
 
 
-                        double bearing = GPSCoordinate.bearing_point_to_point_degrees(p2.Y, p2.X, p1.Y, p1.X);
+                        double bearing = GPSCoordinate.bearing_point_to_point_degrees(p2.Latitude, p2.Longitude, p1.Latitude, p1.Longitude);
 
-                        double distance = GPSCoordinate.distance_point_to_point_metres(p2.Y, p2.X, p1.Y, p1.X);
+                        double distance = GPSCoordinate.distance_point_to_point_metres(p2.Latitude, p2.Longitude, p1.Latitude, p1.Longitude);
 
                         // Convert time_offset_ms values to heading angles
-                        double startHeading = geometry.GetHeadingAtTimeOffset(entry.time_offset_ms);
-                        double endHeading = geometry.GetHeadingAtTimeOffset(entry.end_time);
+                        double startHeading = geometry.GetHeadingOrBearing(entry.time_offset_ms);
+                        double endHeading = geometry.GetHeadingOrBearing(entry.end_time);
 
                         // Adjust distance based on the heading angle (longer distance if more turn)
                         double distanceAdjustment = Math.Abs(distance / (2 * Math.Sin(GPSCoordinate.DegreesToRadians(Math.Abs(endHeading - startHeading)))));
@@ -457,7 +456,7 @@ namespace LorroZo.ViewModels.Mosaic
         /// </summary>
         public SidescanMosaic Mosaic => _Mosaic;
 
-        public MosaicProperties Properties
+        public MosaicDisplayViewModel Properties
         {
             get
             {
@@ -471,7 +470,7 @@ namespace LorroZo.ViewModels.Mosaic
 
         public AssetCollectionSet VisualLayer => _VisualLayer;
 
-        public IVisualProvider VisualProvider
+        public LorroZo.UserControls.GeoPlotterVisualProvider VisualProvider
         {
             get
             {
@@ -552,9 +551,9 @@ namespace LorroZo.ViewModels.Mosaic
             // load them only once.
             foreach (var type in segment.GetChannelKeys())
             {
-                if (!HasProfile(segment.GetGpsTrack(), type))
+                if (!HasProfile(segment.Track, type))
                 {
-                    AddProfile(segment.GetGpsTrack(), type, TrackGeometryFactory.GetGeometry(segment.GetGpsTrack()));
+                    AddProfile(segment.Track, type, TrackGeometryFactory.GetGeometry(segment.Track));
                 }
             }
             SegmentViewModels.Add(new MosaicSegmentViewModel(this, segment));
@@ -644,7 +643,7 @@ namespace LorroZo.ViewModels.Mosaic
                     // endlessly.
                     if (VisualProvider.SelectionManager != null)
                     {
-                        VisualProvider.SelectionManager.MultipleSelect(_ExtentSource.GetAssetByTrackedComponentId(_SelectedSegment), false);
+                        VisualProvider.SelectionManager.SelectAsset(_ExtentSource.GetAssetByTrackedComponentId(_SelectedSegment), false, true);
                     }
                     OnPropertyChanged(nameof(SelectedSegment));
                 }
@@ -1069,20 +1068,17 @@ namespace LorroZo.ViewModels.Mosaic
 
 
         private bool sidescanRegionSelected;
-        private WeakEventListener<PropertyChangedEventArgs> Weak_SelectionPropertyChanged;
+        private WeakEventListener<ItemSelectionArgs> Weak_SelectionPropertyChanged;
         private WeakEventListener<PropertyChangedEventArgs> Weak_VisualProviderPropertyChanged;
         private WeakEventListener<NotifyCollectionChangedEventArgs> Weak_SegmentsCollectionChanged;
         GeographicExtent selectedRegion;
 
-        private void SelectionManager_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void SelectionManager_PropertyChanged(object sender, ItemSelectionArgs e)
         {
-            if (e.PropertyName == "SelectedAsset")
+            SegmentViewModelAdapter asset = VisualProvider.SelectionManager.SelectedAsset as SegmentViewModelAdapter;
+            if (asset != null && asset.MosaicSegmentViewModel != _SelectedSegment)
             {
-                SegmentAsset asset = VisualProvider.SelectionManager.SelectedAsset as SegmentAsset;
-                if (asset != null && asset.MosaicSegmentViewModel != _SelectedSegment)
-                {
-                    SelectedSegment = asset.MosaicSegmentViewModel;
-                }
+                SelectedSegment = asset.MosaicSegmentViewModel;
             }
         }
 

@@ -57,7 +57,7 @@ namespace App.Commands
 		private AssetCollection<MosaicSegmentViewModel> _segments;
 		private GeographicExtent _extent;
 		private bool _isOperationInProgress;
-		private SidescanMosaicPropertiesFolder _properties;
+		private MosaicDisplayViewModel _properties;
 
 		public ICommand ApplyFilters
 		{
@@ -80,7 +80,7 @@ namespace App.Commands
 		{
 			_mosaic = model;
 			_sharedPositionInfo = sharedPositionInfo;
-			Properties = new SidescanMosaicPropertiesFolder(model.Properties, null, model.TrackReview);
+			Properties = new MosaicDisplayViewModel(model.Properties, null, model.TrackReview);
 			Properties.ApplyFilters += CommitFilterChanges;
 			if (visualLayer != null)
 				_visualLayer = visualLayer;
@@ -417,7 +417,7 @@ namespace App.Commands
 		{
 			get { return _mosaic; }
 		}
-		public SidescanMosaicPropertiesFolder Properties
+		public MosaicDisplayViewModel Properties
 		{
 			get { return _properties; }
 			private set { _properties = value; }

@@ -75,3 +75,14 @@ CREATE TABLE UserMapGroups (Id INTEGER PRIMARY KEY, UserMapId INTEGER, Name TEXT
     IsArea BOOLEAN, LineWidth INTEGER, LineOpacity INTEGER, FillOpacity INTEGER, DashLength INTEGER, MarkerSize INTEGER);
 CREATE TABLE UserMapPaths (Id INTEGER PRIMARY KEY, GroupId INTEGER, PolyLineId INTEGER, PathType INTEGER, DepthCM REAL,
     SecondaryDepthCM REAL);
+
+-- SegmentRepository: a sidescan mosaic, its segments (a track's time window, the visible part of it,
+-- and the range drawn on each side), and the settings of both.
+CREATE TABLE SidescanMosaics (Id INTEGER PRIMARY KEY, Name TEXT, SettingsId INTEGER);
+CREATE TABLE SidescanSegments (Id INTEGER PRIMARY KEY, MosaicId INTEGER, TrackId INTEGER, SegmentIndex INTEGER,
+    StartTimeMS INTEGER, EndTimeMS INTEGER, EffectiveStartMS INTEGER, EffectiveEndMS INTEGER, DepthOffset REAL,
+    RangePortLower REAL, RangePortUpper REAL, RangeStarboardLower REAL, RangeStarboardUpper REAL, Visible BOOLEAN,
+    SettingsId INTEGER);
+CREATE TABLE SidescanMosaicSettings (Id INTEGER PRIMARY KEY, PaletteName TEXT, NoiseReductionPasses INTEGER,
+    NoiseReduction BOOLEAN, UseSharpening BOOLEAN, BlurRadius INTEGER, Sharpening REAL, DisplayMode TEXT,
+    MinCurveRadius INTEGER, MaxSpeedMPS REAL, Brightness INTEGER, Contrast INTEGER, AGInfluence REAL, Opacity REAL);

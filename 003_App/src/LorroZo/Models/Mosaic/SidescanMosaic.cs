@@ -3,7 +3,7 @@ namespace LorroZo.Models.Mosaic
     /// <summary>
     /// A sidescan mosaic asset of the workspace: its name, id and processing settings.
     /// </summary>
-    public sealed class SidescanMosaic : NamedRecord
+    public sealed partial class SidescanMosaic : NamedRecord
     {
         /// <summary>
         /// How overlapping segments are drawn: the closest swath wins, or they are blended.
