@@ -28,7 +28,7 @@ public sealed class MosaicSegmentItem : SelectableItem
         {
             return false;
         }
-        State = select ? SelectedState.Selected : SelectedState.None;
+        State = select ? SelectedState.Selected : SelectedState.Normal;
         Mosaic.SelectedSegment = Mosaic.MouseOverSegment;
         return true;
     }

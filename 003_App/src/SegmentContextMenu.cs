@@ -19,7 +19,8 @@ public sealed class SegmentContextMenu : ContextMenuGenerator
 {
     private static readonly VisualBrush _labelBrush;
     private static readonly VisualBrush _labelBrush2;
-    private static readonly VisualBrush _opacityLabelBrush;
+    public static readonly VisualBrush PercentOpacityBrush;
+    public static readonly VisualBrush PercentDepthOpacityBrush;
     public static VisualBrush StarboardLabelBrush;
     public static VisualBrush GainLabelBrush;
     private static readonly Border _labelBorder;
@@ -30,7 +31,8 @@ public sealed class SegmentContextMenu : ContextMenuGenerator
     /// </summary>
     static SegmentContextMenu()
     {
-        _opacityLabelBrush = new VisualBrush(new TextBlock() { Text = "Opacity", Foreground = Brushes.Gray, FontWeight = FontWeights.Bold });
+        PercentOpacityBrush = new VisualBrush(new TextBlock() { Text = "Opacity", Foreground = Brushes.Gray, FontWeight = FontWeights.Bold });
+        PercentDepthOpacityBrush = new VisualBrush(new TextBlock() { Text = "Depth line", Foreground = Brushes.Gray, FontWeight = FontWeights.Bold });
         StarboardLabelBrush = new VisualBrush(new TextBlock() { Text = StringTable.Lookup(303845660), Foreground = Brushes.Gray, FontWeight = FontWeights.Bold });
         GainLabelBrush = new VisualBrush(new TextBlock() { Text = StringTable.Lookup(303845676), Foreground = Brushes.Gray, FontWeight = FontWeights.Bold });
         _labelBrush = new VisualBrush(new TextBlock() { Text = StringTable.Lookup(303845692), Foreground = Brushes.Gray, FontWeight = FontWeights.Bold });
@@ -52,7 +54,7 @@ public sealed class SegmentContextMenu : ContextMenuGenerator
             // segment assets.
             var ret = new List<object>(item.ProvideMenuItems());
 
-            var MosaicSegmentItem = item as MosaicSegmentAsset;
+            var MosaicSegmentItem = item as SegmentViewModelAdapter;
             if (MosaicSegmentItem != null)
             {
                 foreach (var obj in BuildSegmentMenuItems(MosaicSegmentItem.MosaicSegmentViewModel))

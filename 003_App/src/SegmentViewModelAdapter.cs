@@ -29,10 +29,9 @@ public sealed partial class SegmentViewModelAdapter : SelectableItem
     }
     public MosaicSegmentViewModel MosaicSegmentViewModel => _mosaic;
     /// <summary>
-    /// Null-conditional access makes this null when the mosaic, its parent or the selected palette
-    /// is absent.
+    /// The mosaic's lookup of the selected palette; null when the segment or its mosaic is absent.
     /// </summary>
-    public List<Color> Palette => _mosaic?.SidescanMosaicViewModel?.SelectedPalette?.LegacySonarPalette;
+    public List<Color> Palette => _mosaic?.SidescanMosaicViewModel?.Palette;
     public GeographicExtent Extent => _mosaic.Extent;
     public List<Polygon> VisibleBoundary => _mosaic.VisibleBoundary;
     public List<ShipTrackSegment> SegmentQuads => _mosaic.SegmentQuads;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using LorroZo.Core.Geo.Geometry;
 using LorroZo.Core.Geo.Operations;
+using LorroZo.Core.Utils;
 using LorroZo.Models.Mosaic;
 
 namespace LorroZo.ViewModels.Mosaic
@@ -99,6 +100,41 @@ namespace LorroZo.ViewModels.Mosaic
         }
 
         /// <summary>
+        /// The swath of every leg of the segment: on each side the ground between the inner and
+        /// outer range of its sonar index entry, cut to the range drawn on that side.
+        /// </summary>
+        public List<ShipTrackSegment> SegmentQuads => BuildQuads(StartTimeMS, EndTimeMS);
+
+        /// <summary>
+        /// The swaths of the legs that reach into the visible window.
+        /// </summary>
+        public List<ShipTrackSegment> VisibleQuads => BuildQuads(VisibleStartTimeMS, VisibleEndTimeMS);
+
+        public List<Polygon> VisibleBoundary => VisibleQuads.Select(q => new Polygon(new PolyLine(q.GetPoints()))).ToList();
+
+        private List<ShipTrackSegment> BuildQuads(int start, int end)
+        {
+            var geometry = _mosaicViewModel.GetTrackGeometry(_segment.Track);
+            var quads = new List<ShipTrackSegment>();
+            foreach (var key in _segment.GetChannelKeys())
+            {
+                foreach (var leg in _mosaicViewModel.GetProfile(_segment.Track, key) ?? new List<TrackLeg>())
+                {
+                    var entry = leg.Entry;
+                    if (entry.end_time < start || entry.time_offset_ms > end)
+                        continue;
+                    if (key != ChannelKey.SidescanStarboard)
+                        quads.Add(new PortSwathGeometry(null, entry.time_offset_ms, entry.end_time, geometry, false, 0, (float)leg.Bearing,
+                            Math.Max(entry.lower_limit, RangePort.lower_limit), Math.Min(entry.upper_limit, RangePort.upper_limit)));
+                    if (key != ChannelKey.SidescanPort)
+                        quads.Add(new StarboardSwathGeometry(null, entry.time_offset_ms, entry.end_time, geometry, false, 0, (float)leg.Bearing,
+                            Math.Max(entry.lower_limit, RangeStarboard.lower_limit), Math.Min(entry.upper_limit, RangeStarboard.upper_limit)));
+                }
+            }
+            return quads;
+        }
+
+        /// <summary>
         /// Applying the filters swaps the segment for a copy, so it is drawn again with the current
         /// settings and the swap can be undone.
         /// </summary>
@@ -106,6 +142,15 @@ namespace LorroZo.ViewModels.Mosaic
         {
             oldSegments.Add(_segment);
             newSegments.Add(_segment.Clone() as SidescanTrackView);
+        }
+
+        /// <summary>
+        /// Cuts the segment to its visible window, keeping the parts outside it as new segments, as
+        /// one undo step of the mosaic.
+        /// </summary>
+        public void SplitSegment()
+        {
+            _mosaicViewModel.UndoManager.Execute(new MosaicSegmentSplitCommand(this));
         }
 
         public void SegmentUpdated()
@@ -130,8 +175,8 @@ namespace LorroZo.ViewModels.Mosaic
             foreach (var sample in _segment.Track.Track_points.Where(p => p.GetOrder() >= VisibleStartTimeMS && p.GetOrder() <= VisibleEndTimeMS))
             {
                 double heading = geometry.GetHeadingOrBearing(sample.GetOrder());
-                points.Add(DistanceCalculations.position_at_distance_and_bearing(sample, port, heading - 90));
-                points.Add(DistanceCalculations.position_at_distance_and_bearing(sample, starboard, heading + 90));
+                points.Add(DistanceCalculations.position_at_distance_and_bearing(sample, port, MathUtils.to_radians(heading - 90)));
+                points.Add(DistanceCalculations.position_at_distance_and_bearing(sample, starboard, MathUtils.to_radians(heading + 90)));
             }
             return points.Count > 0 ? GeographicExtent.BoundingBox(points) : null;
         }

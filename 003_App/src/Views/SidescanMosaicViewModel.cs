@@ -26,7 +26,7 @@ namespace LorroZo.ViewModels.Mosaic
     /// <summary>
     /// ViewModel for managing a SidescanMosaic.
     /// </summary>
-    public sealed class SidescanMosaicViewModel : ViewModelBase3, IDisplayable, IExportable
+    public sealed class SidescanMosaicViewModel : ViewModelBase3, IDisplayable, IExportable, IMenuProvider
     {
 
         SidescanMosaic _Mosaic;
@@ -620,6 +620,11 @@ namespace LorroZo.ViewModels.Mosaic
 
         public bool SegmentSelected => SelectedSegment != null;
 
+        /// <summary>
+        /// The segment under the mouse on the map, as the renderer last found it.
+        /// </summary>
+        public MosaicSegmentViewModel MouseOverSegment { get; set; }
+
         public MosaicSegmentViewModel SelectedSegment
         {
             get
@@ -675,6 +680,11 @@ namespace LorroZo.ViewModels.Mosaic
                 OnPropertyChanged(nameof(Extent));
             }
         }
+        IEnumerable<object> IMenuProvider.ProvideMenuItems()
+        {
+            return ProvideMenuItems(null);
+        }
+
         public IEnumerable<object> ProvideMenuItems(ContextMenu menu)
         {
             List<object> contextMenu = new List<object>();
@@ -748,7 +758,7 @@ namespace LorroZo.ViewModels.Mosaic
                 Width = 150,
                 Minimum = 0,
                 Maximum = 100,
-                Background = ContextMenuBuilder.PercentOpacityBrush,
+                Background = SegmentContextMenu.PercentOpacityBrush,
             };
             opacitySlider.SetBinding(RangeBase.ValueProperty, new Binding("Opacity") { Source = Properties });
             var opacity= new MenuItem
@@ -762,7 +772,7 @@ namespace LorroZo.ViewModels.Mosaic
                 Width = 150,
                 Minimum = 0,
                 Maximum = 10,
-                Background = ContextMenuBuilder.PercentDepthOpacityBrush,
+                Background = SegmentContextMenu.PercentDepthOpacityBrush,
             };
             depthLineOpacitySlider.SetBinding(RangeBase.ValueProperty, new Binding("DepthLineOpacity") { Source = Properties });
             var depthLineOpacity= new MenuItem
@@ -877,7 +887,7 @@ namespace LorroZo.ViewModels.Mosaic
         {
             IsLoading = true;
             // Validate the threshold file
-            string fileThresholds = FileDialogs.GetThresholdFile();
+            string fileThresholds = AppState.GetIMCLocation();
             if (string.IsNullOrEmpty(fileThresholds) || !File.Exists(fileThresholds))
             {
                 IsLoading = false;

@@ -34,6 +34,8 @@ namespace LorroZo.ViewModels.Mosaic
 
         public SonarFileIndexEntry Entry => _entry;
 
+        public double Bearing => _bearing;
+
         /// <summary>
         /// Turns the rear end by the given degrees from the leg's bearing.
         /// </summary>

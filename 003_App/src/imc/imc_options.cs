@@ -254,13 +254,13 @@ namespace imc
         [ProtoContract(Name = @"eAtlasVersion")]
         public enum eAtlasVersion
         {
-            [ProtoEnum(Name = @"eAV_6", Value = 6)]
+            [ProtoEnum(Name = @"eAV_6")]
             eAV_6 = 6,
-            [ProtoEnum(Name = @"eAV_7", Value = 7)]
+            [ProtoEnum(Name = @"eAV_7")]
             eAV_7 = 7,
-            [ProtoEnum(Name = @"eAV_10", Value = 10)]
+            [ProtoEnum(Name = @"eAV_10")]
             eAV_10 = 10,
-            [ProtoEnum(Name = @"eAV_12", Value = 12)]
+            [ProtoEnum(Name = @"eAV_12")]
             eAV_12 = 12
         }
 
@@ -271,32 +271,32 @@ namespace imc
             /// The Unknown members keep their slots in the number sequence, so the numbers of the
             /// named members stay fixed.
             /// </summary>
-            [ProtoEnum(Name = @"eCMT_Unknown1", Value = 0)]
+            [ProtoEnum(Name = @"eCMT_Unknown1")]
             eCMT_Unknown1 = 0,
-            [ProtoEnum(Name = @"eCMT_ShadedReliefRaster", Value = 1)]
+            [ProtoEnum(Name = @"eCMT_ShadedReliefRaster")]
             eCMT_ShadedReliefRaster = 1,
-            [ProtoEnum(Name = @"eCMT_Unknown2", Value = 2)]
+            [ProtoEnum(Name = @"eCMT_Unknown2")]
             eCMT_Unknown2 = 2,
-            [ProtoEnum(Name = @"eCMT_Unknown3", Value = 3)]
+            [ProtoEnum(Name = @"eCMT_Unknown3")]
             eCMT_Unknown3 = 3,
-            [ProtoEnum(Name = @"eCMT_TopographicRaster", Value = 4)]
+            [ProtoEnum(Name = @"eCMT_TopographicRaster")]
             eCMT_TopographicRaster = 4,
-            [ProtoEnum(Name = @"eCMT_SatelliteRaster", Value = 5)]
+            [ProtoEnum(Name = @"eCMT_SatelliteRaster")]
             eCMT_SatelliteRaster = 5,
-            [ProtoEnum(Name = @"eCMT_RNCRaster", Value = 6)]
+            [ProtoEnum(Name = @"eCMT_RNCRaster")]
             eCMT_RNCRaster = 6
         }
 
         [ProtoContract(Name = @"eProcessingMode")]
         public enum eProcessingMode
         {
-            [ProtoEnum(Name = @"ePM_Vector", Value = 0)]
+            [ProtoEnum(Name = @"ePM_Vector")]
             ePM_Vector = 0,
-            [ProtoEnum(Name = @"ePM_Raster", Value = 1)]
+            [ProtoEnum(Name = @"ePM_Raster")]
             ePM_Raster = 1,
-            [ProtoEnum(Name = @"ePM_Keyhole", Value = 2)]
+            [ProtoEnum(Name = @"ePM_Keyhole")]
             ePM_Keyhole = 2,
-            [ProtoEnum(Name = @"ePM_Sonar", Value = 3)]
+            [ProtoEnum(Name = @"ePM_Sonar")]
             ePM_Sonar = 3
         }
 
@@ -307,19 +307,19 @@ namespace imc
             /// Zero means caching is unused and is the default. The higher values are ordered by
             /// increasing cache size.
             /// </summary>
-            [ProtoEnum(Name = @"eRC_Unused", Value = 0)]
+            [ProtoEnum(Name = @"eRC_Unused")]
             eRC_Unused = 0,
-            [ProtoEnum(Name = @"eRC_10M", Value = 1)]
+            [ProtoEnum(Name = @"eRC_10M")]
             eRC_10M = 1,
-            [ProtoEnum(Name = @"eRC_50M", Value = 2)]
+            [ProtoEnum(Name = @"eRC_50M")]
             eRC_50M = 2,
-            [ProtoEnum(Name = @"eRC_100M", Value = 3)]
+            [ProtoEnum(Name = @"eRC_100M")]
             eRC_100M = 3,
-            [ProtoEnum(Name = @"eRC_200M", Value = 4)]
+            [ProtoEnum(Name = @"eRC_200M")]
             eRC_200M = 4,
-            [ProtoEnum(Name = @"eRC_500M", Value = 5)]
+            [ProtoEnum(Name = @"eRC_500M")]
             eRC_500M = 5,
-            [ProtoEnum(Name = @"eRC_Unlimited", Value = 6)]
+            [ProtoEnum(Name = @"eRC_Unlimited")]
             eRC_Unlimited = 6
         }
     }
