@@ -36,6 +36,10 @@ public static class RepositoryFactory
         {
             return new ProjectRepository(database);
         }
+        if (assetType == typeof(LorroZo.Models.Mosaic.SidescanMosaic))
+        {
+            return new SegmentRepository(database);
+        }
         return null;
     }
 }

@@ -21,8 +21,8 @@ public sealed class SegmentRepository : RepositoryBase
     public SegmentRepository(SQLiteDatabase database) : base(database) { }
 
     /// <summary>
-    /// Writes a mosaic and its settings (not its segments) and returns its id. A mosaic with an id
-    /// (a stored one) is written over its row, as when it is renamed.
+    /// Writes a mosaic, its settings and its unsaved segments, and returns its id. A mosaic with an
+    /// id (a stored one) is written over its row, as when it is renamed.
     /// </summary>
     public override long Insert(NamedRecord record)
     {
@@ -42,6 +42,10 @@ public sealed class SegmentRepository : RepositoryBase
                 mosaic.Id = cnn.LastInsertRowId;
             }
             txn.Commit();
+        }
+        foreach (var segment in mosaic.SidescanSegments.Where(s => s.Id < 0))
+        {
+            SaveSegment(mosaic.Id, segment);
         }
         return mosaic.Id;
     }

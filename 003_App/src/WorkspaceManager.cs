@@ -205,6 +205,28 @@ public sealed class WorkspaceManager : ViewModelBase2
         WorkspaceAssets[item.GetType()].Add(item);
     }
 
+    /// <summary>
+    /// Writes the records to the workspace database and, when asked, lists them as workspace
+    /// assets, so a record made outside the workspace (a track's review mosaic) is seen by export
+    /// and import. Types without a repository are skipped.
+    /// </summary>
+    public void SelectObjects(IEnumerable<NamedRecord> items, bool addToWorkspace)
+    {
+        foreach (var item in items)
+        {
+            var repository = RepositoryFactory.GetEarlyBoundType(item.GetType(), DB);
+            if (repository == null)
+            {
+                continue;
+            }
+            repository.Insert(item);
+            if (addToWorkspace && !WorkspaceAssets[item.GetType()].Contains(item))
+            {
+                AddAsset(item);
+            }
+        }
+    }
+
     #region Delete
 
     public static bool ShowWorkspaceDialog()

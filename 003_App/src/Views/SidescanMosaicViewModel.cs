@@ -801,7 +801,7 @@ namespace LorroZo.ViewModels.Mosaic
             contextMenu.Add(new MenuItem
             {
                 Header = "Make Visible To Export/Import",
-                Command = new RelayCommand((o) => { WorkspaceManager.Instance.SelectObjects(new List<IDeletable>() { Mosaic }, true); }),
+                Command = new RelayCommand((o) => { WorkspaceManager.Instance.SelectObjects(new List<NamedRecord>() { Mosaic }, true); }),
                 Icon = new Image
                 {
                     Source = new BitmapImage(new Uri("pack://application:,,,/LorroZo;component/Resources/IconSet/point11.png")),
