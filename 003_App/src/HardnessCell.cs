@@ -16,6 +16,11 @@ public sealed class HardnessCell
         this.value = value;
     }
 
+    public double GetDepth()
+    {
+        return depth;
+    }
+
     public double GetValue()
     {
         return value;

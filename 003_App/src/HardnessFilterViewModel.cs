@@ -1,3 +1,5 @@
+using LorroZo;
+
 /// <summary>
 /// Edits a hardness layer's value filter range, depth compensation, contrast and brightness. Every
 /// applied change rebuilds the layer through HardnessLayerUpdater.

@@ -31,12 +31,7 @@ public sealed class HardnessLayerRepository
                 "VALUES (@type, @min, @max, @apply, @contrast, @brightness, @compensation)", cnn))
             {
                 cmd.Parameters.AddWithValue("@type", layer.bottom_type.ToString());
-                cmd.Parameters.AddWithValue("@min", (object)settings.min_value_filter ?? DBNull.Value);
-                cmd.Parameters.AddWithValue("@max", (object)settings.max_value_filter ?? DBNull.Value);
-                cmd.Parameters.AddWithValue("@apply", settings.apply_filter_values);
-                cmd.Parameters.AddWithValue("@contrast", settings.contrast);
-                cmd.Parameters.AddWithValue("@brightness", settings.brightness);
-                cmd.Parameters.AddWithValue("@compensation", settings.depth_compensation);
+                AddSettings(cmd, settings);
                 cmd.ExecuteNonQuery();
             }
             layer.Id = cnn.LastInsertRowId;
@@ -85,5 +80,35 @@ public sealed class HardnessLayerRepository
                 }
             }
         }
+    }
+
+    /// <summary>
+    /// Writes the layer's current settings over those of its row; a layer never written has no
+    /// row and nothing changes.
+    /// </summary>
+    public void UpdateSettings(HardnessLayer layer)
+    {
+        using (var cnn = new SQLiteConnection(database.dbConnection, true))
+        {
+            cnn.Open();
+            using (var cmd = new SQLiteCommand("UPDATE HardnessLayers SET MinValueFilter = @min, MaxValueFilter = @max, " +
+                "ApplyFilterValues = @apply, Contrast = @contrast, Brightness = @brightness, DepthCompensation = @compensation " +
+                "WHERE Id = @id", cnn))
+            {
+                cmd.Parameters.AddWithValue("@id", layer.Id);
+                AddSettings(cmd, layer.hardness_settings);
+                cmd.ExecuteNonQuery();
+            }
+        }
+    }
+
+    private static void AddSettings(SQLiteCommand cmd, HardnessSettings settings)
+    {
+        cmd.Parameters.AddWithValue("@min", (object)settings.min_value_filter ?? DBNull.Value);
+        cmd.Parameters.AddWithValue("@max", (object)settings.max_value_filter ?? DBNull.Value);
+        cmd.Parameters.AddWithValue("@apply", settings.apply_filter_values);
+        cmd.Parameters.AddWithValue("@contrast", settings.contrast);
+        cmd.Parameters.AddWithValue("@brightness", settings.brightness);
+        cmd.Parameters.AddWithValue("@compensation", settings.depth_compensation);
     }
 }
