@@ -2,6 +2,7 @@
 
 using System.Collections.Generic;
 using System.Linq;
+using LorroZo.Models.Serialization;
 
 #endregion
 
@@ -15,7 +16,7 @@ public sealed class DeleteDepthPoints : UndoableAction
 		Description = StringTable.Lookup(303925268);
 		SetExecuteHandler(delegate
 		{
-			new DepthDataService(WorkspaceManager.Instance.DB).GPSDepthTrackPoints(depth);
+			new GPSDepthTrackSerializer(WorkspaceManager.Instance.DB).DeleteTrackPoints(depth.ToList());
 		});
 	}
 }

@@ -1,4 +1,5 @@
 using LorroZo.Models;
+using LorroZo.Models.Serialization;
 
 /// <summary>
 /// Records the previous cone angle when built. Executing it sets the new angle and saves the track
@@ -14,7 +15,7 @@ public sealed class DepthTrackConeAngleEditor : UndoableAction
         SetExecuteHandler(new UndoableAction.ExecuteHandler(() =>
         {
             track.ConeAngle = newConeAngle;
-            new DepthDataService(WorkspaceManager.Instance.DB).SaveTrack(track);
+            new GPSDepthTrackSerializer(WorkspaceManager.Instance.DB).UpdateConeAngle(track);
         }));
     }
 }

@@ -2,6 +2,7 @@
 
 using System.Collections.Generic;
 using LorroZo.Models;
+using LorroZo.Models.Serialization;
 
 #endregion
 
@@ -37,7 +38,7 @@ public class DepthTrackSaver : UndoableAction
 		{
 			// The in-memory track is updated before persistence.
 			item2.Key.AddTrackPoints(item2.Value);
-			new DepthDataService(WorkspaceManager.Instance.DB).AddTracks(item2.Key, item2.Value);
+			new GPSDepthTrackSerializer(WorkspaceManager.Instance.DB).InsertTrackPointsAndHardness(item2.Key, item2.Value);
 		}
 	}
 }

@@ -16,7 +16,7 @@ public sealed class HardnessFilterViewModel : ViewModelBase2
     private double brightnessValue;
     private HardnessHistogram valueHistogram;
     private HistogramViewModel valueHistogramViewModel;
-    private DepthHistogram depthHistogram;
+    private HardnessDepthHistogram depthHistogram;
     private HistogramViewModel depthHistogramViewModel;
 
     public HardnessFilterViewModel(HardnessLayer layer)
@@ -48,7 +48,7 @@ public sealed class HardnessFilterViewModel : ViewModelBase2
 				y_axis_label = StringTable.Lookup(303857429)
 			};
 
-			this.depth_histogram = new DepthHistogram(layer, 100);
+			this.depth_histogram = new HardnessDepthHistogram(layer, 100);
 			this.depth_histogram_view_model = new HistogramViewModel(this.depth_histogram)
 			{
 				x_axis_label = StringTable.Lookup(303947538),
@@ -290,7 +290,7 @@ public sealed class HardnessFilterViewModel : ViewModelBase2
         }
     }
 
-    public DepthHistogram depth_histogram 
+    public HardnessDepthHistogram depth_histogram 
     {
         get
         {

@@ -1,4 +1,5 @@
 using LorroZo.Models;
+using LorroZo.Models.Serialization;
 
 public sealed class KeelOffsetUpdate : UndoableAction
 {
@@ -8,7 +9,7 @@ public sealed class KeelOffsetUpdate : UndoableAction
         {
             track.KeelOffset_cm = keelOffset;
             // Depths are reprocessed right after the offset, in centimetres, is stored.
-            new DepthDataService(WorkspaceManager.Instance.DB).gdi(track);
+            new GPSDepthTrackSerializer(WorkspaceManager.Instance.DB).UpdateKeelOffset(track);
         });
     }
 }

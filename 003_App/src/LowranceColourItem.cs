@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Windows.Media;
 using LorroZo.FileHandling.Lowrance;
 
 /// <summary>
@@ -13,6 +14,8 @@ public sealed class LowranceColourItem : IColourSource
     }
 
     public lowrance_color LowranceColor { get; }
+
+    public Color Colour => LowranceColor.Color;
 
     public static LowranceColourItem Parse(string text)
     {

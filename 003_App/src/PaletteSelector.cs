@@ -1,24 +1,35 @@
 using LorroZo.Models.ProjectLayers;
 
 /// <summary>
-/// The palette chosen for a track, a map or a sonar channel, starting with the one it is given.
+/// The palette chosen for one use: the map, a track or a sonar channel.
 /// </summary>
 public sealed class PaletteSelector : ViewModelBase2
 {
-    private ColorPalette selectedPalette;
+    private ColorPalette _selectedPalette;
 
-    public PaletteSelector(MapLayer.eVectorColourScheme colourScheme, ColorPalette palette, bool channelPalette)
+    /// <summary>
+    /// The colour scheme and the sonar flag are taken as the callers give them; nothing reads them
+    /// yet.
+    /// </summary>
+    public PaletteSelector(MapLayer.eVectorColourScheme colourScheme, ColorPalette selectedPalette, bool sonar)
     {
-        selectedPalette = palette;
+        _selectedPalette = selectedPalette;
     }
 
+    /// <summary>
+    /// A new selection also changes the palette settings that the channel views draw with.
+    /// </summary>
     public ColorPalette SelectedPalette
     {
-        get { return selectedPalette; }
+        get { return _selectedPalette; }
         set
         {
-            selectedPalette = value;
-            OnPropertyChanged();
+            if (_selectedPalette != value)
+            {
+                _selectedPalette = value;
+                OnPropertyChanged(nameof(SelectedPalette));
+                OnPropertyChanged("SelectedPaletteSettings");
+            }
         }
     }
 }

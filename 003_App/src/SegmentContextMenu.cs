@@ -15,7 +15,7 @@ using LorroZo.ViewModels.Mosaic;
 /// Context menu for sidescan mosaic segments: export to a map, plus per-segment range, opacity,
 /// gain and TVG controls.
 /// </summary>
-public sealed class SegmentContextMenu : LorroZo.ViewModels.ContextMenuGenerator
+public sealed class SegmentContextMenu : ContextMenuGenerator
 {
     private static readonly VisualBrush _labelBrush;
     private static readonly VisualBrush _labelBrush2;

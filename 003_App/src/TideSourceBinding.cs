@@ -1,4 +1,5 @@
 using LorroZo.Models;
+using LorroZo.Models.Serialization;
 
 public sealed class TideSourceBinding : UndoableAction
 {
@@ -14,7 +15,7 @@ public sealed class TideSourceBinding : UndoableAction
             track.TideInfoSource = source;
             // Depth data is recomputed after the source changes so the track reflects the new tide
             // data.
-            new DepthDataService(WorkspaceManager.Instance.DB).gdm(track);
+            new GPSDepthTrackSerializer(WorkspaceManager.Instance.DB).UpdateTideInfoSource(track);
         });
     }
 }

@@ -1,4 +1,5 @@
 using LorroZo.Models;
+using LorroZo.Models.Serialization;
 
 /// <summary>
 /// The station that was on the track when this action was created is recorded before the assignment
@@ -15,7 +16,7 @@ public sealed class TideStationAssignment : UndoableAction
         SetExecuteHandler(() =>
         {
             cl.TideStation = station;
-            new DepthDataService(WorkspaceManager.Instance.DB).upsertGPSDepthTrack(cl);
+            new GPSDepthTrackSerializer(WorkspaceManager.Instance.DB).UpdateTideStation(cl);
         });
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using LorroZo.Core.Geo.Geometry;
+using LorroZo.Models.Serialization;
 
 public sealed class TrackExtentCropper : DepthTrackSaver
 {
@@ -12,7 +13,7 @@ public sealed class TrackExtentCropper : DepthTrackSaver
             // way.
             SetDepthPoints(new List<DepthSample>(series.CropToRange(extent)));
             if (GetDepthPoints().Count > 0)
-                new DepthDataService(WorkspaceManager.Current2.DB).SaveDepthPoints(GetDepthPoints());
+                new GPSDepthTrackSerializer(WorkspaceManager.Instance.DB).DeleteTrackPoints(GetDepthPoints());
         }));
         SetUndoHandler(new UndoHandler(SaveTrackPoints));
     }

@@ -17,6 +17,7 @@ using LorroZo.ViewModels;
 using LorroZo.WeakEventListeners;
 using AssetSelectionChangedEventManager = LorroZo.WeakEventListeners.AssetSelectionChangedEventManager;
 using GeographicExtent = LorroZo.Core.Geo.Geometry.GeographicExtent;
+using LorroZo.Models.Serialization;
 
 /// <summary>
 ///     View model for the track points of a track: colouring, selection and editing.
@@ -223,6 +224,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
     public ColorPalette TrackPointPalette
     {
         get { return PaletteSelector?.SelectedPalette; }
+        set { PaletteSelector.SelectedPalette = value; }
     }
 
     public bool ShowBottomType
@@ -604,13 +606,13 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
         {
             // Clearing goes through the selection manager; SelectedTrackPoint is reset by the
             // selection-changed handler, not here.
-            _map_viz_provider.SelectionManager.UpdateSelectedAssetAndSelectionCollection(null, false, true);
+            _map_viz_provider.SelectionManager.SelectAsset(null, false, true);
             return;
         }
         // The field must be set before the selection manager is updated, since its selection event
         // reads SelectedTrackPoint back.
         SelectedTrackPoint = wpt;
-        _map_viz_provider.SelectionManager.UpdateSelectedAssetAndSelectionCollection(
+        _map_viz_provider.SelectionManager.SelectAsset(
             visual_asset_collection_trackpoints.selected_track_point_visual, false, true);
     }
 
@@ -850,7 +852,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
             naming_view_model.Header = "Enter new track name";
             naming_view_model.Name = StringTable.Lookup(303941637);
 
-            var naming_dialog = new TrackNameDialog
+            var naming_dialog = new NameInputDialog
             {
                 Owner = Application.Current.MainWindow,
                 WindowStartupLocation = WindowStartupLocation.CenterOwner,
@@ -882,16 +884,16 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
                     Name = naming_view_model.Name
                 };
 
-                var depth_data_service = new DepthDataService(WorkspaceManager.Instance.DB);
-                var new_track_id = depth_data_service.AddGPSDepthTrack(new_track);
+                var depth_data_service = new GPSDepthTrackSerializer(WorkspaceManager.Instance.DB);
+                var new_track_id = depth_data_service.Insert(new_track);
                 // The track is reloaded from the store by its new id so the added asset is the
                 // stored version.
-                new_track = depth_data_service.GetTrackbyGuid(new_track_id) as GPSDepthTrack;
+                new_track = depth_data_service.Load(new_track_id) as GPSDepthTrack;
 
                 WorkspaceManager.Instance.AddAsset(new_track);
 
                 MainViewHost.Instance.ActiveViewModel =
-                    ViewModelServiceProvider.CreateTrackViewModels(new_track, true);
+                    MainViewModel.FindViewModel(new_track, true);
 
                 _selectedTrackPoints.Clear();
                 OnPropertyChanged("TrackpointsSelected");
@@ -909,12 +911,12 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
     /// <param name="wpt"></param>
     public void DeleteTrackPoint(DepthSample wpt)
     {
-        _undo_redo_manager.Execute(new DeleteTrackPointRequest(wpt.Track, wpt));
+        _undo_redo_manager.Execute(new DeleteTrackpointsRequest(wpt.Track, new List<DepthSample> { wpt }));
         // Reference comparison against the field; only when the deleted point was selected is the
         // map selection cleared.
         if (wpt == _selectedTrackPoint)
         {
-            _map_viz_provider.SelectionManager.UpdateSelectedAssetAndSelectionCollection(null, false, true);
+            _map_viz_provider.SelectionManager.SelectAsset(null, false, true);
         }
     }
 
@@ -979,7 +981,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
     public void OpenTrackPointInPane(DepthSample wpt)
     {
         var selected_track_vm =
-            ViewModelServiceProvider.CreateTrackViewModels(wpt.Track, true) as GPSDepthTrackViewModel;
+            MainViewModel.FindViewModel(wpt.Track, true) as GPSDepthTrackViewModel;
         if (selected_track_vm != null)
         {
             MainViewHost.Instance.ActiveViewModel = selected_track_vm;
@@ -991,7 +993,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
     public void ShowTrackPointInSonar(DepthSample wpt)
     {
         var selected_track_vm =
-            ViewModelServiceProvider.CreateTrackViewModels(wpt.Track, true) as GPSDepthTrackViewModel;
+            MainViewModel.FindViewModel(wpt.Track, true) as GPSDepthTrackViewModel;
         if (selected_track_vm != null)
         {
             MainViewHost.Instance.ActiveViewModel = selected_track_vm;
@@ -1007,7 +1009,7 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
     public void ShowTrackPointSidescan(DepthSample wpt)
     {
         var selected_track_vm =
-            ViewModelServiceProvider.CreateTrackViewModels(wpt.Track, true) as GPSDepthTrackViewModel;
+            MainViewModel.FindViewModel(wpt.Track, true) as GPSDepthTrackViewModel;
         if (selected_track_vm != null)
         {
             MainViewHost.Instance.ActiveViewModel = selected_track_vm;

@@ -883,11 +883,11 @@ namespace App.Commands
             }
             else
             {
-                MessageService.PromptMessage(
+                MessageBoxHelper.ShowMessage(
                     "Import shorelines",
                     "Nothing to import",
                     string.Format("No placemarks of any kind, nor a toto shoreline were found within file {0}.", Path.GetFileName(path)),
-                    null);
+                    null, false);
                 return new List<MapBoundary>();
             }
         }
@@ -913,11 +913,11 @@ namespace App.Commands
                 }
                 else
                 {
-                    MessageService.PromptMessage(
+                    MessageBoxHelper.ShowMessage(
                         "Import shorelines",
                         "Nothing to import",
                         string.Format("No placemarks of any kind, nor a toto shoreline were found within file {0}.", Path.GetFileName(path)),
-                        null);
+                        null, false);
                     return new List<MapBoundary>();
                 }
             }
@@ -1000,7 +1000,7 @@ namespace App.Commands
                         }
                         else
                         {
-                            MessageService.PromptMessage("Cannot import file", string.Format("Importing {0} format files is not yet implemented.", Path.GetExtension(file)), "Unsupported file type", null);
+                            MessageBoxHelper.ShowMessage("Cannot import file", string.Format("Importing {0} format files is not yet implemented.", Path.GetExtension(file)), "Unsupported file type", null, false);
                         }
                     }
                     // Everything from all the selected files is added in a single add step, even
@@ -1029,7 +1029,7 @@ namespace App.Commands
                 }
                 catch (Exception e)
                 {
-                    MessageService.PromptMessage("Error while importing", "Error while importing", e.Message, null);
+                    MessageBoxHelper.ShowMessage("Error while importing", "Error while importing", e.Message, null, false);
                 }
             }
         }

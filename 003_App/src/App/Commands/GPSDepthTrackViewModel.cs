@@ -20,7 +20,7 @@ namespace LorroZo.ViewModels
     using System.Xml;
     using System.Xml.Serialization;
 
-    public sealed class GPSDepthTrackViewModel : ViewModelBase3, IDisplayable, IVisualProviderHost
+    public sealed class GPSDepthTrackViewModel : ViewModelBase3, IDisplayable, IVisualProviderHost, IMenuProvider
     {
         DepthAdjusterViewModel _adjuster_vm;
         WaypointLayerViewModel _waypoint_viewmodel_manager;
@@ -44,15 +44,15 @@ namespace LorroZo.ViewModels
             VisualProvider = new LorroZo.UserControls.GeoPlotterVisualProvider(_layers, true, 2, false, null) { ShowCrop = true };
             track_point_display_vm = new TrackPointsViewModel(track, UndoManager, VisualProvider, PaletteFactory.DefaultTrackPalette, _layers, null);
             _layers.Add(50, track_point_display_vm.visual_asset_collection_trackpoints);
-            _waypoint_viewmodel_manager = new WaypointLayerViewModel(_layers, 900, VisualProvider.SelectionManager, false, null);
-            VisualProvider.GeoPlotterVisualPinDropped += new PinDroppedHandler(WaypointViewModelManager.OnPinDropped);
-            VisualProvider.SelectionManager.MultiSelectionManager.WaypointViewModelManager = _waypoint_viewmodel_manager;
-            VisualProvider.ContextMenuGenerator = new ContextMenuGenerator(this, VisualProvider.SelectionManager);
+            _waypoint_viewmodel_manager = new WaypointLayerViewModel(_layers, 900, VisualProvider.SelectionManager, false);
+            VisualProvider.GeoPlotterVisualPinDropped += new ItemEventHandler(WaypointViewModelManager.OnNewWaypointRequested);
+            VisualProvider.SelectionManager.WaypointViewModelManager = _waypoint_viewmodel_manager;
+            VisualProvider.ContextMenuGenerator = new GpsDepthTrackContextMenuGenerator(this);
             // Weak handlers stop the model and the event hub from keeping this view model alive.
             _model_listener = new WeakEventListener<PropertyChangedEventArgs>(new EventHandler<PropertyChangedEventArgs>(Model_PropertyChanged));
             PropertyChangedEventManager.AddListener(Model, _model_listener, string.Empty);
             _modified_listener = new WeakEventListener<EventArgs>(new EventHandler<EventArgs>(m_Model_Modified));
-            EventHub.Subscribe(_modified_listener);
+            GlobalEventHub.Register2(_modified_listener);
             var tide_vm = new TideControlViewModel(Model.TimeZone, null);
             // The tide range is null when the track has no start time or no tide info. Otherwise
             // it pads the track by one hour each side, so a track from 10:00 to 12:00 shows tide
@@ -287,6 +287,20 @@ namespace LorroZo.ViewModels
             }
         }
 
+        int _required_sonar_offset;
+        /// <summary>
+        /// The order of the point the sonar pane is asked to show.
+        /// </summary>
+        public int RequiredSonarOffset
+        {
+            get { return _required_sonar_offset; }
+            set
+            {
+                _required_sonar_offset = value;
+                OnPropertyChanged("RequiredSonarOffset");
+            }
+        }
+
         void m_Model_Modified(object sender, EventArgs e)
         {
             OnPropertyChanged("DepthSuffix");
@@ -319,7 +333,7 @@ namespace LorroZo.ViewModels
             get
             {
                 var im = new Image();
-                im.Source = ThumbnailFactory.GetThumbnail(this.Model);
+                im.Source = VisualAssetImageFactory.GetVisualImageSource(this.Model);
                 return im;
             }
         }
@@ -350,7 +364,7 @@ namespace LorroZo.ViewModels
                     // The command is pushed before the tide range is rebuilt because the range
                     // reads Model.TideInfo, which the station change updates. Here the range has
                     // no check for a missing start time, unlike the constructor.
-                    UndoManager.Execute(new ChangeTideStation(Model, value));
+                    UndoManager.Execute(new TideStationAssignment(Model, value));
                     TideControlViewModel.TideTimeRange = Model.TideInfo == null ? null : new TideOffsetTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1), Model.EndTime.AddHours(1));
                     OnPropertyChanged("SelectedTideStation");
                 }
@@ -367,7 +381,7 @@ namespace LorroZo.ViewModels
                     // The command runs only when the source actually changes. The tide chart is
                     // refreshed every time because Model_PropertyChanged calls this setter again
                     // after the model changes.
-                    new ChangeTideSource(Model, value).getExecute().Invoke();
+                    new TideSourceBinding(Model, value).getExecute().Invoke();
                 }
                 TideControlViewModel.ShowUserControl = Model.TideInfoSource == eTideInfoSource.User;
                 TideControlViewModel.TideTimeRange = Model.TideInfo == null ? null : new TideOffsetTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1), Model.EndTime.AddHours(1)); 
@@ -397,13 +411,13 @@ namespace LorroZo.ViewModels
         {
             get
             {
-                return DepthUnitsHelper.GetTimeInTrackTimeZone(Model.StartTime, Model.TimeZone);
+                return DepthUnitConverter.ToDisplayTime(Model.StartTime, Model.TimeZone);
             }
             set
             {
                 // With local display the entered time is read as being in the track's own time
                 // zone and turned into UTC. Otherwise it is passed through unchanged.
-                var t = AppSettings.TimeDisplaySetting == TimeReference.Local ? TimeZoneInfo.ConvertTimeToUtc(value, Model.TimeZone) : value;
+                var t = SettingsStore.TimeDisplaySetting == eTimeDisplaySetting.Local ? TimeZoneInfo.ConvertTimeToUtc(value, Model.TimeZone) : value;
                 var cmd = new ChangeStartTime(Model, t);
                 cmd.getExecute().Invoke();
             }
@@ -413,7 +427,7 @@ namespace LorroZo.ViewModels
         {
             get
             {
-                return DepthUnitsHelper.GetTimeInTrackTimeZone(Model.EndTime, Model.TimeZone);
+                return DepthUnitConverter.ToDisplayTime(Model.EndTime, Model.TimeZone);
             }
         }
 
@@ -426,7 +440,7 @@ namespace LorroZo.ViewModels
             else if (e.PropertyName == "StartTime")
             {
                 TideControlViewModel.TideTimeRange = Model.TideInfo == null ? null : new TideOffsetTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1), Model.EndTime.AddHours(1));
-                TideControlViewModel.SetTrackTimes(Model.StartTime, Model.EndTime);
+                TideControlViewModel.SetTrackStartEndTimes(Model.StartTime, Model.EndTime);
                 OnPropertyChanged("StartTime");
                 OnPropertyChanged("EndTime");
             }
@@ -460,18 +474,18 @@ namespace LorroZo.ViewModels
             get { return Model.ConeAngle; }
             set
             {
-                new ChangeConeAngle(Model, value).getExecute().Invoke();
+                new DepthTrackConeAngleEditor(Model, value).getExecute().Invoke();
             }
         }
 
 
         public double KeelOffset
         {
-            get { return DepthUnitsHelper.ImperialToMetric(Model.KeelOffset_cm, eDepthUnitsSetting.Undefined); }
+            get { return DepthUnitConverter.FormatDepthValue(Model.KeelOffset_cm); }
             set
             {
                 // The value is cast to int after conversion, so the fractional part is dropped.
-                new ChangeKeelOffset(Model, (int)DepthUnitsHelper.MetricToImperial(value, eDepthUnitsSetting.Undefined)).getExecute().Invoke();
+                new KeelOffsetUpdate(Model, (int)DepthUnitConverter.ToCentimetres(value)).getExecute().Invoke();
             }
         }
 
@@ -490,7 +504,7 @@ namespace LorroZo.ViewModels
 
         public string DepthSuffix
         {
-            get { return DepthUnitsHelper.GetSuffix(eDepthUnitsSetting.Undefined); }
+            get { return DepthUnitConverter.GetDepthSuffix(); }
         }
 
         /// <summary>
@@ -504,7 +518,7 @@ namespace LorroZo.ViewModels
         {
             if (!File.Exists(m.OriginalFilename))
             {
-                MessageDialogModel ddvm = new MessageDialogModel() { Message = string.Format("The original filename {0} cannot be found. Do you want to locate it?", m.OriginalFilename), Header = "Unable to Locate File", ShowCancelButton = true, CloseButtonText = "Relocate" };
+                MessageDialogViewModel ddvm = new MessageDialogViewModel() { Message = string.Format("The original filename {0} cannot be found. Do you want to locate it?", m.OriginalFilename), Header = "Unable to Locate File", ShowCancelButton = true, CloseButtonText = "Relocate" };
                 var d = new DialogWindow() { WindowStartupLocation = WindowStartupLocation.CenterOwner, Owner = Application.Current.MainWindow, DataContext = ddvm };
                 var result = d.ShowDialog();
                 if (result.HasValue && result.Value)
@@ -565,7 +579,7 @@ namespace LorroZo.ViewModels
                     new ChangeSourceFile(m, openFileDialog1.FileName).getExecute().Invoke();
                     return true;
                 }
-                else MessageService.Show("File size is incorrect", "File size is incorrect", "OK", null);
+                else MessageBoxHelper.ShowMessage("File size is incorrect", "File size is incorrect", "OK", null, false);
             }
             return false;
         }
@@ -615,11 +629,11 @@ namespace LorroZo.ViewModels
             new GPSDepthTrackSerializer(WorkspaceManager.Instance.DB).InsertFilenames(m);
         }
 
-        public IEnumerable<object> ProvideMenuItems(ContextMenu menu)
+        public IEnumerable<object> ProvideMenuItems()
         {
             List<object> items = new List<object>();
 
-            items.AddRange(track_point_display_vm.GetContextMenus());
+            items.AddRange(track_point_display_vm.GetContextMenuItems());
             if (items.Count > 0)
                 items.Add(new Separator());
             items.Add(new MenuItem()
@@ -800,7 +814,7 @@ namespace LorroZo.ViewModels
         {
             if (this.IsLiveTrack)
             {
-                WorkspaceManager.Instance.LiveTrack.StopLiveTrack();
+                WorkspaceManager.Instance.LiveTrack.Detach();
             }
         }
         #endregion

@@ -472,7 +472,7 @@ namespace App.Commands
                 ExceptionReporter.ReportException(ex);
                 DialogWindow w = new DialogWindow();
                 w.WindowStartupLocation = WindowStartupLocation.CenterScreen;
-                w.DataContext = new MessageDialogModel()
+                w.DataContext = new MessageDialogViewModel()
                 {
                     Title = ResourceStrings.Get(1109199474),
                     Header = ResourceStrings.Get(1109139459),

@@ -7,12 +7,12 @@ namespace LorroZo
 	/// deepest reading. The range is kept as in HardnessHistogram: the end value is the lowest edge,
 	/// the start value the band width and the interval the top edge.
 	/// </summary>
-	public sealed class DepthHistogram : RangeStatistics
+	public sealed class HardnessDepthHistogram : RangeStatistics
 	{
 		readonly int bandCount;
 		readonly HardnessLayer layer;
 
-		public DepthHistogram(HardnessLayer hardnessLayer, int bands)
+		public HardnessDepthHistogram(HardnessLayer hardnessLayer, int bands)
 		{
 			layer = hardnessLayer;
 			bandCount = bands;
