@@ -59,6 +59,15 @@ public sealed class FolderBrowserModel : ViewModelBase2, IDropTarget, IDragSourc
         return item.Path;
     }
 
+    /// <summary>
+    /// The track's start and end as shown to the user, for the status bar.
+    /// </summary>
+    public string GetDates(GPSDepthTrack track)
+    {
+        return string.Format("{0} - {1}", DepthUnitConverter.ToDisplayTime(track.StartTime, track.TimeZone),
+            DepthUnitConverter.ToDisplayTime(track.EndTime, track.TimeZone));
+    }
+
     public void MoveItemToFolder(NamedRecord asset, WorkspaceFolder folder)
     {
         // Either lookup may miss, and then the move does nothing.

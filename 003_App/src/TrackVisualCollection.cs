@@ -159,13 +159,13 @@ public sealed class TrackVisualCollection : VisualAssetLayerBase
             _lastMouseOverTrackPointVisual = null;
         }
         else if(_lastMouseOverTrackPointVisual == sender && 
-                _lastMouseOverTrackPointVisual.State == SelectableItem.SelectedState.Unselected)
+                _lastMouseOverTrackPointVisual.State == SelectableItem.SelectedState.Normal)
         {
             remove_trackpoint_visual(_lastMouseOverTrackPointVisual);
             _lastMouseOverTrackPointVisual = null;
         }
         else if(_selectedTrackPointVisual == sender && 
-                _selectedTrackPointVisual.State == SelectableItem.SelectedState.Unselected )
+                _selectedTrackPointVisual.State == SelectableItem.SelectedState.Normal )
         {
             remove_trackpoint_visual(_selectedTrackPointVisual);
             _selectedTrackPointVisual = null; 

@@ -180,20 +180,6 @@ internal sealed class TrackSmoother {
 		}
 	}
 }
-public sealed class SonarOverlayItem : SelectableItem {
-	private readonly TrackVisualCollection trackVisuals;
-	public TrackPointsViewModel Options;
-	public SonarOverlayItem (TrackVisualCollection viewModel, TrackPointsViewModel selectWaypointCommand)
-	{
-		base.CanMouseOver = false;
-		trackVisuals = viewModel;
-		Options = selectWaypointCommand;
-	}
-	public SelectableItem GetItemOverlay (DepthSample sample)
-	{
-		return trackVisuals.AddTrackVisual (sample);
-	}
-}
 public sealed class DepthScaleDrawing : DepthScaleOverlayBase {
 	public override void Render3 ()
 	{

@@ -126,7 +126,7 @@ namespace LorroZo.ViewModels
             set
             {
                 if (ShowSidescan)
-                    SidescanMosaicViewModel.SelectedPalette = value as PaletteDefinition;
+                    SidescanMosaicViewModel.SelectedPalette = value;
                 else
                     track_point_display_vm.TrackPointPalette = value;
                 OnPropertyChanged("SelectedPalette");
