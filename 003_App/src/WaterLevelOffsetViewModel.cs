@@ -33,9 +33,9 @@ public sealed class WaterLevelOffsetViewModel : ViewModelBase2
              // away.
              track.WaterLevelOffset_cm = (float)DepthUnitConverter.ToCentimetres(value, null);
             
-            var service = new DepthDataService(WorkspaceManager.Instance.DB);
+            var service = new LorroZo.Models.Serialization.GPSDepthTrackSerializer(WorkspaceManager.Instance.DB);
 
-            service.UpdateTrack(track);
+            service.UpdateWaterLevelOffset(track);
 
             OnPropertyChanged(StringTable.Lookup(303947538));
             OnPropertyChanged(StringTable.Lookup(303868347));

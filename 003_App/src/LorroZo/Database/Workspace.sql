@@ -57,7 +57,7 @@ CREATE TABLE PointLocations (id INTEGER PRIMARY KEY, componentId INTEGER, latitu
 -- GPSDepthTrackSerializer: a track row, the links from a track to its hardness layers, and each
 -- track's own set of tide points (UTC ticks, offset in cm).
 CREATE TABLE GPSDepthTracks (Id INTEGER PRIMARY KEY, Name TEXT, StartTimeUTC TEXT, TimeZone TEXT,
-    OriginalFilename TEXT, ConeAngle INTEGER, KeelOffset INTEGER, TideInfoSource TEXT, TideStationId INTEGER,
+    OriginalFilename TEXT, ConeAngle INTEGER, KeelOffset INTEGER, WaterLevelOffset REAL, TideInfoSource TEXT, TideStationId INTEGER,
     UserTidePointsId INTEGER);
 CREATE TABLE TrackHardnessLayers (Id INTEGER PRIMARY KEY, TrackId INTEGER, HardnessLayerId INTEGER);
 CREATE TABLE UserTidePointSets (Id INTEGER PRIMARY KEY);

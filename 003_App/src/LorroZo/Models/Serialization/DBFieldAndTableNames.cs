@@ -13,6 +13,7 @@ namespace LorroZo.Models.Serialization
         public const string OriginalFilename = "OriginalFilename";
         public const string ConeAngle = "ConeAngle";
         public const string KeelOffset = "KeelOffset";
+        public const string WaterLevelOffset = "WaterLevelOffset";
         public const string TideInfoSource = "TideInfoSource";
         public const string TideStationId = "TideStationId";
         public const string UserTidePointsId = "UserTidePointsId";

@@ -79,6 +79,7 @@ namespace LorroZo.Models.Serialization
                 trackValues[DBFieldAndTableNames.TideStationId] = track.TideStation.Id.ToString(CultureInfo.InvariantCulture);
             trackValues[DBFieldAndTableNames.UserTidePointsId] = TidePointStore.dgh(Database).ToString(CultureInfo.InvariantCulture);
             trackValues[DBFieldAndTableNames.KeelOffset] = track.KeelOffset_cm.ToString(CultureInfo.InvariantCulture);
+            trackValues[DBFieldAndTableNames.WaterLevelOffset] = track.WaterLevelOffset_cm.ToString(CultureInfo.InvariantCulture);
             Database.Insert(_tableName, trackValues);
             // Clamped to 0 so that a negative result from LastInsertedID never becomes a track id.
             var tmpTrackID = Math.Max(0, Database.LastInsertedID(_tableName));
@@ -496,6 +497,7 @@ namespace LorroZo.Models.Serialization
                         TideStation = tideStation,
                         ConeAngle = (int) (long) allTracks.Rows[0][DBFieldAndTableNames.ConeAngle],
                         KeelOffset_cm = (int) (long) allTracks.Rows[0][DBFieldAndTableNames.KeelOffset],
+                        WaterLevelOffset_cm = (float) (double) allTracks.Rows[0][DBFieldAndTableNames.WaterLevelOffset],
                     };
 
                 // Layers are attached after the track is built, because each layer entry takes the
@@ -593,6 +595,13 @@ namespace LorroZo.Models.Serialization
         {
             var updateValues = new Dictionary<string, string>();
             updateValues[DBFieldAndTableNames.KeelOffset] = track.KeelOffset_cm.ToString(CultureInfo.InvariantCulture);
+            Database.Update(_tableName, updateValues, string.Format(WhereIdFormat, track.Id));
+        }
+
+        public void UpdateWaterLevelOffset(GPSDepthTrack track)
+        {
+            var updateValues = new Dictionary<string, string>();
+            updateValues[DBFieldAndTableNames.WaterLevelOffset] = track.WaterLevelOffset_cm.ToString(CultureInfo.InvariantCulture);
             Database.Update(_tableName, updateValues, string.Format(WhereIdFormat, track.Id));
         }
 
