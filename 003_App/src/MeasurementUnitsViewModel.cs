@@ -23,9 +23,9 @@ public sealed class MeasurementUnitsViewModel
             DepthUnitConverter.GetDepthSuffix(default(eDepthUnitsSetting?)));
     }
 
-    public double LowerLimitInUnits => DepthUnitConverter.FormatDepthValue(_depthBand.GetLowerLimit(), default(eDepthUnitsSetting?));
+    public double LowerLimitInUnits => DepthUnitConverter.FormatDepthValue(_depthBand.GetMinDepth(), default(eDepthUnitsSetting?));
 
-    public double UpperLimitInUnits => DepthUnitConverter.FormatDepthValue(_depthBand.GetUpperLimit(), default(eDepthUnitsSetting?));
+    public double UpperLimitInUnits => DepthUnitConverter.FormatDepthValue(_depthBand.GetMaxDepth(), default(eDepthUnitsSetting?));
 
     public double VolumeInUnits => DepthUnitConverter.ConvertVolume(_depthBand.GetVolume());
 

@@ -22,6 +22,15 @@ namespace LorroZo.ViewModels
             mapLayerViewModelDisplayManager.ProjectMapLayerManagerViewModel = projectMapLayerManagerViewModel;
         }
 
+        /// <summary>
+        /// The name always comes from the project; values set here are dropped.
+        /// </summary>
+        public override string Name
+        {
+            get { return projectViewModel.Model.Name; }
+            set { }
+        }
+
         public MapLayerListController MapLayerViewModelDisplayManager => mapLayerViewModelDisplayManager;
 
         public ProjectMapLayerManagerViewModel ProjectMapLayerManagerViewModel => projectMapLayerManagerViewModel;
