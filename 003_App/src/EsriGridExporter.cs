@@ -114,7 +114,7 @@ public sealed class EsriGridExporter : ViewModelBase
         {
             var sync_answer = new GenerationJob
             {
-                BoundaryPolygons = d.Argument as List<Polygon>
+                clipper_bounding_polygons = d.Argument as List<Polygon>
             };
 
             if (generate_grid(a as BackgroundWorker, sync_answer))
@@ -191,7 +191,7 @@ public sealed class EsriGridExporter : ViewModelBase
 
         // remove data outside the map boundary contour
         backgroundWorker.ReportProgress(take_ten(5, 3), "Cutting Grid Into Boundary Shape...");
-        output.clip_to_boundaries(work.BoundaryPolygons);
+        output.clip_to_boundaries(work.clipper_bounding_polygons);
 
 
         if (backgroundWorker.CancellationPending) return false;
@@ -209,7 +209,7 @@ public sealed class EsriGridExporter : ViewModelBase
         if (output == null) return true;
         backgroundWorker.ReportProgress(take_ten(5, 5), "Building csv file...");
 
-        work.SetResult(output);
+        work.generated_depth_layer = output;
 
         return true;
     }
@@ -237,9 +237,9 @@ public sealed class EsriGridExporter : ViewModelBase
 
             // Write as ESRI Grid
             var answer = (e.Result as GenerationJob);
-            if (answer?.GetResult() != null)
+            if (answer?.generated_depth_layer != null)
             {
-                answer.GetResult().write_esri_grid(write_file_name, NegateDepths);
+                answer.generated_depth_layer.write_esri_grid(write_file_name, NegateDepths);
             }
         }
     }

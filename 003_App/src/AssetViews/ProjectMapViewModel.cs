@@ -427,7 +427,7 @@ namespace AssetViews
             {
                 // Execute() returns an action that is invoked at once. The call bypasses
                 // UndoManager, so the crop is not put on this view's undo history.
-                new DefineMapRangeCommand(Model, VisualProvider.SelectionBox).Execute().Invoke();
+                new HardnessGenerationCommand(Model, VisualProvider.SelectionBox).getExecute().Invoke();
                 VisualProvider.SelectionBox = null;   
             }
             

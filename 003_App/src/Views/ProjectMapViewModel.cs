@@ -622,7 +622,7 @@ namespace Views
         /// </summary>
         private void OnVisualSelectionChanged(object a, ExtentChangedEventArgs d)
         {
-            ProjectViewModel.DefinedMapRangeViewModel.SetExtent(d.extent);
+            ProjectViewModel.DefinedMapRangeViewModel.LoadExtent(d.extent);
         }
         /// <summary>
         /// True when any boundary is marked Include, whether or not it is flagged IsBoundary.

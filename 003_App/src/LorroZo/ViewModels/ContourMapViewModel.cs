@@ -35,6 +35,12 @@ namespace LorroZo.ViewModels
 
         public ProjectMapLayerManagerViewModel ProjectMapLayerManagerViewModel => projectMapLayerManagerViewModel;
 
+        /// <summary>
+        /// The major contour step in display units: the project's spacing index into the depth
+        /// scale's steps for the current units.
+        /// </summary>
+        public float ContourSpacing => Views.DepthScale.ScaleSteps[SettingsStore.DepthUnitsSetting][projectViewModel.Model.ContourSpacingIndex].Item1;
+
         public bool GenerateMinorContours => projectViewModel.Model.GenerateMinorContours;
 
         public bool LimitMinorContours => projectViewModel.Model.LimitMinorContours;

@@ -18,7 +18,6 @@ namespace LorroZo.ViewModels
         private ContourGeneratorViewModel contourGenerator;
         private HardnessContourViewModel hardnessContourViewModel;
         private VolumeAnalysisViewModel volumeAnalysisViewModel;
-        private ImageOverlayManager imageOverlayManager;
         private DepthPalette selectedPalette;
 
         public ContourMapViewModel ContourMapViewModel => contourMapViewModel ?? (contourMapViewModel = new ContourMapViewModel(this));
@@ -31,13 +30,11 @@ namespace LorroZo.ViewModels
 
         public MapAreaViewModel DefinedMapRangeViewModel => definedMapRangeViewModel ?? (definedMapRangeViewModel = new MapAreaViewModel(this));
 
-        private ContourGeneratorViewModel ContourGenerator => contourGenerator ?? (contourGenerator = new ContourGeneratorViewModel(this));
+        internal ContourGeneratorViewModel ContourGenerator => contourGenerator ?? (contourGenerator = new ContourGeneratorViewModel(this));
 
         public HardnessContourViewModel hardness_manager_view_model => hardnessContourViewModel ?? (hardnessContourViewModel = new HardnessContourViewModel(this, ContourGenerator, Model.hardness_manager));
 
         public VolumeAnalysisViewModel VolumeAnalysisViewModel => volumeAnalysisViewModel ?? (volumeAnalysisViewModel = new VolumeAnalysisViewModel(this));
-
-        public ImageOverlayManager ImageOverlayManager => imageOverlayManager ?? (imageOverlayManager = new ImageOverlayManager(this));
 
         public DepthPalette SelectedPalette
         {
