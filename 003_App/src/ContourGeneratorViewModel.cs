@@ -282,8 +282,8 @@ public sealed class ContourGeneratorViewModel : ViewModelBase2
 
         foreach (Polygon boundary in boundaries)
         {
-            clipper_paths.AddRange(ClipperPolygonConverter.SimplifyPolygon(boundary.PolygonAsClipperPolygon, ClipperLib.PolyFillType.pftEvenOdd));
-            clipper_paths.AddRange(ClipperPolygonConverter.SimplifyPolygons(boundary.HolesAsClipperPolygons, ClipperLib.PolyFillType.pftEvenOdd));
+            clipper_paths.AddRange(LorroZo.Core.Geo.Operations.PolygonOperations.SimplifyPolygon(boundary.PolygonAsClipperPolygon, ClipperLib.PolyFillType.pftEvenOdd));
+            clipper_paths.AddRange(LorroZo.Core.Geo.Operations.PolygonOperations.SimplifyPolygons(boundary.HolesAsClipperPolygons, ClipperLib.PolyFillType.pftEvenOdd));
         }
 
         var contours_by_level = new Dictionary<float, List<Contour>>();

@@ -47,7 +47,7 @@ public sealed class MapAreaViewModel : ViewModelBase2
                 if ((maxLat - minLat) >= 0.0000000001
                    && (maxLon - minLon) >= 0.0000000001)
                 {
-                    return DepthUnitConverter.FormatArea(ClipperPolygonConverter.ComputeArea(new LorroZo.Core.Geo.Geometry.GeographicExtent(minLon.Value, minLat.Value, maxLon.Value, maxLat.Value).ExtentAsPolygon));
+                    return DepthUnitConverter.FormatArea(LorroZo.Core.Geo.Operations.PolygonOperations.Area(new LorroZo.Core.Geo.Geometry.GeographicExtent(minLon.Value, minLat.Value, maxLon.Value, maxLat.Value).ExtentAsPolygon));
                 }
             }
             return string.Empty;

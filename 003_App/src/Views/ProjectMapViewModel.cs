@@ -510,10 +510,10 @@ namespace Views
                 System.Collections.Generic.List<LorroZo.Core.Geo.Geometry.PolyLine> list2 = System.Linq.Enumerable.ToList<LorroZo.Core.Geo.Geometry.PolyLine>(System.Linq.Enumerable.Select<LorroZo.Models.MapBoundary, LorroZo.Core.Geo.Geometry.PolyLine>(System.Linq.Enumerable.Where<LorroZo.Models.MapBoundary>(ProjectViewModel.Model.GetMapBoundaries(), (LorroZo.Models.MapBoundary a) => a.IncludeExclude == LorroZo.Models.MapBoundary.eMapBoundaryIncludeExclude.Exclude && a.IsBoundary), (LorroZo.Models.MapBoundary a) => a.PolyLine));
                 // The defined range points are passed on when a range exists and null when it does
                 // not.
-                MapBoundaryPolygons = ClipperPolygonConverter.Polygonize(list, list2, ProjectViewModel.Model.DefinedMapRange?.Points);
+                MapBoundaryPolygons = LorroZo.Core.Geo.Operations.PolygonOperations.ClipPolygonsToPolygon(list, list2, ProjectViewModel.Model.DefinedMapRange?.Points);
                 // MapBoundaryPolygons keeps the unclipped result, while only the clipped copy
                 // below is shown on the land area layer.
-                System.Collections.Generic.List<LorroZo.Core.Geo.Geometry.Polygon> clippedPolygons = ClipperPolygonConverter.ClipToMapRange(MapBoundaryPolygons, ProjectViewModel.Model.DefinedMapRange);
+                System.Collections.Generic.List<LorroZo.Core.Geo.Geometry.Polygon> clippedPolygons = LorroZo.Core.Geo.Operations.PolygonOperations.InvertPolygons(MapBoundaryPolygons, ProjectViewModel.Model.DefinedMapRange);
                 // A null clip result is passed on as null, not as an empty list.
                 MapBoundaryPolygonsViewModel.AddComponents(clippedPolygons == null ? null : System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(clippedPolygons, ProjectMapViewModel.DelegateCache.PolygonComponentFactory ?? (ProjectMapViewModel.DelegateCache.PolygonComponentFactory = new System.Func<LorroZo.Core.Geo.Geometry.Polygon, LorroZo.Models.ProjectLayers.PolygonMapLayerComponent>(ProjectMapViewModel.DelegateCache.Instance.CreatePolygonComponent)))));
             }
