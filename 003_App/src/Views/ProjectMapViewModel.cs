@@ -41,8 +41,8 @@ namespace Views
             mapLayerViewModelDisplayManager = new MapLayerListController(VisualProvider, assetCollections, VisualProvider.SelectionManager, UndoManager, null);
             MapLayerListController polygonLayerController = MapLayerViewModelDisplayManager;
             LineStyle2 polygonStyle = new LineStyle2(null);
-            polygonStyle.SetOwnFill(new ColourHolder(System.Windows.Media.Colors.DarkGoldenrod));
-            MapLayerComponentsViewModel<LorroZo.Models.ProjectLayers.PolygonMapLayerComponent> viewModelComponent = new MapLayerComponentsViewModel<LorroZo.Models.ProjectLayers.PolygonMapLayerComponent>(new PolygonMapLayer2(polygonStyle, LocalizedStrings.Get(303857915), LorroZo.Models.ProjectLayers.MapLayer.eProjectMapLayerType.LandArea, true, null, true, 1f), null, MapLayerViewModelDisplayManager, false)
+            polygonStyle.SetOwnFill(new BitmapVectorColour(System.Windows.Media.Colors.DarkGoldenrod));
+            MapLayerComponentsViewModel<LorroZo.Models.ProjectLayers.PolygonMapLayerComponent> viewModelComponent = new MapLayerComponentsViewModel<LorroZo.Models.ProjectLayers.PolygonMapLayerComponent>(new LorroZo.Models.ProjectLayers.PolygonMapLayer2(polygonStyle, LocalizedStrings.Get(303857915), LorroZo.Models.ProjectLayers.MapLayer.eProjectMapLayerType.LandArea, true, null, true, 1f), null, MapLayerViewModelDisplayManager, false)
             {
                 Opacity = 0.3f
             };
@@ -50,7 +50,7 @@ namespace Views
             polygonLayerController.AddLayer(viewModelComponent);
             MapLayerListController boundaryLayerController = MapLayerViewModelDisplayManager;
             LineStyle2 boundaryStyle = new LineStyle2(null);
-            boundaryStyle.SetOwnOutline(new ColourHolder(System.Windows.Media.Colors.Black));
+            boundaryStyle.SetOwnOutline(new BitmapVectorColour(System.Windows.Media.Colors.Black));
             boundaryStyle.LineWidth = new System.Nullable<int>(2);
             var mapBoundaryMapLayerViewModel = new LorroZo.ViewModels.ProjectLayers.MapBoundaryMapLayerViewModel(new MapBoundaryLayer(boundaryStyle, LocalizedStrings.Get(303857822), LorroZo.Models.ProjectLayers.MapLayer.eProjectMapLayerType.Shoreline, true, projectViewModel.Model.GetMapBoundaries(), true, 1f), null, MapLayerViewModelDisplayManager, this)
             {
