@@ -4,7 +4,7 @@ using SharpDX;
 /// <summary>
 /// Renderer that forwards device events to a list of attached renderables.
 /// </summary>
-public sealed class ComponentRenderer : DirectXRendererBase<GraphicsDeviceState>
+public sealed class ComponentRenderer : BaseRenderer<GraphicsDeviceState>
 {
     private List<IDirectXRenderer> mRenderables;
 

@@ -31,18 +31,6 @@ public sealed class CursorHelper
     }
 }
 
-internal struct DepthSample2
-{
-    internal float Magnitude;
-    internal int Index;
-
-    internal DepthSample2(float magnitude, int index)
-    {
-        Magnitude = magnitude;
-        Index = index;
-    }
-}
-
 internal sealed class SonarRecordReader : RecordReaderBase
 {
     private SoundSpeedSource m_soundSpeedSource;

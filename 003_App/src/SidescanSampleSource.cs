@@ -17,8 +17,8 @@ internal sealed class SidescanSampleSource : ProfileSourceBase {
 		_depthSamples.Sort((left, right) => left.GetOrder().CompareTo(right.GetOrder()));
 
 		var reader = new SonarFileReader2(path, false);
-		var entry = reader.GetChannelEntries().FirstOrDefault(let => let.Channel == channel);
-		_samples = reader.ReadSamples(entry.DataOffset, entry.Channel);
+		var entry = reader.GetChannels().FirstOrDefault(let => let.Channel == channel);
+		_samples = reader.ReadSonarSamples(entry.Index, entry.Channel);
 	}
 
 	/// <summary>

@@ -30,9 +30,9 @@ public sealed class SonarImageRenderer : BaseRenderer<GraphicsDeviceState>
   /// </summary>
   public SonarImageRenderer(eSonarChannel channel) : base()
   {
-    // All three port channels use the port variant of the pixel shader. Every other channel uses
+    // The port channel uses the port variant of the pixel shader. Every other channel uses
     // PShader5.
-    if ((channel == eSonarChannel.Port) || (channel == eSonarChannel.Port2) || (channel == eSonarChannel.Port3))
+    if (channel == eSonarChannel.SidescanPort)
     {
 
       PixelShaderEntry = "PShader5Port";
@@ -136,9 +136,17 @@ public sealed class SonarImageRenderer : BaseRenderer<GraphicsDeviceState>
       _waterFall.Z = lookup.rangeScale * 50f;
     }
 
-    GetGraphicsSet().Device.ImmediateContext.UpdateSubresource(ref _waterFall, _cbMicronavData);
+    GetDeviceState().Device.ImmediateContext.UpdateSubresource(ref _waterFall, _cbMicronavData);
 
-    _navPointGeometryShader = new TwoPassEffectRenderer(GetGraphicsSet());
+    _navPointGeometryShader = new TwoPassEffectRenderer(GetDeviceState());
+  }
+
+  /// <summary>
+  /// The channel's colour table keeps only its range scale, not the tone curves it was made from,
+  /// so there is no palette to load from it here; the palette comes through UploadPalette.
+  /// </summary>
+  internal void InitializePalette(ColourLookupTable lookup)
+  {
   }
 
   /// <summary>
@@ -167,15 +175,15 @@ public sealed class SonarImageRenderer : BaseRenderer<GraphicsDeviceState>
   /// </summary>
   internal void LoadGainCurve(float[] buffer)
   {
-    ResourceCleaner.SafeDispose(ref _wfLUTTexture);
-    ResourceCleaner.SafeDispose(ref _wfLUTSRV);
-    ResourceCleaner.SafeDispose(ref _wfLUTSampler);
+    BufferHelper.SafeDispose(ref _wfLUTTexture);
+    BufferHelper.SafeDispose(ref _wfLUTSRV);
+    BufferHelper.SafeDispose(ref _wfLUTSampler);
 
     // Load gain curve as texture1d
     using (var lutStream = new DataStream(buffer.Length * 4, true, true))
     {
       lutStream.WriteRange(buffer);
-      _wfLUTTexture = new SharpDX.Direct3D11.Texture1D(GetGraphicsSet().Device, new Texture1DDescription()
+      _wfLUTTexture = new SharpDX.Direct3D11.Texture1D(GetDeviceState().Device, new Texture1DDescription()
       {
         Width = buffer.Length,
         MipLevels = 1,
@@ -188,10 +196,10 @@ public sealed class SonarImageRenderer : BaseRenderer<GraphicsDeviceState>
       }, new DataStream[] { lutStream });
     }
 
-    _wfLUTSRV = new ShaderResourceView(GetGraphicsSet().Device, _wfLUTTexture);
+    _wfLUTSRV = new ShaderResourceView(GetDeviceState().Device, _wfLUTTexture);
 
     // Setup the sampler
-    _wfLUTSampler = new SamplerState(GetGraphicsSet().Device, new SamplerStateDescription()
+    _wfLUTSampler = new SamplerState(GetDeviceState().Device, new SamplerStateDescription()
     {
       AddressU = TextureAddressMode.Clamp,
       AddressV = TextureAddressMode.Clamp,
@@ -241,12 +249,12 @@ public sealed class SonarImageRenderer : BaseRenderer<GraphicsDeviceState>
   /// </summary>
   internal unsafe void UploadGeometry(VertexData2[] vertices, uint[] indices)
   {
-    ResourceCleaner.SafeDispose(ref _sonarIndices);
-    ResourceCleaner.SafeDispose(ref _waterFallVB);
+    BufferHelper.SafeDispose(ref _sonarIndices);
+    BufferHelper.SafeDispose(ref _waterFallVB);
 
-    if (GetGraphicsSet()?.Device != null && vertices.Length != 0)
+    if (GetDeviceState()?.Device != null && vertices.Length != 0)
     {
-      var device = GetGraphicsSet().Device;
+      var device = GetDeviceState().Device;
       var deviceContext = device.ImmediateContext;
 
       _waterFallVB = new Buffer(device, new BufferDescription(
@@ -308,9 +316,9 @@ public sealed class SonarImageRenderer : BaseRenderer<GraphicsDeviceState>
   /// </summary>
   internal void UploadPalette(System.Windows.Media.Color[] colormap)
   {
-    ResourceCleaner.SafeDispose(ref _sidescanLUTSampler);
-    ResourceCleaner.SafeDispose(ref _sidescanLUTSRV);
-    ResourceCleaner.SafeDispose(ref _sidescanLUTTexture);
+    BufferHelper.SafeDispose(ref _sidescanLUTSampler);
+    BufferHelper.SafeDispose(ref _sidescanLUTSRV);
+    BufferHelper.SafeDispose(ref _sidescanLUTTexture);
 
     using (var lutStream = new DataStream(colormap.Length * 4, true, true))
     {
@@ -322,7 +330,7 @@ public sealed class SonarImageRenderer : BaseRenderer<GraphicsDeviceState>
         lutStream.Write(color.A);
       }
 
-      _sidescanLUTTexture = new SharpDX.Direct3D11.Texture1D(GetGraphicsSet().Device, new Texture1DDescription()
+      _sidescanLUTTexture = new SharpDX.Direct3D11.Texture1D(GetDeviceState().Device, new Texture1DDescription()
       {
         Width = colormap.Length,
         MipLevels = 1,
@@ -335,10 +343,10 @@ public sealed class SonarImageRenderer : BaseRenderer<GraphicsDeviceState>
       }, new DataStream[] { lutStream });
     }
 
-    _sidescanLUTSRV = new ShaderResourceView(GetGraphicsSet().Device, _sidescanLUTTexture);
+    _sidescanLUTSRV = new ShaderResourceView(GetDeviceState().Device, _sidescanLUTTexture);
 
     // Setup the sampler
-    _sidescanLUTSampler = new SamplerState(GetGraphicsSet().Device, new SamplerStateDescription()
+    _sidescanLUTSampler = new SamplerState(GetDeviceState().Device, new SamplerStateDescription()
     {
       AddressU = TextureAddressMode.Clamp,
       AddressV = TextureAddressMode.Clamp,
@@ -363,11 +371,11 @@ public sealed class SonarImageRenderer : BaseRenderer<GraphicsDeviceState>
     int startTrimPixels,
     int endTrimPixels)
   {
-    _sidescan = new SideScanBackPropogation(GetGraphicsSet(), new RowBinner(sidescanTextureDepth), sidescanTextureDepth, 3, startTrimPixels, endTrimPixels, 2, 2, new[] { 1.5f, 0.8f, 0.5f });
-    _debugShadows = new DebugShadows(GetGraphicsSet());
+    _sidescan = new SideScanBackPropogation(GetDeviceState(), new RowBinner(sidescanTextureDepth), sidescanTextureDepth, 3, startTrimPixels, endTrimPixels, 2, 2, new[] { 1.5f, 0.8f, 0.5f });
+    _debugShadows = new DebugShadows(GetDeviceState());
 
-    ResourceCleaner.SafeDispose(ref _sampler);
-    _sampler = new SamplerState(GetGraphicsSet().Device, new SamplerStateDescription()
+    BufferHelper.SafeDispose(ref _sampler);
+    _sampler = new SamplerState(GetDeviceState().Device, new SamplerStateDescription()
     {
       AddressU = TextureAddressMode.Clamp,
       AddressV = TextureAddressMode.Clamp,
@@ -401,10 +409,10 @@ public sealed class SonarImageRenderer : BaseRenderer<GraphicsDeviceState>
       Reserved8 = float.MaxValue,
     };
 
-    if (GetGraphicsSet() != null)
+    if (GetDeviceState() != null)
     {
 
-      var device = GetGraphicsSet().Device;
+      var device = GetDeviceState().Device;
       var deviceContext = device.ImmediateContext;
 
       // Compile Vertex and Pixel shaders
@@ -486,44 +494,44 @@ public sealed class SonarImageRenderer : BaseRenderer<GraphicsDeviceState>
 
     _sonarData.Reserved1 = shadeFade;
 
-    GetGraphicsSet().Device.ImmediateContext.OutputMerger.SetTargets(GetGraphicsSet().RenderTargetView);
+    GetDeviceState().Device.ImmediateContext.OutputMerger.SetTargets(GetDeviceState().RenderTargetView);
 
-    GetGraphicsSet().Device.ImmediateContext.PixelShader.SetShaderResource(0, shadeSRV);
-    GetGraphicsSet().Device.ImmediateContext.PixelShader.SetShaderResource(1, rawSRV);
+    GetDeviceState().Device.ImmediateContext.PixelShader.SetShaderResource(0, shadeSRV);
+    GetDeviceState().Device.ImmediateContext.PixelShader.SetShaderResource(1, rawSRV);
 
-    GetGraphicsSet().Device.ImmediateContext.PixelShader.SetSampler(0, _sampler);
+    GetDeviceState().Device.ImmediateContext.PixelShader.SetSampler(0, _sampler);
 
-    GetGraphicsSet().Device.ImmediateContext.PixelShader.SetShaderResource(2, _wfLUTSRV);
-    GetGraphicsSet().Device.ImmediateContext.PixelShader.SetSampler(2, _wfLUTSampler);
+    GetDeviceState().Device.ImmediateContext.PixelShader.SetShaderResource(2, _wfLUTSRV);
+    GetDeviceState().Device.ImmediateContext.PixelShader.SetSampler(2, _wfLUTSampler);
 
-    GetGraphicsSet().Device.ImmediateContext.PixelShader.SetShaderResource(3, _sidescanLUTSRV);
-    GetGraphicsSet().Device.ImmediateContext.PixelShader.SetSampler(3, _sidescanLUTSampler);
+    GetDeviceState().Device.ImmediateContext.PixelShader.SetShaderResource(3, _sidescanLUTSRV);
+    GetDeviceState().Device.ImmediateContext.PixelShader.SetSampler(3, _sidescanLUTSampler);
 
-    GetGraphicsSet().Device.ImmediateContext.PixelShader.SetShaderResource(4, _textureviewSidescan);
-    GetGraphicsSet().Device.ImmediateContext.PixelShader.SetSampler(4, _samplerstateSidescan);
+    GetDeviceState().Device.ImmediateContext.PixelShader.SetShaderResource(4, _textureviewSidescan);
+    GetDeviceState().Device.ImmediateContext.PixelShader.SetSampler(4, _samplerstateSidescan);
 
-    GetGraphicsSet().Device.ImmediateContext.InputAssembler.InputLayout = _sonarInputLayout;
-    GetGraphicsSet().Device.ImmediateContext.InputAssembler.PrimitiveTopology = PrimitiveTopology.TriangleList;
+    GetDeviceState().Device.ImmediateContext.InputAssembler.InputLayout = _sonarInputLayout;
+    GetDeviceState().Device.ImmediateContext.InputAssembler.PrimitiveTopology = PrimitiveTopology.TriangleList;
 
-    GetGraphicsSet().Device.ImmediateContext.VertexShader.Set(_sonarVertexShader);
-    GetGraphicsSet().Device.ImmediateContext.PixelShader.Set(_sonarPixelShader);
+    GetDeviceState().Device.ImmediateContext.VertexShader.Set(_sonarVertexShader);
+    GetDeviceState().Device.ImmediateContext.PixelShader.Set(_sonarPixelShader);
 
-    GetGraphicsSet().Device.ImmediateContext.UpdateSubresource(ref _sonarData, _cbSonarData);
-    GetGraphicsSet().Device.ImmediateContext.VertexShader.SetConstantBuffer(0, _cbSonarData);
-    GetGraphicsSet().Device.ImmediateContext.PixelShader.SetConstantBuffer(0, _cbSonarData);
+    GetDeviceState().Device.ImmediateContext.UpdateSubresource(ref _sonarData, _cbSonarData);
+    GetDeviceState().Device.ImmediateContext.VertexShader.SetConstantBuffer(0, _cbSonarData);
+    GetDeviceState().Device.ImmediateContext.PixelShader.SetConstantBuffer(0, _cbSonarData);
 
-    GetGraphicsSet().Device.ImmediateContext.InputAssembler.SetVertexBuffers(0, _vbBinding);
-    GetGraphicsSet().Device.ImmediateContext.InputAssembler.SetIndexBuffer(_sonarIndices, Format.R32_UInt, 0);
+    GetDeviceState().Device.ImmediateContext.InputAssembler.SetVertexBuffers(0, _vbBinding);
+    GetDeviceState().Device.ImmediateContext.InputAssembler.SetIndexBuffer(_sonarIndices, Format.R32_UInt, 0);
 
     // The target is cleared to white before drawing, so nothing from the previous frame remains
     // under the sonar mesh.
-    GetGraphicsSet().Device.ImmediateContext.ClearRenderTargetView(GetGraphicsSet().RenderTargetView, SharpDX.Color.White);
-    GetGraphicsSet().Device.ImmediateContext.DrawIndexed(_numSonarIndices, 0, 0);
+    GetDeviceState().Device.ImmediateContext.ClearRenderTargetView(GetDeviceState().RenderTargetView, SharpDX.Color.White);
+    GetDeviceState().Device.ImmediateContext.DrawIndexed(_numSonarIndices, 0, 0);
 
     // The extra fade pass reads the render target just drawn, so it must come after DrawIndexed.
     if (_fadeAmount > 0.000001)
     {
-      _navPointGeometryShader.Render(GetGraphicsSet().RenderTarget, GetGraphicsSet().RenderTargetView, GetGraphicsSet().RenderTargetShaderResourceView, 2, _fadeAmount);
+      _navPointGeometryShader.Render(GetDeviceState().RenderTarget, GetDeviceState().RenderTargetView, GetDeviceState().RenderTargetShaderResourceView, 2, _fadeAmount);
     }
   }
 

@@ -21,17 +21,17 @@ public sealed class SonarImporter : ISounderProfileReader
             SonarFileReader2 track = new SonarFileReader2(path, false);
             SonarFileReader2.ChannelEntry channel;
             TrackInfo mi = track.ews();
-            // Only the channel with the smallest exv is imported.
-            List<SonarFileReader2.ChannelEntry> channelList = track.exi().OrderBy(id => id.exv).ToList();
+            // Only the first channel in channel order is imported.
+            List<SonarFileReader2.ChannelEntry> channelList = track.GetChannels().OrderBy(id => id.Channel).ToList();
             if (channelList.Count == 0)
             {
                 return null;
             }
             channel = channelList[0];
 
-            List<DepthSample> points = track.exh(channel.exx);
-            List<Tuple<int, float>> headings = track.exg(channel.exx);
-            SonarSequenceBuilder.BuildSequence(points, path, channel.exv);
+            List<DepthSample> points = track.ReadDepthSamples(channel.Index);
+            List<Tuple<int, float>> headings = track.ReadReadings(channel.Index);
+            SonarSequenceBuilder.BuildSequence(points, path, channel.Channel);
             string name, trackName;
             // name keeps the directory and drops the extension, and trackName drops one more. For
             // "logs/run.2.dat", name is "logs/run.2" and trackName is "run".

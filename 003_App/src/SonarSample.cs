@@ -40,6 +40,7 @@ public sealed class SonarSample : IComparable<SonarSample>
         RowIndex = other.RowIndex;
         ColumnOffset = other.ColumnOffset;
         RangeStart = other.RangeStart;
+        FileName = other.FileName;
     }
 
     public eSonarChannel Channel { get; set; }
@@ -72,6 +73,9 @@ public sealed class SonarSample : IComparable<SonarSample>
 
     /// <summary>The tile line the run's first record lies on.</summary>
     public int RangeStart { get; set; }
+
+    /// <summary>The file holding the run's record bytes, as the reader of the log gives it.</summary>
+    public string FileName { get; set; }
 
     public SonarSample Clone()
     {

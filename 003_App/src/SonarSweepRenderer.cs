@@ -19,10 +19,10 @@ internal sealed class SonarSweepRenderer : SonarTrackRendererBase
 
     protected override IRectProvider CreateOverlay(Rect selectedRange)
     {
-        return new BoundsTransform(new Rect(new Point(trackChannel.GetGeometry().GetMinTime(), trackChannel.GetGeometry().GetMinRange()), new Point(trackChannel.GetGeometry().GetMaxTime(), trackChannel.GetGeometry().MaxRange)), selectedRange);
+        return new BoundsTransform(new Rect(new Point(trackChannel.GetSampleSet().GetMinOffset(), trackChannel.GetSampleSet().GetMinimumRange()), new Point(trackChannel.GetSampleSet().GetMaxOffset(), trackChannel.GetSampleSet().MaxRange)), selectedRange);
     }
 
-    protected override void BuildGlobalGeometry()
+    protected override void update_vessel()
     {
         // The visible window ends at the current position and reaches back by the track width in
         // milliseconds.
@@ -37,7 +37,7 @@ internal sealed class SonarSweepRenderer : SonarTrackRendererBase
         {
             int textureIndex;
             float textureBottom, textureRight;
-            trackDataSet.GetTextureLayout(sample, out textureBottom, out textureRight, out textureIndex);
+            trackDataSet.TryGetSlot(sample, out textureBottom, out textureRight, out textureIndex);
             float absoluteRange = (float)Math.Abs(sample.MaxRange);
 
             for (int i = 0; i < sample.Segments.Count; i++)
@@ -74,20 +74,20 @@ internal sealed class SonarSweepRenderer : SonarTrackRendererBase
         List<VertexData2> vertices;
         List<uint> indices;
         SonarGeometryBuilder.Build(echoes, out vertices, out indices);
-        sonarRenderer.SetData(vertices.ToArray(), indices.ToArray());
+        sonarRenderer.UploadGeometry(vertices.ToArray(), indices.ToArray());
     }
 
     private float NormaliseTime(int time)
     {
         // Maps the geometry time span onto -1..1; min time gives -1 and max time gives 1. A zero
         // time extent divides by zero.
-        return (float)((double)(time - trackChannel.GetGeometry().GetMinTime()) / trackChannel.GetGeometry().GetTimeExtent()) * 2f - 1f;
+        return (float)((double)(time - trackChannel.GetSampleSet().GetMinOffset()) / trackChannel.GetSampleSet().GetOffsetSpan()) * 2f - 1f;
     }
 
     private float NormaliseRange(double range)
     {
         // Maps range onto -1..1 and then negates it, so the minimum range lands at the top (+1)
         // and deeper ranges go downward.
-        return (float)((range - trackChannel.GetGeometry().GetMinRange()) / trackChannel.GetGeometry().GetRangeExtent() * 2d - 1d) * -1f;
+        return (float)((range - trackChannel.GetSampleSet().GetMinimumRange()) / trackChannel.GetSampleSet().GetSonarDataLength() * 2d - 1d) * -1f;
     }
 }

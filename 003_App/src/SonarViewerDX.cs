@@ -100,7 +100,7 @@ internal abstract class SonarTrackRendererBase : VisualAssetBase, IRenderable
     public void Render2()
     {
         trackDataSet = null;
-        ResourceCleaner.Release(ref waitQuery);
+        BufferHelper.SafeDispose(ref waitQuery);
         waitQuery = null;
         if (sonarRenderer != null)
         {
@@ -285,7 +285,7 @@ internal abstract class SonarTrackRendererBase : VisualAssetBase, IRenderable
         {
             renderGeometry.Add(Host.FindScreenPoint(
                 (int) incr,
-                sonarChannel.GetHeightMap().NearestDataPointToTime((int) incr) / 100.0).Value);
+                sonarChannel.GetHeightMap().GetDepthAt((int) incr) / 100.0).Value);
         }
 
    

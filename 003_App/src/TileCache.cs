@@ -250,9 +250,9 @@ public sealed class TileCache
     }
     private byte[] ReadCaptionData( SonarSample caption )
     {
-        var png = FileLocator.lsj( caption.FileName, sonarFile.FullFilename );
+        var png = FileLocator.OpenReader( caption.FileName, sonarFile.FullFilename );
         // Null when no file is found; that entry then stays pending.
-        return png?.cwy( caption, tileSize, bytesPerPixel );
+        return png?.ReadBlock( caption, tileSize, bytesPerPixel );
     }
     public delegate void CacheUpdatedHandler( object sender, EventArgs e );
 }

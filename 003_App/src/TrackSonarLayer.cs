@@ -29,7 +29,7 @@ internal sealed class TrackSonarLayer : SonarTrackRendererBase
         {
             // Depth is divided by 100 before loading, which turns centimetre values into metres if
             // the height map uses centimetres.
-            vals.Add(hf.GetDepthAt(ts) / 100f);
+            vals.Add((float)hf.GetDepthAt(ts) / 100f);
         }
         bp.LoadGainCurve(vals.ToArray());
     }
@@ -51,7 +51,7 @@ internal sealed class TrackSonarLayer : SonarTrackRendererBase
         return new ViewportTransform2(new Rect(new Point(trackChannel.GetSampleSet().GetMinOffset(), trackChannel.GetSampleSet().GetMinimumRange()), new Point(trackChannel.GetSampleSet().GetMaxOffset(), trackChannel.GetSampleSet().MaxRange)), r);
     }
 
-    protected override void PopulateBufferListsWithVisibleEchoSounderData()
+    protected override void update_vessel()
     {
         // The visible window runs back from the viewer position by one view width; only samples
         // overlapping it are meshed.
@@ -64,7 +64,7 @@ internal sealed class TrackSonarLayer : SonarTrackRendererBase
         }
         List<VertexData2> rigidVertices;
         List<uint> indices;
-        EchoMeshBuilder.BuildTriangles(gpsData, out rigidVertices, out indices);
+        SonarGeometryBuilder.Build(gpsData, out rigidVertices, out indices);
         sonarRenderer.UploadGeometry(rigidVertices.ToArray(), indices.ToArray());
     }
 
@@ -74,7 +74,7 @@ internal sealed class TrackSonarLayer : SonarTrackRendererBase
             return new List<SonarEcho>();
         float minRange0, maxRange;
         int gpsRange;
-        trackDataSet.GetRangeFromGPSTrack(gpsTrack, out minRange0, out maxRange, out gpsRange);
+        trackDataSet.TryGetSlot(gpsTrack, out minRange0, out maxRange, out gpsRange);
         var absDepthTrackMax = (float)Math.Max(Math.Abs(gpsTrack.MaxRange), Math.Abs(gpsTrack.MinRange));
         var intensityPolygonList = new List<SonarEcho>();
         for (int index = 0; index < gpsTrack.Segments.Count; index++)
@@ -98,15 +98,15 @@ internal sealed class TrackSonarLayer : SonarTrackRendererBase
             // starboard add nothing.
             switch (gpsTrack.Channel)
             {
-                case eSonarChannel.PORT:
-                    intensityPolygonList.Add(new SonarEcho(gpsRange, minLocation, ePortStarboard.PORT,
+                case eSonarChannel.SidescanPort:
+                    intensityPolygonList.Add(new SonarEcho(gpsRange, minLocation, ePortStarboard.Port,
                         new VertexData2(NormalizedPortLocation(gpsTrack.MinRange), NormalizedStarboardLocation(maxGpsVal), 0f, minRange0, toBottomMax, gpsRange, maxLocation, absDepthTrackMax, 0f),
                         new VertexData2(NormalizedPortLocation(gpsTrack.MaxRange), NormalizedStarboardLocation(maxGpsVal), 0f, 0f, toBottomMax, gpsRange, maxLocation, absDepthTrackMax, 0f),
                         new VertexData2(NormalizedPortLocation(gpsTrack.MaxRange), NormalizedStarboardLocation(minGpsVal), 0f, 0f, toBottom, gpsRange, minLocation, absDepthTrackMax, 0f),
                         new VertexData2(NormalizedPortLocation(gpsTrack.MinRange), NormalizedStarboardLocation(minGpsVal), 0f, minRange0, toBottom, gpsRange, minLocation, absDepthTrackMax, 0f)));
                     break;
-                case eSonarChannel.STARBOARD:
-                    intensityPolygonList.Add(new SonarEcho(gpsRange, minLocation, ePortStarboard.PORT,
+                case eSonarChannel.SidescanStarboard:
+                    intensityPolygonList.Add(new SonarEcho(gpsRange, minLocation, ePortStarboard.Port,
                         new VertexData2(NormalizedPortLocation(gpsTrack.MinRange), NormalizedStarboardLocation(maxGpsVal), 0f, 0f, toBottomMax, gpsRange, maxLocation, absDepthTrackMax, 0f),
                         new VertexData2(NormalizedPortLocation(gpsTrack.MaxRange), NormalizedStarboardLocation(maxGpsVal), 0f, minRange0, toBottomMax, gpsRange, maxLocation, absDepthTrackMax, 0f),
                         new VertexData2(NormalizedPortLocation(gpsTrack.MaxRange), NormalizedStarboardLocation(minGpsVal), 0f, minRange0, toBottom, gpsRange, minLocation, absDepthTrackMax, 0f),

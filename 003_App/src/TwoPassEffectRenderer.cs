@@ -36,7 +36,7 @@ internal sealed class TwoPassEffectRenderer : IDisposable
         deviceState = state;
         // Re-creates the intermediate textures whenever the viewport size changes, so they always
         // match the output size.
-        deviceState.lmp((object sender, TimingEventArgs args) => { Resize((int)args.GetViewportSize().Width, (int)args.GetViewportSize().Height); });
+        deviceState.AddViewportChangedHandler((object sender, TimingEventArgs args) => { Resize((int)args.GetViewportSize().Width, (int)args.GetViewportSize().Height); });
         Initialize();
     }
 
@@ -68,33 +68,33 @@ internal sealed class TwoPassEffectRenderer : IDisposable
             ArraySize = 1
         };
         // Compute targets
-        BufferHelper.lmr<Texture2D>(ref previousTexture, new Texture2D(deviceState.Device, description));
+        BufferHelper.DisposeAndSet<Texture2D>(ref previousTexture, new Texture2D(deviceState.Device, description));
         // Each view is built from the texture replaced just before it, so the texture must be
         // created before its views.
-        BufferHelper.lmr<RenderTargetView>(ref previousTarget, new RenderTargetView(deviceState.Device, previousTexture));
-        BufferHelper.lmr<ShaderResourceView>(ref previousResource, new ShaderResourceView(deviceState.Device, previousTexture));
-        BufferHelper.lmr<Texture2D>(ref currentTexture, new Texture2D(deviceState.Device, description));
-        BufferHelper.lmr<RenderTargetView>(ref currentTarget, new RenderTargetView(deviceState.Device, currentTexture));
-        BufferHelper.lmr<ShaderResourceView>(ref currentResource, new ShaderResourceView(deviceState.Device, currentTexture));
+        BufferHelper.DisposeAndSet<RenderTargetView>(ref previousTarget, new RenderTargetView(deviceState.Device, previousTexture));
+        BufferHelper.DisposeAndSet<ShaderResourceView>(ref previousResource, new ShaderResourceView(deviceState.Device, previousTexture));
+        BufferHelper.DisposeAndSet<Texture2D>(ref currentTexture, new Texture2D(deviceState.Device, description));
+        BufferHelper.DisposeAndSet<RenderTargetView>(ref currentTarget, new RenderTargetView(deviceState.Device, currentTexture));
+        BufferHelper.DisposeAndSet<ShaderResourceView>(ref currentResource, new ShaderResourceView(deviceState.Device, currentTexture));
     }
 
     #region IDisposable members
 
     public void Dispose()
     {
-        BufferHelper.lmr<SamplerState>(ref sampler, null);
-        BufferHelper.lmr<Buffer>(ref indexBuffer, null);
-        BufferHelper.lmr<Buffer>(ref vertexBuffer, null);
-        BufferHelper.lmr<PixelShader>(ref combineShader, null);
-        BufferHelper.lmr<InputLayout>(ref inputLayout, null);
-        BufferHelper.lmr<VertexShader>(ref vertexShader, null);
-        BufferHelper.lmr<Texture2D>(ref previousTexture, null);
-        BufferHelper.lmr<RenderTargetView>(ref previousTarget, null);
-        BufferHelper.lmr<ShaderResourceView>(ref previousResource, null);
-        BufferHelper.lmr<Texture2D>(ref currentTexture, null);
-        BufferHelper.lmr<RenderTargetView>(ref currentTarget, null);
-        BufferHelper.lmr<ShaderResourceView>(ref currentResource, null);
-        BufferHelper.lmr<Buffer>(ref constantBuffer, null);
+        BufferHelper.DisposeAndSet<SamplerState>(ref sampler, null);
+        BufferHelper.DisposeAndSet<Buffer>(ref indexBuffer, null);
+        BufferHelper.DisposeAndSet<Buffer>(ref vertexBuffer, null);
+        BufferHelper.DisposeAndSet<PixelShader>(ref combineShader, null);
+        BufferHelper.DisposeAndSet<InputLayout>(ref inputLayout, null);
+        BufferHelper.DisposeAndSet<VertexShader>(ref vertexShader, null);
+        BufferHelper.DisposeAndSet<Texture2D>(ref previousTexture, null);
+        BufferHelper.DisposeAndSet<RenderTargetView>(ref previousTarget, null);
+        BufferHelper.DisposeAndSet<ShaderResourceView>(ref previousResource, null);
+        BufferHelper.DisposeAndSet<Texture2D>(ref currentTexture, null);
+        BufferHelper.DisposeAndSet<RenderTargetView>(ref currentTarget, null);
+        BufferHelper.DisposeAndSet<ShaderResourceView>(ref currentResource, null);
+        BufferHelper.DisposeAndSet<Buffer>(ref constantBuffer, null);
         // The pass shaders are disposed here directly because they are kept in a list rather than
         // in single fields.
         if (passShaders != null)
@@ -242,7 +242,7 @@ internal sealed class TwoPassEffectRenderer : IDisposable
         effectConstants.Position = shaderIndex;
         // Common state
         context.OutputMerger.SetBlendState(null);
-        context.Rasterizer.SetViewports(new[] { (ViewportF)new Viewport(0, 0, targetWidth, targetHeight) });
+        context.Rasterizer.SetViewports(new SharpDX.Mathematics.Interop.RawViewportF[] { (ViewportF)new Viewport(0, 0, targetWidth, targetHeight) });
         context.VertexShader.Set(vertexShader);
         context.InputAssembler.InputLayout = inputLayout;
         context.InputAssembler.PrimitiveTopology = SharpDX.Direct3D.PrimitiveTopology.TriangleList;
@@ -277,6 +277,6 @@ internal sealed class TwoPassEffectRenderer : IDisposable
         context.PixelShader.SetShaderResource(1, currentResource);
         context.PixelShader.Set(combineShader);
         context.DrawIndexed(6, 0, 0);
-        deviceState.mde();
+        deviceState.QueueBuffer();
     }
 }
