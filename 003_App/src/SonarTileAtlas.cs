@@ -93,7 +93,7 @@ public sealed class SonarTileAtlas : ProjectedLayout
         return (float)sample.RangeStart / width + sample.GetRangePosition(time) / sample.RecordCount * ((float)sample.RecordCount / width);
     }
     
-    public override void GetTileCoordinates(SonarTrackModel s, ShipTrackSegment p, out float startTypeTextureCoord, out float endTypeTextureCoord, out float offsetEndTextureCoord, out float offsetTextureCoord, out int byteIndexInProxyImage, out int proxyImageIndex)
+    public override void GetTextureBounds(SonarTrackModel s, ShipTrackSegment p, out float startTypeTextureCoord, out float endTypeTextureCoord, out float offsetEndTextureCoord, out float offsetTextureCoord, out int byteIndexInProxyImage, out int proxyImageIndex)
     {
         SounderDataSet dataSet = s.GetDataSet()?.GetChannels()?[p.GetOwner().Channel];
         if (dataSet != null && getTextureCoordinatesForPulse().ContainsKey(dataSet))
@@ -101,13 +101,13 @@ public sealed class SonarTileAtlas : ProjectedLayout
             TileRange result = getTextureCoordinatesForPulse()[dataSet];
             // A global row index is split into a chunk number and a position in that chunk: index
             // 1300 gives chunk 2, position 276.
-            int index = result.GetStartIndex() + p.GetOwner().RowIndex;
+            int index = result.GetZoomLevel() + p.GetOwner().RowIndex;
             proxyImageIndex = index / 512;
             byteIndexInProxyImage = index % 512;
-            offsetTextureCoord = (float)p.GetOwner().ColumnOffset / result.GetWidth();
-            offsetEndTextureCoord = (float)(p.GetOwner().ColumnOffset + result.GetLength()) / result.GetWidth();
-            startTypeTextureCoord = getTextureCoordinate(p.GetOwner(), p.StartTime, result.GetWidth());
-            endTypeTextureCoord = getTextureCoordinate(p.GetOwner(), p.EndTime, result.GetWidth());
+            offsetTextureCoord = (float)p.GetOwner().ColumnOffset / result.GetColumn();
+            offsetEndTextureCoord = (float)(p.GetOwner().ColumnOffset + result.GetRow()) / result.GetColumn();
+            startTypeTextureCoord = getTextureCoordinate(p.GetOwner(), p.StartTime, result.GetColumn());
+            endTypeTextureCoord = getTextureCoordinate(p.GetOwner(), p.EndTime, result.GetColumn());
             return;
         }
         // Thrown when the segment's channel was never loaded into the atlas.
