@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using LorroZo.ViewModels.Mosaic;
 using System.Windows.Media;
 using Views;
+using Point = System.Windows.Point;
 
 /// <summary>
 /// Renders preview bitmaps of an extent from transect layers, an optional lat/long grid and a
@@ -134,7 +135,7 @@ public sealed class ExtentPreviewRenderer : IDisposable, IExtentRenderer
             
             foreach (var component in GridComponents())
             {
-                component.DrawVisual(drawingContext, requestExtent, renderSize);
+                component.Render(drawingContext, requestExtent, renderSize);
             }
 
             if (!LicenseStatus.HasSideScan())

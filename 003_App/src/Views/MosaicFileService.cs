@@ -32,7 +32,7 @@ namespace LorroZo.ViewModels.Mosaic
             }
             var bitmap = new RenderTargetBitmap((int)size.Width, (int)size.Height, 96, 96, PixelFormats.Pbgra32);
             bitmap.Render(visual);
-            Save(path, bitmap, false);
+            Save(path, bitmap);
         }
 
         /// <summary>
@@ -49,12 +49,12 @@ namespace LorroZo.ViewModels.Mosaic
         }
 
         /// <summary>
-        /// A .tif name is written as LZW-compressed TIFF when compress is set; anything else as PNG.
+        /// A .tif name is written as TIFF; anything else as PNG.
         /// </summary>
-        public static void Save(string path, BitmapSource image, bool compress)
+        public static void Save(string path, BitmapSource image)
         {
             BitmapEncoder encoder = Path.GetExtension(path).Equals(".tif", StringComparison.OrdinalIgnoreCase)
-                ? new TiffBitmapEncoder { Compression = compress ? TiffCompressOption.Lzw : TiffCompressOption.None }
+                ? new TiffBitmapEncoder()
                 : (BitmapEncoder)new PngBitmapEncoder();
             encoder.Frames.Add(BitmapFrame.Create(image));
             using (var file = File.Create(path))

@@ -9,11 +9,11 @@ namespace LorroZo.ViewModels.Mosaic
     /// </summary>
     public sealed class MosaicRenderer
     {
-        private readonly RenderContext _context;
+        private readonly IExtentRenderer _renderer;
 
-        public MosaicRenderer(RenderContext context)
+        public MosaicRenderer(IExtentRenderer renderer)
         {
-            _context = context;
+            _renderer = renderer;
         }
 
         /// <summary>
@@ -23,7 +23,7 @@ namespace LorroZo.ViewModels.Mosaic
         public void RenderToFile(string file, GeographicExtent region, double pixelsPerMetre, bool handleDateRange, bool useViewSettings, bool grayscale)
         {
             var size = MosaicFileService.GetImageSize(region, pixelsPerMetre);
-            BitmapSource image = _context.Renderer.RenderBitmap(size, region);
+            BitmapSource image = _renderer.RenderBitmap(size, region);
             if (image == null)
             {
                 MosaicFileService.CreateBaseImage(file, size, Colors.Transparent);
@@ -33,7 +33,7 @@ namespace LorroZo.ViewModels.Mosaic
             {
                 image = new FormatConvertedBitmap(image, PixelFormats.Gray8, null, 0);
             }
-            MosaicFileService.Save(file, image, _context.Compress);
+            MosaicFileService.Save(file, image);
         }
     }
 }

@@ -8,16 +8,16 @@ namespace LorroZo.ViewModels.Mosaic
     /// </summary>
     public sealed class MosaicResampler
     {
-        private readonly RenderContext _context;
+        private readonly IExtentRenderer _renderer;
 
-        public MosaicResampler(RenderContext context)
+        public MosaicResampler(IExtentRenderer renderer)
         {
-            _context = context;
+            _renderer = renderer;
         }
 
         public void Resample(string filename, double cellSize, GeographicExtent region)
         {
-            new MosaicRenderer(_context).RenderToFile(filename, region, 1.0 / cellSize, false, _context.UseViewSettings, false);
+            new MosaicRenderer(_renderer).RenderToFile(filename, region, 1.0 / cellSize, false, false, false);
             MosaicFileService.WriteRegionFile(Path.ChangeExtension(filename, ".wld"), region, 1.0 / cellSize);
         }
     }

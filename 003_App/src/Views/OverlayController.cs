@@ -1,8 +1,11 @@
+using System.Collections.Generic;
+using System.Linq;
+
 namespace LorroZo.ViewModels.Mosaic
 {
     /// <summary>
-    /// Puts the drawn mosaic on a map's layers while it is shown, and gives the renderer that draws
-    /// it into images for export.
+    /// Puts the drawn mosaic on a map's layers while it is shown, and gives the segments' assets
+    /// that an export draws.
     /// </summary>
     public sealed class OverlayController
     {
@@ -11,7 +14,6 @@ namespace LorroZo.ViewModels.Mosaic
         private readonly SidescanMosaicLayer2 _layer;
         private readonly int _zOrder;
         private bool _shown;
-        private IExtentRenderer _renderer;
 
         public OverlayController(AssetCollectionSet layers, SidescanMosaicViewModel viewModel, int zOrder, bool show)
         {
@@ -36,11 +38,11 @@ namespace LorroZo.ViewModels.Mosaic
         }
 
         /// <summary>
-        /// Made on first use and kept, so every export draws through the same device buffers.
+        /// The drawable assets of the visible segments, for a renderer that draws them off the map.
         /// </summary>
-        public IExtentRenderer GetNativeBufferSize()
+        public List<SegmentViewModelAdapter> GetNativeBufferSize()
         {
-            return _renderer ?? (_renderer = new MosaicTileRenderer(_viewModel));
+            return _viewModel.SegmentViewModels.Where(s => s.Visible).Select(s => new SegmentViewModelAdapter(s)).ToList();
         }
     }
 }

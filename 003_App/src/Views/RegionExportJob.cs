@@ -11,20 +11,20 @@ namespace LorroZo.ViewModels.Mosaic
     public sealed class RegionExportJob
     {
         private readonly string _filename;
-        private readonly RenderContext _context;
+        private readonly IExtentRenderer _renderer;
         private readonly GeographicExtent _region;
 
-        public RegionExportJob(string filename, RenderContext context, GeographicExtent region)
+        public RegionExportJob(string filename, IExtentRenderer renderer, GeographicExtent region)
         {
             _filename = filename;
-            _context = context;
+            _renderer = renderer;
             _region = region;
         }
 
         public void Run()
         {
             string image = Path.ChangeExtension(_filename, ".png");
-            new MosaicRenderer(_context).RenderToFile(image, _region, 8, false, _context.UseViewSettings, false);
+            new MosaicRenderer(_renderer).RenderToFile(image, _region, 8, false, false, false);
             string name = Path.GetFileNameWithoutExtension(_filename);
             File.WriteAllText(_filename, string.Format(CultureInfo.InvariantCulture,
                 "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<kml xmlns=\"http://www.opengis.net/kml/2.2\">\n<GroundOverlay>\n" +

@@ -910,7 +910,7 @@ namespace LorroZo.ViewModels.Mosaic
             // Now we actually do the processing in a background task
             Task.Factory.StartNew(() =>
             {
-                MosaicRenderer renderer = new MosaicRenderer(new RenderContext(GetExtents(), TileCache.GetNativeBufferSize(), selectedRegion, false, compress));
+                MosaicRenderer renderer = new MosaicRenderer(new ExtentPreviewRenderer(GetExtents(), TileCache.GetNativeBufferSize(), selectedRegion, false, compress));
                 renderer.RenderToFile(Path.Combine(imageDir, ResourceStrings.GetString(-904254489)), selectedRegion, 8, false, false, true);
             }).ContinueWith(task =>
             {
@@ -997,7 +997,7 @@ namespace LorroZo.ViewModels.Mosaic
 
             Task.Factory.StartNew(() =>
             {
-                MosaicResampler resampler = new MosaicResampler(new RenderContext(GetExtents(), TileCache.GetNativeBufferSize(), selectedRegion, false, compress));
+                MosaicResampler resampler = new MosaicResampler(new ExtentPreviewRenderer(GetExtents(), TileCache.GetNativeBufferSize(), selectedRegion, false, compress));
                 resampler.Resample(filename, cellSize, selectedRegion);
             }).ContinueWith(task =>
             {
@@ -1022,7 +1022,7 @@ namespace LorroZo.ViewModels.Mosaic
 
             Task.Factory.StartNew(() =>
             {
-                MosaicRenderer renderer = new MosaicRenderer(new RenderContext(GetExtents(), TileCache.GetNativeBufferSize(), region, useViewSettings, compressOutput));
+                MosaicRenderer renderer = new MosaicRenderer(new ExtentPreviewRenderer(GetExtents(), TileCache.GetNativeBufferSize(), region, useViewSettings, compressOutput));
                 renderer.RenderToFile(file, region, size, handleDateFilter, useViewSettings, false);
             }).ContinueWith(task =>
             {
@@ -1038,7 +1038,7 @@ namespace LorroZo.ViewModels.Mosaic
 
             Task.Factory.StartNew(() =>
             {
-                new RegionExportJob(filename, new RenderContext(GetExtents(), TileCache.GetNativeBufferSize(), selectedRegion, false, compress), selectedRegion).Run();
+                new RegionExportJob(filename, new ExtentPreviewRenderer(GetExtents(), TileCache.GetNativeBufferSize(), selectedRegion, false, compress), selectedRegion).Run();
             }).ContinueWith(task =>
             {
                 if (openWhenDone)
