@@ -81,7 +81,7 @@ public sealed class SegmentRepository : RepositoryBase
             cnn.Open();
             using (var cmd = cnn.CreateCommand())
             {
-                cmd.CommandText = "UPDATE SidescanMosaicSettings SET (" + SettingsColumns + ") = (" + Parameters(SettingsColumns) + ") WHERE Id = @Id";
+                cmd.CommandText = "UPDATE SidescanMosaicSettings SET " + Assignments(SettingsColumns) + " WHERE Id = @Id";
                 AddSettings(cmd, settings);
                 cmd.Parameters.AddWithValue("@Id", settings.Id);
                 cmd.ExecuteNonQuery();
@@ -132,7 +132,7 @@ public sealed class SegmentRepository : RepositoryBase
             cnn.Open();
             using (var cmd = cnn.CreateCommand())
             {
-                cmd.CommandText = "UPDATE SidescanSegments SET (" + SegmentColumns + ") = (" + Parameters(SegmentColumns) + ") WHERE Id = @Id";
+                cmd.CommandText = "UPDATE SidescanSegments SET " + Assignments(SegmentColumns) + " WHERE Id = @Id";
                 AddSegment(cmd, segment.GetMosaic().Id, segment);
                 cmd.Parameters.AddWithValue("@Id", segment.Id);
                 cmd.ExecuteNonQuery();
@@ -300,6 +300,11 @@ public sealed class SegmentRepository : RepositoryBase
     private static string Parameters(string columns)
     {
         return string.Join(", ", columns.Split(',').Select(c => "@" + c.Trim()));
+    }
+
+    private static string Assignments(string columns)
+    {
+        return string.Join(", ", columns.Split(',').Select(c => c.Trim() + " = @" + c.Trim()));
     }
 
     private static void AddValues(SQLiteCommand cmd, string columns, object[] values)
