@@ -8,18 +8,6 @@ using LorroZo.Core;
 using LorroZo.Core.Utils;
 using LorroZo.Models;
 
-public abstract class VisualAssetBase : DrawingVisual
-{
-    protected SonarTrackControl Host;
-
-    public abstract void Render3();
-
-    protected VisualAssetBase(SonarTrackControl host)
-    {
-        Host = host;
-    }
-}
-
 /// <summary>
 /// Reads the OS cursor position directly, so it works even when WPF mouse events aren't arriving.
 /// </summary>
@@ -40,18 +28,6 @@ public sealed class CursorHelper
         mp = default(ScreenPoint);
         GetCursorPos(ref mp);
         return control.PointFromScreen(new Point((double)mp.X, (double)mp.Y));
-    }
-}
-
-internal struct DepthSample2
-{
-    internal float Magnitude;
-    internal int Index;
-
-    internal DepthSample2(float magnitude, int index)
-    {
-        Magnitude = magnitude;
-        Index = index;
     }
 }
 

@@ -41,8 +41,8 @@ namespace Views
             mapLayerViewModelDisplayManager = new MapLayerListController(VisualProvider, assetCollections, VisualProvider.SelectionManager, UndoManager, null);
             MapLayerListController polygonLayerController = MapLayerViewModelDisplayManager;
             LineStyle2 polygonStyle = new LineStyle2(null);
-            polygonStyle.SetOwnFill(new ColourHolder(System.Windows.Media.Colors.DarkGoldenrod));
-            MapLayerComponentsViewModel<LorroZo.Models.ProjectLayers.PolygonMapLayerComponent> viewModelComponent = new MapLayerComponentsViewModel<LorroZo.Models.ProjectLayers.PolygonMapLayerComponent>(new PolygonMapLayer2(polygonStyle, LocalizedStrings.Get(303857915), LorroZo.Models.ProjectLayers.MapLayer.eProjectMapLayerType.LandArea, true, null, true, 1f), null, MapLayerViewModelDisplayManager, false)
+            polygonStyle.SetOwnFill(new BitmapVectorColour(System.Windows.Media.Colors.DarkGoldenrod));
+            MapLayerComponentsViewModel<LorroZo.Models.ProjectLayers.PolygonMapLayerComponent> viewModelComponent = new MapLayerComponentsViewModel<LorroZo.Models.ProjectLayers.PolygonMapLayerComponent>(new LorroZo.Models.ProjectLayers.PolygonMapLayer2(polygonStyle, LocalizedStrings.Get(303857915), LorroZo.Models.ProjectLayers.MapLayer.eProjectMapLayerType.LandArea, true, null, true, 1f), null, MapLayerViewModelDisplayManager, false)
             {
                 Opacity = 0.3f
             };
@@ -50,7 +50,7 @@ namespace Views
             polygonLayerController.AddLayer(viewModelComponent);
             MapLayerListController boundaryLayerController = MapLayerViewModelDisplayManager;
             LineStyle2 boundaryStyle = new LineStyle2(null);
-            boundaryStyle.SetOwnOutline(new ColourHolder(System.Windows.Media.Colors.Black));
+            boundaryStyle.SetOwnOutline(new BitmapVectorColour(System.Windows.Media.Colors.Black));
             boundaryStyle.LineWidth = new System.Nullable<int>(2);
             var mapBoundaryMapLayerViewModel = new LorroZo.ViewModels.ProjectLayers.MapBoundaryMapLayerViewModel(new MapBoundaryLayer(boundaryStyle, LocalizedStrings.Get(303857822), LorroZo.Models.ProjectLayers.MapLayer.eProjectMapLayerType.Shoreline, true, projectViewModel.Model.GetMapBoundaries(), true, 1f), null, MapLayerViewModelDisplayManager, this)
             {
@@ -510,10 +510,10 @@ namespace Views
                 System.Collections.Generic.List<LorroZo.Core.Geo.Geometry.PolyLine> list2 = System.Linq.Enumerable.ToList<LorroZo.Core.Geo.Geometry.PolyLine>(System.Linq.Enumerable.Select<LorroZo.Models.MapBoundary, LorroZo.Core.Geo.Geometry.PolyLine>(System.Linq.Enumerable.Where<LorroZo.Models.MapBoundary>(ProjectViewModel.Model.GetMapBoundaries(), (LorroZo.Models.MapBoundary a) => a.IncludeExclude == LorroZo.Models.MapBoundary.eMapBoundaryIncludeExclude.Exclude && a.IsBoundary), (LorroZo.Models.MapBoundary a) => a.PolyLine));
                 // The defined range points are passed on when a range exists and null when it does
                 // not.
-                MapBoundaryPolygons = ClipperPolygonConverter.Polygonize(list, list2, ProjectViewModel.Model.DefinedMapRange?.Points);
+                MapBoundaryPolygons = LorroZo.Core.Geo.Operations.PolygonOperations.ClipPolygonsToPolygon(list, list2, ProjectViewModel.Model.DefinedMapRange?.Points);
                 // MapBoundaryPolygons keeps the unclipped result, while only the clipped copy
                 // below is shown on the land area layer.
-                System.Collections.Generic.List<LorroZo.Core.Geo.Geometry.Polygon> clippedPolygons = ClipperPolygonConverter.ClipToMapRange(MapBoundaryPolygons, ProjectViewModel.Model.DefinedMapRange);
+                System.Collections.Generic.List<LorroZo.Core.Geo.Geometry.Polygon> clippedPolygons = LorroZo.Core.Geo.Operations.PolygonOperations.InvertPolygons(MapBoundaryPolygons, ProjectViewModel.Model.DefinedMapRange);
                 // A null clip result is passed on as null, not as an empty list.
                 MapBoundaryPolygonsViewModel.AddComponents(clippedPolygons == null ? null : System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(clippedPolygons, ProjectMapViewModel.DelegateCache.PolygonComponentFactory ?? (ProjectMapViewModel.DelegateCache.PolygonComponentFactory = new System.Func<LorroZo.Core.Geo.Geometry.Polygon, LorroZo.Models.ProjectLayers.PolygonMapLayerComponent>(ProjectMapViewModel.DelegateCache.Instance.CreatePolygonComponent)))));
             }
@@ -622,7 +622,7 @@ namespace Views
         /// </summary>
         private void OnVisualSelectionChanged(object a, ExtentChangedEventArgs d)
         {
-            ProjectViewModel.DefinedMapRangeViewModel.SetExtent(d.extent);
+            ProjectViewModel.DefinedMapRangeViewModel.LoadExtent(d.extent);
         }
         /// <summary>
         /// True when any boundary is marked Include, whether or not it is flagged IsBoundary.
