@@ -169,7 +169,7 @@ namespace LorroZo.ViewModels
                 _show_sidescan = value;
                 if (_sidescan_vm != null)
                 {
-                    _sidescan_vm.SetAutoRefresh(value);
+                    _sidescan_vm.SetVisibility(value);
                 }
                 OnPropertyChanged("ShowSidescan");
                 OnPropertyChanged("PaletteCollection");
