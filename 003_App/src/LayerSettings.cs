@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LorroZo;
-using LorroZo.Models.ProjectLayers.MapLayer;
+using static LorroZo.Models.ProjectLayers.MapLayer;
 
 /// <summary>
 /// Export options for one map layer, with Isobath and RGB as defaults.

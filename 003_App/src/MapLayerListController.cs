@@ -81,7 +81,7 @@ public sealed class MapLayerListController : ViewModelBase2
                 original_layer.IsGenerated = false; // Set the IsGenerated flag to false
                 // With true, a view model is obtained for the destination even when the project
                 // has no open one; when the result is not a ProjectViewModel the layer is skipped.
-                var copiedEntity = ProjectViewModelRegistry.GetViewModel(destinationProject, true) as ProjectViewModel;
+                var copiedEntity = MainViewModel.FindViewModel(destinationProject, true) as ProjectViewModel;
                 copiedEntity?.ContourMapViewModel.ProjectMapLayerManagerViewModel.AddLayer(original_layer);
             }
         }
