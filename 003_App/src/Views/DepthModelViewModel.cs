@@ -331,8 +331,8 @@ namespace Views
                     depth = Math.Abs(_MouseOverPosition.Value.Z) * 100;
                 }
 
-                MouseHoverState.UpdateMouseOverPosition((Point?)surface_mouse_over_position);
-                MouseHoverState.Depth = depth;
+                MainViewModel.StatusBarViewModel.SetMousePosition((Point?)surface_mouse_over_position);
+                MainViewModel.StatusBarViewModel.Depth = depth;
             }
         }
         
