@@ -13,7 +13,7 @@ namespace LorroZo.Tests.Model
         private const double North = 50, West = -1, South = 49.9999, East = -0.9998;
 
         // A 10 by 10 grid of 1 m cells, every cell empty but cell (1, 2), which holds 730.
-        private static string WriteGrid()
+        internal static string WriteGrid()
         {
             var id = System.Guid.NewGuid() + ".jps";
             ContourLayerViewModel.get_oldcachepath(id, out var folder, out var path);
@@ -32,7 +32,7 @@ namespace LorroZo.Tests.Model
             return id;
         }
 
-        private static void Delete(string id)
+        internal static void Delete(string id)
         {
             ContourLayerViewModel.get_oldcachepath(id, out _, out var path);
             File.Delete(path);
