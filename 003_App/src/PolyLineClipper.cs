@@ -1,6 +1,5 @@
 using ClipperLib;
 using LorroZo.Core.Geo.Geometry;
-using LorroZo.Core.Geo.Operations;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -32,12 +31,12 @@ public static class PolyLineClipper
         // clipping and never appear in the result.
         foreach (PolyLine l in polylines.Where(l => polygonextent.Extent.Overlaps(l.Extent)))
         {
-            c.AddPath(ClipperLibHelpers.PolyLineAsClipperPolygon(l), PolyType.ptSubject, false);
+            c.AddPath(PolyLineConversion.ToClipperPoints(l), PolyType.ptSubject, false);
         }
 
         // The subjects are open paths, so Clipper returns clipped segments rather than filled
         // areas.
-        c.AddPath(ClipperLibHelpers.PointsAsClipperPolygon(poly), PolyType.ptClip, true);
+        c.AddPath(PolyLineConversion.ToClipperPoints(poly), PolyType.ptClip, true);
 
         PolyTree polytree = new PolyTree();
         c.Execute(
@@ -46,7 +45,7 @@ public static class PolyLineClipper
             PolyFillType.pftNonZero,
             PolyFillType.pftNonZero);
 
-        return Clipper.PolyTreeToPaths(polytree).Select(v => ClipperLibHelpers.PolyLineFromClipperPolygon(v)).ToList();
+        return Clipper.PolyTreeToPaths(polytree).Select(v => PolyLineConversion.ToPolyLine(v)).ToList();
     }
 
     public static List<PolyLine> ClipPolyLinesByPaths(
@@ -73,7 +72,7 @@ public static class PolyLineClipper
         // polygons or nested rings, count as outside.
         c.Execute(ClipType.ctIntersection, polygontree, PolyFillType.pftNonZero, PolyFillType.pftEvenOdd);
 
-        return Clipper.PolyTreeToPaths(polygontree).Select(v => ClipperLibHelpers.PolyLineFromClipperPolygon(v)).ToList();
+        return Clipper.PolyTreeToPaths(polygontree).Select(v => PolyLineConversion.ToPolyLine(v)).ToList();
     }
 
     public static List<PolyLine> ClipPolyLinesByPolygons(IEnumerable<PolyLine> polylines, IEnumerable<Polygon> polygons)
@@ -103,6 +102,6 @@ public static class PolyLineClipper
         PolyTree polygontree = new PolyTree();
         c.Execute(ClipType.ctIntersection, polygontree, PolyFillType.pftNonZero, PolyFillType.pftEvenOdd);
 
-        return Clipper.PolyTreeToPaths(polygontree).Select(v => ClipperLibHelpers.PolyLineFromClipperPolygon(v)).ToList();
+        return Clipper.PolyTreeToPaths(polygontree).Select(v => PolyLineConversion.ToPolyLine(v)).ToList();
     }
 }
