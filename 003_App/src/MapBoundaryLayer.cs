@@ -19,6 +19,11 @@ public sealed class MapBoundaryLayer : ComponentList<MapBoundary>
     {
     }
 
+    public override VectorMapLayerComponent CreateComponent()
+    {
+        return new MapBoundary(new LorroZo.Core.Geo.Geometry.PolyLine((IEnumerable<LorroZo.Core.Geo.Geometry.Point>)null), null, -1, -1);
+    }
+
     /// <summary>
     /// The copy gets a cloned style and deep-cloned boundaries but keeps the same Id; opacity is
     /// always reset to 1.
@@ -27,7 +32,7 @@ public sealed class MapBoundaryLayer : ComponentList<MapBoundary>
     {
         var boundaries = GetItems();
         // A null list of items stays null, so the copy is built with no boundaries.
-        return new MapBoundaryLayer(ProjectQueries?.CloneStyle(), Name, Type, IsGenerated,
+        return new MapBoundaryLayer(Attributes?.CloneStyle(), Name, Type, IsGenerated,
             boundaries == null ? null : CloneObject.Clone<List<MapBoundary>>(boundaries), IsVisible, 1){ Id = Id };
     }
 }

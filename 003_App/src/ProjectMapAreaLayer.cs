@@ -27,4 +27,6 @@ public sealed class ProjectMapAreaLayer : VisualAssetLayerBase
         _boundingBoxDefinedArea = new MapDocument(projectViewModel);
         AddVisualAsset(_boundingBoxDefinedArea);
     }
+
+    public override LorroZo.Core.Geo.Geometry.GeographicExtent Extent => _boundingBoxDefinedArea.DefinedMapArea;
 }

@@ -10,6 +10,8 @@ namespace GongSolutions.Wpf.DragDrop
 
         object Data { get; }
 
+        IDragInfo DragInfo { get; }
+
         object TargetItem { get; }
 
         System.Type DropTargetAdorner { get; set; }

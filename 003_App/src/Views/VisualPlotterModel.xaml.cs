@@ -352,7 +352,7 @@ namespace Views
             }
             else
             {
-                viewModel.MouseOverWaypoint.UpdateStatus(MapItem.WaypointStatus.Dragging);
+                viewModel.MouseOverWaypoint.SetStatus(MapItem.WaypointStatus.Dragging);
 
                 Point3D p = viewModel._3DModel.Transform.Transform(new Point3D(viewModel.MouseOverWaypoint.X, viewModel.MouseOverWaypoint.Y, viewModel.MouseOverWaypoint.OriginalZValue));
                 System.Windows.Point pos2D = ViewportInfo.Point3DtoPoint2D(viewport, p);
@@ -467,7 +467,7 @@ namespace Views
             if (dragState != null)
             {
                 dragImage.Visibility = Visibility.Collapsed;
-                dragState.target.UpdateStatus(MapItem.WaypointStatus.Normal);
+                dragState.target.SetStatus(MapItem.WaypointStatus.Normal);
                 WaypointLayerViewModel.GetUndoManager().Execute(new MoveWaypointCommand(dragState.target.Waypoint.WaypointCollectionViewModel.Model, dragState.target.Waypoint.Model, dragState.anchorY, dragState.anchorX));
                 dragState = null;
                 Mouse.Capture(null);

@@ -7,7 +7,7 @@ namespace LorroZo.Models
     /// A project's boundary line: a shoreline or an area that gridding includes or excludes,
     /// optionally held at a fixed depth (centimetres).
     /// </summary>
-    public class MapBoundary : PolyLineMapLayerComponent
+    public class MapBoundary : PolyLineMapLayerComponent, IGeographicExtentProvider
     {
         public enum eMapBoundaryIncludeExclude { Include, Exclude }
 
@@ -33,6 +33,9 @@ namespace LorroZo.Models
         public float Depth { get; set; }
 
         public eMapBoundaryIncludeExclude IncludeExclude { get; set; }
+
+        /// <summary>The bounds of the boundary line; null without a line.</summary>
+        public GeographicExtent Extent => PolyLine?.Extent;
 
         public override VectorMapLayerComponent Clone()
         {

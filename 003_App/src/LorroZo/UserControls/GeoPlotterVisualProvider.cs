@@ -38,6 +38,7 @@ namespace LorroZo.UserControls
         private Point? _mousePosition;
         private bool _showCrop;
         private bool _showDraw;
+        private bool _showGenerateMap;
         private bool _showDataPanel;
         private bool _showBoatPosition;
         private bool _showCalibrate;
@@ -438,6 +439,8 @@ namespace LorroZo.UserControls
         public bool ShowCrop { get { return _showCrop; } set { _showCrop = value; OnPropertyChanged("ShowCrop"); } }
 
         public bool ShowDraw { get { return _showDraw; } set { _showDraw = value; OnPropertyChanged("ShowDraw"); } }
+
+        public bool ShowGenerateMap { get { return _showGenerateMap; } set { _showGenerateMap = value; OnPropertyChanged("ShowGenerateMap"); } }
 
         public bool ShowDataPanel { get { return _showDataPanel; } set { _showDataPanel = value; OnPropertyChanged("ShowDataPanel"); } }
 
