@@ -61,9 +61,9 @@ namespace Views
                 ? "pack://application:,,,/Resources/EchoSounder-icon.png"
                 : null;
 
-        public override void ShowContextMenu()
+        public override void CreateContextMenu()
         {
-            base.ShowContextMenu();
+            base.CreateContextMenu();
 
             // Render Extent applies to one track only, so it is offered only when fewer than two
             // items are selected.

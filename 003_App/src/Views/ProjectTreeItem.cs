@@ -21,9 +21,9 @@ namespace Views
             _projectModel = project;
         }
 
-        public override void ShowContextMenu()
+        public override void CreateContextMenu()
         {
-            base.ShowContextMenu();
+            base.CreateContextMenu();
 
             // The clone entry is offered only when fewer than two items are selected and exactly
             // one of them is a project.
@@ -85,7 +85,7 @@ namespace Views
         /// <summary>
         /// The order matches CanAcceptDrop: tree nodes first, then map layers, then the parent.
         /// </summary>
-        public override void Drop(IDrop.IDropInfo dropInfo)
+        public override void Dropped(IDrop.IDropInfo dropInfo)
         {
             var droppedItems = FolderBrowserModel.GetDraggedItems(dropInfo.DragInfo);
             // Any tree-node drag ends here, even when it holds no tracks, so it never falls

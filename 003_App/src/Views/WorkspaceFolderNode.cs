@@ -240,7 +240,7 @@ namespace Views
             return dragged.Count > 0;
         }
 
-        public override void HandleDrop(IDropInfo dropInfo)
+        public override void Dropped(IDropInfo dropInfo)
         {
             var dragged = FolderBrowserModel.GetDraggedItems(dropInfo.DragInfo);
             // AddChildren detaches each item from its old parent, so a drop is a move.
@@ -256,7 +256,7 @@ namespace Views
         }
         #endregion
 
-        public override void BuildContextMenu()
+        public override void CreateContextMenu()
         {
 
             // With no folder there is nothing to act on, so the menu is left empty.
