@@ -14,7 +14,7 @@ namespace LorroZo.Tests.Model
         /// Stores a layer the way AddLayerWithComponents does, without its looked-up SQL: the layer
         /// row, its attribute series, the components and their link rows.
         /// </summary>
-        private static void Store<T>(SQLiteDatabase database, ComponentList<T> layer) where T : PolyLineMapLayerComponent
+        internal static void Store<T>(SQLiteDatabase database, ComponentList<T> layer) where T : PolyLineMapLayerComponent
         {
             MapLayerRepository.AddLayer(database, layer);
             SqliteSeriesStore.InsertDetailRows(database, new[] { System.Tuple.Create(layer.AttributesId, layer.SerializationAttributes()) });

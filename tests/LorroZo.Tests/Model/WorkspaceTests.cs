@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
 using Xunit;
 
 namespace LorroZo.Tests.Model
@@ -17,6 +20,33 @@ namespace LorroZo.Tests.Model
 
             Assert.Throws<NotSupportedException>(() => upgrader.Save());
             Assert.Equal(new[] { 0 }, progress);
+        }
+
+        [Fact]
+        public void A_new_workspace_is_stamped_with_the_schema_version_once()
+        {
+            var database = TestWorkspace.Create();
+
+            WorkspaceManager.InitializeSettings(database);
+            WorkspaceManager.InitializeSettings(database);
+
+            DatabaseUpgrader.LoadVersionNumbers(database, out var major, out var minor);
+            Assert.Equal((2L, 14L), (major, minor));
+            Assert.Single(database.GetDataTable("SELECT * FROM Version").Rows.Cast<System.Data.DataRow>());
+        }
+
+        [Fact]
+        public void Connecting_to_a_missing_workspace_file_fails_and_keeps_the_open_one()
+        {
+            var missing = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".rmws");
+            var connect = typeof(WorkspaceManager).GetMethod("Connect", BindingFlags.NonPublic | BindingFlags.Instance);
+            var before = WorkspaceManager.Instance.DB;
+
+            var ex = Assert.Throws<TargetInvocationException>(() => connect.Invoke(WorkspaceManager.Instance, new object[] { missing }));
+
+            Assert.Contains(missing, ex.InnerException.Message);
+            Assert.Same(before, WorkspaceManager.Instance.DB);
+            Assert.False(File.Exists(missing));
         }
     }
 }
