@@ -165,11 +165,11 @@ public sealed class EsriGridExporter : ViewModelBase
 
         //ensure depth range is complete
         if (project_vm.Model.DefinedMapRange == null) return true;
-        if (!DepthGridder.belongs_to(tracks, project_vm.Model.DefinedMapRange)) return true;
+        if (!DepthGridder.TracksOverlapMapRange(tracks, project_vm.Model.DefinedMapRange)) return true;
 
         // process the points into our new data 
         backgroundWorker.ReportProgress(take_ten(5, 0), "Calculating Grid...");
-        var output = DepthGridder.calculate_grid(tracks, project_vm.Model.DefinedMapRange, project_vm.MaxInterpolation, 1, project_vm.WaterLevelOffsetCM);
+        var output = DepthGridder.GenerateFromTrackList(tracks, project_vm.Model.DefinedMapRange, project_vm.MaxInterpolation, 1, project_vm.WaterLevelOffsetCM);
 
         if (backgroundWorker.CancellationPending) return false;
 
@@ -183,7 +183,7 @@ public sealed class EsriGridExporter : ViewModelBase
 
         // interpolate the grid
         backgroundWorker.ReportProgress(take_ten(5, 2), "Interpolating Internal Gaps...");
-        output = DepthGridder.interpolate_grid(output, project_vm.Model.DefinedMapRange, project_vm.MaxInterpolation);
+        output = DepthGridder.ApplyMaximumInterpolation(output, project_vm.Model.DefinedMapRange, project_vm.MaxInterpolation);
         if (output == null) return true;
 
         if (backgroundWorker.CancellationPending)

@@ -16,6 +16,16 @@ public sealed class HardnessCell
         this.value = value;
     }
 
+    public double GetLatitude()
+    {
+        return latitude;
+    }
+
+    public double GetLongitude()
+    {
+        return longitude;
+    }
+
     public double GetDepth()
     {
         return depth;

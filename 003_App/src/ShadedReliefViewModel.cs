@@ -310,7 +310,7 @@ public sealed class ShadedReliefViewModel : ViewModelBase
 		ZScale = depthScale;
 		Lights = CreateLights();
 		// The data is resampled using a target of 2000 to keep the mesh size bounded.
-		depthData = data.Resample(DepthGridder.GetResampleFactor(data, 2000));
+		depthData = data.Resample(DepthGridder.GetResolutionForMaxCells(data, 2000));
 		Model = CreateModel();
 	}
 }

@@ -32,7 +32,7 @@ public sealed class SpotDepthMapItem : MapComponentBase
     }
     /// <summary>
     /// Depth is stored in centimetres. Setting it raises change notices for the unit views and
-    /// redraws the triangulation.
+    /// redraws the item.
     /// </summary>
     public float DepthCm
     {
@@ -43,7 +43,7 @@ public sealed class SpotDepthMapItem : MapComponentBase
             OnPropertyChanged("Depth");
             OnPropertyChanged("DepthInUnitString");
             OnPropertyChanged("DepthInUnit");
-            this.OnTriangulationCalculationRedraw();
+            OnExtentChanged();
         }
     }
     public string DepthInUnitString
