@@ -48,9 +48,9 @@ public static class IsobathAssembler
             return levels.Count == 0 ? null : Tuple.Create(levels.Min() - interval, levels.Min());
 
         float level = node.Depth;
-        float other = levels.FirstOrDefault(l => l != level);
-        if (levels.Any(l => l != level))
-            return Tuple.Create(Math.Min(level, other), Math.Max(level, other));
+        var others = levels.Where(l => l != level).ToList();
+        if (others.Count > 0)
+            return Tuple.Create(Math.Min(level, others[0]), Math.Max(level, others[0]));
 
         PolygonNode outer = node.GetParent();
         while (outer != null && !IsContour(outer))
