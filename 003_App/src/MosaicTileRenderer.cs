@@ -54,7 +54,7 @@ internal sealed class MosaicTileRenderer : IDisposable, IExtentRenderer
                 {
                     foreach (IOverlayElement gridLine in _gridLines)
                     {
-                        gridLine.Render(drawingContext, renderExtent, imageSize);
+                        gridLine.DrawVisual(drawingContext, renderExtent, imageSize);
                     }
                 }
             }
