@@ -770,8 +770,8 @@ namespace LorroZo.ViewModels
             // instance. Later speed changes go through the Speed setter.
             if (_play_method == null)
                 this._play_method = new GpsTrackPlayer(this.Model, Speed);
-            PlaybackRegistry.SwitchToLayout(_play_method);
-            PlaybackRegistry.NotifyMapsColumnVisibility(_play_method);
+            ApplicationEvents.RaiseDepthProviderConnected(_play_method);
+            ApplicationEvents.RaisePositionProviderConnected(_play_method);
             _play_method.Play();
         }
 
