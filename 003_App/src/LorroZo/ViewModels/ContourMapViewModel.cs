@@ -22,9 +22,24 @@ namespace LorroZo.ViewModels
             mapLayerViewModelDisplayManager.ProjectMapLayerManagerViewModel = projectMapLayerManagerViewModel;
         }
 
+        /// <summary>
+        /// The name always comes from the project; values set here are dropped.
+        /// </summary>
+        public override string Name
+        {
+            get { return projectViewModel.Model.Name; }
+            set { }
+        }
+
         public MapLayerListController MapLayerViewModelDisplayManager => mapLayerViewModelDisplayManager;
 
         public ProjectMapLayerManagerViewModel ProjectMapLayerManagerViewModel => projectMapLayerManagerViewModel;
+
+        /// <summary>
+        /// The major contour step in display units: the project's spacing index into the depth
+        /// scale's steps for the current units.
+        /// </summary>
+        public float ContourSpacing => Views.DepthScale.ScaleSteps[SettingsStore.DepthUnitsSetting][projectViewModel.Model.ContourSpacingIndex].Item1;
 
         public bool GenerateMinorContours => projectViewModel.Model.GenerateMinorContours;
 
