@@ -18,7 +18,7 @@ public sealed class GpsDepthTrackContextMenuGenerator : ContextMenuGenerator
 
         // The item's own entries come first, and segment entries are appended after them.
         System.Collections.Generic.IList<object> d = new System.Collections.Generic.List<object>(item.ProvideMenuItems());
-        MosaicSegmentAsset segmentAsset = (object)item as MosaicSegmentAsset;
+        SegmentViewModelAdapter segmentAsset = (object)item as SegmentViewModelAdapter;
         if (segmentAsset != null)
         {
             foreach (object s in SegmentContextMenu.BuildSegmentMenuItems(segmentAsset.MosaicSegmentViewModel))

@@ -469,7 +469,7 @@ public sealed class SonarViewerViewModel : ViewModelBase2
     public void SelectTrackPoint(DepthSample track_point)
     {
         SelectedTrackPoint = track_point;
-        TrackViewModel.track_point_display_vm.SetSelectedTrackPoint(track_point);
+        TrackViewModel.track_point_display_vm.SelectTrackPoint(track_point);
     }
 
     public void SetDepthAtPoint(Point sonar_viewer_location_point, double sampled_depth)

@@ -287,6 +287,40 @@ namespace LorroZo.ViewModels
             }
         }
 
+        bool _depth_calibration;
+        /// <summary>
+        /// On while the sonar pane calibrates the track's depths.
+        /// </summary>
+        public bool DepthCalibration
+        {
+            get { return _depth_calibration; }
+            set
+            {
+                _depth_calibration = value;
+                OnPropertyChanged("DepthCalibration");
+            }
+        }
+
+        /// <summary>
+        /// Takes the depths of the calibrated copies, which stand in the order of the track's
+        /// points, and saves them.
+        /// </summary>
+        public void UpdateTrackPoints(List<DepthSample> points)
+        {
+            for (int i = 0; i < points.Count; i++)
+                Model.Track_points[i].SetDepth(points[i].GetDepth());
+            Model.UpdateTrackMinMaxValues();
+            new GPSDepthTrackSerializer(WorkspaceManager.Instance.DB).UpdateDepths(Model.Track_points);
+        }
+
+        /// <summary>
+        /// Shows or hides the boat at the sonar's position on the track map.
+        /// </summary>
+        public void show_sonar_boat_position(bool show)
+        {
+            VisualProvider.ShowBoatPosition = show;
+        }
+
         int _required_sonar_offset;
         /// <summary>
         /// The order of the point the sonar pane is asked to show.
@@ -826,7 +860,7 @@ namespace LorroZo.ViewModels
             // flags are saved, but RestoreViewState does not apply them.
             var state = new GPSDepthTrackStateSerializer { extent = this.VisualProvider.Extent, show_bottom_hardness = this.ShowBottomType, show_sonar = this.SonarPaneExpanded, selected_palette = this.track_point_display_vm.TrackPointPalette.UniqueIdentifier };
             if (HasSonar)
-                state.sonar_state = this.SonarViewerViewModel.GetSerializedData();
+                state.sonar_state = this.SonarViewerViewModel.SaveState();
             //not serialising sidescan state since sidescan vm state only relates to display
             s.Serialize(sw, state);
             return sw.ToString();
