@@ -135,7 +135,7 @@ public sealed class ExtentPreviewRenderer : IDisposable, IExtentRenderer
             
             foreach (var component in GridComponents())
             {
-                component.Render(drawingContext, requestExtent, renderSize);
+                component.DrawVisual(drawingContext, requestExtent, renderSize);
             }
 
             if (!LicenseStatus.HasSideScan())

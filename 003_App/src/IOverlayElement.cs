@@ -3,9 +3,9 @@ using System.Windows.Media;
 using LorroZo.Core.Geo.Geometry;
 
 /// <summary>
-/// Something drawn over a rendered map image, placed by the extent the image covers.
+/// A drawing laid over an image of an extent, such as a grid line on an exported tile.
 /// </summary>
 public interface IOverlayElement
 {
-    void Render(DrawingContext context, GeographicExtent extent, Size size);
+    void DrawVisual(DrawingContext context, GeographicExtent extent, Size size);
 }

@@ -4,24 +4,26 @@ using LorroZo.Core.Geo.Geometry;
 using Point = System.Windows.Point;
 
 /// <summary>
-/// A line of latitude, labelled where it meets the label longitude.
+/// A line of one latitude from the label's longitude across the extent, labelled at its left end.
 /// </summary>
-public sealed class LatitudeGridLine : GridLine
+public sealed class LatitudeGridLine : GridLineBase
 {
-    private readonly double _labelLongitude;
-    private readonly double _latitude;
+    private readonly double labelLongitude;
+    private readonly double latitude;
 
-    public LatitudeGridLine(double labelLongitude, double latitude, int lineWidth, Color colour, int fontSize, double opacity, bool dashed, bool hideLabel)
-        : base(lineWidth, colour, fontSize, opacity, dashed, hideLabel)
+    public LatitudeGridLine(double labelLongitude, double latitude, double thickness, Color colour, double fontSize,
+        double opacity, bool flag1, bool flag2) : base(thickness, colour, fontSize, opacity, flag1, flag2)
     {
-        _labelLongitude = labelLongitude;
-        _latitude = latitude;
+        this.labelLongitude = labelLongitude;
+        this.latitude = latitude;
     }
 
-    public override void Render(DrawingContext context, GeographicExtent extent, Size size)
+    protected override string Label => CoordinateFormatter.FormatCoordinate(CoordinateFormatter.CoordinateAxis.Latitude, latitude);
+
+    protected override void GetLine(GeographicExtent extent, Size size, out Point start, out Point end)
     {
-        double y = (extent.MaxLatitude - _latitude) / extent.Height * size.Height;
-        double x = (_labelLongitude - extent.MinLongitude) / extent.Width * size.Width;
-        Draw(context, new Point(0, y), new Point(size.Width, y), CoordinateFormatter.CoordinateAxis.Latitude, _latitude, new Point(x + 2, y + 2));
+        double y = ToY(extent, size, latitude);
+        start = new Point(ToX(extent, size, labelLongitude), y);
+        end = new Point(size.Width, y);
     }
 }

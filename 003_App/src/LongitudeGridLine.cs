@@ -4,24 +4,26 @@ using LorroZo.Core.Geo.Geometry;
 using Point = System.Windows.Point;
 
 /// <summary>
-/// A line of longitude, labelled where it meets the label latitude.
+/// A line of one longitude from the label's latitude down across the extent, labelled at its top.
 /// </summary>
-public sealed class LongitudeGridLine : GridLine
+public sealed class LongitudeGridLine : GridLineBase
 {
-    private readonly double _longitude;
-    private readonly double _labelLatitude;
+    private readonly double longitude;
+    private readonly double labelLatitude;
 
-    public LongitudeGridLine(double longitude, double labelLatitude, int lineWidth, Color colour, int fontSize, double opacity, bool dashed, bool hideLabel)
-        : base(lineWidth, colour, fontSize, opacity, dashed, hideLabel)
+    public LongitudeGridLine(double longitude, double labelLatitude, double thickness, Color colour, double fontSize,
+        double opacity, bool flag1, bool flag2) : base(thickness, colour, fontSize, opacity, flag1, flag2)
     {
-        _longitude = longitude;
-        _labelLatitude = labelLatitude;
+        this.longitude = longitude;
+        this.labelLatitude = labelLatitude;
     }
 
-    public override void Render(DrawingContext context, GeographicExtent extent, Size size)
+    protected override string Label => CoordinateFormatter.FormatCoordinate(CoordinateFormatter.CoordinateAxis.Longitude, longitude);
+
+    protected override void GetLine(GeographicExtent extent, Size size, out Point start, out Point end)
     {
-        double x = (_longitude - extent.MinLongitude) / extent.Width * size.Width;
-        double y = (extent.MaxLatitude - _labelLatitude) / extent.Height * size.Height;
-        Draw(context, new Point(x, 0), new Point(x, size.Height), CoordinateFormatter.CoordinateAxis.Longitude, _longitude, new Point(x + 2, y));
+        double x = ToX(extent, size, longitude);
+        start = new Point(x, ToY(extent, size, labelLatitude));
+        end = new Point(x, size.Height);
     }
 }
