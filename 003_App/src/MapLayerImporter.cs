@@ -70,7 +70,7 @@ public static class MapLayerImporter
 					dictionary[mapLayer.Id] = -1L;
 				}
 			}
-			ProjectViewModel projectViewModel = Views.ProjectViewFinder.FindProjectViewModel(project, false) as ProjectViewModel;
+			ProjectViewModel projectViewModel = Views.MainViewModel.FindViewModel(project, false) as ProjectViewModel;
 			List<MapLayerViewModelBase> list3 = new List<MapLayerViewModelBase>();
 			foreach (MapLayer item2 in list)
 			{

@@ -70,7 +70,7 @@ public abstract class MapLayerManager
     /// </summary>
     private void LoadMapLayers()
     {
-        Views.ProgressDialog loadingWindow = new Views.ProgressDialog(StringTable.Lookup(303843793))
+        ProgressWindow loadingWindow = new ProgressWindow(StringTable.Lookup(303843793))
                                           {
                                               WindowStartupLocation = WindowStartupLocation.CenterOwner,
                                               Owner = Application.Current.MainWindow
@@ -313,7 +313,7 @@ public abstract class MapLayerManager
 
     private bool ShowConfirmRemovalMessage()
     {
-        Views.ConfirmDeleteDialog cmb = new Views.ConfirmDeleteDialog();
+        Views.ConfirmDialog cmb = new Views.ConfirmDialog();
         cmb.DataContext = new WarningMessage();
         cmb.Owner = Application.Current.MainWindow;
         cmb.WindowStartupLocation = WindowStartupLocation.CenterOwner;            
@@ -616,7 +616,7 @@ public abstract class MapLayerManager
             AddLayer(importedLayer);
         }
 
-        Views.MessageBoxWindow messageBoxWindow = new Views.MessageBoxWindow();            
+        Views.MessageDialog messageBoxWindow = new Views.MessageDialog();            
         // The last format argument is a plural suffix, used only when more than one layer came in.
         // With no components at all, a different message is shown.
         messageBoxWindow.SetTitle(componentCount > 0 ? 

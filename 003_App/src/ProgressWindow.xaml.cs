@@ -10,4 +10,12 @@ public partial class ProgressWindow : Window
     {
         InitializeComponent();
     }
+
+    /// <summary>
+    /// Shows only the task name, with the bar running while the length of the work is not known.
+    /// </summary>
+    public ProgressWindow(string taskName) : this()
+    {
+        DataContext = new ProgressReport { TaskName = taskName, IsIndeterminate = true };
+    }
 }

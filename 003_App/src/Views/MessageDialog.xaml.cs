@@ -13,6 +13,19 @@ namespace Views
             InitializeComponent();
         }
 
+        /// <summary>
+        /// Sets the header text directly, for callers that show the dialog without a view model.
+        /// </summary>
+        public void SetTitle(string header)
+        {
+            HeaderText.Text = header;
+        }
+
+        public void SetSubtitle(string message)
+        {
+            MessageText.Text = message;
+        }
+
         private void OnClose(object sender, RoutedEventArgs e)
         {
             DialogResult = true;
