@@ -402,7 +402,7 @@ public sealed class AtlasExportViewModel : ViewModelBase
     private bool LBAExport()
     {
         string path;
-        if (ExportOperation.WriteLBAMapPackage("_LBAMap", "LBA map package|*.lba", out path, _defaultFolder + "/"))
+        if (ExportOperation.TryGetSavePath("_LBAMap", "LBA map package|*.lba", out path, _defaultFolder + "/"))
         {
             // Remove Water/Land layers for Google Earth maps
             if (SelectedMapStyle.GetMapType() == MapStyle.GoogleEarthShadedRelief)

@@ -5,7 +5,7 @@ using LorroZo.FileHandling;
 
 using Views;
 
-public sealed class MapLayerCsvExporter : CsvExportTask
+public sealed class MapLayerCsvExporter : P600ContentViewModel
 {
     private readonly List<VectorLayerBase> layers;
     private readonly string directory;
@@ -18,13 +18,13 @@ public sealed class MapLayerCsvExporter : CsvExportTask
         this.layers = layers.Select(it => it.MapLayer).Where(it => it is VectorLayerBase).Cast<VectorLayerBase>().ToList();
     }
 
-    public override bool IncludeHeaders()
+    public override bool TryExport()
     {
         // Starts the save dialog in the given directory.
         var fileNoExtension = this.directory + "\\";
         string filePath;
         // Returns false when the dialog is cancelled, so nothing is written.
-        if (ExportOperation.GetFile("Save CSV", "Comma Separated Values (*.csv) | *.csv", out filePath, fileNoExtension))
+        if (ExportOperation.TryGetSavePath("Save CSV", "Comma Separated Values (*.csv) | *.csv", out filePath, fileNoExtension))
         {
             CsvExporter.ExportMapLayers(this.layers, this.Options, filePath);
             return true;

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
+using SharpKml.Base;
 
 namespace SharpKml.Dom
 {
@@ -27,6 +28,18 @@ namespace SharpKml.Dom
             {
                 case "kml": element = new Kml(); break;
                 case "GroundOverlay": element = GroundOverlay.FromXml(xml); break;
+                case "Placemark": element = new Placemark { Name = Child(xml, "name")?.Value, StyleUrl = Url(Child(xml, "styleUrl")) }; break;
+                case "LineString": element = new LineString(); break;
+                case "Polygon": element = new Polygon(); break;
+                case "outerBoundaryIs": element = new OuterBoundary(); break;
+                case "innerBoundaryIs": element = new InnerBoundary(); break;
+                case "LinearRing": element = new LinearRing(); break;
+                case "coordinates": element = CoordinateCollection.FromXml(xml); break;
+                case "Style": element = new Style { Id = (string)xml.Attribute("id") }; break;
+                case "StyleMap": element = new StyleMapCollection { Id = (string)xml.Attribute("id") }; break;
+                case "Pair": element = new Pair { State = Child(xml, "key")?.Value.Trim() == "highlight" ? StyleState.Highlight : StyleState.Normal, StyleUrl = Url(Child(xml, "styleUrl")) }; break;
+                case "LineStyle": element = new LineStyle { Width = Number(Child(xml, "width")), Color = Color32.FromXml(Child(xml, "color")) }; break;
+                case "PolyStyle": element = new PolygonStyle { Color = Color32.FromXml(Child(xml, "color")) }; break;
                 default: element = new Element(); break;
             }
             element.children.AddRange(xml.Elements().Select(FromXml));
@@ -36,6 +49,16 @@ namespace SharpKml.Dom
         internal static XElement Child(XElement xml, string name)
         {
             return xml?.Elements().FirstOrDefault(e => e.Name.LocalName == name);
+        }
+
+        internal static double? Number(XElement xml)
+        {
+            return xml == null ? (double?)null : double.Parse(xml.Value.Trim(), CultureInfo.InvariantCulture);
+        }
+
+        private static Uri Url(XElement xml)
+        {
+            return xml == null ? null : new Uri(xml.Value.Trim(), UriKind.RelativeOrAbsolute);
         }
     }
 
@@ -69,10 +92,6 @@ namespace SharpKml.Dom
             };
         }
 
-        private static double? Number(XElement xml)
-        {
-            return xml == null ? (double?)null : double.Parse(xml.Value.Trim(), CultureInfo.InvariantCulture);
-        }
     }
 
     public sealed class LatLonBox

@@ -24,7 +24,7 @@ namespace Views
         private ShapefileExportViewModel _shapefileViewModel;
         private GpsDepthTrackCsvExport _csvViewModel;
         private GpxExportAction _gpxViewModel;
-        private HumminbirdExportViewModel _hmbViewModel;
+        private FormattedHypackBinaryFileExport _hmbViewModel;
 
         public ExportDialogViewModel(string windowTitle, IEnumerable<GPSDepthTrack> tracks)
         {
@@ -53,7 +53,7 @@ namespace Views
             // unchanged.
             if (ExportGuard.CanExport())
             {
-                if (SelectedFormatViewModel?.Export() ?? false)
+                if (SelectedFormatViewModel?.TryExport() ?? false)
                 {
                     _options.SelectedExportFormat = ExportFormat;
                     AppState.SetExportOptions(_options);
@@ -131,7 +131,7 @@ namespace Views
         private GpxExportAction ExportTracksGPXViewModel => _gpxViewModel ?? (_gpxViewModel =
                 new GpxExportAction(_trackName, _tracks, _options.GPXExportOptions));
 
-        private HumminbirdExportViewModel ExportTracksHumminbirdViewModel => _hmbViewModel ?? (_hmbViewModel =
-                new HumminbirdExportViewModel(_trackName, _tracks, _options.HBExportOptions));
+        private FormattedHypackBinaryFileExport ExportTracksHumminbirdViewModel => _hmbViewModel ?? (_hmbViewModel =
+                new FormattedHypackBinaryFileExport(_trackName, _tracks, _options.HBExportOptions));
     }
 }

@@ -15,9 +15,9 @@ namespace Views
         private readonly bool hasVectorLayers;
         private AtlasExportViewModel at5MapStyleDialogViewModel;
         private ImageExportViewModel imageExport;
-        private CsvExportBase csvExport;
+        private P600ContentViewModel csvExport;
         private GpxExportAction gpxExport;
-        private HumminbirdExportViewModel humminbirdExport;
+        private FormattedHypackBinaryFileExport humminbirdExport;
         private AT5ExportViewModel at5Export;
         private KmlExportViewModel kmlExport;
         private ShapefileExportViewModel2 shapefileExport;
@@ -100,11 +100,11 @@ namespace Views
 
         private ImageExportViewModel GetImageExport() => imageExport ?? (imageExport = new ImageExportViewModel(baseName, layers, exportOptions.ImageExportOptions));
 
-        private CsvExportBase GetCsvExport() => csvExport ?? (csvExport = new MapLayerCsvExporter(baseName, layers, exportOptions.CSVExportOptions));
+        private P600ContentViewModel GetCsvExport() => csvExport ?? (csvExport = new MapLayerCsvExporter(baseName, layers, exportOptions.CSVExportOptions));
 
         private GpxExportAction GetGpxExport() => gpxExport ?? (gpxExport = new GpxExportAction(baseName, layers, exportOptions.GPXExportOptions));
 
-        private HumminbirdExportViewModel GetHumminbirdExport() => humminbirdExport ?? (humminbirdExport = new HumminbirdExportViewModel(baseName, layers, exportOptions.HBExportOptions));
+        private FormattedHypackBinaryFileExport GetHumminbirdExport() => humminbirdExport ?? (humminbirdExport = new FormattedHypackBinaryFileExport(baseName, layers, exportOptions.HBExportOptions));
 
         private AT5ExportViewModel GetAT5Export() => at5Export ?? (at5Export = new AT5ExportViewModel(exportOptions.AT5ExportOptions, baseName, layers));
 

@@ -25,7 +25,7 @@ namespace Views
         private UsrExportViewModel _usrExportViewModel;
         private WaypointCsvExport _csvExportViewModel;
         private GpxExportAction _gpxExportViewModel;
-        private HbExportViewModel _HBExportViewModel;
+        private FormattedHypackBinaryFileExport _HBExportViewModel;
 
         #region Initialise
 
@@ -88,7 +88,7 @@ namespace Views
         {
             // The base export runs only when the user confirmed a file. A null format view model
             // counts as cancelled.
-            if (SelectedFormatViewModel?.PromptAndSave() ?? false)
+            if (SelectedFormatViewModel?.TryExport() ?? false)
             {
                 base.ApplyChanges();
             }
@@ -185,11 +185,11 @@ namespace Views
                     (_gpxExportViewModel = new GpxExportAction(_formatName, _waypoints, _exportOptions.GPXExportOptions));
         }
 
-        HbExportViewModel HBExportViewModel
+        FormattedHypackBinaryFileExport HBExportViewModel
         {
             get
             {
-                return _HBExportViewModel ?? (_HBExportViewModel = new HbExportViewModel(_formatName, _waypoints, _exportOptions.HBExportOptions));
+                return _HBExportViewModel ?? (_HBExportViewModel = new FormattedHypackBinaryFileExport(_formatName, _waypoints, _exportOptions.HBExportOptions));
             }
         }
         #endregion // Waypoint Format Selection

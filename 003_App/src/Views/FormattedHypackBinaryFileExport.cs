@@ -72,7 +72,7 @@ namespace Views
         /// The checks follow the order layers, tracks, waypoints, and only one set is ever
         /// non-null. The method returns true whatever the write methods report.
         /// </summary>
-        public override bool Execute()
+        public override bool TryExport()
         {
             ShowSaveDialog("ExportGroup", out string dir);
             if (_layers != null)

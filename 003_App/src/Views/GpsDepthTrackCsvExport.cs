@@ -2,7 +2,7 @@ namespace Views
 {
     using System.Linq;
 
-    public sealed class GpsDepthTrackCsvExport : CsvExportBase
+    public sealed class GpsDepthTrackCsvExport : P600ContentViewModel
     {
         private readonly System.Collections.Generic.IEnumerable<LorroZo.Models.GPSDepthTrack> tracks;
         
@@ -16,7 +16,7 @@ namespace Views
             ShowTideAdjust = true;
         }
         
-        public override bool IncludeHeaders()
+        public override bool TryExport()
         {
             // The default file name comes from the first track, so an empty sequence throws here
             // before any dialog opens.

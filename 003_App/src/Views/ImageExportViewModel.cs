@@ -202,7 +202,7 @@ namespace Views
         }
         #endregion // Image Options
 
-        public override bool PromptAndSave()
+        public override bool TryExport()
         {
             bool result = true;
             var saveFileDialog = new SaveFileDialog

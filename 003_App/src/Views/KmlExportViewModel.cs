@@ -43,12 +43,12 @@ namespace Views
         /// <summary>
         /// Asks for the target file and writes the layers to it.
         /// </summary>
-        public override bool Execute()
+        public override bool TryExport()
         {
             string filename;
             // The suggested file name is the given name plus ".txt"; the writer runs only if the
             // user confirms a file, and its result becomes the return value.
-            return TryDialogSaveFile(StringTable.Lookup(303861686), StringTable.Lookup(303860824), out filename, _message + ".txt")
+            return TryGetSavePath(StringTable.Lookup(303861686), StringTable.Lookup(303860824), out filename, _message + ".txt")
                 && AtlasWriter.WriteToFile(_list, _message, filename);
         }
 

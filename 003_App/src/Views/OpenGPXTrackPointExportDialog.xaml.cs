@@ -59,9 +59,9 @@ namespace Views
         /// Returns false only when the save dialog is cancelled; the filename suggestion adds the
         /// .gpx extension.
         /// </summary>
-        public override bool Export()
+        public override bool TryExport()
         {
-            var result = ExportOperation.OpenExportFile("Save GPX File", "GPX File Export", out string filePath, _gpxFilepath + ".gpx");
+            var result = ExportOperation.TryGetSavePath("Save GPX File", "GPX File Export", out string filePath, _gpxFilepath + ".gpx");
             if (!result)
                 return false;
             // Layers win over tracks, and tracks over waypoints; if all are null nothing is

@@ -25,8 +25,8 @@ namespace Views
         public bool ShowTime { get; protected set; }
         public bool ShowTideAdjust { get; protected set; }
         /// <summary>
-        /// Headers are written for every export, whatever the options say.
+        /// Writes nothing of its own; the CSV formats built on it write their rows.
         /// </summary>
-        public override bool IncludeHeaders() => true;
+        public override bool TryExport() => true;
     }
 }

@@ -50,7 +50,7 @@ namespace Views
         }
 
         #region Overrides of ExportOperation
-        public override bool Execute()
+        public override bool TryExport()
         {
             var dialog = new Microsoft.Win32.SaveFileDialog
             {

@@ -58,11 +58,11 @@ namespace Views
         /// <summary>
         /// Asks for the target file and writes the shapefile.
         /// </summary>
-        public override bool Execute()
+        public override bool TryExport()
         {
             string filename;
             // Here the given name is offered without any extension added, unlike the text export.
-            if (TryDialogSaveFile(StringTable.Lookup(303861784), StringTable.Lookup(303861817), out filename, _message))
+            if (TryGetSavePath(StringTable.Lookup(303861784), StringTable.Lookup(303861817), out filename, _message))
             {
                 // Strips the extension chosen in the dialog, so the exporter receives a directory
                 // plus base name and adds its own file extensions.

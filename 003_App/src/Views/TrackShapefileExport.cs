@@ -59,11 +59,11 @@ namespace Views
         public ShapefileExportOptions Options => options;
         #endregion
 
-        public override bool Export()
+        public override bool TryExport()
         {
             String filename;
             // The suggested file name is the base name plus ".shp".
-            if (ShowSaveDialog("Export Tracks to Shapefile",
+            if (TryGetSavePath("Export Tracks to Shapefile",
                     "All Shapefiles (*.shp)|*.shp", out filename,baseName + ".shp"))
             {
                 // Runs only after the dialog is confirmed. Any exception from Write propagates and

@@ -33,13 +33,13 @@ namespace Views
 
         public USRExportOptions Options => _options;
 
-        public override bool Export()
+        public override bool TryExport()
         {
             // Waypoints take precedence over tracks. When neither list has items, nothing is
             // written and the method still returns true.
             if (_waypoints != null && _waypoints.Count > 0)
             {
-                if (!SelectFile(StringTable.Lookup(303861928), StringTable.Lookup(303862085),
+                if (!TryGetSavePath(StringTable.Lookup(303861928), StringTable.Lookup(303862085),
                         out var fileName, _waypoints.ElementAt(0).Name + StringTable.Lookup(303955063)))
                 {
                     // A false result from file selection is passed on, so the caller can skip its
@@ -51,7 +51,7 @@ namespace Views
             }
             else if (_tracks != null && _tracks.Count > 0)
             {
-                if (!SelectFile(StringTable.Lookup(303862027), StringTable.Lookup(303862085),
+                if (!TryGetSavePath(StringTable.Lookup(303862027), StringTable.Lookup(303862085),
                         out var fileName, _tracks.ElementAt(0).Name + StringTable.Lookup(303955063)))
                 {
                     return false;

@@ -268,7 +268,7 @@ namespace App.Imaging
         /// Brings up a Save File dialog to ask the user to pick where
         /// to save the given file from Export.
         /// </summary>
-        public override bool Export()
+        public override bool TryExport()
         {
             SaveFileDialog dialog = new SaveFileDialog()
             {

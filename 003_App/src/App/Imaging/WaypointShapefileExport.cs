@@ -22,7 +22,7 @@ namespace App.Imaging
         }
         public ShapefileExportOptions Options => _options;
 
-        public override bool Save()
+        public override bool TryExport()
         {
             // A cancelled save dialog returns false and nothing is written.
             if (!TryPromptSavePath("Shapefiles (*.shp)|*.shp", "shp", out var path, _filter)) return false;
