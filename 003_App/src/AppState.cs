@@ -102,6 +102,14 @@ public static class AppState
 	public static void SetSessionColourPalette(DefaultPalettes value) { Set(nameof(Settings.DefaultPalettes), value); Save(); }
 
 	/// <summary>
+	/// The remembered choices of the export dialogs; the track, waypoint and map-layer dialogs all
+	/// read and write this one, the project's.
+	/// </summary>
+	public static LorroZo.FileHandling.ExportOptions GetExportOptions() => Get<LorroZo.FileHandling.ExportOptions>(nameof(Settings.ProjectExportOptions));
+
+	public static void SetExportOptions(LorroZo.FileHandling.ExportOptions value) { Set(nameof(Settings.ProjectExportOptions), value); Save(); }
+
+	/// <summary>
 	/// The setting that keeps a sonar channel's saved display state; the sidescan channels share
 	/// one.
 	/// </summary>

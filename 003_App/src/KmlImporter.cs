@@ -111,7 +111,7 @@ public sealed class KmlImporter
             if (polyLayer != null)
             {
                 polyLayer.IsVisible = true;
-                polyLayer.SetLineFromStorage(lines);
+                polyLayer.AddComponents(lines);
                 layers.Add(polyLayer);
             }
         }
@@ -128,7 +128,7 @@ public sealed class KmlImporter
             if (polyLayer != null)
             {
                 polyLayer.IsVisible = true;
-                polyLayer.SetLineFromStorage(polygons);
+                polyLayer.AddComponents(polygons);
                 layers.Add(polyLayer);
             }
         }

@@ -187,7 +187,7 @@ public abstract class MapLayerManager
 
         // The layer's red, width-3 style is the one shown; each component gets a fresh default
         // style of its own.
-        s.SetMapLayerComponents(d.Select(v => new PolyLineMapLayerComponent(new LorroZo.Core.Geo.Geometry.PolyLine(v), 
+        s.AddComponents(d.Select(v => new PolyLineMapLayerComponent(new LorroZo.Core.Geo.Geometry.PolyLine(v), 
                                 new LineStyle2(null)))); 
 
         AddLayer(s);

@@ -136,11 +136,11 @@ namespace Views
                     return new LorroZo.ViewModels.ProjectLayers.ContourMapLayerViewModel(layer as ContourLayer, null, null, true);
                 case LorroZo.Models.ProjectLayers.MapLayer.eProjectMapLayerType.Shoreline:
                 case LorroZo.Models.ProjectLayers.MapLayer.eProjectMapLayerType.PolyLine:
-                    return new MapLayerComponentsViewModel<LorroZo.Models.ProjectLayers.PolyLineMapLayerComponent>(layer as PolyLineMapLayer, null, null, true);
+                    return new MapLayerComponentsViewModel<LorroZo.Models.ProjectLayers.PolyLineMapLayerComponent>(layer as LorroZo.Models.ProjectLayers.PolyLineMapLayer, null, null, true);
                 case LorroZo.Models.ProjectLayers.MapLayer.eProjectMapLayerType.WaterBody:
                 case LorroZo.Models.ProjectLayers.MapLayer.eProjectMapLayerType.LandArea:
                 case LorroZo.Models.ProjectLayers.MapLayer.eProjectMapLayerType.Polygon:
-                    return new MapLayerComponentsViewModel<LorroZo.Models.ProjectLayers.PolygonMapLayerComponent>(layer as PolygonMapLayer2, null, null, true);
+                    return new MapLayerComponentsViewModel<LorroZo.Models.ProjectLayers.PolygonMapLayerComponent>(layer as LorroZo.Models.ProjectLayers.PolygonMapLayer2, null, null, true);
                 case LorroZo.Models.ProjectLayers.MapLayer.eProjectMapLayerType.ShadedRelief:
                     return new LorroZo.ViewModels.ProjectLayers.ShadedReliefMapLayerViewModel(layer as ShadedReliefLayer, null, null, true);
                 case LorroZo.Models.ProjectLayers.MapLayer.eProjectMapLayerType.FlatRaster:

@@ -119,7 +119,7 @@ namespace Views
             set
             {
                 Options.TransparentBackground = value;
-                NotifyOfPropertyChange("BackgroundColourEnabled");
+                OnPropertyChanged("BackgroundColourEnabled");
             }
         }
         public float PixelsPerMetre
@@ -175,7 +175,7 @@ namespace Views
             set
             {
                 Options.TileImage = value;
-                NotifyOfPropertyChange("ImageSizeBackground");
+                OnPropertyChanged("ImageSizeBackground");
             }
         }
         public int ImageWidth
@@ -184,9 +184,9 @@ namespace Views
             set
             {
                 _imageWidth = value;
-                NotifyOfPropertyChange("ImageWidth");
-                NotifyOfPropertyChange("ImageSizeString");
-                NotifyOfPropertyChange("ImageSizeBackground");
+                OnPropertyChanged("ImageWidth");
+                OnPropertyChanged("ImageSizeString");
+                OnPropertyChanged("ImageSizeBackground");
             }
         }
         public int ImageHeight
@@ -195,9 +195,9 @@ namespace Views
             set
             {
                 _imageHeight = value;
-                NotifyOfPropertyChange("ImageHeight");
-                NotifyOfPropertyChange("ImageSizeString");
-                NotifyOfPropertyChange("ImageSizeBackground");
+                OnPropertyChanged("ImageHeight");
+                OnPropertyChanged("ImageSizeString");
+                OnPropertyChanged("ImageSizeBackground");
             }
         }
         #endregion // Image Options
