@@ -32,7 +32,7 @@ namespace Views
             var busyId = BusyScope.Begin(StringTable.Lookup(303862658) + kmzFileName);
             try
             {
-                await BackgroundRunner.nnl(() =>
+                await BackgroundRunner.Run(() =>
                 {
                     var legendDrawer = new GeoMapRenderer(ExportViewModel.CreateLayerViewModels(_extents), Colors.Transparent, null, null, false, false, false, 1);
                     var tileProcessor = new MapTileExporter(kmzFileName, _exportExtent.Clone(), legendDrawer.RenderBitmap);
