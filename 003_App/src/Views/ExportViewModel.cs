@@ -15,9 +15,9 @@ namespace Views
         private readonly bool hasVectorLayers;
         private AtlasExportViewModel at5MapStyleDialogViewModel;
         private ImageExportViewModel imageExport;
-        private CsvExportBase csvExport;
+        private P600ContentViewModel csvExport;
         private GpxExportAction gpxExport;
-        private HumminbirdExportViewModel humminbirdExport;
+        private FormattedHypackBinaryFileExport humminbirdExport;
         private AT5ExportViewModel at5Export;
         private KmlExportViewModel kmlExport;
         private ShapefileExportViewModel2 shapefileExport;
@@ -100,11 +100,11 @@ namespace Views
 
         private ImageExportViewModel GetImageExport() => imageExport ?? (imageExport = new ImageExportViewModel(baseName, layers, exportOptions.ImageExportOptions));
 
-        private CsvExportBase GetCsvExport() => csvExport ?? (csvExport = new MapLayerCsvExporter(baseName, layers, exportOptions.CSVExportOptions));
+        private P600ContentViewModel GetCsvExport() => csvExport ?? (csvExport = new MapLayerCsvExporter(baseName, layers, exportOptions.CSVExportOptions));
 
         private GpxExportAction GetGpxExport() => gpxExport ?? (gpxExport = new GpxExportAction(baseName, layers, exportOptions.GPXExportOptions));
 
-        private HumminbirdExportViewModel GetHumminbirdExport() => humminbirdExport ?? (humminbirdExport = new HumminbirdExportViewModel(baseName, layers, exportOptions.HBExportOptions));
+        private FormattedHypackBinaryFileExport GetHumminbirdExport() => humminbirdExport ?? (humminbirdExport = new FormattedHypackBinaryFileExport(baseName, layers, exportOptions.HBExportOptions));
 
         private AT5ExportViewModel GetAT5Export() => at5Export ?? (at5Export = new AT5ExportViewModel(exportOptions.AT5ExportOptions, baseName, layers));
 
@@ -136,11 +136,11 @@ namespace Views
                     return new LorroZo.ViewModels.ProjectLayers.ContourMapLayerViewModel(layer as ContourLayer, null, null, true);
                 case LorroZo.Models.ProjectLayers.MapLayer.eProjectMapLayerType.Shoreline:
                 case LorroZo.Models.ProjectLayers.MapLayer.eProjectMapLayerType.PolyLine:
-                    return new MapLayerComponentsViewModel<LorroZo.Models.ProjectLayers.PolyLineMapLayerComponent>(layer as PolyLineMapLayer, null, null, true);
+                    return new MapLayerComponentsViewModel<LorroZo.Models.ProjectLayers.PolyLineMapLayerComponent>(layer as LorroZo.Models.ProjectLayers.PolyLineMapLayer, null, null, true);
                 case LorroZo.Models.ProjectLayers.MapLayer.eProjectMapLayerType.WaterBody:
                 case LorroZo.Models.ProjectLayers.MapLayer.eProjectMapLayerType.LandArea:
                 case LorroZo.Models.ProjectLayers.MapLayer.eProjectMapLayerType.Polygon:
-                    return new MapLayerComponentsViewModel<LorroZo.Models.ProjectLayers.PolygonMapLayerComponent>(layer as PolygonMapLayer2, null, null, true);
+                    return new MapLayerComponentsViewModel<LorroZo.Models.ProjectLayers.PolygonMapLayerComponent>(layer as LorroZo.Models.ProjectLayers.PolygonMapLayer2, null, null, true);
                 case LorroZo.Models.ProjectLayers.MapLayer.eProjectMapLayerType.ShadedRelief:
                     return new LorroZo.ViewModels.ProjectLayers.ShadedReliefMapLayerViewModel(layer as ShadedReliefLayer, null, null, true);
                 case LorroZo.Models.ProjectLayers.MapLayer.eProjectMapLayerType.FlatRaster:
