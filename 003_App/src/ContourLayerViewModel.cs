@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-public class ContourLayerViewModel
+public partial class ContourLayerViewModel
 {
     /// <summary>
     /// The cache folder for depth grids under the user's local application data, and the file in

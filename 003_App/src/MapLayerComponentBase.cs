@@ -8,7 +8,7 @@ using LorroZo.Models.ProjectLayers;
 /// </summary>
 public abstract class MapLayerComponentBase : SelectableItem
 {
-    private readonly VectorMapLayerComponent component;
+    private VectorMapLayerComponent component;
 
     private event EventHandler<EventArgs> ExtentChanged;
 
@@ -17,7 +17,19 @@ public abstract class MapLayerComponentBase : SelectableItem
         this.component = component;
     }
 
-    public VectorMapLayerComponent Component => component;
+    /// <summary>
+    /// Setting puts another component (such as the copy kept before an edit) under this item and
+    /// redraws it.
+    /// </summary>
+    public VectorMapLayerComponent Component
+    {
+        get => component;
+        set
+        {
+            component = value;
+            OnExtentChanged();
+        }
+    }
 
     public void AddExtentChangedHandler(EventHandler<EventArgs> handler)
     {

@@ -42,7 +42,7 @@ public class MapLayerComponentsViewModel<T> : VectorMapLayerViewModel, IEnumerab
         _onSelectionManagerSelectionChanged = new WeakEventListener<ItemSelectionArgs>((sender, e) => this.OnSelectionManagerSelectionChanged());
         // View models are built in parallel. AsParallel without AsOrdered does not promise order,
         // so the list order may differ from GetComponents.
-        _viewModelComponents = new ObservableCollection<ComponentViewModel>(mapLayer.GetComponents().AsParallel().Select(CreateComponentViewModel).ToList());
+        _viewModelComponents = new ObservableCollection<ComponentViewModel>(mapLayer.GetItems().AsParallel().Select(CreateComponentViewModel).ToList());
         Style.StyleChanged += OnStyleChanged;
         _commandSink = new CommandSink();
 
@@ -118,7 +118,7 @@ public class MapLayerComponentsViewModel<T> : VectorMapLayerViewModel, IEnumerab
 
     public override void EditComponentStyle()
     {
-        EditVectorStyle editor = new EditVectorStyle {DataContext = new StyleEditorViewModel(this, SelectedComponents) { }, WindowStartupLocation = WindowStartupLocation.CenterOwner, Owner = Application.Current.MainWindow};
+        EditVectorStyle editor = new EditVectorStyle {DataContext = CompositeVectorStyleViewModel, WindowStartupLocation = WindowStartupLocation.CenterOwner, Owner = Application.Current.MainWindow};
         editor.ShowDialog();
     }
 
@@ -154,7 +154,7 @@ public class MapLayerComponentsViewModel<T> : VectorMapLayerViewModel, IEnumerab
 
         // The view models are removed from the shared selection as well, so it does not keep items
         // that are no longer shown.
-        MapLayerViewModelDisplayManager.SelectionManager.RemoveSelected(vmComponents);
+        MapLayerViewModelDisplayManager.SelectionManager.DeselectAssets(vmComponents);
 
         // The database delete is queued as a background task, while the in-memory lists change
         // right away.
@@ -270,7 +270,7 @@ public class MapLayerComponentsViewModel<T> : VectorMapLayerViewModel, IEnumerab
                 if (MapLayerViewModelDisplayManager != null)
                 {
                     AssetSelectionChangedEventManager.RemoveListener(MapLayerViewModelDisplayManager.SelectionManager, _onSelectionManagerSelectionChanged);
-                    MapLayerViewModelDisplayManager.SelectionManager.RemoveSelected(ViewModelComponents);
+                    MapLayerViewModelDisplayManager.SelectionManager.DeselectAssets(ViewModelComponents);
                 }
             }
             else
@@ -331,16 +331,16 @@ public class MapLayerComponentsViewModel<T> : VectorMapLayerViewModel, IEnumerab
     protected void UpdateSelectionManager(IEnumerable<ComponentViewModel> added, IEnumerable<ComponentViewModel> removed)
     {
         if (removed != null)
-            MapLayerViewModelDisplayManager.SelectionManager.RemoveSelected(removed);
+            MapLayerViewModelDisplayManager.SelectionManager.DeselectAssets(removed);
         if (added != null)
-            MapLayerViewModelDisplayManager.SelectionManager.AddSelected(added);
+            MapLayerViewModelDisplayManager.SelectionManager.SelectAssets(added);
     }
 
     void OnSelectionManagerSelectionChanged()
     {
         // The shared selection can hold items of any type, so only ComponentViewModel entries are
         // taken. SelectedAsset is added when the list does not already include it.
-        var components = new List<SelectableItem>(MapLayerViewModelDisplayManager.SelectionManager.GetSelectedItems().Where(x => x is ComponentViewModel));
+        var components = new List<SelectableItem>(MapLayerViewModelDisplayManager.SelectionManager.GetSelectedAssets().Where(x => x is ComponentViewModel));
         if (MapLayerViewModelDisplayManager.SelectionManager.SelectedAsset is ComponentViewModel && !components.Contains(MapLayerViewModelDisplayManager.SelectionManager.SelectedAsset)) components.Add(MapLayerViewModelDisplayManager.SelectionManager.SelectedAsset);
 
         // The local selection is rebuilt from the shared one. Each Clear and Add raises
@@ -376,6 +376,8 @@ public class MapLayerComponentsViewModel<T> : VectorMapLayerViewModel, IEnumerab
     public CommandSink ComponentsCommandSink => _commandSink;
 
     public override bool IsEditingComponent => editingComponent != null;
+
+    public override bool IsAddingComponent => editingComponent != null && _currentEditingComponent == null;
 
     public override void CancelEditingComponent()
     {
@@ -546,8 +548,8 @@ public class MapLayerComponentsViewModel<T> : VectorMapLayerViewModel, IEnumerab
     {
         // Removing every item first keeps AddSelected from adding duplicates of items that were
         // already selected. The local list is then rebuilt to match.
-        MapLayerViewModelDisplayManager.SelectionManager.RemoveSelected(ViewModelComponents);
-        MapLayerViewModelDisplayManager.SelectionManager.AddSelected(ViewModelComponents);
+        MapLayerViewModelDisplayManager.SelectionManager.DeselectAssets(ViewModelComponents);
+        MapLayerViewModelDisplayManager.SelectionManager.SelectAssets(ViewModelComponents);
         OnSelectionManagerSelectionChanged();
     }
 

@@ -540,7 +540,7 @@ public sealed class MapLayerListController : ViewModelBase2
 
     public void EndPointEdit()
     {
-        editableLayerEditor?.CancelActiveEditing();
+        editableLayerEditor?.DeleteEditingPoint();
     }
 
     public bool IsEditing { get => editableLayerEditor != null; }
@@ -570,7 +570,7 @@ public sealed class MapLayerListController : ViewModelBase2
 
     private void LayerEditor_MouseLeave(object sender, EventArgs args)
     {
-        editableLayerEditor?.EndGeoPlotterVisualMouseInput();
+        editableLayerEditor?.ClearMouseOverPoint();
     }
 
     private void LayerEditor_MouseMove(object sender, ViewportEventArgs e)
@@ -580,7 +580,7 @@ public sealed class MapLayerListController : ViewModelBase2
 
         // Mouse input is ignored unless the mode is Draw, so another pushed mode stops editing
         // input.
-        editableLayerEditor?.UpdateGeoPlotterVisualMouseState(e.position, new GeoPoint(e.scale, e.rotation), e.handled, e.tool);
+        editableLayerEditor?.MouseMove(e.position, new GeoPoint(e.scale, e.rotation), e.handled, e.tool);
     }
 
     private void LayerEditor_MouseUp(object sender, ViewportEventArgs e)
@@ -592,7 +592,7 @@ public sealed class MapLayerListController : ViewModelBase2
     {
         if (VisualProvider.VisualPlotterMouseMode != eVisualPlotterMouseMode.Draw)
             return;
-        editableLayerEditor?.CreatePointAtMouseDCPosition(new GeoPoint(e.scale, e.rotation));
+        editableLayerEditor?.UpdateSelectedEditingPointValue(new GeoPoint(e.scale, e.rotation));
     }
 
     public void EndVectorEdit(VectorMapLayerViewModel layerViewModel, ComponentViewModel editVM)

@@ -94,7 +94,7 @@ public sealed class PolyLineEditingLayer : VisualAssetLayerBase
         _MouseOverEditingPoint.PropertyChanged += EditingPoint_PropertyChanged;
         _PolyLineLayer = vm;
         // The node is taken out of the ring's node layer while the editing point stands in for it;
-        // it is put back when the point returns to Default.
+        // it is put back when the point returns to Normal.
         vm.RemoveNode(p);
         AddVisualAsset(_MouseOverEditingPoint);
         _AssetCollections.GetEditingLayer(_MouseOverEditingPoint)?.MouseOver(new System.Windows.Point(p.Longitude, p.Latitude));
@@ -102,7 +102,7 @@ public sealed class PolyLineEditingLayer : VisualAssetLayerBase
     }
 
     /// <summary>
-    /// Selected moves the mouse-over point into the selected slot; Default on either slot unhooks
+    /// Selected moves the mouse-over point into the selected slot; Normal on either slot unhooks
     /// the point and restores its node to the ring it came from.
     /// </summary>
     private void EditingPoint_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
@@ -114,7 +114,7 @@ public sealed class PolyLineEditingLayer : VisualAssetLayerBase
             return;
         }
 
-        if (_MouseOverEditingPoint == sender && _MouseOverEditingPoint.State == SelectableItem.SelectedState.Default)
+        if (_MouseOverEditingPoint == sender && _MouseOverEditingPoint.State == SelectableItem.SelectedState.Normal)
         {
             ResetEditingPoint(_MouseOverEditingPoint);
 
@@ -125,7 +125,7 @@ public sealed class PolyLineEditingLayer : VisualAssetLayerBase
             return;
         }
 
-        if (_SelectedEditingPoint == sender && _SelectedEditingPoint.State == SelectableItem.SelectedState.Default)
+        if (_SelectedEditingPoint == sender && _SelectedEditingPoint.State == SelectableItem.SelectedState.Normal)
         {
             ResetEditingPoint(_SelectedEditingPoint);
 

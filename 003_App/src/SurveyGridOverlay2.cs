@@ -18,7 +18,7 @@ public sealed class SurveyGridOverlay2 : SelectableItem
     private System.Collections.Generic.List<LorroZo.ViewModels.ProjectLayers.VectorMapLayerViewModel> availablePolyLineLayers;
     private bool addToExistingLayer;
     private LorroZo.ViewModels.ProjectLayers.VectorMapLayerViewModel existingLayer;
-    private PolygonLevels multiScalePolygons;
+    private LorroZo.Core.Geo.Geometry.PolygonMultiScaler multiScalePolygons;
 
     public SurveyGridOverlay2(SurveyGridViewModel surveyGridViewModel)
     {
@@ -170,7 +170,7 @@ public sealed class SurveyGridOverlay2 : SelectableItem
         }
     }
 
-    public PolygonLevels MultiScalePolygons
+    public LorroZo.Core.Geo.Geometry.PolygonMultiScaler MultiScalePolygons
     {
         get
         {
@@ -193,7 +193,7 @@ public sealed class SurveyGridOverlay2 : SelectableItem
         {
             // Every component is assumed to be a polygon component; any other kind becomes null
             // and its Polygon access throws.
-            MultiScalePolygons = new PolygonLevels(
+            MultiScalePolygons = new LorroZo.Core.Geo.Geometry.PolygonMultiScaler(
                 System.Linq.Enumerable.Select(
                     System.Linq.Enumerable.Select(layer.ViewModelComponents,
                               (ComponentViewModel componentViewModel) => ((object)componentViewModel.Component as LorroZo.Models.ProjectLayers.PolygonMapLayerComponent)),

@@ -44,7 +44,7 @@ public sealed class VectorLayerAdapter<T> : VisualAssetLayerBase where T : Vecto
         {
             foreach (ComponentViewModel item in e.GetSecondaryItems())
             {
-                VisualAssetCollectionAssetRemoved(item);
+                RemoveVisual(item);
             }
         }
     }

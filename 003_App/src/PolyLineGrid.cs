@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+using Point = LorroZo.Core.Geo.Geometry.Point;
+
+/// <summary>
+/// The nodes of a polyline sorted for snapping: rows keyed by latitude, each row keyed by
+/// longitude. Nodes at the same position share one entry.
+/// </summary>
+public sealed class PolyLineGrid
+{
+    private readonly SortedList<double, SortedList<double, Point>> grid = new SortedList<double, SortedList<double, Point>>();
+
+    public PolyLineGrid(IEnumerable<Point> polyLine)
+    {
+        if (polyLine == null)
+            return;
+        foreach (var point in polyLine)
+            AddPoint(point);
+    }
+
+    public SortedList<double, SortedList<double, Point>> Grid => grid;
+
+    public void AddPoint(Point point)
+    {
+        if (!grid.TryGetValue(point.Latitude, out var row))
+            grid.Add(point.Latitude, row = new SortedList<double, Point>());
+        row[point.Longitude] = point;
+    }
+
+    /// <summary>
+    /// An empty row is dropped, so every row holds at least one node.
+    /// </summary>
+    public void RemovePoint(Point point)
+    {
+        if (!grid.TryGetValue(point.Latitude, out var row))
+            return;
+        row.Remove(point.Longitude);
+        if (row.Count == 0)
+            grid.Remove(point.Latitude);
+    }
+}
