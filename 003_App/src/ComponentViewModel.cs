@@ -57,6 +57,14 @@ public abstract class ComponentViewModel : MapLayerComponentBase
 		}
 	}
 
+	/// <summary>
+	/// Redraws the item after its style was changed.
+	/// </summary>
+	public void SetStyle()
+	{
+		VisualAssetChanged?.Invoke(this);
+	}
+
 	protected ComponentViewModel(VectorMapLayerComponent component, LayerContext parentStyle, eVectorColourScheme colourScheme, float scale)
 		: base(component)
 	{

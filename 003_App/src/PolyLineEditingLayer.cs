@@ -97,7 +97,8 @@ public sealed class PolyLineEditingLayer : VisualAssetLayerBase
         // it is put back when the point returns to Normal.
         vm.RemoveNode(p);
         AddVisualAsset(_MouseOverEditingPoint);
-        _AssetCollections.GetEditingLayer(_MouseOverEditingPoint)?.MouseOver(new System.Windows.Point(p.Longitude, p.Latitude));
+        // The new point is under the mouse, so it shows as hovered.
+        _MouseOverEditingPoint.State = SelectableItem.SelectedState.MouseOver;
         return _MouseOverEditingPoint;
     }
 

@@ -119,7 +119,7 @@ public sealed class ReefSelectionViewModel : ViewModelBase2
     /// <summary>
     /// False for both a null selection and an empty one.
     /// </summary>
-    public bool ComponentSelected => _vectorComponents != null && _vectorComponents.AnyAndNotNull();
+    public bool ComponentSelected => _vectorComponents != null && _vectorComponents.Any();
 
     /// <summary>
     /// Loads the shared style of the selection into the editor fields, then rebuilds the colour

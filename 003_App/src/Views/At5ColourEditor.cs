@@ -4,13 +4,13 @@ namespace Views
     using System.ComponentModel;
 
     /// <summary>
-    /// Edits a Lowrance colour through a LowranceColourSelection and keeps it in step with
+    /// Edits a Lowrance colour through a LorroZo.ui.dialogs.LowranceColorSelectViewModel and keeps it in step with
     /// VectorColour in both directions.
     /// </summary>
     public sealed class At5ColourEditor : ColourSelectorViewModel
     {
         private LowranceColourItem colour;
-        private readonly LowranceColourSelection colourSelection;
+        private readonly LorroZo.ui.dialogs.LowranceColorSelectViewModel colourSelection;
 
         public At5ColourEditor(LowranceColourItem value)
         {
@@ -18,7 +18,7 @@ namespace Views
             colour = value;
             // The selection starts at the current colour's Id, or null when there is no colour or
             // it has no LowranceColor.
-            colourSelection = new LowranceColourSelection(colour?.LowranceColor?.Id);
+            colourSelection = new LorroZo.ui.dialogs.LowranceColorSelectViewModel(colour?.LowranceColor?.Id);
             LowranceColour.PropertyChanged += OnSelectionChanged;
         }
 
@@ -65,6 +65,6 @@ namespace Views
                 : null;
         }
 
-        public LowranceColourSelection LowranceColour => colourSelection;
+        public LorroZo.ui.dialogs.LowranceColorSelectViewModel LowranceColour => colourSelection;
     }
 }

@@ -6,16 +6,16 @@ namespace Views
     /// Vector style holding one editable colour; both properties raise the same change
     /// notifications.
     /// </summary>
-    public sealed class VectorColourStyle : VectorStyleBase
+    public sealed class VectorColourStyle : ColourSelectorViewModel
     {
-        private ColourHolder _Colour;
+        private BitmapVectorColour _Colour;
 
-        public VectorColourStyle(ColourHolder colour)
+        public VectorColourStyle(BitmapVectorColour colour)
         {
             _Colour = colour;
         }
 
-        public override IVectorColour VectorColour
+        public override IColourSource VectorColour
         {
             get => _Colour;
             set
@@ -24,13 +24,13 @@ namespace Views
                 // also raises the notifications.
                 if (value == null)
                     Colour = null;
-                else if (value is ColourAdapter c)
-                    _Colour = new ColourHolder(c.Colour);
+                else if (value is LowranceColourItem c)
+                    _Colour = new BitmapVectorColour(c.Colour);
                 else
-                    _Colour = (ColourHolder)value;
+                    _Colour = (BitmapVectorColour)value;
 
-                NotifyVectorColourChanged();
-                NotifyPropertyChanged("Colour"); // Notify the change
+                OnVectorColourChanged();
+                OnPropertyChanged("Colour"); // Notify the change
             }
         }
 
@@ -42,17 +42,10 @@ namespace Views
                 if (value == null)
                     _Colour = null;
                 else
-                {
-                    // An existing holder is updated in place instead of replaced, so objects
-                    // sharing it see the new colour.
-                    if (_Colour == null)
-                        _Colour = new ColourHolder((Color)value);
-                    else
-                        _Colour?.Update((Color)value);
-                }
+                    _Colour = new BitmapVectorColour((Color)value);
 
-                NotifyVectorColourChanged();
-                NotifyPropertyChanged("Colour"); // Notify the change
+                OnVectorColourChanged();
+                OnPropertyChanged("Colour"); // Notify the change
             }
         }
     }
