@@ -5,19 +5,15 @@ using Point = LorroZo.Core.Geo.Geometry.Point;
 /// </summary>
 public sealed class EditingPointViewModel : SelectableItem
 {
-    private readonly PolyLineEditingLayer editingLayer;
     private readonly PolyLineAsset2 polyLineNodeLayerViewModel;
     private readonly Point point;
 
     public EditingPointViewModel(PolyLineEditingLayer editingLayer, PolyLineAsset2 polyLineNodeLayerViewModel, Point point)
     {
         CanMouseOver = CanSelect = true;
-        this.editingLayer = editingLayer;
         this.polyLineNodeLayerViewModel = polyLineNodeLayerViewModel;
         this.point = point;
     }
-
-    public PolyLineEditingLayer EditingLayer => editingLayer;
 
     public PolyLineAsset2 PolyLineNodeLayerViewModel => polyLineNodeLayerViewModel;
 

@@ -25,16 +25,7 @@ namespace LorroZo.ViewModels.ProjectLayers
 
         public BackgroundImage BackgroundImage => imageMapLayer.Image;
 
-        public bool ClipToLayer
-        {
-            get => imageMapLayer.ClipToLayer;
-            set
-            {
-                imageMapLayer.ClipToLayer = value;
-                OnPropertyChanged(nameof(ClipToLayer));
-                SaveAttributes();
-            }
-        }
+        public bool ClipToLayer => imageMapLayer.ClipToLayer;
 
         public PolygonMultiScaler MultiScalePolygons => multiScalePolygons;
 

@@ -8,15 +8,10 @@ namespace LorroZo.ViewModels.ProjectLayers
     /// </summary>
     public class MapBoundaryMapLayerViewModel : MapLayerComponentsViewModel<MapBoundary>
     {
-        private readonly Views.ProjectMapViewModel projectMapViewModel;
-
         public MapBoundaryMapLayerViewModel(MapBoundaryLayer mapLayer, MapLayerManager layerManager,
             MapLayerListController displayManager, Views.ProjectMapViewModel projectMapViewModel)
             : base(mapLayer, layerManager, displayManager, false)
         {
-            this.projectMapViewModel = projectMapViewModel;
         }
-
-        public Views.ProjectMapViewModel CompositeTrackViewModel => projectMapViewModel;
     }
 }
