@@ -85,9 +85,7 @@ namespace LorroZo.ViewModels.ProjectLayers
 
         private void RaiseComponentChanged(ComponentViewModel component)
         {
-            var args = new ComponentEventArgs();
-            args.SetComponent(component);
-            MapLayerComponentChanged?.Invoke(this, args);
+            MapLayerComponentChanged?.Invoke(this, new ComponentEventArgs(component));
         }
     }
 }
