@@ -38,7 +38,7 @@ public sealed class AtlasExporter
             if (dimensions != null)
             {
                 var fileName = Guid.NewGuid();
-                ImageTileRenderer.koi(Path.Combine(wgs1984ProjectedFullPath, fileName.ToString()), extent,
+                ImageTileRenderer.SaveChartToDirectory(Path.Combine(wgs1984ProjectedFullPath, fileName.ToString()), extent,
                     dimensions.Value, 2000, tileFunc, 1);
 
                 string newRasterOption = null;

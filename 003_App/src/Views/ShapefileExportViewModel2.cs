@@ -34,6 +34,12 @@ namespace Views
             {
                 return false;
             }
+            WriteShapefiles(layers, folder);
+            return true;
+        }
+
+        public static void WriteShapefiles(IEnumerable<VectorLayerBase> layers, string folder)
+        {
             foreach (VectorLayerBase layer in layers)
             {
                 FeatureSetDescriptor descriptor = new FeatureSetDescriptor();
@@ -41,7 +47,6 @@ namespace Views
                 descriptor.SetFeatureType(layer.MapLayerComponents.Any(c => c.Component is LorroZo.Core.Geo.Geometry.Polygon) ? FeatureType.Polygon : FeatureType.Line);
                 new ShapefileExporter(layer, descriptor).WriteFile(Path.Combine(folder, layer.Name));
             }
-            return true;
         }
     }
 }
