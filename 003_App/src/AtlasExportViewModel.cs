@@ -333,7 +333,7 @@ public sealed class AtlasExportViewModel : ViewModelBase
                     // Set overlay settings
                     isobathOverlay.Id = -1;
                     isobathOverlay.ZOrder = 1000;
-                    isobathOverlay.SelectedPalette = _shadedReliefMapLayerViewModel.PaletteViewModel?.SelectedPalette;
+                    isobathOverlay.SelectedPalette = _shadedReliefMapLayerViewModel.PaletteViewModel;
                     isobathOverlay.Opacity = 0.7f;
 
                     // Create a new layer set with the shaded relief and the isobath overlay

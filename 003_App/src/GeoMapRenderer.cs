@@ -58,7 +58,7 @@ public sealed class GeoMapRenderer
         var visualId = 5000;
         if (transparentWaypoints)
         {
-            foreach (var collection in WaypointCollectionsViewModel.Default.WaypointCollectionViewModels.Where(x=>x.Visible))
+            foreach (var collection in WaypointCollectionsViewModel.Instance.WaypointCollectionViewModels.Where(x=>x.Visible))
             {
                 var model = new WaypointOverlay(new WaypointsEditorViewModel(collection.Model, null){ForImageExport = true});
                 // Kept out of extent calculation so waypoints do not widen the exported area.
@@ -110,7 +110,7 @@ public sealed class GeoMapRenderer
         drawingControl.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
         var callBack = drawingControl.DesiredSize;
 
-        drawingControl.Arrange(new Rect(new Point(), callBack));
+        drawingControl.Arrange(new Rect(new System.Windows.Point(), callBack));
 
         // Pixel size and DPI both scale by the multiple, e.g. 800 wide at multiple 2 gives 1600
         // pixels at 192 DPI, keeping the same logical size.

@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Views;
+using Point = System.Windows.Point;
 
 /// <summary>
 /// Writes a rendered chart into a SQLite tile database. Tiles are addressed by zoom, column and

@@ -9,6 +9,7 @@ using LorroZo.Models;
 using Views;
 using Point = System.Windows.Point;
 using Size = System.Windows.Size;
+using eDistanceUnitsSetting = LorroZo.Core.Geo.Display.eDistanceUnitsSetting;
 
     /// <summary>
     /// Draws the scale bar, a logo and one legend per displayed depth palette onto an exported map
@@ -28,7 +29,7 @@ using Size = System.Windows.Size;
         /// Ascending "nice" bar step sizes per unit system, in metres or in feet; shared by all
         /// instances.
         /// </summary>
-        private static Dictionary<DistanceUnitsSetting, double[]> steps;
+        private static Dictionary<eDistanceUnitsSetting, double[]> steps;
 
         public ScaleBarRenderer(Size size, GeographicExtent extent, List<DepthScaleViewModel> palettes)
         {
@@ -42,11 +43,11 @@ using Size = System.Windows.Size;
 
         static ScaleBarRenderer()
         {
-            steps = new Dictionary<DistanceUnitsSetting, double[]>();
-            steps[DistanceUnitsSetting.Metric] = new double[] { 1, 2, 5, 10, 20, 50, 100, 200, 500, 1000, 2000, 5000, 10000, 20000, 50000, 100000, 200000, 500000, 1000000, 2000000, 5000000 };
+            steps = new Dictionary<eDistanceUnitsSetting, double[]>();
+            steps[eDistanceUnitsSetting.Metric] = new double[] { 1, 2, 5, 10, 20, 50, 100, 200, 500, 1000, 2000, 5000, 10000, 20000, 50000, 100000, 200000, 500000, 1000000, 2000000, 5000000 };
             // Feet values include a mile (5280) and its fractions and multiples so that mile
             // labels come out whole.
-            steps[DistanceUnitsSetting.English] = new double[] { 1, 2, 5, 10, 20, 50, 100, 250, 500, 1056, 2112, 2640, 5280, 10560, 26400, 52800, 264000, 528000 };
+            steps[eDistanceUnitsSetting.English] = new double[] { 1, 2, 5, 10, 20, 50, 100, 250, 500, 1056, 2112, 2640, 5280, 10560, 26400, 52800, 264000, 528000 };
         }
 
         /// <summary>
@@ -55,7 +56,7 @@ using Size = System.Windows.Size;
         /// </summary>
         private static double MetresToLocalUnits(double value)
         {
-            if (SettingsStore.DistanceUnitsSetting == DistanceUnitsSetting.Metric)
+            if (SettingsStore.DistanceUnitsSetting == eDistanceUnitsSetting.Metric)
                 return value;
             else
                 return value / 0.3048;
@@ -63,7 +64,7 @@ using Size = System.Windows.Size;
         }
         private static double LocalToMetres(double value)
         {
-            if (SettingsStore.DistanceUnitsSetting == DistanceUnitsSetting.Metric)
+            if (SettingsStore.DistanceUnitsSetting == eDistanceUnitsSetting.Metric)
                 return value;
             else
                 return value * 0.3048;
@@ -157,7 +158,7 @@ using Size = System.Windows.Size;
 
                 string distance = string.Empty;
                 double localscale = 1;
-                if (SettingsStore.DistanceUnitsSetting == DistanceUnitsSetting.Metric)
+                if (SettingsStore.DistanceUnitsSetting == eDistanceUnitsSetting.Metric)
                 {
                     // Switches to kilometres once a tick reaches 200 m, and to miles once a tick
                     // is over 500 ft.

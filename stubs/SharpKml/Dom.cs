@@ -64,6 +64,12 @@ namespace SharpKml.Dom
 
     public sealed class Kml : Element
     {
+        public Element Feature { get; set; }
+
+        internal XElement ToXml()
+        {
+            return new XElement(Writing.Ns + "kml", Writing.ToXml(Feature));
+        }
     }
 
     public sealed class GroundOverlay : Element
@@ -73,6 +79,8 @@ namespace SharpKml.Dom
         public LatLonBox Bounds { get; set; }
 
         public Icon Icon { get; set; }
+
+        public int DrawOrder { get; set; }
 
         internal static new GroundOverlay FromXml(XElement xml)
         {

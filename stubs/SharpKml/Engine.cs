@@ -22,6 +22,11 @@ namespace SharpKml.Engine
         {
             return new KmlFile { Root = root };
         }
+
+        public void Save(Stream output)
+        {
+            new XDocument(((Kml)Root).ToXml()).Save(output);
+        }
     }
 
     public sealed class KmzFile
