@@ -37,21 +37,21 @@ internal sealed class GridOverlayDrawing : IVisualComponent
             lon_start -= dl;
         bool last = true;
         Point tl, br;
-        GeoProjection.mfn(rtm.CurrentExtent(), out tl, out br);
+        GeoProjection.GetCorners(rtm.CurrentExtent(), out tl, out br);
         DrawingContext dc = RenderOpen();
         // Pixels per degree of latitude; 7 / sy is a band about 7 image pixels thick.
         double sy = imageSize.Height / extent.Height;
         do
         {
-            Point pnt1 = GeoProjection.mfo
+            Point pnt1 = GeoProjection.ToPixel
                 (rtm.RenderSize, tl, br, new Point(lon_start, extent.MaxLatitude));
-            Point pnt2 = GeoProjection.mfo
+            Point pnt2 = GeoProjection.ToPixel
                 (rtm.RenderSize, tl, br, new Point(lon_start + dl, extent.MaxLatitude - 7 / sy));
             dc.DrawRectangle(last ? borderBrush : Brushes.White, borderPen, new Rect(pnt1, pnt2));
 
-            pnt1 = GeoProjection.mfo
+            pnt1 = GeoProjection.ToPixel
                 (rtm.RenderSize, tl, br, new Point(lon_start, extent.MinLatitude + 7 / sy));
-            pnt2 = GeoProjection.mfo
+            pnt2 = GeoProjection.ToPixel
                 (rtm.RenderSize, tl, br, new Point(lon_start + dl, extent.MinLatitude));
             dc.DrawRectangle(last ? borderBrush : Brushes.White, borderPen, new Rect(pnt1, pnt2));
 
@@ -70,15 +70,15 @@ internal sealed class GridOverlayDrawing : IVisualComponent
         double sx = imageSize.Width / extent.Width;
         do
         {
-            Point pnt1 = GeoProjection.mfo
+            Point pnt1 = GeoProjection.ToPixel
                 (rtm.RenderSize, tl, br, new Point(extent.MinLongitude, lat_start));
-            Point pnt2 = GeoProjection.mfo
+            Point pnt2 = GeoProjection.ToPixel
                 (rtm.RenderSize, tl, br, new Point(extent.MinLongitude + 7 / sx, lat_start + dl));
             dc.DrawRectangle(last ? borderBrush : Brushes.White, borderPen, new Rect(pnt1, pnt2));
 
-            pnt1 = GeoProjection.mfo
+            pnt1 = GeoProjection.ToPixel
                 (rtm.RenderSize, tl, br, new Point(extent.MaxLongitude - 7 / sx, lat_start));
-            pnt2 = GeoProjection.mfo
+            pnt2 = GeoProjection.ToPixel
                 (rtm.RenderSize, tl, br, new Point(extent.MaxLongitude, lat_start + dl));
             dc.DrawRectangle(last ? borderBrush : Brushes.White, borderPen, new Rect(pnt1, pnt2));
 
