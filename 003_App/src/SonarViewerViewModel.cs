@@ -495,6 +495,19 @@ public sealed class SonarViewerViewModel : ViewModelBase2
         return sz;
     }
 
+    /// <summary>
+    /// Restores what SaveState wrote: the position, the two display flags and each channel's
+    /// appearance (a channel with no saved state gets the saved defaults).
+    /// </summary>
+    public void SetSerializedData(SonarViewerStateSerializer state)
+    {
+        Position = state.Position;
+        ShowBoatPosition = state.ShowBoatPosition;
+        ShowDepthScale = state.ShowDepthScale;
+        foreach (var channel_view_model in SonarChannelViewModels)
+            channel_view_model.ApplyStateSerializer(state.StateForChannel(channel_view_model.Channel));
+    }
+
     private void channel_view_model_property_update(object sender, ValueChangedEventArgs e)
     {
         var channel = e.GetValue() as ChannelItem;

@@ -12,7 +12,7 @@ namespace LorroZo.Models
     /// StartTime), its sonar files, offsets and tide source. Extent and depth range follow the
     /// points through UpdateTrackMinMaxValues.
     /// </summary>
-    public class GPSDepthTrack : NamedRecord, ITrackSeries
+    public partial class GPSDepthTrack : NamedRecord, ITrackSeries
     {
         public enum ESource { None, TideStation, user }
 

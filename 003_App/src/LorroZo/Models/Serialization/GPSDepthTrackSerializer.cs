@@ -507,8 +507,23 @@ namespace LorroZo.Models.Serialization
                     var layerSettings = new HardnessLayerRepository(Database).GetSettings(layer.Item2);
                     retVal.hardness_manager.AddHardnessLayer(new HardnessLayerEntry(layerSettings, retVal, layer.Item1) { Id = layer.Item2 });
                 }
+                retVal.FileSize = ReadFileSize(retVal.OriginalFilename, dbConnection);
                 dbConnection.Close();
                 return retVal;
+            }
+        }
+
+        /// <summary>
+        /// The byte length the sonar files table recorded for the file on import (the filename and
+        /// filesize columns InsertSonarFileSql fills), or 0 when no row names the file.
+        /// </summary>
+        long ReadFileSize(string filename, SQLiteConnection dbConnection)
+        {
+            using (var cmd = new SQLiteCommand("SELECT filesize FROM " + SonarFilesTable + " WHERE filename = @filename LIMIT 1", dbConnection))
+            {
+                cmd.Parameters.AddWithValue("@filename", filename);
+                var size = cmd.ExecuteScalar();
+                return size == null || size is DBNull ? 0 : Convert.ToInt64(size, CultureInfo.InvariantCulture);
             }
         }
 
