@@ -105,7 +105,7 @@ public sealed class RecordFile : ProfileSourceBase
                 
                 // Progress is a percentage from 0 to 100; the 100L multiply runs in 64 bits so
                 // large positions cannot overflow int, e.g. position 500 of 2000 gives 25.
-                UiProgress((double)(100L * fs.BaseStream.Position) / fs.BaseStream.Length);
+                ReportProgress((double)(100L * fs.BaseStream.Position) / fs.BaseStream.Length);
                 // Progress is still reported for records the parser returned as null; those
                 // records are skipped without ending the loop.
                 if (ping == null) continue;

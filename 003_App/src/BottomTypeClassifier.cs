@@ -53,15 +53,15 @@ public sealed class BottomTypeClassifier {
 
 		for (int i = noiseStart; i < noiseEnd; i++) {
 			int bucket = (i - noiseStart) / bucketSize;
-			noiseBuckets[bucket].Add(AdjustSample(record.GetRawData()[i]));
+			noiseBuckets[bucket].AddData(AdjustSample(record.GetRawData()[i]));
 		}
 
-		var statistics = new RunningStatistics();
+		var statistics = new RunningTotal();
 		var bucketAverages = new List<double>();
 
 		for (int i = 0; i < 10; i++) {
-			statistics.Add(noiseBuckets[i].GetAverage());
-			bucketAverages.Add(noiseBuckets[i].GetAverage());
+			statistics.Add(noiseBuckets[i].GetV());
+			bucketAverages.Add(noiseBuckets[i].GetV());
 		}
 
 		bucketAverages.Sort();
@@ -76,11 +76,11 @@ public sealed class BottomTypeClassifier {
 			for (int i = Math.Max(0, firstEchoStart); i <= firstEchoEnd; i++) {
 				if (i >= 0 && i < record.GetRawData().Length) {
 					double value = AdjustSample(record.GetRawData()[i]);
-					firstEchoBuffer.Add(Math.Max(0d, value - noiseFloor));
+					firstEchoBuffer.AddData(Math.Max(0d, value - noiseFloor));
 				}
 			}
 
-			firstEcho = firstEchoBuffer.GetAverage();
+			firstEcho = firstEchoBuffer.GetV();
 		}
 		else {
 			// -1 marks that the first echo lies past the end of the data.
@@ -105,10 +105,10 @@ public sealed class BottomTypeClassifier {
 
 			for (int i = Math.Max(0, secondEchoStart); i <= secondEchoEnd; i++) {
 				double value = AdjustSample(record.GetRawData()[i]);
-				secondEchoBuffer.Add(Math.Max(0d, value - noiseFloor));
+				secondEchoBuffer.AddData(Math.Max(0d, value - noiseFloor));
 			}
 
-			secondEcho = secondEchoBuffer.GetAverage();
+			secondEcho = secondEchoBuffer.GetV();
 
 			return;
 		}

@@ -66,15 +66,15 @@ public sealed class DuplicateWaypointsItem : TrackFileItem
 		//Determine Overlap
 		if (unique_waypoints.Count == (Model as WaypointCollection).Waypoints.Count)
 		{
-			DuplicateStatus = eDuplicateCheck.None;
+			DuplicateStatus = DuplicateState.None;
 		}
 		else if( unique_waypoints.Count > 0 )
 		{
-			DuplicateStatus = eDuplicateCheck.Partial;
+			DuplicateStatus = DuplicateState.Partial;
 		}
 		else if((Model as WaypointCollection).Waypoints.Count > 0)
 		{
-			DuplicateStatus = eDuplicateCheck.Exact;
+			DuplicateStatus = DuplicateState.Exact;
 		}
 	}
 

@@ -136,7 +136,7 @@ public sealed class HumminbirdFormat
                 // The start time found in the header overrides the time on every depth track that
                 // comes back. For version 0, or for modifier 2 without a C1 to C4 version, the
                 // current time is used instead.
-                var ret2 = new SimpleImporter().__nfa3ee84d659185d99dd8821d(filename, pointsFilename, profileRef);
+                var ret2 = new SimpleImporter().ReadProfiles(filename, pointsFilename, profileRef);
                 foreach (var track in ret2)
                 {
                     if (track is GpsDepthTrackItem)
@@ -416,10 +416,10 @@ public sealed class HumminbirdFormat
             header.temperatureCode = SwapBytes(reader.ReadInt32());
             header.voltageCode = SwapBytes(reader.ReadInt32());
             header.checksum = SwapBytes(reader.ReadInt32());
-            header.dec = DecodeName(reader.ReadBytes(20), isBigEndian);
-            if (header.dec.Length == 0)
+            header.note = DecodeName(reader.ReadBytes(20), isBigEndian);
+            if (header.note.Length == 0)
             {
-                header.dec = StringTable.Lookup(303947161);
+                header.note = StringTable.Lookup(303947161);
             }
 
             List<TrackSample> samples = new List<TrackSample>();
@@ -491,7 +491,7 @@ public sealed class HumminbirdFormat
             points.RemoveAll(p => !Point.CoordinatesWithinRange(p.Latitude, p.Longitude));
             return new GPSDepthTrack(points, header.GetTimestamp(), SettingsStore.GetTimeZone(), null, null, null, 0L)
             {
-                Name = header.dec,
+                Name = header.note,
                 OriginType = eGPSOriginType.Humminbird
             };
         }

@@ -20,7 +20,7 @@ public sealed class RecordFileSource : ProfileSourceBase
 		{
 			SonarRecord packet = r.ReadRecord(stream, 0L);
 			// Progress is reported as a percentage, for example 512 of 2048 bytes gives 25.
-			ReportPercentRead((double)(100 * stream.BaseStream.Position) / (double)stream.BaseStream.Length);
+			ReportProgress((double)(100 * stream.BaseStream.Position) / (double)stream.BaseStream.Length);
 			if (packet != null)
 			{
 				yield return packet;

@@ -37,6 +37,16 @@ public sealed class SonarFileReader2
         throw new NotSupportedException();
     }
 
+    public TrackInfo ews()
+    {
+        throw new NotSupportedException();
+    }
+
+    public List<SonarFileInfo> ewz()
+    {
+        throw new NotSupportedException();
+    }
+
     public List<byte[]> ReadChannelTiles(eSonarChannel channel, out int width, out int length, out int height)
     {
         throw new NotSupportedException();

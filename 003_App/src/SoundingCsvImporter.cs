@@ -20,7 +20,7 @@ internal sealed class SoundingCsvImporter : ISounderProfileReader
     internal SoundingCsvImporter(csv_import_options opt)
     {
         _options = opt;
-        _handler = SoundingSinkFactory.CreateJobHandler(_options);
+        _handler = SoundingSinkFactory.Create(_options);
         // A header row makes depths read as negative, otherwise as positive, in the configured
         // depth units.
         _scaler = new DepthUnitConverter2(_options.GetHasHeaderRow() ? eDepthSignTypes.Negative : eDepthSignTypes.Positive, _options.GetCsvDepthUnits());
@@ -150,7 +150,7 @@ internal sealed class SoundingCsvImporter : ISounderProfileReader
                         // This also holds right after a flush, and at every 5000 points.
                         if (positionIndex%10000 == 0)
                         {
-                            Views.ProgressReporting.ProgressStatus.ReportProgress($"Processing file {filename}",
+                            Views.MainViewModel.StatusBarViewModel.SetStatus($"Processing file {filename}",
                                 (int)(100 * (long)file.BaseStream.Position / file.BaseStream.Length));
                         }
                     }
@@ -176,7 +176,7 @@ internal sealed class SoundingCsvImporter : ISounderProfileReader
 
         // Progress is reported complete only when reading succeeds. An exception from opening the
         // file skips this call.
-        Views.ProgressReporting.ProgressStatus.ReportComplete();
+        Views.MainViewModel.StatusBarViewModel.ClearStatus();
         return _handler.GetPoints();
     }
     public List<TrackFileItem> ReadProfiles(string filename, string name, GPSSounderProfile profile)

@@ -6,9 +6,9 @@ public static class SoundingSinkFactory
 	{
 		switch (options.GetProjectionMode())
 		{
-		case ProjectionMode.Points:
+		case ProjectionMode.DecimalDegree:
 			return new ItemCollection();
-		case ProjectionMode.Grid:
+		case ProjectionMode.DegreeMinutesSeconds:
 			return new PointGridCollector(options.GetPreviewRowCount());
 		default:
 			throw new System.Exception(StringTable.Lookup(303955139));

@@ -26,8 +26,8 @@ public sealed class TrimmedMeanCalculator
         var buffer = new AveragingBuffer();
         for (int i = start; i < Math.Min(values.Count, end); i++)
         {
-            buffer.Add(values[i]);
+            buffer.AddData(values[i]);
         }
-        return buffer.GetAverage();
+        return buffer.GetV();
     }
 }

@@ -22,15 +22,6 @@ public sealed class SidescanMosaicView : MapDataException {
 	{
 	}
 }
-internal sealed class SounderProfileQuery : ISounderProfileReader {
-	public SounderProfileQuery ()
-	{
-	}
-	public List<TrackFileItem> ReadProfiles (string path, string name, GPSSounderProfile profile)
-	{
-		return HumminbirdFormat.LoadSounderLog (path, name, profile);
-	}
-}
 internal sealed class CreateSidescanMosaicCommand : ICommand {
 	public CreateSidescanMosaicCommand ()
 	{

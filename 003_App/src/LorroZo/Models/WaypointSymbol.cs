@@ -53,5 +53,33 @@ namespace LorroZo.Models
             }
             return eWaypointSymbolId.PushPin;
         }
+
+        /// <summary>
+        /// The symbol's number in the given maker's numbering: the number it came with when it was
+        /// read from that maker's file, its own number for the App's numbering, else -1 (no match).
+        /// </summary>
+        public int LorroZoToOriginTypeNumber(eGPSOriginType originType, bool alternate)
+        {
+            if (originType == eGPSOriginType.LorroZo)
+            {
+                return (int)LorrozoSymbol;
+            }
+            return OriginalType == originType ? OriginalNumber : -1;
+        }
+
+        /// <summary>
+        /// The maker whose XML namespace this is (by its web address), else GPX.
+        /// </summary>
+        public static eGPSOriginType guess_origin(string namespaceName)
+        {
+            foreach (eGPSOriginType origin in new[] { eGPSOriginType.Garmin, eGPSOriginType.Lowrance, eGPSOriginType.Humminbird })
+            {
+                if (namespaceName.IndexOf(origin.ToString(), StringComparison.OrdinalIgnoreCase) >= 0)
+                {
+                    return origin;
+                }
+            }
+            return eGPSOriginType.GPX;
+        }
     }
 }
