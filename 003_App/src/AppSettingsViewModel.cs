@@ -65,8 +65,8 @@ public sealed class AppSettingsViewModel : ViewModelBase
         IMCLocation = AppState.GetIMCLocation();
         AT5Compatibility = SettingsStore.GetLowranceColor();
         TideStationSettingsViewModel = new TideStationsViewModel();
-        PolyLineColourScheme = AppState.PolyLineColourScheme;
-        PolygonColourScheme = AppState.PolygonColourScheme;
+        PolyLineColourScheme = (MapLayer.eVectorColourScheme)AppState.PolyLineColourScheme;
+        PolygonColourScheme = (MapLayer.eVectorColourScheme)AppState.PolygonColourScheme;
         // This runs last so that the map source list and selection are filled before the view
         // binds to them.
         LoadMapSources();
@@ -380,8 +380,8 @@ public sealed class AppSettingsViewModel : ViewModelBase
         SaveDefaultPalettes();
         PaletteFactory.PersistCustomPalettes();
         SettingsStore.HelpfileLocation = HelpfileLocation;
-        AppState.PolyLineColourScheme = PolyLineColourScheme;
-        AppState.PolygonColourScheme = PolygonColourScheme;
+        AppState.PolyLineColourScheme = (Views.RasterFormat)PolyLineColourScheme;
+        AppState.PolygonColourScheme = (Views.RasterFormat)PolygonColourScheme;
         ApplyMapSource();
         // The flag is compared before being stored, so the restart notice appears only when the
         // value actually changes.
