@@ -224,6 +224,10 @@ public static class AppState
 
 	public static void SetNmeaImportSentences(NMEAImportSentences value) { Set(nameof(Settings.NMEAImportSettings), value); Save(); }
 
+	public static PaletteCollection GetUserPalettes() => Get<PaletteCollection>(nameof(Settings.UserPalettes));
+
+	public static void SetUserPalettes(PaletteCollection value) { Set(nameof(Settings.UserPalettes), value); Save(); }
+
 	public static GPSSounderProfileCollection GetProfiles() => Get<GPSSounderProfileCollection>(nameof(Settings.EquipmentProfiles));
 
 	/// <summary>The stored index picks the profile; an index out of range (-1 by default) gives null.</summary>

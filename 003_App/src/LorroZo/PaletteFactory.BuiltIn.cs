@@ -4,7 +4,7 @@ using LorroZo.ViewModels;
 
 /// <summary>
 /// The built-in palettes, known by the PaletteManager.DEFAULT_* identifiers; the default depth
-/// palette comes first.
+/// palette comes first, the user's own palettes after them.
 /// </summary>
 public static partial class PaletteFactory
 {
@@ -15,6 +15,7 @@ public static partial class PaletteFactory
         palettes.Add(BuiltIn(PaletteManager.DEFAULT_HARDNESS_PALETTE, Colors.Red, Colors.Green));
         palettes.Add(BuiltIn(PaletteManager.DEFAULT_PRIMARY_SONAR_PALETTE, Colors.White, Colors.Black));
         palettes.Add(BuiltIn(PaletteManager.DEFAULT_STRUCTURESCAN_SONAR_PALETTE, Colors.Gold, Colors.Black));
+        user_pal_dao = new UserPaletteStore(palettes);
     }
 
     /// <summary>The palettes made of colours, for lists that need a palette's colours.</summary>
