@@ -216,6 +216,10 @@ public static class AppState
 
 	public static void SetMapSourceCollection(SerializableMapSourceCollection value) { Set(nameof(Settings.MapTileSources), value); Save(); }
 
+	public static SerializableWMTSServerDetailsCollection GetWMTSServerDetails() => Get<SerializableWMTSServerDetailsCollection>(nameof(Settings.WMTSServerDetails));
+
+	public static void SetWMTSServerDetails(SerializableWMTSServerDetailsCollection value) { Set(nameof(Settings.WMTSServerDetails), value); Save(); }
+
 	public static string GetDefaultMapSource() => Get<string>(nameof(Settings.DefaultMapSource));
 
 	public static void SetDefaultMapSource(string value) { Set(nameof(Settings.DefaultMapSource), value); Save(); }

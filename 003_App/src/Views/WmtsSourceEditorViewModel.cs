@@ -16,7 +16,7 @@ namespace Views
     /// Editor for a WMTS tile source: the user picks or adds a saved server, connects, and chooses
     /// one of the server's web-mercator layers, which becomes the committed map source.
     /// </summary>
-    public sealed class WmtsSourceEditorViewModel : EditorViewModelBase
+    public sealed class WmtsSourceEditorViewModel : MapSourceEditorBase
     {
         private readonly HttpClient _client;
         private readonly ObservableCollection<TileSourceRow> _TileSources;
@@ -36,7 +36,7 @@ namespace Views
                 this.FriendlyName = mapSource?.FriendlyName;
                 // Runs async and is not awaited, so the constructor returns before the server list
                 // is read and the edited layer is reselected.
-                PopulateEditTileSource(mapSource as WmtsMapSource);
+                PopulateEditTileSource(mapSource as WmtsTileMapSource);
             }
         }
 
@@ -54,11 +54,11 @@ namespace Views
             set
             {
                 _NoValidWMTSLayers = value;
-                NotifyPropertyChanged();
+                OnPropertyChanged();
             }
         }
 
-        private async void PopulateEditTileSource(WmtsMapSource mapSource)
+        private async void PopulateEditTileSource(WmtsTileMapSource mapSource)
         {
             if (mapSource != null)
             {
@@ -82,30 +82,30 @@ namespace Views
                         SelectedTileSource = wmtsLayerResult;
                     }
 
-                    // The commit button's CanCommit depends on SelectedTileSource, which changed
+                    // The commit button's CanApplyChanges depends on SelectedTileSource, which changed
                     // outside a command, so WPF is asked to requery.
                     CommandManager.InvalidateRequerySuggested();
                 }
             }
         }
 
-        protected override bool CanCommit()
+        protected override bool CanApplyChanges()
         {
             return SelectedTileSource != null;
         }
 
-        protected override void CommitSelection()
+        protected override void ApplyChanges()
         {
             if (SelectedTileSource != null)
             {
-                var newMapSource = new WmtsMapSource(FriendlyName, SelectedWMTSServer?.Url, SelectedTileSource.LayerName, SelectedTileSource.TileMatrix);
+                var newMapSource = new WmtsTileMapSource(FriendlyName, SelectedWMTSServer?.Url, SelectedTileSource.LayerName, SelectedTileSource.TileMatrix);
                 // Editing keeps the existing cache id so previously cached tiles stay tied to this
                 // source; a new source gets a fresh GUID.
                 newMapSource.SetCacheId(EditMapSource == null ? Guid.NewGuid().ToString() : EditMapSource.GetCacheId());
                 NewMapSource = newMapSource;
             }
 
-            base.CommitSelection();
+            base.ApplyChanges();
         }
 
         private bool IsValidMapTile(ITileSource tileSource)
@@ -135,7 +135,7 @@ namespace Views
             set
             {
                 _SelectedWMTSServer = value;
-                NotifyPropertyChanged();
+                OnPropertyChanged();
             }
         }
 
@@ -146,7 +146,7 @@ namespace Views
             set
             {
                 _SelectedTileSource = value;
-                NotifyPropertyChanged();
+                OnPropertyChanged();
             }
         }
 
@@ -190,7 +190,7 @@ namespace Views
             set
             {
                 _enableControls = value;
-                NotifyPropertyChanged();
+                OnPropertyChanged();
             }
         }
 
@@ -203,7 +203,7 @@ namespace Views
                 _connectingToWMTS = value;
                 // Controls are disabled for as long as a connection is in progress.
                 EnableControls = !value;
-                NotifyPropertyChanged();
+                OnPropertyChanged();
             }
         }
 
