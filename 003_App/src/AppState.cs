@@ -216,6 +216,10 @@ public static class AppState
 
 	public static void SetMapSourceCollection(SerializableMapSourceCollection value) { Set(nameof(Settings.MapTileSources), value); Save(); }
 
+	public static SerializableWMTSServerDetailsCollection GetWMTSServerDetails() => Get<SerializableWMTSServerDetailsCollection>(nameof(Settings.WMTSServerDetails));
+
+	public static void SetWMTSServerDetails(SerializableWMTSServerDetailsCollection value) { Set(nameof(Settings.WMTSServerDetails), value); Save(); }
+
 	public static string GetDefaultMapSource() => Get<string>(nameof(Settings.DefaultMapSource));
 
 	public static void SetDefaultMapSource(string value) { Set(nameof(Settings.DefaultMapSource), value); Save(); }
@@ -223,6 +227,10 @@ public static class AppState
 	public static NMEAImportSentences GetNmeaImportSentences() => Get<NMEAImportSentences>(nameof(Settings.NMEAImportSettings));
 
 	public static void SetNmeaImportSentences(NMEAImportSentences value) { Set(nameof(Settings.NMEAImportSettings), value); Save(); }
+
+	public static PaletteCollection GetUserPalettes() => Get<PaletteCollection>(nameof(Settings.UserPalettes));
+
+	public static void SetUserPalettes(PaletteCollection value) { Set(nameof(Settings.UserPalettes), value); Save(); }
 
 	public static GPSSounderProfileCollection GetProfiles() => Get<GPSSounderProfileCollection>(nameof(Settings.EquipmentProfiles));
 
