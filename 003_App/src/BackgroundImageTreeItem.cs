@@ -19,9 +19,9 @@ public sealed class BackgroundImageTreeItem : TreeNodeViewModel
     /// Base items come first. Entries for a single image are added only when fewer than two items
     /// are selected.
     /// </summary>
-    public override void __n8dcee524ea5b474258ca4bd6()
+    public override void CreateContextMenu()
     {
-        base.__n8dcee524ea5b474258ca4bd6();
+        base.CreateContextMenu();
         if (TreeViewModel.SelectedItems.Count < 2)
         {
             ContextMenu.Items.Add(new Separator());
@@ -59,7 +59,7 @@ public sealed class BackgroundImageTreeItem : TreeNodeViewModel
         {
             ContextMenu.Items.Add(new Separator());
             ContextMenu.Items.Add(new MenuItem() { Header = "One to one", Command = new RelayCommand(o => ShowInMasterView()), Icon = new Image() { Source = new BitmapImage(new System.Uri(@"/LorroZo;component/Images/zoom_1_1-24x24.png", System.UriKind.Relative)), Height = 16, Width = 16 } });
-            __n4aac0cd7e2b92bac53d64beb("");
+            OnPropertyChanged("");
         }
     }
     protected void ShowInMasterView()
@@ -92,7 +92,7 @@ public sealed class BackgroundImageTreeItem : TreeNodeViewModel
         bool? flag = dialog.ShowDialog();
         if (flag == true)
         {
-            new BackgroundImageSaver(backgroundImage, labeledItem.Name).ksg().Invoke();
+            new BackgroundImageSaver(backgroundImage, labeledItem.Name).getExecute().Invoke();
         }
         ((Application.Current.MainWindow as MainWindow2)).EndBusy();
     }

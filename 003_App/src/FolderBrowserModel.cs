@@ -245,7 +245,7 @@ public sealed class FolderBrowserModel : ViewModelBase2, IDropTarget, IDragSourc
         treedlg.Title = "Add Folder";
         treedlg.Header = "Enter a Name:";
         treedlg.Name = "Add Folder";
-        AddingTreeFolderDialog dialog = new AddingTreeFolderDialog();
+        NameInputDialog dialog = new NameInputDialog();
         dialog.Owner = Application.Current.MainWindow;
         dialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
         dialog.DataContext = treedlg;
@@ -360,7 +360,7 @@ public sealed class FolderBrowserModel : ViewModelBase2, IDropTarget, IDragSourc
 
     public void Drop(IDropInfo dropinfo)
     {
-        target?.HandleDropInfo(dropinfo);
+        target?.Dropped(dropinfo);
     }
 
     public void Dropped(IDropInfo dropinfo)

@@ -12,6 +12,10 @@ public static class RepositoryFactory
     /// </summary>
     public static RepositoryBase GetEarlyBoundType(Type assetType, SQLiteDatabase database)
     {
+        if (assetType == typeof(WorkspaceFolder))
+        {
+            return new WorkspaceRepository(database);
+        }
         if (assetType == typeof(TideStation))
         {
             return new TideStationRepository(database);

@@ -24,12 +24,12 @@ namespace Views
         {
             _gpsDepthTrack = gpsDepthTrack;
             // A null or empty channel list leaves Channels null and HasChannels false.
-            if (_gpsDepthTrack.ChannelInfo?.Count > 0)
+            if (_gpsDepthTrack.Filenames?.Count > 0)
             {
                 // Joining with ", " leaves no trailing comma, so TrimEnd has nothing to remove;
                 // for example, channels 1 and 2 give "id: 1, 2".
-                _channels = "id: " + string.Join(", ", _gpsDepthTrack.ChannelInfo
-                        .Select(e => e.GetChannel())).TrimEnd(',');
+                _channels = "id: " + string.Join(", ", _gpsDepthTrack.Filenames.Keys
+                        .Select(e => (LorroZo.Core.eSonarChannel)e)).TrimEnd(',');
                 _hasChannels = true;
                 return;
             }
@@ -102,7 +102,7 @@ namespace Views
                     ContextMenu.Items.Add(menu);
                 }
             }
-            base.ShowBaseMenu("asset");
+            OnPropertyChanged("asset");
 
         }
 

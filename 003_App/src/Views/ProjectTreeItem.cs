@@ -45,7 +45,7 @@ namespace Views
                 }
             }
             // The shared asset entries are appended last, after any project-specific entries.
-            base.ShowBaseMenu("asset");
+            OnPropertyChanged("asset");
         }
 
         protected void ShowMasterView()
@@ -128,7 +128,7 @@ namespace Views
                     // No command is started when every dragged track is a duplicate.
                     if (trackList.Count > 0)
                     {
-                        new TrackCommand(_projectModel, trackList).AddTracksThreaded().Invoke();
+                        new TrackCommand(_projectModel, trackList).getExecute().Invoke();
                     }
                 }
                 return;
@@ -140,7 +140,7 @@ namespace Views
                 return;
             }
 
-            Parent?.Drop(dropInfo);
+            Parent?.Dropped(dropInfo);
         }
 
 

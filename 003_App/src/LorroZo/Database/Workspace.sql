@@ -86,3 +86,8 @@ CREATE TABLE SidescanSegments (Id INTEGER PRIMARY KEY, MosaicId INTEGER, TrackId
 CREATE TABLE SidescanMosaicSettings (Id INTEGER PRIMARY KEY, PaletteName TEXT, NoiseReductionPasses INTEGER,
     NoiseReduction BOOLEAN, UseSharpening BOOLEAN, BlurRadius INTEGER, Sharpening REAL, DisplayMode TEXT,
     MinCurveRadius INTEGER, MaxSpeedMPS REAL, Brightness INTEGER, Contrast INTEGER, AGInfluence REAL, Opacity REAL);
+
+-- WorkspaceRepository: the asset tree's folders (each holds assets of one type) and what each
+-- holds; a stored asset or folder in no folder sits at the root of its tree.
+CREATE TABLE WorkspaceFolders (Id INTEGER PRIMARY KEY, Name TEXT, AssetType TEXT);
+CREATE TABLE WorkspaceFolderItems (FolderId INTEGER, ItemId INTEGER, IsFolder BOOLEAN);
