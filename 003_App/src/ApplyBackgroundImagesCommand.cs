@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using LorroZo.Messaging;
 using LorroZo.Models;
 using LorroZo.ViewModels;
-using LorroZo.WindowManagement;
 using Views;
 
 internal sealed class ApplyBackgroundImagesCommand : ICommand {
@@ -38,7 +36,7 @@ internal sealed class ApplyBackgroundImagesCommand : ICommand {
         if (Project != null) {
             
            // The cast can fail, and the null-conditional then skips adding the images silently.
-           var pvm = Project.ToViewModel(true) as ProjectViewModel;
+           var pvm = MainViewModel.FindViewModel(Project, true) as ProjectViewModel;
            
            pvm?.ContourMapViewModel.ProjectMapLayerManagerViewModel.AddBackgroundImages(_images);
         }
