@@ -88,9 +88,13 @@ public sealed class TrackVisualCollection : VisualAssetLayerBase
             _lastMouseOverTrackPointVisual.PropertyChanged += handle_visual_asset_property_changed;
             VisualAssets.Add(_lastMouseOverTrackPointVisual);
 
-            // The map keeps no drawing per asset, so the marker's own state shows the hover, as
-            // the polyline editing layer does.
-            _lastMouseOverTrackPointVisual.State = SelectableItem.SelectedState.MouseOver;
+            TrackMarkerVisual v = _avm.VisualLayer.FindVisual(_lastMouseOverTrackPointVisual) as TrackMarkerVisual;
+
+            if (v != null)
+            {
+                // The point is passed as (longitude, latitude), that is X then Y.
+                v.MouseOver(new System.Windows.Point(tp.Longitude, tp.Latitude));
+            }
 
             return _lastMouseOverTrackPointVisual;
         }
@@ -122,7 +126,14 @@ public sealed class TrackVisualCollection : VisualAssetLayerBase
 			_selectedTrackPointVisual.PropertyChanged += handle_visual_asset_property_changed;
 
 			VisualAssets.Add(_selectedTrackPointVisual);
-            // Added last, the selected marker draws above the layer's other markers.
+
+            TrackMarkerVisual v = _avm.VisualLayer.FindVisual(_selectedTrackPointVisual) as TrackMarkerVisual;
+
+            if (v != null)
+            {
+                // Brings the selected marker forward so it draws above hover and other markers.
+                _avm.VisualLayer.BringForward(v, true);
+            }
         }
 	}
 
