@@ -35,11 +35,11 @@ public sealed partial class DepthTrackRenderer
         {
             Matrix = Matrix.Identity
         };
-        if (model.GetDataSet().GetTrack().GetSoundingMatrix() != null)
+        if (model.GetDataSet().GetSecondaryData().GetRenderParams() != null)
         {
-            // The shader width is the sounding matrix width times 50; a width of 8 gives 400.
-            Constants.Width = model.GetDataSet().GetTrack().GetSoundingMatrix().Width * 50f;
-            CalculateMeta(model.GetDataSet().GetTrack().GetSoundingMatrix());
+            // The shader width is the colour table's range scale times 50; a scale of 8 gives 400.
+            Constants.Width = model.GetDataSet().GetSecondaryData().GetRenderParams().rangeScale * 50f;
+            CalculateMeta(model.GetDataSet().GetSecondaryData().GetRenderParams());
         }
 
         // Default usage with no CPU access means the constants reach the GPU only through
@@ -72,8 +72,8 @@ public sealed partial class DepthTrackRenderer
             return;
         }
 
-        ResourceCleaner.DisposeAndClear(ref VertexBuffer);
-        ResourceCleaner.DisposeAndClear(ref IndexBuffer);
+        BufferHelper.SafeDispose(ref VertexBuffer);
+        BufferHelper.SafeDispose(ref IndexBuffer);
 
         VertexBuffer = new Buffer(device, new BufferDescription(newdataarr.Length * sizeof(Vertex), ResourceUsage.Dynamic,
             BindFlags.VertexBuffer, CpuAccessFlags.Write, ResourceOptionFlags.None, sizeof(Vertex)));
@@ -106,8 +106,8 @@ public sealed partial class DepthTrackRenderer
         Constants.SetTransform(transform.GetScaleX(), transform.GetScaleY(), transform.GetOffsetX(), transform.GetOffsetY());
         // Track times are stored in milliseconds and sent in seconds, so a start of 1500 ms
         // becomes 1.5.
-        Constants.Top = model.GetDataSet().GetTrack().StartTimeMS / 1000f;
-        Constants.Depth = model.GetDataSet().GetTrack().EndTimeMS / 1000f;
+        Constants.Top = model.GetDataSet().GetSecondaryData().StartTimeMS / 1000f;
+        Constants.Depth = model.GetDataSet().GetSecondaryData().EndTimeMS / 1000f;
 
         device.ImmediateContext.UpdateSubresource(ref Constants, ConstantBuffer);
     }
@@ -115,13 +115,13 @@ public sealed partial class DepthTrackRenderer
     public void ReleaseResources()
     {
         // Views are released before the textures they were made from.
-        BufferHelper.SafeDispose(ref ConstantBuffer, null);
-        BufferHelper.SafeDispose(ref VertexBuffer, null);
-        BufferHelper.SafeDispose(ref IndexBuffer, null);
-        BufferHelper.SafeDispose(ref ColorView, null);
-        BufferHelper.SafeDispose(ref ColorTexture, null);
-        BufferHelper.SafeDispose(ref DepthView, null);
-        BufferHelper.SafeDispose(ref DepthTexture, null);
-        BufferHelper.SafeDispose(ref Shader, null);
+        BufferHelper.DisposeAndSet(ref ConstantBuffer, null);
+        BufferHelper.DisposeAndSet(ref VertexBuffer, null);
+        BufferHelper.DisposeAndSet(ref IndexBuffer, null);
+        BufferHelper.DisposeAndSet(ref ColorView, null);
+        BufferHelper.DisposeAndSet(ref ColorTexture, null);
+        BufferHelper.DisposeAndSet(ref DepthView, null);
+        BufferHelper.DisposeAndSet(ref DepthTexture, null);
+        BufferHelper.DisposeAndSet(ref Shader, null);
     }
 }

@@ -29,7 +29,7 @@ public sealed class SonarTrackModel
         foreach (var pair in GetDataSet().GetChannels())
         {
             // Only the two sidescan channels are kept. Other channels never reach the mosaic.
-            if (pair.Key != eSonarChannel.Side_Scan_Port && pair.Key != eSonarChannel.Side_Scan_Starboard)
+            if (pair.Key != eSonarChannel.SidescanPort && pair.Key != eSonarChannel.SidescanStarboard)
                 continue;
             var val = pair.Value;
             AddChannel(pair.Key, val.StartTimeMS, val.EndTimeMS);

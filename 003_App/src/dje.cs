@@ -352,12 +352,12 @@ public sealed class SegmentBuilder {
 	public static ShipTrackSegment CreateSegment (SonarSample track, int startIndex, int endIndex, TrackInterpolator adcpData, bool acrossTrack, int port, float heading, SidescanRange limits1, SidescanRange limits2)
 	{
 		switch (track.Channel) {
-		case eSonarChannel.SidescanLeft:
+		case eSonarChannel.SidescanPort:
 			// The range limits widen the track's own range: the minimum is taken with the lower
 			// limit and the maximum with the upper limit. Any channel other than the two sidescan
 			// sides throws.
 			return new PortSwathGeometry (track, startIndex, endIndex, adcpData, acrossTrack, port, heading, Math.Min (track.MinRange, limits1.lower_limit), Math.Max (track.MaxRange, limits1.upper_limit));
-		case eSonarChannel.SidescanRight:
+		case eSonarChannel.SidescanStarboard:
 			return new StarboardSwathGeometry (track, startIndex, endIndex, adcpData, acrossTrack, port, heading, Math.Min (track.MinRange, limits2.lower_limit), Math.Max (track.MaxRange, limits2.upper_limit));
 		default:
 			throw new Exception (StringTable.Lookup (303853086));
