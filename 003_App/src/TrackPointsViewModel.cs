@@ -188,6 +188,11 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
 
     public AssetCollectionSet VisualLayer { get; private set; }
 
+    /// <summary>
+    /// The map surface's provider, which keeps the drawing of each asset.
+    /// </summary>
+    public GeoPlotterVisualProvider VisualProvider => _map_viz_provider;
+
     public ViewModelBase3 ViewModelForDXAssetCollection { get; }
 
     /// <summary>

@@ -88,7 +88,7 @@ public sealed class TrackVisualCollection : VisualAssetLayerBase
             _lastMouseOverTrackPointVisual.PropertyChanged += handle_visual_asset_property_changed;
             VisualAssets.Add(_lastMouseOverTrackPointVisual);
 
-            TrackMarkerVisual v = _avm.VisualLayer.FindVisual(_lastMouseOverTrackPointVisual) as TrackMarkerVisual;
+            TrackMarkerVisual v = _avm.VisualProvider.FindComponent(_lastMouseOverTrackPointVisual) as TrackMarkerVisual;
 
             if (v != null)
             {
@@ -127,12 +127,12 @@ public sealed class TrackVisualCollection : VisualAssetLayerBase
 
 			VisualAssets.Add(_selectedTrackPointVisual);
 
-            TrackMarkerVisual v = _avm.VisualLayer.FindVisual(_selectedTrackPointVisual) as TrackMarkerVisual;
+            TrackMarkerVisual v = _avm.VisualProvider.FindComponent(_selectedTrackPointVisual) as TrackMarkerVisual;
 
             if (v != null)
             {
                 // Brings the selected marker forward so it draws above hover and other markers.
-                _avm.VisualLayer.BringForward(v, true);
+                _avm.VisualProvider.BringForward(v, true);
             }
         }
 	}

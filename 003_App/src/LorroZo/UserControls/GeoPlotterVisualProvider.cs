@@ -214,6 +214,21 @@ namespace LorroZo.UserControls
         }
 
         /// <summary>
+        /// Moves a layer drawing up, under the region box and the ruler: to the top of the layer
+        /// drawings, or one place. It keeps that place until the drawings are collected again.
+        /// </summary>
+        public void BringForward(IVisualComponent component, bool toFront)
+        {
+            int index = _components.IndexOf(component);
+            int top = _components.Count - 3;
+            if (index < 0 || index >= top)
+                return;
+            _components.RemoveAt(index);
+            _components.Insert(toFront ? top : index + 1, component);
+            RefreshDrawings();
+        }
+
+        /// <summary>
         /// Asks the surface to draw every component again.
         /// </summary>
         public void RefreshDrawings()

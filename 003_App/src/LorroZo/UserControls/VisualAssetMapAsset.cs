@@ -123,7 +123,7 @@ namespace LorroZo.UserControls
 
         private void ShowProperties(object parameter)
         {
-            ModelFieldEditor.ShowMapProperties(Map, null);
+            WorkspaceManager.Instance.DeleteAssets(new List<UserMap> { Map }, true);
         }
     }
 }
