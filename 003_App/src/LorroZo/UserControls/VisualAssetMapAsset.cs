@@ -123,7 +123,7 @@ namespace LorroZo.UserControls
 
         private void ShowProperties(object parameter)
         {
-            WorkspaceManager.Instance.DeleteAssets(new List<UserMap> { Map }, true);
+            ModelFieldEditor.ShowMapProperties(Map, null);
         }
     }
 }
