@@ -20,6 +20,8 @@ public class GraphicsDeviceState : IDisposable
 
     public ShaderResourceView RenderTargetShaderResourceView { get; private set; }
 
+    public RenderTargetView ColourPickingView { get; private set; }
+
     public void AddViewportChangedHandler(EventHandler<TimingEventArgs> handler)
     {
         viewportChanged += handler;

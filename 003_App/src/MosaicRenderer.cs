@@ -142,7 +142,7 @@ internal sealed class MosaicRenderer : IDisposable
 
         // For an input of 1, the half size becomes 0, and the texture creation then fails even
         // though the checks above passed.
-        BufferHelper.ReplaceAndDispose(ref _backBufferQ2, new Texture2D(_internalDirectXHelper.Device, new Texture2DDescription
+        BufferHelper.DisposeAndSet(ref _backBufferQ2, new Texture2D(_internalDirectXHelper.Device, new Texture2DDescription
         {
             // The texture is rendered to and then read by a shader.
             BindFlags = BindFlags.ShaderResource | BindFlags.RenderTarget,
@@ -174,12 +174,12 @@ internal sealed class MosaicRenderer : IDisposable
         }));
         // Each view is rebuilt after its texture, because the old view still refers to the
         // disposed texture.
-        BufferHelper.ReplaceAndDispose(ref _backBufferDataQ2, new RenderTargetView(_internalDirectXHelper.Device, _backBufferQ2));
-        BufferHelper.ReplaceAndDispose(ref _backBufferViewQ2, new ShaderResourceView(_internalDirectXHelper.Device, _backBufferQ2));
+        BufferHelper.DisposeAndSet(ref _backBufferDataQ2, new RenderTargetView(_internalDirectXHelper.Device, _backBufferQ2));
+        BufferHelper.DisposeAndSet(ref _backBufferViewQ2, new ShaderResourceView(_internalDirectXHelper.Device, _backBufferQ2));
 
-        BufferHelper.ReplaceAndDispose(ref _backBuffer, new Texture2D(_internalDirectXHelper.Device, description));
-        BufferHelper.ReplaceAndDispose(ref _backBufferSurfaceData, new RenderTargetView(_internalDirectXHelper.Device, _backBuffer));
-        BufferHelper.ReplaceAndDispose(ref _backBufferView, new ShaderResourceView(_internalDirectXHelper.Device, _backBuffer));
+        BufferHelper.DisposeAndSet(ref _backBuffer, new Texture2D(_internalDirectXHelper.Device, description));
+        BufferHelper.DisposeAndSet(ref _backBufferSurfaceData, new RenderTargetView(_internalDirectXHelper.Device, _backBuffer));
+        BufferHelper.DisposeAndSet(ref _backBufferView, new ShaderResourceView(_internalDirectXHelper.Device, _backBuffer));
     }
     #endregion
 
@@ -188,19 +188,19 @@ internal sealed class MosaicRenderer : IDisposable
     /// </summary>
     public void Dispose()
     {
-        BufferHelper.ReplaceAndDispose(ref _samplerState, null);
-        BufferHelper.ReplaceAndDispose(ref _indexBufferForScreenQuad, null);
-        BufferHelper.ReplaceAndDispose(ref _vertexBufferForScreenQuad, null);
-        BufferHelper.ReplaceAndDispose(ref _texturePixelShader, null);
-        BufferHelper.ReplaceAndDispose(ref _texturePixelShaderQ2, null);
-        BufferHelper.ReplaceAndDispose(ref _textureInputLayout, null);
-        BufferHelper.ReplaceAndDispose(ref _textureVertexShader, null);
-        BufferHelper.ReplaceAndDispose(ref _backBuffer, null);
-        BufferHelper.ReplaceAndDispose(ref _backBufferSurfaceData, null);
-        BufferHelper.ReplaceAndDispose(ref _backBufferView, null);
-        BufferHelper.ReplaceAndDispose(ref _backBufferQ2, null);
-        BufferHelper.ReplaceAndDispose(ref _backBufferDataQ2, null);
-        BufferHelper.ReplaceAndDispose(ref _backBufferViewQ2, null);
+        BufferHelper.DisposeAndSet(ref _samplerState, null);
+        BufferHelper.DisposeAndSet(ref _indexBufferForScreenQuad, null);
+        BufferHelper.DisposeAndSet(ref _vertexBufferForScreenQuad, null);
+        BufferHelper.DisposeAndSet(ref _texturePixelShader, null);
+        BufferHelper.DisposeAndSet(ref _texturePixelShaderQ2, null);
+        BufferHelper.DisposeAndSet(ref _textureInputLayout, null);
+        BufferHelper.DisposeAndSet(ref _textureVertexShader, null);
+        BufferHelper.DisposeAndSet(ref _backBuffer, null);
+        BufferHelper.DisposeAndSet(ref _backBufferSurfaceData, null);
+        BufferHelper.DisposeAndSet(ref _backBufferView, null);
+        BufferHelper.DisposeAndSet(ref _backBufferQ2, null);
+        BufferHelper.DisposeAndSet(ref _backBufferDataQ2, null);
+        BufferHelper.DisposeAndSet(ref _backBufferViewQ2, null);
         _internalDirectXHelper = null;
     }
 
@@ -298,7 +298,7 @@ internal sealed class MosaicRenderer : IDisposable
     /// </summary>
     public void PrepareOutputTarget()
     {
-        _internalDirectXHelper.Device.ImmediateContext.Rasterizer.SetViewports(new ViewportF[] { new ViewportF(0, 0, _width, _height, 0.0f, 1.0f) }, 1);
+        _internalDirectXHelper.Device.ImmediateContext.Rasterizer.SetViewports(new SharpDX.Mathematics.Interop.RawViewportF[] { new ViewportF(0, 0, _width, _height, 0.0f, 1.0f) }, 1);
         _internalDirectXHelper.Device.ImmediateContext.OutputMerger.SetTargets(_backBufferSurfaceData);
         _internalDirectXHelper.Device.ImmediateContext.ClearRenderTargetView(GetOutputTargetView(), new Color4(0f, 0f, 0f, 0f));
     }
@@ -312,7 +312,7 @@ internal sealed class MosaicRenderer : IDisposable
         DeviceContext context = _internalDirectXHelper.Device.ImmediateContext;
         // The viewport matches the half-size target, so the first pass draws to the whole of that
         // target.
-        _internalDirectXHelper.Device.ImmediateContext.Rasterizer.SetViewports(new ViewportF[] { new ViewportF(0, 0, _width/2, _height/2, 0.0f, 1.0f) }, 1);
+        _internalDirectXHelper.Device.ImmediateContext.Rasterizer.SetViewports(new SharpDX.Mathematics.Interop.RawViewportF[] { new ViewportF(0, 0, _width/2, _height/2, 0.0f, 1.0f) }, 1);
         _internalDirectXHelper.Device.ImmediateContext.OutputMerger.SetTargets(_backBufferDataQ2);
         _internalDirectXHelper.Device.ImmediateContext.ClearRenderTargetView(_backBufferDataQ2, new Color4(0f, 0f, 0f, 0f));
         context.PixelShader.SetShaderResource(0, texture2DView);

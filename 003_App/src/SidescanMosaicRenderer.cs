@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
 using SharpDX.Direct3D;
 using SharpDX.Direct3D11;
 using SharpDX.DXGI;
@@ -190,6 +191,44 @@ internal sealed partial class SidescanMosaicRenderer : IDirectXRenderer
         }
     }
 
+    /// <summary>
+    /// Replaces the textures with one texture array per chunk; each tile of a chunk is one slice of
+    /// width by height one-byte samples.
+    /// </summary>
+    private void BuildTextures(List<List<byte[]>> textureData, int width, int height)
+    {
+        ClearTextures();
+        textures = textures ?? new List<Texture2D>();
+        textureViews = textureViews ?? new List<ShaderResourceView>();
+
+        foreach (var chunk in textureData)
+        {
+            var handles = chunk.Select(tile => GCHandle.Alloc(tile, GCHandleType.Pinned)).ToList();
+            try
+            {
+                var texture = new Texture2D(device, new Texture2DDescription
+                {
+                    Width = width,
+                    Height = height,
+                    MipLevels = 1,
+                    ArraySize = chunk.Count,
+                    Format = SharpDX.DXGI.Format.R8_UNorm,
+                    SampleDescription = new SampleDescription(1, 0),
+                    Usage = ResourceUsage.Immutable,
+                    BindFlags = BindFlags.ShaderResource,
+                    CpuAccessFlags = CpuAccessFlags.None,
+                    OptionFlags = ResourceOptionFlags.None
+                }, handles.Select(h => new DataBox(h.AddrOfPinnedObject(), width, width * height)).ToArray());
+                textures.Add(texture);
+                textureViews.Add(new ShaderResourceView(device, texture));
+            }
+            finally
+            {
+                handles.ForEach(h => h.Free());
+            }
+        }
+    }
+
     public void Attach(Device newDevice)
     {
         device = newDevice;
@@ -295,19 +334,19 @@ internal sealed partial class SidescanMosaicRenderer : IDirectXRenderer
     {
         // Releases every device resource and the helper renderers; the finalizer calls this too,
         // so each release must tolerate an already-null field.
-        BufferHelper.Release(ref textureSamplerState, null);
+        BufferHelper.DisposeAndSet(ref textureSamplerState, null);
         ClearTextures();
-        BufferHelper.Release(ref pointSamplerState, null);
-        BufferHelper.Release(ref colourMapSamplerState, null);
-        BufferHelper.Release(ref colourMapView, null);
-        BufferHelper.Release(ref colourMapTexture, null);
-        BufferHelper.Release(ref linearSamplerState, null);
-        BufferHelper.Release(ref constantBuffer, null);
-        BufferHelper.Release(ref pixelShader, null);
-        BufferHelper.Release(ref inputLayout, null);
-        BufferHelper.Release(ref vertexShader, null);
-        BufferHelper.Release(ref stateBlock, null);
-        BufferHelper.Release(ref shaderSet, null);
+        BufferHelper.DisposeAndSet(ref pointSamplerState, null);
+        BufferHelper.DisposeAndSet(ref colourMapSamplerState, null);
+        BufferHelper.DisposeAndSet(ref colourMapView, null);
+        BufferHelper.DisposeAndSet(ref colourMapTexture, null);
+        BufferHelper.DisposeAndSet(ref linearSamplerState, null);
+        BufferHelper.DisposeAndSet(ref constantBuffer, null);
+        BufferHelper.DisposeAndSet(ref pixelShader, null);
+        BufferHelper.DisposeAndSet(ref inputLayout, null);
+        BufferHelper.DisposeAndSet(ref vertexShader, null);
+        BufferHelper.DisposeAndSet(ref stateBlock, null);
+        BufferHelper.DisposeAndSet(ref shaderSet, null);
 
         foreach (var track in trackRenderers)
         {
@@ -368,9 +407,9 @@ internal sealed partial class SidescanMosaicRenderer : IDirectXRenderer
         Tuple<DepthTrackRenderer, SegmentConstantBuffer> nextSegment = null;
         Tuple<DepthTrackRenderer, SegmentConstantBuffer> previousSegment = null;
 
-        foreach (var renderer in tracksAndRenderers.OrderBy(r => r.Item2.GetSegmentViewModel().ZOrder))
+        foreach (var renderer in tracksAndRenderers.OrderBy(r => r.Item2.GetSegmentViewModel().SidescanSegment.GetIndex()))
         {
-            if (buildOrder && renderer.Item2.GetSegmentViewModel().SegmentId == constants.SelectedSegmentId)
+            if (buildOrder && renderer.Item2.GetSegmentViewModel().SidescanSegment.Id == constants.SelectedSegmentId)
             {
                 nextSegment = renderer;
                 continue;
@@ -378,7 +417,7 @@ internal sealed partial class SidescanMosaicRenderer : IDirectXRenderer
 
             // A hovered segment that is also selected was already caught by the selected check, so
             // it is drawn only once.
-            if (buildOrder && renderer.Item2.GetSegmentViewModel().SegmentId == constants.MouseOverSegmentId && renderer.Item2.GetSegmentViewModel().SegmentId != constants.SelectedSegmentId)
+            if (buildOrder && renderer.Item2.GetSegmentViewModel().SidescanSegment.Id == constants.MouseOverSegmentId && renderer.Item2.GetSegmentViewModel().SidescanSegment.Id != constants.SelectedSegmentId)
             {
                 previousSegment = renderer;
                 continue;
@@ -425,31 +464,29 @@ internal sealed partial class SidescanMosaicRenderer : IDirectXRenderer
         deviceContext.PixelShader.SetShaderResource(3, track.ColorView);
         deviceContext.PixelShader.SetShaderResource(5, track.DepthView);
 
-        // One draw pass per visible range; the segment's constant buffer is refilled with that
-        // range's start and end before drawing.
-        foreach (var seg in renderer.GetSegmentViewModel().VisibleRanges.GetRanges())
-        {
-            renderer.UpdateConstants(trackCount, seg.StartRange, seg.EndRange, true);
+        // The segment's constant buffer is refilled with its visible window's start and end before
+        // drawing.
+        var seg = renderer.GetSegmentViewModel();
+        renderer.UpdateConstants(trackCount, seg.VisibleStartTimeMS, seg.VisibleEndTimeMS, true);
 
-            deviceContext.VertexShader.SetConstantBuffer(2, renderer.ConstantBuffer);
-            deviceContext.PixelShader.SetConstantBuffer(2, renderer.ConstantBuffer);
-            // Starting at -1 forces a texture bind on the first draw call; draw calls with index
-            // -1 keep whatever texture is already bound.
-            var oldTexture = -1;
-            if (track.Segments != null && textureViews != null)
+        deviceContext.VertexShader.SetConstantBuffer(2, renderer.ConstantBuffer);
+        deviceContext.PixelShader.SetConstantBuffer(2, renderer.ConstantBuffer);
+        // Starting at -1 forces a texture bind on the first draw call; draw calls with index
+        // -1 keep whatever texture is already bound.
+        var oldTexture = -1;
+        if (track.Segments != null && textureViews != null)
+        {
+            foreach (var drawCall in track.Segments)
             {
-                foreach (var drawCall in track.Segments)
+                if (oldTexture != drawCall.Item1)
                 {
-                    if (oldTexture != drawCall.Item1)
-                    {
-                        oldTexture = drawCall.Item1;
-                        if (oldTexture != -1)
-                            deviceContext.PixelShader.SetShaderResource(0, textureViews[oldTexture]);
-                    }
-                    // Each draw call carries a start index and an index count; the base vertex is
-                    // always 0.
-                    deviceContext.DrawIndexed(drawCall.Item2.Item2, drawCall.Item2.Item1, 0);
+                    oldTexture = drawCall.Item1;
+                    if (oldTexture != -1)
+                        deviceContext.PixelShader.SetShaderResource(0, textureViews[oldTexture]);
                 }
+                // Each draw call carries a start index and an index count; the base vertex is
+                // always 0.
+                deviceContext.DrawIndexed(drawCall.Item2.Item2, drawCall.Item2.Item1, 0);
             }
         }
     }
@@ -462,9 +499,9 @@ internal sealed partial class SidescanMosaicRenderer : IDirectXRenderer
 
     internal void SetPalette(System.Windows.Media.Color[] colours)
     {
-        ResourceCleaner.SafeDispose(ref colourMapSamplerState);
-        ResourceCleaner.SafeDispose(ref colourMapView);
-        ResourceCleaner.SafeDispose(ref colourMapTexture);
+        BufferHelper.SafeDispose(ref colourMapSamplerState);
+        BufferHelper.SafeDispose(ref colourMapView);
+        BufferHelper.SafeDispose(ref colourMapTexture);
 
         // Four bytes per colour, matching R8G8B8A8_UNorm, one texel per palette entry.
         using (var stream_values = new DataStream(colours.Length * 4, true, true))

@@ -41,17 +41,17 @@ public sealed class SidescanMosaicRenderer2 : DrawingVisual, IDisposable
         // Setup our devices.
         mDeviceState = new GraphicsDeviceState(false, true);
         var renderer = new ComponentRenderer();
-        renderer.Set(mDeviceState);
+        renderer.SetDeviceState(mDeviceState);
         mDevicesManager = renderer;
         // An event query is used to wait until the GPU has finished the frame before the image is
         // refreshed.
-        mQuery = new Query(mDevicesManager.Get().Device, new QueryDescription
+        mQuery = new Query(mDevicesManager.GetDeviceState().Device, new QueryDescription
         {
             Type = QueryType.Event
         });
 
         // Then create the renderer.
-        mProcessMosaic = new SidescanMosaicRenderer(mMosaicViewModel, mDevicesManager.Get(), true);
+        mProcessMosaic = new SidescanMosaicRenderer(mMosaicViewModel, mDevicesManager.GetDeviceState(), true);
         mDevicesManager.AddRenderable(mProcessMosaic);
 
         // Add in the segments.
@@ -61,7 +61,7 @@ public sealed class SidescanMosaicRenderer2 : DrawingVisual, IDisposable
         }
 
         // add in the pallette
-        this.mProcessMosaic.SetPalette(mMosaicViewModel.SelectedPalette?.SonarPalette?.ToArray());
+        this.mProcessMosaic.SetPalette(mMosaicViewModel.Palette.ToArray());
     }
 
     public void RenderMosaic(GeographicExtent extent, Size size, DrawingContext context)
@@ -82,7 +82,7 @@ public sealed class SidescanMosaicRenderer2 : DrawingVisual, IDisposable
             surface.SetPosition(mDxImage);
             mRenderSurface = surface;
 
-            mDevicesManager.Get().Reset(mRenderSurface);
+            mDevicesManager.GetDeviceState().Reset(mRenderSurface);
         }
 
         // Load the tiles and process them.
@@ -92,12 +92,12 @@ public sealed class SidescanMosaicRenderer2 : DrawingVisual, IDisposable
         if (tiles.Count == 0) return;
         mProcessMosaic.RebuildAndRender(tiles, 2048, 512, extent);
 
-        mDevicesManager.Get().Render(mRenderSurface);
+        mDevicesManager.GetDeviceState().Render(mRenderSurface);
 
-        mDevicesManager.Get().Device.ImmediateContext.End(mQuery);
+        mDevicesManager.GetDeviceState().Device.ImmediateContext.End(mQuery);
         // Busy-waits on the UI thread until the GPU signals completion. This blocks until the
         // frame is done.
-        while (!mDevicesManager.Get().Device.ImmediateContext.IsDataAvailable(mQuery))
+        while (!mDevicesManager.GetDeviceState().Device.ImmediateContext.IsDataAvailable(mQuery))
             System.Threading.Thread.Yield();
 
         // The image is refreshed only after the GPU work completes, so WPF never shows a
@@ -108,13 +108,13 @@ public sealed class SidescanMosaicRenderer2 : DrawingVisual, IDisposable
 
     public void Dispose()
     {
-        ResourceCleaner.SafeDispose(ref mQuery);
+        BufferHelper.SafeDispose(ref mQuery);
         mQuery = null;
 
         if (mDevicesManager != null)
         {
-            mDevicesManager.Get().Dispose();
-            mDevicesManager.Set(null);
+            mDevicesManager.GetDeviceState().Dispose();
+            mDevicesManager.SetDeviceState(null);
         }
         mProcessMosaic?.Render();
         mDxImage.Dispose();

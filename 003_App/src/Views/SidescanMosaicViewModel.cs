@@ -312,6 +312,23 @@ namespace LorroZo.ViewModels.Mosaic
             return TrackGeometryFactory.GetGeometry(track);
         }
 
+        readonly Dictionary<GPSDepthTrack, SonarTrackModel> _TrackDetails = new Dictionary<GPSDepthTrack, SonarTrackModel>();
+        /// <summary>
+        /// The sidescan channels of each segment's track, read from its sonar file the first time
+        /// they are asked for.
+        /// </summary>
+        public Dictionary<GPSDepthTrack, SonarTrackModel> TrackDetails
+        {
+            get
+            {
+                foreach (var track in SegmentViewModels.Select(s => s.SidescanSegment.Track).Where(t => !_TrackDetails.ContainsKey(t)))
+                {
+                    _TrackDetails[track] = new SonarTrackModel(track, ResourceCleanup.GetSonarFile(track));
+                }
+                return _TrackDetails;
+            }
+        }
+
         /// <summary>
         /// Returns null rather than an empty list when no profile is cached for this track and
         /// channel. This includes the case where loading produced nothing.
