@@ -120,9 +120,9 @@ public class GpuTrackVisual : DrawingVisualComponentAsset, IRenderable
   /// </summary>
   public void Render2()
   {
-    ResourceCleaner.SafeDispose(ref timeStampQuery1);
-    ResourceCleaner.SafeDispose(ref timeStampQuery2);
-    ResourceCleaner.SafeDispose(ref TimestampDisjointQuery);
+    BufferHelper.SafeDispose(ref timeStampQuery1);
+    BufferHelper.SafeDispose(ref timeStampQuery2);
+    BufferHelper.SafeDispose(ref TimestampDisjointQuery);
     timeStampQuery1 = null;
     if (imageBrushManager != null)
     {
@@ -229,8 +229,8 @@ public class GpuTrackVisual : DrawingVisualComponentAsset, IRenderable
     {
       drawingPanel.CreatePalletTexture(
         (_viewModel.Options.ShowBottomType)
-          ? _viewModel.Options.hardness_manager_view_model.SelectedPalette?.SonarPalette.ToArray()
-          : _viewModel.Options.TrackPointPalette?.SonarPalette.ToArray());
+          ? _viewModel.Options.hardness_manager_view_model.SelectedPalette?.BitmapPalette.ToArray()
+          : _viewModel.Options.TrackPointPalette?.BitmapPalette.ToArray());
     }
   }
 

@@ -61,7 +61,7 @@ public sealed class SidescanMosaicRenderer2 : DrawingVisual, IDisposable
         }
 
         // add in the pallette
-        this.mProcessMosaic.SetPalette(mMosaicViewModel.Palette.ToArray());
+        this.mProcessMosaic.SetPalette(mMosaicViewModel.SelectedPalette?.BitmapPalette?.ToArray());
     }
 
     public void RenderMosaic(GeographicExtent extent, Size size, DrawingContext context)
