@@ -80,6 +80,8 @@ namespace LorroZo.Core
 		Toslon4 = 44,
 
 		EchoLogger1 = 50,
+
+		BlueView2 = 51,
 	};
 
 	public static class eSonarTypeExtension

@@ -67,7 +67,7 @@ public sealed class BinaryRecordParser : RecordReaderBase
             record.SetDepth(depth / 100d);
             record.SetChannel((int)channel);
             record.SetRawData(data);
-            record.SetStartDistance(startDistance / 100d);
+            record.SetBearing(startDistance / 100d);
             record.SetDistance(endDistance / 100d);
             // There is no timestamp here; the stream position is used as the ordering key.
             record.SetTimestamp(position);

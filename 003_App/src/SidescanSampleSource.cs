@@ -73,7 +73,7 @@ internal sealed class SidescanSampleSource : ProfileSourceBase {
 
 				int order = sample.GetLineOrder(line);
 
-				var ping = new SonarPingData();
+				var ping = new RangeScale(eSonarType.LowranceSIBoth);
 				ping.SetPingIndex(0);
 				ping.SetLatitude(0d);
 				ping.SetLongitude(0d);
@@ -82,12 +82,12 @@ internal sealed class SidescanSampleSource : ProfileSourceBase {
 				ping.SetDepth(InterpolateDepth(order) / 100d);
 				ping.SetChannel(order);
 				ping.SetRawData(row);
-				ping.SetPosition(sample.MinRange);
+				ping.SetBearing(sample.MinRange);
 				ping.SetDistance(sample.MaxRange);
 				ping.SetTimestamp(0L);
 				ping.SetWidth(sample.MinWidth);
 				ping.SetHeight(0);
-				ping.SetSonarType(eSonarType.Sidescan);
+				ping.SetSonarType(eSonarType.LowranceSIBoth);
 				ping.SetIsValid(true);
 				ping.SetRange(0d);
 				ping.SetIsReversed(true);

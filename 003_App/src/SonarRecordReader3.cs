@@ -78,7 +78,7 @@ public sealed class SonarRecordReader3 : RecordReaderBase
             record.SetDepth(depth / 100d);
             record.SetChannel((int)channelNumber);
             record.SetRawData(data);
-            record.SetStartDistance(startDistance / 100d);
+            record.SetBearing(startDistance / 100d);
             record.SetDistance(endDistance / 100d);
             record.SetWidth(sampleCount);
             record.SetSonarType(ToSonarType(channel));
