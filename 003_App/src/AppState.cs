@@ -198,6 +198,11 @@ public static class AppState
 
 	public static void SetIMCLocation(string value) { Set(nameof(Settings.IMCPath), value); Save(); }
 
+	/// <summary>The folder the map tiles are cached in; empty while none is set.</summary>
+	public static string GetTileCachePath() => Get<string>(nameof(Settings.TileCachePath));
+
+	public static void SetTileCachePath(string value) { Set(nameof(Settings.TileCachePath), value); Save(); }
+
 	public static MapStyle GetMapExportStyle() => Get<MapStyle>(nameof(Settings.LastPresetMapStyle));
 
 	public static atlasOptions.eAtlasVersion GetAtlasVersion() => (atlasOptions.eAtlasVersion)Get<int>(nameof(Settings.PresetAtlasVersion));

@@ -768,5 +768,17 @@ namespace LorroZo.Properties {
                 this[global::StringTable.Lookup(303890769)] = value;
             }
         }
+        
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        public string TileCachePath {
+            get {
+                return ((string)(this["TileCachePath"]));
+            }
+            set {
+                this["TileCachePath"] = value;
+            }
+        }
     }
 }
