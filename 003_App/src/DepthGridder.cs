@@ -73,6 +73,42 @@ public static class DepthGridder
     }
 
     /// <summary>
+    /// Merges the soundings lying outside the grid into its edge: each goes to the edge cell
+    /// nearest to it, and that cell gets their mean, taken like GenerateFromTrackList's (adjusted
+    /// depth plus the water level offset). Cells holding data keep it unless overwrite is set;
+    /// excluded cells stay as they are.
+    /// </summary>
+    public static void combine_around_gridded_area(gridded_depth_data grid, List<GPSDepthTrack> tracks, bool overwrite, float waterLevelOffsetCm)
+    {
+        var sums = new Dictionary<int, double>();
+        var counts = new Dictionary<int, int>();
+
+        foreach (GPSDepthTrack track in tracks)
+            foreach (DepthSample sample in track.Track_points)
+            {
+                if (grid.Extent.Contains(sample.Latitude, sample.Longitude)) continue;
+
+                var cell = grid.lat_lon_to_int_point(sample.Latitude, sample.Longitude);
+                int key = Math.Max(0, Math.Min(grid.Height - 1, cell.Y)) * grid.Width + Math.Max(0, Math.Min(grid.Width - 1, cell.X));
+                sums.TryGetValue(key, out double sum);
+                counts.TryGetValue(key, out int count);
+                sums[key] = sum + sample.GetAdjustedDepth() + waterLevelOffsetCm;
+                counts[key] = count + 1;
+            }
+
+        foreach (var entry in sums)
+        {
+            int x = entry.Key % grid.Width, y = entry.Key / grid.Width;
+            int value = grid.depth_grid[x, y];
+
+            if (value == int.MaxValue || overwrite && is_populated(value))
+                grid.fast_add_value(x, y, entry.Value / counts[entry.Key]);
+        }
+
+        grid.update_populated_range();
+    }
+
+    /// <summary>
     /// Fills each empty cell with the mean of the populated cells within maxInterpolation metres
     /// (a square window, summed through running totals); excluded cells stay as they are. Returns
     /// null for a grid with no data.

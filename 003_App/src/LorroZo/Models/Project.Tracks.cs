@@ -86,6 +86,17 @@ namespace LorroZo.Models
                 .Select(t => t.TideStation).Distinct().ToList();
 
         /// <summary>
+        /// The project's tracks that reach past its defined map range; none while it has no range.
+        /// </summary>
+        public List<GPSDepthTrack> GetOffscreenTracks()
+        {
+            if (DefinedMapRange == null)
+                return new List<GPSDepthTrack>();
+            return ComponentTracks.Where(t => t.Extent != null &&
+                !(DefinedMapRange.Contains(t.Extent.MinLatitude, t.Extent.MinLongitude) && DefinedMapRange.Contains(t.Extent.MaxLatitude, t.Extent.MaxLongitude))).ToList();
+        }
+
+        /// <summary>
         /// The readings of the project's hardness layer of this bottom type; null when it has none.
         /// </summary>
         public List<HardnessCell> Hardness_points_copy(eBottomType bottomType)
