@@ -52,5 +52,22 @@ namespace LorroZo.Tests.Waypoints
             Assert.Equal(new[] { "Reef" }, StoredNames(repository, source));
             Assert.Equal(new[] { "Wreck" }, StoredNames(repository, target));
         }
+
+        [Fact]
+        public void Undoing_a_waypoint_delete_puts_each_waypoint_back_in_its_own_collection_and_rows()
+        {
+            var repository = new WaypointCollectionRepository(OpenWorkspaceCollection.Open());
+            var lake = Stored(repository, "Lake", "Wreck");
+            var sea = Stored(repository, "Sea", "Reef");
+            var manager = new UndoRedoManager(null);
+
+            manager.Execute(new WaypointCollectionSync(lake.Waypoints.Concat(sea.Waypoints).ToList()));
+            Assert.Empty(StoredNames(repository, sea));
+            manager.Undo();
+
+            Assert.Equal(new[] { "Wreck" }, lake.Waypoints.Select(w => w.Name));
+            Assert.Equal(new[] { "Reef" }, StoredNames(repository, sea));
+            Assert.Equal(new[] { "Wreck" }, StoredNames(repository, lake));
+        }
     }
 }
