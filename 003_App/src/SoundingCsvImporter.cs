@@ -28,7 +28,7 @@ internal sealed class SoundingCsvImporter : ISounderProfileReader
 
     private void DoTheThing(double[] position,  float[] depths, int numPositions, float[] strengths, DateTimeOffset[] times, DateTimeOffset? firstTime)
     {
-        // position holds pairs laid out as latitude then longitude, so i steps by two and i / 2
+        // position holds pairs laid out as longitude then latitude, so i steps by two and i / 2
         // indexes the per-point arrays. For example, i = 6 reads depths[3].
         for (int i = 0; i < numPositions; i += 2)
         {
@@ -128,8 +128,8 @@ internal sealed class SoundingCsvImporter : ISounderProfileReader
                             {
                             }
                         }
-                        position[positionIndex++] = lat;
                         position[positionIndex++] = lon;
+                        position[positionIndex++] = lat;
                         // The buffer is full, so it is reprojected and flushed before indexing
                         // starts again at zero.
                         if (positionIndex == 20000)
