@@ -34,14 +34,15 @@ namespace Views
         }
 
         /// <summary>
-        /// Asks for the folder that several files go into. False when cancelled.
+        /// Asks for the folder that several files go into, with its trailing separator (callers
+        /// append file names to it). False when cancelled.
         /// </summary>
         public static bool ShowSaveDialog(string description, out string folder)
         {
             using (System.Windows.Forms.FolderBrowserDialog dialog = new System.Windows.Forms.FolderBrowserDialog { Description = description })
             {
                 bool chosen = dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK;
-                folder = chosen ? dialog.SelectedPath : null;
+                folder = chosen ? dialog.SelectedPath.TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar : null;
                 return chosen;
             }
         }
