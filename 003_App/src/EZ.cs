@@ -45,7 +45,7 @@ internal sealed class SonarRecordReader : RecordReaderBase
     /// of the stream counts as the record. On any parse error it skips to that end and returns
     /// null, so the next read starts at the following record.
     /// </summary>
-    internal override SonarRecord ReadEntry(BinaryReader reader, long offset = 0L)
+    internal override SonarRecord ReadRecord(BinaryReader reader, long offset = 0L)
     {
         var recordOffset = offset + reader.BaseStream.Position;
         var recordLength = reader.BaseStream.Length - reader.BaseStream.Position;
@@ -109,23 +109,23 @@ internal sealed class SonarRecordReader : RecordReaderBase
             tag = reader.ReadByte();
         }
         var transducer = reader.ReadByte();
-        var sonarType = eSonarType.Secondary;
+        var sonarType = eSonarType.LowranceSecondary;
         switch (transducer)
         {
             case 0:
-                sonarType = eSonarType.Primary;
+                sonarType = eSonarType.LowrancePrimary;
                 break;
             case 1:
-                sonarType = eSonarType.Secondary;
+                sonarType = eSonarType.LowranceSecondary;
                 break;
             case 2:
-                sonarType = eSonarType.SideScanLeft;
+                sonarType = eSonarType.LowranceSIPort;
                 break;
             case 3:
-                sonarType = eSonarType.SideScanRight;
+                sonarType = eSonarType.LowranceSIStarboard;
                 break;
             case 4:
-                sonarType = eSonarType.DownScan;
+                sonarType = eSonarType.LowranceDownscan;
                 break;
             default:
                 throw new Exception(string.Format("Unknown Transducer Type - {0} ", transducer));

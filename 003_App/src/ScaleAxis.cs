@@ -60,7 +60,7 @@ public sealed class ScaleAxis : SonarRecord
         return (int)(a / _scale);
     }
 
-    public override double GetOffsetAt(int a)
+    public override double GetDistanceAt(int a)
     {
         return a * _scale;
     }

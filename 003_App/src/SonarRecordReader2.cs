@@ -93,7 +93,7 @@ internal sealed class SonarRecordReader2 : RecordReaderBase
             item.SetDepth((double)depth / 100.0);
             item.SetChannel(channel);
             item.SetRawData(source);
-            item.SetMinDistance((double)lowerLimit / 100.0);
+            item.SetBearing((double)lowerLimit / 100.0);
             item.SetDistance((double)upperLimit / 100.0);
             // The stream position of the record serves as its timestamp.
             item.SetTimestamp(position);

@@ -26,15 +26,15 @@ public sealed class SonarRecordReader3 : RecordReaderBase
         switch (channel)
         {
             case 0:
-                return eSonarType.Primary;
+                return eSonarType.LowrancePrimary;
             case 1:
-                return eSonarType.Secondary;
+                return eSonarType.LowranceSecondary;
             case 2:
-                return eSonarType.DownScan;
+                return eSonarType.LowranceDownscan;
             case 3:
-                return eSonarType.SideScan;
+                return eSonarType.LowranceSIBoth;
             case 4:
-                return eSonarType.Primary;
+                return eSonarType.LowrancePrimary;
             default:
                 throw new Exception(string.Format(StringTable.Lookup(303944698), channel));
         }

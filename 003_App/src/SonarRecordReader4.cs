@@ -77,7 +77,7 @@ internal sealed class SonarRecordReader4 : RecordReaderBase
                     bytes[i] = (byte)readInt16;
                 }
                 fiOffset += 500;
-                RangeScale sonarRecord = new RangeScale(eSonarType.Primary);
+                RangeScale sonarRecord = new RangeScale(eSonarType.LowrancePrimary);
                 sonarRecord.SetPingIndex(pingIndex);
                 sonarRecord.SetLatitude(LorroZo.Core.Utils.MathUtils.to_degrees(latitude));
                 sonarRecord.SetLongitude(LorroZo.Core.Utils.MathUtils.to_degrees(longitude));
@@ -87,10 +87,10 @@ internal sealed class SonarRecordReader4 : RecordReaderBase
                 // saw. The int cast limits this to about 24 days.
                 sonarRecord.SetChannel((int)(dateTimeOffset - fBeginning).TotalMilliseconds);
                 sonarRecord.SetRawData(bytes);
-                sonarRecord.SetOffset(0.0);
+                sonarRecord.SetBearing(0.0);
                 sonarRecord.SetDistance(deviceLowDepth);
                 sonarRecord.SetWidth(depthPoints);
-                sonarRecord.SetSonarType(eSonarType.Primary);
+                sonarRecord.SetSonarType(eSonarType.LowrancePrimary);
                 sonarRecord.SetIsValid(true);
                 sonarRecord.SetRange(0.0);
                 sonarRecord.SetIsReversed(true);

@@ -105,7 +105,7 @@ public sealed partial class SoundSpeedSource : ProfileSourceBase
                 // Progress is reported as a percentage of the stream position before each entry is
                 // read. Entries that read as null are skipped.
                 ReportProgress((100.0 * br.BaseStream.Position) / br.BaseStream.Length);
-                var result = t.ReadEntry(br, 0);
+                var result = t.ReadRecord(br, 0);
                 if (result != null)
                 {
                     yield return result;
