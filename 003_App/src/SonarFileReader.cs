@@ -27,7 +27,7 @@ public sealed class SonarFileReader : ProfileSourceBase
         cin.TryRead(reader, key == 0, infoMap[0], infoMap[key].Channel);
         if (cin.IsValid())
         {
-            var pio = new axt(cin.Channel);
+            var pio = new RangeScale(cin.Channel);
             pio.SetLatitude(cin.GetLatitude());
             pio.SetLongitude(cin.GetLongitude());
             pio.SetHeading(cin.GetHeightOffset());
@@ -69,11 +69,11 @@ public sealed class SonarFileReader : ProfileSourceBase
             for (int index = 0; index < (int)num2; ++index)
             {
                 byte channelNumber = reader.ReadByte();
-                eSonarType type = eSonarType.Lowrance;
+                eSonarType type = eSonarType.XTFPrimary;
                 if (channelNumber == 1)
-                    type = eSonarType.SideScanLeft;
+                    type = eSonarType.XTFSIPort;
                 else if (channelNumber == 2)
-                    type = eSonarType.SideScanRight;
+                    type = eSonarType.XTFSIStarboard;
                 reader.ReadBytes(5);
                 int max = (int)reader.ReadInt16();
                 infoMap[index] = new SonarPingRecord(type, channelNumber, max, (int)num1);

@@ -200,7 +200,7 @@ public sealed class SonarPingRecord
         return false;
       }
 
-      _data = GetData(br.ReadBytes(GetSampleCount() * _sampleBits), _sampleBits, GetSampleCount(), type == LorroZo.Core.eSonarType.SidescanPortNeg);
+      _data = GetData(br.ReadBytes(GetSampleCount() * _sampleBits), _sampleBits, GetSampleCount(), type == LorroZo.Core.eSonarType.XTFSIPort);
 
     }
     catch (Exception)

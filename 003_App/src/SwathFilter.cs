@@ -20,7 +20,7 @@ public sealed class SwathFilter : SegmentedHistogram
             {
                 // Positions are measured from the bottom index, so the first counted sample is at
                 // position 0.
-                Accumulate(Counts, ping.GetRawData()[i], ping.GetPosition(i - start));
+                Accumulate(Counts, ping.GetRawData()[i], ping.GetDistanceAt(i - start));
             }
         }
     }
