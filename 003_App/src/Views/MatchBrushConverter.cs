@@ -27,16 +27,16 @@ namespace Views
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // This is an unboxing cast, so a null or non-ColumnStateCategory value throws here.
-            var state = (ColumnStateCategory)value;
+            // This is an unboxing cast, so a null or non-MatchType value throws here.
+            var state = (MatchType)value;
 
             switch (state)
             {
-                case ColumnStateCategory.None:
+                case MatchType.None:
                     return _noMatchBrush;
-                case ColumnStateCategory.Exact:
+                case MatchType.Exact:
                     return _exactMatchBrush;
-                case ColumnStateCategory.Partial:
+                case MatchType.Partial:
                     return _partialMatchBrush;
                 default:
                     // For any other state it returns null, which leaves the cell with no

@@ -153,6 +153,16 @@ namespace LorroZo.ViewModels.Mosaic
             _mosaicViewModel.UndoManager.Execute(new MosaicSegmentSplitCommand(this));
         }
 
+        /// <summary>
+        /// Sets the visible window from the range slider, both ends at once.
+        /// </summary>
+        public void update_visible_range(int start, int stop)
+        {
+            _segment.SetEffectiveStart(start);
+            _segment.SetEffectiveEnd(stop);
+            SegmentUpdated();
+        }
+
         public void SegmentUpdated()
         {
             _extent = BuildExtent();
