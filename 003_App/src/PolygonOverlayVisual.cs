@@ -10,12 +10,12 @@ using Views;
 /// </summary>
 public sealed class PolygonOverlayVisual : DrawingVisualComponentAsset
 {
-    protected MosaicSegmentAsset Source;
+    protected SegmentViewModelAdapter Source;
 
-    public PolygonOverlayVisual(MosaicSegmentAsset asset) : base(asset)
+    public PolygonOverlayVisual(SegmentViewModelAdapter asset) : base(asset)
     {
         this.Source = asset;
-        SetVisible(true);
+        Visibility(true);
     }
 
     /// <summary>
@@ -34,7 +34,7 @@ public sealed class PolygonOverlayVisual : DrawingVisualComponentAsset
              points = new List<Point>();
              foreach (var point in item.Shell)
              {
-                 points.Add(GeoProjection.geo_to_screen_pos(size, min, max,
+                 points.Add(GeoProjection.ToPixel(size, min, max,
                      new Point(point.Longitude, point.Latitude)));
              }
 
@@ -44,7 +44,7 @@ public sealed class PolygonOverlayVisual : DrawingVisualComponentAsset
                  points = new List<Point>();
                  foreach (var point in polyline)
                  {
-                     points.Add(GeoProjection.geo_to_screen_pos(size, min, max,
+                     points.Add(GeoProjection.ToPixel(size, min, max,
                          new Point(point.Longitude, point.Latitude)));
                  }
                  polygonPoints.Add(points);
@@ -95,9 +95,9 @@ public sealed class PolygonOverlayVisual : DrawingVisualComponentAsset
         using (DrawingContext dc = RenderOpen())
         {
             Point min, max;
-            GeoProjection.scene_min_max(scene.CurrentExtent(), out min, out max);
+            GeoProjection.GetCorners(scene.CurrentExtent(), out min, out max);
 
-            var geometries = GetGeometry(scene.RenderSize, min, max, Source.SegmentBoundary);
+            var geometries = GetGeometry(scene.RenderSize, min, max, Source.VisibleBoundary);
 
             //  Decide which pen you're going to use.
             foreach (var item in geometries)
@@ -105,7 +105,7 @@ public sealed class PolygonOverlayVisual : DrawingVisualComponentAsset
                 Pen pen = null;
                 switch (this.State)
                 {
-                    case SelectableItem.SelectedState.Activated:
+                    case SelectableItem.SelectedState.MultiSelected:
                     case SelectableItem.SelectedState.Selected:
                         pen = aqua_pen;
                         break;
