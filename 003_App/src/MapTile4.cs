@@ -1,0 +1,33 @@
+using System;
+
+/// <summary>
+/// A map tile placed by its column, row and zoom level in the Web Mercator tile grid, with rows
+/// counted down from the north edge.
+/// </summary>
+public abstract class MapTile4
+{
+    protected MapTile4(int tileX, int tileY, int zoomLevel)
+    {
+        TileX = tileX;
+        TileY = tileY;
+        ZoomLevel = zoomLevel;
+    }
+
+    public int TileX { get; }
+
+    public int TileY { get; }
+
+    public int ZoomLevel { get; }
+
+    /// <summary>
+    /// The tile that holds the position at the zoom level; at zoom 1, longitude 0 and latitude 0
+    /// fall in column 1, row 1.
+    /// </summary>
+    public static void ToTileIndex(double longitude, double latitude, int zoomLevel, out int column, out int row)
+    {
+        double tiles = 1 << zoomLevel;
+        double radians = latitude * Math.PI / 180d;
+        column = (int)((longitude + 180d) / 360d * tiles);
+        row = (int)((1d - Math.Log(Math.Tan(radians) + 1d / Math.Cos(radians)) / Math.PI) / 2d * tiles);
+    }
+}
