@@ -68,7 +68,7 @@ public sealed class BackgroundImageVisual : DrawingVisualComponentAsset
         _updateTilesTimer?.Stop();
 
         _updateTilesTimer = null;
-        _tiles = _tileDataSource.GetTilesForConstrainingBox(_pendingExtent, _pendingRenderSize);
+        _tiles = _tileDataSource.GetImages(_pendingExtent, _pendingRenderSize);
         var loadedTiles = new List<RasterTileVisual>();
         // For each tile we need, see if we already have it loaded
         foreach (var tile in _tiles)

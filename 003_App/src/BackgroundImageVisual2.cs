@@ -50,7 +50,7 @@ public sealed class BackgroundImageVisual2 : DrawingVisualComponentAsset
         if (e.CurrentExtent() == null) return;
 
         //get the list of sorted rasters
-        var images = _bitmapTileProvider.GetBitmaps(e.CurrentExtent(), e.RenderSize);
+        var images = _bitmapTileProvider.GetImages(e.CurrentExtent(), e.RenderSize);
         var list = images
             .Select(GetRasterTileVisual)
             .ToList();
@@ -61,7 +61,7 @@ public sealed class BackgroundImageVisual2 : DrawingVisualComponentAsset
         // The bitmaps are returned right after wrapping; the brushes built from them must not
         // depend on the provider keeping them.
         if (images?.Count > 0)
-            _bitmapTileProvider.ReturnBitmaps(images);
+            _bitmapTileProvider.TilesReceived(images);
 
         //get our drawing context and draw to it
         var dc = RenderOpen();

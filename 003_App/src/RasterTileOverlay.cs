@@ -61,7 +61,7 @@ public sealed class RasterTileOverlay
     {
         timer?.Stop();
         timer = null;
-        visualAssetContent = vacProvider.GetVisualAssetContent(lastExtent, previousSize);
+        visualAssetContent = vacProvider.GetImages(lastExtent, previousSize);
         var rasterTileVisualAssetContents = new List<RasterTileVisual>();
         foreach (var content in visualAssetContent)
         {
@@ -87,19 +87,19 @@ public sealed class RasterTileOverlay
         GetTiles().Sort(new RasterTileComparer());
         if ((visualAssetContent != null) && (visualAssetContent.Count > 0))
         {
-            vacProvider.AddNewVAGsTo(visualAssetContent);
+            vacProvider.TilesReceived(visualAssetContent);
             thisAsset?.VisualAssetChanged?.Invoke(thisAsset);
         }
     }
 
     private void UpdateVisualAssetContent(App.Commands.PanelControl bounds)
     {
-        var visualAssetContent = vacProvider.GetVisualAssetContent(bounds.CurrentExtent(), bounds.RenderSize);
+        var visualAssetContent = vacProvider.GetImages(bounds.CurrentExtent(), bounds.RenderSize);
         SetTiles(visualAssetContent.Select(c => new RasterTileVisual(c) { AnimateOpacity = false, Opacity = Opacity }).ToList());
         GetTiles().Sort(new RasterTileComparer());
         if (visualAssetContent?.Count > 0)
         {
-            vacProvider.UpdateVAGsTo(visualAssetContent);
+            vacProvider.TilesReceived(visualAssetContent);
         }
     }
 

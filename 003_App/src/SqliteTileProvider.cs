@@ -51,15 +51,15 @@ public sealed class SqliteTileProvider : TileAssetProvider
 					string query = string.Format(StringTable.Lookup(303952228),
 						minColumn.ToString(CultureInfo.InvariantCulture),
 						maxColumn.ToString(CultureInfo.InvariantCulture),
-						ImageExtentReader.ToTmsRow(zoom, maxRow).ToString(CultureInfo.InvariantCulture),
-						ImageExtentReader.ToTmsRow(zoom, minRow).ToString(CultureInfo.InvariantCulture),
+						ImageExtentReader.TmsRow(zoom, maxRow).ToString(CultureInfo.InvariantCulture),
+						ImageExtentReader.TmsRow(zoom, minRow).ToString(CultureInfo.InvariantCulture),
 						zoom.ToString(CultureInfo.InvariantCulture));
 					SQLiteDataReader reader = new SQLiteCommand(query, connection).ExecuteReader();
 					if (reader.HasRows)
 					{
 						while (reader.Read())
 						{
-							tiles.Add(new MapTile3(TileProvider.MapBox, zoom, reader.GetInt32(2), ImageExtentReader.FromTmsRow(zoom, reader.GetInt32(1))));
+							tiles.Add(new MapTile3(TileProvider.MapBox, zoom, reader.GetInt32(2), ImageExtentReader.TmsRowIndex(zoom, reader.GetInt32(1))));
 						}
 						// Returns at the first zoom level with any tiles; coarser levels are not
 						// mixed in.
