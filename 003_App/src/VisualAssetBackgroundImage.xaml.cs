@@ -60,6 +60,16 @@ internal sealed class GeoImageVisual : DrawingVisualComponentAsset, App.Commands
 		Redraw(true);
 	}
 
+	/// <summary>
+	/// Draws again on the surface it was last drawn on; before its first drawing there is none, so
+	/// nothing is drawn.
+	/// </summary>
+	private void Redraw(bool always)
+	{
+		if (m_lastPlotter != null)
+			Render(m_lastPlotter);
+	}
+
 	public static StreamGeometry CreatePolygon(System.Windows.Point[] points)
 	{
 		if (points.Length == 0)
@@ -193,7 +203,7 @@ internal sealed class GeoImageVisual : DrawingVisualComponentAsset, App.Commands
 		base.DragEnd();
 		// Commits the final extent through the edit action once the drag is over; the Extent
 		// writes made while dragging go through no action.
-		new ExtentImageEditor(m_backgroundImage.Model, m_backgroundImage.Extent).GetExecuteHandler().Invoke();
+		new ExtentImageEditor(m_backgroundImage.Model, m_backgroundImage.Extent).getExecute().Invoke();
 	}
 
 	/// <summary>
