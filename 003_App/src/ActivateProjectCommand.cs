@@ -20,7 +20,7 @@ public sealed class ActivateProjectCommand : ICommand
     public event EventHandler CanExecuteChanged;
     public void Execute(object parameter)
     {
-        var project = ApplicationProjects.HandleOpenSavedProject(_projAsset, true);
+        var project = MainViewModel.FindViewModel(_projAsset, true);
         // A null result leaves the active view unchanged.
         if (project != null)
             MainViewHost.Instance.ActiveViewModel = project;

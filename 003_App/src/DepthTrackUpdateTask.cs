@@ -1,4 +1,5 @@
 using LorroZo.Models;
+using LorroZo.Models.Serialization;
 
 public sealed class DepthTrackUpdateTask : UndoableAction
 {
@@ -8,8 +9,8 @@ public sealed class DepthTrackUpdateTask : UndoableAction
         // restored.
         this.SetExecuteHandler(() =>
         {
-            new DepthDataService(WorkspaceManager.Instance.DB).DeleteTrack(track);
-            new DepthDataService(WorkspaceManager.Instance.DB).SaveTrack(track);
+            new GPSDepthTrackSerializer(WorkspaceManager.Instance.DB).Delete(new[] { track });
+            new GPSDepthTrackSerializer(WorkspaceManager.Instance.DB).Insert(track);
         });
     }
 }

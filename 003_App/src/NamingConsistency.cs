@@ -157,8 +157,8 @@ public sealed class TrackRemover : IRefreshable
 		{
 			if(current.ContainsTrack(gPSDepthTrack))
 			{
-				// RemoveTrackFromProject returns an action, and it only takes effect when invoked.
-				new ProjectTrackRemoval(current, gPSDepthTrack).RemoveTrackFromProject().Invoke();
+				// getExecute returns an action, and it only takes effect when invoked.
+				new ProjectTrackRemoval(current, gPSDepthTrack).getExecute().Invoke();
 			}
 		}
 

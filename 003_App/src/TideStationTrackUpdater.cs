@@ -23,10 +23,10 @@ public sealed class TideStationTrackUpdater : IRefreshable
             {
                 // The station is unassigned first; the source check follows, so the source is
                 // reset only after the station is gone.
-                new TideStationAssignment(track, null).GetExecuteHandler().Invoke();
+                new TideStationAssignment(track, null).getExecute().Invoke();
 
                 if (track.TideInfoSource == eTideInfoSource.TideStation)
-                    new TideSourceBinding(track, eTideInfoSource.None).GetExecuteHandler().Invoke();
+                    new TideSourceBinding(track, eTideInfoSource.None).getExecute().Invoke();
             }
         }
     }

@@ -16,7 +16,7 @@ namespace Views
             WaypointEditor.SymbolChoice choice = value as WaypointEditor.SymbolChoice;
             if (choice != null)
             {
-                return WaypointIconCache.FindSymbolImage(choice.ColourId, choice.SymbolId).kej();
+                return WaypointIconCache.FindSymbolImage(choice.ColourId, choice.SymbolId).GetStandardIcon();
             }
 
             return null;

@@ -12,7 +12,7 @@ namespace Views
 		/// </summary>
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-			return WaypointIconCache.FindSymbolImage((int)value, eWaypointSymbolId.PushPin).kej();
+			return WaypointIconCache.FindSymbolImage((int)value, eWaypointSymbolId.PushPin).GetStandardIcon();
 		}
 
 		/// <summary>
