@@ -56,9 +56,9 @@ using Views;
                     };
                
             }
-            _txtTimes = SettingsStore.TimeDisplaySetting == LorroZo.eTimeDisplaySetting.Local ? TimeDisplay.Local : TimeDisplay.Utc;
+            _txtTimes = SettingsStore.TimeDisplaySetting == LorroZo.eTimeDisplaySetting.Local ? TimeDisplay.Local : TimeDisplay.UTC;
 
-            _txtDepthUnits = SettingsStore.DepthUnitsSetting == LorroZo.eDepthUnitsSetting.English ? DepthUnit.English : DepthUnit.Metric;
+            _txtDepthUnits = SettingsStore.DepthUnitsSetting == LorroZo.eDepthUnitsSetting.English ? DepthUnit.Feet : DepthUnit.Metres;
         }
 
 
@@ -354,7 +354,7 @@ using Views;
 
                                     // The height goes through the converter and the result is
                                     // truncated to whole centimetres.
-                                    height = DepthUnitConverter.ToCentimetres(height, TextFileDepthUnits == DepthUnit.English ? LorroZo.eDepthUnitsSetting.English : LorroZo.eDepthUnitsSetting.Metric);
+                                    height = DepthUnitConverter.ToCentimetres(height, TextFileDepthUnits == DepthUnit.Feet ? LorroZo.eDepthUnitsSetting.English : LorroZo.eDepthUnitsSetting.Metric);
                                     tideEvents.Add(new TideOffsetPoint { Time = eventTime, Depth_cm = (int)height });
                                 }
                             }
@@ -435,12 +435,12 @@ using Views;
                     return;
             }
 
-            var tides = SourceFormat == TideSourceFormat.Text ? GetTextFileTimes() : GetWXTideTimes();
+            var tides = SourceFormat == TideSourceFormat.TextFile ? GetTextFileTimes() : GetWXTideTimes();
 
             if (tides != null && tides.Count > 0)
             {
 
-                ProgressStatus.StatusText = $@"{tides.Count} tide events being sent to database.";
+                MainViewModel.StatusBarViewModel.StatusText = $@"{tides.Count} tide events being sent to database.";
 
                 if (TideStation == null)
                 {
@@ -449,7 +449,7 @@ using Views;
                     // its stored id.
                     TideStation = new TideStation(-1) { Name = Name, TimeZone = SelectedTimeZone };
                     var repository = new TideStationRepository(WorkspaceManager.Instance.DB);
-                    TideStation = repository.GetById(repository.Insert(TideStation)) as TideStation;
+                    TideStation = repository.Load(repository.Insert(TideStation)) as TideStation;
                     WorkspaceManager.Instance.AddAsset(TideStation);
 
                     new TideOffsetUpdate(TideStation, tides).getExecute().Invoke();
@@ -484,7 +484,7 @@ using Views;
 
         private bool CanImport(object a)
         {
-            return !string.IsNullOrEmpty(Name) && (SourceFormat == TideSourceFormat.Text || UpdateFromXTide());
+            return !string.IsNullOrEmpty(Name) && (SourceFormat == TideSourceFormat.TextFile || UpdateFromXTide());
         }
 
     }

@@ -606,9 +606,9 @@ namespace App.Commands
                         }
                     }
 
-                    TideImport act = new TideImport(Model, tidePoints);
+                    TideOffsetUpdate act = new TideOffsetUpdate(Model, tidePoints);
                     act.getExecute().Invoke();
-                    ApplicationShell.StatusBarViewModel.StatusText = string.Format("{0} points imported", tidePoints.Count);
+                    Views.MainViewModel.StatusBarViewModel.StatusText = string.Format("{0} points imported", tidePoints.Count);
                 }
             }
         }
@@ -706,9 +706,9 @@ namespace App.Commands
                 }
                 // The import runs through an action object with getExecute instead of changing the model
                 // directly, the same way as renames and time zone changes.
-                TideImport act = new TideImport(Model, tidePoints);
+                TideOffsetUpdate act = new TideOffsetUpdate(Model, tidePoints);
                 act.getExecute().Invoke();
-                ApplicationShell.StatusBarViewModel.StatusText = string.Format("{0} points imported", tidePoints.Count);
+                Views.MainViewModel.StatusBarViewModel.StatusText = string.Format("{0} points imported", tidePoints.Count);
             }
 
         }
