@@ -81,7 +81,7 @@ public sealed class FilePicker
         }
 
         // Registration happens only after the name and version checks pass.
-        AppState.gub(dialog.FileName);
+        AppState.SetIMCLocation(dialog.FileName);
         return true;
     }
 }

@@ -9,7 +9,7 @@ using System.Windows.Navigation;
 
 namespace Views
 {
-    [MetadataTag]
+    [Marker]
     public sealed partial class RtfDocumentView : UserControl
     {
         public RtfDocumentView()

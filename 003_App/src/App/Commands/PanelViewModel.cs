@@ -23,7 +23,7 @@ namespace App.Commands
                 // Notifies even when the value is unchanged, so bindings refresh on every
                 // assignment.
                 show = value;
-                __nad160cf285feef3467bcd684(ResourceStrings.cen(1109211453));
+                OnPropertyChanged(ResourceStrings.cen(1109211453));
             }
         }
 
