@@ -39,7 +39,7 @@ internal sealed class MapBoundaryDeleteAction : UndoableAction
             var database = new ProjectRepository(WorkspaceManager.Instance.DB);
             foreach (var polygon in _boundaries)
             {
-                project.DeleteFromPolygons(polygon);
+                project.GetMapBoundaries().Remove(polygon);
             }
             database.DeleteBoundaries(project, _boundaries);
             mapLayerViewModel.RemoveComponents(_boundaries);
@@ -54,7 +54,7 @@ internal sealed class MapBoundaryDeleteAction : UndoableAction
             var database = new ProjectRepository(WorkspaceManager.Instance.DB);
             foreach (var polygon in _boundaries)
             {
-                project.AddToPolygons(polygon);
+                project.GetMapBoundaries().Add(polygon);
             }
             database.SaveBoundaries(project, _boundaries);
             mapLayerViewModel.AddComponents(_boundaries);

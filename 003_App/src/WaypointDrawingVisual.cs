@@ -16,7 +16,7 @@ public sealed class WaypointDrawingVisual : DrawingVisualComponentAsset
         : base(source)
     {
         this.spotDepth = source;
-        this.SetDraggable(true);
+        this.SetMovable(true);
     }
 
     /// <summary>
