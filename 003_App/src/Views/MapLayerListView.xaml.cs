@@ -9,11 +9,11 @@ namespace Views
         }
 
         /// <summary>
-        /// The menu is built only when the DataContext is a MapLayerManager with a display
+        /// The menu is built only when the DataContext is a MapLayerViewModelBase with a display
         /// manager; otherwise nothing is built and the menu opens unchanged.
         /// </summary>
         private void OnContextMenuOpening(object sender, ContextMenuEventArgs e) {
-            if (this.DataContext as MapLayerManager != null && ((MapLayerManager)this.DataContext).MapLayerViewModelDisplayManager != null) ((MapLayerManager)this.DataContext).MapLayerViewModelDisplayManager.InitializeContextMenus();
+            if (this.DataContext as MapLayerViewModelBase != null && ((MapLayerViewModelBase)this.DataContext).MapLayerViewModelDisplayManager != null) ((MapLayerViewModelBase)this.DataContext).MapLayerViewModelDisplayManager.InitializeContextMenus();
         }
     }
 }
