@@ -48,7 +48,7 @@ public sealed class WaypointVisual : DrawingVisualComponentAsset
     #region Constructors
     public WaypointVisual(VisualAssetWaypoint marker) : base(marker)
     {
-        SetSnapOffset(true);
+        SetMovable(true);
         _visualAsset = marker;
         SetWaypoint(marker.Waypoint);
         _pinType = WaypointIconCache.FindSymbolImage(GetWaypoint().WaypointCollectionViewModel.Model.ColourID, GetWaypoint().Model.Symbol);
@@ -86,7 +86,7 @@ public sealed class WaypointVisual : DrawingVisualComponentAsset
 
     public override void DragStart()
     {
-        if (!WaypointCollectionsViewModel.Settings.LockWaypoints)
+        if (!WaypointCollectionsViewModel.Instance.LockWaypoints)
         {
             // The start position is captured only when waypoints are unlocked; with it left null,
             // Dragging does nothing, which is how locking blocks moves.
@@ -97,7 +97,7 @@ public sealed class WaypointVisual : DrawingVisualComponentAsset
 
     public override void DragEnd()
     {
-        if (!WaypointCollectionsViewModel.Settings.LockWaypoints)
+        if (!WaypointCollectionsViewModel.Instance.LockWaypoints)
         {
             // The undo command is given the start position, so undo returns the waypoint to where
             // the drag began. This reads _repositionStartPosition.Value, so DragEnd with waypoints
@@ -269,7 +269,7 @@ public sealed class WaypointVisual : DrawingVisualComponentAsset
         // Large pins make the box 4 px wider, and the content moves by 4 px toward the side the
         // arrow takes.
         double width = 3 + PinSize(MarkerSize.NormalPin) + 3 + nameWidth + 3 + 3; //padding + normal pin + padding + textwidth + padding + padding;
-        if (WaypointCollectionsViewModel.Settings.PinSize)
+        if (WaypointCollectionsViewModel.Instance.PinSize)
         {
             width += 4;
         }
@@ -295,7 +295,7 @@ public sealed class WaypointVisual : DrawingVisualComponentAsset
 
         double xOffset = 0;
 
-        if (WaypointCollectionsViewModel.Settings.PinSize)
+        if (WaypointCollectionsViewModel.Instance.PinSize)
         {
             if (labelLeft)
             {
@@ -310,7 +310,7 @@ public sealed class WaypointVisual : DrawingVisualComponentAsset
 
         });
 
-        if (WaypointCollectionsViewModel.Settings.PinSize)
+        if (WaypointCollectionsViewModel.Instance.PinSize)
         {
             if (!labelLeft)
             {
@@ -383,7 +383,7 @@ public sealed class WaypointVisual : DrawingVisualComponentAsset
             }
 
             _pinType = WaypointIconCache.FindSymbolImage(GetWaypoint().WaypointCollectionViewModel.Model.ColourID, GetWaypoint().Model.Symbol);
-            pinSize = WaypointCollectionsViewModel.Settings.PinSize ? MarkerSize.LargePin : MarkerSize.NormalPin;
+            pinSize = WaypointCollectionsViewModel.Instance.PinSize ? MarkerSize.LargePin : MarkerSize.NormalPin;
             pinPosition = new SysPoint(0, 0);
 
             switch (_pinType.GetVariant())
@@ -421,7 +421,7 @@ public sealed class WaypointVisual : DrawingVisualComponentAsset
             // draws as Selected.
             if (GetWaypoint().WaypointCollectionViewModel.ForImageExport)
             {
-                state = WaypointCollectionsViewModel.Settings.ShowLabels ? SelectableItem.SelectedState.Selected : SelectableItem.SelectedState.Normal;
+                state = WaypointCollectionsViewModel.Instance.ShowLabels ? SelectableItem.SelectedState.Selected : SelectableItem.SelectedState.Normal;
             }
 
             switch (state)
@@ -432,12 +432,12 @@ public sealed class WaypointVisual : DrawingVisualComponentAsset
 
                     // This tests State rather than the local state, so in export a MouseOver or
                     // MultiSelected waypoint still draws its label box.
-                    if (WaypointCollectionsViewModel.Settings.ShowLabels || State == SelectableItem.SelectedState.MouseOver || State == SelectableItem.SelectedState.MultiSelected)
+                    if (WaypointCollectionsViewModel.Instance.ShowLabels || State == SelectableItem.SelectedState.MouseOver || State == SelectableItem.SelectedState.MultiSelected)
                     {
                         DrawMarker(point.Value, labelLeft, ctx);
                     }
                     //Draw circle background for unlabelled pins
-                    if (!WaypointCollectionsViewModel.Settings.ShowLabels && _pinType.GetVariant() == IconSet.AnchorMode.Origin)
+                    if (!WaypointCollectionsViewModel.Instance.ShowLabels && _pinType.GetVariant() == IconSet.AnchorMode.Origin)
                     {
                         ctx.DrawEllipse(Brushes.White, SelectionStroke, new SysPoint(bargraphHitArea.Left + bargraphHitArea.Width / 2, bargraphHitArea.Top + bargraphHitArea.Height / 2), bargraphHitArea.Width / 2 - 1, bargraphHitArea.Width / 2 - 1);
                     }
@@ -484,7 +484,7 @@ public sealed class WaypointVisual : DrawingVisualComponentAsset
 
                     // The lock symbol is a 150 px square in the middle of the view, shown only
                     // while a drag is tried on locked waypoints.
-                    if (State == SelectableItem.SelectedState.Dragging && WaypointCollectionsViewModel.Settings.LockWaypoints)
+                    if (State == SelectableItem.SelectedState.Dragging && WaypointCollectionsViewModel.Instance.LockWaypoints)
                     {
                         var transparentBlackBrush = new ImageBrush(new BitmapImage(new Uri("pack://application:,,,/LorroZo;component/Images/lock.png"))) { Opacity = 0.4 };
                         transparentBlackBrush.Freeze();
@@ -499,7 +499,7 @@ public sealed class WaypointVisual : DrawingVisualComponentAsset
         }
         finally
         {
-            ctx?.Dispose();
+            ((IDisposable)ctx)?.Dispose();
         }
     }
 
