@@ -1,5 +1,5 @@
 using System;
-using LorroZo.Models.ProjectLayers.MapLayer;
+using static LorroZo.Models.ProjectLayers.MapLayer;
 using Views;
 
 public static class ColourSchemeExtensions

@@ -78,9 +78,9 @@ sealed class LowranceExporter
         string comment = string.Empty;
         if (point.Notes.Count > 0)
         {
-            // Only the first note is used, and only when it is a MarkNote. Any other type, or a
+            // Only the first note is used, and only when it is a SonarNote. Any other type, or a
             // null note, ends up written as an empty string.
-            comment = (point.Notes[0] as MarkNote)?.Note;
+            comment = (point.Notes[0] as SonarNote)?.Note;
         }
 
         WriteStringInIE(writer, string.IsNullOrEmpty(comment) ? string.Empty : comment, Int32.MaxValue, Encoding.Unicode);

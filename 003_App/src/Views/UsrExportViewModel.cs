@@ -47,7 +47,7 @@ namespace Views
                     return false;
                 }
 
-                UsrWriter.WriteUSRWaypointFile(fileName, _waypoints, true, Options.UseOriginalWaypointSymbols);
+                new LowranceExporter(fileName, (int) Options.USRVersion, Options.UseOriginalWaypointSymbols).Export(_waypoints, new List<GPSDepthTrack>());
             }
             else if (_tracks != null && _tracks.Count > 0)
             {
