@@ -35,6 +35,15 @@ public static class AtlasWriter
     }
 
     /// <summary>
+    /// Each track becomes a placemark of one line through its soundings.
+    /// </summary>
+    public static bool WriteTracks(IEnumerable<GPSDepthTrack> tracks, string path)
+    {
+        return Save(path, new XElement(Kml + "Document", tracks.Select(t =>
+            CreatePlacemark(t.Name, new XElement(Kml + "LineString", new XElement(Kml + "coordinates", Coordinates(t)))))));
+    }
+
+    /// <summary>
     /// Writes a ground overlay that lays the named image over the extent at the given opacity.
     /// </summary>
     public static void iuv(GeographicExtent extent, string imageName, string path, float opacity)

@@ -5,6 +5,7 @@ using System.Windows.Input;
 using LorroZo.FileHandling;
 using LorroZo.Models;
 using LorroZo.ViewModels;
+using App.Commands;
 
 namespace Views
 {
@@ -20,8 +21,8 @@ namespace Views
         private readonly string _title;
         private readonly string _windowTitle;
         private UsrExportViewModel _usrViewModel;
-        private KmlExportViewModel2 _kmlViewModel;
-        private ShapefileExportViewModel _shapefileViewModel;
+        private DepthTrackRule _kmlViewModel;
+        private TrackShapefileExport _shapefileViewModel;
         private GpsDepthTrackCsvExport _csvViewModel;
         private GpxExportAction _gpxViewModel;
         private FormattedHypackBinaryFileExport _hmbViewModel;
@@ -67,7 +68,7 @@ namespace Views
         /// The command is enabled only while the product is activated. Save still checks
         /// ExportGuard on its own, and each get creates a new command object.
         /// </summary>
-        public ICommand WriteFile => new RelayCommand(a => Save(), a => LicenseManager.GetIsActivated());
+        public ICommand WriteFile => new RelayCommand(a => ApplyChanges(), a => LicenseManager.GetIsActivated());
 
         public eExportFormat ExportFormat
         {
@@ -119,11 +120,11 @@ namespace Views
         private  UsrExportViewModel ExportTracksUSRViewModel
             => _usrViewModel ?? (_usrViewModel = new UsrExportViewModel(_tracks, _options.USRExportOptions));
 
-        public KmlExportViewModel2 ExportTracksKMLViewModel
-            => _kmlViewModel ?? (_kmlViewModel = new KmlExportViewModel2(_trackName, _tracks));
+        public DepthTrackRule ExportTracksKMLViewModel
+            => _kmlViewModel ?? (_kmlViewModel = new DepthTrackRule(_trackName, _tracks));
 
-        private ShapefileExportViewModel ExportTracksShapefileViewModel=> _shapefileViewModel ?? (_shapefileViewModel =
-                new ShapefileExportViewModel(_trackName, _tracks, _options.ShapefileExportOptions));
+        private TrackShapefileExport ExportTracksShapefileViewModel=> _shapefileViewModel ?? (_shapefileViewModel =
+                new TrackShapefileExport(_trackName, _tracks, _options.ShapefileExportOptions));
 
         private GpsDepthTrackCsvExport ExportTracksCSVViewModel =>
             _csvViewModel ?? (_csvViewModel = new GpsDepthTrackCsvExport(_tracks, _options.CSVExportOptions));

@@ -68,7 +68,7 @@ namespace Views
             {
                 // Runs only after the dialog is confirmed. Any exception from Write propagates and
                 // skips the return.
-                new ShapefileExporter2(tracks, Options, null).Write(filename);
+                new ShapefileExportManager(tracks, Options, null).WriteFile(filename);
                 return true;
             }
 

@@ -5,6 +5,7 @@ using DotSpatial.Topology;
 using LorroZo.Core.Geo.Geometry;
 using LorroZo.Models.ProjectLayers;
 using Xunit;
+using Point = LorroZo.Core.Geo.Geometry.Point;
 
 namespace LorroZo.Tests.Export
 {

@@ -1,10 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
 using LorroZo.Models;
+using Views;
 
 namespace App.Commands
 {
-    public sealed class DepthTrackRule : RuleBase
+    public sealed class DepthTrackRule : ExportOperation
     {
         private readonly string pxr;
         private readonly List<GPSDepthTrack> pxs;
@@ -20,10 +21,9 @@ namespace App.Commands
         public override string FormatDescription => StringTable.bjq(-543158385);
 
         /// <summary>
-        /// The rule holds only when hgm succeeds; only then are the stored tracks checked against
-        /// its result.
+        /// The tracks are written only when a file was chosen; a cancelled dialog gives false.
         /// </summary>
-        public override bool __n1e785554baed2bb9e047daa5() =>
-            hgm(StringTable.bjq(-543157432), StringTable.bjq(-543157454), out var a, pxr + StringTable.bjq(-543074964)) && RuleEvaluator.ego(pxs, a);
+        public override bool TryExport() =>
+            TryGetSavePath(StringTable.bjq(-543157432), StringTable.bjq(-543157454), out var a, pxr + StringTable.bjq(-543074964)) && AtlasWriter.WriteTracks(pxs, a);
     }
 }
