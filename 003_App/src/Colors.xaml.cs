@@ -7,5 +7,5 @@ public sealed class ColourMarker : PoleVisual
 	/// <summary>
 	/// Every marker uses a fixed symbol size of 12.
 	/// </summary>
-	public ColourMarker(Color color) : base(new MarkerSymbol(color, 12d)) { }
+	public ColourMarker(Color color) : base(new SphereMarker(color, 12d)) { }
 }
