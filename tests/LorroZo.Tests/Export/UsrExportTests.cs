@@ -7,7 +7,7 @@ using Xunit;
 
 namespace LorroZo.Tests.Export
 {
-    public class UsrTrackExportTests
+    public class UsrExportTests
     {
         private static string ReadString(BinaryReader reader, Encoding encoding)
         {
@@ -41,6 +41,27 @@ namespace LorroZo.Tests.Export
             double longitude = reader.ReadDouble() * 180 / Math.PI, latitude = reader.ReadDouble() * 180 / Math.PI;
             reader.ReadBytes(4 + 1);
             Assert.Equal((-73.249, 45.501, 100.0), (Math.Round(longitude, 6), Math.Round(latitude, 6), Math.Round(reader.ReadSingle(), 3)));
+        }
+
+        [Fact]
+        public void A_waypoint_is_written_with_its_name_and_its_first_note_as_the_comment()
+        {
+            var waypoint = new Waypoint(1) { Name = "Rock", Latitude = 45.5, Longitude = -73.25 };
+            waypoint.Notes.Add(new Views.SonarNote { Note = "Shallow" });
+            string path = Path.Combine(Directory.CreateTempSubdirectory().FullName, "Rock.usr");
+
+            new LowranceExporter(path, 5).Export(new List<Waypoint> { waypoint }, new List<GPSDepthTrack>());
+
+            using var reader = new BinaryReader(File.OpenRead(path));
+            reader.ReadBytes(4 + 4);
+            ReadString(reader, Encoding.UTF8); ReadString(reader, Encoding.UTF8);
+            reader.ReadBytes(4 + 4 + 1 + 4);
+            ReadString(reader, Encoding.UTF8);
+            Assert.Equal(1, reader.ReadInt32());
+            reader.ReadBytes(16 + 4 + 4 + 4 + 2);
+            Assert.Equal("Rock", ReadString(reader, Encoding.Unicode));
+            reader.ReadBytes(4 + 4 + 4 + 4 + 2 + 2);
+            Assert.Equal("Shallow", ReadString(reader, Encoding.Unicode));
         }
     }
 }
