@@ -567,7 +567,7 @@ internal sealed class GeoImageVisual : DrawingVisualComponentAsset, App.Commands
 
 	private static Pen PenMouseOver;
 
-	private enum HandlePosition
+	public enum HandlePosition
 	{
 		NotSelected,
 		Top,
