@@ -138,7 +138,7 @@ public sealed class RasterTileOverlay
             if (start != null && end != null)
             {
                 // The far corner is rounded up so each tile reaches the next whole pixel.
-                dc.DrawRectangle(content.GetBrush(), null,
+                dc.DrawRectangle(content.ImageBrushToDraw(), null,
                     new Rect(start.Value,
                         new Point(Math.Ceiling(end.Value.X),
                             Math.Ceiling(end.Value.Y))));
