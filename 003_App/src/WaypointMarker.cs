@@ -65,7 +65,7 @@ public sealed class WaypointMarker : ColoredModelVisual
         // Get symbol paths
         var imageBrush = new ImageBrush()
         {
-            ImageSource = WaypointIconCache.FindSymbolImage(colourId, symbol).GetImage()
+            ImageSource = WaypointIconCache.FindSymbolImage(colourId, symbol).GetStandardIcon()
         };
 
         // The cache hint lets WPF reuse the rendered image rather than redraw it each frame.
