@@ -11,7 +11,7 @@ namespace LorroZo.Tests.Model
         {
             var repository = new WaypointCollectionRepository(TestWorkspace.Create());
             var collection = new WaypointCollection { Name = "Reef", OriginalFilename = "reef.gpx", ColourID = 4, TimeZone = TimeZoneInfo.Utc };
-            collection.AddWaypoint(new Waypoint { Name = "Wreck", Latitude = 60.5, Longitude = 5.25, Depth_cm = 1250, Time = new DateTimeOffset(2020, 5, 1, 12, 0, 0, TimeSpan.FromHours(2)), WaypointSymbol = new WaypointSymbol { LorrozoSymbol = WaypointSymbol.eWaypointSymbolId.Wreck, OriginalName = "wreck" } });
+            collection.AddWaypoint(new Waypoint { Name = "Wreck", Latitude = 60.5, Longitude = 5.25, Depth_cm = 1250, Time = new DateTimeOffset(2020, 5, 1, 12, 0, 0, TimeSpan.FromHours(2)), WaypointSymbol = new WaypointSymbol { LorrozoSymbol = WaypointSymbol.eWaypointSymbolId.Wreck } });
 
             var read = (WaypointCollection)repository.Load(repository.Insert(collection));
 

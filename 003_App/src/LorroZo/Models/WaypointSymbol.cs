@@ -21,7 +21,7 @@ namespace LorroZo.Models
 
         public eWaypointSymbolId LorrozoSymbol { get; set; }
 
-        public string OriginalName { get; set; }
+        public string OriginalName { get; set; } = string.Empty;
 
         public int OriginalNumber { get; set; }
 
