@@ -1,4 +1,4 @@
-using NMEA;
+﻿using NMEA;
 using LorroZo;
 using LorroZo.Utils;
 using System;
@@ -101,13 +101,11 @@ namespace Views
                 return this.positionDepth;
             }
 
-            // The notification goes out under the name "DepthPosition", not "PositionDepth", so
-            // bindings to PositionDepth are not refreshed by this setter.
             set
             {
                 this.positionDepth = value;
                 this.IsChanged(true);
-                OnPropertyChanged("DepthPosition");
+                OnPropertyChanged("PositionDepth");
             }
         }
 
