@@ -52,17 +52,17 @@ public sealed class SegmentConstantBuffer
 
         constantData.Enabled = cg;
 
-        constantData.Samples = (int)_Segment.SidescanSegment.Id;
+        constantData.Samples = _Segment.SegmentId;
         constantData.Gamma = (float)_Segment.RangePort.lower_limit;
         constantData.Contrast = (float)_Segment.RangePort.upper_limit;
         constantData.Brightness = (float)_Segment.RangeStarboard.lower_limit;
         constantData.Saturation = (float)_Segment.RangeStarboard.upper_limit;
 
-        // Segment index 2 of 4 gives (3 / 4) / 100000 = 0.0000075; a c_total of zero divides by
+        // ZOrder 2 of 4 segments gives (3 / 4) / 100000 = 0.0000075; a c_total of zero divides by
         // zero and yields infinity.
-        constantData.OffsetX = ((float)(_Segment.SidescanSegment.GetIndex() + 1) / (float)c_total)/100000f;
+        constantData.OffsetX = ((float)(_Segment.ZOrder + 1) / (float)c_total)/100000f;
         constantData.OffsetY = c_total;
-        constantData.Distance = _Segment.SidescanSegment.DepthOffset;
+        constantData.Distance = _Segment.DepthOffset;
 
         _Device.ImmediateContext.UpdateSubresource(ref constantData, ConstantBuffer);
     }

@@ -407,9 +407,9 @@ internal sealed partial class SidescanMosaicRenderer : IDirectXRenderer
         Tuple<DepthTrackRenderer, SegmentConstantBuffer> nextSegment = null;
         Tuple<DepthTrackRenderer, SegmentConstantBuffer> previousSegment = null;
 
-        foreach (var renderer in tracksAndRenderers.OrderBy(r => r.Item2.GetSegmentViewModel().SidescanSegment.GetIndex()))
+        foreach (var renderer in tracksAndRenderers.OrderBy(r => r.Item2.GetSegmentViewModel().ZOrder))
         {
-            if (buildOrder && renderer.Item2.GetSegmentViewModel().SidescanSegment.Id == constants.SelectedSegmentId)
+            if (buildOrder && renderer.Item2.GetSegmentViewModel().SegmentId == constants.SelectedSegmentId)
             {
                 nextSegment = renderer;
                 continue;
@@ -417,7 +417,7 @@ internal sealed partial class SidescanMosaicRenderer : IDirectXRenderer
 
             // A hovered segment that is also selected was already caught by the selected check, so
             // it is drawn only once.
-            if (buildOrder && renderer.Item2.GetSegmentViewModel().SidescanSegment.Id == constants.MouseOverSegmentId && renderer.Item2.GetSegmentViewModel().SidescanSegment.Id != constants.SelectedSegmentId)
+            if (buildOrder && renderer.Item2.GetSegmentViewModel().SegmentId == constants.MouseOverSegmentId && renderer.Item2.GetSegmentViewModel().SegmentId != constants.SelectedSegmentId)
             {
                 previousSegment = renderer;
                 continue;
@@ -464,33 +464,34 @@ internal sealed partial class SidescanMosaicRenderer : IDirectXRenderer
         deviceContext.PixelShader.SetShaderResource(3, track.ColorView);
         deviceContext.PixelShader.SetShaderResource(5, track.DepthView);
 
-        // The segment's constant buffer is refilled with its visible window's start and end before
-        // drawing.
-        var seg = renderer.GetSegmentViewModel();
-        renderer.UpdateConstants(trackCount, seg.VisibleStartTimeMS, seg.VisibleEndTimeMS, true);
-
-        deviceContext.VertexShader.SetConstantBuffer(2, renderer.ConstantBuffer);
-        deviceContext.PixelShader.SetConstantBuffer(2, renderer.ConstantBuffer);
-        // Starting at -1 forces a texture bind on the first draw call; draw calls with index
-        // -1 keep whatever texture is already bound.
-        var oldTexture = -1;
-        if (track.Segments != null && textureViews != null)
+        // One draw pass per visible range; the segment's constant buffer is refilled with that
+        // range's start and end before drawing.
+        foreach (var seg in renderer.GetSegmentViewModel().VisibleRanges.GetRanges())
         {
-            foreach (var drawCall in track.Segments)
+            renderer.UpdateConstants(trackCount, seg.Start, seg.End, true);
+
+            deviceContext.VertexShader.SetConstantBuffer(2, renderer.ConstantBuffer);
+            deviceContext.PixelShader.SetConstantBuffer(2, renderer.ConstantBuffer);
+            // Starting at -1 forces a texture bind on the first draw call; draw calls with index
+            // -1 keep whatever texture is already bound.
+            var oldTexture = -1;
+            if (track.Segments != null && textureViews != null)
             {
-                if (oldTexture != drawCall.Item1)
+                foreach (var drawCall in track.Segments)
                 {
-                    oldTexture = drawCall.Item1;
-                    if (oldTexture != -1)
-                        deviceContext.PixelShader.SetShaderResource(0, textureViews[oldTexture]);
+                    if (oldTexture != drawCall.Item1)
+                    {
+                        oldTexture = drawCall.Item1;
+                        if (oldTexture != -1)
+                            deviceContext.PixelShader.SetShaderResource(0, textureViews[oldTexture]);
+                    }
+                    // Each draw call carries a start index and an index count; the base vertex is
+                    // always 0.
+                    deviceContext.DrawIndexed(drawCall.Item2.Item2, drawCall.Item2.Item1, 0);
                 }
-                // Each draw call carries a start index and an index count; the base vertex is
-                // always 0.
-                deviceContext.DrawIndexed(drawCall.Item2.Item2, drawCall.Item2.Item1, 0);
             }
         }
     }
-
     public void SetSegmentIds(int index, int generation)
     {
         constants.Index = index;

@@ -19,12 +19,12 @@ public struct SidescanViewSnapshot
         DisplayMode = (int)mosaic.Properties.DisplayMode;
         ViewKind = 1;
         _shading = shading ? 1 : 0;
-        MouseOverSegmentId = (int?)mosaic.MouseOverSegment?.SidescanSegment.Id ?? 0;
+        MouseOverSegmentId = mosaic.MouseOverSegment?.SegmentId ?? 0;
         // During track review the selected segment is not captured, so SelectedSegmentId keeps
         // whatever value it had before.
         if (mosaic.IsTrackReview == false)
         {
-            SelectedSegmentId = (int?)mosaic.SelectedSegment?.SidescanSegment.Id ?? 0;
+            SelectedSegmentId = mosaic.SelectedSegment?.SegmentId ?? 0;
         }
     }
 }

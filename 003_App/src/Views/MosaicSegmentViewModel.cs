@@ -57,6 +57,16 @@ namespace LorroZo.ViewModels.Mosaic
             set { _segment.SetEffectiveEnd(value); SegmentUpdated(); }
         }
 
+        /// <summary>The stored segment's id; saved ids start at 1, so 0 means none.</summary>
+        public int SegmentId => (int)_segment.Id;
+
+        /// <summary>The segment's place in the mosaic's drawing order.</summary>
+        public int ZOrder => _segment.GetIndex();
+
+        public float DepthOffset => _segment.DepthOffset;
+
+        public RangeFilter VisibleRanges => new RangeFilter(VisibleStartTimeMS, VisibleEndTimeMS);
+
         public SidescanRange RangePort
         {
             get { return _segment.RangePort; }
