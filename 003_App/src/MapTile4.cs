@@ -1,5 +1,3 @@
-using System;
-
 /// <summary>
 /// A map tile placed by its column, row and zoom level in the Web Mercator tile grid, with rows
 /// counted down from the north edge.
@@ -25,9 +23,8 @@ public abstract class MapTile4
     /// </summary>
     public static void ToTileIndex(double longitude, double latitude, int zoomLevel, out int column, out int row)
     {
-        double tiles = 1 << zoomLevel;
-        double radians = latitude * Math.PI / 180d;
-        column = (int)((longitude + 180d) / 360d * tiles);
-        row = (int)((1d - Math.Log(Math.Tan(radians) + 1d / Math.Cos(radians)) / Math.PI) / 2d * tiles);
+        var tile = MapTileExporter.LonLatToTile(longitude, latitude, zoomLevel);
+        column = (int)tile.X;
+        row = (int)tile.Y;
     }
 }

@@ -73,7 +73,7 @@ public sealed class MapTileExporter {
     /// Standard Web Mercator conversion to fractional tile coordinates, with Y counted from the
     /// top. At zoom 1, longitude 0 and latitude 0 give (1, 1).
     /// </summary>
-    private static Point LonLatToTile(double longitude, double latitude, int zoom) {
+    internal static Point LonLatToTile(double longitude, double latitude, int zoom) {
         return new Point {
             X = (longitude + 180d) / 360d * (1 << zoom),
             Y = (1d - Math.Log(Math.Tan((latitude * 3.1415926535897931d) / 180d) + 1d / Math.Cos((latitude * 3.1415926535897931d) / 180d)) / 3.1415926535897931d) / 2d * (1 << zoom)
