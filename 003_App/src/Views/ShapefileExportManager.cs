@@ -112,7 +112,7 @@ namespace Views
         private void AddPoint(double latitude, double longitude, string name, double depthCm, DateTimeOffset time, TimeZoneInfo zone, DepthSample sample)
         {
             DataRow row = Features.AddFeature(new DotSpatial.Topology.Point(new Coordinate(longitude, latitude))).DataRow;
-            double depth = depthCm / (_options.DepthUnits == eDepthUnitsSetting.English ? 30.48 : 100.0);
+            double depth = DepthUnitConverter.FormatDepthValue(depthCm, _options.DepthUnits);
             row["Name"] = name;
             row["Depth"] = _options.DepthValues == ShapefileExportOptions.eDepthValues.Negative ? -depth : depth;
             if (sample != null && _options.ExportHardness)
