@@ -420,8 +420,7 @@ public ICommand UseSettingsAsDefault => new RelayCommand(OnUseSettingsAsDefault)
         {
             double min;
             double max;
-            // The out parameters are named max and min here, but TryGetDataRange's first output
-            // goes to max and its second to min.
+            // TryGetDataRange gives the deep end (max) first and the shallow end (min) second.
             if (TryGetDataRange(out max, out min))
             {
                 var oldValue = Math.Min(Math.Max(value, min), max);
@@ -548,9 +547,9 @@ public ICommand UseSettingsAsDefault => new RelayCommand(OnUseSettingsAsDefault)
 
     /// <summary>
     /// Narrows to the tightest range shared by every sample overlapping the visible time window:
-    /// the largest MinTWTT and the smallest MaxTWTT.
+    /// the smallest MaxRange (the deep end, given first) and the largest MinRange (the shallow end).
     /// </summary>
-    internal bool TryGetDataRange(out double minElevation, out double maxElevation)
+    internal bool TryGetDataRange(out double maxElevation, out double minElevation)
     {
         minElevation = double.MinValue;
         maxElevation = double.MaxValue;
@@ -579,13 +578,12 @@ public ICommand UseSettingsAsDefault => new RelayCommand(OnUseSettingsAsDefault)
         if (!AutoFit)
             return;
 
-        if (TryGetDataRange(out var pMin, out var pMax))
+        if (TryGetDataRange(out var pDeep, out var pShallow))
         {
-            var min = pMin;
-            var max = pMax;
+            var min = pDeep;
+            var max = pShallow;
 
-            // The value named min is compared with and assigned to LowerLimit, and max to
-            // UpperLimit, so the caller's order is kept here.
+            // The deep end goes to LowerLimit and the shallow end to UpperLimit.
             if (min != LowerLimit)
             {
                 if (visual != null)

@@ -65,7 +65,7 @@ namespace Views
 		/// </summary>
 		private static void OnRangeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			(((object)d) as SidescanRangeSlider).RangeSlider.SetSelectedRange((int)(((SidescanRange)e.NewValue).upper_limit * 10.0), (long)(int)(((SidescanRange)e.NewValue).lower_limit * 10.0));
+			(((object)d) as SidescanRangeSlider).RangeSlider.SetSelectedRange((int)(((SidescanRange)e.NewValue).lower_limit * 10.0), (long)(int)(((SidescanRange)e.NewValue).upper_limit * 10.0));
 		}
 
 		/// <summary>

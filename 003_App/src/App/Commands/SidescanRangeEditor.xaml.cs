@@ -93,7 +93,7 @@ namespace App.Commands {
         {
             SidescanRangeEditor editor = (SidescanRangeEditor)d;
 
-            editor.Slider.SetSelectedRange((int)(((LorroZo.Models.Mosaic.SidescanRange)e.NewValue).upper_limit * 10), (long)(int)(((LorroZo.Models.Mosaic.SidescanRange)e.NewValue).lower_limit * 10));
+            editor.Slider.SetSelectedRange((int)(((LorroZo.Models.Mosaic.SidescanRange)e.NewValue).lower_limit * 10), (long)(int)(((LorroZo.Models.Mosaic.SidescanRange)e.NewValue).upper_limit * 10));
         }
 
         private static void OnBindingPathChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
