@@ -18,6 +18,7 @@ public sealed class MosaicDisplayViewModel : ViewModelBase2
     private readonly WeakEventListener<PropertyChangedEventArgs> m_parentListener;
     private bool m_isMosaicView;
     private bool m_gainAdjust;
+    private bool m_isShowing = true;
     private DispatcherTimer m_refreshTimer;
 
     public MosaicDisplayViewModel(SidescanMosaicSettings settings, MosaicDisplayViewModel parent = null, bool isSidescanView = false)
@@ -178,6 +179,77 @@ public sealed class MosaicDisplayViewModel : ViewModelBase2
             m_settings.Opacity = value;
             ScheduleRefresh();
             OnPropertyChanged(StringTable.Lookup(303955331));
+        }
+    }
+
+    public int Gain
+    {
+        get { return m_settings.Gain; }
+        set
+        {
+            m_settings.Gain = value;
+            ScheduleRefresh();
+            OnPropertyChanged(nameof(Gain));
+        }
+    }
+
+    public int SpreadingLoss
+    {
+        get { return m_settings.SpreadingLoss; }
+        set
+        {
+            m_settings.SpreadingLoss = value;
+            ScheduleRefresh();
+            OnPropertyChanged(nameof(SpreadingLoss));
+        }
+    }
+
+    public int AlongTrackPadding
+    {
+        get { return m_settings.AlongTrackPadding; }
+        set
+        {
+            m_settings.AlongTrackPadding = value;
+            ScheduleRefresh();
+            OnPropertyChanged(nameof(AlongTrackPadding));
+        }
+    }
+
+    public int CrossTrackPadding
+    {
+        get { return m_settings.CrossTrackPadding; }
+        set
+        {
+            m_settings.CrossTrackPadding = value;
+            ScheduleRefresh();
+            OnPropertyChanged(nameof(CrossTrackPadding));
+        }
+    }
+
+    public double DepthLineOpacity
+    {
+        get { return m_settings.DepthLineOpacity; }
+        set
+        {
+            m_settings.DepthLineOpacity = value;
+            ScheduleRefresh();
+            OnPropertyChanged(nameof(DepthLineOpacity));
+        }
+    }
+
+    /// <summary>
+    /// Whether the mosaic is drawn; the mosaic view model follows this flag.
+    /// </summary>
+    public bool IsShowing
+    {
+        get { return m_isShowing; }
+        set
+        {
+            if (value != m_isShowing)
+            {
+                m_isShowing = value;
+                OnPropertyChanged(nameof(IsShowing));
+            }
         }
     }
 

@@ -14,7 +14,8 @@ using LorroZo.Models.Mosaic;
 public sealed class SegmentRepository : RepositoryBase
 {
     private const string SettingsColumns = "PaletteName, NoiseReductionPasses, NoiseReduction, UseSharpening, BlurRadius, Sharpening, " +
-        "DisplayMode, MinCurveRadius, MaxSpeedMPS, Brightness, Contrast, AGInfluence, Opacity";
+        "DisplayMode, MinCurveRadius, MaxSpeedMPS, Brightness, Contrast, AGInfluence, Opacity, Gain, SpreadingLoss, AlongTrackPadding, " +
+        "CrossTrackPadding, DepthLineOpacity";
     private const string SegmentColumns = "MosaicId, TrackId, SegmentIndex, StartTimeMS, EndTimeMS, EffectiveStartMS, EffectiveEndMS, " +
         "DepthOffset, RangePortLower, RangePortUpper, RangeStarboardLower, RangeStarboardUpper, Visible, SettingsId";
 
@@ -274,7 +275,12 @@ public sealed class SegmentRepository : RepositoryBase
                     Brightness = reader.GetInt32(9),
                     Contrast = reader.GetInt32(10),
                     AGInfluence = (float)reader.GetDouble(11),
-                    Opacity = reader.GetDouble(12)
+                    Opacity = reader.GetDouble(12),
+                    Gain = reader.GetInt32(13),
+                    SpreadingLoss = reader.GetInt32(14),
+                    AlongTrackPadding = reader.GetInt32(15),
+                    CrossTrackPadding = reader.GetInt32(16),
+                    DepthLineOpacity = reader.GetDouble(17)
                 };
                 settings.SetName(reader.GetString(0));
                 return settings;
@@ -285,7 +291,8 @@ public sealed class SegmentRepository : RepositoryBase
     private static void AddSettings(SQLiteCommand cmd, SidescanMosaicSettings s)
     {
         object[] values = { s.GetName(), s.NoiseReductionPasses, s.NoiseReduction, s.UseSharpening, s.BlurRadius, s.Sharpening,
-            s.DisplayMode.ToString(), s.MinCurveRadius, s.MaxSpeedMPS, s.Brightness, s.Contrast, s.AGInfluence, s.Opacity };
+            s.DisplayMode.ToString(), s.MinCurveRadius, s.MaxSpeedMPS, s.Brightness, s.Contrast, s.AGInfluence, s.Opacity, s.Gain, s.SpreadingLoss,
+            s.AlongTrackPadding, s.CrossTrackPadding, s.DepthLineOpacity };
         AddValues(cmd, SettingsColumns, values);
     }
 

@@ -49,9 +49,18 @@ public sealed class SidescanMosaicSettings : ICloneable
 
     public double Opacity { get; set; } = 1d;
 
+    public int Gain { get; set; }
+
+    public int SpreadingLoss { get; set; }
+
+    public int AlongTrackPadding { get; set; }
+
+    public int CrossTrackPadding { get; set; }
+
+    public double DepthLineOpacity { get; set; }
+
     /// <summary>
-    /// The copy gets Id -1, so it is a new unstored setting. Only contrast, brightness, name,
-    /// opacity, curve radius and speed are copied; the rest keep the constructor defaults.
+    /// The copy gets Id -1, so it is a new unstored setting with every value of this one.
     /// </summary>
     public object Clone()
     {
@@ -62,6 +71,18 @@ public sealed class SidescanMosaicSettings : ICloneable
         copy.Opacity = Opacity;
         copy.MinCurveRadius = MinCurveRadius;
         copy.MaxSpeedMPS = MaxSpeedMPS;
+        copy.NoiseReductionPasses = NoiseReductionPasses;
+        copy.NoiseReduction = NoiseReduction;
+        copy.UseSharpening = UseSharpening;
+        copy.BlurRadius = BlurRadius;
+        copy.Sharpening = Sharpening;
+        copy.DisplayMode = DisplayMode;
+        copy.AGInfluence = AGInfluence;
+        copy.Gain = Gain;
+        copy.SpreadingLoss = SpreadingLoss;
+        copy.AlongTrackPadding = AlongTrackPadding;
+        copy.CrossTrackPadding = CrossTrackPadding;
+        copy.DepthLineOpacity = DepthLineOpacity;
         return copy;
     }
 }

@@ -85,7 +85,8 @@ CREATE TABLE SidescanSegments (Id INTEGER PRIMARY KEY, MosaicId INTEGER, TrackId
     SettingsId INTEGER);
 CREATE TABLE SidescanMosaicSettings (Id INTEGER PRIMARY KEY, PaletteName TEXT, NoiseReductionPasses INTEGER,
     NoiseReduction BOOLEAN, UseSharpening BOOLEAN, BlurRadius INTEGER, Sharpening REAL, DisplayMode TEXT,
-    MinCurveRadius INTEGER, MaxSpeedMPS REAL, Brightness INTEGER, Contrast INTEGER, AGInfluence REAL, Opacity REAL);
+    MinCurveRadius INTEGER, MaxSpeedMPS REAL, Brightness INTEGER, Contrast INTEGER, AGInfluence REAL, Opacity REAL, Gain INTEGER,
+    SpreadingLoss INTEGER, AlongTrackPadding INTEGER, CrossTrackPadding INTEGER, DepthLineOpacity REAL);
 
 -- WorkspaceRepository: the asset tree's folders (each holds assets of one type) and what each
 -- holds; a stored asset or folder in no folder sits at the root of its tree.
