@@ -12,7 +12,7 @@ namespace VMCommanding
     {
         //  AttachedProperty used to store all of the ICommandSink Bindings
         public static readonly DependencyProperty CommandSinkProperty = DependencyProperty.RegisterAttached(
-               "CommandSinkBindingProperty",
+               "CommandSink",
                typeof(ICommandSink),
                typeof(CommandSinkBinding),
                new UIPropertyMetadata(null, new PropertyChangedCallback(OnCommandSinkChanged)));

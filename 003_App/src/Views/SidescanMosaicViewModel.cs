@@ -63,6 +63,20 @@ namespace LorroZo.ViewModels.Mosaic
             mWaveformManager = manager1;
             Properties = new MosaicDisplayViewModel(mosaic.Properties, null, mosaic.TrackReview);
             Properties.ApplyFilters += new MosaicDisplayViewModel.FilterRefreshHandler(OnApplyFilters); 
+            // The mosaic menu's visibility toggle is bound to the properties, so the mosaic
+            // follows it.
+            Properties.IsShowing = show;
+            Properties.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(MosaicDisplayViewModel.IsShowing))
+                    SetVisibility(Properties.IsShowing);
+            };
+            DropHandler = new SidescanMosaicDropHandler(this);
+
+            // The segment menu's Delete and Edit are routed commands, handled here.
+            CommandSink = new CommandSink();
+            CommandSink.Register(ApplicationCommands.Delete, o => SelectedSegment != null, o => RemoveSegment(SelectedSegment.SidescanSegment));
+            CommandSink.Register(LorroZo.RoutedCommands.RoutedUICommands.Edit, o => SelectedSegment != null, o => EditSegment(SelectedSegment));
         
             if (visualLayer != null)
             {
@@ -502,6 +516,31 @@ namespace LorroZo.ViewModels.Mosaic
 
         public WaypointLayerViewModel WaypointViewModelManager => _waypointViewModelManager;
 
+        /// <summary>
+        /// Gets the CommandSink for routing binding
+        /// </summary>
+        public CommandSink CommandSink { get; }
+
+        /// <summary>
+        /// Takes tracks dragged onto the mosaic's view.
+        /// </summary>
+        public SidescanMosaicDropHandler DropHandler { get; }
+
+        /// <summary>
+        /// Opens the segment's window editor, whose slider narrows the visible part of the segment.
+        /// </summary>
+        private void EditSegment(MosaicSegmentViewModel segment)
+        {
+            new Window
+            {
+                Title = Name,
+                Content = new App.Commands.MosaicSegmentView { DataContext = segment },
+                SizeToContent = SizeToContent.WidthAndHeight,
+                Owner = Application.Current.MainWindow,
+                WindowStartupLocation = WindowStartupLocation.CenterOwner
+            }.Show();
+        }
+
         internal OverlayController TileCache => _TileCache;
 
         internal void AddTransformPoint(System.Windows.Point point)
@@ -774,7 +813,7 @@ namespace LorroZo.ViewModels.Mosaic
             {
                 Width = 150,
                 Minimum = 0,
-                Maximum = 100,
+                Maximum = 1,
                 Background = SegmentContextMenu.PercentOpacityBrush,
             };
             opacitySlider.SetBinding(RangeBase.ValueProperty, new Binding("Opacity") { Source = Properties });
