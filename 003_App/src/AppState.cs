@@ -237,6 +237,9 @@ public static class AppState
 
 	public static void SetUserPalettes(PaletteCollection value) { Set(nameof(Settings.UserPalettes), value); Save(); }
 
+	/// <summary>The CSV import settings; null while none were stored.</summary>
+	public static LorroZo.FileHandling.csv_import_options GetCsvImportOptions() => Get<LorroZo.FileHandling.csv_import_options>(nameof(Settings.CSVImportOptions));
+
 	public static GPSSounderProfileCollection GetProfiles() => Get<GPSSounderProfileCollection>(nameof(Settings.EquipmentProfiles));
 
 	/// <summary>The stored index picks the profile; an index out of range (-1 by default) gives null.</summary>
