@@ -6,12 +6,17 @@ using NMEA;
 /// <summary>
 /// Reads one NMEA sentence whose kind is in the filter. The summary carries what the listeners
 /// read: minDepth the latitude, maxDepth the longitude, meanDepth the heading (RMC track),
-/// endDepth the depth in metres and measuredAt the sentence time (UTC). A field the sentence does
-/// not give stays at -999.
+/// endDepth the depth in centimetres and measuredAt the sentence time (UTC). A field the sentence
+/// does not give stays at -999. The position choices of the NMEA import read GGA and RMC.
 /// </summary>
 public static class SentenceFilterHelper
 {
     private static readonly CultureInfo Invariant = CultureInfo.InvariantCulture;
+
+    private static readonly SentenceIdentifiers[] ImportPositions =
+    {
+        SentenceIdentifiers.MapsourceWaypointProprietary, SentenceIdentifiers.GPXLocationWaypoint, SentenceIdentifiers.GPXTrackPoint
+    };
 
     public static MeasurementSummary ExtractTimeLatLonDepth(string line, HashSet<SentenceIdentifiers> filter)
     {
@@ -25,7 +30,8 @@ public static class SentenceFilterHelper
         }
 
         string kind = fields[0].Substring(fields[0].Length - 3);
-        if (kind == "GGA" && fields.Length > 6 && (filter.Contains(SentenceIdentifiers.GGA) || fields[0] == "$GPGGA" && filter.Contains(SentenceIdentifiers.GPGGA)))
+        bool importPosition = filter.Overlaps(ImportPositions);
+        if (kind == "GGA" && fields.Length > 6 && (importPosition || filter.Contains(SentenceIdentifiers.GGA) || fields[0] == "$GPGGA" && filter.Contains(SentenceIdentifiers.GPGGA)))
         {
             summary.measuredAt = ReadTime(fields[1], DateTime.UtcNow.ToString("ddMMyy", Invariant));
             // Quality 0 is no fix.
@@ -34,7 +40,7 @@ public static class SentenceFilterHelper
                 ReadPosition(summary, fields, 2);
             }
         }
-        else if (kind == "RMC" && fields.Length > 9 && filter.Contains(SentenceIdentifiers.RMC))
+        else if (kind == "RMC" && fields.Length > 9 && (importPosition || filter.Contains(SentenceIdentifiers.RMC)))
         {
             summary.measuredAt = ReadTime(fields[1], fields[9]);
             // Status V is a void fix.
@@ -46,11 +52,11 @@ public static class SentenceFilterHelper
         }
         else if (kind == "DBT" && fields.Length > 3 && (filter.Contains(SentenceIdentifiers.DBT) || filter.Contains(SentenceIdentifiers.DepthBelowTransducer)))
         {
-            summary.endDepth = ReadNumber(fields[3]);
+            summary.endDepth = ReadCentimetres(fields[3]);
         }
         else if (kind == "DPT" && fields.Length > 1 && filter.Contains(SentenceIdentifiers.DPT))
         {
-            summary.endDepth = ReadNumber(fields[1]);
+            summary.endDepth = ReadCentimetres(fields[1]);
         }
 
         return summary;
@@ -60,6 +66,15 @@ public static class SentenceFilterHelper
     {
         double value;
         return double.TryParse(field, NumberStyles.Float, Invariant, out value) ? value : -999d;
+    }
+
+    /// <summary>
+    /// A depth in metres as centimetres; -999 when it does not read.
+    /// </summary>
+    private static double ReadCentimetres(string field)
+    {
+        double metres = ReadNumber(field);
+        return metres == -999d ? metres : metres * 100d;
     }
 
     /// <summary>

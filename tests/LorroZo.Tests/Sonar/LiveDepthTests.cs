@@ -6,7 +6,7 @@ namespace LorroZo.Tests.Sonar
     public class LiveDepthTests
     {
         [Fact]
-        public async Task A_depth_sentence_from_the_port_reaches_the_depth_listener_in_metres()
+        public async Task A_depth_sentence_from_the_port_reaches_the_depth_listener_in_centimetres()
         {
             var reader = new SerialLineReader("COM9", 4800);
             var handler = new DepthSentenceHandler(reader, 0);
@@ -16,7 +16,7 @@ namespace LorroZo.Tests.Sonar
             reader.LineReceived("$SDDBT,41.3,f,12.6,M,6.8,F*0B\r\n");
 
             Assert.Same(depth.Task, await Task.WhenAny(depth.Task, Task.Delay(5000)));
-            Assert.Equal(12.6, depth.Task.Result);
+            Assert.Equal(1260, depth.Task.Result, 6);
         }
     }
 }
