@@ -144,10 +144,9 @@ public sealed class GpxTrackImporter : ISounderProfileReader
                                 Longitude = (double)p.Attribute("lon")
                             };
                             sample.SetDepth(GetDepth_cm(p));
-                            // Point timestamps are stored as whole seconds from the first timed
+                            // Point timestamps are stored as milliseconds from the first timed
                             // point in the track, which becomes 0. An untimed point falls back to
-                            // its index times spacingMs, so that fallback is in milliseconds, not
-                            // seconds.
+                            // its index times spacingMs.
                             sample.SetOrder(GetTimeOffset(p, pointIndex++ * spacingMs, ref trackStartTime));
                             return sample;
                         };
@@ -227,8 +226,8 @@ public sealed class GpxTrackImporter : ISounderProfileReader
                     return 0;
                 }
 
-                // The difference is cast to int seconds, so any fraction of a second is dropped.
-                return (int)((dtnext - dtStart).TotalSeconds);
+                // The difference is cast to int milliseconds.
+                return (int)((dtnext - dtStart).TotalMilliseconds);
 
             }
             catch (Exception)
@@ -256,9 +255,7 @@ public sealed class GpxTrackImporter : ISounderProfileReader
                 {
                     if (ex.Element(item.Value + "DepthMeter") != null)
                     {
-                        // DepthMeter directly under extensions is taken as-is, with no scaling,
-                        // while every other depth element is multiplied by 100 from metres.
-                        ret = (double) ex.Element(item.Value + "DepthMeter");
+                        ret = (double) ex.Element(item.Value + "DepthMeter") * 100;
                         return ret;
                     }
 

@@ -42,7 +42,7 @@ namespace Views
         {
             XElement root = CreateRoot(format);
             List<XElement> segments = tracks.Select(track => new XElement(Gpx + "trkseg", track.Track_points.Select(p => CreatePoint("trkpt", p.Latitude, p.Longitude,
-                new XElement(Gpx + "time", track.StartTime.AddSeconds(p.GetOrder()).UtcDateTime.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture)),
+                new XElement(Gpx + "time", track.StartTime.AddMilliseconds(p.GetOrder()).UtcDateTime.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture)),
                 new XElement(Gpx + "extensions", new XElement(Gpx + "Depth", ((tideAdjustDepths ? p.GetAdjustedDepth() : p.GetDepth()) / 100).ToString(CultureInfo.InvariantCulture))))))).ToList();
             if (segmentedTracks)
             {

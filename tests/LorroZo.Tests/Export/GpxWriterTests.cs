@@ -24,5 +24,19 @@ namespace LorroZo.Tests.Export
             Assert.Equal("Reef", (string)written.Element(gpx + "name"));
             Assert.Equal("3.5", (string)written.Element(gpx + "extensions").Element(gpx + "Depth"));
         }
+
+        [Fact]
+        public void Track_points_are_timed_from_the_track_start_by_their_milliseconds()
+        {
+            string path = Path.GetTempFileName();
+            var point = new DepthSample(0L) { Latitude = 51.5, Longitude = -0.25 };
+            point.SetOrder(90000);
+            var track = new GPSDepthTrack(new List<DepthSample> { point }, new System.DateTimeOffset(2020, 5, 1, 12, 0, 0, System.TimeSpan.Zero));
+            GpxWriter.SaveTracksAsGPX(path, new List<GPSDepthTrack> { track }, false, eGPSOriginType.GPX, false);
+            XNamespace gpx = "http://www.topografix.com/GPX/1/1";
+            string time = (string)XDocument.Load(path).Root.Descendants(gpx + "trkpt").Single().Element(gpx + "time");
+            File.Delete(path);
+            Assert.Equal("2020-05-01T12:01:30Z", time);
+        }
     }
 }
