@@ -26,12 +26,12 @@ public sealed class PointGridCollector : ITrackPointBuffer
         {
             foreach (KeyValuePair<int, RunningTotal> cell in row.Value)
             {
-                // Cell centre is offset by half a cell; both offsets use the row's sign. With
+                // Cell centre is offset by half a cell, each by its own index's sign. With
                 // cellSize 10 and row 3, latitude distance is 30 - 5 = 25 m.
                 DepthSample sample = new DepthSample(0L)
                 {
                     Latitude = DistanceCalculations.latitude_at_distance_from_origin_metres(_origin, row.Key * _cellSize - _cellSize / 2d * Math.Sign(row.Key)),
-                    Longitude = DistanceCalculations.longitude_at_distance_from_origin_metres(_origin, cell.Key * _cellSize + _cellSize / 2d * Math.Sign(row.Key))
+                    Longitude = DistanceCalculations.longitude_at_distance_from_origin_metres(_origin, cell.Key * _cellSize + _cellSize / 2d * Math.Sign(cell.Key))
                 };
                 // Mean of the cell; every stored cell has at least one sample.
                 sample.SetDepth(cell.Value.total / cell.Value.count);
@@ -61,7 +61,9 @@ public sealed class PointGridCollector : ITrackPointBuffer
         }
         if (rowCells.ContainsKey(column))
         {
-            rowCells[column].Add(sample.GetDepth());
+            RunningTotal total = rowCells[column];
+            total.Add(sample.GetDepth());
+            rowCells[column] = total;
             return;
         }
         rowCells[column] = new RunningTotal(sample.GetDepth());
