@@ -5,15 +5,21 @@ public sealed class RecordFileSource : ProfileSourceBase
 {
 	private readonly string filename;
 
-	public RecordFileSource(string filename)
+	private readonly RecordReaderBase reader;
+
+	/// <summary>
+	/// Without a record reader, the records are read by SonarRecordReader4.
+	/// </summary>
+	public RecordFileSource(string filename, RecordReaderBase reader = null)
 	{
 		this.filename = filename;
+		this.reader = reader;
 	}
 
 	public override IEnumerator<SonarRecord> GetEnumerator()
 	{
 		using BinaryReader stream = new BinaryReader(new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read));
-		SonarRecordReader4 r = new SonarRecordReader4();
+		RecordReaderBase r = reader ?? new SonarRecordReader4();
 		// Reads until the stream position reaches the file length, so a record truncated at the
 		// end is left to the reader.
 		while (stream.BaseStream.Position < stream.BaseStream.Length)
