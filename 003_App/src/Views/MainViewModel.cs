@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 using LorroZo.Models;
+using LorroZo.Models.Mosaic;
+using LorroZo.ViewModels;
+using LorroZo.ViewModels.Mosaic;
 
 namespace Views
 {
@@ -77,6 +80,18 @@ namespace Views
             if (model is BackgroundImage)
             {
                 return new BackgroundImageViewModel((BackgroundImage)model);
+            }
+            if (model is Project)
+            {
+                return new ProjectViewModel((Project)model);
+            }
+            if (model is GPSDepthTrack)
+            {
+                return new GPSDepthTrackViewModel((GPSDepthTrack)model);
+            }
+            if (model is SidescanMosaic)
+            {
+                return new SidescanMosaicViewModel((SidescanMosaic)model);
             }
             return null;
         }
