@@ -32,7 +32,7 @@ namespace Views
 				// place.
 				foreach (TreeNodeViewModel node in vm.SelectedItems)
 				{
-					node.PrepareContextMenu();
+					node.CreateContextMenu();
 				}
 			}
 		}

@@ -99,7 +99,7 @@ namespace Views
 
             cm.Items.Add(CommandIconCatalog.CreateMenuItem(ApplicationCommands.Delete, null));
 
-            contextMenu = cm;
+            ContextMenu = cm;
         }
 
         public ContextMenu ContextMenu
