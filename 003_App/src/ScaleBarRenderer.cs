@@ -219,7 +219,7 @@ using eDistanceUnitsSetting = LorroZo.Core.Geo.Display.eDistanceUnitsSetting;
 
                 lowerLeftY = _extent.MinLatitude  + 200/ _size.Height* _extent.Height;
                 origin = mapBuilder.GeoToScreen(lowerLeftCoordinate, lowerLeftY).Value;
-               var imgsource = new BitmapImage(new Uri("maui.wpf.controls;component/Resources/ExportMap/Banana2.png", UriKind.Relative));
+               var imgsource = new BitmapImage(new Uri("LorroZo;component/Resources/ExportMap/Banana2.png", UriKind.Relative));
               
                 var image1Size = 150;
                 drawingContext.DrawImage(imgsource, new Rect(origin, new Size(image1Size, image1Size)));

@@ -23,12 +23,12 @@ namespace Views
         /// <summary>
         /// The icon to use for the lock button in locked mode 
         /// </summary>
-        public static ImageSource LockedImage = new BitmapImage(new Uri("pack://application:,,,/BraleZo.GUI;component/Resources/LockImg_State1.png"));
+        public static ImageSource LockedImage = new BitmapImage(new Uri("pack://application:,,,/LorroZo;component/Resources/LockImg_State1.png"));
 
         /// <summary>
         /// The icon to use for the lock button in unlocked mode
         /// </summary>
-        public static ImageSource UnlockedImage = new BitmapImage(new Uri("pack://application:,,,/BraleZo.GUI;component/Resources/LockImg_State2.png"));
+        public static ImageSource UnlockedImage = new BitmapImage(new Uri("pack://application:,,,/LorroZo;component/Resources/LockImg_State2.png"));
 
         // Weak events for appropriate binding
         private readonly WeakEventListener<PropertyChangedEventArgs> _propertyChangedEventArgsWeakEventHandler;
@@ -234,7 +234,7 @@ namespace Views
                     {
                         Header = "_Delete selected waypoints",
                         Command = new RelayCommand((c) => this.DeleteWaypoints(SelectedWaypoints)),
-                        Icon = new Image() { Source = new BitmapImage(new Uri("pack://application:,,,/BraleZo.GUI;component/Resources/Icon_Delete.png")), Height = 16, Width = 16 }
+                        Icon = new Image() { Source = new BitmapImage(new Uri("pack://application:,,,/LorroZo;component/Resources/Icon_Delete.png")), Height = 16, Width = 16 }
                     });
 
                     cm.Items.Add(new Separator());
@@ -247,7 +247,7 @@ namespace Views
                     {
                         Header = "_Mark selected waypoints as Thumbnail",
                         Command = new RelayCommand((c) => ItemActionCommand.ExecuteForItems(wpCollections, null)),
-                        Icon = new Image() { Source = new BitmapImage(new Uri("pack://application:,,,/BraleZo.GUI;component/Resources/Thumbnail.png")), Height = 16, Width = 16 }
+                        Icon = new Image() { Source = new BitmapImage(new Uri("pack://application:,,,/LorroZo;component/Resources/Thumbnail.png")), Height = 16, Width = 16 }
                     });
                     cm.Items.Add(new Separator());
                     foreach (var x in WaypointLayerViewModel.CreateWaypointMenuItems(raws))
@@ -274,7 +274,7 @@ namespace Views
                         {
                             Header = "_View on Map",
                             Command = new RelayCommand((c) => this.ZoomTo(this.SelectedWaypoint)),
-                            Icon = new Image() { Source = new BitmapImage(new Uri("pack://application:,,,/BraleZo.GUI;component/Resources/ReefMap_ContextMenu_Icon.png")), Height = 16, Width = 16 }
+                            Icon = new Image() { Source = new BitmapImage(new Uri("pack://application:,,,/LorroZo;component/Resources/ReefMap_ContextMenu_Icon.png")), Height = 16, Width = 16 }
                         });
                     
                     return cm;
@@ -723,7 +723,7 @@ namespace Views
         {
             get
             {
-                return "pack://application:,,,/BraleZo.GUI;component/Resources/WaypointIconSmall.png";
+                return "pack://application:,,,/LorroZo;component/Resources/WaypointIconSmall.png";
             }
         }
 
