@@ -17,6 +17,8 @@ namespace Views
         protected override void OnStartup(StartupEventArgs e)
         {
             HasDirectX = FeatureLevelChecker.IsFeatureLevelSupported(FeatureLevel.Level_11_0);
+            // The licence gates read the flags a refresh sets.
+            LicenseStatus.Instance.RefreshEntitlements();
             base.OnStartup(e);
         }
     }
