@@ -36,7 +36,6 @@ internal sealed class WaypointCollectionCommand : ICommand
 		long id = repository.Insert(collection);
 		collection = repository.Load(id) as WaypointCollection;
 		WorkspaceManager.Instance.AddAsset(collection);
-		(Application.Current.MainWindow as MainWindow2).EndBusy();
 		return collection;
 	}
 
@@ -51,7 +50,6 @@ internal sealed class WaypointCollectionCommand : ICommand
 		(Application.Current.MainWindow as MainWindow2).BeginBusy();
 		if (dialog.ShowDialog() == true)
 		{
-			(Application.Current.MainWindow as MainWindow2).EndBusy();
 			collection = CreateWaypointCollection(viewModel.Name, viewModel.ColourID);
 		}
 		(Application.Current.MainWindow as MainWindow2).EndBusy();

@@ -76,7 +76,7 @@ namespace Views {
         /// still leaves the window enabled.
         /// </summary>
         public void EndBusy() {
-            this.busyCount--;
+            if (this.busyCount > 0) this.busyCount--;
             if (this.busyCount <= 0) {
                 this.SetBusy(false);
             }
