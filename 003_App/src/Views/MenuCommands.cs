@@ -42,13 +42,16 @@ namespace Views
 
         /// <summary>
         /// Registers F11 for every FrameworkElement once, when the class is first touched, so the
-        /// pop-out gesture works in any window without per-control bindings.
+        /// pop-out gesture works in any window without per-control bindings. Escape, in the full
+        /// screen window only so that dialogs keep it for Cancel, passes true: it only leaves.
         /// </summary>
         static MenuCommands()
         {
             CommandManager.RegisterClassInputBinding(typeof(FrameworkElement),
                 new InputBinding(GetPopOutCommand(),
                     new KeyGesture(Key.F11)));
+            CommandManager.RegisterClassInputBinding(typeof(MaximizedWindow),
+                new InputBinding(GetPopOutCommand(), new KeyGesture(Key.Escape)) { CommandParameter = true });
         }
 
         public static ICommand ImportCommand => importCommand;
