@@ -61,7 +61,7 @@ namespace Views
         /// </summary>
         public override bool TryExport()
         {
-            var result = ExportOperation.TryGetSavePath("Save GPX File", "GPX File Export", out string filePath, _gpxFilepath + ".gpx");
+            var result = ExportOperation.TryGetSavePath("Save GPX File", "GPX File Export (*.gpx)|*.gpx", out string filePath, _gpxFilepath + ".gpx");
             if (!result)
                 return false;
             // Layers win over tracks, and tracks over waypoints; if all are null nothing is
