@@ -70,11 +70,13 @@ namespace Views
 
         /// <summary>
         /// The checks follow the order layers, tracks, waypoints, and only one set is ever
-        /// non-null. The method returns true whatever the write methods report.
+        /// non-null. A cancelled folder choice writes nothing and returns false; otherwise the
+        /// method returns true whatever the write methods report.
         /// </summary>
         public override bool TryExport()
         {
-            ShowSaveDialog("ExportGroup", out string dir);
+            if (!ShowSaveDialog("ExportGroup", out string dir))
+                return false;
             if (_layers != null)
                 ExportLayers(dir);
             else if (_tracks != null)
