@@ -205,6 +205,8 @@ public static class AppState
 
 	public static MapStyle GetMapExportStyle() => Get<MapStyle>(nameof(Settings.LastPresetMapStyle));
 
+	public static void SetMapExportStyle(MapStyle value) { Set(nameof(Settings.LastPresetMapStyle), value); Save(); }
+
 	public static atlasOptions.eAtlasVersion GetAtlasVersion() => (atlasOptions.eAtlasVersion)Get<int>(nameof(Settings.PresetAtlasVersion));
 
 	public static void SetAtlasVersionPreference(atlasOptions.eAtlasVersion value) { Set(nameof(Settings.PresetAtlasVersion), (int)value); Save(); }

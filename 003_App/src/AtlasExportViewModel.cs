@@ -123,8 +123,8 @@ public sealed class AtlasExportViewModel : ViewModelBase
     }
 
     /// <summary>
-    /// The setter raises notifications for "MapStyle", "MapStyleNotAvailable" and "CannotExportMap"
-    /// but none for "SelectedMapStyle".
+    /// The setter raises notifications for "SelectedMapStyle", "MapStyleNotAvailable" and
+    /// "CannotExportMap".
     /// </summary>
     public AtlasMapStyleInfo SelectedMapStyle
     {
@@ -133,7 +133,7 @@ public sealed class AtlasExportViewModel : ViewModelBase
         set
         {
             _selectedMapStyleViewModel = value;
-            OnPropertyChanged("MapStyle");
+            OnPropertyChanged("SelectedMapStyle");
             OnPropertyChanged("MapStyleNotAvailable");
             OnPropertyChanged("CannotExportMap");
         }
@@ -455,6 +455,7 @@ public sealed class AtlasExportViewModel : ViewModelBase
         {
             // Save new atlas setting to settings
             AppState.SetAtlasVersionPreference(AtlasVersion);
+            AppState.SetMapExportStyle(SelectedMapStyle.GetMapType());
             ApplyChanges();
         }
 

@@ -10,7 +10,7 @@ public sealed class AtlasMapStyleInfo
     private readonly bool _mapStyleNotAvailable;
     private readonly MapStyle _mapType;
 
-    public AtlasMapStyleInfo(AtlasExportViewModel options, string mapStyleName, string mapImage, string description, string compatibility, string requires,
+    public AtlasMapStyleInfo(AtlasExportViewModel options, string mapStyleName, string description, string mapImage, string compatibility, string requires,
         string outputFiles, string notes, MapStyle mapType, bool canExportMap, bool availableWithoutLicense = false)
     {
         _options = options;
