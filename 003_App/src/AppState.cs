@@ -24,6 +24,8 @@ public static class AppState
 	/// <summary>
 	/// Set when a setting's type needs an assembly this machine lacks (WPF off Windows): the
 	/// settings can't be loaded, so every setting keeps its declared default and nothing is saved.
+	/// A read on another thread that meets the settings half loaded by that failure finds its
+	/// setting missing, for the same reason.
 	/// </summary>
 	private static bool _unavailable;
 
@@ -39,7 +41,7 @@ public static class AppState
 			{
 				return (T)Settings.GetInstance()[name];
 			}
-			catch (FileNotFoundException)
+			catch (System.Exception e) when (e is FileNotFoundException || e is SettingsPropertyNotFoundException)
 			{
 				_unavailable = true;
 			}
