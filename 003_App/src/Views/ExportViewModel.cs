@@ -21,7 +21,7 @@ namespace Views
         private AT5ExportViewModel at5Export;
         private KmlExportViewModel kmlExport;
         private ShapefileExportViewModel2 shapefileExport;
-        private PetrelKmlExportWindow mbTilesExport;
+        private MbTilesExportViewModel mbTilesExport;
 
         public ExportViewModel(string windowTitle, string baseName, System.Collections.Generic.IEnumerable<MapLayerViewModelBase> layers)
         {
@@ -112,7 +112,7 @@ namespace Views
 
         private ShapefileExportViewModel2 GetShapefileExport() => shapefileExport ?? (shapefileExport = new ShapefileExportViewModel2(baseName, layers));
 
-        private PetrelKmlExportWindow GetMbTilesExport() => mbTilesExport ?? (mbTilesExport = new PetrelKmlExportWindow(baseName, layers));
+        private MbTilesExportViewModel GetMbTilesExport() => mbTilesExport ?? (mbTilesExport = new MbTilesExportViewModel(baseName, layers));
 
         /// <summary>
         /// Every layer type gets a fresh view model with no owning controller. A type with no

@@ -33,7 +33,7 @@ namespace Views
         /// </summary>
         public override string FormatDescription
         {
-            get { return "Text files"; }
+            get { return "KML files"; }
         }
 
         #endregion
@@ -46,9 +46,9 @@ namespace Views
         public override bool TryExport()
         {
             string filename;
-            // The suggested file name is the given name plus ".txt"; the writer runs only if the
+            // The suggested file name is the given name plus ".kml"; the writer runs only if the
             // user confirms a file, and its result becomes the return value.
-            return TryGetSavePath(StringTable.Lookup(303861686), StringTable.Lookup(303860824), out filename, _message + ".txt")
+            return TryGetSavePath(StringTable.Lookup(303861686), StringTable.Lookup(303860824), out filename, _message + ".kml")
                 && AtlasWriter.WriteToFile(_list, _message, filename);
         }
 
