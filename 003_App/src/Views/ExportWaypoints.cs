@@ -31,10 +31,10 @@ namespace Views
 
         public ExportWaypoints(string filename, IEnumerable<WaypointCollection> waypointCollection)
         {
+            _filename = filename + ".txt";
+
             //Create title here as it will not be refreshed if the file type changes
             _windowTitle = Title;
-
-            _filename = filename + ".txt";
 
             // The options are cloned, so format changes made here do not alter the shared options
             // unless they are saved elsewhere.
@@ -58,10 +58,10 @@ namespace Views
 
         public ExportWaypoints(string filename, IEnumerable<Waypoint> waypointCollection)
         {
+            _filename = filename + ".txt";
+
             //Create title here as it will not be refreshed if the file type changes
             _windowTitle = Title;
-
-            _filename = filename + ".txt";
 
             _exportOptions = AppState.GetExportOptions()?.Clone() ?? new ExportOptions();
 
