@@ -2,9 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using LorroZo.FileHandling;
+using System.Windows;
 using LorroZo.Models;
-using Microsoft.Win32;
 
 namespace Views
 {
@@ -25,20 +24,20 @@ namespace Views
         }
 
         /// <summary>
-        /// Writes the tree's chosen tracks, or the waypoints of its chosen collections, to a CSV
-        /// file the user names, as the map's export entries do; other assets have no file export.
+        /// Opens the export dialog for the tree's chosen tracks, or for the waypoints of its chosen
+        /// collections, where the format is picked and the file written; other assets have no file
+        /// export. The dialogs write only while CanExport allows.
         /// </summary>
         public static void SaveAssets(List<NamedRecord> assets, Type assetType)
         {
-            if (assetType != typeof(GPSDepthTrack) && assetType != typeof(WaypointCollection))
-                return;
-            var dialog = new SaveFileDialog { FileName = assetType == typeof(GPSDepthTrack) ? "Tracks.csv" : "Waypoints.csv", RestoreDirectory = true };
-            if (dialog.ShowDialog() != true)
-                return;
+            ViewModelBase export;
             if (assetType == typeof(GPSDepthTrack))
-                CsvExporter.ExportDepthTracks(assets.Cast<GPSDepthTrack>(), new CSVExportOptions(), dialog.FileName);
+                export = new ExportDialogViewModel("Export Tracks", assets.Cast<GPSDepthTrack>().ToList());
+            else if (assetType == typeof(WaypointCollection))
+                export = new ExportWaypoints(assets.FirstOrDefault()?.Name ?? "Waypoints", assets.Cast<WaypointCollection>().ToList());
             else
-                CsvExporter.ExportWaypoints(assets.Cast<WaypointCollection>().SelectMany(c => c.Waypoints), new CSVExportOptions { ExportName = true }, dialog.FileName);
+                return;
+            new LayerEditDialog { DataContext = export, Owner = Application.Current.MainWindow, WindowStartupLocation = WindowStartupLocation.CenterOwner }.ShowDialog();
         }
     }
 }
