@@ -38,8 +38,13 @@ namespace Views
         public static ICommand ExportTrackPoints => new RelayCommand(a => SaveSelection("Tracks.csv",
             path => CsvExporter.ExportDepthTracks(SelectedTracks(), new CSVExportOptions(), path)));
 
+        /// <summary>
+        /// Writes only while the export licence gate allows, as the export dialogs do.
+        /// </summary>
         static void SaveSelection(string fileName, Action<string> write)
         {
+            if (!ExportGuard.CanExport())
+                return;
             var dialog = new SaveFileDialog { FileName = fileName, RestoreDirectory = true };
             if (dialog.ShowDialog() == true)
                 write(dialog.FileName);
