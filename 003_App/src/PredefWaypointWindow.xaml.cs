@@ -36,7 +36,7 @@ public class WaypointEditor : ViewModelBase
 		{
 			asset.AssetCollection.CollectionChanged += OnAssetCollectionChanged;
 
-			// Any property change on an asset queues it for deletion, and each asset is queued at
+			// Any property change on an asset queues it for an update, and each asset is queued at
 			// most once.
 			asset.AssetCollection.ItemPropertyChanged += (s, e) =>
 			{
@@ -139,9 +139,21 @@ public class WaypointEditor : ViewModelBase
 			}
 		}
 
+		// Edited items belong to the clone too: the original's item with the same Id takes the
+		// edit and is stored.
 		foreach(var i in _assets_to_delete)
 		{
-			new WaypointItemAction(GetOriginalWaypoint(), i).getExecute()();
+			if (i is SonarNote edited && GetOriginalWaypoint().Notes.FirstOrDefault(x => x.Id == i.Id) is SonarNote note)
+			{
+				note.Note = edited.Note;
+				note.Time = edited.Time;
+				new WaypointCollectionRepository(WorkspaceManager.Instance.DB).UpdateNote(note);
+			}
+			else if (i is PhotoItem && GetOriginalWaypoint().Images.FirstOrDefault(x => x.Id == i.Id) is PhotoItem photo)
+			{
+				photo.Time = i.Time;
+				new WaypointCollectionRepository(WorkspaceManager.Instance.DB).UpdateImage(photo);
+			}
 		}
 
 		// Only these five fields are copied back; Depth_cm and the other fields of the clone are
@@ -225,6 +237,7 @@ public class WaypointEditor : ViewModelBase
 
 	private void Delete(object param)
 	{ 
+		WaypointLayerViewModel.GetUndoManager().Execute(new WaypointDeleteAction(GetOriginalWaypoint().WaypointCollection, GetOriginalWaypoint()));
 		DialogResult = true;
 	}
 
