@@ -176,7 +176,7 @@ public sealed class WaypointViewModel : ViewModelBase2, IMenuProvider
         copyToMenu.Items.Add(new MenuItem()
         {
             Header = "New Collection",
-            Command = new MoveToCollectionCommand(this, null),
+            Command = new CopyToCollectionCommand(this, null),
             Icon = new Image()
             {
                 Source = new BitmapImage(new Uri("pack://application:,,,/Resources/Icons/NewWaypointCollection16.png")),
@@ -190,7 +190,7 @@ public sealed class WaypointViewModel : ViewModelBase2, IMenuProvider
             {
                 copyToMenu.Items.Add(new MenuItem()
                 {
-                    Header = wpc.Name, Command = new MoveToCollectionCommand(this, wpc),
+                    Header = wpc.Name, Command = new CopyToCollectionCommand(this, wpc),
                     Icon = new Image(){Source = WaypointIconCache.FindSymbolImage(wpc.ColourID, eWaypointSymbolId.PushPin).GetStandardIcon(), Height = 16, Width = 16}
                 });
             }
@@ -209,7 +209,7 @@ public sealed class WaypointViewModel : ViewModelBase2, IMenuProvider
         moveToMenu.Items.Add(new MenuItem()
         {
             Header = "New Collection",
-            Command = new CopyToCollectionCommand(this, null),
+            Command = new MoveToCollectionCommand(this, null),
             Icon = new Image()
             {
                 Source = new BitmapImage(new Uri("pack://application:,,,/Resources/Icons/NewWaypointCollection16.png")),
@@ -222,7 +222,7 @@ public sealed class WaypointViewModel : ViewModelBase2, IMenuProvider
             {
                 moveToMenu.Items.Add(new MenuItem()
                 {
-                    Header = wpc.Name, Command = new CopyToCollectionCommand(this, wpc),
+                    Header = wpc.Name, Command = new MoveToCollectionCommand(this, wpc),
                     Icon = new Image(){Source = WaypointIconCache.FindSymbolImage(wpc.ColourID, eWaypointSymbolId.PushPin).GetStandardIcon(), Height = 16, Width = 16}
                 });
 
