@@ -30,6 +30,6 @@ public sealed class TrackCommand : UndoableAction
         });
         // tracks is dereferenced here without a null check, so a null list throws during
         // construction.
-        Description = string.Format("Detach Track{0} From Project", tracks.Count > 1 ? "s" : string.Empty);
+        Description = string.Format("Add Track{0} To Project", tracks.Count > 1 ? "s" : string.Empty);
     }
 }

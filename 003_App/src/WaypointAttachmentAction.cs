@@ -8,7 +8,7 @@ public sealed class WaypointAttachmentAction : UndoableAction
     /// </summary>
     public WaypointAttachmentAction(LorroZo.Models.Waypoint waypoint, AssetBase note)
     {
-        this.Description = "Delete Waypoint Note";
+        this.Description = "Add Waypoint Note";
         this.attachment = note;
         this.SetExecuteHandler(() =>
         {
