@@ -176,7 +176,7 @@ public sealed class GpsTrackCollection : ViewModelBase2, IEnumerable<DepthSample
     /// <summary>
     /// The range between the minimum and maximum depths
     /// </summary>
-    public double DepthRange { get; set; }
+    public double DepthRange => MaxDepth_ - MinDepth_;
 
     /// <summary>
     /// Recalculates the following properties:
