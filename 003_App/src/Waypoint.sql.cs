@@ -211,8 +211,9 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
     {
         foreach (NamedRecord collection in collections)
         {
-            // Only the collection row is deleted here. Its waypoint, note and image rows are not
-            // touched by this statement.
+            // The collection's waypoint rows go with it; their note and image rows stay, as they do
+            // when a waypoint is deleted.
+            DeleteWaypoints((collection as LorroZo.Models.WaypointCollection).Waypoints.ToList());
             Database.ExecuteNonQuery($@"DELETE FROM waypoint_waypoint_collections WHERE Id = ""{(collection as LorroZo.Models.WaypointCollection).Id}""", false);
         }
     }

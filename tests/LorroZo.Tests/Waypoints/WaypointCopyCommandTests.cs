@@ -9,7 +9,7 @@ namespace LorroZo.Tests.Waypoints
     [Collection("Open workspace")]
     public class WaypointCopyCommandTests
     {
-        private static WaypointCollection Stored(WaypointCollectionRepository repository, string name, params string[] waypoints)
+        internal static WaypointCollection Stored(WaypointCollectionRepository repository, string name, params string[] waypoints)
         {
             var collection = new WaypointCollection { Name = name, TimeZone = TimeZoneInfo.Utc };
             foreach (var waypoint in waypoints)
