@@ -4,6 +4,7 @@ namespace Views
     using LorroZo.Models;
     using LorroZo.ViewModels;
     using System;
+    using System.Collections.Generic;
     using System.ComponentModel;
 
     public sealed class TideStationItem : ViewModelBase3
@@ -77,6 +78,22 @@ namespace Views
         public RelayCommand MinusMonth => new RelayCommand(SubtractMonth);
         public RelayCommand MinusYear => new RelayCommand(SubtractYear);
 
+        /// <summary>
+        /// Imports a tide file or WXTide predictions into this station, in a dialog.
+        /// </summary>
+        public RelayCommand ImportCommand => new RelayCommand(o =>
+        {
+            var import = new TideStationImportViewModel(Model);
+            new BlankWindow
+            {
+                Title = import.WindowHeader,
+                Content = import,
+                SizeToContent = System.Windows.SizeToContent.WidthAndHeight,
+                ResizeMode = System.Windows.ResizeMode.NoResize,
+                Owner = System.Windows.Application.Current.MainWindow,
+                WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner
+            }.ShowDialog();
+        });
 
 
         #endregion
@@ -134,6 +151,22 @@ namespace Views
                 SelectedDay = SettingsStore.TimeDisplaySetting == eTimeDisplaySetting.Local
                                 ? TimeZoneInfo.ConvertTimeToUtc(value, Model.TimeZone)
                                 : value;
+            }
+        }
+
+        public IEnumerable<TimeZoneInfo> TimeZones => TimeZoneInfo.GetSystemTimeZones();
+
+        /// <summary>
+        /// Choosing a zone stores it on the station; the chart shows its times in it.
+        /// </summary>
+        public TimeZoneInfo SelectedTimeZone
+        {
+            get { return Model.TimeZone; }
+            set
+            {
+                new UpdateTideStationTimeZone(Model, value).getExecute().Invoke();
+                TideControlViewModel.TimeZone = value;
+                OnPropertyChanged(nameof(SelectedTimeZone));
             }
         }
 
