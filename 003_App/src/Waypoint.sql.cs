@@ -287,7 +287,7 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
                                 while (innerCmdReader.Read())
                                 {
                                     // Only the id and time are loaded. The image content lives in
-                                    // the workspace images folder as img<Id>.jpg, written by
+                                    // the workspace images folder as Layer_<Id>.jpg, written by
                                     // InsertImage.
                                     PhotoItem image =
                                         new PhotoItem(null)
@@ -545,7 +545,7 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
         // returned.
         try
         {
-            string folderName = $"img{waypointImage.Id}.jpg";
+            string folderName = $"Layer_{waypointImage.Id}.jpg";
 
             Directory.CreateDirectory(WorkspaceManager.Instance.CurrentWorkspaceDirectory + @"\images");
 
