@@ -38,7 +38,6 @@ public sealed class ContourLayer : ComponentList<Contour>
             if (kvp.Item1 == "DrawLabels")
             {
                 // bool.Parse, int.Parse, Enum.Parse and float.Parse throw on malformed values.
-                // float.Parse uses the current culture while saving uses the invariant culture.
                 this.ShowLabels = bool.Parse(kvp.Item2);
             }
             if (kvp.Item1 == "FontSize")
@@ -51,7 +50,7 @@ public sealed class ContourLayer : ComponentList<Contour>
             }
             if (kvp.Item1 == "LabelSeparation")
             {
-                this.SetLabelScale(float.Parse(kvp.Item2));
+                this.SetLabelScale(float.Parse(kvp.Item2, CultureInfo.InvariantCulture));
             }
         }
     }

@@ -3,18 +3,21 @@ using System.Collections.Generic;
 using System.Linq;
 using LorroZo.Core.Geo.Geometry;
 using LorroZo.Core.Geo.Operations;
+using LorroZo.Models;
 using LorroZo.Models.ProjectLayers;
 
 /// <summary>
-/// Turns the closed contours traced by IsobathBuilder into depth bands: the contours and the
-/// outlines of the populated area are nested by containment, and each one's area less the areas
-/// nested directly inside it becomes one isobath, clipped to the boundary polygons.
+/// Turns the closed contours traced by IsobathBuilder into depth bands: the contours, the
+/// outlines of the populated area and an outline of the whole grid are nested by containment, and
+/// each one's area less the areas nested directly inside it becomes one isobath, clipped to the
+/// boundary polygons.
 /// </summary>
 public static class IsobathAssembler
 {
-    public static List<Isobath> CreateIsobaths(List<PolygonNode> contours, List<PolygonNode> emptyContours, List<Polygon> exclusions, double interval, GeographicExtent extent)
+    public static List<Isobath> CreateIsobaths(gridded_depth_data grid, List<PolygonNode> contours, List<PolygonNode> emptyContours, List<Polygon> exclusions, double interval, GeographicExtent extent)
     {
         var nodes = contours.Concat(emptyContours).ToList();
+        nodes.Add(GridOutline(grid));
         PolygonNode.SortAndLink(nodes);
 
         var isobaths = new List<Isobath>();
@@ -34,29 +37,44 @@ public static class IsobathAssembler
     }
 
     /// <summary>
-    /// The shallower and deeper depth of the area inside a node: between its level and a nested
-    /// contour of another level; else one interval away from its level, deeper when the contour
-    /// around it is shallower (or when there is none), shallower otherwise. An outline of the
-    /// populated area lies one interval above its shallowest nested contour; an outline with no
-    /// contour inside gives no band.
+    /// The shallower and deeper depth of the area inside a node and outside the nodes nested
+    /// directly in it. A contour traced with its deeper side inside (marked by IsobathBuilder)
+    /// bounds that area from above, else from below; a nested contour bounds it the other way.
+    /// A side with no bound lies one interval from the other. An area with no contour on its edge
+    /// gives no band.
     /// </summary>
     private static Tuple<float, float> GetBand(PolygonNode node, float interval)
     {
-        var levels = node.GetChildren().Where(IsContour).Select(child => child.Depth).ToList();
+        var shallower = new List<float>();
+        var deeper = new List<float>();
+        if (IsContour(node))
+            (node.GetMarked() == true ? shallower : deeper).Add(node.Depth);
+        foreach (PolygonNode child in node.GetChildren().Where(IsContour))
+            (child.GetMarked() == true ? deeper : shallower).Add(child.Depth);
 
-        if (!IsContour(node))
-            return levels.Count == 0 ? null : Tuple.Create(levels.Min() - interval, levels.Min());
+        if (shallower.Count == 0 && deeper.Count == 0)
+            return null;
 
-        float level = node.Depth;
-        var others = levels.Where(l => l != level).ToList();
-        if (others.Count > 0)
-            return Tuple.Create(Math.Min(level, others[0]), Math.Max(level, others[0]));
+        float top = shallower.Count > 0 ? shallower.Max() : deeper.Min() - interval;
+        return Tuple.Create(top, deeper.Count > 0 ? deeper.Min() : top + interval);
+    }
 
-        PolygonNode outer = node.GetParent();
-        while (outer != null && !IsContour(outer))
-            outer = outer.GetParent();
-
-        return outer == null || outer.Depth < level ? Tuple.Create(level, level + interval) : Tuple.Create(level - interval, level);
+    /// <summary>
+    /// The rectangle through the cells around the grid, placed as IsobathBuilder places a cell
+    /// (its index plus half a cell), so that every contour lies inside it; its area outside the
+    /// contours gets the band beyond the outermost contour.
+    /// </summary>
+    private static PolygonNode GridOutline(gridded_depth_data grid)
+    {
+        var corners = new[] { Tuple.Create(-1, -1), Tuple.Create(grid.Width, -1), Tuple.Create(grid.Width, grid.Height), Tuple.Create(-1, grid.Height), Tuple.Create(-1, -1) };
+        var cells = corners.Select(c => new ClipperLib.IntPoint(c.Item1 * grid.Resolution, c.Item2 * grid.Resolution)).ToList();
+        var shell = new PolyLine(corners.Select(c => new Point(
+            DistanceCalculations.latitude_at_distance_from_origin_metres(grid.Origin, (c.Item2 + 0.5) * grid.Resolution),
+            DistanceCalculations.longitude_at_distance_from_origin_metres(grid.Origin, (c.Item1 + 0.5) * grid.Resolution))));
+        return new PolygonNode(PolygonNode.DefaultDepth, cells, new List<Tuple<PolyLine, PolygonNode.PolyLineRole>> { Tuple.Create(shell, PolygonNode.PolyLineRole.Unknown) })
+        {
+            Type = Views.GpsDepthPath.ePathType.Empty
+        };
     }
 
     private static bool IsContour(PolygonNode node)

@@ -84,7 +84,7 @@ public sealed partial class IsobathBuilder
         }
         // The empty contours are traced once here at a sentinel level, which matches no real
         // depth, so they outline the excluded and unpopulated regions for the assembler.
-        return IsobathAssembler.CreateIsobaths(collectedContours.ToList(), TraceEmptyContours(2147483645, depthGrid), exclusions, interval, extent);
+        return IsobathAssembler.CreateIsobaths(depthGrid, collectedContours.ToList(), TraceEmptyContours(2147483645, depthGrid), exclusions, interval, extent);
     }
 
     public static List<PolygonNode> BuildContourRange(gridded_depth_data depthGrid, List<float> levels, double minLevel, double maxLevel)
@@ -116,7 +116,7 @@ public sealed partial class IsobathBuilder
 
     public static List<Isobath> CreateIsobathLayer(gridded_depth_data depthGrid, float level, List<PolygonNode> emptyContours, List<PolygonNode> isobaths, List<Polygon> exclusions, GeographicExtent extent)
     {
-        return IsobathAssembler.CreateIsobaths(isobaths, emptyContours, exclusions, DepthUnitConverter.ToCentimetres(level, null), extent);
+        return IsobathAssembler.CreateIsobaths(depthGrid, isobaths, emptyContours, exclusions, DepthUnitConverter.ToCentimetres(level, null), extent);
     }
 
     static private double linearinterp(double valueBottomLeft, double valueBottomRight, double valueTarget)
