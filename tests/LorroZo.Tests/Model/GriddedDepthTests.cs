@@ -12,8 +12,9 @@ namespace LorroZo.Tests.Model
     {
         private const double North = 50, West = -1, South = 49.9999, East = -0.9998;
 
-        // A 10 by 10 grid of 1 m cells, every cell empty but cell (1, 2), which holds 730.
-        internal static string WriteGrid()
+        // A 10 by 10 grid of 1 m cells (or of the given size), every cell empty but cell (1, 2),
+        // which holds 730.
+        internal static string WriteGrid(int resolution = 1)
         {
             var id = System.Guid.NewGuid() + ".jps";
             ContourLayerViewModel.get_oldcachepath(id, out var folder, out var path);
@@ -24,7 +25,7 @@ namespace LorroZo.Tests.Model
                     writer.Write(v);
                 writer.Write(10);
                 writer.Write(10);
-                writer.Write(1);
+                writer.Write(resolution);
                 for (var cell = 0; cell < 100; ++cell)
                     writer.Write(cell == 21 ? 730 : int.MaxValue);
             }
@@ -41,18 +42,19 @@ namespace LorroZo.Tests.Model
         [Fact]
         public void Soundings_in_one_cell_give_the_cell_their_mean_depth()
         {
-            var id = WriteGrid();
+            // 2 m cells: 4.5 m east lies in cell 2 (4 to 6 m), where lat_lon_to_int_point puts it.
+            var id = WriteGrid(2);
             var grid = gridded_depth_data.Load(id);
             Delete(id);
             var latitude = DistanceCalculations.latitude_at_distance_from_origin_metres(grid.Origin, 5.7);
-            var longitude = DistanceCalculations.longitude_at_distance_from_origin_metres(grid.Origin, 3.7);
+            var longitude = DistanceCalculations.longitude_at_distance_from_origin_metres(grid.Origin, 4.5);
             var accumulator = new DepthGridAccumulator(grid);
 
             accumulator.AddDepthSample(latitude, longitude, 400, 0, 0);
             accumulator.AddDepthSample(latitude, longitude, 500, 0, 0);
 
             var cell = grid.lat_lon_to_int_point(latitude, longitude);
-            Assert.Equal(new[] { 3, 5 }, new[] { cell.X, cell.Y });
+            Assert.Equal(new[] { 2, 2 }, new[] { cell.X, cell.Y });
             Assert.Equal(450, grid.depth_grid[cell.X, cell.Y]);
         }
 
