@@ -48,6 +48,15 @@ public sealed class HardnessFilterViewModel : ViewModelBase2
 				y_axis_label = StringTable.Lookup(303857429)
 			};
 
+			// A layer with no filter range saved yet offers the histogram's plateau (its automatic
+			// range) on the sliders, to be applied with ApplyRange.
+			if (layer.hardness_settings.min_value_filter == null && layer.hardness_settings.max_value_filter == null
+				&& this.value_histogram.FindPlateauBounds(out double lower, out double upper))
+			{
+				minValueSlider = lower;
+				maxValueSlider = upper;
+			}
+
 			this.depth_histogram = new HardnessDepthHistogram(layer, 100);
 			this.depth_histogram_view_model = new HistogramViewModel(this.depth_histogram)
 			{

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+
 /// <summary>
 /// A histogram as shown in a chart: its bands and the labels of both axes.
 /// </summary>
@@ -10,7 +13,13 @@ public sealed class HistogramViewModel : ViewModelBase2
     public HistogramViewModel(RangeStatistics histogram)
     {
         this.histogram = histogram;
+        histogram.SetCallback(() => OnPropertyChanged(nameof(Counts)));
     }
+
+    /// <summary>
+    /// The count of each band, for the chart's bars.
+    /// </summary>
+    public List<double> Counts => histogram.GetItems().Select(band => band.GetValue()).ToList();
 
     public string x_axis_label
     {
