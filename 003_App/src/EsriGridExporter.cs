@@ -191,7 +191,7 @@ public sealed class EsriGridExporter : ViewModelBase
 
         // remove data outside the map boundary contour
         backgroundWorker.ReportProgress(take_ten(5, 3), "Cutting Grid Into Boundary Shape...");
-        output.clip_to_boundaries(work.clipper_bounding_polygons);
+        output = output.clip_to_boundaries(work.clipper_bounding_polygons);
 
 
         if (backgroundWorker.CancellationPending) return false;
@@ -216,7 +216,7 @@ public sealed class EsriGridExporter : ViewModelBase
 
     private void on_worker_completed(object sender, RunWorkerCompletedEventArgs e)
     {
-        // The button is left disabled both on success and on error.
+        WriteButtonEnabled = true;
         if (!e.Cancelled)
         {
             if (e.Error != null)
