@@ -317,11 +317,9 @@ namespace Views
                 double depth = 0;
                 if (_MouseOverPosition != null)
                 {
-                    // X and Y here are compared against the bounds sizes, not offset by Bounds.X
-                    // and Bounds.Y.
-                    if (_MouseOverPosition.Value.X >= 0 && _MouseOverPosition.Value.X < this.Bounds.SizeX)
+                    if (_MouseOverPosition.Value.X >= this.Bounds.X && _MouseOverPosition.Value.X < this.Bounds.X + this.Bounds.SizeX)
                     {
-                        if (_MouseOverPosition.Value.Y >= 0 && _MouseOverPosition.Value.Y < this.Bounds.SizeY)
+                        if (_MouseOverPosition.Value.Y >= this.Bounds.Y && _MouseOverPosition.Value.Y < this.Bounds.Y + this.Bounds.SizeY)
                         {
                             surface_mouse_over_position = new Point(ToLongitude(_MouseOverPosition.Value.X),
                                 ToLatitude(_MouseOverPosition.Value.Y));

@@ -1,18 +1,25 @@
-// Stands in for the 3-D view's plotter controller (the 3-D renderer is not rebuilt): it only
-// holds the mouse mode that the depth model view reports.
 using LorroZo.ViewModels;
 
 namespace Views
 {
-    public sealed class Plot3DController
+    /// <summary>
+    /// The 3-D view's plot controller: the mouse tool chosen for the depth model's view (none at
+    /// first: dragging turns the camera), announced so that the view can change its cursor.
+    /// </summary>
+    public sealed class Plot3DController : ViewModelBase2
     {
         private readonly DepthModelViewModel _viewModel;
+        private eVisualPlotterMouseMode _visualPlotterMouseMode = eVisualPlotterMouseMode.None;
 
         public Plot3DController(DepthModelViewModel viewModel)
         {
             _viewModel = viewModel;
         }
 
-        public eVisualPlotterMouseMode VisualPlotterMouseMode { get; set; }
+        public eVisualPlotterMouseMode VisualPlotterMouseMode
+        {
+            get { return _visualPlotterMouseMode; }
+            set { _visualPlotterMouseMode = value; OnPropertyChanged(nameof(VisualPlotterMouseMode)); }
+        }
     }
 }

@@ -68,6 +68,38 @@ namespace Views
 
         #region Private Methods
 
+        /// <summary>
+        /// Each view model brings its own camera pose (TrackballState), so the view turns a new
+        /// controller and camera over it, and shows its model under the lights. A visual has one
+        /// parent, so the model leaves a viewport that still holds it first.
+        /// </summary>
+        private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (viewModel != null)
+            {
+                viewport.Children.Clear();
+                PropertyChangedEventManager.RemoveListener(viewModel.VisualProvider, propertyChangedListener, string.Empty);
+            }
+
+            viewModel = e.NewValue as DepthModelViewModel;
+            if (viewModel == null)
+            {
+                return;
+            }
+
+            controller = new PlotterInteractionController(viewModel.TrackballTransformStateHolder);
+            viewport.Camera = new PerspectiveCamera(new Point3D(0, 0, 100), new Vector3D(0, 0, -1), new Vector3D(0, 1, 0), 35)
+            {
+                Transform = controller.GetTransforms().GetTransform()
+            };
+            PropertyChangedEventManager.AddListener(viewModel.VisualProvider, propertyChangedListener, string.Empty);
+
+            VisualUpwardSearch<Viewport3D>(viewModel._3DModel)?.Children.Clear();
+            viewport.Children.Add(viewModel._3DModel);
+            viewport.Children.Add(CreateLight());
+            UpdateCursor();
+        }
+
         private void OnUnloaded(object sender, RoutedEventArgs e)
         {
         }
@@ -295,7 +327,7 @@ namespace Views
         // MOUSE
         private void OnMouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (e.ChangedButton == MouseButton.Middle)
+            if (e.ChangedButton == MouseButton.Middle && viewModel.Model.DepthGrid != null)
             {
                 System.Windows.Point mousePosRaw = e.GetPosition(viewport);
                 LineRange distance;
@@ -348,7 +380,7 @@ namespace Views
             }
             else if (e.ClickCount == 2)
             {
-                viewModel.MouseOverWaypoint.Waypoint.Edit();
+                viewModel.MouseOverWaypoint.Waypoint.ShowEditDialog();
             }
             else
             {
