@@ -106,6 +106,8 @@ public sealed class HardnessContourViewModel : BottomTypeLayerBase
 
 
 
+    public System.Windows.Visibility RegenerateCommandVisibility => RegeneratePending ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+
     /// <summary>
     /// A new command is built on each read, and it can always execute.
     /// </summary>

@@ -31,6 +31,8 @@ namespace LorroZo.ViewModels
             set { }
         }
 
+        public ProjectViewModel ProjectViewModel => projectViewModel;
+
         public MapLayerListController MapLayerViewModelDisplayManager => mapLayerViewModelDisplayManager;
 
         public ProjectMapLayerManagerViewModel ProjectMapLayerManagerViewModel => projectMapLayerManagerViewModel;

@@ -1,6 +1,8 @@
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
+using System.Windows;
+using System.Windows.Input;
 using LorroZo.Core.Geo.Geometry;
 using LorroZo.Models;
 
@@ -80,6 +82,16 @@ namespace LorroZo.ViewModels
             OnPropertyChanged(nameof(RegeneratePending));
             OnPropertyChanged(nameof(Generating));
         }
+
+        /// <summary>
+        /// The project panels' buttons: build the depth layers again, measure the volume by depth
+        /// band, and write the grid as an ESRI text grid from a window of its own.
+        /// </summary>
+        public ICommand Regenerate => new RelayCommand(_ => ContourGenerator.StartContourGeneration());
+
+        public ICommand AnalyseVolume => new RelayCommand(_ => ContourGenerator.StartVolumeAnalysis());
+
+        public ICommand ExportEsriGrid => new RelayCommand(_ => new Window { Title = Name, Content = new EsriGridExporter(this), SizeToContent = SizeToContent.WidthAndHeight, Owner = Application.Current.MainWindow }.Show());
 
         private void OnComponentTracksChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
