@@ -19,13 +19,13 @@ namespace Views
         /// Hypack waypoint file, written by the same waypoint writer as the Hypack file export.
         /// </summary>
         public static ICommand ExportHypackWaypoints => new RelayCommand(a => SaveSelection("HYPACK_WPTFILE.HWP",
-            path => HumminbirdFormat.WriteWaypoints(path, SelectedWaypoints(), false, false)));
+            path => HumminbirdFormat.WriteWaypoints(path, SelectedWaypoints(), false, false)), a => MapIsActive());
 
         /// <summary>
         /// No SmalTrak writer exists in the program, so the waypoints go out as a named CSV list.
         /// </summary>
         public static ICommand ExportSmallTrakWaypoints => new RelayCommand(a => SaveSelection("Waypoints.csv",
-            path => CsvExporter.ExportWaypoints(SelectedWaypoints(), new CSVExportOptions { ExportName = true }, path)));
+            path => CsvExporter.ExportWaypoints(SelectedWaypoints(), new CSVExportOptions { ExportName = true }, path)), a => MapIsActive());
 
         /// <summary>
         /// The settings export of the settings dialog.
@@ -33,10 +33,19 @@ namespace Views
         public static ICommand ExportSettings => new RelayCommand(a => new AppSettingsViewModel().ExportSettings.Execute(null));
 
         public static ICommand ExportTrackWaypoints => new RelayCommand(a => SaveSelection("Waypoints.csv",
-            path => CsvExporter.ExportWaypoints(SelectedWaypoints(), new CSVExportOptions { ExportName = true, ExportTime = true }, path)));
+            path => CsvExporter.ExportWaypoints(SelectedWaypoints(), new CSVExportOptions { ExportName = true, ExportTime = true }, path)), a => MapIsActive());
 
         public static ICommand ExportTrackPoints => new RelayCommand(a => SaveSelection("Tracks.csv",
-            path => CsvExporter.ExportDepthTracks(SelectedTracks(), new CSVExportOptions(), path)));
+            path => CsvExporter.ExportDepthTracks(SelectedTracks(), new CSVExportOptions(), path)), a => MapIsActive());
+
+        /// <summary>
+        /// The selection is read from the master map, so the exports are offered only while it is
+        /// the active view (the ribbon's buttons stand beside every view).
+        /// </summary>
+        static bool MapIsActive()
+        {
+            return MainViewHost.Instance.ActiveViewModel is GeoPlotterViewModel;
+        }
 
         static void SaveSelection(string fileName, Action<string> write)
         {
