@@ -20,6 +20,8 @@ namespace Views {
         private void OnLoaded(object sender, System.Windows.RoutedEventArgs e) {
             this.DockHost.ChangeColorScheme((DevComponents.WpfDock.eDockVisualStyle)8, System.Windows.Media.Color.FromRgb(0, 63, 120));
             MainViewHost.Instance.SetDockSite(this.DockHost);
+            // The layout the window starts with is the one "Restore layout" goes back to.
+            MainViewHost.Instance.SaveLayout();
             MainViewHost.Instance.ActiveViewModel = MainViewModel.Instance.MasterViewViewModel;
             this.RestoreWindowState();
         }

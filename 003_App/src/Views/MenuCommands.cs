@@ -146,6 +146,16 @@ namespace Views
 
         public static ICommand DialogCommand => dialogCommand;
 
+        // The commands handed out by the Get...Command() methods, as properties for the ribbon's
+        // x:Static.
+        public static ICommand MaintenanceCommand => GetMaintenanceCommand();
+
+        public static ICommand AddTideStationCommand => GetAddTideStationCommand();
+
+        public static ICommand CreateUserMapCommand => GetCreateUserMapCommand();
+
+        public static ICommand AlwaysEnabledCommand => GetAlwaysEnabledCommand();
+
         /// <summary>
         /// Command to show the help table of contents
         /// </summary>
