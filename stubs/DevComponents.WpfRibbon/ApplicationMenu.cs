@@ -1,28 +1,22 @@
-// Stand-in for DevComponents.WpfRibbon.ApplicationMenu: a plain control holding the backstage and
-// whether its popup is open.
-using System.Windows;
+// Stand-in for DevComponents.WpfRibbon.ApplicationMenu: a plain tab that the Ribbon stand-in puts
+// first among its tabs. It holds the backstage as its content, and opening it (IsPopupOpen) selects
+// it, so the backstage pages show in the ribbon until another tab is chosen.
 using System.Windows.Controls;
 
 namespace DevComponents.WpfRibbon
 {
-    public class ApplicationMenu : Control
+    public class ApplicationMenu : TabItem
     {
-        public static readonly DependencyProperty BackstageTabProperty = DependencyProperty.Register(
-            "BackstageTab", typeof(object), typeof(ApplicationMenu));
-
-        public static readonly DependencyProperty IsPopupOpenProperty = DependencyProperty.Register(
-            "IsPopupOpen", typeof(bool), typeof(ApplicationMenu));
-
         public object BackstageTab
         {
-            get { return GetValue(BackstageTabProperty); }
-            set { SetValue(BackstageTabProperty, value); }
+            get { return Content; }
+            set { Content = value; }
         }
 
         public bool IsPopupOpen
         {
-            get { return (bool)GetValue(IsPopupOpenProperty); }
-            set { SetValue(IsPopupOpenProperty, value); }
+            get { return IsSelected; }
+            set { IsSelected = value; }
         }
     }
 }
