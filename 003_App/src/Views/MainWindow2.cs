@@ -1,5 +1,7 @@
 namespace Views {
     using System;
+    using System.Collections.Generic;
+    using System.Windows.Input;
     
     
     /// <summary>
@@ -15,6 +17,91 @@ namespace Views {
 
         public MainWindow2() {
             this.InitializeComponent();
+            this.ForwardEditCommands();
+        }
+
+        /// <summary>
+        /// The edit commands that the view models and panels register in their CommandSinks.
+        /// </summary>
+        private static readonly ICommand[] SinkCommands = {
+            ApplicationCommands.Undo, ApplicationCommands.Redo, ApplicationCommands.Cut, ApplicationCommands.Copy,
+            ApplicationCommands.Paste, ApplicationCommands.Delete, ApplicationCommands.SelectAll, ApplicationCommands.Save,
+            ApplicationCommands.New, LorroZo.RoutedCommands.RoutedUICommands.Edit, LorroZo.RoutedCommands.RoutedUICommands.EditGeometry,
+            LorroZo.RoutedCommands.RoutedUICommands.CancelEdit, LorroZo.RoutedCommands.RoutedUICommands.CommitEdit,
+            LorroZo.RoutedCommands.RoutedUICommands.ImportMapLayer, LorroZo.RoutedCommands.RoutedUICommands.MoveBack,
+            LorroZo.RoutedCommands.RoutedUICommands.MoveForward
+        };
+
+        /// <summary>
+        /// Joins the edit commands (keyboard, context menus, the ribbon's Edit tab) to the sinks of
+        /// what they act on: in the Dashboard the asset tree they come from, in the Layers panel the
+        /// active project's layer list, and everywhere else the active document.
+        /// </summary>
+        private void ForwardEditCommands() {
+            ForwardToSinks(this.DashboardSplit, source => new VMCommanding.ICommandSink[] { AssetTreeOf(source)?.CommandSink });
+            ForwardToSinks(this.LayersSplit, source => new VMCommanding.ICommandSink[] {
+                (MainViewHost.Instance.ActiveViewModel as LorroZo.ViewModels.ProjectViewModel)?.ProjectMapLayerManagerViewModel.CommandSink });
+            ForwardToSinks(this, source => SinksOf(MainViewHost.Instance.ActiveViewModel));
+        }
+
+        /// <summary>
+        /// Hands each edit command that reaches the element to the first of the sinks that registers
+        /// it; a command that none registers goes on to the element's parents.
+        /// </summary>
+        private static void ForwardToSinks(System.Windows.UIElement element, Func<object, IEnumerable<VMCommanding.ICommandSink>> sinksFor) {
+            foreach (ICommand command in SinkCommands) {
+                element.CommandBindings.Add(new CommandBinding(command, (sender, e) => {
+                    foreach (VMCommanding.ICommandSink sink in sinksFor(e.OriginalSource)) {
+                        bool handled = false;
+                        if (sink != null) {
+                            sink.ExecuteCommand(e.Command, e.Parameter, out handled);
+                        }
+                        if (handled) {
+                            e.Handled = true;
+                            return;
+                        }
+                    }
+                }, (sender, e) => {
+                    foreach (VMCommanding.ICommandSink sink in sinksFor(e.OriginalSource)) {
+                        bool handled = false;
+                        if (sink != null) {
+                            e.CanExecute = sink.CanExecuteCommand(e.Command, e.Parameter, out handled);
+                        }
+                        if (handled) {
+                            e.Handled = true;
+                            return;
+                        }
+                    }
+                }));
+            }
+        }
+
+        /// <summary>
+        /// The asset tree a command comes from: the tree view's own, or that of the node it was raised
+        /// on (a node's context menu).
+        /// </summary>
+        private static FolderBrowserModel AssetTreeOf(object source) {
+            object context = (source as System.Windows.FrameworkElement)?.DataContext;
+            return context as FolderBrowserModel ?? (context as TreeNodeViewModel)?.TreeViewModel;
+        }
+
+        /// <summary>
+        /// The sinks of a document: its own, or for a project those of the view it shows (the track
+        /// map's; on the contour map the selected layer's components', then the layer list's).
+        /// </summary>
+        private static IEnumerable<VMCommanding.ICommandSink> SinksOf(ViewModelBase3 viewModel) {
+            LorroZo.ViewModels.ProjectViewModel project = viewModel as LorroZo.ViewModels.ProjectViewModel;
+            if (project == null) {
+                yield return (viewModel as GeoPlotterViewModel)?.CommandSink ?? (viewModel as BackgroundImageViewModel)?.CommandSink
+                    ?? (viewModel as LorroZo.ViewModels.Mosaic.SidescanMosaicViewModel)?.CommandSink;
+            } else if (project.ProjectView == LorroZo.ViewModels.eProjectView.CompositeTrack) {
+                yield return project.CompositeTrackViewModel.CommandSink;
+            } else if (project.ProjectView == LorroZo.ViewModels.eProjectView.ContourMap) {
+                object layer = project.ContourMapViewModel.MapLayerViewModelDisplayManager.SelectedMapLayer?.MapLayerViewModel;
+                yield return (layer as MapLayerComponentsViewModel<LorroZo.Models.ProjectLayers.PolyLineMapLayerComponent>)?.ComponentsCommandSink
+                    ?? (layer as MapLayerComponentsViewModel<LorroZo.Models.ProjectLayers.PolygonMapLayerComponent>)?.ComponentsCommandSink;
+                yield return project.ProjectMapLayerManagerViewModel.CommandSink;
+            }
         }
 
         private void OnLoaded(object sender, System.Windows.RoutedEventArgs e) {

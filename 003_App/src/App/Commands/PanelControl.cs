@@ -70,6 +70,8 @@ namespace App.Commands
             AddHandler(Mouse.MouseDownEvent, new MouseButtonEventHandler(OnPreviewMouseDown), true);
             AddHandler(Mouse.MouseUpEvent, new MouseButtonEventHandler(OnPreviewMouseUp), true);
             KeyDown += DownKey;
+            // The press below takes keyboard focus only on a focusable element.
+            Focusable = true;
             MouseWheel += OnMouseWheel;
             this.visuals = new VisualCollection(this);
             UseLayoutRounding = true;
