@@ -118,9 +118,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
 
     string ChannelPaletteId(SonarChannel2 channel)
     {
-        // This reads the backing field rather than the lazy property. If no channel view was ever
-        // bound, the dictionary was never built, and every channel saves as an empty id.
-        var selected = _channelDefaultsLookup?[channel]?.SelectedPalette;
+        var selected = lookup[channel].SelectedPalette;
         return selected == null ? string.Empty : selected.UniqueIdentifier;
     }
 
@@ -130,11 +128,26 @@ public sealed class AppSettingsViewModel : ViewModelBase
         {
             DefaultPalette = PaletteId(DefaultMapPalette),
             DefaultTrackPalette = PaletteId(DefaultTrackPalette),
+            DefaultHardnessPalette = PaletteId(DefaultHardnessPalette),
             DefaultPrimarySonarPalette = ChannelPaletteId(SonarChannel2.PrimarySonarChannel),
             DefaultSecondarySonarPalette = ChannelPaletteId(SonarChannel2.SecondarySonarChannel),
             DefaultSSSonarPalette = ChannelPaletteId(SonarChannel2.SideScanChannel),
             DefaultDSSonarPalette = ChannelPaletteId(SonarChannel2.DownScanChannel)
         });
+    }
+
+    /// <summary>
+    /// Stores the sonar viewer defaults of the four channels as the window edited them (each
+    /// ChannelDefaults edits its own copy).
+    /// </summary>
+    void SaveChannelDefaults()
+    {
+        var defaults = new SonarViewerDefaults();
+        defaults.SetDefaultsForChannel(LorroZo.Core.eSonarChannel.Primary, PrimaryChannelDefaults.GetDefaults());
+        defaults.SetDefaultsForChannel(LorroZo.Core.eSonarChannel.Secondary, SecondaryChannelDefaults.GetDefaults());
+        defaults.SetDefaultsForChannel(LorroZo.Core.eSonarChannel.Downscan, DownscanChannelDefaults.GetDefaults());
+        defaults.SetDefaultsForChannel(LorroZo.Core.eSonarChannel.SidescanBoth, SidescanChannelDefaults.GetDefaults());
+        SettingsStore.SetSonarViewerDefaults(defaults);
     }
 
     public ChannelDefaults PrimaryChannelDefaults => lookup[SonarChannel2.PrimarySonarChannel];
@@ -352,7 +365,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         }
         var paletteEditorResults = PaletteEditorViewModel.BuildPaletteChanges();
         // A null selection passes null, which clears the default profile.
-        AppState.SetDefaultProfile(_defaultEquipmentProfile?.EquipmentProfile);
+        AppState.SetDefaultProfile(DefaultEquipmentProfile?.EquipmentProfile);
         SettingsStore.TimeDisplaySetting = TimeDisplaySetting;
         SettingsStore.GPSDisplaySetting = GPSDisplaySetting;
         SettingsStore.DistanceUnitsSetting = DistanceUnitsSetting;
@@ -378,6 +391,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
         // Listeners that read those defaults see the previous values.
         SettingsStore.RaiseSettingChanged(depthUnitsChanged, paletteEditorResults);
         SaveDefaultPalettes();
+        SaveChannelDefaults();
         PaletteFactory.PersistCustomPalettes();
         SettingsStore.HelpfileLocation = HelpfileLocation;
         AppState.PolyLineColourScheme = (Views.RasterFormat)PolyLineColourScheme;

@@ -12,10 +12,9 @@ public static partial class PaletteFactory
     private static readonly NotifyingCollection<ColorPalette> palettes = new NotifyingCollection<ColorPalette>();
 
     /// <summary>
-    /// The palette names of each use. The program's own defaults until the user's settings
-    /// (LorroZo/Properties/Settings.Designer.cs, not built yet) are read instead.
+    /// The palette names of each use: the user's settings, else the program's own defaults.
     /// </summary>
-    private static DefaultPalettes Defaults => new DefaultPalettes();
+    private static DefaultPalettes Defaults => SettingsStore.GetDefaultPalettes() ?? new DefaultPalettes();
 
     /// <summary>Every known palette, for the lists that offer a depth palette.</summary>
     public static NotifyingCollection<ColorPalette> DepthPalettes => palettes;
