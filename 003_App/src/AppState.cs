@@ -24,6 +24,8 @@ public static class AppState
 	/// <summary>
 	/// Set when a setting's type needs an assembly this machine lacks (WPF off Windows): the
 	/// settings can't be loaded, so every setting keeps its declared default and nothing is saved.
+	/// A read on another thread that meets the settings half loaded by that failure finds its
+	/// setting missing, for the same reason.
 	/// </summary>
 	private static bool _unavailable;
 
@@ -39,7 +41,7 @@ public static class AppState
 			{
 				return (T)Settings.GetInstance()[name];
 			}
-			catch (FileNotFoundException)
+			catch (System.Exception e) when (e is FileNotFoundException || e is SettingsPropertyNotFoundException)
 			{
 				_unavailable = true;
 			}
@@ -205,6 +207,8 @@ public static class AppState
 
 	public static MapStyle GetMapExportStyle() => Get<MapStyle>(nameof(Settings.LastPresetMapStyle));
 
+	public static void SetMapExportStyle(MapStyle value) { Set(nameof(Settings.LastPresetMapStyle), value); Save(); }
+
 	public static atlasOptions.eAtlasVersion GetAtlasVersion() => (atlasOptions.eAtlasVersion)Get<int>(nameof(Settings.PresetAtlasVersion));
 
 	public static void SetAtlasVersionPreference(atlasOptions.eAtlasVersion value) { Set(nameof(Settings.PresetAtlasVersion), (int)value); Save(); }
@@ -236,6 +240,9 @@ public static class AppState
 	public static PaletteCollection GetUserPalettes() => Get<PaletteCollection>(nameof(Settings.UserPalettes));
 
 	public static void SetUserPalettes(PaletteCollection value) { Set(nameof(Settings.UserPalettes), value); Save(); }
+
+	/// <summary>The CSV import settings; null while none were stored.</summary>
+	public static LorroZo.FileHandling.csv_import_options GetCsvImportOptions() => Get<LorroZo.FileHandling.csv_import_options>(nameof(Settings.CSVImportOptions));
 
 	public static GPSSounderProfileCollection GetProfiles() => Get<GPSSounderProfileCollection>(nameof(Settings.EquipmentProfiles));
 
