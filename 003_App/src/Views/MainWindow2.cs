@@ -33,25 +33,14 @@ namespace Views {
         };
 
         /// <summary>
-        /// Joins the edit commands (keyboard, context menus, the ribbon's Edit tab) to the sinks of
-        /// what they act on: in the Dashboard the asset tree they come from, in the Layers panel the
-        /// active project's layer list, and everywhere else the active document.
+        /// Joins the edit commands (keyboard, context menus, the ribbon's Edit tab) that no panel
+        /// handles (the asset trees and the layer list attach their own sinks) to the sinks of the
+        /// active document: each command goes to the first of them that registers it.
         /// </summary>
         private void ForwardEditCommands() {
-            ForwardToSinks(this.DashboardSplit, source => new VMCommanding.ICommandSink[] { AssetTreeOf(source)?.CommandSink });
-            ForwardToSinks(this.LayersSplit, source => new VMCommanding.ICommandSink[] {
-                (MainViewHost.Instance.ActiveViewModel as LorroZo.ViewModels.ProjectViewModel)?.ProjectMapLayerManagerViewModel.CommandSink });
-            ForwardToSinks(this, source => SinksOf(MainViewHost.Instance.ActiveViewModel));
-        }
-
-        /// <summary>
-        /// Hands each edit command that reaches the element to the first of the sinks that registers
-        /// it; a command that none registers goes on to the element's parents.
-        /// </summary>
-        private static void ForwardToSinks(System.Windows.UIElement element, Func<object, IEnumerable<VMCommanding.ICommandSink>> sinksFor) {
             foreach (ICommand command in SinkCommands) {
-                element.CommandBindings.Add(new CommandBinding(command, (sender, e) => {
-                    foreach (VMCommanding.ICommandSink sink in sinksFor(e.OriginalSource)) {
+                this.CommandBindings.Add(new CommandBinding(command, (sender, e) => {
+                    foreach (VMCommanding.ICommandSink sink in SinksOf(MainViewHost.Instance.ActiveViewModel)) {
                         bool handled = false;
                         if (sink != null) {
                             sink.ExecuteCommand(e.Command, e.Parameter, out handled);
@@ -62,7 +51,7 @@ namespace Views {
                         }
                     }
                 }, (sender, e) => {
-                    foreach (VMCommanding.ICommandSink sink in sinksFor(e.OriginalSource)) {
+                    foreach (VMCommanding.ICommandSink sink in SinksOf(MainViewHost.Instance.ActiveViewModel)) {
                         bool handled = false;
                         if (sink != null) {
                             e.CanExecute = sink.CanExecuteCommand(e.Command, e.Parameter, out handled);
@@ -74,15 +63,6 @@ namespace Views {
                     }
                 }));
             }
-        }
-
-        /// <summary>
-        /// The asset tree a command comes from: the tree view's own, or that of the node it was raised
-        /// on (a node's context menu).
-        /// </summary>
-        private static FolderBrowserModel AssetTreeOf(object source) {
-            object context = (source as System.Windows.FrameworkElement)?.DataContext;
-            return context as FolderBrowserModel ?? (context as TreeNodeViewModel)?.TreeViewModel;
         }
 
         /// <summary>
