@@ -1,5 +1,7 @@
 namespace Views {
     using System;
+    using System.Collections.Generic;
+    using System.Windows.Input;
     
     
     /// <summary>
@@ -15,11 +17,78 @@ namespace Views {
 
         public MainWindow2() {
             this.InitializeComponent();
+            this.ForwardEditCommands();
+        }
+
+        /// <summary>
+        /// The edit commands that the view models and panels register in their CommandSinks.
+        /// </summary>
+        private static readonly ICommand[] SinkCommands = {
+            ApplicationCommands.Undo, ApplicationCommands.Redo, ApplicationCommands.Cut, ApplicationCommands.Copy,
+            ApplicationCommands.Paste, ApplicationCommands.Delete, ApplicationCommands.SelectAll, ApplicationCommands.Save,
+            ApplicationCommands.New, LorroZo.RoutedCommands.RoutedUICommands.Edit, LorroZo.RoutedCommands.RoutedUICommands.EditGeometry,
+            LorroZo.RoutedCommands.RoutedUICommands.CancelEdit, LorroZo.RoutedCommands.RoutedUICommands.CommitEdit,
+            LorroZo.RoutedCommands.RoutedUICommands.ImportMapLayer, LorroZo.RoutedCommands.RoutedUICommands.MoveBack,
+            LorroZo.RoutedCommands.RoutedUICommands.MoveForward
+        };
+
+        /// <summary>
+        /// Joins the edit commands (keyboard, context menus, the ribbon's Edit tab) that no panel
+        /// handles (the asset trees and the layer list attach their own sinks) to the sinks of the
+        /// active document: each command goes to the first of them that registers it.
+        /// </summary>
+        private void ForwardEditCommands() {
+            foreach (ICommand command in SinkCommands) {
+                this.CommandBindings.Add(new CommandBinding(command, (sender, e) => {
+                    foreach (VMCommanding.ICommandSink sink in SinksOf(MainViewHost.Instance.ActiveViewModel)) {
+                        bool handled = false;
+                        if (sink != null) {
+                            sink.ExecuteCommand(e.Command, e.Parameter, out handled);
+                        }
+                        if (handled) {
+                            e.Handled = true;
+                            return;
+                        }
+                    }
+                }, (sender, e) => {
+                    foreach (VMCommanding.ICommandSink sink in SinksOf(MainViewHost.Instance.ActiveViewModel)) {
+                        bool handled = false;
+                        if (sink != null) {
+                            e.CanExecute = sink.CanExecuteCommand(e.Command, e.Parameter, out handled);
+                        }
+                        if (handled) {
+                            e.Handled = true;
+                            return;
+                        }
+                    }
+                }));
+            }
+        }
+
+        /// <summary>
+        /// The sinks of a document: its own, or for a project those of the view it shows (the track
+        /// map's; on the contour map the selected layer's components', then the layer list's).
+        /// </summary>
+        private static IEnumerable<VMCommanding.ICommandSink> SinksOf(ViewModelBase3 viewModel) {
+            LorroZo.ViewModels.ProjectViewModel project = viewModel as LorroZo.ViewModels.ProjectViewModel;
+            if (project == null) {
+                yield return (viewModel as GeoPlotterViewModel)?.CommandSink ?? (viewModel as BackgroundImageViewModel)?.CommandSink
+                    ?? (viewModel as LorroZo.ViewModels.Mosaic.SidescanMosaicViewModel)?.CommandSink;
+            } else if (project.ProjectView == LorroZo.ViewModels.eProjectView.CompositeTrack) {
+                yield return project.CompositeTrackViewModel.CommandSink;
+            } else if (project.ProjectView == LorroZo.ViewModels.eProjectView.ContourMap) {
+                object layer = project.ContourMapViewModel.MapLayerViewModelDisplayManager.SelectedMapLayer?.MapLayerViewModel;
+                yield return (layer as MapLayerComponentsViewModel<LorroZo.Models.ProjectLayers.PolyLineMapLayerComponent>)?.ComponentsCommandSink
+                    ?? (layer as MapLayerComponentsViewModel<LorroZo.Models.ProjectLayers.PolygonMapLayerComponent>)?.ComponentsCommandSink;
+                yield return project.ProjectMapLayerManagerViewModel.CommandSink;
+            }
         }
 
         private void OnLoaded(object sender, System.Windows.RoutedEventArgs e) {
             this.DockHost.ChangeColorScheme((DevComponents.WpfDock.eDockVisualStyle)8, System.Windows.Media.Color.FromRgb(0, 63, 120));
             MainViewHost.Instance.SetDockSite(this.DockHost);
+            // The layout the window starts with is the one "Restore layout" goes back to.
+            MainViewHost.Instance.SaveLayout();
             MainViewHost.Instance.ActiveViewModel = MainViewModel.Instance.MasterViewViewModel;
             this.RestoreWindowState();
         }
