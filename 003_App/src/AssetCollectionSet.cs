@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 /// <summary>
@@ -13,6 +14,12 @@ public sealed class AssetCollectionSet
         get { return _assetCollections; }
     }
 
+    /// <summary>
+    /// Raised after a layer is added or removed, so the maps drawing the set collect their drawings
+    /// again.
+    /// </summary>
+    public event EventHandler LayersChanged;
+
     public void Add(int zOrder, VisualAssetLayerBase layer)
     {
         List<VisualAssetLayerBase> layers;
@@ -22,6 +29,7 @@ public sealed class AssetCollectionSet
             _assetCollections.Add(zOrder, layers);
         }
         layers.Add(layer);
+        LayersChanged?.Invoke(this, EventArgs.Empty);
     }
 
     public void Remove(VisualAssetLayerBase layer)
@@ -32,6 +40,7 @@ public sealed class AssetCollectionSet
             {
                 if (pair.Value.Count == 0)
                     _assetCollections.Remove(pair.Key);
+                LayersChanged?.Invoke(this, EventArgs.Empty);
                 return;
             }
         }

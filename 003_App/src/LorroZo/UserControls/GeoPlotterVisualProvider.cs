@@ -23,6 +23,7 @@ namespace LorroZo.UserControls
     {
         private readonly AssetCollectionSet _assetCollections;
         private readonly SortedDictionary<int, List<IVisualProvider>> _visualLayers = new SortedDictionary<int, List<IVisualProvider>>();
+        private readonly Dictionary<VisualAssetLayerBase, AssetLayerDrawings> _assetLayerDrawings = new Dictionary<VisualAssetLayerBase, AssetLayerDrawings>();
         private readonly List<IVisualComponent> _components = new List<IVisualComponent>();
         private readonly Stack<eVisualPlotterMouseMode> _mouseModes = new Stack<eVisualPlotterMouseMode>();
         private readonly Dictionary<object, DispatcherTimer> _timers = new Dictionary<object, DispatcherTimer>();
@@ -78,6 +79,7 @@ namespace LorroZo.UserControls
                 GeoPlotterVisualSelectionChanged += _selectionManager.HandleExtentChanged;
                 GeoPlotterVisualSelectionComplete += _selectionManager.HandleExtentSelected;
             }
+            _assetCollections.LayersChanged += (s, e) => GenerateVisualComponents();
             GenerateVisualComponents();
         }
 
@@ -132,8 +134,8 @@ namespace LorroZo.UserControls
         }
 
         /// <summary>
-        /// The layers of both kinds by z-order; at an equal key the asset layers come first. Asset
-        /// layers give drawings when they are visual providers themselves.
+        /// The layers of both kinds by z-order; at an equal key the asset layers come first. An
+        /// asset layer is drawn through the drawings of its items.
         /// </summary>
         private IEnumerable<IVisualProvider> LayersInZOrder()
         {
@@ -144,8 +146,8 @@ namespace LorroZo.UserControls
                 List<VisualAssetLayerBase> assetLayers;
                 if (_assetCollections.AssetCollections.TryGetValue(key, out assetLayers))
                 {
-                    foreach (var layer in assetLayers.OfType<IVisualProvider>())
-                        yield return layer;
+                    foreach (var layer in assetLayers)
+                        yield return DrawingsOf(layer);
                 }
                 List<IVisualProvider> visualLayers;
                 if (_visualLayers.TryGetValue(key, out visualLayers))
@@ -157,12 +159,40 @@ namespace LorroZo.UserControls
         }
 
         /// <summary>
+        /// The drawings of an asset layer, made on first use; those of layers that have left the set
+        /// are let go.
+        /// </summary>
+        private AssetLayerDrawings DrawingsOf(VisualAssetLayerBase layer)
+        {
+            AssetLayerDrawings drawings;
+            if (!_assetLayerDrawings.TryGetValue(layer, out drawings))
+            {
+                drawings = new AssetLayerDrawings(layer);
+                drawings.VisualComponentsChangedEvent += OnLayerComponentsChanged;
+                drawings.VisualComponentItemChangedEvent += OnLayerItemChanged;
+                _assetLayerDrawings.Add(layer, drawings);
+            }
+            return drawings;
+        }
+
+        private void DropLeftAssetLayers()
+        {
+            var present = new HashSet<VisualAssetLayerBase>(_assetCollections.AssetCollections.Values.SelectMany(l => l));
+            foreach (var gone in _assetLayerDrawings.Keys.Where(l => !present.Contains(l)).ToList())
+            {
+                _assetLayerDrawings[gone].Detach();
+                _assetLayerDrawings.Remove(gone);
+            }
+        }
+
+        /// <summary>
         /// Collects the drawings again, bottom layer first; the region box goes on top.
         /// </summary>
         public void GenerateVisualComponents()
         {
             var removed = new List<IVisualComponent>(_components);
             _components.Clear();
+            DropLeftAssetLayers();
             foreach (var layer in LayersInZOrder())
             {
                 for (int i = 0; i < layer.VisualComponentCount; i++)
