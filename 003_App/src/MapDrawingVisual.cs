@@ -73,7 +73,7 @@ public sealed class MapDrawingVisual : DrawingVisualComponentAsset
     {
         // Called before mapAsset is assigned, so the base constructor and this call cannot rely on
         // that field.
-        DrawHitVisual(true);
+        Visibility(true);
         this.mapAsset = mapAsset;
     }
 

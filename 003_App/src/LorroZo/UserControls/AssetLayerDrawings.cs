@@ -58,6 +58,16 @@ namespace LorroZo.UserControls
                 return new PolygonOverlayVisual((SegmentViewModelAdapter)item);
             if (item is PolyLineNodeViewModel)
                 return new NodeHighlightVisual((PolyLineNodeViewModel)item);
+            if (item is ComponentViewModel)
+                return new VectorComponentVisual((ComponentViewModel)item);
+            if (item is VisualAssetTrackAsset)
+                return new TrackLineVisual((VisualAssetTrackAsset)item);
+            if (item is VisualAssetProjectAsset)
+                return new ProjectExtentVisual((VisualAssetProjectAsset)item);
+            if (item is MapNode)
+                return new MapDrawingVisual((MapNode)item);
+            if (item is MapDocument)
+                return new MapAreaVisual((MapDocument)item);
             return null;
         }
 
