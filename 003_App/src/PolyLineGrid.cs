@@ -1,11 +1,13 @@
+using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Point = LorroZo.Core.Geo.Geometry.Point;
 
 /// <summary>
 /// The nodes of a polyline sorted for snapping: rows keyed by latitude, each row keyed by
-/// longitude. Nodes at the same position share one entry.
+/// longitude. Nodes at the same position share one entry. Enumerated, it gives the nodes row by row.
 /// </summary>
-public sealed class PolyLineGrid
+public sealed class PolyLineGrid : IEnumerable<Point>
 {
     private readonly SortedList<double, SortedList<double, Point>> grid = new SortedList<double, SortedList<double, Point>>();
 
@@ -36,5 +38,15 @@ public sealed class PolyLineGrid
         row.Remove(point.Longitude);
         if (row.Count == 0)
             grid.Remove(point.Latitude);
+    }
+
+    public IEnumerator<Point> GetEnumerator()
+    {
+        return grid.Values.SelectMany(row => row.Values).GetEnumerator();
+    }
+
+    IEnumerator IEnumerable.GetEnumerator()
+    {
+        return GetEnumerator();
     }
 }

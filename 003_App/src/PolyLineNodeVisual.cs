@@ -60,7 +60,7 @@ public sealed class PolyLineNodeVisual : DrawingVisualComponentAsset
                 if (upperLongKey != -1)
                 {
                     var pl = _polyline.PolyLineNodeGrid.Grid[_polyline.PolyLineNodeGrid.Grid.Keys[i]][upperLongKey];
-                    return _polyline.AssetCollection.GetTrackMouseOverInformationFromPoint(_polyline, pl);
+                    return _polyline.AssetCollection.SetMouseOverPoint(_polyline, pl);
                 }
             }
         }

@@ -26,7 +26,7 @@ public sealed class TrackPointHeatmapVisual : DrawingVisualComponentAsset
 	{
 		_viewModel = asset.Options;
 		_overlayItem = asset;
-		EnableRendering(true);
+		Visibility(true);
 	}
 
 	private DepthSample FindNearest(System.Windows.Point mouse_pos)

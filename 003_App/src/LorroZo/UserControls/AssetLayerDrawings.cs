@@ -58,6 +58,12 @@ namespace LorroZo.UserControls
                 return new PolygonOverlayVisual((SegmentViewModelAdapter)item);
             if (item is PolyLineNodeViewModel)
                 return new NodeHighlightVisual((PolyLineNodeViewModel)item);
+            if (item is SonarOverlayItem)
+                return new TrackPointHeatmapVisual((SonarOverlayItem)item);
+            if (item is PolyLineAsset2)
+                return new PolyLineNodeVisual((PolyLineAsset2)item);
+            if (item is EditingPointViewModel)
+                return new EditingPointVisual((EditingPointViewModel)item);
             if (item is ComponentViewModel)
                 return new VectorComponentVisual((ComponentViewModel)item);
             if (item is VisualAssetTrackAsset)
