@@ -60,11 +60,19 @@ public sealed class ImageExtentReader
     /// row counts down from the north edge. At zoom 1, column 0 row 0 spans longitude -180 to 0 and
     /// latitude 0 to about 85.05.
     /// </summary>
-    public GeographicExtent TileExtent(int column, int row, int zoom)
+    public static GeographicExtent TileExtent(int column, int row, int zoom)
     {
         double s = Math.PI - ((2.0 * Math.PI * row) / Math.Pow(2, zoom));
         double v = Math.PI - ((2.0 * Math.PI * (row + 1)) / Math.Pow(2, zoom));
         return new GeographicExtent { MinLongitude = column / Math.Pow(2, zoom) * 360.0 - 180, MaxLatitude = 180.0 / Math.PI * Math.Atan(Math.Sinh(s)), MaxLongitude = (column + 1) / Math.Pow(2, zoom) * 360.0 - 180, MinLatitude = 180.0 / Math.PI * Math.Atan(Math.Sinh(v)) };
+    }
+    /// <summary>
+    /// The zoom level under which the tile database keeps a tile of the column at the zoom: the
+    /// database numbers its levels as the tile grid does, whatever the column.
+    /// </summary>
+    public static int ConvertZoomLevel(int column, int zoom)
+    {
+        return zoom;
     }
     private GeographicExtent ReadExtent()
     {

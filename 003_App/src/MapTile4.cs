@@ -18,6 +18,14 @@ public abstract class MapTile4
     public int ZoomLevel { get; }
 
     /// <summary>
+    /// The ground the tile covers, from its column, row and zoom level.
+    /// </summary>
+    public LorroZo.Core.Geo.Geometry.GeographicExtent GetExtent()
+    {
+        return ImageExtentReader.TileExtent(TileX, TileY, ZoomLevel);
+    }
+
+    /// <summary>
     /// The tile that holds the position at the zoom level; at zoom 1, longitude 0 and latitude 0
     /// fall in column 1, row 1.
     /// </summary>

@@ -40,7 +40,7 @@ public sealed class RasterMapLayerVisual : DrawingVisualComponentAsset
             if (_polygonCache.GetPolygons() != null)
             {
                 var optimizedPolygon =
-                    _polygonCache.GetBestFitPolygon(layerCanvas.CurrentExtent().Height, layerCanvas.RenderSize.Height,
+                    _polygonCache.GetGeometryForScale(layerCanvas.CurrentExtent().Height, layerCanvas.RenderSize.Height,
                         _asset.ForImageExport);
 
                 var centerPoint = layerCanvas.GeoToScreen(optimizedPolygon.GetExtent().Center.Longitude,
@@ -56,7 +56,7 @@ public sealed class RasterMapLayerVisual : DrawingVisualComponentAsset
 
                 // The chosen polygon's geometry is moved to screen space using its center and
                 // north-west corner before it becomes the clip.
-                optimizedPolygon.GetOwner().TransformPoints((Point)centerPoint, (Point)westPoint);
+                optimizedPolygon.GetOwner().UpdateTransform((Point)centerPoint, (Point)westPoint);
                 dc.PushClip(optimizedPolygon.GetGeometry());
             }
 

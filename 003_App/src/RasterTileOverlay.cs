@@ -123,8 +123,9 @@ public sealed class RasterTileOverlay
                     System.Windows.Application.Current.MainWindow.Dispatcher);
                 timer.Start();
             }
-            // The extent is stored as a clone and compared on the next render.
-            lastExtent = bounds.CurrentExtent().Clone();
+            // The extent is stored as a clone and compared on the next render; with none shown
+            // there is nothing to clone.
+            lastExtent = bounds.CurrentExtent()?.Clone();
             previousSize = bounds.RenderSize;
         }
 

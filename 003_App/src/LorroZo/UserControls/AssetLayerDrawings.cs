@@ -48,6 +48,8 @@ namespace LorroZo.UserControls
         {
             if (item is VisualAssetWaypoint)
                 return new WaypointVisual((VisualAssetWaypoint)item);
+            if (item is BackgroundImageLayerViewModel)
+                return new BackgroundLayerVisual((BackgroundImageLayerViewModel)item);
             if (item is VisualAssetBackgroundImage)
                 return new GeoImageVisual((VisualAssetBackgroundImage)item);
             if (item is TrackPointMenuItem)
@@ -58,6 +60,10 @@ namespace LorroZo.UserControls
                 return new PolygonOverlayVisual((SegmentViewModelAdapter)item);
             if (item is PolyLineNodeViewModel)
                 return new NodeHighlightVisual((PolyLineNodeViewModel)item);
+            if (item is ImageExportContext)
+                return new ImageMapLayerVisual((ImageExportContext)item, ((ImageExportContext)item).ForImageExport);
+            if (item is RasterMapLayerExportContext)
+                return new RasterMapLayerVisual((RasterMapLayerExportContext)item);
             if (item is SonarOverlayItem)
                 return new TrackPointHeatmapVisual((SonarOverlayItem)item);
             if (item is PolyLineAsset2)

@@ -49,6 +49,16 @@ namespace LorroZo.UserControls.GeoPlotter.DrawingVisuals
             Visible = visible;
         }
 
+        /// <summary>
+        /// Set for a drawing that is to follow every change of the view, such as a layer of tiles.
+        /// </summary>
+        public bool KeepInSyncWithView { get; private set; }
+
+        public void SetKeepInSyncWithView(bool keep)
+        {
+            KeepInSyncWithView = keep;
+        }
+
         public void SetSelectable(bool selectable)
         {
             _asset.CanSelect = selectable;
