@@ -24,6 +24,8 @@ namespace LorroZo.UserControls
         private readonly AssetCollectionSet _assetCollections;
         private readonly SortedDictionary<int, List<IVisualProvider>> _visualLayers = new SortedDictionary<int, List<IVisualProvider>>();
         private readonly Dictionary<VisualAssetLayerBase, AssetLayerDrawings> _assetLayerDrawings = new Dictionary<VisualAssetLayerBase, AssetLayerDrawings>();
+        private readonly WeakEventListener<EventArgs> _settingsListener;
+        private MapViewModel _backgroundMap;
         private readonly List<IVisualComponent> _components = new List<IVisualComponent>();
         private readonly Stack<eVisualPlotterMouseMode> _mouseModes = new Stack<eVisualPlotterMouseMode>();
         private readonly Dictionary<object, DispatcherTimer> _timers = new Dictionary<object, DispatcherTimer>();
@@ -80,7 +82,30 @@ namespace LorroZo.UserControls
                 GeoPlotterVisualSelectionComplete += _selectionManager.HandleExtentSelected;
             }
             _assetCollections.LayersChanged += (s, e) => GenerateVisualComponents();
+            // Held in a field: the hub keeps its listeners weakly.
+            _settingsListener = new WeakEventListener<EventArgs>((s, e) => UpdateBackgroundMap());
+            GlobalEventHub.Register2(_settingsListener);
+            UpdateBackgroundMap();
             GenerateVisualComponents();
+        }
+
+        /// <summary>
+        /// The online map of the default map source lies under every layer while this map shows a
+        /// background map and the "Show background map" setting is on.
+        /// </summary>
+        private void UpdateBackgroundMap()
+        {
+            bool show = _showBackgroundMap && SettingsStore.ShowBackgroundMap;
+            if (show && _backgroundMap == null)
+            {
+                _backgroundMap = new MapViewModel();
+                AddVisualLayer(int.MinValue, _backgroundMap);
+            }
+            else if (!show && _backgroundMap != null)
+            {
+                RemoveVisualLayer(_backgroundMap);
+                _backgroundMap = null;
+            }
         }
 
         public GeoPlotterVisualProvider(AssetCollectionSet assetCollections, bool selectable, bool showBackgroundMap = true)
@@ -497,7 +522,7 @@ namespace LorroZo.UserControls
 
         public bool ShowMeasureHeight { get { return _showMeasureHeight; } set { _showMeasureHeight = value; OnPropertyChanged("ShowMeasureHeight"); } }
 
-        public bool ShowBackgroundMap { get { return _showBackgroundMap; } set { _showBackgroundMap = value; OnPropertyChanged("ShowBackgroundMap"); } }
+        public bool ShowBackgroundMap { get { return _showBackgroundMap; } set { _showBackgroundMap = value; UpdateBackgroundMap(); OnPropertyChanged("ShowBackgroundMap"); } }
 
         public bool KeepBoatInView { get { return _keepBoatInView; } set { _keepBoatInView = value; OnPropertyChanged("KeepBoatInView"); } }
 
