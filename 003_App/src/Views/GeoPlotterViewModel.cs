@@ -50,6 +50,7 @@ namespace Views
             VisualProvider = new GeoPlotterVisualProvider(_assets, true, 2, false, default(Color?), true, true)
             {
                 ShowCrop = true,
+                ShowDropPin = true,
                 ContextMenuGenerator = new TrackContextMenuGenerator(this)
             };
             // The region select toolbar opens only when a finished selection holds at least one

@@ -36,6 +36,7 @@ namespace Views
                 ShowGenerateMap = true,
                 ShowDraw = true,
                 ShowCrop = true,
+                ShowDropPin = true,
                 ContextMenuGenerator = new ContextMenuBuilder(this)
             };
             mapLayerViewModelDisplayManager = new MapLayerListController(VisualProvider, assetCollections, VisualProvider.SelectionManager, UndoManager, null);

@@ -92,7 +92,8 @@ namespace Views
             Color? selectionColor = default(Color?);
             this.VisualProvider = new GeoPlotterVisualProvider(this.assets, true, 2, false, selectionColor, true, false)
             {
-                ShowCalibrate = !backgroundImage.Tiled
+                ShowCalibrate = !backgroundImage.Tiled,
+                ShowDropPin = true
             };
             this.VisualProvider.ContextMenuGenerator = new AssetContextMenuGenerator(this);
             // This is created after VisualProvider because it needs the provider's

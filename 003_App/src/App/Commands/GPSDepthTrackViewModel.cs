@@ -41,7 +41,7 @@ namespace LorroZo.ViewModels
         {
             Model = track;
             _layers = new AssetCollectionSet();
-            VisualProvider = new LorroZo.UserControls.GeoPlotterVisualProvider(_layers, true, 2, false, null) { ShowCrop = true };
+            VisualProvider = new LorroZo.UserControls.GeoPlotterVisualProvider(_layers, true, 2, false, null) { ShowCrop = true, ShowDropPin = true };
             track_point_display_vm = new TrackPointsViewModel(track, UndoManager, VisualProvider, PaletteFactory.DefaultTrackPalette, _layers, null);
             _layers.Add(50, track_point_display_vm.visual_asset_collection_trackpoints);
             _waypoint_viewmodel_manager = new WaypointLayerViewModel(_layers, 900, VisualProvider.SelectionManager, false);
