@@ -211,8 +211,9 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
     {
         foreach (NamedRecord collection in collections)
         {
-            // Only the collection row is deleted here. Its waypoint, note and image rows are not
-            // touched by this statement.
+            // The collection's waypoint rows go with it; their note and image rows stay, as they do
+            // when a waypoint is deleted.
+            DeleteWaypoints((collection as LorroZo.Models.WaypointCollection).Waypoints.ToList());
             Database.ExecuteNonQuery($@"DELETE FROM waypoint_waypoint_collections WHERE Id = ""{(collection as LorroZo.Models.WaypointCollection).Id}""", false);
         }
     }
@@ -286,7 +287,7 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
                                 while (innerCmdReader.Read())
                                 {
                                     // Only the id and time are loaded. The image content lives in
-                                    // the workspace images folder as img<Id>.jpg, written by
+                                    // the workspace images folder as Layer_<Id>.jpg, written by
                                     // InsertImage.
                                     PhotoItem image =
                                         new PhotoItem(null)
@@ -544,7 +545,7 @@ internal sealed class WaypointCollectionRepository : RepositoryBase
         // returned.
         try
         {
-            string folderName = $"img{waypointImage.Id}.jpg";
+            string folderName = $"Layer_{waypointImage.Id}.jpg";
 
             Directory.CreateDirectory(WorkspaceManager.Instance.CurrentWorkspaceDirectory + @"\images");
 
