@@ -1,24 +1,24 @@
-using System;
 using System.Collections.Generic;
+using System.Linq;
+using LorroZo.Core.Geo.Geometry;
+using LorroZo.UserControls;
 
 /// <summary>
 /// The layers drawn on one map, keyed by z-order: lower keys draw first, and layers that share a
-/// key draw in the order they were added.
+/// key draw in the order they were added. Each layer is drawn through the drawings of its items
+/// (AssetLayerDrawings), kept here; the set itself gives them all as one visual layer, and tells
+/// when they change.
 /// </summary>
-public sealed class AssetCollectionSet
+public class AssetCollectionSet : ViewModelBase2, IVisualProvider
 {
     private readonly SortedDictionary<int, List<VisualAssetLayerBase>> _assetCollections = new SortedDictionary<int, List<VisualAssetLayerBase>>();
+    private readonly Dictionary<VisualAssetLayerBase, AssetLayerDrawings> _drawings = new Dictionary<VisualAssetLayerBase, AssetLayerDrawings>();
+    private List<IVisualComponent> _components;
 
     public SortedDictionary<int, List<VisualAssetLayerBase>> AssetCollections
     {
         get { return _assetCollections; }
     }
-
-    /// <summary>
-    /// Raised after a layer is added or removed, so the maps drawing the set collect their drawings
-    /// again.
-    /// </summary>
-    public event EventHandler LayersChanged;
 
     public void Add(int zOrder, VisualAssetLayerBase layer)
     {
@@ -29,7 +29,7 @@ public sealed class AssetCollectionSet
             _assetCollections.Add(zOrder, layers);
         }
         layers.Add(layer);
-        LayersChanged?.Invoke(this, EventArgs.Empty);
+        GenerateVisualComponents();
     }
 
     public void Remove(VisualAssetLayerBase layer)
@@ -40,9 +40,86 @@ public sealed class AssetCollectionSet
             {
                 if (pair.Value.Count == 0)
                     _assetCollections.Remove(pair.Key);
-                LayersChanged?.Invoke(this, EventArgs.Empty);
+                AssetLayerDrawings drawings;
+                if (!_assetCollections.Values.Any(l => l.Contains(layer)) && _drawings.TryGetValue(layer, out drawings))
+                {
+                    drawings.Detach();
+                    _drawings.Remove(layer);
+                }
+                GenerateVisualComponents();
                 return;
             }
         }
     }
+
+    /// <summary>
+    /// The drawings of a layer of the set, made on first use.
+    /// </summary>
+    public AssetLayerDrawings DrawingsOf(VisualAssetLayerBase layer)
+    {
+        AssetLayerDrawings drawings;
+        if (!_drawings.TryGetValue(layer, out drawings))
+        {
+            drawings = new AssetLayerDrawings(layer);
+            drawings.VisualComponentsChangedEvent += (s, e) => GenerateVisualComponents();
+            drawings.VisualComponentItemChangedEvent += (s, e) => VisualComponentItemChangedEvent?.Invoke(this, e);
+            _drawings.Add(layer, drawings);
+        }
+        return drawings;
+    }
+
+    /// <summary>
+    /// The drawings of all layers, bottom first, collected when next asked for.
+    /// </summary>
+    private List<IVisualComponent> Components
+    {
+        get
+        {
+            if (_components == null)
+            {
+                _components = _assetCollections.Values.SelectMany(l => l).SelectMany(layer =>
+                {
+                    var drawings = DrawingsOf(layer);
+                    return Enumerable.Range(0, drawings.VisualComponentCount).Select(drawings.GetVisualComponent);
+                }).ToList();
+            }
+            return _components;
+        }
+    }
+
+    /// <summary>
+    /// Tells the maps drawing the set that its drawings are to be collected again.
+    /// </summary>
+    public void GenerateVisualComponents()
+    {
+        _components = null;
+        VisualComponentsChangedEvent?.Invoke(this, new AssetsChangedEventArgs((ICollection<IVisualComponent>)null, null));
+    }
+
+    public int VisualComponentCount => Components.Count;
+
+    public IVisualComponent GetVisualComponent(int index)
+    {
+        return Components[index];
+    }
+
+    public bool ExtentProvider => true;
+
+    /// <summary>
+    /// The union of the extents of the layers flagged as extent providers, or null.
+    /// </summary>
+    public GeographicExtent Extent
+    {
+        get
+        {
+            GeographicExtent extent = null;
+            foreach (var layer in _assetCollections.Values.SelectMany(l => l).Where(l => l.ExtentProvider && l.Extent != null))
+                extent = extent == null ? layer.Extent.Clone() : extent.Union(layer.Extent);
+            return extent;
+        }
+    }
+
+    public VisualComponentItemChangedEvent VisualComponentItemChangedEvent { get; set; }
+
+    public VisualComponentsChangedEvent VisualComponentsChangedEvent { get; set; }
 }

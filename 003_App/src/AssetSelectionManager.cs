@@ -9,7 +9,7 @@ using LorroZo.Core.Geo.Geometry;
 /// Keeps one single selection (SelectedAsset) and a separate multi-selection list, and raises one
 /// change event for both.
 /// </summary>
-public sealed class AssetSelectionManager
+public sealed class AssetSelectionManager : System.ComponentModel.INotifyPropertyChanged
 {
     private EventHandler<ItemSelectionArgs> e_AssetChanged;
     private WaypointLayerViewModel m_WaypointViewModelManager;
@@ -271,8 +271,14 @@ public sealed class AssetSelectionManager
             }
         }
     }
+    /// <summary>
+    /// Each selection change is also told as a change of SelectedAsset.
+    /// </summary>
+    public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
     protected void RaiseSelectionChanged()
     {
+        PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(SelectedAsset)));
         // Copied to a local so an unsubscribe on another thread cannot null the handler between
         // the check and the call.
         EventHandler<ItemSelectionArgs> handler = e_AssetChanged;

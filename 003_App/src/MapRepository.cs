@@ -40,6 +40,49 @@ internal sealed class MapRepository : RepositoryBase
         return mapId;
     }
 
+    /// <summary>
+    /// Stores the map's groups as they are now in place of those stored before, with their paths.
+    /// </summary>
+    public void UpdateGroups(UserMap map)
+    {
+        using (var connection = new SQLiteConnection(Database.dbConnection, true))
+        {
+            connection.Open();
+            using (var command = new SQLiteCommand(DeleteGroupsSql, connection))
+            {
+                command.Parameters.AddWithValue("@id", map.Id);
+                command.ExecuteNonQuery();
+            }
+            foreach (var group in map.Groups)
+            {
+                InsertGroup(connection, map.Id, group);
+            }
+        }
+    }
+
+    public void UpdateName(UserMap map)
+    {
+        using (var connection = new SQLiteConnection(Database.dbConnection, true))
+        {
+            connection.Open();
+            using (var command = new SQLiteCommand("UPDATE UserMaps SET Name = @name WHERE Id = @id", connection))
+            {
+                command.Parameters.AddWithValue("@name", map.Name);
+                command.Parameters.AddWithValue("@id", map.Id);
+                command.ExecuteNonQuery();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Removes a map's groups, paths and the paths' polylines; the map's row stays.
+    /// </summary>
+    private const string DeleteGroupsSql =
+        "DELETE FROM PolyLinePoints WHERE polyLineId IN (SELECT PolyLineId FROM UserMapPaths WHERE GroupId IN (SELECT Id FROM UserMapGroups WHERE UserMapId = @id)); " +
+        "DELETE FROM PolyLines WHERE id IN (SELECT PolyLineId FROM UserMapPaths WHERE GroupId IN (SELECT Id FROM UserMapGroups WHERE UserMapId = @id)); " +
+        "DELETE FROM UserMapPaths WHERE GroupId IN (SELECT Id FROM UserMapGroups WHERE UserMapId = @id); " +
+        "DELETE FROM UserMapGroups WHERE UserMapId = @id; ";
+
     private void InsertGroup(SQLiteConnection connection, long mapId, MapPath group)
     {
         var style = group.AT5Style ?? new LineStyle2();
@@ -60,6 +103,7 @@ internal sealed class MapRepository : RepositoryBase
             command.ExecuteNonQuery();
         }
         long groupId = connection.LastInsertRowId;
+        group.Id = groupId;
 
         // A path of a plain group is its own outline, with its depth as both depths.
         var areas = group is SurveyTrack
@@ -202,12 +246,7 @@ internal sealed class MapRepository : RepositoryBase
             connection.Open();
             foreach (var record in records)
             {
-                using (var command = new SQLiteCommand(
-                    "DELETE FROM PolyLinePoints WHERE polyLineId IN (SELECT PolyLineId FROM UserMapPaths WHERE GroupId IN (SELECT Id FROM UserMapGroups WHERE UserMapId = @id)); " +
-                    "DELETE FROM PolyLines WHERE id IN (SELECT PolyLineId FROM UserMapPaths WHERE GroupId IN (SELECT Id FROM UserMapGroups WHERE UserMapId = @id)); " +
-                    "DELETE FROM UserMapPaths WHERE GroupId IN (SELECT Id FROM UserMapGroups WHERE UserMapId = @id); " +
-                    "DELETE FROM UserMapGroups WHERE UserMapId = @id; " +
-                    "DELETE FROM UserMaps WHERE Id = @id", connection))
+                using (var command = new SQLiteCommand(DeleteGroupsSql + "DELETE FROM UserMaps WHERE Id = @id", connection))
                 {
                     command.Parameters.AddWithValue("@id", record.Id);
                     command.ExecuteNonQuery();

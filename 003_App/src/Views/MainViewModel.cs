@@ -93,6 +93,10 @@ namespace Views
             {
                 return new SidescanMosaicViewModel((SidescanMosaic)model);
             }
+            if (model is UserMap)
+            {
+                return new App.Commands.MapViewModel((UserMap)model);
+            }
             return null;
         }
 

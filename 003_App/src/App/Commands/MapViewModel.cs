@@ -8,15 +8,17 @@ using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using LorroZo.Core.Geo.Geometry;
+using LorroZo.UserControls;
+using Views;
 
 namespace App.Commands
 {
     /// <summary>
-    /// Holds one user map: its groups, two layer stacks drawn by one BackgroundMapViewModel, and
+    /// Holds one user map: its groups, two layer stacks drawn by one GeoPlotterVisualProvider, and
     /// the path editor for the item being edited. Editing an item turns drawing on, and ending the
     /// edit turns it off.
     /// </summary>
-    public sealed class MapViewModel : ViewModelBase, IContextMenuProvider, IMapEntity
+    public sealed class MapViewModel : ViewModelBase3, IMenuProvider, IDisplayable
     {
         
         LorroZo.Models.UserMap _Model;
@@ -29,9 +31,9 @@ namespace App.Commands
 
         PathEditor _EditingPath;
         ItemModel _editingcomponent;
-        LayerStack _visual_layer_visual_area_assets;
-        LayerStack _visual_layer_visual_line_assets;
-        BackgroundMapViewModel _visual_provider;
+        AssetCollectionSet _visual_layer_visual_area_assets;
+        AssetCollectionSet _visual_layer_visual_line_assets;
+        GeoPlotterVisualProvider _visual_provider;
         UndoRedoManager _UndoManager;
 
         private readonly WeakEventListener<PlotterMouseEventArgs> _mouseDownListener;
@@ -46,17 +48,17 @@ namespace App.Commands
         public MapViewModel(LorroZo.Models.UserMap model)
         {
             Model = model;
-            visual_layer_visual_area_assets = new LayerStack();
+            visual_layer_visual_area_assets = new AssetCollectionSet();
             // This first touch of ImageAggregator creates it from the workspace's background
             // images.
-            ImageOverlayLayer overlay = new ImageOverlayLayer(ImageAggregator.Assets, null, false);
+            VisualAssetCollection overlay = new VisualAssetCollection(ImageAggregator.Assets, null, false);
             overlay.ExtentProvider = false;
-            visual_layer_visual_area_assets.AddLayer(10, overlay);
-            visual_layer_visual_line_assets = new LayerStack();
-            List<LayerStack> layers = new List<LayerStack>();
+            visual_layer_visual_area_assets.Add(10, overlay);
+            visual_layer_visual_line_assets = new AssetCollectionSet();
+            List<AssetCollectionSet> layers = new List<AssetCollectionSet>();
             layers.Add(visual_layer_visual_line_assets);
             layers.Add(visual_layer_visual_area_assets);
-            BackgroundMapViewModel provider = new BackgroundMapViewModel(new LayerCollection(layers), true, 2, false, null);
+            GeoPlotterVisualProvider provider = new GeoPlotterVisualProvider(new LayerCollection(layers), true, 2, false, null);
             provider.ShowCrop = true;
             provider.ShowDraw = true;
             provider.ShowDropPin = true;
@@ -65,12 +67,12 @@ namespace App.Commands
             VisualProvider.AddVisualLayer(110, visual_layer_visual_line_assets);
             // The multi-selection manager gets this same waypoint manager, so both work on
             // waypoints in the line stack.
-            _WaypointViewModelManager = new WaypointLayerViewModel(visual_layer_visual_line_assets, 300, VisualProvider.SelectionManager, false, null);
-            VisualProvider.SelectionManager.MultiSelectionManager.WaypointViewModelManager = _WaypointViewModelManager;
-            VisualProvider.ContextMenuGenerator = new MapContextMenuGenerator(this, VisualProvider.SelectionManager);
+            _WaypointViewModelManager = new WaypointLayerViewModel(visual_layer_visual_line_assets, 300, VisualProvider.SelectionManager, false);
+            VisualProvider.SelectionManager.WaypointViewModelManager = _WaypointViewModelManager;
+            VisualProvider.ContextMenuGenerator = new AssetContextMenuGenerator(this);
             VisualProvider.SelectionManager.PropertyChanged += new PropertyChangedEventHandler(SelectionManager_PropertyChanged);
-            VisualProvider.GeoPlotterVisualPinDropped += new PinDroppedHandler(WaypointViewModelManager.OnPinDropped);
-            foreach (GroupData group in model.Groups)
+            VisualProvider.GeoPlotterVisualPinDropped += new ItemEventHandler(WaypointViewModelManager.OnNewWaypointRequested);
+            foreach (MapPath group in model.Groups)
             {
                 MapGroups.Add(MapGroup.Create(group, this));
             }
@@ -155,7 +157,7 @@ namespace App.Commands
             }
         }
 
-        public LayerStack visual_layer_visual_area_assets
+        public AssetCollectionSet visual_layer_visual_area_assets
         {
             get
             {
@@ -167,7 +169,7 @@ namespace App.Commands
             }
         }
 
-        public LayerStack visual_layer_visual_line_assets
+        public AssetCollectionSet visual_layer_visual_line_assets
         {
             get
             {
@@ -179,7 +181,7 @@ namespace App.Commands
             }
         }
 
-        public BackgroundMapViewModel VisualProvider
+        public GeoPlotterVisualProvider VisualProvider
         {
             get
             {
@@ -383,7 +385,7 @@ namespace App.Commands
         /// <summary>
         /// Returns the tree items of the first group that holds the asset, or null when none does.
         /// </summary>
-        public IList<object> FindGroupItems(VisualAsset asset)
+        public IList<object> FindGroupItems(SelectableItem asset)
         {
             foreach (var v in MapGroups)
             {
@@ -413,24 +415,24 @@ namespace App.Commands
         /// changed. Depth and path type carry over, and epsilon is recorded as the simplified
         /// level.
         /// </summary>
-        internal void SimplifyPath(BaseLine line, double epsilon)
+        internal void SimplifyPath(GpsDepthPath line, double epsilon)
         {
-            BaseLine line2 = new BaseLine(DouglasPeukerReductionAlgorithm.Reduce(new List<PathPoint>(line.Path), epsilon), line.Depth_cm, 0L);
+            GpsDepthPath line2 = new GpsDepthPath(PointSimplifier.Simplify(new List<CoordinateRecord>(line.Path), epsilon), line.Depth_cm, 0L);
             
             line2.PathType = line.PathType;
             line2.SimplifiedLevel = epsilon;
         }
 
         /// <summary>
-        /// Every element must be a BaseLine, because the foreach cast throws otherwise. Lines
+        /// Every element must be a GpsDepthPath, because the foreach cast throws otherwise. Lines
         /// already simplified at epsilon or higher are skipped, so repeating the same tolerance
         /// does nothing.
         /// </summary>
-        internal void SimplifyPaths(IEnumerable<PathBase> paths, double epsilon)
+        internal void SimplifyPaths(IEnumerable<TrackBase> paths, double epsilon)
         {
             (Application.Current.MainWindow as MainWindow2).BeginBusy();
             ProgressWindow progressWindow = new ProgressWindow();
-            ProgressViewModel progress = new ProgressViewModel();
+            ProgressReport progress = new ProgressReport();
             progress.OverallPercent = 0d;
             progress.ShowSubTasks = false;
             progress.IsIndeterminate = true;
@@ -442,8 +444,8 @@ namespace App.Commands
             progress.OverallPercent = 0d;
             progressWindow.Show();
 
-            List<BaseLine> lines = new List<BaseLine>();
-            foreach (BaseLine line in paths)
+            List<GpsDepthPath> lines = new List<GpsDepthPath>();
+            foreach (GpsDepthPath line in paths)
             {
                 if (line.SimplifiedLevel < epsilon)
                 {
@@ -451,7 +453,7 @@ namespace App.Commands
                 }
             }
 
-            List<BaseLine> processed = new List<BaseLine>();
+            List<GpsDepthPath> processed = new List<GpsDepthPath>();
             for (int i = 0; i < lines.Count; i++)
             {
                 progress.TaskName = string.Format("Processing {0} / {1}{2}", i + 1, lines.Count, lines.Count == 1 ? string.Empty : "s");
@@ -462,8 +464,8 @@ namespace App.Commands
                 // All the work runs on the UI thread. Pumping here lets the progress window
                 // repaint and take input between lines.
                 PumpDispatcherFrame();
-                List<BaseLine> t = processed;
-                BaseLine shape = new BaseLine(DouglasPeukerReductionAlgorithm.Reduce(new List<PathPoint>(lines[i].Path), epsilon), lines[i].Depth_cm, 0L);
+                List<GpsDepthPath> t = processed;
+                GpsDepthPath shape = new GpsDepthPath(PointSimplifier.Simplify(new List<CoordinateRecord>(lines[i].Path), epsilon), lines[i].Depth_cm, 0L);
                 shape.PathType = lines[i].PathType;
                 shape.SimplifiedLevel = epsilon;
                 t.Add(shape);
@@ -506,7 +508,7 @@ namespace App.Commands
             }
         }
 
-        public LorroZo.Models.GeographicExtent Extent
+        public GeographicExtent Extent
         {
             get
             {
@@ -522,14 +524,14 @@ namespace App.Commands
             }
         }
 
-        #region IContextMenuProvider Members
+        #region IMenuProvider Members
 
         /// <summary>
         /// Menu order: properties, delete, background image submenu, separator, provider commands,
         /// separator, undo navigation. The submenu is empty when the workspace has no background
         /// images.
         /// </summary>
-        public IEnumerable<object> ProvideMenuItems(ContextMenu menu)
+        public IEnumerable<object> ProvideMenuItems()
         {
             List<object> items = new List<object>();
 
@@ -541,7 +543,7 @@ namespace App.Commands
 
             MenuItem itemDeleteArea = new MenuItem();
             itemDeleteArea.Header = ResourceStrings.Lookup(1109261561);
-            itemDeleteArea.Command = new RelayCommand(o => WorkspaceManager.Instance.DeleteModels(new List<NamedRecord>() { Model }, true));
+            itemDeleteArea.Command = new RelayCommand(o => WorkspaceManager.Instance.DeleteAssets(new List<NamedRecord>() { Model }, true));
             itemDeleteArea.Icon = new Image() { Source = new BitmapImage(new System.Uri(ResourceStrings.Lookup(1109242468))), Height = 16, Width = 16 };
             items.Add(itemDeleteArea);
 
@@ -587,7 +589,7 @@ namespace App.Commands
         /// Sets the desired extent of the map to the given extent
         /// </summary>
         /// <param name="extent"></param>
-        private void FloatMapToTopAndZoomTo( LorroZo.Models.GeographicExtent extent)
+        private void FloatMapToTopAndZoomTo( GeographicExtent extent)
         {
 
             // A null extent, or no provider, leaves the view unchanged.

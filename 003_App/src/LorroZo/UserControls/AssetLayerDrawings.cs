@@ -78,6 +78,8 @@ namespace LorroZo.UserControls
                 return new ProjectExtentVisual((VisualAssetProjectAsset)item);
             if (item is MapNode)
                 return new MapDrawingVisual((MapNode)item);
+            if (item is App.Commands.ItemModel)
+                return new UserMapPathVisual((App.Commands.ItemModel)item);
             if (item is MapDocument)
                 return new MapAreaVisual((MapDocument)item);
             return null;

@@ -23,7 +23,6 @@ namespace LorroZo.UserControls
     {
         private readonly AssetCollectionSet _assetCollections;
         private readonly SortedDictionary<int, List<IVisualProvider>> _visualLayers = new SortedDictionary<int, List<IVisualProvider>>();
-        private readonly Dictionary<VisualAssetLayerBase, AssetLayerDrawings> _assetLayerDrawings = new Dictionary<VisualAssetLayerBase, AssetLayerDrawings>();
         private readonly WeakEventListener<EventArgs> _settingsListener;
         private MapViewModel _backgroundMap;
         private readonly List<IVisualComponent> _components = new List<IVisualComponent>();
@@ -81,7 +80,8 @@ namespace LorroZo.UserControls
                 GeoPlotterVisualSelectionChanged += _selectionManager.HandleExtentChanged;
                 GeoPlotterVisualSelectionComplete += _selectionManager.HandleExtentSelected;
             }
-            _assetCollections.LayersChanged += (s, e) => GenerateVisualComponents();
+            _assetCollections.VisualComponentsChangedEvent += OnLayerComponentsChanged;
+            _assetCollections.VisualComponentItemChangedEvent += OnLayerItemChanged;
             // Held in a field: the hub keeps its listeners weakly.
             _settingsListener = new WeakEventListener<EventArgs>((s, e) => UpdateBackgroundMap());
             GlobalEventHub.Register2(_settingsListener);
@@ -172,7 +172,7 @@ namespace LorroZo.UserControls
                 if (_assetCollections.AssetCollections.TryGetValue(key, out assetLayers))
                 {
                     foreach (var layer in assetLayers)
-                        yield return DrawingsOf(layer);
+                        yield return _assetCollections.DrawingsOf(layer);
                 }
                 List<IVisualProvider> visualLayers;
                 if (_visualLayers.TryGetValue(key, out visualLayers))
@@ -184,40 +184,12 @@ namespace LorroZo.UserControls
         }
 
         /// <summary>
-        /// The drawings of an asset layer, made on first use; those of layers that have left the set
-        /// are let go.
-        /// </summary>
-        private AssetLayerDrawings DrawingsOf(VisualAssetLayerBase layer)
-        {
-            AssetLayerDrawings drawings;
-            if (!_assetLayerDrawings.TryGetValue(layer, out drawings))
-            {
-                drawings = new AssetLayerDrawings(layer);
-                drawings.VisualComponentsChangedEvent += OnLayerComponentsChanged;
-                drawings.VisualComponentItemChangedEvent += OnLayerItemChanged;
-                _assetLayerDrawings.Add(layer, drawings);
-            }
-            return drawings;
-        }
-
-        private void DropLeftAssetLayers()
-        {
-            var present = new HashSet<VisualAssetLayerBase>(_assetCollections.AssetCollections.Values.SelectMany(l => l));
-            foreach (var gone in _assetLayerDrawings.Keys.Where(l => !present.Contains(l)).ToList())
-            {
-                _assetLayerDrawings[gone].Detach();
-                _assetLayerDrawings.Remove(gone);
-            }
-        }
-
-        /// <summary>
         /// Collects the drawings again, bottom layer first; the region box goes on top.
         /// </summary>
         public void GenerateVisualComponents()
         {
             var removed = new List<IVisualComponent>(_components);
             _components.Clear();
-            DropLeftAssetLayers();
             foreach (var layer in LayersInZOrder())
             {
                 for (int i = 0; i < layer.VisualComponentCount; i++)
