@@ -148,7 +148,7 @@ public class MapLayerViewModelBase : ViewModelBase2, IGeographicExtentProvider
             new MenuItem
             {
                 Command = new RelayCommand(DuplicateLayerCommand),
-                Header = "_ExportAreas"
+                Header = "_Duplicate"
             },
             CommandIconCatalog.CreateMenuItem(ApplicationCommands.Delete, null),
         };
