@@ -23,6 +23,8 @@ namespace LorroZo.UserControls
     {
         private readonly AssetCollectionSet _assetCollections;
         private readonly SortedDictionary<int, List<IVisualProvider>> _visualLayers = new SortedDictionary<int, List<IVisualProvider>>();
+        private readonly WeakEventListener<EventArgs> _settingsListener;
+        private MapViewModel _backgroundMap;
         private readonly List<IVisualComponent> _components = new List<IVisualComponent>();
         private readonly Stack<eVisualPlotterMouseMode> _mouseModes = new Stack<eVisualPlotterMouseMode>();
         private readonly Dictionary<object, DispatcherTimer> _timers = new Dictionary<object, DispatcherTimer>();
@@ -78,7 +80,32 @@ namespace LorroZo.UserControls
                 GeoPlotterVisualSelectionChanged += _selectionManager.HandleExtentChanged;
                 GeoPlotterVisualSelectionComplete += _selectionManager.HandleExtentSelected;
             }
+            _assetCollections.VisualComponentsChangedEvent += OnLayerComponentsChanged;
+            _assetCollections.VisualComponentItemChangedEvent += OnLayerItemChanged;
+            // Held in a field: the hub keeps its listeners weakly.
+            _settingsListener = new WeakEventListener<EventArgs>((s, e) => UpdateBackgroundMap());
+            GlobalEventHub.Register2(_settingsListener);
+            UpdateBackgroundMap();
             GenerateVisualComponents();
+        }
+
+        /// <summary>
+        /// The online map of the default map source lies under every layer while this map shows a
+        /// background map and the "Show background map" setting is on.
+        /// </summary>
+        private void UpdateBackgroundMap()
+        {
+            bool show = _showBackgroundMap && SettingsStore.ShowBackgroundMap;
+            if (show && _backgroundMap == null)
+            {
+                _backgroundMap = new MapViewModel();
+                AddVisualLayer(int.MinValue, _backgroundMap);
+            }
+            else if (!show && _backgroundMap != null)
+            {
+                RemoveVisualLayer(_backgroundMap);
+                _backgroundMap = null;
+            }
         }
 
         public GeoPlotterVisualProvider(AssetCollectionSet assetCollections, bool selectable, bool showBackgroundMap = true)
@@ -132,8 +159,8 @@ namespace LorroZo.UserControls
         }
 
         /// <summary>
-        /// The layers of both kinds by z-order; at an equal key the asset layers come first. Asset
-        /// layers give drawings when they are visual providers themselves.
+        /// The layers of both kinds by z-order; at an equal key the asset layers come first. An
+        /// asset layer is drawn through the drawings of its items.
         /// </summary>
         private IEnumerable<IVisualProvider> LayersInZOrder()
         {
@@ -144,8 +171,8 @@ namespace LorroZo.UserControls
                 List<VisualAssetLayerBase> assetLayers;
                 if (_assetCollections.AssetCollections.TryGetValue(key, out assetLayers))
                 {
-                    foreach (var layer in assetLayers.OfType<IVisualProvider>())
-                        yield return layer;
+                    foreach (var layer in assetLayers)
+                        yield return _assetCollections.DrawingsOf(layer);
                 }
                 List<IVisualProvider> visualLayers;
                 if (_visualLayers.TryGetValue(key, out visualLayers))
@@ -467,7 +494,7 @@ namespace LorroZo.UserControls
 
         public bool ShowMeasureHeight { get { return _showMeasureHeight; } set { _showMeasureHeight = value; OnPropertyChanged("ShowMeasureHeight"); } }
 
-        public bool ShowBackgroundMap { get { return _showBackgroundMap; } set { _showBackgroundMap = value; OnPropertyChanged("ShowBackgroundMap"); } }
+        public bool ShowBackgroundMap { get { return _showBackgroundMap; } set { _showBackgroundMap = value; UpdateBackgroundMap(); OnPropertyChanged("ShowBackgroundMap"); } }
 
         public bool KeepBoatInView { get { return _keepBoatInView; } set { _keepBoatInView = value; OnPropertyChanged("KeepBoatInView"); } }
 
