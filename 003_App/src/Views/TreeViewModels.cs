@@ -13,7 +13,7 @@ namespace Views
         /// <summary>
         /// A single shared instance, so every view binds to the same five models.
         /// </summary>
-        public static TreeViewModels Instance = new TreeViewModels();
+        public static TreeViewModels Instance { get; } = new TreeViewModels();
 
         public FolderBrowserModel ProjectsTreeViewModel { get; }
         public FolderBrowserModel TracksTreeViewModel { get; }
