@@ -95,7 +95,8 @@ public static class AppState
 
 	public static void SetRecentMapDirectories(BackgroundMapDirectoryCollection value) { Set(nameof(Settings.BackgroundMapDirectories), value); Save(); }
 
-	public static SonarViewerDefaults GetSessionSonarSettings() => Get<SonarViewerDefaults>(nameof(Settings.SonarViewerDefaults));
+	/// <summary>The stored sonar viewer defaults, else those of a new SonarViewerDefaults (the settings window reads each channel's).</summary>
+	public static SonarViewerDefaults GetSessionSonarSettings() => Get<SonarViewerDefaults>(nameof(Settings.SonarViewerDefaults)) ?? new SonarViewerDefaults();
 
 	public static void SetSessionSonarSettings(SonarViewerDefaults value) { Set(nameof(Settings.SonarViewerDefaults), value); Save(); }
 
