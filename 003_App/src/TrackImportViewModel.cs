@@ -10,7 +10,7 @@ internal sealed class TrackImportViewModel : ViewModelBase
     /// <summary>
     /// Starts with the default profile and with a new project sized to the track.
     /// </summary>
-    private GPSSounderProfile selectedGPSProfile = AppState.DefaultProfile();
+    private GPSSounderProfile selectedGPSProfile = AppState.DefaultProfile() ?? new GPSSounderProfile();
     private bool newProject = true;
     private bool sizeProjectToTrack = true;
 
