@@ -225,6 +225,15 @@ public sealed class FolderBrowserModel : ViewModelBase2, IDropTarget, IDragSourc
         get { return FolderTree.GetWorkspaceItems(); }
     }
 
+    /// <summary>
+    /// The tree's rows are out of date: the view reads them again.
+    /// </summary>
+    internal void OnItemsChanged()
+    {
+        OnPropertyChanged(nameof(ItemSource));
+        OnPropertyChanged(nameof(FoldersAsList));
+    }
+
     public ObservableCollection<TreeNodeViewModel> FoldersAsList
     {
         get { return FolderTree.FoldersAsList; }

@@ -19,6 +19,7 @@ public sealed class FolderTreeView
     private WorkspaceFolderNode root;
     private string sortcolumn = "Name";
     private bool descending;
+    private bool outOfDate;
 
     public FolderTreeView(FolderBrowserModel browser, Type assettype)
     {
@@ -28,36 +29,52 @@ public sealed class FolderTreeView
 
     /// <summary>
     /// Asset changes add or drop nodes; a new list of folders (a workspace opened) rebuilds the tree.
+    /// A change only marks the tree out of date and tells the view, which rebuilds it as it reads
+    /// the rows, so building the nodes stays the tree's work and not that of the code adding an asset.
     /// </summary>
     public void Initialize()
     {
-        WorkspaceManager.Instance.WorkspaceAssets[assettype].CollectionChanged += (s, e) => Load();
+        WorkspaceManager.Instance.WorkspaceAssets[assettype].CollectionChanged += (s, e) => MarkOutOfDate();
         WorkspaceManager.Instance.WorkspaceFolders[assettype].CollectionChanged += (s, e) =>
         {
             root = null;
-            Load();
+            MarkOutOfDate();
         };
         Load();
     }
 
+    private void MarkOutOfDate()
+    {
+        outOfDate = true;
+        browser.OnItemsChanged();
+    }
+
+    private void EnsureLoaded()
+    {
+        if (outOfDate)
+            Load();
+    }
+
     public WorkspaceFolderNode GetRoot()
     {
+        EnsureLoaded();
         return root;
     }
 
     public ObservableCollection<TreeNodeViewModel> GetWorkspaceItems()
     {
+        EnsureLoaded();
         return items;
     }
 
     public ObservableCollection<TreeNodeViewModel> FoldersAsList
     {
-        get { return folders; }
+        get { EnsureLoaded(); return folders; }
     }
 
     public TreeNodeViewModel GetItemForModel(NamedRecord asset)
     {
-        return root.FindByModel(asset);
+        return GetRoot().FindByModel(asset);
     }
 
     /// <summary>
@@ -117,6 +134,7 @@ public sealed class FolderTreeView
         }
 
         Refresh();
+        outOfDate = false;
     }
 
     private static IEnumerable<TreeNodeViewModel> Nodes(WorkspaceFolderNode folder)
