@@ -26,7 +26,7 @@ namespace LorroZo.ViewModels.Mosaic
     /// <summary>
     /// ViewModel for managing a SidescanMosaic.
     /// </summary>
-    public sealed class SidescanMosaicViewModel : ViewModelBase3, IDisplayable, IExportable, IMenuProvider
+    public sealed class SidescanMosaicViewModel : ViewModelBase3, IDisplayable, IExportable, IMenuProvider, IVisualProviderHost
     {
 
         SidescanMosaic _Mosaic;

@@ -18,7 +18,7 @@ namespace App.Commands
     /// the path editor for the item being edited. Editing an item turns drawing on, and ending the
     /// edit turns it off.
     /// </summary>
-    public sealed class MapViewModel : ViewModelBase3, IMenuProvider, IDisplayable
+    public sealed class MapViewModel : ViewModelBase3, IMenuProvider, IDisplayable, IVisualProviderHost
     {
         
         LorroZo.Models.UserMap _Model;
