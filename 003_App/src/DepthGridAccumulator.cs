@@ -34,11 +34,10 @@ public sealed class DepthGridAccumulator : DepthOperationBase
         if (!DepthGrid.Extent.Contains(latitude, longitude))
             return;
 
-        // Cell index is the distance from the origin less half a cell, divided by the resolution
-        // and rounded, as gridded_depth_data.lat_lon_to_int_point does; at a resolution of 2 m,
-        // 5 m gives (5 - 1) / 2 = 2 and 4.5 m gives round(1.75) = 2.
-        var x = (int)Math.Round(((DistanceCalculations.distance_from_origin_x_metres(DepthGrid.Origin, longitude)) - DepthGrid.Resolution / 2d) / DepthGrid.Resolution);
-        var y = (int)Math.Round(((DistanceCalculations.distance_from_origin_y_metres(DepthGrid.Origin, latitude)) - DepthGrid.Resolution / 2d) / DepthGrid.Resolution);
+        // The cell is the one gridded_depth_data.lat_lon_to_int_point gives.
+        var cell = DepthGrid.lat_lon_to_int_point(latitude, longitude);
+        var x = cell.X;
+        var y = cell.Y;
 
         if (!DepthGrid.within_bounds(x, y))
             return;
