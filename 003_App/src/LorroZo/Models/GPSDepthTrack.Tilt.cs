@@ -1,4 +1,5 @@
 using System;
+using LorroZo.Core.Utils;
 
 namespace LorroZo.Models
 {
@@ -27,7 +28,7 @@ namespace LorroZo.Models
         /// </summary>
         public void ApplyTilt()
         {
-            double factor = Math.Cos(TiltDegrees * Math.PI / 180.0);
+            double factor = Math.Cos(MathUtils.to_radians(TiltDegrees));
             foreach (var point in _trackPoints)
                 point.SetDepth(point.GetDepth() * factor);
             PointsChanged();
