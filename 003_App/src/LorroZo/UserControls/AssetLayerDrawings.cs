@@ -26,8 +26,6 @@ namespace LorroZo.UserControls
             GenerateVisualComponents();
         }
 
-        public VisualAssetLayerBase Layer => _layer;
-
         /// <summary>
         /// Lets go of the layer, which may outlive this map.
         /// </summary>
