@@ -13,7 +13,7 @@ using System.Windows.Media.Imaging;
 /// folder when it is there and keeping it there when it is fetched, and gives each image to its
 /// tile on the element's thread.
 /// </summary>
-public sealed partial class MapSourceNotifier
+public sealed class MapSourceNotifier
 {
     private readonly ConcurrentQueue<MapTile2> _pending = new ConcurrentQueue<MapTile2>();
     private readonly FrameworkElement _element;
