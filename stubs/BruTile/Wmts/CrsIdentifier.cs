@@ -16,7 +16,7 @@ namespace BruTile.Wmts
 
         public string Identifier { get; }
 
-        /// <summary>The authority is the part before the last colons, the identifier the part after.</summary>
+        /// <summary>Only EPSG codes are read (the authority in any case): the identifier is the part after the last colon.</summary>
         public static bool TryParse(string text, out CrsIdentifier crs)
         {
             crs = default(CrsIdentifier);
