@@ -18,8 +18,6 @@ namespace BruTile.Predefined
         public GlobalSphericalMercator(YAxis yAxis, int minZoomLevel, int maxZoomLevel)
         {
             YAxis = yAxis;
-            MinZoomLevel = minZoomLevel;
-            MaxZoomLevel = maxZoomLevel;
             Resolutions = new Dictionary<string, Resolution>();
             for (int zoom = minZoomLevel; zoom <= maxZoomLevel; zoom++)
             {
@@ -49,12 +47,7 @@ namespace BruTile.Predefined
             {
                 for (int col = minCol; col <= maxCol; col++)
                 {
-                    double minX = col * tileMetres - HalfWorld, maxY = HalfWorld - row * tileMetres;
-                    yield return new TileInfo
-                    {
-                        Index = new TileIndex(col, YAxis == YAxis.TMS ? count - 1 - row : row, levelId),
-                        Extent = new Extent(minX, maxY - tileMetres, minX + tileMetres, maxY)
-                    };
+                    yield return new TileInfo { Index = new TileIndex(col, YAxis == YAxis.TMS ? count - 1 - row : row, levelId) };
                 }
             }
         }
@@ -71,9 +64,5 @@ namespace BruTile.Predefined
         public string Format => "png";
 
         public YAxis YAxis { get; }
-
-        public int MinZoomLevel { get; }
-
-        public int MaxZoomLevel { get; }
     }
 }

@@ -11,7 +11,7 @@ namespace BruTile.Web
 {
     public class HttpTileSource : ITileSource
     {
-        public HttpTileSource(ITileSchema tileSchema, string urlFormatter, IEnumerable<string> serverNodes = null, string apiKey = null, string name = null)
+        public HttpTileSource(ITileSchema tileSchema, string urlFormatter, IEnumerable<string> serverNodes = null, string name = null)
         {
             Schema = tileSchema;
             UrlFormatter = urlFormatter;

@@ -1,5 +1,5 @@
 // Stands in for BruTile's TileIndex and TileInfo (BruTile is not served by any package registry):
-// a tile by its column, row and level id, with the rectangle it covers.
+// a tile by its column, row and level id.
 namespace BruTile
 {
     public struct TileIndex
@@ -21,7 +21,5 @@ namespace BruTile
     public class TileInfo
     {
         public TileIndex Index { get; set; }
-
-        public Extent Extent { get; set; }
     }
 }
