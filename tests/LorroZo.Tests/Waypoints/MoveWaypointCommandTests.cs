@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using LorroZo.Models;
 using LorroZo.Tests.Shell;
@@ -13,10 +12,8 @@ namespace LorroZo.Tests.Waypoints
         public void A_dragged_waypoint_is_stored_where_it_lies_and_undo_stores_it_back_where_the_drag_began()
         {
             var repository = new WaypointCollectionRepository(OpenWorkspaceCollection.Open());
-            var collection = new WaypointCollection { Name = "Lake", TimeZone = TimeZoneInfo.Utc };
-            var waypoint = new Waypoint { Name = "Wreck", Latitude = 60.5, Longitude = 5.25, WaypointSymbol = new WaypointSymbol { OriginalName = "pin" } };
-            collection.AddWaypoint(waypoint);
-            collection.Id = repository.Insert(collection);
+            var collection = WaypointCopyCommandTests.Stored(repository, "Lake", "Wreck");
+            var waypoint = collection.Waypoints.Single();
             var undo = new UndoRedoManager(null);
 
             waypoint.Latitude = 60.75;
