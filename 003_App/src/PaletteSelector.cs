@@ -17,7 +17,8 @@ public sealed class PaletteSelector : ViewModelBase2
     }
 
     /// <summary>
-    /// A new selection also changes the palette settings that the channel views draw with.
+    /// A new selection is also announced as "SelectedPaletteSettings", which a sonar channel's view
+    /// model passes on to its views.
     /// </summary>
     public ColorPalette SelectedPalette
     {
