@@ -1,4 +1,4 @@
-﻿using NMEA;
+using NMEA;
 using LorroZo;
 using LorroZo.Utils;
 using System;
