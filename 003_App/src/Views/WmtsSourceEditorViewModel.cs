@@ -154,7 +154,7 @@ namespace Views
 
         private void AddWMTSSource()
         {
-            var viewModel = new AddWmtsServerData();
+            var viewModel = new WmtsSourceLoader();
             var dlg = new AddWmtsServerDialog
             {
                 Owner = Application.Current.MainWindow,
