@@ -65,7 +65,7 @@ namespace Views
         }
 
         /// <summary>
-        /// The command is enabled only while the product is activated. Save still checks
+        /// The command is enabled only while the product is activated. ApplyChanges still checks
         /// ExportGuard on its own, and each get creates a new command object.
         /// </summary>
         public ICommand WriteFile => new RelayCommand(a => ApplyChanges(), a => LicenseManager.GetIsActivated());
