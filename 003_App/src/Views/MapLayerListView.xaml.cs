@@ -9,11 +9,12 @@ namespace Views
         }
 
         /// <summary>
-        /// The menu is built only when the DataContext is a MapLayerViewModelBase with a display
-        /// manager; otherwise nothing is built and the menu opens unchanged.
+        /// The DataContext is the project's layer list (MapLayerListController, as the Layers panel
+        /// hands it); its menus are built again as one opens, so they follow the selection and the
+        /// workspace's projects.
         /// </summary>
         private void OnContextMenuOpening(object sender, ContextMenuEventArgs e) {
-            if (this.DataContext as MapLayerViewModelBase != null && ((MapLayerViewModelBase)this.DataContext).MapLayerViewModelDisplayManager != null) ((MapLayerViewModelBase)this.DataContext).MapLayerViewModelDisplayManager.InitializeContextMenus();
+            (this.DataContext as MapLayerListController)?.InitializeContextMenus();
         }
     }
 }
