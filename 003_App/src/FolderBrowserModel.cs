@@ -268,8 +268,8 @@ public sealed class FolderBrowserModel : ViewModelBase2, IDropTarget, IDragSourc
             WorkspaceRepository manager = new WorkspaceRepository(WorkspaceManager.Instance.DB);
             // The folder is reloaded by its new ID so the node holds the stored record. With a
             // null parent the node is created but not attached here.
-            long id = manager.UpdateDataSource(folder);
-            folder = manager.SelectItemByID(id) as WorkspaceFolder;
+            long id = manager.Insert(folder);
+            folder = manager.Load(id) as WorkspaceFolder;
             WorkspaceFolderNode wks = FolderTree.CreateTreeItem(folder, null) as WorkspaceFolderNode;
             parent?.AddChild(wks);
         }

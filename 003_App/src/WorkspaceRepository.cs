@@ -30,11 +30,6 @@ public sealed class WorkspaceRepository : RepositoryBase
         return folder.Id;
     }
 
-    public long UpdateDataSource(WorkspaceFolder folder)
-    {
-        return Insert(folder);
-    }
-
     /// <summary>
     /// Throws when no folder has the id.
     /// </summary>
@@ -42,11 +37,6 @@ public sealed class WorkspaceRepository : RepositoryBase
     {
         return LoadWhere("WHERE Id = @Id", id).SingleOrDefault()
             ?? throw new KeyNotFoundException("No workspace folder " + id);
-    }
-
-    public NamedRecord SelectItemByID(long id)
-    {
-        return Load(id);
     }
 
     public override List<NamedRecord> LoadAll(Dictionary<Type, List<NamedRecord>> loaded)
