@@ -11,8 +11,8 @@ namespace LorroZo.Tests.Model
         {
             var db = TestWorkspace.Create();
             var repository = new WorkspaceRepository(db);
-            long id = repository.UpdateDataSource(new WorkspaceFolder(typeof(GPSDepthTrack), "Lake"));
-            var folder = (WorkspaceFolder)repository.SelectItemByID(id);
+            long id = repository.Insert(new WorkspaceFolder(typeof(GPSDepthTrack), "Lake"));
+            var folder = (WorkspaceFolder)repository.Load(id);
             var asset = new WaypointCollection(7);
 
             repository.InsertModels(folder, new List<NamedRecord> { asset });
