@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using LorroZo.Core.Geo.Geometry;
 using LorroZo.UserControls;
@@ -29,7 +30,9 @@ public class AssetCollectionSet : ViewModelBase2, IVisualProvider
             _assetCollections.Add(zOrder, layers);
         }
         layers.Add(layer);
+        layer.PropertyChanged += OnLayerPropertyChanged;
         GenerateVisualComponents();
+        OnPropertyChanged("Extent");
     }
 
     public void Remove(VisualAssetLayerBase layer)
@@ -38,6 +41,7 @@ public class AssetCollectionSet : ViewModelBase2, IVisualProvider
         {
             if (pair.Value.Remove(layer))
             {
+                layer.PropertyChanged -= OnLayerPropertyChanged;
                 if (pair.Value.Count == 0)
                     _assetCollections.Remove(pair.Key);
                 AssetLayerDrawings drawings;
@@ -47,9 +51,19 @@ public class AssetCollectionSet : ViewModelBase2, IVisualProvider
                     _drawings.Remove(layer);
                 }
                 GenerateVisualComponents();
+                OnPropertyChanged("Extent");
                 return;
             }
         }
+    }
+
+    /// <summary>
+    /// A new extent of an extent-giving layer is a new extent of the set.
+    /// </summary>
+    private void OnLayerPropertyChanged(object sender, PropertyChangedEventArgs e)
+    {
+        if (e.PropertyName == "Extent" && ((VisualAssetLayerBase)sender).ExtentProvider)
+            OnPropertyChanged("Extent");
     }
 
     /// <summary>

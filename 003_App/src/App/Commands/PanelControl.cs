@@ -194,6 +194,16 @@ namespace App.Commands
                 {
                     TargetExtent = VisualProvider.DesiredExtent.Clone() as GeographicExtent;
                 }
+                else if (VisualProvider.Extent != null)
+                {
+                    TargetExtent = VisualProvider.Extent.Clone() as GeographicExtent;
+                }
+                else
+                {
+                    // A map with no extent yet shows the world, which is not kept as its displayed
+                    // extent, so the first extent of its assets still frames it.
+                    SetValue(TargetExtentProperty, new GeographicExtent(-180, -75, 180, 80));
+                }
                 VisualProvider.RefreshDrawings();
                 this.InvalidateVisual();
             }
@@ -265,7 +275,7 @@ namespace App.Commands
                 BeginAnimation(TargetExtentProperty, extentAnimation, HandoffBehavior.Compose);
                 TargetExtent = VisualProvider.DesiredExtent.Clone() as GeographicExtent;
             }
-            else if (d.PropertyName == "Extent" && TargetExtent == null)
+            else if (d.PropertyName == "Extent" && VisualProvider.DisplayedExtent == null && VisualProvider.Extent != null)
             {
                 TargetExtent = VisualProvider.Extent.Clone() as GeographicExtent;
             }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -82,6 +83,7 @@ namespace LorroZo.UserControls
             }
             _assetCollections.VisualComponentsChangedEvent += OnLayerComponentsChanged;
             _assetCollections.VisualComponentItemChangedEvent += OnLayerItemChanged;
+            _assetCollections.PropertyChanged += OnLayerPropertyChanged;
             // Held in a field: the hub keeps its listeners weakly.
             _settingsListener = new WeakEventListener<EventArgs>((s, e) => UpdateBackgroundMap());
             GlobalEventHub.Register2(_settingsListener);
@@ -139,6 +141,7 @@ namespace LorroZo.UserControls
             layers.Add(layer);
             layer.VisualComponentsChangedEvent += OnLayerComponentsChanged;
             layer.VisualComponentItemChangedEvent += OnLayerItemChanged;
+            layer.PropertyChanged += OnLayerPropertyChanged;
             GenerateVisualComponents();
         }
 
@@ -155,6 +158,7 @@ namespace LorroZo.UserControls
             }
             layer.VisualComponentsChangedEvent -= OnLayerComponentsChanged;
             layer.VisualComponentItemChangedEvent -= OnLayerItemChanged;
+            layer.PropertyChanged -= OnLayerPropertyChanged;
             GenerateVisualComponents();
         }
 
@@ -209,6 +213,15 @@ namespace LorroZo.UserControls
         private void OnLayerItemChanged(object sender, AssetListEventArgs args)
         {
             VisualComponentItemChangedEvent?.Invoke(this, args);
+        }
+
+        /// <summary>
+        /// A new extent of an extent-giving layer (or of the asset layers) is a new extent of the map.
+        /// </summary>
+        private void OnLayerPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "Extent" && ((IVisualProvider)sender).ExtentProvider)
+                OnPropertyChanged("Extent");
         }
 
         public int VisualComponentCount => _components.Count;
