@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Input;
 
 namespace Views
 {
@@ -13,6 +14,7 @@ namespace Views
         private double latitude;
         private double longitude;
         private bool isOpen;
+        private ICommand addPointCommand;
 
         public CalibrationPopup(BackgroundImageViewModel owner, Point pixelPosition)
         {
@@ -36,6 +38,22 @@ namespace Views
         {
             get { return isOpen; }
             set { isOpen = value; OnPropertyChanged(); }
+        }
+
+        /// <summary>
+        /// Calibrates the image with the clicked pixel at the entered position (longitude as X)
+        /// and closes the popup.
+        /// </summary>
+        public ICommand AddPointCommand
+        {
+            get
+            {
+                return addPointCommand ?? (addPointCommand = new RelayCommand(parameter =>
+                {
+                    owner.AddCalibrationPoint(new ControlPoint(pixelPosition, new Point(Longitude, Latitude)));
+                    IsOpen = false;
+                }));
+            }
         }
     }
 }
