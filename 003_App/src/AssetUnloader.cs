@@ -15,15 +15,15 @@ public sealed class AssetUnloader
     }
 
     /// <summary>
-    /// Null for an asset that holds nothing loaded; a track holds its sonar file, and the tracks
-    /// that use a tide station depend on it.
+    /// Null for an asset that holds nothing loaded; a track holds its sonar file, and the projects
+    /// and mosaics that hold it, and the tracks that use a tide station, depend on them.
     /// </summary>
     public static AssetUnloader GetUnloader(NamedRecord asset)
     {
         if (asset is TideStation station)
             return new AssetUnloader(null, new TideStationTrackUpdater(station));
         var track = asset as GPSDepthTrack;
-        return track != null ? new AssetUnloader(track) : null;
+        return track != null ? new AssetUnloader(track, new TrackRemover(track)) : null;
     }
 
     public void Unload()

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using LorroZo.Database;
@@ -43,6 +44,29 @@ namespace LorroZo.Tests.Shell
             Assert.Equal("Review", new SegmentRepository(database).Load(mosaic.Id).Name);
             Assert.Single(database.GetDataTable("SELECT * FROM SidescanMosaics").Rows.Cast<System.Data.DataRow>());
             assets.Remove(mosaic);
+        }
+
+        /// <summary>
+        /// A project's track list needs WPF's weak events, so only the mosaic runs here.
+        /// </summary>
+        [Fact]
+        public void A_deleted_track_leaves_the_mosaics_that_held_it()
+        {
+            OpenWorkspaceCollection.Open();
+            var track = new GPSDepthTrack(new List<DepthSample>(), DateTimeOffset.UtcNow) { Name = "Run" };
+            var mosaic = new SidescanMosaic(track);
+            var mosaics = WorkspaceManager.Instance.WorkspaceAssets[typeof(SidescanMosaic)];
+            mosaics.Add(mosaic);
+            try
+            {
+                AssetUnloader.GetUnloader(track).Unload();
+
+                Assert.Empty(mosaic.SidescanSegments);
+            }
+            finally
+            {
+                mosaics.Remove(mosaic);
+            }
         }
 
         [Fact]
