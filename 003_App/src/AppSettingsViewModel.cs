@@ -427,7 +427,7 @@ public sealed class AppSettingsViewModel : ViewModelBase
     public ICommand EditPalettes => new RelayCommand(a =>
     {
         var wnd = new PaletteEditorWindow();
-        wnd.DataContext = new PaletteManager();
+        wnd.DataContext = PaletteEditorViewModel;
         wnd.WindowStartupLocation = WindowStartupLocation.CenterOwner;
         wnd.Owner = Application.Current.MainWindow;
         wnd.ShowDialog();
