@@ -433,7 +433,6 @@ namespace Views
                 Command = MenuCommands.ExportTrackPoints,
                 Icon = new Image { Source = new BitmapImage(new Uri(@"pack://application:,,,/LorroZo;component/Resources/Arrow20.png")), Height = 16, Width = 16 }
             });
-            items.Add(new MenuItem { Header = "Write Selected Assets", Command = WriteSelectedAssets });
             items.Add(new Separator());
             items.AddRange(UndoManager.CreateMenuItems());
             return items;

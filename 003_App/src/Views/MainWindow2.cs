@@ -11,7 +11,7 @@ namespace Views {
 
         /// <summary>
         /// Nesting depth of BeginBusy/EndBusy pairs; the window dims only on the first Begin and
-        /// undims once it drops to zero or below.
+        /// undims once it drops back to zero.
         /// </summary>
         private int busyCount;
 
