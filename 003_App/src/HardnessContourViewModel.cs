@@ -33,7 +33,8 @@ public sealed class HardnessContourViewModel : BottomTypeLayerBase
                 // Only hardness layers not seen before get a view model, so this can run again on
                 // every change without making duplicates.
                 UpdateHardnessLayerVMs();
-                if (SelectedLayer == null) OnPropertyChanged("ShowQueryThreshold");
+                OnPropertyChanged(nameof(SelectedLayer));
+                OnPropertyChanged(nameof(AvailableBottomTypes));
             }
         });
         // An empty property name subscribes to every property change; the lambda then filters for
@@ -76,13 +77,13 @@ public sealed class HardnessContourViewModel : BottomTypeLayerBase
     public override eBottomType ActiveBottomType
     {
         get => m_hardnessVM.ActiveBottomType;
-        // Changing the bottom type changes which layer is virtual and whether the threshold
-        // applies, so both bindings are refreshed before the contours are marked stale.
+        // Changing the bottom type changes which filter layer is selected, so both are announced
+        // before the contours are marked stale.
         set
         {
             (hardness_manager as HardnessLayerManager).ActiveBottomType = value;
-            OnPropertyChanged("IsVirtual");
-            OnPropertyChanged("ShowQueryThreshold");
+            OnPropertyChanged(nameof(ActiveBottomType));
+            OnPropertyChanged(nameof(SelectedLayer));
 
             new ProjectAction(m_pvm.Model).getExecute().Invoke();
             RegeneratePending = true;

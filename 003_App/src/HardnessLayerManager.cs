@@ -38,7 +38,7 @@ public sealed class HardnessLayerManager : BottomHardnessSource
             // finds.
             FindAvailableLayers();
             GenerateLayersWithCurrentHardnessDataSets();
-            OnPropertyChanged(nameof(GPSDepthTrack));
+            OnPropertyChanged(nameof(HardnessLayers));
         });
         CollectionChangedEventManager.AddListener(_gpsDepthTracks, collectionChangedListener);
     }
@@ -112,7 +112,7 @@ public sealed class HardnessLayerManager : BottomHardnessSource
         {
             AvailableHardnessTypes.Add(eBottomType.Composite);
         }
-        OnPropertyChanged(nameof(GPSDepthTrack));
+        OnPropertyChanged(nameof(HardnessLayers));
     }
 
     public int NumContours
