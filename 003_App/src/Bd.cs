@@ -57,28 +57,6 @@ public sealed class RecordFile : ProfileSourceBase
         _valid = valid;
     }
 
-    public static DateTimeOffset ReadTimestamp(string path)
-    {
-        using (var fs = new BinaryReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read)))
-        {
-            // Only type 2 files carry a timestamp; any other type yields MinValue.
-            if (fs.ReadInt16() != 2)
-                return DateTimeOffset.MinValue;
-            // Together with the 2-byte type field, this places the Unix seconds value at byte
-            // offset 68.
-            fs.ReadBytes(66);
-            // Read as signed seconds since 1970 UTC, so a negative value gives a time before 1970
-            // and is rejected below.
-            var time = DateTimeOffset.FromUnixTimeSeconds(fs.ReadInt32());
-
-            // stupid, but there seem to be bad times in some files
-            // 01-01-2012 to 10 days from current time
-            return time > new DateTimeOffset(new DateTime(2012, 1, 1)) && time < DateTimeOffset.Now + new TimeSpan(10, 0, 0, 0)
-                ? time
-                : DateTimeOffset.MinValue;
-        }
-    }
-
     private RecordReaderBase GetCreatePing()
     {
         // Picks the record parser for the file type; every type other than 1 uses the generic

@@ -110,7 +110,7 @@ namespace LorroZo.Tests.Import
         }
 
         [Fact]
-        public void A_sounder_log_gives_a_track_of_its_primary_channel_with_depths_in_centimetres_and_times_in_milliseconds()
+        public void A_sounder_log_gives_a_track_of_its_primary_channel_from_its_own_date_with_depths_in_centimetres_and_times_in_milliseconds()
         {
             string file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "run.sl2");
             using (var writer = new BinaryWriter(File.Create(file)))
@@ -135,9 +135,14 @@ namespace LorroZo.Tests.Import
                 Frame(0, 10f, 50.25, -3.5, 1000);
                 Frame(1, 99f, 50.25, -3.5, 1200);
                 Frame(0, 12f, 50.26, -3.49, 3500);
+                // The log's own date: Unix seconds at byte 68, in bytes the first frame skips.
+                writer.Seek(68, SeekOrigin.Begin);
+                writer.Write(1700000000);
             }
 
             var track = (GPSDepthTrack)Read(303945148, file).Single().Model;
+
+            Assert.Equal(DateTimeOffset.FromUnixTimeSeconds(1700000000), track.StartTime);
 
             Assert.Equal(new[] { (50.25, -3.5, 304d, 0), (50.26, -3.49, 365d, 2500) },
                 track.Track_points.Select(p => (Math.Round(p.Latitude, 4), Math.Round(p.Longitude, 4), Math.Round(p.GetDepth(), 3), p.GetOrder())));
