@@ -173,9 +173,13 @@ namespace LorroZo.ViewModels.Mosaic
             SegmentUpdated();
         }
 
+        /// <summary>
+        /// Stores the segment's new window and ranges, and tells the views.
+        /// </summary>
         public void SegmentUpdated()
         {
             _extent = BuildExtent();
+            new SegmentRepository(WorkspaceManager.Instance.DB).UpdateSegment(_segment);
             OnPropertyChanged(nameof(VisibleStartTimeMS));
             OnPropertyChanged(nameof(VisibleEndTimeMS));
             OnPropertyChanged(nameof(Extent));
