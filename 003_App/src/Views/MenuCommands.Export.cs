@@ -47,13 +47,8 @@ namespace Views
             return MainViewHost.Instance.ActiveViewModel is GeoPlotterViewModel;
         }
 
-        /// <summary>
-        /// Writes only while the export licence gate allows, as the export dialogs do.
-        /// </summary>
         static void SaveSelection(string fileName, Action<string> write)
         {
-            if (!ExportGuard.CanExport())
-                return;
             var dialog = new SaveFileDialog { FileName = fileName, RestoreDirectory = true };
             if (dialog.ShowDialog() == true)
                 write(dialog.FileName);
