@@ -23,7 +23,7 @@ public static class IsobathAssembler
         var isobaths = new List<Isobath>();
         foreach (PolygonNode node in nodes)
         {
-            Tuple<float, float> band = GetBand(node, (float)interval);
+            Tuple<float, float> band = GetBand(grid, node, (float)interval);
             if (band == null)
                 continue;
 
@@ -41,9 +41,10 @@ public static class IsobathAssembler
     /// directly in it. A contour traced with its deeper side inside (marked by IsobathBuilder)
     /// bounds that area from above, else from below; a nested contour bounds it the other way.
     /// A side with no bound lies one interval from the other. An area with no contour on its edge
-    /// gives no band.
+    /// gets the band, between multiples of the interval as the contour levels are, that holds the
+    /// depth of a populated cell inside it, and no band when none lies inside.
     /// </summary>
-    private static Tuple<float, float> GetBand(PolygonNode node, float interval)
+    private static Tuple<float, float> GetBand(gridded_depth_data grid, PolygonNode node, float interval)
     {
         var shallower = new List<float>();
         var deeper = new List<float>();
@@ -51,12 +52,41 @@ public static class IsobathAssembler
             (node.GetMarked() == true ? shallower : deeper).Add(node.Depth);
         foreach (PolygonNode child in node.GetChildren().Where(IsContour))
             (child.GetMarked() == true ? deeper : shallower).Add(child.Depth);
+        if (shallower.Count == 0 && deeper.Count == 0)
+            shallower.AddRange(DepthsInside(grid, node).Take(1).Select(depth => (float)Math.Floor(depth / interval) * interval));
 
         if (shallower.Count == 0 && deeper.Count == 0)
             return null;
 
         float top = shallower.Count > 0 ? shallower.Max() : deeper.Min() - interval;
         return Tuple.Create(top, deeper.Count > 0 ? deeper.Min() : top + interval);
+    }
+
+    /// <summary>
+    /// The depths of the populated cells (below the sentinels, 2147483645 and up) inside a node and
+    /// outside the nodes nested directly in it, among the corners of the squares of four cells its
+    /// outline runs through: an outline traced by IsobathBuilder parts the populated cells from
+    /// the rest there, so an area holding any populated cell holds one on its edge. The outline
+    /// runs through each square's first cell, half a cell up and left of the square's middle, so a
+    /// cell is tested half a cell up and left of its index, where no outline runs; the outlines
+    /// are kept at four times their points, which leaves room for the half.
+    /// </summary>
+    private static IEnumerable<float> DepthsInside(gridded_depth_data grid, PolygonNode node)
+    {
+        long scale = 4 * grid.Resolution;
+        foreach (ClipperLib.IntPoint point in node.geometry.GetScaledPoints())
+            for (int x = (int)(point.X / scale); x <= point.X / scale + 1; x++)
+                for (int y = (int)(point.Y / scale); y <= point.Y / scale + 1; y++)
+                {
+                    var cell = new ClipperLib.IntPoint(x * scale - scale / 2, y * scale - scale / 2);
+                    if (grid.within_bounds(x, y) && grid.depth_grid[x, y] < 2147483645 && Holds(node, cell) && !node.GetChildren().Any(child => Holds(child, cell)))
+                        yield return grid.depth_grid[x, y];
+                }
+    }
+
+    private static bool Holds(PolygonNode node, ClipperLib.IntPoint point)
+    {
+        return ClipperLib.Clipper.PointInPolygon(point, node.geometry.GetScaledPoints()) != 0;
     }
 
     /// <summary>

@@ -51,6 +51,29 @@ namespace LorroZo.Tests.Model
             Assert.True(rim.Extent.MinLongitude < grid.Extent.MinLongitude && rim.Extent.MaxLatitude > grid.Extent.MaxLatitude);
         }
 
+        [Fact]
+        public void An_area_no_contour_crosses_gets_the_band_of_a_populated_cell_in_it()
+        {
+            var id = GriddedDepthTests.WriteGrid();
+            var grid = gridded_depth_data.Load(id);
+            GriddedDepthTests.Delete(id);
+            var none = new List<PolygonNode>();
+
+            // A lone patch: the grid's one populated cell, 730 cm deep at (1, 2), and the outline
+            // traced round it through the cells to its upper left.
+            var outline = Contour(grid, PolygonNode.DefaultDepth, false, 0, 1, 1, 2);
+            outline.Type = Views.GpsDepthPath.ePathType.Empty;
+            var patch = IsobathAssembler.CreateIsobaths(grid, none, new List<PolygonNode> { outline }, null, 100, null);
+            // A flat bed: every cell 730 cm deep, and no outline or contour but the grid's.
+            for (var x = 0; x < grid.Width; ++x)
+                for (var y = 0; y < grid.Height; ++y)
+                    grid.fast_add_value(x, y, 730);
+            var flat = IsobathAssembler.CreateIsobaths(grid, none, none, null, 100, null);
+
+            Assert.Equal(new[] { "700-800 holes 0" }, patch.Select(Band));
+            Assert.Equal(new[] { "700-800 holes 0" }, flat.Select(Band));
+        }
+
         private static string Band(Isobath isobath)
         {
             return $"{isobath.DepthMm}-{isobath.DepthToMm} holes {isobath.Polygon.Holes.Count}";
