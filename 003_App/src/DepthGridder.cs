@@ -158,7 +158,7 @@ public static class DepthGridder
         return Math.Max(grid.Resolution, (cell_size + grid.Resolution - 1) / grid.Resolution * grid.Resolution);
     }
 
-    private static bool is_populated(int value)
+    internal static bool is_populated(int value)
     {
         return value != int.MaxValue && value != 2147483646 && value != 2147483645;
     }

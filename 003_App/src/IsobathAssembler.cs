@@ -63,7 +63,7 @@ public static class IsobathAssembler
     }
 
     /// <summary>
-    /// The depths of the populated cells (below the sentinels, 2147483645 and up) inside a node and
+    /// The depths of the populated cells (DepthGridder.is_populated) inside a node and
     /// outside the nodes nested directly in it, among the corners of the squares of four cells its
     /// outline runs through: an outline traced by IsobathBuilder parts the populated cells from
     /// the rest there, so an area holding any populated cell holds one on its edge. The outline
@@ -79,7 +79,7 @@ public static class IsobathAssembler
                 for (int y = (int)(point.Y / scale); y <= point.Y / scale + 1; y++)
                 {
                     var cell = new ClipperLib.IntPoint(x * scale - scale / 2, y * scale - scale / 2);
-                    if (grid.within_bounds(x, y) && grid.depth_grid[x, y] < 2147483645 && Holds(node, cell) && !node.GetChildren().Any(child => Holds(child, cell)))
+                    if (grid.within_bounds(x, y) && DepthGridder.is_populated(grid.depth_grid[x, y]) && Holds(node, cell) && !node.GetChildren().Any(child => Holds(child, cell)))
                         yield return grid.depth_grid[x, y];
                 }
     }
