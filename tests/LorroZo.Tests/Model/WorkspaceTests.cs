@@ -7,6 +7,11 @@ using Xunit;
 
 namespace LorroZo.Tests.Model
 {
+    /// <summary>
+    /// One test reads the singleton's open workspace, which the "Open workspace" tests replace, so
+    /// the class runs with them.
+    /// </summary>
+    [Collection("Open workspace")]
     public class WorkspaceTests
     {
         [Fact]
