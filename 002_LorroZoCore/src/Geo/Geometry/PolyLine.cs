@@ -87,9 +87,9 @@ namespace LorroZo.Core.Geo.Geometry
 
         public void Add(Point p)
         {
-            // Unlike InsertPoint, this does not notify the composite extent, so Extent may not
-            // include the added point.
+            // Like InsertPoint, this notifies the composite extent so Extent includes the added point.
             _points.Add(p);
+            _compositeExtent.ExtentProviderAdded(p);
         }
 
         public void Simplify(float toleranceM)
