@@ -55,9 +55,9 @@ namespace LorroZo.Core.Geo.Operations
                 }
             }
 
-            // Wraps longitude into the range -pi to pi; with C# remainder a very negative sum can
-            // still fall below -pi.
-            lon = (((lon1 + dlon) + Math.PI) % (2 * Math.PI)) - Math.PI;
+            // Wraps longitude into the range -pi to pi; the remainder is shifted to stay
+            // non-negative so a very negative sum also wraps.
+            lon = (((((lon1 + dlon) + Math.PI) % (2 * Math.PI)) + 2 * Math.PI) % (2 * Math.PI)) - Math.PI;
             latitude = MathUtils.to_degrees(lat2);
             longitude = MathUtils.to_degrees(lon);
         }
