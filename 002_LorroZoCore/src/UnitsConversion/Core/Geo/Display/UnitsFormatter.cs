@@ -42,7 +42,7 @@ namespace UnitsConversion.Core.Geo.Display
 			{
 				switch (unit)
 				{
-					case eDepthUnitsSetting.English: return "yd";
+					case eDepthUnitsSetting.English: return "ft";
 				}
 
 				return "m";
@@ -53,7 +53,7 @@ namespace UnitsConversion.Core.Geo.Display
 			{
 				switch (unit)
 				{
-					case eDepthUnitsSetting.English: return "yd²";
+					case eDepthUnitsSetting.English: return "ft²";
 				}
 
 				return "m²"; 
