@@ -138,8 +138,8 @@ namespace LorroZo.Core.Utils
         {
             if (format == eDepthUnitsSetting.English)
             {
-                // 10.76391 is square feet per m², even though the English suffix shows yd².
-                return 10.76391 * area_m2;
+                // 10.76391 is square feet per m²; dividing by 9 gives square yards to match the yd² suffix.
+                return 10.76391 / 9.0 * area_m2;
             }
             else
             {
@@ -150,8 +150,8 @@ namespace LorroZo.Core.Utils
         {
             if (format == eDepthUnitsSetting.English)
             {
-                // 35.3147 is cubic feet per m³, even though the English suffix shows yd³.
-                return 35.3147 * volume_m3;
+                // 35.3147 is cubic feet per m³; dividing by 27 gives cubic yards to match the yd³ suffix.
+                return 35.3147 / 27.0 * volume_m3;
             }
             else
             {
