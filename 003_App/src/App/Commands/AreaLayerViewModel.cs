@@ -163,7 +163,13 @@ namespace App.Commands
         private void OnAreasChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             // Old items are handled before new ones, so a Replace ends with only the new item.
-            // Reset carries neither list and changes nothing here.
+            // Reset carries neither list, so Items is rebuilt from the layer's collection.
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                this.Items.Clear();
+                LoadItems();
+                return;
+            }
             if (e.OldItems != null)
             {
                 foreach (Area oldItem in e.OldItems)
