@@ -117,7 +117,7 @@ namespace App.Commands
 
         private void DeleteExecuted()
         {
-            WaypointViewModelManager.DeleteAssets(VisualProvider.SelectionManager.GetSurvey());
+            WaypointViewModelManager.DeleteAssets(VisualProvider.SelectionManager.GetSelectedWaypoints());
         }
 
         #region Calibration
