@@ -113,9 +113,8 @@ namespace App.Commands
                 {
                     OnPropertyChanged(d.PropertyName);
                 }
-                // The boundary polygons are rebuilt on an Extent change only while none exist yet.
-                // Once polygons exist, extent changes do not trigger a rebuild from here.
-                if (d.PropertyName == "Extent" && MapBoundaryPolygons.Count == 0)
+                // The boundary polygons are rebuilt on every Extent change.
+                if (d.PropertyName == "Extent")
                 {
                     this.RebuildMapBoundaryPolygons();
                 }
@@ -893,7 +892,7 @@ namespace App.Commands
         }
         private List<MapBoundary> load_map_polygons_from_kml(string path)
         {
-            using (var fileStream = new FileStream(path, FileMode.Open))
+            using (var fileStream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 var _kml_file = KmlFile.Load(fileStream);
                 var _kml = _kml_file.Root as Kml;
