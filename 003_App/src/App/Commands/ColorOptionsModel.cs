@@ -18,7 +18,10 @@ namespace App.Commands
             LowranceColor.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler((sender, e) => {
                 if (e.PropertyName == "SelectedColor")
                 {
-                    SelectedColor = new ColorSelection(LowranceColor.SelectedColor);
+                    if (LowranceColor.SelectedColor != null)
+                        SelectedColor = new ColorSelection(LowranceColor.SelectedColor);
+                    else if (SelectedColor != null)
+                        SelectedColor = null;
                 }
             });
         }
