@@ -302,14 +302,14 @@ namespace App.Commands
                 MenuItem miNewFolder = new MenuItem
                 {
                     Header = "New Folder",
-                    Command = new RelayCommand(Rename_Execute)
+                    Command = new RelayCommand(param => NewFolder_Execute())
                 };
                 cm.Items.Add(miNewFolder);
 
                 MenuItem miRename = new MenuItem
                 {
                     Header = "Rename",
-                    Command = new RelayCommand(param => NewFolder_Execute()),
+                    Command = new RelayCommand(Rename_Execute),
                     Icon = new Image
                     {
                         Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"/LorroZo;component/Resources/glyphicons_006_eye_open.png", UriKind.Relative)),
