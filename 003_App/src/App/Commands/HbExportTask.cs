@@ -60,9 +60,12 @@ namespace App.Commands
         /// <inheritdoc />
         public override bool ExportData()
         {
-            // The result of the save dialog is not checked here, so the export runs with whatever
-            // path comes back.
+            // Nothing is exported when the save dialog returns no path.
             GetSaveLocationFile("HB export file", out string _exportFile);
+            if (string.IsNullOrEmpty(_exportFile))
+            {
+                return false;
+            }
 
             // The order matches the constructors: whichever one was used leaves only its own
             // source non-null.
