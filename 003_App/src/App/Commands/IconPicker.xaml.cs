@@ -29,18 +29,6 @@ namespace App.Commands
                 // each side. Buttons follow enum order in the wrap panel.
                 SymbolPanel.Children.Add(new Button { Width = 34, Height = 34, Content = new Image { Source = icon.GetImage(), Height = 30, Width = 30 } });
             }
-            
-            foreach (Waypoint.eWaypointSymbolId i in Enum.GetValues(typeof(Waypoint.eWaypointSymbolId)))
-            {
-                SymbolIcon icon = PaletteColors.GetSymbol(ColourID, i);
-                SymbolPanel.Children.Add(new Button { Width = 34, Height = 34, Content = new Image { Source = icon.GetImage(), Height = 30, Width = 30 } });
-            }
-            
-            foreach (Waypoint.eWaypointSymbolId i in Enum.GetValues(typeof(Waypoint.eWaypointSymbolId)))
-            {
-                SymbolIcon icon = PaletteColors.GetSymbol(ColourID, i);
-                SymbolPanel.Children.Add(new Button { Width = 34, Height = 34, Content = new Image { Source = icon.GetImage(), Height = 30, Width = 30 } });
-            }
         }
     }
 }
