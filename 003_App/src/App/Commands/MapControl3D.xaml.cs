@@ -42,8 +42,10 @@ namespace App.Commands {
 			DataContextChanged += (sender, e) => {
 				if (viewModel != null) {
 					viewport.Children.Clear();
+					overlayCanvas.Children.Clear();
 					viewModel.FitWindowEvent -= FitWindow;
 					System.ComponentModel.PropertyChangedEventManager.RemoveListener(viewModel, propertyChangedListener, string.Empty);
+					viewModel = null;
 				}
 
 				if (e.NewValue != null && viewModel != e.NewValue) {
@@ -97,6 +99,7 @@ namespace App.Commands {
 			plotBorder.MouseRightButtonDown += OnMouseRightButtonDown;
 			plotBorder.MouseDown += (sender, e) => {
 				if (e.ChangedButton == MouseButton.Middle) {
+					if (viewModel.Model.DepthGrid == null) { return; }
 					var p = e.GetPosition(viewport);
 
 					Petzold.Media3D.LineRange line;
