@@ -144,9 +144,10 @@ namespace App.Commands
         {
             var singleDragged = AssetTreeNode.GetObjects(dropInfo.DragInfo);
 
-            // Any tree node drag is consumed here, even if it holds no tracks, and never reaches
-            // map layer handling or the parent.
-            if (singleDragged.Count > 0)
+            // A tree node drag of depth tracks is consumed here; other drags go on to map layer
+            // handling or the parent.
+            if (singleDragged.Count > 0 &&
+                singleDragged[0].TreeViewModel.AssetType == typeof(GPSDepthTrack))
             {
                 ImportGPSData(singleDragged);
                 return;
