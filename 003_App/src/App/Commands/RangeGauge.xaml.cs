@@ -52,10 +52,10 @@ namespace App.Commands
         {
             var control = d as SidescanRangeSlider;
 
-            // Upper limit is passed first and lower second, the reverse of the SidescanRange
+            // Lower limit is passed first and upper second, the same as the SidescanRange
             // constructor order used below.
-            control.SelectionSlider.SetSelectedRange((int)(((SidescanRange)e.NewValue).upper_limit * 10),
-                                              (int)(((SidescanRange)e.NewValue).lower_limit * 10));
+            control.SelectionSlider.SetSelectedRange((int)(((SidescanRange)e.NewValue).lower_limit * 10),
+                                              (int)(((SidescanRange)e.NewValue).upper_limit * 10));
         }
 
         private static void BindingPathDidChange(DependencyObject d, DependencyPropertyChangedEventArgs e)
