@@ -509,8 +509,8 @@ namespace App.Commands
             else
             {
                 //set our latencies
-                int positionLatency = PositionDepth == SensorKind.Position ? DelayMilliseconds : 0;
-                int depthLatency = PositionDepth == SensorKind.Depth ? DelayMilliseconds : 0;
+                int positionLatency = ApplyLatency && PositionDepth == SensorKind.Position ? DelayMilliseconds : 0;
+                int depthLatency = ApplyLatency && PositionDepth == SensorKind.Depth ? DelayMilliseconds : 0;
                 //persisting the position port with latency specified
                 DataFeedController.Instance.PersistSerialPort(DataFeedType.Position, PositionCOMPort, PositionBaudRate,
                     positionLatency, TransducerLocationOffsetViewModel.ForwardAftValue, TransducerLocationOffsetViewModel.PortStarboardValue);
