@@ -529,7 +529,7 @@ namespace App.Commands
             e.Width = size;
             e.Height = size;
             e.Fill =_dataContext.SelectedTideOffsetPoint == i ?  tideLinePointSelectedBrush : tideLineFillBrush;
-            e.ToolTip = string.Format("{0}, {1}", DepthUnitsHelper.ToLocalTime(i.Time, _dataContext.TimeZone).ToString("MM/dd/yyyy hh:mm:ss") , DepthUnitsHelper.FormatDepthForDisplay(i.Depth_cm, true,  eDepthUnitsSetting.Undefined));
+            e.ToolTip = string.Format("{0}, {1}", DepthUnitsHelper.ToLocalTime(i.Time, _dataContext.TimeZone).ToString("MM/dd/yyyy HH:mm:ss") , DepthUnitsHelper.FormatDepthForDisplay(i.Depth_cm, true,  eDepthUnitsSetting.Undefined));
             e.Tag = i;
             Canvas.SetLeft(e, GetX(i.Time) - (size / 2));
             Canvas.SetTop(e, GetY(DepthUnitsHelper.ToDisplayDepth(i.Depth_cm, eDepthUnitsSetting.Undefined)) - (size /2));
