@@ -690,11 +690,11 @@ namespace App.Commands
                                         t = TimeZoneInfo.ConvertTimeToUtc(new DateTime(t.Year, t.Month, t.Day, t.Hour, t.Minute, t.Second), Model.TimeZone);
                                     }
                                     t = t.ToUniversalTime();
-                                    // The depth is converted from the chosen file units into the
-                                    // app's depth setting, and then truncated to an int before
+                                    // The depth is converted from the chosen file units into
+                                    // centimetres, and then rounded to an int before
                                     // being stored as Depth_cm.
-                                    d = DepthUnitsHelper.ConvertToSettingsDepth(d, (TextFileDepthUnits == DepthUnits.Feet) ? eDepthUnitsSetting.English : eDepthUnitsSetting.Metric);
-                                    tidePoints.Add(new TideOffsetPoint() { Time = t, Depth_cm = (int)d});
+                                    d = d * ((TextFileDepthUnits == DepthUnits.Feet) ? 30.48 : 100.0);
+                                    tidePoints.Add(new TideOffsetPoint() { Time = t, Depth_cm = (int)Math.Round(d)});
                                 }
                             }
                         }
