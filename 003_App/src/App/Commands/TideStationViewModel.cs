@@ -11,9 +11,9 @@ namespace App.Commands {
         public TideStationViewModel(TideStation model) {
             Model = model;
 
-            // Today's local date converted to UTC; in the Local branch only its Year/Month/Day are
+            // Today's local date; in the Local branch only its Year/Month/Day are
             // reused, as local midnight in the station's time zone.
-            var offsetstart = DateTime.Today.ToUniversalTime().Date;
+            var offsetstart = DateTime.Today;
 
             DateTime start;
             // Any setting other than Local starts the day at the machine's local midnight
