@@ -54,11 +54,13 @@ namespace App.Commands
                 if (ViewModel != null)
                 {
                     Viewport.Children.Clear();
+                    Overlay.Children.Clear();
                     ViewModel.FitWindowEvent -= SizeToFit;
                     PropertyChangedEventManager.RemoveListener(ViewModel.VisualProvider, weakEventListener, string.Empty);
+                    ViewModel = null;
                 };
 
-                // Reassigning the same view model is skipped. If the new context is not a
+                // A null new context leaves ViewModel null. If the new context is not a
                 // PlotterViewModel, ViewModel becomes null.
                 if (d.NewValue != null && ViewModel != d.NewValue)
                 {
@@ -770,7 +772,7 @@ namespace App.Commands
 
             var png = new PngBitmapEncoder();
             png.Frames.Add(BitmapFrame.Create(bmp));
-            using (var stream = new FileStream(@"d:\test.png", FileMode.Create))
+            using (var stream = new FileStream(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), "test.png"), FileMode.Create))
             {
                 png.Save(stream);
                 stream.Flush();
