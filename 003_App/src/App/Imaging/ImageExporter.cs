@@ -128,9 +128,9 @@ namespace App.Imaging
             set
             {
                 Options.PixelsPerMetre = value;
-                // Only the pixel size is recomputed against the current extent. The extent itself
-                // is not recalculated here.
-                SetImageSizeFromChange(extent);
+                // The extent is recalculated, since the frame margin depends on the resolution,
+                // which also updates the pixel size.
+                extent = CalcExtetent();
             }
         }
         public bool IncludeFrameAndScale
