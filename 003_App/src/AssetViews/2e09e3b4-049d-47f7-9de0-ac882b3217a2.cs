@@ -54,7 +54,7 @@ namespace AssetViews {
 		private DateTimeOffset selectedDay;
 		public TiderControlViewModel(TideStation Model) {
 			this.model = Model;
-			DateTime date = DateTime.Today.ToUniversalTime().Date;
+			DateTime date = DateTime.Today;
 			// In Local mode the day starts at midnight in the station's time zone, converted to
 			// UTC. Otherwise it starts at today's local midnight expressed in UTC.
 			DateTime utc = SettingsStore.TimeDisplaySetting == eTimeDisplaySetting.Local ? TimeZoneInfo.ConvertTimeToUtc(new DateTime(date.Year, date.Month, date.Day), Model.TimeZone) : DateTime.Today.ToUniversalTime();
