@@ -413,9 +413,10 @@ namespace AssetViews
 
         private void VisualProvider_GeoPlotterVisualSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // Every selection change adds its point as a waypoint of the defined map range,
-            // whatever the current mouse mode.
-            ProjectViewModel.DefinedMapRangeViewModel.AddWaypoint(e.Point);
+            // A selection change adds its point as a waypoint of the defined map range only
+            // while in DefineMap mode.
+            if (VisualProvider.VisualPlotterMouseMode == eVisualPlotterMouseMode.DefineMap)
+                ProjectViewModel.DefinedMapRangeViewModel.AddWaypoint(e.Point);
         }
 
         private void VisualProvider_GeoPlotterVisualSelectionComplete(object sender, SelectionCompleteEventArgs e)
