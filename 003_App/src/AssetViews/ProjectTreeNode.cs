@@ -144,7 +144,7 @@ namespace AssetViews
                 return;
             }
             var mapLayer = MapLayerHelper.GetSelectedLayers(dropInfo.DragInfo);
-            if (mapLayer.Count>0)
+            if (mapLayer.Any(e => !((Project)Model).MapLayerManager.GetLayers().Contains(e)))
             {
                 AcceptDropLayers(mapLayer);
                 return;
