@@ -22,9 +22,9 @@ namespace AssetViews
 
         /// <summary>
         /// A new BitmapImage is built on every read of this property. The Uri is a bare file name,
-        /// which the Uri constructor treats as absolute.
+        /// which is passed to the Uri constructor as a relative Uri.
         /// </summary>
-        public ImageSource TabHeaderImageSource => new BitmapImage(new Uri(nameof(CarbonMarker) + ".png"));
+        public ImageSource TabHeaderImageSource => new BitmapImage(new Uri(nameof(CarbonMarker) + ".png", UriKind.Relative));
 
         public string TabHeaderText => "CarbonMarkers";
     }
