@@ -23,7 +23,7 @@ public sealed class BackgroundLayerVisual : DrawingVisualComponentAsset
         }
         else if (map?.BackgroundImage?.Image != null)
         {
-            this.backgroundBrush = new ImageBrush(map.BackgroundImage.Image);
+            this.backgroundBrush = new ImageBrush(map.BackgroundImage.Image) { Opacity = map.Opacity };
         }
         // The listener is weak, so the map view model does not keep this visual alive; only
         // Opacity changes are handled.
