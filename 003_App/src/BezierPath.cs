@@ -43,12 +43,13 @@ internal sealed class BezierPath {
 
     /// <summary>
     /// Builds the control layout for a curve through every given point: first and last points get
-    /// one handle, inner points get two. Fewer than 2 points leave the path empty but the old
-    /// segment count stays.
+    /// one handle, inner points get two. Fewer than 2 points leave the path empty with no
+    /// segments.
     /// </summary>
     public void ComputeSmoothControlPoints(List<Point> points, double tension) {
         _points.Clear();
         if (points.Count < 2) {
+            _sCurves = 0;
             return;
         }
 
@@ -174,9 +175,14 @@ internal sealed class BezierPath {
         //lastpoint may not be respected. add it to the queue manualy and correct second-last point.
 
         //do not remove start and end point
+        if (pointsList.Count < 2) {
+            pointsList.Push(prevPoint);
+            ComputeSmoothControlPoints(new List<Point>(pointsList), tension);
+            return;
+        }
         Point lastPoint = pointsList.Pop();
-        // With exactly two input points only the first point is on the stack, so this Peek finds
-        // it empty and throws.
+        // At least two points are on the stack here, so this Peek finds the second-last kept
+        // point.
         Point secondLastPoint = pointsList.Peek();
 
         Vector lastSegment = secondLastPoint - prevPoint;
