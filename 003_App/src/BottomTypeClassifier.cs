@@ -122,8 +122,12 @@ public sealed class BottomTypeClassifier {
 
 		ComputeBottomDepths(record, out peak, out firstEcho, out secondEcho);
 
-		_averagers[1].AddSample(firstEcho);
-		_averagers[2].AddSample(secondEcho);
+		if (firstEcho >= 0d) {
+			_averagers[1].AddSample(firstEcho);
+		}
+		if (secondEcho >= 0d) {
+			_averagers[2].AddSample(secondEcho);
+		}
 		_averagers[0].AddSample(peak);
 	}
 
