@@ -41,7 +41,7 @@ public sealed class ClipboardObjectStore
 	{
 		System.Windows.IDataObject dataObject = System.Windows.Clipboard.GetDataObject();
 		// formatName is null until Store has run once.
-		if (dataObject != null && dataObject.GetDataPresent(GetInstance().formatName))
+		if (dataObject != null && GetInstance().formatName != null && dataObject.GetDataPresent(GetInstance().formatName))
 		{
 			return GetInstance().storedObject;
 		}
