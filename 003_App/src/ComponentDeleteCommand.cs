@@ -18,7 +18,7 @@ public sealed class ComponentDeleteCommand<T> : UndoableAction where T : VectorM
 					  (components.Count > 1 ? StringTable.Lookup(303926342) : string.Empty);
 		_toDelete = components.ToList();
 
-		SetExecuteHandler(() => vectorLayer.RemoveComponents(components));
+		SetExecuteHandler(() => vectorLayer.RemoveComponents(_toDelete));
 		SetUndoHandler(() => vectorLayer.AddComponents(_toDelete));
 	}
 }
