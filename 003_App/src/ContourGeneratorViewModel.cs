@@ -197,7 +197,7 @@ public sealed class ContourGeneratorViewModel : ViewModelBase2
         GenerationJob generation_parameters = new GenerationJob
         {
             gen_action = _generate_action,
-            clipper_bounding_polygons = e.Argument as List<Polygon>,
+            clipper_bounding_polygons = e.Argument as List<Polygon> ?? new List<Polygon>(),
             contour_spacing = _projectViewModel.ContourMapViewModel.ContourSpacing,
             units = SettingsStore.DepthUnitsSetting
         };
