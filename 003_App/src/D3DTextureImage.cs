@@ -14,6 +14,7 @@ public sealed class D3DTextureImage : D3DImage, IDisposable
     /// all instances.
     /// </summary>
     private static int _refCount;
+    private static readonly object _refLock = new object();
     private static azf _resources;
     private Texture _backBuffer;
     private bool _isDisposed;
@@ -150,17 +151,23 @@ public sealed class D3DTextureImage : D3DImage, IDisposable
 
     private static void AddRef()
     {
-        if (_refCount == 0)
-            _resources = new azf();
-        ++_refCount;
+        lock (_refLock)
+        {
+            if (_refCount == 0)
+                _resources = new azf();
+            ++_refCount;
+        }
     }
 
     private static void Release()
     {
-        --_refCount;
-        if (_refCount != 0)
-            return;
-        // The last release disposes the shared resources; the next AddRef creates them again.
-        _resources.Dispose();
+        lock (_refLock)
+        {
+            --_refCount;
+            if (_refCount != 0)
+                return;
+            // The last release disposes the shared resources; the next AddRef creates them again.
+            _resources.Dispose();
+        }
     }
 }
