@@ -24,6 +24,8 @@ public sealed class DepthSample : Point, IComparable, ICloneable
         Longitude = source.Longitude;
         SetDepth(source.GetDepth());
         SetOrder(source.GetOrder());
+        SetOffset(source.GetOffset());
+        hardness = (float[])source.hardness?.Clone();
     }
 
     public GPSDepthTrack Track { get => _Track; set => _Track = value; }
@@ -183,6 +185,7 @@ public sealed class DepthSample : Point, IComparable, ICloneable
 
         newCopy.SetDepth(GetDepth());
         newCopy.SetOrder(GetOrder());
+        newCopy.SetOffset(GetOffset());
         newCopy.Track = Track;
 
         // Only positive readings come back through GetStoredHardness, but every slot is copied so
