@@ -20,10 +20,9 @@ public sealed class DiscVisual : ModelVisual3D {
 		var lv = new List<System.Windows.Point>();
 
 
-		// The centre vertex is fixed at (0.5, 0.5) and does not scale with radius, while rim
-		// points do.
-		lpv.Add(new Point3D(0.5, 0.5, depth));
-		lv.Add(new System.Windows.Point(0.55, 0.55));
+		// The centre vertex sits at the origin, the same point the rim points are placed around.
+		lpv.Add(new Point3D(0, 0, depth));
+		lv.Add(new System.Windows.Point(0.5, 0.5));
 
 		for (var i = 0; i < numVertices; i++)
 		{
