@@ -20,7 +20,7 @@ public class ExtentSelectionVisual : DrawingVisualComponentAsset {
             foreach (var overGrip in _dragGrips) {
                 // Grips are pixel rects rebuilt on each render, so hit testing follows the last
                 // drawn position of the extent.
-                var rect = overGrip.Value.Contains(pixelPos.Value);
+                var rect = pixelPos.HasValue && overGrip.Value.Contains(pixelPos.Value);
                 if (rect) {
                     DragTransformer = overGrip.Key;
                     return base.MouseOver(worldPos);
