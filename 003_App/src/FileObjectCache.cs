@@ -320,14 +320,20 @@ public sealed class FileObjectCache : ObjectCache
 	public override object AddOrGetExisting(string key, object value, CacheItemPolicy policy, string regionName = null)
 	{
 		object result = Get(key, regionName);
-		Set(key, value, policy);
+		if (result == null)
+		{
+			Set(key, value, policy);
+		}
 		return result;
 	}
 
 	public override CacheItem AddOrGetExisting(CacheItem item, CacheItemPolicy policy)
 	{
 		CacheItem cacheItem = GetCacheItem(item.Key, item.RegionName);
-		Set(item, policy);
+		if (cacheItem == null)
+		{
+			Set(item, policy);
+		}
 		return cacheItem;
 	}
 
