@@ -19,18 +19,18 @@ public sealed class GeographicTileIndex<T0> where T0 : class, LorroZo.Core.Geo.G
   }
 
   /// <summary>
-  /// Outer key is TileY and inner key is ZoomLevel. If a key pair repeats, the first tile added is
+  /// Outer key is TileX and inner key is TileY. If a key pair repeats, the first tile added is
   /// kept.
   /// </summary>
   void Add(GeometryOverlay tile)
   {
-    if (!_tilesByZoomAndIndex.ContainsKey(tile.TileY))
+    if (!_tilesByZoomAndIndex.ContainsKey(tile.TileX))
     {
-      _tilesByZoomAndIndex[tile.TileY] = new Dictionary<int, GeometryOverlay>();
+      _tilesByZoomAndIndex[tile.TileX] = new Dictionary<int, GeometryOverlay>();
     }
-    if (!_tilesByZoomAndIndex[tile.TileY].ContainsKey(tile.ZoomLevel))
+    if (!_tilesByZoomAndIndex[tile.TileX].ContainsKey(tile.TileY))
     {
-      _tilesByZoomAndIndex[tile.TileY][tile.ZoomLevel] = tile;
+      _tilesByZoomAndIndex[tile.TileX][tile.TileY] = tile;
     }
   }
 
