@@ -132,11 +132,15 @@ public sealed class GpsTrackPlayer : ILiveTrackHolder, IHandlerStore
 				int ms_sep = m_track.Track_points[m_playback_index].GetOrder() - trackPoint.GetOrder();
 
 				// Integer division: with a gap of 1500 and Speed 4, the delay is 375 ms. A Speed
-				// of 0 throws DivideByZeroException.
-				m_timer = new DispatcherTimer(TimeSpan.FromMilliseconds((ms_sep / Speed)), DispatcherPriority.Background, delegate
+				// of 0 plays at the recorded pace.
+				m_timer = new DispatcherTimer(TimeSpan.FromMilliseconds((Speed != 0 ? ms_sep / Speed : ms_sep)), DispatcherPriority.Background, delegate
 				{
 					play_next();
 				}, Application.Current.MainWindow.Dispatcher);
+			}
+			else
+			{
+				SetRunning(false);
 			}
 			position_fix = trackPoint;
 		}else
@@ -149,10 +153,9 @@ public sealed class GpsTrackPlayer : ILiveTrackHolder, IHandlerStore
 
     public void Play()
     {
-        play_next();
-        // Running is set after the first step. For a track that is empty or already finished, this
-        // leaves IsRunning true even though nothing is scheduled.
+        // Running is set before the first step, so an empty or finished track clears it again.
         SetRunning(true);
+        play_next();
     }
 
     public void Pause()
