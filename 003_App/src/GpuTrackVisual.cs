@@ -126,10 +126,11 @@ public class GpuTrackVisual : DrawingVisualComponentAsset, IRenderable
     timeStampQuery1 = null;
     if (imageBrushManager != null)
     {
-      imageBrushManager.DeviceState.Dispose();
+      imageBrushManager.DeviceState?.Dispose();
       imageBrushManager.DeviceState = null;
     }
 
+    _drawingPanelDataPointer = default;
     drawingPanel?.Cleanup();
     drawingPanel = null;
     if (d12_surface != null)
@@ -139,6 +140,7 @@ public class GpuTrackVisual : DrawingVisualComponentAsset, IRenderable
       d12_surface.IsFrontBufferAvailableChanged -= OnIsFrontBufferAvailableChanged;
     }
     d12_surface?.Dispose();
+    d12_surface = null;
     GPUUpdated = false;
   }
 
