@@ -186,7 +186,7 @@ public sealed class HardnessContourViewModel : BottomTypeLayerBase
         // Clamps the lower limit into 0..NumGeneratedContours. With 4 intervals, a lower limit of
         // 7 becomes 4 and -2 becomes 0.
         m_hardnessVM.ContourLowerLimit = Math.Max(0, Math.Min(ContourLowerLimit, NumGeneratedContours));
-        m_hardnessVM.ContourUpperLimit = Math.Max(ContourUpperLimit, NumGeneratedContours);
+        m_hardnessVM.ContourUpperLimit = Math.Max(0, Math.Min(ContourUpperLimit, NumGeneratedContours));
 
         OnPropertyChanged(nameof(ContourUpperLimit));
         OnPropertyChanged(nameof(ContourLowerLimit));
