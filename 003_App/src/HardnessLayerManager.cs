@@ -49,7 +49,7 @@ public sealed class HardnessLayerManager : BottomHardnessSource
     {
         foreach (var hl in HardnessLayers)
         {
-            (hl.Value as HardnessTrackLayer).SetSuspended(visible);
+            (hl.Value as HardnessTrackLayer).SetSuspended(!visible);
         }
     }
 
