@@ -168,8 +168,9 @@ public sealed class HardnessTrackLayer : HardnessLayer
     {
         double theval = layer.AdjustValue(GPSPoint.GetStoredHardness(layer.bottom_type), GPSPoint.GetAdjustedDepth(), true);
 
-        // Equal min and max hardness on the managed layer divides by zero.
-        return theval == -1 ? -1 : (theval - _HardnessLayers.HardnessLayers[layer.bottom_type].min_hardness) / (_HardnessLayers.HardnessLayers[layer.bottom_type].max_hardness - _HardnessLayers.HardnessLayers[layer.bottom_type].min_hardness);
+        // Equal min and max hardness on the managed layer gives a zero range, which normalises to 0.
+        double range = _HardnessLayers.HardnessLayers[layer.bottom_type].max_hardness - _HardnessLayers.HardnessLayers[layer.bottom_type].min_hardness;
+        return theval == -1 ? -1 : range == 0 ? 0 : (theval - _HardnessLayers.HardnessLayers[layer.bottom_type].min_hardness) / range;
     }
 
     /// <summary>
