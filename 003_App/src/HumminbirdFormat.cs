@@ -641,8 +641,8 @@ public sealed class HumminbirdFormat
     /// <summary>
     /// Packs segments into chunks of fewer than 21834 delta samples, so that each chunk plus its
     /// origin fits the fixed 21835-sample file. A segment that would overflow the current chunk
-    /// starts a new chunk, with deltas measured from its own first point. Empty segments are
-    /// skipped.
+    /// starts a new chunk, with deltas measured from its own first point. A segment too long for
+    /// one file is halved until each part fits. Empty segments are skipped.
     /// </summary>
     public static List<List<TrackSample>> SplitIntoChunks(List<List<TrackSample>> segments)
     {
@@ -651,6 +651,7 @@ public sealed class HumminbirdFormat
         {
             return result;
         }
+        segments = new List<List<TrackSample>>(segments);
         int? lastX = null;
         int? lastY = null;
         List<TrackSample> current = new List<TrackSample>();
@@ -666,15 +667,9 @@ public sealed class HumminbirdFormat
                 lastX = LongitudeToPixels(segment[0].Longitude);
                 lastY = LatitudeToPixels(segment[0].Latitude);
             }
-            // Every segment after the first is preceded by a break, so separate segments are not
-            // joined by a drawn line.
-            if (i > 0)
-            {
-                AppendBreak(current);
-            }
             List<TrackSample> converted = new List<TrackSample>();
             AppendSegment(lastX.Value, lastY.Value, segment, converted);
-            if (current.Count > 0 && current.Count + converted.Count >= 21834)
+            if (current.Count > 0 && current.Count + 2 + converted.Count >= 21834)
             {
                 result.Add(current);
                 current = new List<TrackSample>();
@@ -682,6 +677,20 @@ public sealed class HumminbirdFormat
                 lastY = LatitudeToPixels(segment[0].Latitude);
                 converted.Clear();
                 AppendSegment(lastX.Value, lastY.Value, segment, converted);
+            }
+            if (converted.Count > 21834 && segment.Count > 2)
+            {
+                int half = segment.Count / 2;
+                segments[i] = segment.GetRange(0, half + 1);
+                segments.Insert(i + 1, segment.GetRange(half, segment.Count - half));
+                i--;
+                continue;
+            }
+            // Every segment after the first in a chunk is preceded by a break, so separate
+            // segments are not joined by a drawn line.
+            if (current.Count > 0)
+            {
+                AppendBreak(current);
             }
             current.AddRange(converted);
             lastX = LongitudeToPixels(segment[segment.Count - 1].Longitude);
@@ -704,6 +713,10 @@ public sealed class HumminbirdFormat
         double maxLatitude = DepthSample.CreateMin().Latitude;
         foreach (TrackSample sample in samples)
         {
+            if (sample.DeltaX == short.MaxValue || sample.DeltaX == short.MinValue)
+            {
+                continue;
+            }
             minLongitude = Math.Min(minLongitude, sample.Longitude);
             minLatitude = Math.Min(minLatitude, sample.Latitude);
             maxLongitude = Math.Max(maxLongitude, sample.Longitude);
@@ -757,7 +770,7 @@ public sealed class HumminbirdFormat
             writer.Write(SwapBytes(16973824));
             writer.Write(SwapBytes((short)index));
             writer.Write((short)0);
-            writer.Write(SwapBytes((short)track.Track_points.Count));
+            writer.Write(SwapBytes((short)Math.Min(track.Track_points.Count, 21836)));
             writer.Write((short)0);
             writer.Write(SwapBytes((int)(track.StartTime - UnixEpoch).TotalSeconds));
             DepthSample first = track.Track_points[0];

@@ -70,7 +70,7 @@ namespace LorroZo.Tests.Export
 
             List<HumminbirdFormat.TrackSample> chunk = Assert.Single(joined);
             Assert.Equal(new short[] { 0, 0, short.MaxValue, short.MinValue, 0, 0 }, chunk.Select(s => s.DeltaX));
-            Assert.Equal(new[] { 2 + 2, 21833 + 1 }, parted.Select(c => c.Count));
+            Assert.Equal(new[] { 2, 21833 + 1 }, parted.Select(c => c.Count));
         }
     }
 }
