@@ -60,9 +60,8 @@ public sealed class ImageLoader : IItemCollection
         }
 
         // Starts a worker only when none is running and items are waiting.
-        while( workerCount < Math.Min( pendingImages.Count, 1 ) )
+        if( !pendingImages.IsEmpty && Interlocked.CompareExchange( ref workerCount, 1, 0 ) == 0 )
         {
-            Interlocked.Increment( ref workerCount );
             ThreadPool.QueueUserWorkItem( ProcessQueue );
         }
     }
@@ -75,6 +74,10 @@ public sealed class ImageLoader : IItemCollection
         }
         // Frees the worker slot only once the queue is empty.
         Interlocked.Decrement( ref workerCount );
+        if( !pendingImages.IsEmpty && Interlocked.CompareExchange( ref workerCount, 1, 0 ) == 0 )
+        {
+            ThreadPool.QueueUserWorkItem( ProcessQueue );
+        }
     }
     private bool LoadImage( ImageHolderBase current_image )
     {
