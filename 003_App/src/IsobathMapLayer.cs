@@ -26,7 +26,7 @@ public sealed class IsobathMapLayer : ComponentList<Isobath>
 
     /// <summary>
     /// Unknown keys are ignored, and a malformed units, step or labels value makes its parse throw.
-    /// The palette goes straight to the field, and this constructor never calls UpdateColours.
+    /// The palette goes straight to the field, and UpdateColours runs once after all attributes are read.
     /// </summary>
     public IsobathMapLayer(IEnumerable<Tuple<string, string>> attributes, string name, MapLayer.eProjectMapLayerType type, bool isGenerated, IEnumerable<Isobath> items = null, bool isVisible = true, float opacity = 1)
         : base(attributes, name, type, isGenerated, items, isVisible, opacity)
@@ -57,6 +57,7 @@ public sealed class IsobathMapLayer : ComponentList<Isobath>
                 SetShowLabels(Boolean.Parse(ld.Item2));
             }
         }
+        UpdateColours();
     }
     public float GetContourStep()
     {
