@@ -74,7 +74,7 @@ public sealed class KmlImporter
     {
         Kml kmlRoot = null;
 
-        using (var kmlVectorStream = new FileStream(path, FileMode.Open))
+        using (var kmlVectorStream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
         {
             // Only two extensions are recognised; any other leaves kmlRoot null, and the exception
             // below is thrown.
@@ -140,7 +140,7 @@ public sealed class KmlImporter
     {
         Kml kmlRoot = null;
 
-        using (var kmlVectorStream = new FileStream(path, FileMode.Open))
+        using (var kmlVectorStream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
         {
             if (Path.GetExtension(path)?.ToLower() == StringTable.Lookup(303942082))
             {
