@@ -60,6 +60,7 @@ namespace LorroZo
             {
                 Palette = new List<int>(Palette),
                 unique_identifier = unique_identifier,
+                FriendlyName = FriendlyName,
                 Units = Units,
                 FixedDepth = FixedDepth,
                 MinDepth = MinDepth,
