@@ -34,12 +34,13 @@ namespace LorroZo.Models
         public TrackPoint(TrackPoint other, GPSDepthTrack parent)
         {
             Id = other.Id;
-            bottoms = new float[Enum.GetNames(typeof(eBottomType)).Length];
+            bottoms = (float[])other.bottoms.Clone();
             Track = parent;
             Latitude = other.Latitude;
             Longitude = other.Longitude;
             Depth_cm = other.Depth_cm;
             TimeOffsetMS = other.TimeOffsetMS;
+            Tide_height_cm = other.Tide_height_cm;
         }
 
         /// <summary>
@@ -193,6 +194,7 @@ namespace LorroZo.Models
                 Latitude = Latitude,
                 Longitude = Longitude,
                 Depth_cm = Depth_cm,
+                Tide_height_cm = Tide_height_cm,
                 TimeOffsetMS = TimeOffsetMS,
                 Track = Track                
             };
