@@ -27,7 +27,7 @@ namespace LorroZo.Models
             Id = id;
             _groups = new List<MapPath>(groups);
             _groupsByType = new Dictionary<ePathType, MapPath>();
-            // Editability is set from the type alone, so only custom paths and custom polygons can
+            // Editability is set from the type alone, so only custom paths and custom points can
             // be edited on a map loaded this way.
             foreach (var group in Groups)
             {
@@ -36,7 +36,7 @@ namespace LorroZo.Models
                     _groupsByType[group.Type] = group;
                 }
                 group.IsEditable = group.Type == ePathType.CustomPath ||
-                                     group.Type == ePathType.CustomPolygon;
+                                     group.Type == ePathType.CustomPoint;
             }
         }
 
