@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -212,9 +213,9 @@ namespace LorroZo.Models
             {
                 writer.WriteLine($"{"ncols"}         {width}");
                 writer.WriteLine($"{"nrows"}         {actualheight}");
-                writer.WriteLine($"{"xllcorner"}     {Extent.MinLongitude}");
-                writer.WriteLine($"{"yllcorner"}     {Extent.MinLatitude}");
-                writer.WriteLine($"{"cellsize"}      {cell_size}");
+                writer.WriteLine(FormattableString.Invariant($"{"xllcorner"}     {Extent.MinLongitude}"));
+                writer.WriteLine(FormattableString.Invariant($"{"yllcorner"}     {Extent.MinLatitude}"));
+                writer.WriteLine(FormattableString.Invariant($"{"cellsize"}      {cell_size}"));
                 writer.WriteLine($"{"NODATA_value"}  {-99999}");
 
 
@@ -266,7 +267,7 @@ namespace LorroZo.Models
                             depth /= 100.0;
                         }
 
-                        writer.Write(depth);
+                        writer.Write(depth.ToString(CultureInfo.InvariantCulture));
                         writer.Write(' ');
                     }
 
