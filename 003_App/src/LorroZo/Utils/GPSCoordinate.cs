@@ -107,7 +107,7 @@ namespace LorroZo.Utils
                 latitude = latitude > 0 ? Math.PI - latitude : -Math.PI - latitude;
             }
 
-            longitude = (lon1 + dlon + Math.PI) % (2 * Math.PI) - Math.PI;
+            longitude = ((lon1 + dlon + Math.PI) % (2 * Math.PI) + 2 * Math.PI) % (2 * Math.PI) - Math.PI;
             
             latitude = RadiansToDegrees(latitude);
             longitude = RadiansToDegrees(longitude);
