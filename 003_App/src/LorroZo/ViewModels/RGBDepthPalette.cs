@@ -63,6 +63,7 @@ namespace LorroZo.ViewModels
 
             _interpolatedBitmap = null;
             _interpolatedPalette = null;
+            _interpolatedBrushes = null;
             // BitmapPalette is raised so bound views fetch the rebuilt bitmap colours.
             OnPropertyChanged(nameof(BitmapPalette));
         }
