@@ -317,7 +317,7 @@ namespace LorroZo.ViewModels
         {
             // A new point copied from the editing point is added, so later edits don't change the
             // stored point.
-            if (_tideTimeRange.TideInfo is UserTidePoints && EditingTideOffsetPoint != null)
+            if (_tideTimeRange?.TideInfo is UserTidePoints && EditingTideOffsetPoint != null)
             {
                 var cmd = new AddTidePointOperation(_tideTimeRange.TideInfo as UserTidePoints,
                     new TideOffsetPoint
