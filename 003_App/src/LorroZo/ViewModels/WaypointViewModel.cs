@@ -306,7 +306,7 @@ namespace LorroZo.ViewModels
             menu.Add(new MenuItem()
             {
                 Header = "Zoom",
-                Command = new RelayCommand(ShowFieldEditor),
+                Command = new RelayCommand(c => ZoomTo()),
                 Icon = new Image() { Source = new BitmapImage(new Uri("pack://application:,,,/LorroZo;component/Resources/Zoom.png")), Height = 16, Width = 16 }
             });
 
