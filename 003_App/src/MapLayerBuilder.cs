@@ -65,9 +65,8 @@ public sealed class MapLayerBuilder
                 // The opacity explanation column is added for every colour scheme except AT5.
                 polygons.SetFeatures(PolygonLegend(projectLayer.ColourScheme != eVectorColourScheme.AT5, major, minor, 
                     projectLayer.Opacity, "lightgray", "grey"));
-                // Area layers are tagged as lines here, although the isobath and hardness polygons
-                // are tagged as polygons.
-                polygons.SetFeatureType(FeatureType.Line);
+                // Area layers are tagged as polygons, like the isobath and hardness polygons.
+                polygons.SetFeatureType(FeatureType.Polygon);
                 return polygons;
             
             // Raster layers have no vector attribute table, so callers must handle a null
