@@ -15,7 +15,7 @@ public sealed class MapPath : PathBase, ICloneable
     /// example, three fixes get indices 0, 1 and 2.
     /// </summary>
     public MapPath(GPSDepthTrack track, double depthOffset = 0.0, long groupNumber = 0)
-        : base(null, 0.0, 0)
+        : base(null, depthOffset, groupNumber)
     {
         var vertices = new List<PathPoint>();
         var pos = 0;
