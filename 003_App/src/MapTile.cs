@@ -262,10 +262,10 @@ public sealed class MapTile
         };
         networkDoc.AddFeature(go);
 
-        SetKmlPath(rootPath + ".kmz");
+        SetKmlPath(rootPath + ".kml");
         using (FileStream fileStream = new FileStream(GetKmlPath(), FileMode.Create))
         {
-            // The file is written to a path ending in .kmz. The second argument of KmlFile.Create
+            // The file is written to a path ending in .kml. The second argument of KmlFile.Create
             // controls duplicate-id handling.
             KmlFile kmlFile = KmlFile.Create(new Kml { Feature = networkDoc }, true);
             kmlFile.Save(fileStream);
