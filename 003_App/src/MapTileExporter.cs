@@ -64,7 +64,7 @@ public sealed class MapTileExporter {
         // minimum latitude, maximum longitude, then maximum latitude.
         if (bounds != null) {
             row[StringTable.Lookup(303947309)] = StringTable.Lookup(303945312);
-            row[StringTable.Lookup(303946220)] = string.Format(StringTable.Lookup(303945341), bounds.MinLongitude, bounds.MinLatitude, bounds.MaxLongitude, bounds.MaxLatitude);
+            row[StringTable.Lookup(303946220)] = string.Format(CultureInfo.InvariantCulture, StringTable.Lookup(303945341), bounds.MinLongitude, bounds.MinLatitude, bounds.MaxLongitude, bounds.MaxLatitude);
             database.Insert(StringTable.Lookup(303946232), row);
         }
     }
