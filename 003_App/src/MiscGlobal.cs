@@ -221,7 +221,7 @@ public sealed class LowranceImporter : ISounderProfileReader
         var rawData = new Tuple<string, string, GPSSounderProfile>(Filepath, FileName, LastSounderProfile);
         var sources = new List<TrackFileItem>();
 
-        using (var sr = new System.IO.BinaryReader(new System.IO.FileStream(rawData.Item1, FileMode.Open)))
+        using (var sr = new System.IO.BinaryReader(new System.IO.FileStream(rawData.Item1, FileMode.Open, FileAccess.Read)))
         {
             var LastWriteTime = File.GetLastWriteTimeUtc(rawData.Item1);
             var Version = sr.ReadInt16();
