@@ -211,6 +211,11 @@ internal sealed class MosaicRenderer : IDisposable
     /// <param name="e">Event args for the event.</param>
     private void OnDirectXHelperRecreated(object sender, TimingEventArgs e)
     {
+        // A disposed renderer no longer has a device to rebuild its targets on.
+        if (_internalDirectXHelper == null)
+        {
+            return;
+        }
         // The float viewport size is truncated to whole pixels.
         Resize((int)e.GetViewportSize().Width, (int)e.GetViewportSize().Height);
     }
