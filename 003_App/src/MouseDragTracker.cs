@@ -38,5 +38,13 @@ public sealed class MouseDragTracker
 		// Each tick moves the window forward, so GetDelta gives recent movement, not total drag.
 		_StartPoint = _EndPoint;
 		_EndPoint   = Mouse.GetPosition(_TargetElement);
+
+		// The drag is over once no mouse button is held down.
+		if (Mouse.LeftButton == MouseButtonState.Released
+			&& Mouse.RightButton == MouseButtonState.Released
+			&& Mouse.MiddleButton == MouseButtonState.Released)
+		{
+			_PanTimer.Stop();
+		}
 	}
 }
