@@ -74,12 +74,12 @@ public sealed partial class FlattenedCollection<T> : IEnumerable, IEnumerator,
 
 	private void OnInnerCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
 	{
-		// A Replace change carries both old and new items and is raised twice to listeners.
+		// A Replace change carries both old and new items and is raised once to listeners.
 		if(e.OldItems != null && CollectionChanged != null)
 		{
 			CollectionChanged(this, e);
 		}
-		if(e.NewItems != null && CollectionChanged != null)
+		else if(e.NewItems != null && CollectionChanged != null)
 		{
 			CollectionChanged(this, e);
 		}
@@ -94,10 +94,14 @@ public sealed partial class FlattenedCollection<T> : IEnumerable, IEnumerator,
 	}
 
 	/// <summary>
-	/// The collection is its own enumerator, so two loops at once share one position, and each new
-	/// enumeration has to call Reset first.
+	/// Each enumeration gets its own position, so loops at once do not interfere.
 	/// </summary>
-	public IEnumerator GetEnumerator() { return this; }
+	public IEnumerator GetEnumerator()
+	{
+		for(int c = 0; c < innerCollection.Count; c++)
+			for(int i = 0; i < innerCollection[c].Count; i++)
+				yield return innerCollection[c][i];
+	}
 
 	public object Current
 	{
@@ -119,15 +123,15 @@ public sealed partial class FlattenedCollection<T> : IEnumerable, IEnumerator,
 				_ItemIndex++;
 				returnValue = true;
 			}
-			else if(_CollectionIndex < innerCollection.Count - 1)
+			else while(_CollectionIndex < innerCollection.Count - 1)
 			{
 				_CollectionIndex++;
 				_ItemIndex = 0;
-				// An empty inner collection stops the walk here; later collections are not
-				// reached.
+				// An empty inner collection is skipped; the walk goes on to later collections.
 				if(_ItemIndex < innerCollection[_CollectionIndex].Count)
 				{
 					returnValue = true;
+					break;
 				}
 			}
 		}
