@@ -82,7 +82,16 @@ internal sealed class OpenBackgroundImageCommand : ICommand
             {
                 // The bitmap has no georeference, so it is placed inside the current view by
                 // GetExtentsForUntreferencedImage.
-                BitmapImage bitmapImage = new BitmapImage(new Uri(dialog.FileName));
+                BitmapImage bitmapImage;
+                try
+                {
+                    bitmapImage = new BitmapImage(new Uri(dialog.FileName));
+                }
+                catch (Exception ex)
+                {
+                    MessageBoxHelper.ShowMessage("Load Image", Path.GetFileName(dialog.FileName), ex.Message, null, false);
+                    return;
+                }
                 var visual = new BackgroundImage(bitmapImage,
                     GetExtentsForUntreferencedImage(bitmapImage.Width, bitmapImage.Height),
                     Path.GetFileNameWithoutExtension(dialog.FileName), dialog.FileName);
@@ -135,7 +144,7 @@ internal sealed class OpenBackgroundImageCommand : ICommand
 
     private void LoadKml(string name, string kmlFileName)
     {
-        FileStream stream = new FileStream(kmlFileName, FileMode.Open);
+        FileStream stream = new FileStream(kmlFileName, FileMode.Open, FileAccess.Read, FileShare.Read);
         try
         {
             Kml kml = KmlFile.Load(stream).Root as Kml;
