@@ -120,6 +120,9 @@ public class PolygonMapLayer : MapLayer
         Id = this.Id };
         retval.SetLinkedDataSource( this.GetLinkedDataSource( ) );
         retval.SetSourceFileName( jss );
+        retval.SetDisplayLabel( this.GetDisplayLabel( ) );
+        retval.SetIsSelectable( this.GetIsSelectable( ) );
+        retval.SetExtent( this.extent );
         retval.SetPolygonComponents( GetPolygonComponents( ) == null ? null : DevComponents.WPF.Controls.CloneObject.Clone(GetPolygonComponents( )) );
         return retval;
     }
