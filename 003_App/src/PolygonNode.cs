@@ -34,6 +34,7 @@ public sealed partial class PolygonNode : IGeographicExtentProvider
         SetPolygon(polygon);
         SetMaximumDepth(DefaultDepth);
         SetMinimumDepth(DefaultDepth);
+        geometry = new PolygonShape(polygon.PolygonAsClipperPolygon);
     }
     public PolygonNode(List<IntPoint> outer, List<List<IntPoint>> holes, float depth)
     {
@@ -41,6 +42,7 @@ public sealed partial class PolygonNode : IGeographicExtentProvider
         SetMaximumDepth(DefaultDepth);
         SetMinimumDepth(DefaultDepth);
         SetFromPoints(outer, holes);
+        geometry = new PolygonShape(outer);
     }
     //-----------------------------------------------------------
     public static float DefaultDepth = -10000f;
