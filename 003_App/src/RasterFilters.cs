@@ -71,9 +71,9 @@ internal sealed class RasterFilters
                         }
                         // The cell leaving the window is dropped only once the window has reached
                         // full width, so near the start the window just grows.
-                        if (topEntry >= fullWidth && x - width - 1 >= 0)
+                        if (topEntry >= fullWidth && x - width >= 0)
                         {
-                            average.Remove(mat[x - width - 1, y]);
+                            average.Remove(mat[x - width, y]);
                         }
                         if (x + width + 1 < xmax)
                         {
@@ -108,9 +108,9 @@ internal sealed class RasterFilters
                     {
                         filteredData2[y, x] = average.GetAverage();
                     }
-                    if (topEntry >= fullWidth && x - width - 1 >= 0)
+                    if (topEntry >= fullWidth && x - width >= 0)
                     {
-                        average.Remove(filteredData[y, x - width - 1]);
+                        average.Remove(filteredData[y, x - width]);
                     }
                     if (x + width + 1 < ymax)
                     {
