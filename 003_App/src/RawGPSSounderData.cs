@@ -88,9 +88,9 @@ public sealed class SounderFileReader2 : ProfileSourceBase
 
                 try
                 {
-                    // The absolute value is stored, so a negative channel is compared by magnitude
-                    // on the next packet.
-                    last_channel = Math.Abs(packet.GetChannel());
+                    // The absolute value is stored (the no-channel value is kept as it is), so a
+                    // negative channel is compared by magnitude on the next packet.
+                    last_channel = packet.GetChannel() == int.MinValue ? int.MinValue : Math.Abs(packet.GetChannel());
 
                     // A depth within 1e-7 of zero counts as missing and is replaced by the last
                     // non-zero depth; before any non-zero depth it stays zero.
