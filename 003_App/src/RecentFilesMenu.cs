@@ -65,7 +65,7 @@ public sealed class RecentFilesMenu: ViewModelBase2
         this.FileList.RecentFiles.Insert(0, newFile);
             this.RecentFileDetails.Insert(0, new RecentFileItem(newFile, _openFile));
         // Entries past the first 25 are collected first and removed afterwards, so the list is not
-        // changed while it is being indexed; only FileList is trimmed, not RecentFileDetails.
+        // changed while it is being indexed; both FileList and RecentFileDetails are trimmed.
         List<RecentFileDetails> _toRemove = new List<RecentFileDetails>();
         for(int i = 25; i < this.FileList.RecentFiles.Count; i++)
         {
@@ -73,7 +73,7 @@ public sealed class RecentFilesMenu: ViewModelBase2
         }
         foreach (var file in _toRemove)
         {
-            this.FileList.RecentFiles.Remove(file);
+            this.RemoveRecentFile(file);
         }
     }
 }
