@@ -41,7 +41,7 @@ public sealed class RibbonTabManager : ViewModelBase2
             {
                 // The header is compared as a string, so a non-string header or a null CurrentTab
                 // never matches.
-                if (item.Value.Contains((string)((HeaderedContentControl) CurrentTab)?.Header))
+                if (item.Value.Contains(((HeaderedContentControl) CurrentTab)?.Header as string))
                 {
                     if (MainViewHost.Instance.ActiveViewModel?.GetType() != item.Key)
                     {
