@@ -177,7 +177,7 @@ using eDistanceUnitsSetting = LorroZo.Core.Geo.Display.eDistanceUnitsSetting;
                         distance = "ft";
                     }
                 }
-                distance = string.Format("{0} {1}", (int)(idealBarSplitWidth / localscale), distance);
+                distance = string.Format("{0} {1}", idealBarSplitWidth / localscale, distance);
                 distance = FitTextToWidth(distance, (pwidth) - 7);
                 var maxString = new FormattedText(distance, System.Globalization.CultureInfo.GetCultureInfo("en-us"), FlowDirection.LeftToRight, new Typeface(new FontFamily("arial"), FontStyles.Normal, FontWeights.Bold, FontStretches.Normal), 12, brush);
                 var max1 = new Point(rect.Left + 7, rect.Bottom - 20);
