@@ -53,7 +53,8 @@ public sealed partial class SegmentViewModelAdapter : SelectableItem
 
         if (e.PropertyName == "RenderDelay" || e.PropertyName == "EditTrackIndex" ||
             e.PropertyName == "SelectedPoint" ||
-            e.PropertyName == nameof(_visibleBoundary))
+            e.PropertyName == nameof(Opacity) || e.PropertyName == nameof(Contrast) ||
+            e.PropertyName == nameof(Brightness))
         {
             OnPropertyChanged(e.PropertyName);
         }
