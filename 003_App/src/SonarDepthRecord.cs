@@ -70,16 +70,16 @@ internal sealed class SonarDepthRecord
 
         if( HasFlag( RecordFlags.POSITION ) )
         {
-            // The first value read goes through YToLatitude yet is stored as longitude, and the
-            // second the other way round; getters return these fields as stored.
-            longitude = MercatorConverter.YToLatitude( reader.ReadInt32( ) );
-            latitude = MercatorConverter.XToLongitude( reader.ReadInt32( ) );
+            // The first value read goes through YToLatitude and is stored as latitude, and the
+            // second goes through XToLongitude; getters return these fields as stored.
+            latitude = MercatorConverter.YToLatitude( reader.ReadInt32( ) );
+            longitude = MercatorConverter.XToLongitude( reader.ReadInt32( ) );
             SetHasCoordinates( true );
         }
         else SetHasCoordinates( false );
 
         // Runs even without POSITION, in which case both coordinates are still 0.
-        if( !LorroZo.Core.Geo.Geometry.Point.CoordinatesWithinRange( longitude, latitude ) )
+        if( !LorroZo.Core.Geo.Geometry.Point.CoordinatesWithinRange( latitude, longitude ) )
         {
             isValid = false;
             reader.ReadBytes( length - ( int ) ( reader.BaseStream.Position - GetStreamStart( ) ) );
