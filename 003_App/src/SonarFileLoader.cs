@@ -10,8 +10,8 @@ using LorroZo.Models;
 internal static class SonarFileLoader
 {
     /// <summary>
-    /// Uppercase names are compared with these mixed-case entries, so no file name can match and
-    /// the folder branch passes nothing through.
+    /// File names are compared with these entries without regard to case, and the folder branch
+    /// passes through only the files that match.
     /// </summary>
     private static List<string> _columnNames = new List<string>
     {
@@ -28,7 +28,7 @@ internal static class SonarFileLoader
         var ext = Path.GetExtension(path)?.ToLower();
         if (ext == ".mbtiles")
             return ReadSonarFiles(Directory.GetFiles(Path.GetDirectoryName(path) + "\\" + Path.GetFileNameWithoutExtension(path)).Where(a => !string.IsNullOrEmpty(a) && _columnNames.Contains(
-                Path.GetFileName(a).ToUpper())),
+                Path.GetFileName(a), StringComparer.OrdinalIgnoreCase)),
                 profile, useFeet, plusHours, helper);
         else if (ext == ".dat" || ext == ".svlog" || ext == ".sonarlog" || ext == ".slg" || ext == ".sl2" || ext == ".sl3" || ext == ".sh1")
             return ReadSonarFiles(new List<string>() { path }, profile, useFeet, plusHours, helper);
