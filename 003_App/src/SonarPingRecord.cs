@@ -250,7 +250,7 @@ public sealed class SonarPingRecord
     }
     else if (sample_bits == 2)
     {
-      var shortData = new short[(int)System.Math.Ceiling(data.Length / 2d)];
+      var shortData = new ushort[(int)System.Math.Ceiling(data.Length / 2d)];
       System.Buffer.BlockCopy(data, 0, shortData, 0, data.Length);
 
       var values = new byte[samplecount];
