@@ -100,9 +100,9 @@ public sealed class SonarSegment : System.IComparable, ICloneable
 			float range = endValue - startValue;
 			return (int)(fraction * range + (float)startValue);
 		}
-		// The cast truncates before the multiply, so this yields only whole multiples of the index
+		// The fraction is multiplied before the cast, so this scales linearly across the index
 		// range. A shift of 0 divides by zero.
-		return (int)((float)index / (float)GetShift()) * (GetEndIndex() - GetStartIndex()) + GetStartIndex();
+		return (int)((float)index / (float)GetShift() * (float)(GetEndIndex() - GetStartIndex())) + GetStartIndex();
 	}
 
 	public eSonarChannel Channel
