@@ -99,6 +99,8 @@ internal abstract class SonarTrackRendererBase : VisualAssetBase, IRenderable
     /// </summary>
     public void Render2()
     {
+        LoaderRetryTimer?.Stop();
+        LoaderRetryTimer = null;
         trackDataSet = null;
         BufferHelper.SafeDispose(ref waitQuery);
         waitQuery = null;
