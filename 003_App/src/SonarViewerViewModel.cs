@@ -1000,11 +1000,23 @@ public sealed class SonarViewerViewModel : ViewModelBase2
             try
             {
                 var extension = System.IO.Path.GetExtension(save_dialog.FileName);
-                // Only .jpg and .jpeg are saved as JPEG. Every other extension is written as PNG
-                // data.
+                // .jpg and .jpeg are saved as JPEG, and .tif, .tiff, .bmp and .wmp in their own
+                // formats. Every other extension is written as PNG data.
                 if (extension.ToLower() == ".jpg" || extension.ToLower() == ".jpeg")
                 {
                     ExportImageViewModel.SaveJpeg(GetRtb(), save_dialog.FileName);
+                }
+                else if (extension.ToLower() == ".tiff" || extension.ToLower() == ".tif")
+                {
+                    SaveWithEncoder(new TiffBitmapEncoder(), GetRtb(), save_dialog.FileName);
+                }
+                else if (extension.ToLower() == ".bmp")
+                {
+                    SaveWithEncoder(new BmpBitmapEncoder(), GetRtb(), save_dialog.FileName);
+                }
+                else if (extension.ToLower() == ".wmp")
+                {
+                    SaveWithEncoder(new WmpBitmapEncoder(), GetRtb(), save_dialog.FileName);
                 }
                 else
                 {
@@ -1015,6 +1027,15 @@ public sealed class SonarViewerViewModel : ViewModelBase2
             {
                 ExceptionReporter.ReportException(e);
             }
+        }
+    }
+
+    private static void SaveWithEncoder(BitmapEncoder encoder, BitmapSource source, string file_name)
+    {
+        encoder.Frames.Add(BitmapFrame.Create(source));
+        using (var stream = System.IO.File.Create(file_name))
+        {
+            encoder.Save(stream);
         }
     }
 
