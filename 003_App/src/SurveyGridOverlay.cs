@@ -85,6 +85,14 @@ public sealed class SurveyGridOverlay : ExtentSelectionVisual
 		// 25 px step.
 		double metresPerPixel = GeographicExtentExtensions.WidthInMetres(plan.SurveyGridExtent) / (gridBottomRight.X - gridTopLeft.X);
 		double step = plan.Spacing / metresPerPixel;
+		if (!(step > 0.0) || double.IsInfinity(step))
+		{
+			if (clipped)
+			{
+				context.Pop();
+			}
+			return;
+		}
 		// Extra lines on each side, sized from half the extent diagonal, keep the rotated grid
 		// covering every corner of the clip rectangle.
 		int extraLines = (int)(DistanceCalculations.distance_point_to_point_metres(plan.SurveyGridExtent.MinLatitude, plan.SurveyGridExtent.MinLongitude, plan.SurveyGridExtent.MaxLatitude, plan.SurveyGridExtent.MaxLongitude) / (plan.Spacing * 2.0));
