@@ -249,8 +249,13 @@ public sealed class SurveyGridOverlay2 : SelectableItem
                 (bottomRight.X - topLeft.X);
 
             // One spacing in projected units, e.g. 30 m over 2 m per unit gives a step of 15. A
-            // zero spacing never advances the loop.
+            // spacing that is not positive yields no lines.
             double step = Spacing / metresPerUnit;
+
+            if (!(step > 0.0))
+            {
+                return new System.Collections.Generic.List<LorroZo.Core.Geo.Geometry.PolyLine>();
+            }
 
             System.Collections.Generic.List<LorroZo.Core.Geo.Geometry.PolyLine> lines =
                 new System.Collections.Generic.List<LorroZo.Core.Geo.Geometry.PolyLine>();
