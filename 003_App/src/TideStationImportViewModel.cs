@@ -192,7 +192,7 @@ using Views;
                 WXTideStations = new ObservableCollection<string>();
                 var process = new Process { StartInfo = { FileName = WXTideProgramLocation } };
                 var tempFile = Path.GetTempFileName();
-                process.StartInfo.Arguments = " /t " + tempFile;
+                process.StartInfo.Arguments = " /t \"" + tempFile + "\"";
                 process.StartInfo.CreateNoWindow = true;
                 process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 process.Start();
@@ -275,7 +275,7 @@ using Views;
                             if (DateTimeOffset.TryParse(t[0] + '/' + t[1] + '/' + t[2] + " " + t[3] + ':' + t[4] + " ", null, DateTimeStyles.AssumeUniversal, out eventTime))
                             {
                                 double height;
-                                if (double.TryParse(t[5], out height))
+                                if (double.TryParse(t[5], NumberStyles.Float, CultureInfo.InvariantCulture, out height))
                                 {
                                     eventTime = eventTime.ToUniversalTime();
                                     // Metres become whole centimetres, truncated toward zero.
