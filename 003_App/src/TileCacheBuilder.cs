@@ -277,7 +277,7 @@ public sealed class TileCacheBuilder
                     addTileCommand.Parameters[StringTable.Lookup(303945458)].Value = information.zoom.ToString(CultureInfo.InvariantCulture);
                     addTileCommand.Parameters[StringTable.Lookup(303945358)].Value = information.column.ToString(CultureInfo.InvariantCulture);
                     addTileCommand.Parameters[StringTable.Lookup(303945368)].Value = num2.ToString(CultureInfo.InvariantCulture);
-                    addTileCommand.Parameters[StringTable.Lookup(303945367)].Value = memoryStream.GetBuffer();
+                    addTileCommand.Parameters[StringTable.Lookup(303945367)].Value = memoryStream.ToArray();
                     addTileCommand.ExecuteNonQuery();
                 }
             }
@@ -355,7 +355,7 @@ public sealed class TileCacheBuilder
                 addTileCommand.Parameters[StringTable.Lookup(303945458)].Value = zoom.ToString(CultureInfo.InvariantCulture);
                 addTileCommand.Parameters[StringTable.Lookup(303945358)].Value = pixelXTile.ToString(CultureInfo.InvariantCulture);
                 addTileCommand.Parameters[StringTable.Lookup(303945368)].Value = num.ToString(CultureInfo.InvariantCulture);
-                addTileCommand.Parameters[StringTable.Lookup(303945367)].Value = memoryStream.GetBuffer();
+                addTileCommand.Parameters[StringTable.Lookup(303945367)].Value = memoryStream.ToArray();
                 addTileCommand.ExecuteNonQuery();
             }
         }
