@@ -43,6 +43,7 @@ public abstract class TrackBase : ViewModelBase2
         // An empty path has no extent, so Extent becomes null and callers must check for that.
         if (Path.Count == 0)
         {
+            multiscalePaths = null;
             Extent = null;
             return;
         }
@@ -125,7 +126,7 @@ public abstract class TrackBase : ViewModelBase2
         {
             Path.Insert(0, path);
         }
-        else if (path.GetOrder() > Path[Path.Count - 1].GetOrder())
+        else if (path.GetOrder() >= Path[Path.Count - 1].GetOrder())
         {
             Path.Add( path);
         }
