@@ -94,7 +94,7 @@ public sealed class TrackPointBatcher
         // Only one timer exists at a time; points arriving before it fires are batched into that
         // single tick.
         if (AdditionalTrackPointUpdateTimer == null)
-            AdditionalTrackPointUpdateTimer = new DispatcherTimer(TimeSpan.FromSeconds(UpdateFrequency), DispatcherPriority.Background, NewTrackPointUpdateTimerTick, Application.Current.MainWindow.Dispatcher);
+            AdditionalTrackPointUpdateTimer = new DispatcherTimer(TimeSpan.FromSeconds(UpdateFrequency), DispatcherPriority.Background, NewTrackPointUpdateTimerTick, Application.Current.Dispatcher);
     }
 
     private void NewTrackPointUpdateTimerTick(object sender, EventArgs e)
