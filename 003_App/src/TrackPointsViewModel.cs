@@ -642,8 +642,8 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
 
     private void HardnessManagerPropertyChanged(object sender, PropertyChangedEventArgs e)
     {
-        // A change of Selected is forwarded only while bottom type is shown.
-        if ((ShowBottomType && e.PropertyName == "Selected") || e.PropertyName == "SelectedPalette" ||
+        // A change of Selected is forwarded whether bottom type is being shown or hidden.
+        if (e.PropertyName == "Selected" || e.PropertyName == "SelectedPalette" ||
             e.PropertyName == ("SelectedLayer"))
             OnPropertyChanged("ShowBottomType");
     }
@@ -787,8 +787,8 @@ public sealed class TrackPointsViewModel : ViewModelBase2, ITrackChangeSource
     /// <param name="desired_state"></param>
     private void set_desire_state_suspend_track_updates(bool desired_state)
     {
-        // The same flag also sets hardness layer visibility.
-        _hardness_layer_manager?.SetHardnessLayersVisible(desired_state);
+        // The inverse of the flag sets hardness layer visibility.
+        _hardness_layer_manager?.SetHardnessLayersVisible(!desired_state);
         Track.suspend_updates(desired_state);
     }
 
