@@ -23,9 +23,16 @@ namespace Views
         {
             if (d.PropertyName == ResourceStrings.gcu(-904167965))
             {
-                // A picker change rebuilds SelectedColor; this raises PropertyChanged, but the
-                // handler only acts when SelectedColor is null.
-                SelectedColor = new aic(LowranceColor.SelectedColor);
+                // A picker change rebuilds SelectedColor, or clears it once when the picker is
+                // cleared, so the two handlers do not call each other again.
+                if (LowranceColor.SelectedColor != null)
+                {
+                    SelectedColor = new aic(LowranceColor.SelectedColor);
+                }
+                else if (SelectedColor != null)
+                {
+                    SelectedColor = null;
+                }
             }
         }
         public agr LowranceColor
