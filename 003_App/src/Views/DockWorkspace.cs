@@ -160,7 +160,9 @@ namespace Views {
                 if (closedWindow != null && closedWindow.Content is ContentPresenter) {
                     var closedModel = (closedWindow.Content as ContentPresenter).Content as ViewModelBase;
                     if (closedModel != null) {
-                        RemoveViewModel(closedModel);
+                        if (closedWindow != closingWindow) {
+                            RemoveViewModel(closedModel);
+                        }
                     }
                     else {
                         throw new Exception(ResourceStrings.gcu(-904170686));
@@ -209,7 +211,13 @@ namespace Views {
                 // A floating window is closed outright because it has no group in the docked tree
                 // to be removed from.
                 if (w.IsFloating) {
-                    w.Close();
+                    closingWindow = w;
+                    try {
+                        w.Close();
+                    }
+                    finally {
+                        closingWindow = null;
+                    }
                 }
                 DevComponents.WpfDock.DockWindowGroup panel = w.ParentGroup;
                 if (panel != null) {
@@ -385,6 +393,8 @@ namespace Views {
         }
 
         private WindowNameRegistry windowNames;
+        // window being closed from RemoveViewModel, whose Closed handler must not remove it again
+        private DevComponents.WpfDock.DockWindow closingWindow;
         private System.Collections.ObjectModel.ObservableCollection<ViewModelBase> viewModels;
         private DevComponents.WpfDock.DockSite dockSite;
     }
