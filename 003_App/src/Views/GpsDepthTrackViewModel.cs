@@ -736,7 +736,7 @@ namespace Views
 				}),
 				Icon = new Image
 				{
-					Source = new BitmapImage(new Uri("/snorkel;component/Assets/open2.png")),
+					Source = new BitmapImage(new Uri("/snorkel;component/Assets/open2.png", UriKind.Relative)),
 					Height = 16.0,
 					Width = 16.0
 				}
@@ -753,7 +753,7 @@ namespace Views
 				}),
 				Icon = new Image
 				{
-					Source = new BitmapImage(new Uri("/snorkel;component/Assets/upload.png")),
+					Source = new BitmapImage(new Uri("/snorkel;component/Assets/upload.png", UriKind.Relative)),
 					Height = 16.0,
 					Width = 16.0
 				}
