@@ -125,12 +125,12 @@ namespace Views
         public float PixelsPerMetre
         {
             get { return Options.PixelsPerMetre; }
-            // The extent does not depend on this value until the frame is turned on, so only the
-            // size is recalculated here.
+            // The frame margins depend on this value, so the whole extent, and with it the size,
+            // is rebuilt here.
             set
             {
                 Options.PixelsPerMetre = value;
-                SetImageSize(_extent);
+                _extent = GetExtent();
             }
         }
 
