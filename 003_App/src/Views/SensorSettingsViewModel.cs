@@ -276,11 +276,8 @@ namespace Views
         {
             get
             {
-                // Any port-name digit run that exactly matches one of these numbers is stripped
-                // from the name. The lookarounds keep longer numbers whole, so "COM0" becomes
-                // "COM" but "COM10" is unchanged.
-                var removeReservedNumbers = new Regex(@"(?<!\d)(0|31|213|448|465|514)(?!\d)");
-                return SerialPort.GetPortNames().Select(p => removeReservedNumbers.Replace(p, String.Empty)).ToList();
+                // Port names are listed exactly as the system reports them.
+                return SerialPort.GetPortNames().ToList();
             }
         }
 
@@ -567,11 +564,11 @@ namespace Views
             }
             else
             {
-                // The delay is not gated by ApplyLatency here, unlike UpdateDepthAndLocationInfo,
-                // so an entered delay reaches the live connection even when latency is switched
-                // off.
-                var positionDelay = this.PositionDepth == MeasurementKind.Position ? this.DelayMilliseconds : 0;
-                var depthDelay = this.PositionDepth == MeasurementKind.Depth ? this.DelayMilliseconds : 0;
+                // The delay is gated by ApplyLatency here, as in UpdateDepthAndLocationInfo,
+                // so an entered delay reaches the live connection only when latency is switched
+                // on.
+                var positionDelay = this.ApplyLatency && this.PositionDepth == MeasurementKind.Position ? this.DelayMilliseconds : 0;
+                var depthDelay = this.ApplyLatency && this.PositionDepth == MeasurementKind.Depth ? this.DelayMilliseconds : 0;
 
                 NmeaConnectionManager.Instance.ConnectProviders(ConnectionMode.Positional, // mode
                                                                 this.PositionCOMPort, // commPort
