@@ -33,7 +33,7 @@ public class SidescanDisplayChannel : ChannelViewModelBase
         return state;
     }
 
-    public virtual void RestoreState(
+    public override void RestoreState(
         SonarViewerDisplayChannelStateSerializer state)
     {
         // Base state is restored before the two side-scan settings, matching the order used when
