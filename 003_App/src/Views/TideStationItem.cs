@@ -19,9 +19,8 @@ namespace Views
         {
             Model = model;
 
-            // This local hides the field. It is the UTC date of local midnight, so in UTC+10 it
-            // gives the day before, because local midnight is 14:00 UTC.
-            DateTime selectedDay = DateTime.Today.ToUniversalTime().Date;
+            // This local hides the field. It is today's local date.
+            DateTime selectedDay = DateTime.Today;
 
 
             // In Local mode this is midnight of that date in the station's zone, in UTC. For a
