@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Windows;
 using System.Windows.Data;
 
 
@@ -9,11 +10,12 @@ namespace Views
     {
         /// <summary>
         /// values[0] is the time zone and values[1] is a DateTimeOffset. A missing or wrong second
-        /// value throws on the cast.
+        /// value yields DependencyProperty.UnsetValue.
         /// </summary>
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
             var tz = values[0] as TimeZoneInfo;
+            if (!(values[1] is DateTimeOffset)) return DependencyProperty.UnsetValue;
             // Only the time of day is shown, using the long time pattern of the current culture.
             return DepthUnitConverter.ToDisplayTime((DateTimeOffset)values[1], tz).ToString(culture.DateTimeFormat.LongTimePattern);
         }
