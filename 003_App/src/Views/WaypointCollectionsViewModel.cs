@@ -63,6 +63,10 @@ namespace Views
                     }
                 }
             });
+            foreach (var waypointCollection in _models.OfType<WaypointCollection>())
+            {
+                _waypointCollectionViewModels.Add(new WaypointsEditorViewModel(waypointCollection, null));
+            }
             // Weak listeners let the workspace collection not keep this object alive through its
             // handlers.
             CollectionChangedEventManager.AddListener(_models, _modelsChangedListener);
@@ -73,6 +77,7 @@ namespace Views
         private void OnClearAll(object sender, EventArgs e)
         {
             WaypointCollectionViewModels.Clear();
+            ActiveWaypointSet = null;
         }
 
         public void SelectWaypointSet(WaypointCollection collection)
