@@ -114,7 +114,8 @@ namespace Views
             // normalised to "epsg:3857" first.
             if (CrsIdentifier.TryParse(tileSource?.Schema.Srs.Replace("EPSG:", "epsg:"), out CrsIdentifier crs))
             {
-                var srid = int.Parse(crs.Identifier);
+                if (!int.TryParse(crs.Identifier, out int srid))
+                    return false;
                 // 900913 is treated as an alias of 3857, so both count as web mercator and every
                 // other SRS is rejected.
                 if (srid == 900913)
