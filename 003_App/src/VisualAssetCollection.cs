@@ -49,12 +49,11 @@ public sealed class VisualAssetCollection : VisualAssetLayerBase
 
         foreach (var asset in collection)
         {
-            var ctl = CreateVisualAsset(asset);
-            AddVisualAsset(ctl);
-            // A record that appears twice gets a second visual but only the first is mapped and
-            // hooked.
+            // A record that appears twice gets one visual, mapped and hooked once.
             if (!dict.ContainsKey(asset))
             {
+                var ctl = CreateVisualAsset(asset);
+                AddVisualAsset(ctl);
                 dict.Add(asset, ctl);
                 ctl.VisualAssetChanged += Ctl_VisualAssetChanged;
             }
@@ -100,6 +99,10 @@ public sealed class VisualAssetCollection : VisualAssetLayerBase
         {
             foreach (NamedRecord item in e.OldItems)
             {
+                // Copies still in the collection share the one visual.
+                if (_visualAssetCollection.Contains(item))
+                    continue;
+
                 // Every removed record is expected to have been mapped when it was added.
                 if (!dict.ContainsKey(item))
                     throw new Exception("collection does not contain item removed.  Thats weird.  Project Asset Collection");
@@ -113,9 +116,12 @@ public sealed class VisualAssetCollection : VisualAssetLayerBase
         {
             foreach (NamedRecord item in e.NewItems)
             {
+                // A record that is already mapped keeps its one visual.
+                if (dict.ContainsKey(item))
+                    continue;
+
                 var ctl = CreateVisualAsset(item);
                 AddVisualAsset(ctl);
-                // Adding a record that is already mapped throws.
                 dict.Add(item, ctl);
                 // Grows the extent one item at a time instead of recomputing the whole extent.
                 _extent = GetUpdatedExtent(Extent, item);
