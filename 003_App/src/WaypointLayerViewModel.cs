@@ -174,6 +174,11 @@ public sealed class WaypointLayerViewModel : ViewModelBase2
 
         }
         Assets.Clear();
+        // Removed one at a time, as a reset names no old folders for the 3-D layer to drop.
+        foreach (var vm in VisibleWaypointCollectionViewModels.ToList())
+        {
+            VisibleWaypointCollectionViewModels.Remove(vm);
+        }
     }
 
     /// <summary>
@@ -312,13 +317,13 @@ public sealed class WaypointLayerViewModel : ViewModelBase2
                 var vmw = Assets.SelectMany(x => x.Value.VisualAssets).FirstOrDefault(x => x is VisualAssetWaypoint && ((VisualAssetWaypoint)x).Waypoint == waypoint);
                 if (vmw != null)
                 {
-                    SelectionManager.SelectAsset(vmw,false,true);
+                    SelectionManager?.SelectAsset(vmw,false,true);
                 }
 
             }
             else
             {
-                SelectionManager.SelectAsset(null, false, true);
+                SelectionManager?.SelectAsset(null, false, true);
             }
 
             OnPropertyChanged(AppConstants.PNSelectedWaypoint);
