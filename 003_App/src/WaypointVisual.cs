@@ -139,7 +139,7 @@ public sealed class WaypointVisual : DrawingVisualComponentAsset
         {
             if (_nameText == null)
             {
-                _nameText = new FormattedText(GetWaypoint().Name, CultureInfo.GetCultureInfo("en-gb"), FlowDirection.LeftToRight, new Typeface(new FontFamily("Arial"), FontStyles.Normal, FontWeights.Normal, FontStretches.Normal), 14, Brushes.Black);
+                _nameText = new FormattedText(GetWaypoint().Name ?? string.Empty, CultureInfo.GetCultureInfo("en-gb"), FlowDirection.LeftToRight, new Typeface(new FontFamily("Arial"), FontStyles.Normal, FontWeights.Normal, FontStretches.Normal), 14, Brushes.Black);
             }
 
             return _nameText;
@@ -197,7 +197,7 @@ public sealed class WaypointVisual : DrawingVisualComponentAsset
             return _glyphRun;
         }
     }
-    private FormattedText NameBoldText { get { if (_name == null) { _name = new FormattedText(GetWaypoint().Name, CultureInfo.GetCultureInfo("en-gb"), FlowDirection.LeftToRight, new Typeface(new FontFamily("Arial"), FontStyles.Normal, FontWeights.Bold, FontStretches.Normal), 14, Brushes.Black); } return _name; } }
+    private FormattedText NameBoldText { get { if (_name == null) { _name = new FormattedText(GetWaypoint().Name ?? string.Empty, CultureInfo.GetCultureInfo("en-gb"), FlowDirection.LeftToRight, new Typeface(new FontFamily("Arial"), FontStyles.Normal, FontWeights.Bold, FontStretches.Normal), 14, Brushes.Black); } return _name; } }
     private double FlagHeight() { return LatLongText.Extent + NameBoldText.Extent + 3; }
     private double FlagWidth() { return Math.Max(LatLongText.Width, NameBoldText.Width); }
     /// <summary>
