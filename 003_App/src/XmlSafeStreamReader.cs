@@ -8,6 +8,7 @@ using System.Text;
 /// </summary>
 public sealed class XmlSafeStreamReader : StreamReader
 {
+    private int pendingLowSurrogate = -1;
     /// <summary>
     /// true enables detecting the encoding from a byte order mark.
     /// </summary>
@@ -31,7 +32,7 @@ public sealed class XmlSafeStreamReader : StreamReader
         if (xmlVersion == "1.0")
         {
             // The XML 1.0 set is tab, LF, CR, 32 to 0xD7FF, 0xE000 to 0xFFFD and 0x10000 to
-            // 0x10FFFF. Surrogate code units fall outside this set, so they are also dropped.
+            // 0x10FFFF. Surrogate code units fall outside this set, so unpaired ones are also dropped.
             return character == 9 || character == 10 || character == 13
                    || (character >= 32 && character <= 55295)
                    || (character >= 57344 && character <= 65533)
@@ -48,9 +49,20 @@ public sealed class XmlSafeStreamReader : StreamReader
     public override int Read()
     {
         int character;
+        if (pendingLowSurrogate != -1)
+        {
+            character = pendingLowSurrogate;
+            pendingLowSurrogate = -1;
+            return character;
+        }
         do
         {
             character = base.Read();
+            if (character != -1 && char.IsHighSurrogate((char)character) && char.IsLowSurrogate((char)base.Peek()))
+            {
+                pendingLowSurrogate = base.Read();
+                return character;
+            }
         } while (character != -1 && !IsValidXmlChar(character));
         return character;
     }
@@ -59,10 +71,14 @@ public sealed class XmlSafeStreamReader : StreamReader
     {
         int character;
         int read;
+        if (pendingLowSurrogate != -1)
+        {
+            return pendingLowSurrogate;
+        }
         do
         {
             character = base.Peek();
-            if (IsValidXmlChar(character))
+            if (IsValidXmlChar(character) || char.IsHighSurrogate((char)character))
             {
                 break;
             }
