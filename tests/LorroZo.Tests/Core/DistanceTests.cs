@@ -41,6 +41,11 @@ namespace LorroZo.Tests.Core
             GPSCoordinate.position_at_distance_and_bearing(new GPSCoordinate(0, 0), 6378.137, System.Math.PI / 2, out var lat, out var lon);
             Assert.Equal(0, lat, 9);
             Assert.Equal(0.0572958, lon, 6);
+            // A step west from -179.99 ends at -180.0472958, which wraps to 179.9527042.
+            var west = DistanceCalculations.position_at_distance_and_bearing(new Point(0, -179.99), 6378.137, -System.Math.PI / 2);
+            Assert.Equal(179.9527042, west.Longitude, 6);
+            LorroZo.Utils.GPSCoordinate.position_at_distance_and_bearing(new LorroZo.Utils.GPSCoordinate(0, -179.99), 6378.137, -System.Math.PI / 2, out _, out lon);
+            Assert.Equal(179.9527042, lon, 6);
         }
 
         [Fact]
