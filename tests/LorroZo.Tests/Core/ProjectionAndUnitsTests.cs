@@ -53,6 +53,8 @@ namespace LorroZo.Tests.Core
             Assert.Equal("10.00ft", UnitsFormatter.FormatDepth(304.8, true, eDepthUnitsSetting.English));
             Assert.Equal("2.50", UnitsFormatter.FormatDepth(250, false, eDepthUnitsSetting.Metric));
             Assert.Equal("1.00m\u00b2", UnitsFormatter.FormatArea(1, true, eDepthUnitsSetting.Metric));
+            Assert.Equal("1.20yd\u00b2", UnitsFormatter.FormatArea(1, true, eDepthUnitsSetting.English));
+            Assert.Equal("1.31yd\u00b3", UnitsFormatter.FormatVolume(1, true, eDepthUnitsSetting.English));
             Assert.Equal("kn", UnitsFormatter.speed_units_string(eSpeedUnitsSetting.Knots));
             Assert.Equal("\u00b0F", UnitsFormatter.temperature_units_string(eTemperatureUnitsSetting.Farenheit));
             Assert.Equal(1.852 * 1.94384449, UnitsFormatter.speed_metres_per_second_to_speed_in_units(1, eSpeedUnitsSetting.KMPH), 9);
