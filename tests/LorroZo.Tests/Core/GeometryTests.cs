@@ -130,6 +130,9 @@ namespace LorroZo.Tests.Core
             composite.ExtentProvidersChanged(null);
             Assert.Equal(5, composite.Extent.MaxLongitude);
             Assert.Null(new CompositeGeographicExtent(new List<Point>()).Extent);
+            var line = new PolyLine(new[] { new Point(1, 2) });
+            line.Add(new Point(5, 5));
+            Assert.Equal(5, line.Extent.MaxLongitude);
         }
     }
 }
