@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using LorroZo.Models;
 using LorroZo.Tests.Model;
@@ -24,6 +25,29 @@ namespace LorroZo.Tests.Export
             // Cell (1, 2) holds 730 cm; rows are read every second stored row, so it lands on output row 1.
             Assert.Equal(new[] { "-99999", "-7.3", "-99999" }, lines[6 + 1].Split(' ')[..3]);
             Assert.DoesNotContain("-7.3", lines[6] + lines[6 + 2]);
+        }
+
+        [Fact]
+        public void The_grid_is_written_with_decimal_points_whatever_the_culture()
+        {
+            var id = GriddedDepthTests.WriteGrid();
+            var grid = gridded_depth_data.Load(id);
+            GriddedDepthTests.Delete(id);
+            string file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "depthsGrd.txt");
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                grid.write_esri_grid(file, true);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+
+            string[] lines = File.ReadAllLines(file);
+            Assert.Equal("yllcorner     49.9999", lines[3]);
+            Assert.Equal("-7.3", lines[6 + 1].Split(' ')[1]);
         }
     }
 }
