@@ -21,32 +21,10 @@ namespace Views
         {
             InitializeComponent();
 
-            // Each pass adds one button per symbol, so the panel ends up holding three buttons for
-            // every symbol value.
             foreach (WaypointSymbol.eWaypointSymbolId _sym in System.Enum.GetValues(typeof(WaypointSymbol.eWaypointSymbolId)))
             {
                 // ColourID is read here in the constructor, where it still holds its default of
                 // zero, so a value set later does not change these icons.
-                var _bitmap = WaypointIconCache.FindSymbolImage(ColourID, _sym);
-                symbolPanel.Children.Add(new Button
-                {
-                    Width = ButtonSize,
-                    Height = ButtonSize,
-                    Content = new Image { Source = _bitmap.GetStandardIcon(), Height = ImageSize, Width = ImageSize },
-                });
-            }
-            foreach (WaypointSymbol.eWaypointSymbolId _sym in System.Enum.GetValues(typeof(WaypointSymbol.eWaypointSymbolId)))
-            {
-                var _bitmap = WaypointIconCache.FindSymbolImage(ColourID, _sym);
-                symbolPanel.Children.Add(new Button
-                {
-                    Width = ButtonSize,
-                    Height = ButtonSize,
-                    Content = new Image { Source = _bitmap.GetStandardIcon(), Height = ImageSize, Width = ImageSize },
-                });
-            }
-            foreach (WaypointSymbol.eWaypointSymbolId _sym in System.Enum.GetValues(typeof(WaypointSymbol.eWaypointSymbolId)))
-            {
                 var _bitmap = WaypointIconCache.FindSymbolImage(ColourID, _sym);
                 symbolPanel.Children.Add(new Button
                 {
