@@ -88,8 +88,8 @@ namespace Views
         public override void Dropped(IDrop.IDropInfo dropInfo)
         {
             var droppedItems = FolderBrowserModel.GetDraggedItems(dropInfo.DragInfo);
-            // Any tree-node drag ends here, even when it holds no tracks, so it never falls
-            // through to map layers or the parent.
+            // A tree-node drag of depth tracks ends here; any other drag goes on to map layers
+            // or the parent.
             if (droppedItems.Count > 0)
             {
                 if (droppedItems[0].TreeViewModel.AssetType == typeof(GPSDepthTrack))
@@ -130,8 +130,8 @@ namespace Views
                     {
                         new TrackCommand(_projectModel, trackList).getExecute().Invoke();
                     }
+                    return;
                 }
-                return;
             }
             var mapLayerDrops = DropTarget.GetDragInfo(dropInfo.DragInfo);
             if (mapLayerDrops.Count > 0)
