@@ -128,12 +128,12 @@ namespace App.Commands
             get { return Options.PixelsPerMetre; }
             set
             {
-                // Only the pixel size is recomputed here. The frame padding in the extent was
-                // sized for the old resolution and is kept as is.
+                // The frame padding depends on the resolution, so the extent, and with it the
+                // pixel size, is rebuilt here.
                 Options.PixelsPerMetre = value;
 
                 //update width and height to suit the new max bounding box
-                UpdateWidthAndHeight(_imageExtent);
+                _imageExtent = GetExportExtent();
             }
         }
 
