@@ -197,6 +197,13 @@ namespace Views
         /// <param name="e">Event specifics</param>
         private void OnAreaChange(object sender, NotifyCollectionChangedEventArgs e)
         {
+            // Reset carries neither list, so the items are rebuilt from the model's paths.
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                this.Items.Clear();
+                this.RebuildItems();
+                return;
+            }
             if (e.OldItems != null)
             {
                 foreach (HoledAreaPath cp in e.OldItems)
