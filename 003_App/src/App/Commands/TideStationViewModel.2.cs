@@ -37,12 +37,11 @@ namespace App.Commands
         {
             Model = c;
 
-            // Picks the start of the day to show. With local display, today's UTC date is read as
+            // Picks the start of the day to show. With local display, today's local date is read as
             // midnight in the station's zone and converted to UTC. With UTC display, the machine's
             // local midnight in UTC is used.
             DateTime baseTime = DateTime.Today;
-            DateTime xx = baseTime.ToUniversalTime();
-            DateTime dateOffset = xx.Date;
+            DateTime dateOffset = baseTime;
             DateTimeOffset time;
             if (AppSettings.TimeDisplaySetting == TimeReference.Local)
             {
