@@ -593,7 +593,7 @@ namespace App.Commands
                                 // Only lines with exactly six comma-separated fields are used:
                                 // year, month, day, hour, minute and height. Lines that fail to
                                 // parse are dropped without notice.
-                                if (DateTime.TryParse(sss,null, System.Globalization.DateTimeStyles.AssumeUniversal, out dt) && double.TryParse(ss[5], out d))
+                                if (DateTime.TryParse(sss,null, System.Globalization.DateTimeStyles.AssumeUniversal, out dt) && double.TryParse(ss[5], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d))
                                 {
                                     // WXTide only outputs in UTC time.
                                     dt = dt.ToUniversalTime();
@@ -679,7 +679,7 @@ namespace App.Commands
                                 double d;
                                 // A line must hold exactly two fields, a time and a depth. A time
                                 // with no offset is read as UTC unless TextFileTimes is Local.
-                                if (DateTimeOffset.TryParse(ss[0], null, System.Globalization.DateTimeStyles.AssumeUniversal, out t) && double.TryParse(ss[1], out d))
+                                if (DateTimeOffset.TryParse(ss[0], null, System.Globalization.DateTimeStyles.AssumeUniversal, out t) && double.TryParse(ss[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d))
                                 {
                                     // The wall-clock fields are rebuilt into an unspecified
                                     // DateTime so that the station's zone, not the parsed offset
