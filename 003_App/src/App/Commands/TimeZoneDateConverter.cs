@@ -20,9 +20,10 @@ namespace App.Commands
         /// <returns>The formatted date and time in the given time zone.</returns>
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
-            // values[0] is the time zone and values[1] the DateTimeOffset; the cast throws if the
-            // second binding is unset or holds another type.
+            // values[0] is the time zone and values[1] the DateTimeOffset; an unset or other
+            // second value yields DependencyProperty.UnsetValue.
             var timeZone = values[0] as TimeZoneInfo;
+            if (!(values[1] is DateTimeOffset)) return DependencyProperty.UnsetValue;
 
             // DepthUnitConverter shows the time in the time zone when times are shown as local.
             var str = DepthUnitConverter.ToDisplayTime(((DateTimeOffset)values[1]), timeZone);
