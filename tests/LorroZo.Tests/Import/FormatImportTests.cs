@@ -55,6 +55,15 @@ namespace LorroZo.Tests.Import
         }
 
         [Fact]
+        public void A_gpx_waypoint_name_keeps_a_character_beyond_the_basic_plane()
+        {
+            string file = WriteFile("marks.gpx", "<gpx xmlns=\"http://www.topografix.com/GPX/1/1\"><wpt lat=\"50.3\" lon=\"-3.6\"><name>Reef \U0001F41F</name></wpt></gpx>");
+
+            var marks = (WaypointCollection)Read(303955064, file).OfType<DuplicateWaypointsItem>().Single().Model;
+            Assert.Equal("Reef \U0001F41F", marks.Waypoints.Single().Name);
+        }
+
+        [Fact]
         public void A_waypoint_file_and_a_camera_mark_are_stored_once_and_a_second_import_adds_nothing()
         {
             OpenWorkspaceCollection.Open();
