@@ -134,7 +134,7 @@ namespace Views
                 }
             }
             var mapLayerDrops = DropTarget.GetDragInfo(dropInfo.DragInfo);
-            if (mapLayerDrops.Count > 0)
+            if (mapLayerDrops.Any(layer => !((Project)Model).MapLayerManager.GetLayers().Contains(layer)))
             {
                 HandleDropMapLayer(mapLayerDrops);
                 return;
