@@ -619,11 +619,14 @@ namespace Views
             }
         }
         /// <summary>
-        /// A selection box change on the plotter becomes the defined map range extent.
+        /// A selection box change on the plotter in DefineMap mode becomes the defined map range extent.
         /// </summary>
         private void OnVisualSelectionChanged(object a, ExtentChangedEventArgs d)
         {
-            ProjectViewModel.DefinedMapRangeViewModel.LoadExtent(d.extent);
+            if (this.VisualProvider.VisualPlotterMouseMode == LorroZo.ViewModels.eVisualPlotterMouseMode.DefineMap)
+            {
+                ProjectViewModel.DefinedMapRangeViewModel.LoadExtent(d.extent);
+            }
         }
         /// <summary>
         /// True when any boundary is marked Include, whether or not it is flagged IsBoundary.
