@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Xunit;
 
 namespace LorroZo.Tests.Sonar
@@ -14,6 +15,16 @@ namespace LorroZo.Tests.Sonar
             public override void SetDistance(double distance) { }
             public override int FindIndexAt(double distance) => 0;
             public override double GetDistanceAt(int index) => 0d;
+        }
+
+        private sealed class TenPerMetreRecord : SonarRecord
+        {
+            public override double GetBearing() => 0d;
+            public override void SetBearing(double bearing) { }
+            public override double GetDistance() => 0d;
+            public override void SetDistance(double distance) { }
+            public override int FindIndexAt(double distance) => (int)(distance * 10);
+            public override double GetDistanceAt(int index) => index / 10d;
         }
 
         private static SonarSample Run(int time, double range, params byte[][] records)
@@ -69,6 +80,30 @@ namespace LorroZo.Tests.Sonar
             Assert.Single(tiles);
             Assert.Equal(new byte[] { 1, 2, 5, 6, 4, 0, 7, 8, 0, 0, 9, 9, 0, 0, 0, 0 }, tiles[0]);
             Assert.Equal(new[] { 0, 2, 0 }, new[] { second.RowIndex, second.ColumnOffset, second.RangeStart });
+        }
+
+        [Fact]
+        public void A_record_that_ends_before_the_second_echo_adds_nothing_to_its_average()
+        {
+            // At a depth of 10 m the second echo lies at 20-22 m, past the end of the shorter record.
+            SonarRecord Echoes(int length)
+            {
+                var record = new TenPerMetreRecord();
+                record.SetDepth(10d);
+                record.SetRawData(Enumerable.Range(0, length).Select(i => (byte)(i < 100 ? 0 : 40)).ToArray());
+                return record;
+            }
+            var alone = new BottomTypeClassifier();
+            alone.ApplyBottomDepths(Echoes(300));
+            var both = new BottomTypeClassifier();
+            both.ApplyBottomDepths(Echoes(300));
+            both.ApplyBottomDepths(Echoes(150));
+
+            DepthSample expected = new DepthSample(), actual = new DepthSample();
+            alone.WriteBottomDepths(expected);
+            both.WriteBottomDepths(actual);
+
+            Assert.Equal(expected.GetStoredHardness(LorroZo.Models.eBottomType.E2), actual.GetStoredHardness(LorroZo.Models.eBottomType.E2));
         }
     }
 }
