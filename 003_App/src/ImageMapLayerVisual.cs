@@ -28,7 +28,7 @@ public sealed class ImageMapLayerVisual : DrawingVisualComponentAsset
 		}
 		else if (this.context.ImageMapLayerViewModel?.BackgroundImage?.Image != null)
 		{
-			imageBrush = new ImageBrush(this.context.ImageMapLayerViewModel.BackgroundImage.Image);
+			imageBrush = new ImageBrush(this.context.ImageMapLayerViewModel.BackgroundImage.Image) { Opacity = this.context.ImageMapLayerViewModel.Opacity };
 			imageListener = new WeakEventListener<PropertyChangedEventArgs>(OnBackgroundImageChanged);
 			PropertyChangedEventManager.AddListener(this.context.ImageMapLayerViewModel.BackgroundImage, imageListener, StringTable.Lookup(303955362));
 		}
