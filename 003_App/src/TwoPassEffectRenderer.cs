@@ -36,7 +36,7 @@ internal sealed class TwoPassEffectRenderer : IDisposable
         deviceState = state;
         // Re-creates the intermediate textures whenever the viewport size changes, so they always
         // match the output size.
-        deviceState.AddViewportChangedHandler((object sender, TimingEventArgs args) => { Resize((int)args.GetViewportSize().Width, (int)args.GetViewportSize().Height); });
+        deviceState.AddViewportChangedHandler((object sender, TimingEventArgs args) => { if (deviceState != null) Resize((int)args.GetViewportSize().Width, (int)args.GetViewportSize().Height); });
         Initialize();
     }
 
