@@ -43,7 +43,7 @@ namespace Views
         /// 0.
         /// </summary>
         public GpsDepthPath(GPSDepthTrack baseTrack, double depth_CM = 0, long rowVersion = 0)
-            : base(null, 0, 0)
+            : base(null, depth_CM, rowVersion)
         {
             List<CoordinateRecord> vertices = new List<CoordinateRecord>();
             int i = 0;
