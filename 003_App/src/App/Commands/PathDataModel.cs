@@ -10,11 +10,10 @@ namespace App.Commands
         private ePathType pathType = ePathType.Major;
 
         /// <summary>
-        /// Points are numbered from 0 in track order; the depth and time arguments are not used by
-        /// this constructor.
+        /// Points are numbered from 0 in track order.
         /// </summary>
         public PathDataModel(GPSDepthTrack track, double depth = 0, long time = 0)
-            : base((IEnumerable<PathPoint>)null, 0.0, 0L)
+            : base((IEnumerable<PathPoint>)null, depth, time)
         {
             List<PathPoint> points = new List<PathPoint>();
             int num = 0;
