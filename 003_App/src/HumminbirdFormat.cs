@@ -212,7 +212,7 @@ public sealed class HumminbirdFormat
     public static IEnumerable<Waypoint> ReadWaypoints(string filename, bool isBigEndian)
     {
         List<Waypoint> waypointsList = new List<Waypoint>();
-        using (var reader = new BinaryReader(new FileStream(filename, FileMode.Open)))
+        using (var reader = new BinaryReader(new FileStream(filename, FileMode.Open, FileAccess.Read)))
         {
             while (reader.BaseStream.Position < reader.BaseStream.Length)
             {
@@ -396,7 +396,7 @@ public sealed class HumminbirdFormat
 
     public static GPSDepthTrack ReadDepthTrack(string filename, int interval, bool isBigEndian)
     {
-        using (var reader = new BinaryReader(new FileStream(filename, FileMode.Open)))
+        using (var reader = new BinaryReader(new FileStream(filename, FileMode.Open, FileAccess.Read)))
         {
             // Sample order values are the sample index times interval*1000. With interval 2,
             // sample 5 gets order 10000.
