@@ -23,7 +23,7 @@ public sealed class GpxTrackImporter : ISounderProfileReader
         int spacingMs = gpsprofile.TrackpointTimeSpacing * 1000;
         List<TrackFileItem> ret = new List<TrackFileItem>();
 
-        using (var gpxFile = new XmlSafeStreamReader(new FileStream(fileName, FileMode.Open)))
+        using (var gpxFile = new XmlSafeStreamReader(new FileStream(fileName, FileMode.Open, FileAccess.Read)))
         {
             XDocument xml = XDocument.Load(gpxFile);
 
