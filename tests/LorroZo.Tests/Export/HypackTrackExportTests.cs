@@ -72,5 +72,28 @@ namespace LorroZo.Tests.Export
             Assert.Equal(new short[] { 0, 0, short.MaxValue, short.MinValue, 0, 0 }, chunk.Select(s => s.DeltaX));
             Assert.Equal(new[] { 2, 21833 + 1 }, parted.Select(c => c.Count));
         }
+
+        [Fact]
+        public void A_segment_too_long_for_one_file_is_split_over_files_and_keeps_its_last_point()
+        {
+            var line = Enumerable.Range(0, 21834).Select(i => new HumminbirdFormat.TrackSample { Latitude = 45, Longitude = -73 + i * 1e-5 }).ToList();
+
+            var chunks = HumminbirdFormat.SplitIntoChunks(new List<List<HumminbirdFormat.TrackSample>> { line });
+
+            Assert.All(chunks, c => Assert.InRange(c.Count, 1, 21834));
+            Assert.Equal(line.Last().Longitude, chunks.Last().Last().Longitude);
+        }
+
+        [Fact]
+        public void A_depth_track_longer_than_the_file_reads_back_up_to_the_last_point_written()
+        {
+            var points = Enumerable.Range(0, 21840).Select(i => new DepthSample(0L) { Latitude = 45.5, Longitude = -73.25 + i * 1e-6 }).ToList();
+            var track = new GPSDepthTrack(points, DateTimeOffset.UtcNow, TimeZoneInfo.Utc, null, null, null, 0L) { Name = "Long" };
+
+            string written = WriteInWorkingFolder(folder => { HumminbirdFormat.WriteDepthTrack(track, folder, false, false, 0); return true; });
+
+            GPSDepthTrack read = HumminbirdFormat.ReadDepthTrack(written, 1, false);
+            Assert.Equal(21836, read.Track_points.Count);
+        }
     }
 }
