@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using Xunit;
 
 namespace LorroZo.Tests.Tracks
@@ -25,6 +26,18 @@ namespace LorroZo.Tests.Tracks
             child.Clear();
 
             Assert.Equal(1, refreshed);
+        }
+
+        [Fact]
+        public void Every_enumeration_yields_the_items_of_all_children_past_an_empty_one()
+        {
+            var flattened = new FlattenedCollection<Item>();
+            flattened.AddItem(new NotifyingCollection<Item> { new Item() });
+            flattened.AddItem(new NotifyingCollection<Item>());
+            flattened.AddItem(new NotifyingCollection<Item> { new Item(), new Item() });
+
+            Assert.Equal(3, flattened.Cast<Item>().Count());
+            Assert.Equal(3, flattened.Cast<Item>().Count());
         }
     }
 }
