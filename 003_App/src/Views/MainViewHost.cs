@@ -38,6 +38,8 @@ namespace Views
 
         private string tempLayout = string.Empty;
         private Dictionary<ViewModelBase3, DockWindow> dockWindows;
+        // The floating window RemoveViewModel is closing; its Closed handler must not remove it again.
+        private DockWindow closingWindow;
 
         /// <summary>
         /// Prevents a default instance of the <see cref="MainViewHost" /> class from being created.
@@ -226,7 +228,10 @@ namespace Views
                     {
                         var presenter = (current.Content as ContentPresenter).Content as ViewModelBase3;
                         if (presenter != null)
-                            this.RemoveViewModel(presenter);
+                        {
+                            if (current != this.closingWindow)
+                                this.RemoveViewModel(presenter);
+                        }
                         else
                             throw new Exception("invalid window content");
 
@@ -297,7 +302,9 @@ namespace Views
                 // group below.
                 if (dockWindow.IsFloating)
                 {
+                    this.closingWindow = dockWindow;
                     dockWindow.Close();
+                    this.closingWindow = null;
                 }
 
                 // remove dock window
