@@ -1,3 +1,4 @@
+using System.Linq;
 using LorroZo.Models;
 using LorroZo.Tests.Model;
 using Views;
@@ -36,6 +37,26 @@ namespace LorroZo.Tests.Map
             Assert.Equal(2, path.Path.Count);
             Assert.Equal(10.72, path.Path[1].GetLongitude(), 9);
             Assert.Equal(59.91, path.Path[1].GetLatitude(), 9);
+        }
+
+        /// <summary>
+        /// A map read back lets the same groups be edited as a new map: custom points, not custom
+        /// polygons.
+        /// </summary>
+        [Fact]
+        public void A_stored_map_keeps_its_custom_points_editable()
+        {
+            var repository = new MapRepository(TestWorkspace.Create());
+            var map = new UserMap("Harbour", new MapPath[]
+            {
+                new LayerGroup("Points", GpsDepthPath.ePathType.CustomPoint, 20),
+                new LayerGroup("Polygons", GpsDepthPath.ePathType.CustomPolygon, 50)
+            }, 0);
+            map.Id = repository.Insert(map);
+
+            var stored = Assert.IsType<UserMap>(repository.Load(map.Id));
+            Assert.True(stored.Groups.Single(g => g.Type == GpsDepthPath.ePathType.CustomPoint).IsEditable);
+            Assert.False(stored.Groups.Single(g => g.Type == GpsDepthPath.ePathType.CustomPolygon).IsEditable);
         }
     }
 }
