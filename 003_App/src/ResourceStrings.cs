@@ -18,24 +18,4 @@ public static class ResourceStrings
     {
         return StringTable.Lookup(id);
     }
-
-    public static string cen(int id)
-    {
-        return StringTable.Lookup(id);
-    }
-
-    public static string bka(int id)
-    {
-        return StringTable.Lookup(id);
-    }
-
-    public static string gcu(int id)
-    {
-        return StringTable.Lookup(id);
-    }
-
-    public static string hbd(int id)
-    {
-        return StringTable.Lookup(id);
-    }
 }

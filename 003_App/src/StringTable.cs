@@ -25,14 +25,4 @@ public static class StringTable
     {
         return Lookup(id);
     }
-
-    public static string cen(int id)
-    {
-        return Lookup(id);
-    }
-
-    public static string bjq(int id)
-    {
-        return Lookup(id);
-    }
 }

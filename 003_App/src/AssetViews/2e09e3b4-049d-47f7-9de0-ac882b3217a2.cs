@@ -26,7 +26,7 @@ namespace AssetViews {
 					colourSetting = (ColorSetting)value;
 				}
 				__n164251752399223ad651af0b();
-				__n1b0f8cc56f34f116a6518df4(ResourceStrings.bka(907134918));
+				__n1b0f8cc56f34f116a6518df4(ResourceStrings.Lookup(907134918));
 			}
 		}
 		public System.Nullable<System.Windows.Media.Color> Colour {
@@ -43,7 +43,7 @@ namespace AssetViews {
 					colourSetting?.njf(value.Value);
 				}
 				__n164251752399223ad651af0b();
-				__n1b0f8cc56f34f116a6518df4(ResourceStrings.bka(907134918));
+				__n1b0f8cc56f34f116a6518df4(ResourceStrings.Lookup(907134918));
 			}
 		}
 	}
@@ -68,19 +68,19 @@ namespace AssetViews {
 			TideStation model = Model;
 			// Only one station property change is forwarded, under the same name.
 			model.PropertyChanged += new PropertyChangedEventHandler((object obj, PropertyChangedEventArgs e) => {
-				if (e.PropertyName != ResourceStrings.bka(907035122)) {
+				if (e.PropertyName != ResourceStrings.Lookup(907035122)) {
 					return;
 				}
-				this.__n1b0f8cc56f34f116a6518df4(ResourceStrings.bka(907035122));
+				this.__n1b0f8cc56f34f116a6518df4(ResourceStrings.Lookup(907035122));
 			});
 			model.TidePointsChangedEvent += new TidePointsChangedEvent((object @as, EventArgs e) => {
-				__n1b0f8cc56f34f116a6518df4(ResourceStrings.bka(907137990));
-				__n1b0f8cc56f34f116a6518df4(ResourceStrings.bka(907137975));
+				__n1b0f8cc56f34f116a6518df4(ResourceStrings.Lookup(907137990));
+				__n1b0f8cc56f34f116a6518df4(ResourceStrings.Lookup(907137975));
 			});
 		}
 		public override string ImageSource {
 			get {
-				return ResourceStrings.bka(907137585);
+				return ResourceStrings.Lookup(907137585);
 			}
 		}
 		public TideStation Model {
@@ -166,8 +166,8 @@ namespace AssetViews {
 			}
 			set {
 				this.selectedDay = value;
-				__n1b0f8cc56f34f116a6518df4(ResourceStrings.bka(907138042));
-				__n1b0f8cc56f34f116a6518df4(ResourceStrings.bka(907138028));
+				__n1b0f8cc56f34f116a6518df4(ResourceStrings.Lookup(907138042));
+				__n1b0f8cc56f34f116a6518df4(ResourceStrings.Lookup(907138028));
 				// The chart always covers exactly one day from the selected start.
 				TideControlViewModel.SetSelectedDateRange(this.selectedDay, this.selectedDay.AddDays(1));
 			}

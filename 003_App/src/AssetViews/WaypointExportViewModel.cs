@@ -40,7 +40,7 @@ namespace AssetViews
         public WaypointExportViewModel(string filenamebase, IEnumerable<WaypointCollection> wc)
         {
             windowTitle = Title;
-            title = filenamebase + ResourceStrings.bka(907089892);
+            title = filenamebase + ResourceStrings.Lookup(907089892);
             // When aog.kpb() returns null, a fresh ExportOptions with defaults is used instead.
             exportOptions = aog.kpb()?.Clone() ?? new ExportOptions();
             waypoints = new List<Waypoint>();
@@ -58,7 +58,7 @@ namespace AssetViews
                 collectionName = wc.First().Name;
             }
 
-            collectionName = string.IsNullOrEmpty(collectionName) ? ResourceStrings.bka(907042767) : collectionName;
+            collectionName = string.IsNullOrEmpty(collectionName) ? ResourceStrings.Lookup(907042767) : collectionName;
         }
 
         /// <summary>
@@ -68,10 +68,10 @@ namespace AssetViews
         public WaypointExportViewModel(string filenamebase, IEnumerable<Waypoint> waypoints)
         {
             windowTitle = Title;
-            title = filenamebase + ResourceStrings.bka(907089892);
+            title = filenamebase + ResourceStrings.Lookup(907089892);
             exportOptions = aog.kpb()?.Clone() ?? new ExportOptions();
             this.waypoints = waypoints.ToList();
-            collectionName = ResourceStrings.bka(907042767);
+            collectionName = ResourceStrings.Lookup(907042767);
         }
 
         public string Title => title;
@@ -98,8 +98,8 @@ namespace AssetViews
                 exportOptions.SelectedExportFormat = value;
                 // Both dependent properties are re-announced, so bindings to the format and its
                 // settings view refresh together.
-                __n1b0f8cc56f34f116a6518df4(ResourceStrings.bka(907052669));
-                __n1b0f8cc56f34f116a6518df4(ResourceStrings.bka(907089900));
+                __n1b0f8cc56f34f116a6518df4(ResourceStrings.Lookup(907052669));
+                __n1b0f8cc56f34f116a6518df4(ResourceStrings.Lookup(907089900));
             }
         }
 

@@ -76,7 +76,7 @@ namespace AssetViews
                 {
                     waypointPaneExpanded = value;
                     // The change notice is raised only when the value actually changes.
-                    __n1b0f8cc56f34f116a6518df4(ResourceStrings.bka(907098843));
+                    __n1b0f8cc56f34f116a6518df4(ResourceStrings.Lookup(907098843));
                 }
             }
         }
@@ -211,7 +211,7 @@ namespace AssetViews
                 // Unlike WaypointPaneExpanded, this raises the change notice even when the value
                 // is unchanged.
                 openRegionSelectToolbar = value;
-                __n1b0f8cc56f34f116a6518df4(ResourceStrings.bka(907098806));
+                __n1b0f8cc56f34f116a6518df4(ResourceStrings.Lookup(907098806));
             }
         }
 
@@ -229,14 +229,14 @@ namespace AssetViews
 
         public override string Name
         {
-            get => ResourceStrings.bka(907098772);
+            get => ResourceStrings.Lookup(907098772);
             // The name is fixed, and assignments are ignored.
             set
             {
             }
         }
 
-        public override string ImageSource => ResourceStrings.bka(907054605);
+        public override string ImageSource => ResourceStrings.Lookup(907054605);
 
         /// <summary>
         /// This is false unless a track is selected and the SS flag is set; only then are the
@@ -256,7 +256,7 @@ namespace AssetViews
                 List<Waypoint> waypoints = WaypointViewModelManager.MultiSelectedWaypoints.Select(a => a.Waypoint.Model).ToList();
                 return new ayf()
                 {
-                    HeaderText = ResourceStrings.bka(907098758),
+                    HeaderText = ResourceStrings.Lookup(907098758),
                     WaypointCollections = dje_zYH4ZVWXE7QUKTXMFPM3SCKAX9QKD9XRHQBYGSATP83DLVH2_ejd.dje_zQKMECQVD_ejd.WaypointCollectionViewModels,
                     Move = false,
                     Waypoints = waypoints,
@@ -272,7 +272,7 @@ namespace AssetViews
                 List<Waypoint> waypoints = WaypointViewModelManager.MultiSelectedWaypoints.Select(a => a.Waypoint.Model).ToList();
                 return new ayf()
                 {
-                    HeaderText = ResourceStrings.bka(907098724),
+                    HeaderText = ResourceStrings.Lookup(907098724),
                     WaypointCollections = dje_zYH4ZVWXE7QUKTXMFPM3SCKAX9QKD9XRHQBYGSATP83DLVH2_ejd.dje_zQKMECQVD_ejd.WaypointCollectionViewModels,
                     Move = true,
                     Waypoints = waypoints,
@@ -292,27 +292,27 @@ namespace AssetViews
             var l = new List<object>();
             var spatialQueriesMenu = new MenuItem()
             {
-                Header = ResourceStrings.bka(907098690),
-                Icon = new Image() { Source = new BitmapImage(new Uri(ResourceStrings.bka(907054674))), Height = 16, Width = 16 },
+                Header = ResourceStrings.Lookup(907098690),
+                Icon = new Image() { Source = new BitmapImage(new Uri(ResourceStrings.Lookup(907054674))), Height = 16, Width = 16 },
             };
             spatialQueriesMenu.Items.Add(new MenuItem()
             {
-                Header = ResourceStrings.bka(907098702),
+                Header = ResourceStrings.Lookup(907098702),
                 Command = dje_zH6CHB9KYF657EFZSM944QSUB4RAA_ejd.dje_zH5P9Q3YF_ejd,
                 Icon = new Image()
                 {
-                    Source = new BitmapImage(new Uri(ResourceStrings.bka(907098685))),
+                    Source = new BitmapImage(new Uri(ResourceStrings.Lookup(907098685))),
                     Height = 16,
                     Width = 16,
                 },
             });
             spatialQueriesMenu.Items.Add(new MenuItem()
             {
-                Header = ResourceStrings.bka(907099106),
+                Header = ResourceStrings.Lookup(907099106),
                 Command = dje_zH6CHB9KYF657EFZSM944QSUB4RAA_ejd.dje_zQTYHP8ST5W2Z2FYEK89XQ_ejd,
                 Icon = new Image()
                 {
-                    Source = new BitmapImage(new Uri(ResourceStrings.bka(907079735))),
+                    Source = new BitmapImage(new Uri(ResourceStrings.Lookup(907079735))),
                     Height = 16,
                     Width = 16,
                 },
@@ -323,11 +323,11 @@ namespace AssetViews
             {
                 spatialQueriesMenu.Items.Add(new MenuItem()
                 {
-                    Header = ResourceStrings.bka(907087866),
+                    Header = ResourceStrings.Lookup(907087866),
                     Command = dje_zH6CHB9KYF657EFZSM944QSUB4RAA_ejd.dje_zMN6SNZK4HJH48CZC2M9GZ_ejd,
                     Icon = new Image()
                     {
-                        Source = new BitmapImage(new Uri(ResourceStrings.bka(907053226))),
+                        Source = new BitmapImage(new Uri(ResourceStrings.Lookup(907053226))),
                         Height = 16,
                         Width = 16,
                     },
@@ -338,22 +338,22 @@ namespace AssetViews
             l.Add(new Separator());
             l.Add(new MenuItem()
             {
-                Header = ResourceStrings.bka(907099094),
+                Header = ResourceStrings.Lookup(907099094),
                 Command = dje_zH6CHB9KYF657EFZSM944QSUB4RAA_ejd.dje_zDX64YVPDBV9P6C2_ejd,
                 Icon = new Image()
                 {
-                    Source = new BitmapImage(new Uri(ResourceStrings.bka(907059661))),
+                    Source = new BitmapImage(new Uri(ResourceStrings.Lookup(907059661))),
                     Height = 16,
                     Width = 16,
                 },
             });
             l.Add(new MenuItem()
             {
-                Header = ResourceStrings.bka(907099082),
+                Header = ResourceStrings.Lookup(907099082),
                 Command = dje_zH6CHB9KYF657EFZSM944QSUB4RAA_ejd.dje_zHPZAHBNTDJ9KULQ_ejd,
                 Icon = new Image()
                 {
-                    Source = new BitmapImage(new Uri(ResourceStrings.bka(907099042))),
+                    Source = new BitmapImage(new Uri(ResourceStrings.Lookup(907099042))),
                     Height = 16,
                     Width = 16,
                 },

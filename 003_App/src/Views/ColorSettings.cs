@@ -12,7 +12,7 @@ namespace Views
             PropertyChanged += delegate (object e, System.ComponentModel.PropertyChangedEventArgs s)
             {
                 // Clearing SelectedColor also clears the picker, so the two stay consistent.
-                if (s.PropertyName == ResourceStrings.gcu(-904167965) && SelectedColor == null)
+                if (s.PropertyName == ResourceStrings.Lookup(-904167965) && SelectedColor == null)
                 {
                     LowranceColor.SelectedColor = null;
                 }
@@ -21,7 +21,7 @@ namespace Views
         }
         private void OnLowranceColorChanged(object c, System.ComponentModel.PropertyChangedEventArgs d)
         {
-            if (d.PropertyName == ResourceStrings.gcu(-904167965))
+            if (d.PropertyName == ResourceStrings.Lookup(-904167965))
             {
                 // A picker change rebuilds SelectedColor, or clears it once when the picker is
                 // cleared, so the two handlers do not call each other again.

@@ -104,7 +104,7 @@ namespace Views {
             // The dock site must have a split panel as its root; SetDockSite has to be called
             // before any model is added.
             if (!(dockSite.Content is DevComponents.WpfDock.SplitPanel)) {
-                throw new Exception(ResourceStrings.gcu(-904170502));
+                throw new Exception(ResourceStrings.Lookup(-904170502));
             }
             DevComponents.WpfDock.SplitPanel Host = (dockSite.Content as DevComponents.WpfDock.SplitPanel);
             var panel = FindVisibleGroup(Host);
@@ -148,7 +148,7 @@ namespace Views {
             dockWin.FontSize = 14;
             // The header is bound to a property of the model, so renames show up without
             // rebuilding the window.
-            Binding b = new Binding(ResourceStrings.gcu(-904170717)) { Source = viewModel };
+            Binding b = new Binding(ResourceStrings.Lookup(-904170717)) { Source = viewModel };
             dockWin.SetBinding(HeaderedContentControl.HeaderProperty, b);
 
             dockWin.Selected += OnDockWindowSelected;
@@ -165,7 +165,7 @@ namespace Views {
                         }
                     }
                     else {
-                        throw new Exception(ResourceStrings.gcu(-904170686));
+                        throw new Exception(ResourceStrings.Lookup(-904170686));
                     }
                     args.Handled = false;
                 }
@@ -296,13 +296,13 @@ namespace Views {
                         else {
                             // Reaching here means a model is open but has no window mapped in
                             // DockWindows.
-                            throw new Exception(string.Format(ResourceStrings.gcu(-904170690), value.Name));
+                            throw new Exception(string.Format(ResourceStrings.Lookup(-904170690), value.Name));
                         }
                     }
 
                     // Change notifications raised even when the new value is null.
-                    __n3073d642455807b1758cc5da(ResourceStrings.gcu(-904170645));
-                    __n3073d642455807b1758cc5da(ResourceStrings.gcu(-904173319));
+                    __n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904170645));
+                    __n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904173319));
                 }
             }
         }

@@ -39,52 +39,52 @@ namespace Views
 			// field must live as long as the listener is needed.
 			modelChangedListener = new WeakEventListener<PropertyChangedEventArgs>(delegate(object sender, PropertyChangedEventArgs e)
 			{
-				if (e.PropertyName == ResourceStrings.gcu(-904170717))
+				if (e.PropertyName == ResourceStrings.Lookup(-904170717))
 				{
-					__n3073d642455807b1758cc5da(ResourceStrings.gcu(-904170717));
+					__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904170717));
 				}
-				else if (e.PropertyName == ResourceStrings.gcu(-904177845))
+				else if (e.PropertyName == ResourceStrings.Lookup(-904177845))
 				{
 					// The tide range is padded by one hour on each side of the track, so a track
 					// from 10:00 to 12:00 shows tides from 09:00 to 13:00. It is null when the
 					// model has no tide info.
 					TideControlViewModel.TideTimeRange = ((Model.TideInfo != null) ? new TideOffsetTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1.0), Model.EndTime.AddHours(1.0)) : null);
 					TideControlViewModel.dwb(Model.StartTime, Model.EndTime);
-					__n3073d642455807b1758cc5da(ResourceStrings.gcu(-904177845));
-					__n3073d642455807b1758cc5da(ResourceStrings.gcu(-904178512));
+					__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904177845));
+					__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904178512));
 				}
-				else if (e.PropertyName == ResourceStrings.gcu(-904178512))
+				else if (e.PropertyName == ResourceStrings.Lookup(-904178512))
 				{
-					__n3073d642455807b1758cc5da(ResourceStrings.gcu(-904178512));
+					__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904178512));
 				}
-				else if (e.PropertyName == ResourceStrings.gcu(-904177829))
+				else if (e.PropertyName == ResourceStrings.Lookup(-904177829))
 				{
-					__n3073d642455807b1758cc5da(ResourceStrings.gcu(-904177845));
-					__n3073d642455807b1758cc5da(ResourceStrings.gcu(-904178512));
+					__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904177845));
+					__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904178512));
 				}
-				else if (e.PropertyName == ResourceStrings.gcu(-904177710))
+				else if (e.PropertyName == ResourceStrings.Lookup(-904177710))
 				{
-					__n3073d642455807b1758cc5da(ResourceStrings.gcu(-904178207));
+					__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904178207));
 				}
-				else if (e.PropertyName == ResourceStrings.gcu(-904177726))
+				else if (e.PropertyName == ResourceStrings.Lookup(-904177726))
 				{
-					__n3073d642455807b1758cc5da(ResourceStrings.gcu(-904177726));
+					__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904177726));
 				}
 				else if (e.PropertyName == "TideInfoSource")
 				{
 					TideInfoSource = Model.TideInfoSource;
 				}
-				__n3073d642455807b1758cc5da(ResourceStrings.gcu(-904248282));
+				__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904248282));
 			});
 			// String.Empty subscribes to every property change on the model. The handler itself
 			// filters on the property name.
 			PropertyChangedEventManager.AddListener(Model, modelChangedListener, string.Empty);
 			metricsChangedListener = new WeakEventListener<EventArgs>(delegate(object sender, EventArgs e)
 			{
-				__n3073d642455807b1758cc5da(ResourceStrings.gcu(-904246165));
-				__n3073d642455807b1758cc5da(ResourceStrings.gcu(-904178207));
-				__n3073d642455807b1758cc5da(ResourceStrings.gcu(-904177845));
-				__n3073d642455807b1758cc5da(ResourceStrings.gcu(-904178512));
+				__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904246165));
+				__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904178207));
+				__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904177845));
+				__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904178512));
 			});
 			EventRegistry.fqh(metricsChangedListener);
 			TideControl tideControl = new TideControl(Model.TimeZone, null);
@@ -243,7 +243,7 @@ namespace Views
 					this.sidescanMosaicViewModel.lsx(value);
 				}
 				__n3073d642455807b1758cc5da("ShowSidescan");
-				__n3073d642455807b1758cc5da(ResourceStrings.gcu(-904159258));
+				__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904159258));
 				__n3073d642455807b1758cc5da("SelectedPalette");
 				// Sidescan and track points are mutually exclusive, so turning one on hides the
 				// other.

@@ -63,7 +63,7 @@ namespace Views {
             // On a selection change, the first group that holds the selected asset becomes the
             // editing target and the selected group. A cleared selection ends editing.
             VisualProvider.SelectionManager.PropertyChanged += ((sender, args) => {
-                if (args.PropertyName == ResourceStrings.gcu(-904158454)) {
+                if (args.PropertyName == ResourceStrings.Lookup(-904158454)) {
                     if (VisualProvider.SelectionManager.SelectedAsset != null) {
                         foreach (var group in MapGroups) {
                             var component = group.__n7e332e73f0c1e352d33c1eb7(VisualProvider.SelectionManager.SelectedAsset);
@@ -175,7 +175,7 @@ namespace Views {
                 // Raises the change before calling jcd on the new group. Null is allowed and skips
                 // jcd.
                 selectedGroup = value;
-                __n3073d642455807b1758cc5da(ResourceStrings.gcu(-904249657));
+                __n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904249657));
                 if (SelectedGroup != null) {
                     SelectedGroup.jcd(true);
                 }
@@ -241,7 +241,7 @@ namespace Views {
             for (var i = 0; i < toSimplify.Count; i++) {
                 // The last argument is empty when exactly one path is processed, and the plural
                 // text otherwise.
-                progress.TaskName = String.Format(ResourceStrings.gcu(-904249813), i + 1, toSimplify.Count, toSimplify.Count == 1 ? String.Empty : ResourceStrings.gcu(-904178112));
+                progress.TaskName = String.Format(ResourceStrings.Lookup(-904249813), i + 1, toSimplify.Count, toSimplify.Count == 1 ? String.Empty : ResourceStrings.Lookup(-904178112));
                 // Percent is taken before each path, so with 3 paths it shows 0, 33.3 and 66.7,
                 // never 100. With no paths the loop is skipped and there is no division by zero.
                 var percent = (double)i / (double)toSimplify.Count * 100;
@@ -253,7 +253,7 @@ namespace Views {
                 simplifiedPaths.Add(simplified);
             }
             progressWindow.Close();
-            __n3073d642455807b1758cc5da(ResourceStrings.gcu(-904249844));
+            __n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904249844));
             ((MainWindow2)Application.Current.MainWindow).EndBusy();
         }
 
@@ -295,7 +295,7 @@ namespace Views {
 
         public override string ImageSource {
             get {
-                return ResourceStrings.gcu(-904249840);
+                return ResourceStrings.Lookup(-904249840);
             }
         }
 
@@ -303,12 +303,12 @@ namespace Views {
         /// Forwards three model property names as changes of this view model under the same names.
         /// </summary>
         private void OnModelPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs args) {
-            if (args.PropertyName == ResourceStrings.gcu(-904179674)) {
-                __n3073d642455807b1758cc5da(ResourceStrings.gcu(-904179674));
-            } else if (args.PropertyName == ResourceStrings.gcu(-904170717)) {
-                __n3073d642455807b1758cc5da(ResourceStrings.gcu(-904170717));
-            } else if (args.PropertyName == ResourceStrings.gcu(-904249771)) {
-                __n3073d642455807b1758cc5da(ResourceStrings.gcu(-904249771));
+            if (args.PropertyName == ResourceStrings.Lookup(-904179674)) {
+                __n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904179674));
+            } else if (args.PropertyName == ResourceStrings.Lookup(-904170717)) {
+                __n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904170717));
+            } else if (args.PropertyName == ResourceStrings.Lookup(-904249771)) {
+                __n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904249771));
             }
         }
 
@@ -319,19 +319,19 @@ namespace Views {
         public IEnumerable<object> ProvideMenuItems(ContextMenu menu) {
             var items = new List<object>();
             items.Add(new MenuItem() {
-                Header = ResourceStrings.gcu(-904145146),
+                Header = ResourceStrings.Lookup(-904145146),
                 Command = new RelayCommand(
                     map => {
                         ExportService.hul(Model, null);
                     }),
                 Icon = new Image() {
-                    Source = new BitmapImage(new Uri(ResourceStrings.gcu(-904145045))),
+                    Source = new BitmapImage(new Uri(ResourceStrings.Lookup(-904145045))),
                     Height = 16,
                     Width = 16
                 }
             });
             items.Add(new MenuItem() {
-                Header = ResourceStrings.gcu(-904163868),
+                Header = ResourceStrings.Lookup(-904163868),
                 Command = new RelayCommand(
                     parameter => {
                         var context = WorkspaceManager.Instance;
@@ -341,15 +341,15 @@ namespace Views {
                         context.gen(targets, true);
                     }),
                 Icon = new Image() {
-                    Source = new BitmapImage(new Uri(ResourceStrings.gcu(-904144959))),
+                    Source = new BitmapImage(new Uri(ResourceStrings.Lookup(-904144959))),
                     Height = 16,
                     Width = 16
                 }
             });
             var importItem = new MenuItem() {
-                Header = ResourceStrings.gcu(-904249411),
+                Header = ResourceStrings.Lookup(-904249411),
                 Icon = new Image() {
-                    Source = new BitmapImage(new Uri(ResourceStrings.gcu(-904249447))),
+                    Source = new BitmapImage(new Uri(ResourceStrings.Lookup(-904249447))),
                     Height = 20,
                     Width = 20,
                     Margin = new Thickness(-3)
@@ -404,7 +404,7 @@ namespace Views {
             }
             set {
                 editingPath = value;
-                __n3073d642455807b1758cc5da(ResourceStrings.gcu(-904233396));
+                __n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904233396));
             }
         }
 
@@ -414,8 +414,8 @@ namespace Views {
             }
             set {
                 editingComponent = value;
-                __n3073d642455807b1758cc5da(ResourceStrings.gcu(-904249560));
-                __n3073d642455807b1758cc5da(ResourceStrings.gcu(-904233029));
+                __n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904249560));
+                __n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904233029));
             }
         }
 
@@ -443,7 +443,7 @@ namespace Views {
                 // component actually changes.
                 if (EditingComponent == null || EditingComponent != component) {
                     EditingComponent = component;
-                    __n3073d642455807b1758cc5da(ResourceStrings.gcu(-904233029));
+                    __n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904233029));
                 }
                 // An existing path editor is retargeted with dfv instead of being rebuilt.
                 if (EditingPath == null) {

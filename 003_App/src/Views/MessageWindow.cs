@@ -21,7 +21,7 @@ namespace Views {
                 return;
             }
             this.contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri(ResourceStrings.gcu(-904262583), System.UriKind.Relative);
+            System.Uri resourceLocater = new System.Uri(ResourceStrings.Lookup(-904262583), System.UriKind.Relative);
             System.Windows.Application.LoadComponent(this, resourceLocater);
         }
         

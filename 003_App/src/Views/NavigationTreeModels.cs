@@ -30,55 +30,55 @@ namespace Views {
             // Each node is keyed by the model type it lists. Bindings reach the nodes only through
             // the properties below, so each section must be assigned to its own property.
             TreeNodeViewModel projectsNode = new TreeNodeViewModel(typeof(Project));
-            projectsNode.Header = ResourceStrings.gcu(-904262738);
-            projectsNode.ImageSource = ResourceStrings.gcu(-904158771);
+            projectsNode.Header = ResourceStrings.Lookup(-904262738);
+            projectsNode.ImageSource = ResourceStrings.Lookup(-904158771);
             // Each section gets a different command for its new-asset button, so moving a command
             // to another node changes what that section's button runs.
             projectsNode.NewAssetCommand = TrackCommands.GetSaveTrackCommand();
-            projectsNode.NewAssetToolTip = ResourceStrings.gcu(-904262727);
+            projectsNode.NewAssetToolTip = ResourceStrings.Lookup(-904262727);
             this.ProjectsTreeViewModel = projectsNode;
             TreeNodeViewModel tracksNode = new TreeNodeViewModel(typeof(GPSDepthTrack));
-            tracksNode.Header = ResourceStrings.gcu(-904147239);
-            tracksNode.ImageSource = ResourceStrings.gcu(-904178558);
+            tracksNode.Header = ResourceStrings.Lookup(-904147239);
+            tracksNode.ImageSource = ResourceStrings.Lookup(-904178558);
             // Tracks is the only section with its new-asset button collapsed, so it gets no
             // command or tooltip.
             tracksNode.ShowNewAssetButton = Visibility.Collapsed;
             this.TracksTreeViewModel = tracksNode;
             TreeNodeViewModel waypointsNode = new TreeNodeViewModel(typeof(WaypointCollection));
-            waypointsNode.Header = ResourceStrings.gcu(-904171195);
-            waypointsNode.ImageSource = ResourceStrings.gcu(-904147069);
+            waypointsNode.Header = ResourceStrings.Lookup(-904171195);
+            waypointsNode.ImageSource = ResourceStrings.Lookup(-904147069);
             waypointsNode.NewAssetCommand = TrackCommands.ShowPropertiesCommand();
-            waypointsNode.NewAssetToolTip = ResourceStrings.gcu(-904262778);
+            waypointsNode.NewAssetToolTip = ResourceStrings.Lookup(-904262778);
             this.WaypointsTreeViewModel = waypointsNode;
             TreeNodeViewModel imagesNode = new TreeNodeViewModel(typeof(BackgroundImage));
-            imagesNode.Header = ResourceStrings.gcu(-904263972);
-            imagesNode.ImageSource = ResourceStrings.gcu(-904159197);
+            imagesNode.Header = ResourceStrings.Lookup(-904263972);
+            imagesNode.ImageSource = ResourceStrings.Lookup(-904159197);
             imagesNode.NewAssetCommand = TrackCommands.ExportTrackCommand;
-            imagesNode.NewAssetToolTip = ResourceStrings.gcu(-904262661);
+            imagesNode.NewAssetToolTip = ResourceStrings.Lookup(-904262661);
             this.ImagesTreeViewModel = imagesNode;
             TreeNodeViewModel tideStationsNode = new TreeNodeViewModel(typeof(TideStation));
-            tideStationsNode.Header = ResourceStrings.gcu(-904262718);
-            tideStationsNode.ImageSource = ResourceStrings.gcu(-904252111);
+            tideStationsNode.Header = ResourceStrings.Lookup(-904262718);
+            tideStationsNode.ImageSource = ResourceStrings.Lookup(-904252111);
             tideStationsNode.NewAssetCommand = TrackCommands.ToggleVisibilityCommand();
-            tideStationsNode.NewAssetToolTip = ResourceStrings.gcu(-904262690);
+            tideStationsNode.NewAssetToolTip = ResourceStrings.Lookup(-904262690);
             this.TideStationsTreeViewModel = tideStationsNode;
             TreeNodeViewModel exportFilesNode = new TreeNodeViewModel(typeof(ExportFile));
-            exportFilesNode.Header = ResourceStrings.gcu(-904262856);
-            exportFilesNode.ImageSource = ResourceStrings.gcu(-904144210);
+            exportFilesNode.Header = ResourceStrings.Lookup(-904262856);
+            exportFilesNode.ImageSource = ResourceStrings.Lookup(-904144210);
             exportFilesNode.NewAssetCommand = TrackCommands.ReloadCommand();
-            exportFilesNode.NewAssetToolTip = ResourceStrings.gcu(-904262904);
+            exportFilesNode.NewAssetToolTip = ResourceStrings.Lookup(-904262904);
             this.ExportFilesTreeViewModel = exportFilesNode;
             TreeNodeViewModel userMapsNode = new TreeNodeViewModel(typeof(UserMap));
-            userMapsNode.Header = ResourceStrings.gcu(-904262890);
-            userMapsNode.ImageSource = ResourceStrings.gcu(-904158840);
+            userMapsNode.Header = ResourceStrings.Lookup(-904262890);
+            userMapsNode.ImageSource = ResourceStrings.Lookup(-904158840);
             userMapsNode.NewAssetCommand = TrackCommands.CopyTrackCommand();
-            userMapsNode.NewAssetToolTip = ResourceStrings.gcu(-904262803);
+            userMapsNode.NewAssetToolTip = ResourceStrings.Lookup(-904262803);
             this.UserMapsTreeViewModel = userMapsNode;
             TreeNodeViewModel mosaicsNode = new TreeNodeViewModel(typeof(SidescanMosaic));
-            mosaicsNode.Header = ResourceStrings.gcu(-904262837);
-            mosaicsNode.ImageSource = ResourceStrings.gcu(-904257324);
+            mosaicsNode.Header = ResourceStrings.Lookup(-904262837);
+            mosaicsNode.ImageSource = ResourceStrings.Lookup(-904257324);
             mosaicsNode.NewAssetCommand = TrackCommands.PasteTrackCommand();
-            mosaicsNode.NewAssetToolTip = ResourceStrings.gcu(-904262830);
+            mosaicsNode.NewAssetToolTip = ResourceStrings.Lookup(-904262830);
             this.MosaicsTreeViewModel = mosaicsNode;
         }
         

@@ -20,17 +20,17 @@ namespace Views {
                 }
             };
             this.segmentPropertyChangedHandler = new WeakEventListener<System.ComponentModel.PropertyChangedEventArgs>(delegate(object sender, System.ComponentModel.PropertyChangedEventArgs e) {
-                if (((e.PropertyName == ResourceStrings.gcu(-904151068)) 
+                if (((e.PropertyName == ResourceStrings.Lookup(-904151068)) 
                             && (segment.VisibleStartTimeMS != rangeSlider.RangeStartSelected)) 
-                            || ((e.PropertyName == ResourceStrings.gcu(-904151091)) 
+                            || ((e.PropertyName == ResourceStrings.Lookup(-904151091)) 
                             && (segment.VisibleEndTimeMS != rangeSlider.RangeStopSelected))) {
                     rangeSlider.SetSelectedRange(((long)(segment.VisibleStartTimeMS)), ((long)(segment.VisibleEndTimeMS)));
                 }
-                if (((e.PropertyName == ResourceStrings.gcu(-904151084)) 
+                if (((e.PropertyName == ResourceStrings.Lookup(-904151084)) 
                             && (segment.StartTimeMS != rangeSlider.RangeStart))) {
                     rangeSlider.RangeStart = ((long)(segment.StartTimeMS));
                 }
-                if (((e.PropertyName == ResourceStrings.gcu(-904151238)) 
+                if (((e.PropertyName == ResourceStrings.Lookup(-904151238)) 
                             && (segment.EndTimeMS != rangeSlider.RangeStop))) {
                     rangeSlider.RangeStop = ((long)(segment.EndTimeMS));
                 }
@@ -57,7 +57,7 @@ namespace Views {
                 return;
             }
             this.contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri(ResourceStrings.gcu(-904151286), System.UriKind.Relative);
+            System.Uri resourceLocater = new System.Uri(ResourceStrings.Lookup(-904151286), System.UriKind.Relative);
             System.Windows.Application.LoadComponent(this, resourceLocater);
         }
         

@@ -84,7 +84,7 @@ namespace Views {
                 LorroZo.Models.GPSDepthTrack newTrack = new LorroZo.Models.GPSDepthTrack(new List<DepthSample>(), DateTimeOffset.Now, SettingsStore.imu(), null, null, null, 0L, 0L);
                 // An emptied name field falls back to a resource string rather than saving a track
                 // with no name.
-                newTrack.Name = request.TrackName.Length == 0 ? ResourceStrings.gcu(-904173415) : request.TrackName;
+                newTrack.Name = request.TrackName.Length == 0 ? ResourceStrings.Lookup(-904173415) : request.TrackName;
                 newTrack.ConeAngle = request.SelectedGPSProfile.ConeAngle;
                 newTrack.KeelOffset_cm = request.SelectedGPSProfile.KeelOffset;
                 newTrack.Extent = null;
@@ -104,7 +104,7 @@ namespace Views {
                     else {
                         // A null result means no project was made; the track stays saved and live
                         // but is not added to any project.
-                        project = SaveTrackCommandSource.ezp(ResourceStrings.gcu(-904173336), true);
+                        project = SaveTrackCommandSource.ezp(ResourceStrings.Lookup(-904173336), true);
                     }
                     if (project != null) {
                         new ProjectActions.AddTrackToProjectCommand(project, track).Execute(null);

@@ -35,7 +35,7 @@ namespace App.Commands
         /// </summary>
         private void OnSourcePropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == ResourceStrings.cen(1109253492))
+            if (e.PropertyName == ResourceStrings.Lookup(1109253492))
             {
                 RebuildVisuals();
             }
@@ -72,7 +72,7 @@ namespace App.Commands
         protected override Visual GetVisualChild(int index)
         {
             if (index < 0 || index >= visuals.Count)
-                throw new System.ArgumentOutOfRangeException(ResourceStrings.cen(1109253503));
+                throw new System.ArgumentOutOfRangeException(ResourceStrings.Lookup(1109253503));
             return visuals[index];
         }
     }

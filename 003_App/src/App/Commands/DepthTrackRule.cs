@@ -18,12 +18,12 @@ namespace App.Commands
             pxr = a;
         }
 
-        public override string FormatDescription => StringTable.bjq(-543158385);
+        public override string FormatDescription => StringTable.Lookup(-543158385);
 
         /// <summary>
         /// The tracks are written only when a file was chosen; a cancelled dialog gives false.
         /// </summary>
         public override bool TryExport() =>
-            TryGetSavePath(StringTable.bjq(-543157432), StringTable.bjq(-543157454), out var a, pxr + StringTable.bjq(-543074964)) && AtlasWriter.WriteTracks(pxs, a);
+            TryGetSavePath(StringTable.Lookup(-543157432), StringTable.Lookup(-543157454), out var a, pxr + StringTable.Lookup(-543074964)) && AtlasWriter.WriteTracks(pxs, a);
     }
 }

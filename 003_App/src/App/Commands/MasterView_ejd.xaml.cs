@@ -94,7 +94,7 @@ namespace App.Commands
                 return;
             }
             contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri(ResourceStrings.cen(1109240564), UriKind.Relative);
+            System.Uri resourceLocater = new System.Uri(ResourceStrings.Lookup(1109240564), UriKind.Relative);
             System.Windows.Application.LoadComponent(this, resourceLocater);
         }
 

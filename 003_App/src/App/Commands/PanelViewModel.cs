@@ -23,7 +23,7 @@ namespace App.Commands
                 // Notifies even when the value is unchanged, so bindings refresh on every
                 // assignment.
                 show = value;
-                OnPropertyChanged(ResourceStrings.cen(1109211453));
+                OnPropertyChanged(ResourceStrings.Lookup(1109211453));
             }
         }
 

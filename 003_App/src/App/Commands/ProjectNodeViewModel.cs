@@ -35,17 +35,17 @@ namespace App.Commands
                 }
                 if (selected != null)
                 {
-                    ContextMenu.Items.Add(new MenuItem { Header = ResourceStrings.cen(1109245861), Command = new RelayCommand((object p) => { selected.clone_project(false); }) });
+                    ContextMenu.Items.Add(new MenuItem { Header = ResourceStrings.Lookup(1109245861), Command = new RelayCommand((object p) => { selected.clone_project(false); }) });
                     ContextMenu.Items.Add(new Separator());
                     ContextMenu.Items.Add(new MenuItem
                     {
-                        Header = ResourceStrings.cen(1109245244),
+                        Header = ResourceStrings.Lookup(1109245244),
                         Command = new RelayCommand((object p) => { ShowMasterView(); }),
-                        Icon = new Image { Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(ResourceStrings.cen(1109245207))), Height = 16, Width = 16 }
+                        Icon = new Image { Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(ResourceStrings.Lookup(1109245207))), Height = 16, Width = 16 }
                     });
                 }
             }
-            __nad160cf285feef3467bcd684(ResourceStrings.cen(1109245404));
+            __nad160cf285feef3467bcd684(ResourceStrings.Lookup(1109245404));
         }
 
         protected void ShowMasterView()

@@ -33,7 +33,7 @@ namespace App.Commands {
         // Using a DependencyProperty as the backing store for Range.  This enables animation, styling, binding, etc...
         public static readonly System.Windows.DependencyProperty RangeProperty =
             System.Windows.DependencyProperty.Register(
-                StringTable.bjq(-543062995),
+                StringTable.Lookup(-543062995),
                 typeof(LorroZo.Models.Mosaic.SidescanRange),
                 typeof(SidescanRangeEditor),
                 new System.Windows.FrameworkPropertyMetadata()
@@ -45,7 +45,7 @@ namespace App.Commands {
         // Using a DependencyProperty as the backing store for MaxRange.  This enables animation, styling, binding, etc...
         public static readonly System.Windows.DependencyProperty MaxRangeProperty =
             System.Windows.DependencyProperty.Register(
-                StringTable.bjq(-543143888),
+                StringTable.Lookup(-543143888),
                 typeof(double),
                 typeof(SidescanRangeEditor),
                 new System.Windows.FrameworkPropertyMetadata()
@@ -56,7 +56,7 @@ namespace App.Commands {
         // Property for binding - the path in DataContext to bind to
         public static readonly System.Windows.DependencyProperty BindingPathProperty =
             System.Windows.DependencyProperty.Register(
-                StringTable.bjq(-543143903),
+                StringTable.Lookup(-543143903),
                 typeof(string),
                 typeof(SidescanRangeEditor),
                  new System.Windows.FrameworkPropertyMetadata()

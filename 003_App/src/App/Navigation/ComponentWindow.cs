@@ -26,7 +26,7 @@ namespace App.Navigation
                 return;
             }
             this.contentLoaded = true;
-            	Uri resourceLocator = new Uri(ResourceStrings.hbd(2130306819), System.UriKind.Relative);
+            	Uri resourceLocator = new Uri(ResourceStrings.Lookup(2130306819), System.UriKind.Relative);
             	System.Windows.Application.LoadComponent(this, resourceLocator);
         }
         [System.Diagnostics.DebuggerNonUserCode]
