@@ -36,7 +36,7 @@ public sealed class ComponentRenderer : BaseRenderer<GraphicsDeviceState>
         GetDeviceState().Device.ImmediateContext.ClearRenderTargetView(GetDeviceState().RenderTargetView, (Color4)Color.Transparent);
         foreach (var renderable in GetRenderables())
         {
-            renderable.OnDeviceLost();
+            renderable.Render();
         }
     }
 
@@ -45,7 +45,7 @@ public sealed class ComponentRenderer : BaseRenderer<GraphicsDeviceState>
         // Renderables are visited from last added to first.
         for (var i = GetRenderables().Count - 1; i >= 0; i--)
         {
-            GetRenderables()[i].Render();
+            GetRenderables()[i].ReleaseResources();
         }
     }
 }

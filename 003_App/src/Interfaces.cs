@@ -74,9 +74,9 @@ public interface IExtentRenderer : IDisposable
 /// </summary>
 public interface IDirectXRenderer
 {
-    void OnDeviceLost();
-    void Attach(SharpDX.Direct3D11.Device device);
     void Render();
+    void Attach(SharpDX.Direct3D11.Device device);
+    void ReleaseResources();
 }
 
 public interface IRefreshable

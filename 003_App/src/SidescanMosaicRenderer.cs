@@ -330,7 +330,7 @@ internal sealed partial class SidescanMosaicRenderer : IDirectXRenderer
         }
     }
 
-    public void Render()
+    public void ReleaseResources()
     {
         // Releases every device resource and the helper renderers; the finalizer calls this too,
         // so each release must tolerate an already-null field.
@@ -364,7 +364,7 @@ internal sealed partial class SidescanMosaicRenderer : IDirectXRenderer
 
     ~SidescanMosaicRenderer()
     {
-        Render();
+        ReleaseResources();
     }
 
     private void UpdateConstantBuffer()
@@ -373,7 +373,7 @@ internal sealed partial class SidescanMosaicRenderer : IDirectXRenderer
         device.ImmediateContext.UpdateSubresource(ref constants, constantBuffer);
     }
 
-    public void OnDeviceLost()
+    public void Render()
     {
         var deviceContext = device.ImmediateContext;
         // The picking target is cleared to zero so pixels with no segment read back as zero.

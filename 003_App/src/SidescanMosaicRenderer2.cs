@@ -116,7 +116,7 @@ public sealed class SidescanMosaicRenderer2 : DrawingVisual, IDisposable
             mDevicesManager.GetDeviceState().Dispose();
             mDevicesManager.SetDeviceState(null);
         }
-        mProcessMosaic?.Render();
+        mProcessMosaic?.ReleaseResources();
         mDxImage.Dispose();
     }
 }
