@@ -118,7 +118,7 @@ public class GpuTrackVisual : DrawingVisualComponentAsset, IRenderable
   /// Releases the GPU queries, device state, renderer and surface, and clears GPUUpdated so the
   /// next RenderFrame builds them again.
   /// </summary>
-  public void Render2()
+  public void ReleaseDeviceResources()
   {
     BufferHelper.SafeDispose(ref timeStampQuery1);
     BufferHelper.SafeDispose(ref timeStampQuery2);

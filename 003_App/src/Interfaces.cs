@@ -116,7 +116,7 @@ public interface IRangeValue
 
 public interface IRenderable
 {
-    void Render2();
+    void ReleaseDeviceResources();
 }
 
 public interface IHandlerStore

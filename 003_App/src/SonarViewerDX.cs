@@ -97,7 +97,7 @@ internal abstract class SonarTrackRendererBase : VisualAssetBase, IRenderable
     /// Releases GPU resources. The device state is disposed before the texture image that was bound
     /// to it.
     /// </summary>
-    public void Render2()
+    public void ReleaseDeviceResources()
     {
         LoaderRetryTimer?.Stop();
         LoaderRetryTimer = null;
