@@ -38,7 +38,7 @@ public sealed class TileSourceLoader
     {
     }
 
-    public async Task<List<MapTile2>> LoadTilesAsync(GeographicExtent extent, double unitsPerPixel)
+    public async Task<List<MapTile2>> LoadTilesAsync(GeographicExtent extent, double widthPixels)
     {
         try
         {
@@ -49,8 +49,8 @@ public sealed class TileSourceLoader
             }
             BruTile.Extent bounds = TileExtentHelper.ToTileExtent(extent, _sources.Schema);
             // The chosen level is the one whose resolution is closest to the extent width divided
-            // by unitsPerPixel.
-            string resolution = BruTile.Utilities.GetNearestLevel(_sources.Schema.Resolutions, bounds.Width / unitsPerPixel);
+            // by its width in pixels.
+            string resolution = BruTile.Utilities.GetNearestLevel(_sources.Schema.Resolutions, bounds.Width / widthPixels);
             List<MapTile2> _tiles = _sources.Schema.GetTileInfos(bounds, resolution).Select(i => new MapTile2(i, _sources, m_TileSource.GetCacheId())).ToList();
             IEnumerable<KeyValuePair<string, Resolution>> _res = _sources.Schema.Resolutions.OrderBy(x => x.Value.UnitsPerPixel);
 
