@@ -8,13 +8,13 @@ using System.Linq;
 /// </summary>
 public sealed class GeographicTileIndex<T0> where T0 : class, LorroZo.Core.Geo.Geometry.IGeographicExtentProvider
 {
-  readonly Dictionary<int, Dictionary<int, GeometryOverlay>> _tilesByZoomAndIndex;
+  readonly Dictionary<int, Dictionary<int, GeometryOverlay>> _tilesByXAndY;
   GeographicExtent extent;
   public GeographicTileIndex(
     IEnumerable<T0> points
   )
   {
-    _tilesByZoomAndIndex = new Dictionary<int, Dictionary<int, GeometryOverlay>>();
+    _tilesByXAndY = new Dictionary<int, Dictionary<int, GeometryOverlay>>();
     Initialize(points);
   }
 
@@ -24,24 +24,24 @@ public sealed class GeographicTileIndex<T0> where T0 : class, LorroZo.Core.Geo.G
   /// </summary>
   void Add(GeometryOverlay tile)
   {
-    if (!_tilesByZoomAndIndex.ContainsKey(tile.TileX))
+    if (!_tilesByXAndY.ContainsKey(tile.TileX))
     {
-      _tilesByZoomAndIndex[tile.TileX] = new Dictionary<int, GeometryOverlay>();
+      _tilesByXAndY[tile.TileX] = new Dictionary<int, GeometryOverlay>();
     }
-    if (!_tilesByZoomAndIndex[tile.TileX].ContainsKey(tile.TileY))
+    if (!_tilesByXAndY[tile.TileX].ContainsKey(tile.TileY))
     {
-      _tilesByZoomAndIndex[tile.TileX][tile.TileY] = tile;
+      _tilesByXAndY[tile.TileX][tile.TileY] = tile;
     }
   }
 
   GeometryOverlay GetTileAt(
     int zoomLevel,
-    int index,
-    int offset
+    int tileX,
+    int tileY
   )
   {
-    return _tilesByZoomAndIndex.ContainsKey(index) && _tilesByZoomAndIndex[index].ContainsKey(offset)
-      ? _tilesByZoomAndIndex[index][offset]
+    return _tilesByXAndY.ContainsKey(tileX) && _tilesByXAndY[tileX].ContainsKey(tileY)
+      ? _tilesByXAndY[tileX][tileY]
       : null;
   }
 
