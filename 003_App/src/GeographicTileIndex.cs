@@ -64,15 +64,15 @@ public sealed class GeographicTileIndex<T0> where T0 : class, LorroZo.Core.Geo.G
 
     // The north-west corner gives the lowest tile indices and the south-east corner the highest,
     // so the loops run upward.
-    MapTile4.ToTileIndex(extent.MinLongitude, extent.MaxLatitude, zoomLevel, out var x1, out var x2);
-    MapTile4.ToTileIndex(extent.MaxLongitude, extent.MinLatitude, zoomLevel, out var x3, out var x4);
+    MapTile4.ToTileIndex(extent.MinLongitude, extent.MaxLatitude, zoomLevel, out var x1, out var y1);
+    MapTile4.ToTileIndex(extent.MaxLongitude, extent.MinLatitude, zoomLevel, out var x2, out var y2);
 
     var tiles = new List<GeometryOverlay>();
-    for (var i1 = x2; i1 <= x4; i1++)
+    for (var y = y1; y <= y2; y++)
     {
-      for (var i2 = x1; i2 <= x3; i2++)
+      for (var x = x1; x <= x2; x++)
       {
-        tiles.Add(TileGeometryBuilder.Generate(zoomLevel, i2, i1, array));
+        tiles.Add(TileGeometryBuilder.Generate(zoomLevel, x, y, array));
       }
     }
     foreach (var tile in tiles.Where(a => a.GetGeometry() != null))
