@@ -110,7 +110,7 @@ public interface IRangeValue
     void SetMinimum(double minimum);
     double GetMaximum();
     void SetMaximum(double maximum);
-    void SetValue(double value);
+    void AddValue(double value);
     double GetValue();
 }
 

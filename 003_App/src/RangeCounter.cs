@@ -1,5 +1,5 @@
 /// <summary>
-/// SetValue ignores its argument and only counts calls, so GetValue returns the number of values
+/// AddValue ignores its argument and only counts calls, so GetValue returns the number of values
 /// seen. The minimum and maximum are only stored and never checked.
 /// </summary>
 public sealed class RangeCounter : IRangeValue
@@ -28,7 +28,7 @@ public sealed class RangeCounter : IRangeValue
         _maximum = value;
     }
 
-    public void SetValue(double value)
+    public void AddValue(double value)
     {
         _count++;
     }

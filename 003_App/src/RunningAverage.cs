@@ -35,7 +35,7 @@ public sealed class RunningAverage : IRangeValue
     ///     Add a value to the average.
     /// </summary>
     /// <param name="value"></param>
-    public void SetValue(double value)
+    public void AddValue(double value)
     {
         // Values are summed, not stored, so no value can be removed once added.
         _sum += value;

@@ -82,7 +82,7 @@ namespace LorroZo
 				// The deepest reading falls on the top edge and goes into the last band; with all
 				// readings at one depth the width is 0 and every reading goes into the first.
 				int bandIndex = GetStartValue() > 0 ? (int)((item.GetDepth() - GetEndValue()) / GetStartValue()) : 0;
-				GetItems()[Math.Min(bandIndex, GetItems().Count - 1)].SetValue(item.GetValue());
+				GetItems()[Math.Min(bandIndex, GetItems().Count - 1)].AddValue(item.GetValue());
 			}
 
 			max_value = double.MinValue;

@@ -157,7 +157,7 @@ namespace LorroZo
 				bandIndex = (int)((item.GetValue() - GetEndValue()) / GetStartValue());
 				if (bandIndex >= 0 && bandIndex < GetItems().Count)
 				{
-					GetItems()[bandIndex].SetValue(0);
+					GetItems()[bandIndex].AddValue(0);
 
 					// The first and last bands are left out of max_value.
 					if (bandIndex != 0 && bandIndex != GetItems().Count - 1)
