@@ -36,33 +36,33 @@ public sealed class SegmentConstantBuffer
     /// </summary>
     public void UpdateConstants(int c_total, int upper, int lower, bool cg)
     {
-        constantData.Radius = (float)_Segment.Properties.Opacity;
+        constantData.Opacity = (float)_Segment.Properties.Opacity;
 
         // Mosaic and segment brightness are summed and scaled by 256, so 64 + 64 gives 0.5.
-        constantData.Alpha = (_Segment.SidescanMosaicViewModel.Properties.Brightness + _Segment.Properties.Brightness) / 256f;
+        constantData.Brightness = (_Segment.SidescanMosaicViewModel.Properties.Brightness + _Segment.Properties.Brightness) / 256f;
         // Contrast is summed and scaled by 128 around 1, so 32 + 32 gives 1.5 and a summed
         // contrast of zero gives 1.
-        constantData.Threshold = 1f + (_Segment.Properties.Contrast + _Segment.SidescanMosaicViewModel.Properties.Contrast) / 128f;
+        constantData.Contrast = 1f + (_Segment.Properties.Contrast + _Segment.SidescanMosaicViewModel.Properties.Contrast) / 128f;
 
-        constantData.Strength = _Segment.SidescanMosaicViewModel.Properties.AGInfluence;
+        constantData.AGInfluence = _Segment.SidescanMosaicViewModel.Properties.AGInfluence;
 
         // The upper and lower integers are passed in thousandths, so 2500 becomes 2.5.
-        constantData.Hue = upper / 1000f;
-        constantData.Sharpness = lower / 1000f;
+        constantData.RangeStart = upper / 1000f;
+        constantData.RangeEnd = lower / 1000f;
 
         constantData.Enabled = cg;
 
-        constantData.Samples = _Segment.SegmentId;
-        constantData.Gamma = (float)_Segment.RangePort.lower_limit;
-        constantData.Contrast = (float)_Segment.RangePort.upper_limit;
-        constantData.Brightness = (float)_Segment.RangeStarboard.lower_limit;
-        constantData.Saturation = (float)_Segment.RangeStarboard.upper_limit;
+        constantData.SegmentId = _Segment.SegmentId;
+        constantData.PortLowerLimit = (float)_Segment.RangePort.lower_limit;
+        constantData.PortUpperLimit = (float)_Segment.RangePort.upper_limit;
+        constantData.StarboardLowerLimit = (float)_Segment.RangeStarboard.lower_limit;
+        constantData.StarboardUpperLimit = (float)_Segment.RangeStarboard.upper_limit;
 
         // ZOrder 2 of 4 segments gives (3 / 4) / 100000 = 0.0000075; a c_total of zero divides by
         // zero and yields infinity.
-        constantData.OffsetX = ((float)(_Segment.ZOrder + 1) / (float)c_total)/100000f;
-        constantData.OffsetY = c_total;
-        constantData.Distance = _Segment.DepthOffset;
+        constantData.ZOrderDepth = ((float)(_Segment.ZOrder + 1) / (float)c_total)/100000f;
+        constantData.SegmentCount = c_total;
+        constantData.DepthOffset = _Segment.DepthOffset;
 
         _Device.ImmediateContext.UpdateSubresource(ref constantData, ConstantBuffer);
     }

@@ -51,24 +51,24 @@ public struct RenderConstants
 
 public struct ShaderSettings
 {
-    public float Gamma;
-    public float Contrast;
+    public float PortLowerLimit;
+    public float PortUpperLimit;
+    public float StarboardLowerLimit;
+    public float StarboardUpperLimit;
+    public float RangeStart;
+    public float RangeEnd;
     public float Brightness;
-    public float Saturation;
-    public float Hue;
-    public float Sharpness;
-    public float Alpha;
-    public float Threshold;
-    public float Radius;
-    public float Strength;
-    public int Samples;
+    public float Contrast;
+    public float Opacity;
+    public float AGInfluence;
+    public int SegmentId;
     /// <summary>
-    /// In the sequential layout, Enabled is padded out to four bytes before OffsetX. The whole
+    /// In the sequential layout, Enabled is padded out to four bytes before ZOrderDepth. The whole
     /// struct is 16 slots, 64 bytes.
     /// </summary>
     public bool Enabled;
-    public float OffsetX;
-    public float OffsetY;
-    public float Distance;
+    public float ZOrderDepth;
+    public float SegmentCount;
+    public float DepthOffset;
     private int pad;
 }
