@@ -34,7 +34,7 @@ public sealed class SegmentConstantBuffer
     /// Reads the segment and mosaic settings and uploads them in one call; the constants in the
     /// buffer stay stale until this runs again.
     /// </summary>
-    public void UpdateConstants(int c_total, int upper, int lower, bool cg)
+    public void UpdateConstants(int c_total, int start, int end, bool cg)
     {
         constantData.Opacity = (float)_Segment.Properties.Opacity;
 
@@ -46,9 +46,9 @@ public sealed class SegmentConstantBuffer
 
         constantData.AGInfluence = _Segment.SidescanMosaicViewModel.Properties.AGInfluence;
 
-        // The upper and lower integers are passed in thousandths, so 2500 becomes 2.5.
-        constantData.RangeStart = upper / 1000f;
-        constantData.RangeEnd = lower / 1000f;
+        // The range start and end are passed in thousandths, so 2500 becomes 2.5.
+        constantData.RangeStart = start / 1000f;
+        constantData.RangeEnd = end / 1000f;
 
         constantData.Enabled = cg;
 
