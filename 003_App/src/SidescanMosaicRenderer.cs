@@ -449,7 +449,7 @@ internal sealed partial class SidescanMosaicRenderer : IDirectXRenderer
         }
     }
 
-    private void RenderSegment(DepthTrackRenderer track, SegmentConstantBuffer renderer, int trackCount)
+    private void RenderSegment(DepthTrackRenderer track, SegmentConstantBuffer renderer, int segmentCount)
     {
         var deviceContext = device.ImmediateContext;
 
@@ -468,7 +468,7 @@ internal sealed partial class SidescanMosaicRenderer : IDirectXRenderer
         // range's start and end before drawing.
         foreach (var seg in renderer.GetSegmentViewModel().VisibleRanges.GetRanges())
         {
-            renderer.UpdateConstants(trackCount, seg.Start, seg.End, true);
+            renderer.UpdateConstants(segmentCount, seg.Start, seg.End, true);
 
             deviceContext.VertexShader.SetConstantBuffer(2, renderer.ConstantBuffer);
             deviceContext.PixelShader.SetConstantBuffer(2, renderer.ConstantBuffer);
