@@ -65,7 +65,7 @@ namespace Views
 		/// </summary>
 		private static void OnRangeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			(((object)d) as SidescanRangeSlider).RangeSlider.SetSelectedRange((int)(((SidescanRange)e.NewValue).lower_limit * 10.0), (long)(int)(((SidescanRange)e.NewValue).upper_limit * 10.0));
+			(d as SidescanRangeSlider).RangeSlider.SetSelectedRange((int)(((SidescanRange)e.NewValue).lower_limit * 10.0), (int)(((SidescanRange)e.NewValue).upper_limit * 10.0));
 		}
 
 		/// <summary>
@@ -75,7 +75,7 @@ namespace Views
 		/// </summary>
 		private static void OnBindingPathChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			SidescanRangeSlider slider = ((object)d) as SidescanRangeSlider;
+			SidescanRangeSlider slider = d as SidescanRangeSlider;
 			BindingOperations.SetBinding(slider, RangeProperty, new Binding(slider.BindingPath)
 			{
 				Source = slider.DataContext,
@@ -88,7 +88,7 @@ namespace Views
 		/// </summary>
 		private static void OnMaxRangeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			(((object)d) as SidescanRangeSlider).RangeSlider.RangeStop = (long)Math.Max(1, (int)((double)e.NewValue * 10.0));
+			(d as SidescanRangeSlider).RangeSlider.RangeStop = Math.Max(1, (int)((double)e.NewValue * 10.0));
 		}
 
 		public double MaxRange

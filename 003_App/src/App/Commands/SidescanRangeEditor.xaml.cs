@@ -93,7 +93,7 @@ namespace App.Commands {
         {
             SidescanRangeEditor editor = (SidescanRangeEditor)d;
 
-            editor.Slider.SetSelectedRange((int)(((LorroZo.Models.Mosaic.SidescanRange)e.NewValue).lower_limit * 10), (long)(int)(((LorroZo.Models.Mosaic.SidescanRange)e.NewValue).upper_limit * 10));
+            editor.Slider.SetSelectedRange((int)(((LorroZo.Models.Mosaic.SidescanRange)e.NewValue).lower_limit * 10), (int)(((LorroZo.Models.Mosaic.SidescanRange)e.NewValue).upper_limit * 10));
         }
 
         private static void OnBindingPathChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
@@ -115,7 +115,7 @@ namespace App.Commands {
             // The slider works in tenths of a unit, so a MaxRange of 25.0 gives a RangeStop of
             // 250. The floor of 1 keeps the stop positive when MaxRange is zero, negative or below
             // 0.1; for example, 0.05 becomes 0 and then 1.
-            editor.Slider.RangeStop = (long)System.Math.Max(1, (int)((double)e.NewValue * 10));
+            editor.Slider.RangeStop = System.Math.Max(1, (int)((double)e.NewValue * 10));
         }
 
         public double MaxRange
