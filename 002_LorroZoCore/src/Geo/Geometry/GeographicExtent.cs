@@ -66,7 +66,7 @@ namespace LorroZo.Core.Geo.Geometry
             // A null extent returns a copy of this one.
             if (extent == null)
             {
-                return Clone() as GeographicExtent;
+                return Clone();
             }
             return new GeographicExtent(Math.Min(MinLongitude, extent.MinLongitude), Math.Min(MinLatitude, extent.MinLatitude),
                 Math.Max(MaxLongitude, extent.MaxLongitude), Math.Max(MaxLatitude, extent.MaxLatitude));
@@ -75,7 +75,7 @@ namespace LorroZo.Core.Geo.Geometry
         {
             if (extent == null)
             {
-                return Clone() as GeographicExtent;
+                return Clone();
             }
             return new GeographicExtent(Math.Max(MinLongitude, extent.MinLongitude), Math.Max(MinLatitude, extent.MinLatitude),
                 Math.Min(MaxLongitude, extent.MaxLongitude), Math.Min(MaxLatitude, extent.MaxLatitude));

@@ -192,11 +192,11 @@ namespace App.Commands
                 }
                 else if (VisualProvider.DesiredExtent != null)
                 {
-                    TargetExtent = VisualProvider.DesiredExtent.Clone() as GeographicExtent;
+                    TargetExtent = VisualProvider.DesiredExtent.Clone();
                 }
                 else if (VisualProvider.Extent != null)
                 {
-                    TargetExtent = VisualProvider.Extent.Clone() as GeographicExtent;
+                    TargetExtent = VisualProvider.Extent.Clone();
                 }
                 else
                 {
@@ -222,13 +222,13 @@ namespace App.Commands
                     // from what is on screen rather than from the last destination.
                     var zoomOutAnimation = new GeographicExtentAnimation
                     {
-                        From = TargetExtent.Clone() as GeographicExtent,
+                        From = TargetExtent.Clone(),
                         To = union,
                         Duration = TimeSpan.FromMilliseconds(450),
                         FillBehavior = FillBehavior.Stop
                     };
                     zoomOutAnimation.SetEasingFunction(new QuarticEase() { EasingMode = EasingMode.EaseOut });
-                    _finalExtent = VisualProvider.DesiredExtent.Clone() as GeographicExtent;
+                    _finalExtent = VisualProvider.DesiredExtent.Clone();
                     // The zoom-in stage starts only when the zoom-out stage ends.
                     // OnAnimationComplete is attached to the second stage only, so IsAnimating
                     // stays true through both stages and _anim is cleared only at the very end.
@@ -236,7 +236,7 @@ namespace App.Commands
                     {
                         var zoomInAnimation = new GeographicExtentAnimation
                         {
-                            From = TargetExtent.Clone() as GeographicExtent,
+                            From = TargetExtent.Clone(),
                             To = _finalExtent,
                             Duration = TimeSpan.FromMilliseconds(350),
                             FillBehavior = FillBehavior.Stop
@@ -245,7 +245,7 @@ namespace App.Commands
                         zoomInAnimation.Completed += OnAnimationComplete;
                         BeginAnimation(TargetExtentProperty, zoomInAnimation, HandoffBehavior.Compose);
                         _finalExtent = null;
-                        TargetExtent = VisualProvider.DesiredExtent.Clone() as GeographicExtent;
+                        TargetExtent = VisualProvider.DesiredExtent.Clone();
                     };
 
                     IsAnimating = true;
@@ -255,15 +255,15 @@ namespace App.Commands
                     // destination. Animated frames never pass through the CLR setter, so only this
                     // assignment writes the provider's DisplayedExtent.
                     BeginAnimation(TargetExtentProperty, zoomOutAnimation, HandoffBehavior.Compose);
-                    TargetExtent = union.Clone() as GeographicExtent;
+                    TargetExtent = union.Clone();
                     return;
                 }
 
                 //Set up animation
                 var extentAnimation = new GeographicExtentAnimation
                 {
-                    From = TargetExtent.Clone() as GeographicExtent,
-                    To = VisualProvider.DesiredExtent.Clone() as GeographicExtent,
+                    From = TargetExtent.Clone(),
+                    To = VisualProvider.DesiredExtent.Clone(),
                     Duration = TimeSpan.FromMilliseconds(350),
                     FillBehavior = FillBehavior.Stop
                 };
@@ -273,11 +273,11 @@ namespace App.Commands
                 //Start animation
                 IsAnimating = true;
                 BeginAnimation(TargetExtentProperty, extentAnimation, HandoffBehavior.Compose);
-                TargetExtent = VisualProvider.DesiredExtent.Clone() as GeographicExtent;
+                TargetExtent = VisualProvider.DesiredExtent.Clone();
             }
             else if (d.PropertyName == "Extent" && VisualProvider.DisplayedExtent == null && VisualProvider.Extent != null)
             {
-                TargetExtent = VisualProvider.Extent.Clone() as GeographicExtent;
+                TargetExtent = VisualProvider.Extent.Clone();
             }
             else if (d.PropertyName == "VisualPlotterMouseMode")
             {
@@ -670,7 +670,7 @@ namespace App.Commands
                 if (GPSCoordinate.CoordinatesWithinRange(newExtent.MinLatitude, newExtent.MinLongitude) &&
                     GPSCoordinate.CoordinatesWithinRange(newExtent.MaxLatitude, newExtent.MaxLongitude))
                 {
-                    TargetExtent = newExtent.Clone() as GeographicExtent;
+                    TargetExtent = newExtent.Clone();
                 }
             }
         }
@@ -732,7 +732,7 @@ namespace App.Commands
                 MoveStart = d.GetPosition(this);
                 // Middle-button panning works in every tool. The snapshot is the base for all
                 // offsets of this drag.
-                _anim2 = TargetExtent.Clone() as GeographicExtent;
+                _anim2 = TargetExtent.Clone();
             }
         }
 
@@ -821,8 +821,8 @@ namespace App.Commands
 
                             var gpsMapExtentAnimation = new GeographicExtentAnimation
                             {
-                                From = TargetExtent.Clone() as GeographicExtent,
-                                To = VisualProvider.ZoomBox.Clone() as GeographicExtent,
+                                From = TargetExtent.Clone(),
+                                To = VisualProvider.ZoomBox.Clone(),
                                 Duration = TimeSpan.FromMilliseconds(350),
                                 FillBehavior = FillBehavior.Stop
                             };
@@ -894,7 +894,7 @@ namespace App.Commands
                         CaptureMouse();
                         Mouse.OverrideCursor = ((FrameworkElement)Application.Current.Resources["CursorClosedHand"]).Cursor;
                         MoveStart = clickedpt;
-                        _anim2 = TargetExtent.Clone() as GeographicExtent;
+                        _anim2 = TargetExtent.Clone();
                         break;
 
                     case eVisualPlotterMouseMode.RegionSelect:

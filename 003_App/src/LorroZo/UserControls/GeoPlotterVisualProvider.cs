@@ -299,7 +299,7 @@ namespace LorroZo.UserControls
                 foreach (var provider in providers)
                 {
                     if (provider.Extent != null)
-                        extent = extent == null ? provider.Extent.Clone() as GeographicExtent : extent.Union(provider.Extent);
+                        extent = extent == null ? provider.Extent.Clone() : extent.Union(provider.Extent);
                 }
                 return extent;
             }
