@@ -15,7 +15,7 @@ public sealed class D3DTextureImage : D3DImage, IDisposable
     /// </summary>
     private static int _refCount;
     private static readonly object _refLock = new object();
-    private static azf _resources;
+    private static D3D9ExDevice _resources;
     private Texture _backBuffer;
     private bool _isDisposed;
 
@@ -154,7 +154,7 @@ public sealed class D3DTextureImage : D3DImage, IDisposable
         lock (_refLock)
         {
             if (_refCount == 0)
-                _resources = new azf();
+                _resources = new D3D9ExDevice();
             ++_refCount;
         }
     }

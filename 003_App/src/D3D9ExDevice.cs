@@ -5,7 +5,7 @@ using SharpDX.Direct3D9;
 /// <summary>
 /// The Direct3D 9Ex device that D3DTextureImage instances share to hand surfaces to WPF.
 /// </summary>
-internal sealed class azf : IDisposable
+internal sealed class D3D9ExDevice : IDisposable
 {
     private readonly Direct3DEx _direct3D;
     private readonly DeviceEx _device;
@@ -13,7 +13,7 @@ internal sealed class azf : IDisposable
     [DllImport("user32.dll", SetLastError = false)]
     private static extern IntPtr GetDesktopWindow();
 
-    public azf()
+    public D3D9ExDevice()
     {
         _direct3D = new Direct3DEx();
         var presentParameters = new PresentParameters
