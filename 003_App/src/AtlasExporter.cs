@@ -96,7 +96,7 @@ public sealed class AtlasExporter
         var background = new WriteableBitmap(10, 10, 96, 96, PixelFormats.Indexed8,
             new BitmapPalette(new List<Color> { colour }));
         background.WritePixels(new Int32Rect(0, 0, 10, 10), new byte[100 * background.Format.BitsPerPixel / 8], background.PixelWidth * background.Format.BitsPerPixel / 8, 0);
-        AtlasWriter.iuv(backgroundExtent, Path.GetFileName(filePath) + StringTable.Lookup(303947013), filePath + StringTable.Lookup(303942082), 1f);
+        AtlasWriter.WriteGroundOverlay(backgroundExtent, Path.GetFileName(filePath) + StringTable.Lookup(303947013), filePath + StringTable.Lookup(303942082), 1f);
         ExportImageViewModel.SavePng(background, filePath + StringTable.Lookup(303947013));
     }
 

@@ -46,7 +46,7 @@ public static class AtlasWriter
     /// <summary>
     /// Writes a ground overlay that lays the named image over the extent at the given opacity.
     /// </summary>
-    public static void iuv(GeographicExtent extent, string imageName, string path, float opacity)
+    public static void WriteGroundOverlay(GeographicExtent extent, string imageName, string path, float opacity)
     {
         Save(path, new XElement(Kml + "GroundOverlay",
             new XElement(Kml + "color", ((int)(opacity * 255)).ToString("x2", CultureInfo.InvariantCulture) + "ffffff"),

@@ -50,7 +50,7 @@ namespace LorroZo.Tests.Export
         {
             string file = NewFile("background.kml");
 
-            AtlasWriter.iuv(new GeographicExtent(-4, 50, -3, 51), "background.png", file, 0.5f);
+            AtlasWriter.WriteGroundOverlay(new GeographicExtent(-4, 50, -3, 51), "background.png", file, 0.5f);
 
             XElement overlay = XDocument.Load(file).Root.Element(Kml + "GroundOverlay");
             Assert.Equal("7fffffff", (string)overlay.Element(Kml + "color"));
