@@ -93,7 +93,7 @@ internal sealed class AtlasTileGroupBuilder
             bottomDepths.AddRange(bottomLineDetector.DetectBottomLine());
 
             var layoutPass = new ItemLayoutPass(column, 0.3f);
-            layoutGroups.AddRange(layoutPass.gfe());
+            layoutGroups.AddRange(layoutPass.FindGroups());
 
             var peakFinder = new PeakFinder(column, 1f);
             peakGroups.AddRange(peakFinder.FindPeaks());

@@ -12,7 +12,7 @@ internal sealed class ItemLayoutPass : ComponentHolderBase
     {
     }
 
-    internal List<DepthSample3>[] gfe()
+    internal List<DepthSample3>[] FindGroups()
     {
         var groups = new List<DepthSample3>[Component.GetSpanWidth()];
         for (int i = 0; i < groups.Length; i++)
