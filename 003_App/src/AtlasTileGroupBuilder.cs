@@ -22,11 +22,11 @@ internal sealed class AtlasTileGroupBuilder
         _dataSet = dataSet;
         // The groups must be built before any list is selected from them.
         BuildGroups();
-        SetPointGroups(_tileGroups.med(0));
-        SetLineGroups(_tileGroups.med(1));
+        SetPointGroups(_tileGroups.SelectGroups(0));
+        SetLineGroups(_tileGroups.SelectGroups(1));
         // Extra groups are never assigned here, so GetExtraGroups returns null.
-        SetBandGroups(_tileGroups.mec(_tileGroups.mdw));
-        SetAlternateGroups(_peakTileGroups.med(0));
+        SetBandGroups(_tileGroups.SelectBandGroups(_tileGroups.Band));
+        SetAlternateGroups(_peakTileGroups.SelectGroups(0));
     }
 
     internal List<DepthSample2> GetPointGroups()

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 internal sealed class TileGroupSet
 {
-    internal readonly int mdw;
+    internal readonly int Band;
     private readonly float[] values;
     private readonly float[] bottomDepths;
     private readonly List<DepthSample3>[] groups;
@@ -17,12 +17,12 @@ internal sealed class TileGroupSet
         this.groups = groups;
     }
 
-    internal List<DepthSample2> med(int rank)
+    internal List<DepthSample2> SelectGroups(int rank)
     {
         return new List<DepthSample2>();
     }
 
-    internal List<DepthSample2> mec(int band)
+    internal List<DepthSample2> SelectBandGroups(int band)
     {
         return new List<DepthSample2>();
     }
