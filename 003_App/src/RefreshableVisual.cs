@@ -41,7 +41,7 @@ public class RefreshableVisual : VisualAssetBase
         return new Rect(start, end);
     }
 
-    public void mge()
+    public void Refresh()
     {
         image = null;
         Render3();

@@ -537,7 +537,7 @@ public abstract class SonarTrackControl : FrameworkElement
                  e.PropertyName == "Gain")
         {
             foreach (var g in GetChartItems())
-                (g as RefreshableVisual)?.mge();
+                (g as RefreshableVisual)?.Refresh();
             InvalidateVisual();
         }
         else if (e.PropertyName == "Offset" ||
