@@ -916,9 +916,9 @@ public abstract class SonarTrackControl : FrameworkElement
                 if (hoveredPoint != null)
                 {
                     CaptureMouse();
-                    SetSelectedPoint(hoveredPoint.gik());
+                    SetSelectedPoint(hoveredPoint.GetTrackPoint());
                     dragStart = new Point(GetScreenX(e.GetPosition(this)), GetScreenY(e.GetPosition(this)));
-                    dragStartDepth = selectedPoint.gik().GetDepth();
+                    dragStartDepth = selectedPoint.GetTrackPoint().GetDepth();
                 }
 
                 break;
@@ -1019,8 +1019,8 @@ public abstract class SonarTrackControl : FrameworkElement
 
                 var delta = div - (dragStart.Value.Y - GetScreenY(e.GetPosition(this)));
 
-                selectedPoint.gik().SetDepth(delta * 100);
-                GetCalibrationTrack().NotifyPointEdited(selectedPoint.gik());
+                selectedPoint.GetTrackPoint().SetDepth(delta * 100);
+                GetCalibrationTrack().NotifyPointEdited(selectedPoint.GetTrackPoint());
             }
         }
         else
@@ -1044,9 +1044,9 @@ public abstract class SonarTrackControl : FrameworkElement
             if (hoveredPoint != null)
             {
                 // A point that is selected keeps its selected look when the pointer leaves it.
-                if (hoveredPoint.gim() != SelectableItem.SelectedState.Selected)
+                if (hoveredPoint.GetSelectedState() != SelectableItem.SelectedState.Selected)
                 {
-                    hoveredPoint.gin(SelectableItem.SelectedState.Normal);
+                    hoveredPoint.SetSelectedState(SelectableItem.SelectedState.Normal);
                     hoveredPoint.Render3();
                 }
 
@@ -1078,9 +1078,9 @@ public abstract class SonarTrackControl : FrameworkElement
         // The previous hover look is cleared only if that point is still in the MouseOver state.
         if (hoveredPoint != null)
             if (hoveredPoint != tp)
-                if (hoveredPoint.gim() == SelectableItem.SelectedState.MouseOver)
+                if (hoveredPoint.GetSelectedState() == SelectableItem.SelectedState.MouseOver)
                 {
-                    hoveredPoint.gin(SelectableItem.SelectedState.Normal);
+                    hoveredPoint.SetSelectedState(SelectableItem.SelectedState.Normal);
                     hoveredPoint.Render3();
                 }
 
@@ -1090,9 +1090,9 @@ public abstract class SonarTrackControl : FrameworkElement
 
             // Only a point in the Normal state gets the hover look, so a selected point is not
             // downgraded.
-            if (hoveredPoint.gim() == SelectableItem.SelectedState.Normal)
+            if (hoveredPoint.GetSelectedState() == SelectableItem.SelectedState.Normal)
             {
-                tp.gin(SelectableItem.SelectedState.MouseOver);
+                tp.SetSelectedState(SelectableItem.SelectedState.MouseOver);
                 hoveredPoint.Render3();
             }
         }
@@ -1102,7 +1102,7 @@ public abstract class SonarTrackControl : FrameworkElement
     {
         // Matches by reference to the sample, not by value equality.
         return GetChartItems().FirstOrDefault(r =>
-            r is TrackPointVisual track && ReferenceEquals(track.gik(), target)) as TrackPointVisual;
+            r is TrackPointVisual track && ReferenceEquals(track.GetTrackPoint(), target)) as TrackPointVisual;
     }
 
     /// <summary>
@@ -1115,7 +1115,7 @@ public abstract class SonarTrackControl : FrameworkElement
         // The previous selection is drawn in the Normal state before any new target is looked up.
         if (selectedPoint != null)
         {
-            selectedPoint.gin(SelectableItem.SelectedState.Normal);
+            selectedPoint.SetSelectedState(SelectableItem.SelectedState.Normal);
             selectedPoint.Render3();
         }
 

@@ -18,17 +18,17 @@ public sealed class TrackPointVisual : VisualAssetBase
         this.brush = brush ?? Brushes.Red;
     }
 
-    public DepthSample gik()
+    public DepthSample GetTrackPoint()
     {
         return trackPoint;
     }
 
-    public SelectedState gim()
+    public SelectedState GetSelectedState()
     {
         return selectedState;
     }
 
-    public void gin(SelectedState value)
+    public void SetSelectedState(SelectedState value)
     {
         selectedState = value;
     }
