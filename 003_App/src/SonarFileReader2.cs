@@ -37,12 +37,12 @@ public sealed class SonarFileReader2
         throw new NotSupportedException();
     }
 
-    public TrackInfo ews()
+    public TrackInfo ReadTrackInfo()
     {
         throw new NotSupportedException();
     }
 
-    public List<SonarFileInfo> ewz()
+    public List<SonarFileInfo> ReadSonarFiles()
     {
         throw new NotSupportedException();
     }
