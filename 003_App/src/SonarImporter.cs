@@ -20,7 +20,7 @@ public sealed class SonarImporter : ISounderProfileReader
         {
             SonarFileReader2 track = new SonarFileReader2(path, false);
             SonarFileReader2.ChannelEntry channel;
-            TrackInfo mi = track.ReadTrackInfo();
+            TrackInfo trackInfo = track.ReadTrackInfo();
             // Only the first channel in channel order is imported.
             List<SonarFileReader2.ChannelEntry> channelList = track.GetChannels().OrderBy(id => id.Channel).ToList();
             if (channelList.Count == 0)
@@ -37,7 +37,7 @@ public sealed class SonarImporter : ISounderProfileReader
             // "logs/run.2.dat", name is "logs/run.2" and trackName is "run".
             name = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(path), System.IO.Path.GetFileNameWithoutExtension(path));
             trackName = System.IO.Path.GetFileNameWithoutExtension(name);
-            v = new GPSDepthTrack(points, mi.lsr, SettingsStore.GetTimeZone(), track.ReadSonarFiles(), new SounderSettingsSnapshot(profile), BottomTypeClassifier.GetReportedBottomTypes(), 0L) { Name = trackName, OriginalFilename = name, Headings = headings };
+            v = new GPSDepthTrack(points, trackInfo.StartTime, SettingsStore.GetTimeZone(), track.ReadSonarFiles(), new SounderSettingsSnapshot(profile), BottomTypeClassifier.GetReportedBottomTypes(), 0L) { Name = trackName, OriginalFilename = name, Headings = headings };
         }
         catch (Exception)
         {

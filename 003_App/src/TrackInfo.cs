@@ -5,5 +5,5 @@ using System;
 /// </summary>
 public sealed class TrackInfo
 {
-    public DateTimeOffset lsr { get; set; }
+    public DateTimeOffset StartTime { get; set; }
 }
