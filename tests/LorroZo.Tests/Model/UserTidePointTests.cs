@@ -13,7 +13,7 @@ namespace LorroZo.Tests.Model
         {
             var db = TestWorkspace.Create();
             var repository = new TideStationRepository(db);
-            long setId = TidePointStore.dgh(db);
+            long setId = TidePointStore.CreateSet(db);
             var noon = new DateTimeOffset(2020, 6, 1, 12, 0, 0, TimeSpan.Zero);
 
             repository.InsertTidePoint(setId, new TideOffsetPoint { Time = noon, Depth_cm = 20 });
@@ -30,7 +30,7 @@ namespace LorroZo.Tests.Model
             using (var cnn = new SQLiteConnection(db.dbConnection, true))
             {
                 cnn.Open();
-                return new TidePointStore(db).dgm(setId, cnn);
+                return new TidePointStore(db).ReadPoints(setId, cnn);
             }
         }
     }

@@ -77,7 +77,7 @@ namespace LorroZo.Models.Serialization
             trackValues[DBFieldAndTableNames.TideInfoSource] = TideInfoSourceToString(track.TideInfoSource);
             if (track.TideStation != null)
                 trackValues[DBFieldAndTableNames.TideStationId] = track.TideStation.Id.ToString(CultureInfo.InvariantCulture);
-            trackValues[DBFieldAndTableNames.UserTidePointsId] = TidePointStore.dgh(Database).ToString(CultureInfo.InvariantCulture);
+            trackValues[DBFieldAndTableNames.UserTidePointsId] = TidePointStore.CreateSet(Database).ToString(CultureInfo.InvariantCulture);
             trackValues[DBFieldAndTableNames.KeelOffset] = track.KeelOffset_cm.ToString(CultureInfo.InvariantCulture);
             trackValues[DBFieldAndTableNames.WaterLevelOffset] = track.WaterLevelOffset_cm.ToString(CultureInfo.InvariantCulture);
             Database.Insert(_tableName, trackValues);
@@ -463,10 +463,10 @@ namespace LorroZo.Models.Serialization
                 UserTidePoints tidePoints = null;
                 if (tideTableId != 0)
                 {
-                    var s = new TidePointStore(Database);
+                    var tidePointStore = new TidePointStore(Database);
                     tidePoints = new UserTidePoints();
                     tidePoints.TidePointsTableId = tideTableId;
-                    tidePoints.TideOffsetPoints = s.dgm(tideTableId, dbConnection);
+                    tidePoints.TideOffsetPoints = tidePointStore.ReadPoints(tideTableId, dbConnection);
                 }
 
                 long sonarDefaultID;

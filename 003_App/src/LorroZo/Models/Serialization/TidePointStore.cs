@@ -16,7 +16,7 @@ namespace LorroZo.Models.Serialization
         /// <summary>
         /// Makes a new, empty set of tide points and returns its id.
         /// </summary>
-        public static long dgh(SQLiteDatabase database)
+        public static long CreateSet(SQLiteDatabase database)
         {
             using (var cnn = new SQLiteConnection(database.dbConnection, true))
             {
@@ -32,7 +32,7 @@ namespace LorroZo.Models.Serialization
         /// <summary>
         /// The points of one set in time order, read on the caller's open connection.
         /// </summary>
-        public List<TideOffsetPoint> dgm(long setId, SQLiteConnection cnn)
+        public List<TideOffsetPoint> ReadPoints(long setId, SQLiteConnection cnn)
         {
             var points = new List<TideOffsetPoint>();
             using (var cmd = new SQLiteCommand("SELECT TimeUtcTicks, DepthCM FROM UserTidePoints WHERE SetId = @Id ORDER BY TimeUtcTicks", cnn))
