@@ -7,15 +7,15 @@ namespace App.Commands
 {
     public sealed class DepthTrackRule : ExportOperation
     {
-        private readonly string pxr;
-        private readonly List<GPSDepthTrack> pxs;
+        private readonly string name;
+        private readonly List<GPSDepthTrack> tracks;
 
-        public DepthTrackRule(string a, IEnumerable<GPSDepthTrack> d)
+        public DepthTrackRule(string name, IEnumerable<GPSDepthTrack> tracks)
         {
             // A null sequence leaves the list null; otherwise the tracks are copied once here, so
             // later changes to the source are not seen.
-            pxs = d?.ToList();
-            pxr = a;
+            this.tracks = tracks?.ToList();
+            this.name = name;
         }
 
         public override string FormatDescription => StringTable.Lookup(-543158385);
@@ -24,6 +24,6 @@ namespace App.Commands
         /// The tracks are written only when a file was chosen; a cancelled dialog gives false.
         /// </summary>
         public override bool TryExport() =>
-            TryGetSavePath(StringTable.Lookup(-543157432), StringTable.Lookup(-543157454), out var a, pxr + StringTable.Lookup(-543074964)) && AtlasWriter.WriteTracks(pxs, a);
+            TryGetSavePath(StringTable.Lookup(-543157432), StringTable.Lookup(-543157454), out var path, name + StringTable.Lookup(-543074964)) && AtlasWriter.WriteTracks(tracks, path);
     }
 }
