@@ -35,8 +35,8 @@ namespace Views
             CustomPoint
         }
 
-        private LineStyle2 qpt;
-        private GpsDepthPath.ePathType qpu;
+        private LineStyle2 at5Style;
+        private GpsDepthPath.ePathType pathType;
 
         /// <summary>
         /// Each track sample becomes a vertex whose index is its position in the track, starting at
@@ -67,11 +67,11 @@ namespace Views
         {
             get
             {
-                return qpt;
+                return at5Style;
             }
             set
             {
-                qpt = value;
+                at5Style = value;
             }
         }
 
@@ -79,11 +79,11 @@ namespace Views
         {
             get
             {
-                return qpu;
+                return pathType;
             }
             set
             {
-                qpu = value;
+                pathType = value;
             }
         }
 
