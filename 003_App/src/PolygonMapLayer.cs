@@ -103,12 +103,12 @@ public class PolygonMapLayer : MapLayer
     }
     public override object Clone( )
     {
-        string jss = string.Empty;
+        string savedFileName = string.Empty;
         try
         {
             // Any failure to load or save the source leaves the clone with an empty source file
             // name.
-            jss =
+            savedFileName =
                 LorroZo.Models.gridded_depth_data.Load( GetSourceFileName( ) ).Save( null );
         }
         catch( Exception )
@@ -119,7 +119,7 @@ public class PolygonMapLayer : MapLayer
         PolygonMapLayer retval = new PolygonMapLayer( this.Name, this.Type, this.IsGenerated, this.IsVisible, this.Opacity ) { 
         Id = this.Id };
         retval.SetLinkedDataSource( this.GetLinkedDataSource( ) );
-        retval.SetSourceFileName( jss );
+        retval.SetSourceFileName( savedFileName );
         retval.SetDisplayLabel( this.GetDisplayLabel( ) );
         retval.SetIsSelectable( this.GetIsSelectable( ) );
         retval.SetExtent( this.extent );
