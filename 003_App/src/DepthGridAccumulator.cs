@@ -9,7 +9,7 @@ public sealed class DepthGridAccumulator : DepthOperationBase
 {
     private TiledGrid<uint> _count_at_grid_oint;
     private TiledGrid<float> _depth_cm_grid_double;
-    public DepthGridAccumulator(gridded_depth_data gdm) : base(gdm)
+    public DepthGridAccumulator(gridded_depth_data depthGrid) : base(depthGrid)
     {
     }
 
@@ -50,15 +50,15 @@ public sealed class DepthGridAccumulator : DepthOperationBase
             _count_at_grid_oint[x,y] = _count_at_grid_oint[x, y] + 1;
             // The float sum loses precision once it grows large, which can happen for cells that
             // receive many soundings.
-            var ijic = (Int32)(_depth_cm_grid_double[x, y] / (float)_count_at_grid_oint[x, y]);
-            DepthGrid.add_value(x, y, DepthConverter.convert(ijic));
+            var meanDepth = (Int32)(_depth_cm_grid_double[x, y] / (float)_count_at_grid_oint[x, y]);
+            DepthGrid.add_value(x, y, DepthConverter.convert(meanDepth));
         }
         else
         {
             _depth_cm_grid_double[x,y] = _depth_cm_grid_double[x, y] + DepthConverter.convert(depth);
             _count_at_grid_oint[x,y] = _count_at_grid_oint[x, y] + 1;
-            var ijic = (Int32)(_depth_cm_grid_double[x, y] / (float)_count_at_grid_oint[x, y]);
-            DepthGrid.add_value(x, y, DepthConverter.convert(ijic));
+            var meanDepth = (Int32)(_depth_cm_grid_double[x, y] / (float)_count_at_grid_oint[x, y]);
+            DepthGrid.add_value(x, y, DepthConverter.convert(meanDepth));
         }
     }
 
