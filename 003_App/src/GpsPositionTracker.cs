@@ -142,18 +142,18 @@ public sealed class GpsPositionTracker : NmeaSentenceListener, IHandlerStore
     /// -999.0 marks a field the sentence did not supply. meanDepth carries the heading, and
     /// minDepth and maxDepth carry latitude and longitude.
     /// </summary>
-    protected override void HandleSentence(MeasurementSummary gdd)
+    protected override void HandleSentence(MeasurementSummary summary)
     {
-        if (gdd.meanDepth != -999.0)
+        if (summary.meanDepth != -999.0)
         {
-            Setdbtrueheading(gdd.meanDepth);
+            Setdbtrueheading(summary.meanDepth);
         }
-        if (gdd.minDepth != -999.0 && gdd.maxDepth != -999.0)
+        if (summary.minDepth != -999.0 && summary.maxDepth != -999.0)
         {
             // If the sentence has no time, local now is used. If it has no startDepth, depth 0 is
             // reported.
-            CreateGpsRenderingOverlay(gdd.minDepth, gdd.maxDepth, (gdd.measuredAt.HasValue ? gdd.measuredAt.Value : System.DateTimeOffset.Now),
-                (gdd.startDepth == -999.0 ? 0.0 : gdd.startDepth));
+            CreateGpsRenderingOverlay(summary.minDepth, summary.maxDepth, (summary.measuredAt.HasValue ? summary.measuredAt.Value : System.DateTimeOffset.Now),
+                (summary.startDepth == -999.0 ? 0.0 : summary.startDepth));
         }
     }
 
