@@ -1098,15 +1098,15 @@ namespace App.Commands
                     VisualTreeHelper.HitTest(this, FilterHitTest, AddHitResult, new PointHitTestParameters(d.GetPosition(c as UIElement)));
                     if (GeoList.Count > 0)
                     {
-                        foreach (DrawingVisualComponentAsset fsd in GeoList)
+                        foreach (DrawingVisualComponentAsset hit in GeoList)
                         {
-                            if (hover != null && hover != fsd)
+                            if (hover != null && hover != hit)
                             {
                                 hover.MouseLeave();
                             }
-                            if (fsd != null)
+                            if (hit != null)
                             {
-                                SelectableItem p2 = fsd.MouseOver(ScreenToGeo(d.GetPosition(this)).Value);
+                                SelectableItem p2 = hit.MouseOver(ScreenToGeo(d.GetPosition(this)).Value);
                                 if (p2 != null)
                                 {
                                     // The first collected element whose CheckSelect returns an
