@@ -26,7 +26,7 @@ internal sealed class GridOverlayDrawing : IVisualComponent
         borderPen = new Pen( borderBrush, 1 );
     }
     
-    public override void Render(App.Commands.PanelControl rtm)
+    public override void Render(App.Commands.PanelControl panel)
     {
         // Each stripe spans one fifth of the grid resolution.
         double dl = gridResolution / 5;
@@ -37,29 +37,29 @@ internal sealed class GridOverlayDrawing : IVisualComponent
             lon_start -= dl;
         bool last = true;
         Point tl, br;
-        GeoProjection.GetCorners(rtm.CurrentExtent(), out tl, out br);
+        GeoProjection.GetCorners(panel.CurrentExtent(), out tl, out br);
         DrawingContext dc = RenderOpen();
         // Pixels per degree of latitude; 7 / sy is a band about 7 image pixels thick.
         double sy = imageSize.Height / extent.Height;
         do
         {
             Point pnt1 = GeoProjection.ToPixel
-                (rtm.RenderSize, tl, br, new Point(lon_start, extent.MaxLatitude));
+                (panel.RenderSize, tl, br, new Point(lon_start, extent.MaxLatitude));
             Point pnt2 = GeoProjection.ToPixel
-                (rtm.RenderSize, tl, br, new Point(lon_start + dl, extent.MaxLatitude - 7 / sy));
+                (panel.RenderSize, tl, br, new Point(lon_start + dl, extent.MaxLatitude - 7 / sy));
             dc.DrawRectangle(last ? borderBrush : Brushes.White, borderPen, new Rect(pnt1, pnt2));
 
             pnt1 = GeoProjection.ToPixel
-                (rtm.RenderSize, tl, br, new Point(lon_start, extent.MinLatitude + 7 / sy));
+                (panel.RenderSize, tl, br, new Point(lon_start, extent.MinLatitude + 7 / sy));
             pnt2 = GeoProjection.ToPixel
-                (rtm.RenderSize, tl, br, new Point(lon_start + dl, extent.MinLatitude));
+                (panel.RenderSize, tl, br, new Point(lon_start + dl, extent.MinLatitude));
             dc.DrawRectangle(last ? borderBrush : Brushes.White, borderPen, new Rect(pnt1, pnt2));
 
             // Toggling after each block alternates the colours along the edge.
             last = !last;
             
             lon_start += dl;
-        } while (lon_start <= rtm.CurrentExtent().MaxLongitude);
+        } while (lon_start <= panel.CurrentExtent().MaxLongitude);
 
         double lat_start = extent.MinLatitude;
         lat_start = (int) ( lat_start / dl ) * dl;
@@ -71,15 +71,15 @@ internal sealed class GridOverlayDrawing : IVisualComponent
         do
         {
             Point pnt1 = GeoProjection.ToPixel
-                (rtm.RenderSize, tl, br, new Point(extent.MinLongitude, lat_start));
+                (panel.RenderSize, tl, br, new Point(extent.MinLongitude, lat_start));
             Point pnt2 = GeoProjection.ToPixel
-                (rtm.RenderSize, tl, br, new Point(extent.MinLongitude + 7 / sx, lat_start + dl));
+                (panel.RenderSize, tl, br, new Point(extent.MinLongitude + 7 / sx, lat_start + dl));
             dc.DrawRectangle(last ? borderBrush : Brushes.White, borderPen, new Rect(pnt1, pnt2));
 
             pnt1 = GeoProjection.ToPixel
-                (rtm.RenderSize, tl, br, new Point(extent.MaxLongitude - 7 / sx, lat_start));
+                (panel.RenderSize, tl, br, new Point(extent.MaxLongitude - 7 / sx, lat_start));
             pnt2 = GeoProjection.ToPixel
-                (rtm.RenderSize, tl, br, new Point(extent.MaxLongitude, lat_start + dl));
+                (panel.RenderSize, tl, br, new Point(extent.MaxLongitude, lat_start + dl));
             dc.DrawRectangle(last ? borderBrush : Brushes.White, borderPen, new Rect(pnt1, pnt2));
 
             last = !last;
