@@ -410,10 +410,10 @@ public sealed class WaypointLayerViewModel : ViewModelBase2
 
     public void ShowNewWaypointDialog(double lat, double lon, double height)
     {
-        var mkw = new WaypointDialogWindow();
+        var window = new WaypointDialogWindow();
         // The new waypoint has id 0 and goes into the active folder, or into none if no folder is
         // active.
-        var tdm = new WaypointDeleteDialog(new Waypoint(0L, null)
+        var viewModel = new WaypointDeleteDialog(new Waypoint(0L, null)
         {
             Latitude = lat,
             Longitude = lon,
@@ -425,10 +425,10 @@ public sealed class WaypointLayerViewModel : ViewModelBase2
         {
             Title = "Add Waypoint"
         };
-        mkw.DataContext = tdm;
-        mkw.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-        mkw.Owner = Application.Current.MainWindow;
-        mkw.ShowDialog();
+        window.DataContext = viewModel;
+        window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+        window.Owner = Application.Current.MainWindow;
+        window.ShowDialog();
     }
 
     public void OnNewWaypointRequested(object sender, DepthRangeEventArgs e)
