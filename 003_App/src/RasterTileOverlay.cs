@@ -21,13 +21,13 @@ public sealed class RasterTileOverlay
     private Size previousSize;
     private List<RasterTileVisual> tileVisualAssetContent;
 
-    public RasterTileOverlay(ImageExtentReader parent, SelectableItem vrva, double opacity, bool vm)
+    public RasterTileOverlay(ImageExtentReader parent, SelectableItem asset, double opacity, bool onlineFetchable)
     {
         // When online fetching is enabled, the loader gets no owner window.
-        vacProvider = new SqliteTileProvider(new TileLoader(vm ? null : System.Windows.Application.Current.MainWindow, parent), parent);
-        thisAsset = vrva;
+        vacProvider = new SqliteTileProvider(new TileLoader(onlineFetchable ? null : System.Windows.Application.Current.MainWindow, parent), parent);
+        thisAsset = asset;
         this.opacity = opacity;
-        isOnlineFetchable = vm;
+        isOnlineFetchable = onlineFetchable;
     }
 
     public double Opacity
