@@ -9,12 +9,12 @@ internal sealed class TrackSonarLayer : SonarTrackRendererBase
     /// <summary>
     /// Sets the palette and gain curve only when the channel has render parameters.
     /// </summary>
-    internal TrackSonarLayer(SonarTrackControl tp, SonarChannelViewModel wst) : base(tp, wst, 2056, 512)
+    internal TrackSonarLayer(SonarTrackControl host, SonarChannelViewModel channelModel) : base(host, channelModel, 2056, 512)
     {
-        if (wst.TrackChannel.GetRenderParams() != null)
+        if (channelModel.TrackChannel.GetRenderParams() != null)
         {
-            sonarRenderer.InitializePalette(wst.TrackChannel.GetRenderParams());
-            InitializeHardnessValues(wst.TrackChannel, sonarRenderer);
+            sonarRenderer.InitializePalette(channelModel.TrackChannel.GetRenderParams());
+            InitializeHardnessValues(channelModel.TrackChannel, sonarRenderer);
         }
     }
 
