@@ -11,10 +11,10 @@ public sealed class IsobathLayerConverter : VectorLayerConverter
     private readonly DataColumn _depthColumn;
     private readonly DataColumn _isoDepthColumn;
 
-    public IsobathLayerConverter(DepthUnitConverter2 converter, DataColumn dep, DataColumn ddp) : base(converter)
+    public IsobathLayerConverter(DepthUnitConverter2 converter, DataColumn depthColumn, DataColumn isoDepthColumn) : base(converter)
     {
-        _depthColumn = dep;
-        _isoDepthColumn = ddp;
+        _depthColumn = depthColumn;
+        _isoDepthColumn = isoDepthColumn;
     }
 
     /// <summary>
