@@ -251,30 +251,30 @@ public sealed partial class IsobathBuilder
         int counter_y_f = counter_y;
         int checkResult;
         Side returnside = Side.NA;
-        int oux = 0;
-        int ouy2 = 0;
+        int step_x = 0;
+        int step_y = 0;
         
         do
         {
-            checkResult = calcConfigForSquare(level, gridded_f.depth_grid[counter_x + oux, counter_y + ouy2], gridded_f.depth_grid[counter_x + oux + 1, counter_y + ouy2], gridded_f.depth_grid[counter_x + oux + 1, counter_y + ouy2 + 1], gridded_f.depth_grid[counter_x + oux, counter_y + ouy2 + 1], false);
+            checkResult = calcConfigForSquare(level, gridded_f.depth_grid[counter_x + step_x, counter_y + step_y], gridded_f.depth_grid[counter_x + step_x + 1, counter_y + step_y], gridded_f.depth_grid[counter_x + step_x + 1, counter_y + step_y + 1], gridded_f.depth_grid[counter_x + step_x, counter_y + step_y + 1], false);
             if (s_getSquareResult[checkResult] == null)
             {
                 return;
             }
-            counter_x += oux;
-            counter_y += ouy2;
+            counter_x += step_x;
+            counter_y += step_y;
             CellStateGrid.CellMark cellState = CellStateGrid.CellMark.Unset;
-            if (s_getSquareResult[checkResult].Step(returnside, out returnside, out oux, out ouy2, ref cellState) == Side.NA)
+            if (s_getSquareResult[checkResult].Step(returnside, out returnside, out step_x, out step_y, ref cellState) == Side.NA)
             {
                 return;
             }
             // The Width-2 and Height-2 limits keep the lookups at +1 inside the array.
-            if (counter_x + oux < 0 || counter_x + oux >= (gridded_f.Width - 2) || counter_y + ouy2 < 0 || counter_y + ouy2 >= (gridded_f.Height - 2) || gridded_f.depth_grid[counter_x + oux, counter_y + ouy2] == int.MaxValue)
+            if (counter_x + step_x < 0 || counter_x + step_x >= (gridded_f.Width - 2) || counter_y + step_y < 0 || counter_y + step_y >= (gridded_f.Height - 2) || gridded_f.depth_grid[counter_x + step_x, counter_y + step_y] == int.MaxValue)
             {
                 return;
             }
         }
-        while (counter_x + oux != counter_x_f || counter_y + ouy2 != counter_y_f);
+        while (counter_x + step_x != counter_x_f || counter_y + step_y != counter_y_f);
         counter_x = counter_x_f;
         counter_y = counter_y_f;
     }
