@@ -436,17 +436,17 @@ public sealed partial class IsobathBuilder
         int checkResult;
         int step_x, step_y;
         Side transResult;
-        int ffy, ffx;
+        int topLeft, topRight;
         // Each cell is classified with exclusions counted as above the level, and its crossing
         // point is computed with exclusions counted as at the level; the two reads differ on
         // purpose.
         do
         {
-            ffy = getdepthwithexclusion(gridded_f, counter_x, counter_y, firstres_f, false);
-            ffx = getdepthwithexclusion(gridded_f, counter_x + 1, counter_y, firstres_f, false);
-            int counter_x_y1 = getdepthwithexclusion(gridded_f, counter_x + 1, counter_y + 1, firstres_f, false);
-            int counter_x_y = getdepthwithexclusion(gridded_f, counter_x, counter_y + 1, firstres_f, false);
-            checkResult = calcConfigForSquare(firstres_f, ffy, ffx, counter_x_y1, counter_x_y, true);
+            topLeft = getdepthwithexclusion(gridded_f, counter_x, counter_y, firstres_f, false);
+            topRight = getdepthwithexclusion(gridded_f, counter_x + 1, counter_y, firstres_f, false);
+            int bottomRight = getdepthwithexclusion(gridded_f, counter_x + 1, counter_y + 1, firstres_f, false);
+            int bottomLeft = getdepthwithexclusion(gridded_f, counter_x, counter_y + 1, firstres_f, false);
+            checkResult = calcConfigForSquare(firstres_f, topLeft, topRight, bottomRight, bottomLeft, true);
             if (s_getSquareResult[checkResult] == null)
             {
                 break;
@@ -454,10 +454,10 @@ public sealed partial class IsobathBuilder
             CellStateGrid.CellMark cellState = excluded_f.GetMark(counter_x, counter_y);
             Side returnside = prevSide;
             transResult = s_getSquareResult[checkResult].Step(prevSide, out prevSide, out step_x, out step_y, ref cellState);
-            ffy = getdepthwithexclusion(gridded_f, counter_x, counter_y, firstres_f, true);
-            ffx = getdepthwithexclusion(gridded_f, counter_x + 1, counter_y, firstres_f, true);
-            counter_x_y1 = getdepthwithexclusion(gridded_f, counter_x + 1, counter_y + 1, firstres_f, true);
-            counter_x_y = getdepthwithexclusion(gridded_f, counter_x, counter_y + 1, firstres_f, true);
+            topLeft = getdepthwithexclusion(gridded_f, counter_x, counter_y, firstres_f, true);
+            topRight = getdepthwithexclusion(gridded_f, counter_x + 1, counter_y, firstres_f, true);
+            bottomRight = getdepthwithexclusion(gridded_f, counter_x + 1, counter_y + 1, firstres_f, true);
+            bottomLeft = getdepthwithexclusion(gridded_f, counter_x, counter_y + 1, firstres_f, true);
             bool @default = is_pixel_excluded(gridded_f, counter_x, counter_y) || is_pixel_excluded(gridded_f, counter_x + 1, counter_y) || is_pixel_excluded(gridded_f, counter_x + 1, counter_y + 1) || is_pixel_excluded(gridded_f, counter_x, counter_y + 1);
             // The raw cell path is kept in integer units scaled by the resolution, so Clipper can
             // compute its orientation.
@@ -466,7 +466,7 @@ public sealed partial class IsobathBuilder
             {
                 clockWisePositive = clockWisePosForSegment(checkResult, transResult, returnside);
             }
-            Point p1 = getIsoPoint(DepthConverter.convert(ffy), DepthConverter.convert(ffx), DepthConverter.convert(counter_x_y1), DepthConverter.convert(counter_x_y), counter_x, counter_y, level, transResult, !@default);
+            Point p1 = getIsoPoint(DepthConverter.convert(topLeft), DepthConverter.convert(topRight), DepthConverter.convert(bottomRight), DepthConverter.convert(bottomLeft), counter_x, counter_y, level, transResult, !@default);
             if (ref1 == null)
             {
                 ref1 = p1;
