@@ -308,21 +308,21 @@ public sealed partial class IsobathBuilder
         List<LorroZo.Core.Geo.Geometry.Point> tokens = new List<LorroZo.Core.Geo.Geometry.Point>();
         for (int x = 0; x < updatedTokensBase.Count; x++)
         {
-            Point ptt = updatedTokensBase[x];
+            Point point = updatedTokensBase[x];
             // This drops interior points that repeat the one before them. The first and last
             // points are always kept, so closure can still be detected.
             if (x > 0 && x < updatedTokensBase.Count - 1)
             {
-                if (updatedTokensBase[x - 1].X == ptt.X)
+                if (updatedTokensBase[x - 1].X == point.X)
                 {
-                    if (updatedTokensBase[x - 1].Y == ptt.Y)
+                    if (updatedTokensBase[x - 1].Y == point.Y)
                     {
                         continue;
                     }
                 }
             }
-            double longitudeFromOrigin = LorroZo.Core.Geo.Operations.DistanceCalculations.longitude_at_distance_from_origin_metres(gridded_f.Origin, ptt.X * gridded_f.Resolution);
-            double latitudeFromOrigin = LorroZo.Core.Geo.Operations.DistanceCalculations.latitude_at_distance_from_origin_metres(gridded_f.Origin, ptt.Y * gridded_f.Resolution);
+            double longitudeFromOrigin = LorroZo.Core.Geo.Operations.DistanceCalculations.longitude_at_distance_from_origin_metres(gridded_f.Origin, point.X * gridded_f.Resolution);
+            double latitudeFromOrigin = LorroZo.Core.Geo.Operations.DistanceCalculations.latitude_at_distance_from_origin_metres(gridded_f.Origin, point.Y * gridded_f.Resolution);
             tokens.Add(new LorroZo.Core.Geo.Geometry.Point(latitudeFromOrigin, longitudeFromOrigin));
         }
         // A closed pixel path is closed again in geographic coordinates by repeating the first
@@ -519,9 +519,9 @@ public sealed partial class IsobathBuilder
         }
         // The node is marked when the traced orientation disagrees with the orientation expected
         // from the first clear cell.
-        bool tis = clockWisePositive.HasValue && ( Clipper.Orientation(Tokens2) != clockWisePositive.Value);
+        bool marked = clockWisePositive.HasValue && ( Clipper.Orientation(Tokens2) != clockWisePositive.Value);
         PolygonNode ret = new PolygonNode((float)level, Tokens2, ObjectToken);
-        ret.SetMarked(tis);
+        ret.SetMarked(marked);
         return ret;
     }
 
