@@ -11,9 +11,9 @@ public sealed class SonarFileReader : ProfileSourceBase
     private string path;
     private int _MaxSamples;
 
-    public SonarFileReader(string th)
+    public SonarFileReader(string path)
     {
-        path = th;
+        this.path = path;
     }
 
     public static long lastRecordTicks = -1L;
@@ -22,27 +22,27 @@ public sealed class SonarFileReader : ProfileSourceBase
     public SonarRecord ReadRecord(Dictionary<int, SonarPingRecord> infoMap, int key,
         BinaryReader reader)
     {
-        var cin = infoMap[key];
+        var pingRecord = infoMap[key];
         // Channel 0's record is passed as a reference to every other channel's read.
-        cin.TryRead(reader, key == 0, infoMap[0], infoMap[key].Channel);
-        if (cin.IsValid())
+        pingRecord.TryRead(reader, key == 0, infoMap[0], infoMap[key].Channel);
+        if (pingRecord.IsValid())
         {
-            var pio = new RangeScale(cin.Channel);
-            pio.SetLatitude(cin.GetLatitude());
-            pio.SetLongitude(cin.GetLongitude());
-            pio.SetHeading(cin.GetHeightOffset());
-            pio.SetDepth(cin.Depth / 100D);
-            pio.SetChannel(cin.GetTimeOffsetMs());
-            pio.SetRawData(cin.GetSamples());
-            pio.SetTimestamp(cin.GetTimestampTicks());
-            pio.SetWidth(cin.GetSampleCount());
-            pio.SetHeight(cin.GetHeaderLength());
-            pio.SetSonarType(cin.Channel);
-            pio.SetIsValid(true);
-            pio.SetRange(cin.GetBearing());
-            pio.SetIsReversed(true);
-            pio.SetDistance(cin.GetGainValue());
-            return pio;
+            var record = new RangeScale(pingRecord.Channel);
+            record.SetLatitude(pingRecord.GetLatitude());
+            record.SetLongitude(pingRecord.GetLongitude());
+            record.SetHeading(pingRecord.GetHeightOffset());
+            record.SetDepth(pingRecord.Depth / 100D);
+            record.SetChannel(pingRecord.GetTimeOffsetMs());
+            record.SetRawData(pingRecord.GetSamples());
+            record.SetTimestamp(pingRecord.GetTimestampTicks());
+            record.SetWidth(pingRecord.GetSampleCount());
+            record.SetHeight(pingRecord.GetHeaderLength());
+            record.SetSonarType(pingRecord.Channel);
+            record.SetIsValid(true);
+            record.SetRange(pingRecord.GetBearing());
+            record.SetIsReversed(true);
+            record.SetDistance(pingRecord.GetGainValue());
+            return record;
         }
         return null;
     }
@@ -60,13 +60,13 @@ public sealed class SonarFileReader : ProfileSourceBase
             reader.ReadInt16();
             reader.ReadChars(64);
             reader.ReadChars(64);
-            var num1 = reader.ReadInt16();
-            short num2 = reader.ReadInt16();
+            var coordinateMode = reader.ReadInt16();
+            short channelCount = reader.ReadInt16();
             reader.ReadBytes(88);
             Dictionary<int, SonarPingRecord> infoMap = new Dictionary<int, SonarPingRecord>();
             // Each channel descriptor is 1 + 5 + 2 + 4 + 16 + 4 + 4 + 92 = 128 bytes, matching the
             // padding below.
-            for (int index = 0; index < (int)num2; ++index)
+            for (int index = 0; index < (int)channelCount; ++index)
             {
                 byte channelNumber = reader.ReadByte();
                 eSonarType type = eSonarType.XTFPrimary;
@@ -76,7 +76,7 @@ public sealed class SonarFileReader : ProfileSourceBase
                     type = eSonarType.XTFSIStarboard;
                 reader.ReadBytes(5);
                 int max = (int)reader.ReadInt16();
-                infoMap[index] = new SonarPingRecord(type, channelNumber, max, (int)num1);
+                infoMap[index] = new SonarPingRecord(type, channelNumber, max, (int)coordinateMode);
                 reader.ReadBytes(4);
                 reader.ReadChars(16);
                 reader.ReadBytes(4);
@@ -85,8 +85,8 @@ public sealed class SonarFileReader : ProfileSourceBase
             }
             // The header always reserves six 128-byte descriptor slots; e.g. two channels skip 4 *
             // 128 = 512 bytes.
-            if ((int)num2 < 6)
-                reader.ReadBytes((6 - (int)num2) * 128);
+            if ((int)channelCount < 6)
+                reader.ReadBytes((6 - (int)channelCount) * 128);
 
             // Records are expected in channel order; an invalid record restarts at channel 0
             // instead of stopping.
@@ -97,7 +97,7 @@ public sealed class SonarFileReader : ProfileSourceBase
                 if (result != null)
                 {
                     channel++;
-                    if (channel >= num2)
+                    if (channel >= channelCount)
                     {
                         channel = 0;
 
