@@ -93,16 +93,16 @@ public sealed class ProjectRepository : RepositoryBase
     public SpotDepthsLayer CreateLayer(long projId)
     {
         // The layer is added to the database first, so it has an Id to write into the project row.
-        SpotDepthsLayer bgb = new SpotDepthsLayer(null);
-        MapLayerRepository.AddLayer(Database, bgb);
+        SpotDepthsLayer spotDepthsLayer = new SpotDepthsLayer(null);
+        MapLayerRepository.AddLayer(Database, spotDepthsLayer);
 
         Database.ExecuteNonQuery("UPDATE Projects SET SpotDepthsLayerBitmap = " +
-            bgb.Id.ToString(CultureInfo.InvariantCulture) +
+            spotDepthsLayer.Id.ToString(CultureInfo.InvariantCulture) +
             " WHERE Id = " +
             projId.ToString(CultureInfo.InvariantCulture) +
             StringTable.Lookup(303950790),
             false);
-        return bgb;
+        return spotDepthsLayer;
     }
     public override NamedRecord Load(long id)
     {
@@ -118,14 +118,14 @@ public sealed class ProjectRepository : RepositoryBase
         // A value of -1 marks a project that has no spot-depth layer yet. One is created and
         // linked to the project the first time it loads, so loading can write to the database.
         long projectVal = (long)t.Rows[0]["SpotDepthsLayerBitmap"];
-        SpotDepthsLayer bgb = null;
+        SpotDepthsLayer spotDepthsLayer = null;
         if (projectVal == -1)
         {
-            bgb = CreateLayer(id);
+            spotDepthsLayer = CreateLayer(id);
         }
         else
         {
-            bgb = MapLayerRepository.ReadLayers(Database,
+            spotDepthsLayer = MapLayerRepository.ReadLayers(Database,
                 new List<long> { projectVal }, null
                 )[0] as SpotDepthsLayer;
         }
@@ -151,7 +151,7 @@ public sealed class ProjectRepository : RepositoryBase
             DepthDisplayMaximumCM = (int)(double)t.Rows[0]["DepthDisplayMaximum"],
             MapLayerOpacity = (double)t.Rows[0]["MapLayerOpacity"],
             WaterLevelOffset = (float)(double)t.Rows[0]["WaterLevelOffset"],
-            SpotDepthsLayer = bgb,
+            SpotDepthsLayer = spotDepthsLayer,
             NeedsGenerate = (bool)t.Rows[0]["NeedsGenerate"]
         };
         // The map range is restored only when all four bounds are present. A partial set leaves
@@ -280,11 +280,11 @@ public sealed class ProjectRepository : RepositoryBase
         {
             polyid = (long)((DataRow)row)["HardnessPolyLineId"];
             eBottomType ebt = plgetter.GetBottomType(polyid);
-            var bpl = new HardnessTrackLayer(plgetter.GetSettings(polyid),
+            var hardnessLayer = new HardnessTrackLayer(plgetter.GetSettings(polyid),
                     cp.ComponentTracks,
                     ebt, cp.hardness_manager)
             { Id = polyid };
-            cp.hardness_manager.AddHardnessLayer(bpl);
+            cp.hardness_manager.AddHardnessLayer(hardnessLayer);
         }
     }
 
