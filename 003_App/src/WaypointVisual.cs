@@ -189,9 +189,9 @@ public sealed class WaypointVisual : DrawingVisualComponentAsset
 
                 }
 
-                SysPoint gpo = new SysPoint(0, 0);
+                SysPoint baselineOrigin = new SysPoint(0, 0);
                 _glyphRun = new GlyphRun(glyphTypeface, 0, false, renderingEmSize, glyphIndexes,
-                             gpo, advanceWidths, null, null, null, null, null, null);
+                             baselineOrigin, advanceWidths, null, null, null, null, null, null);
             }
 
             return _glyphRun;
