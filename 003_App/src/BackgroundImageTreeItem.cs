@@ -73,7 +73,7 @@ public sealed class BackgroundImageTreeItem : TreeNodeViewModel
     /// The busy state wraps the modal dialog. The save runs only when the dialog returns true,
     /// using the name as edited in it.
     /// </summary>
-    private void SetColorMapProperties(object A_0)
+    private void SetColorMapProperties(object parameter)
     {
         BackgroundImage backgroundImage = Model as BackgroundImage;
         LabeledItem labeledItem = new LabeledItem
