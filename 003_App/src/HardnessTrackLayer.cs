@@ -81,7 +81,7 @@ public sealed class HardnessTrackLayer : HardnessLayer
         // sample is valid, they stay at MinValue and MaxValue.
         filterless_max_hardness = double.MinValue;
         filterless_min_hardness = double.MaxValue;
-        double _th;
+        double hardness;
 
         foreach (var track in _Tracks)
         {
@@ -89,13 +89,13 @@ public sealed class HardnessTrackLayer : HardnessLayer
             {
                 // Unfiltered values (isWhiteList false) give the raw range before the filter is
                 // applied.
-                _th = ComputeSample(point, track.hardness_manager, false).GetValue();
+                hardness = ComputeSample(point, track.hardness_manager, false).GetValue();
                 
                 //skip points that aren't on a hardness layer - their raw value will be -1
-                if(_th != -1)
+                if(hardness != -1)
                 {
-                    filterless_min_hardness = Math.Min(filterless_min_hardness, _th);
-                    filterless_max_hardness = Math.Max(filterless_max_hardness, _th);
+                    filterless_min_hardness = Math.Min(filterless_min_hardness, hardness);
+                    filterless_max_hardness = Math.Max(filterless_max_hardness, hardness);
                 }
             }
         }
@@ -164,7 +164,7 @@ public sealed class HardnessTrackLayer : HardnessLayer
     /// Normalises a layer's value to 0..1 against the manager's layer range; e.g. 30 in a range of
     /// 10..50 gives 0.5. -1 stays -1.
     /// </summary>
-    private double _RawHardness(HardnessTrackLayer layer, DepthSample GPSPoint, BottomHardnessSource _h)
+    private double _RawHardness(HardnessTrackLayer layer, DepthSample GPSPoint, BottomHardnessSource hardnessManager)
     {
         double theval = layer.AdjustValue(GPSPoint.GetStoredHardness(layer.bottom_type), GPSPoint.GetAdjustedDepth(), true);
 
