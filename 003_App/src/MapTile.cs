@@ -125,9 +125,9 @@ public sealed class MapTile
         }
         else
         {
-            foreach (MapTile spc in GetChildren())
+            foreach (MapTile child in GetChildren())
             {
-                spc.GenerateTiles(baseRootPathBase, callback);
+                child.GenerateTiles(baseRootPathBase, callback);
             }
 
             CheckIfSubdivisionAndMergeTile(baseRootPathBase);
