@@ -28,41 +28,41 @@ public sealed class ToneCurve
 	{
 		_numberOfColours = numberOfColourSteps;
 		// Sums the 256 histogram bins for the given key.
-		int num = 0;
+		int totalCount = 0;
 		for (int i = 0; i < 256; i++)
 		{
-			num += histogramData[histogramKey, i];
+			totalCount += histogramData[histogramKey, i];
 		}
 		// An empty histogram leaves every map null, so Apply returns 1.
-		if (num <= 0)
+		if (totalCount <= 0)
 		{
 			return;
 		}
 		// Each step takes about an equal share of counts; for example 1000 counts over 10 steps
 		// gives 101 each.
-		int num2 = 1 + num / numberOfColourSteps;
+		int countPerStep = 1 + totalCount / numberOfColourSteps;
 		setBaseMap(new float[numberOfColourSteps]);
 		for (int j = 0; j < numberOfColourSteps; j++)
 		{
-			int num3 = 0;
-			int num4 = 0;
-			int num5 = 0;
-			for (; num5 < 256; num5++)
+			int weightedSum = 0;
+			int stepCount = 0;
+			int bin = 0;
+			for (; bin < 256; bin++)
 			{
-				int num6 = Math.Min(histogramData[histogramKey, num5], num2 - num4);
-				num4 += num6;
-				num3 += num5 * num6;
+				int taken = Math.Min(histogramData[histogramKey, bin], countPerStep - stepCount);
+				stepCount += taken;
+				weightedSum += bin * taken;
 				// The caller's histogram is consumed in place, so it cannot be reused afterwards.
-				histogramData[histogramKey, num5] -= num6;
-				if (num4 >= num2)
+				histogramData[histogramKey, bin] -= taken;
+				if (stepCount >= countPerStep)
 				{
 					break;
 				}
 			}
-			if (num4 > 0)
+			if (stepCount > 0)
 			{
 				// Each step point is the mean intensity of its share, floored at 0.1.
-				GetCurvePoints()[j] = Math.Max(0.1f, (float)num3 / (float)num4);
+				GetCurvePoints()[j] = Math.Max(0.1f, (float)weightedSum / (float)stepCount);
 			}
 		}
 		setExpansionMap();
@@ -108,9 +108,9 @@ public sealed class ToneCurve
 				// Intensities below the first curve point stay at 0.
 				continue;
 			}
-			float num = ((float)i - GetCurvePoints()[j - 1]) / (GetCurvePoints()[j] - GetCurvePoints()[j - 1]);
+			float fraction = ((float)i - GetCurvePoints()[j - 1]) / (GetCurvePoints()[j] - GetCurvePoints()[j - 1]);
 			// Fractional step position, clamped to 0..n-1.
-			mExpansionMap[i] = Math.Max(0f, Math.Min((float)(_numberOfColours - 1), (float)j - 1f + num));
+			mExpansionMap[i] = Math.Max(0f, Math.Min((float)(_numberOfColours - 1), (float)j - 1f + fraction));
 		}
 	}
 
@@ -134,12 +134,12 @@ public sealed class ToneCurve
 			return 1f;
 		}
 		// Linear interpolation between neighbouring scaled steps.
-		float num = mExpansionMap[index];
-		float num2 = num - (int)num;
-		int num3 = (int)num;
-		int num4 = Math.Min(_numberOfColours - 1, num3 + 1);
-		float num5 = GetScaledCurve()[num3];
-		float num6 = GetScaledCurve()[num4];
-		return num5 * (1f - num2) + num6 * num2;
+		float position = mExpansionMap[index];
+		float fraction = position - (int)position;
+		int lower = (int)position;
+		int upper = Math.Min(_numberOfColours - 1, lower + 1);
+		float lowerValue = GetScaledCurve()[lower];
+		float upperValue = GetScaledCurve()[upper];
+		return lowerValue * (1f - fraction) + upperValue * fraction;
 	}
 }
