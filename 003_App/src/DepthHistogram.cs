@@ -93,15 +93,15 @@ public sealed class DepthHistogram
     // Snaps the lower edge down to a multiple of resolution by truncation, which moves negative
     // values toward zero instead. Example with resolution 1: min 3.7 gives 3, and max 7.2 gives a
     // span of 4.2, so 1 + 4 edges plus one more for the 0.2 remainder: 3, 4, 5, 6, 7, 8.
-    double num1 = (double) (int) (minValue / resolution) * resolution;
-    double num2 = maxValue - num1;
-    int num3 = 1 + (int) (num2 / resolution);
+    double firstEdge = (double) (int) (minValue / resolution) * resolution;
+    double span = maxValue - firstEdge;
+    int edgeCount = 1 + (int) (span / resolution);
     // The 1E-06 tolerance stops float noise on an exact multiple from adding a needless edge, so
     // max 7.0 above yields just 3 to 7. Resolution must be positive.
-    if (num2 % resolution > 1E-06)
-      ++num3;
-    for (int index = 0; index < num3; ++index)
-      doubleList.Add(DepthUnitConverter.ToCentimetres(num1 + (double) index * resolution, new LorroZo.eDepthUnitsSetting?()));
+    if (span % resolution > 1E-06)
+      ++edgeCount;
+    for (int index = 0; index < edgeCount; ++index)
+      doubleList.Add(DepthUnitConverter.ToCentimetres(firstEdge + (double) index * resolution, new LorroZo.eDepthUnitsSetting?()));
     return doubleList;
   }
 
@@ -122,7 +122,7 @@ public sealed class DepthHistogram
       this._surfaceBands.Add(new DepthBand(values2[index], values2[index + 1]));
     this.SetTotalVolume(0.0);
     this.SetClearanceVolume(0.0);
-    double num1 = 0.0;
+    double depthSum = 0.0;
     double count = 0.0;
     for (int index1 = 0; index1 < this._grid.Width; ++index1)
     {
@@ -132,32 +132,32 @@ public sealed class DepthHistogram
         // the volumes, band areas, count or average.
         if (this._grid.depth_grid[index1, index2] != int.MaxValue && this._grid.depth_grid[index1, index2] != 2147483646)
         {
-          double num3 = DepthConverter.convert(this._grid.depth_grid[index1, index2]);
+          double cellDepth = DepthConverter.convert(this._grid.depth_grid[index1, index2]);
           // Each cell adds its value divided by 100, times Resolution. Example: value 250 with
           // Resolution 4 adds 10.
-          this.SetTotalVolume(this.GetTotalVolume() + num3 / 100.0 * this._grid.Resolution);
+          this.SetTotalVolume(this.GetTotalVolume() + cellDepth / 100.0 * this._grid.Resolution);
           ++count;
-          num1 += num3;
+          depthSum += cellDepth;
           foreach (DepthBand depth in this._surfaceBands)
           {
             // Adds the part of this cell's depth that lies inside the band, clamped at zero.
             // Example: band 200 to 300, depth 250 and Resolution 4 give (250 - 200) / 100 * 4 = 2.
-            double val2 = Math.Max(0.0, Math.Min(num3, depth.GetMaxDepth()) - depth.GetMinDepth()) / 100.0 * this._grid.Resolution;
-            depth.SetVolume(depth.GetVolume() + val2);
+            double bandVolume = Math.Max(0.0, Math.Min(cellDepth, depth.GetMaxDepth()) - depth.GetMinDepth()) / 100.0 * this._grid.Resolution;
+            depth.SetVolume(depth.GetVolume() + bandVolume);
             // Area grows only on a positive share, so a cell that merely touches a band's lower
             // edge is not counted in that band.
-            if (val2 > 0.0)
+            if (bandVolume > 0.0)
               depth.SetArea(depth.GetArea() + this._grid.Resolution);
           }
-          this.SetClearanceVolume(this.GetClearanceVolume() + Math.Max(0.0, this.GetSurfaceDepth() - num3) / 100.0 * this._grid.Resolution);
+          this.SetClearanceVolume(this.GetClearanceVolume() + Math.Max(0.0, this.GetSurfaceDepth() - cellDepth) / 100.0 * this._grid.Resolution);
           foreach (DepthBand depthSlice in this._deepBands)
           {
             // Volume is the overlap of the band with the span from the cell depth up to the
             // surface depth. Example: band 100 to 200, surface 180 and depth 150 give (180 - 150)
             // / 100 * Resolution.
-            double num4 = Math.Max(0.0, Math.Min(depthSlice.GetMaxDepth(), this.GetSurfaceDepth()) - Math.Max(depthSlice.GetMinDepth(), num3)) / 100.0 * this._grid.Resolution;
-            depthSlice.SetVolume(depthSlice.GetVolume() + num4);
-            if (num4 > 0.0)
+            double sliceVolume = Math.Max(0.0, Math.Min(depthSlice.GetMaxDepth(), this.GetSurfaceDepth()) - Math.Max(depthSlice.GetMinDepth(), cellDepth)) / 100.0 * this._grid.Resolution;
+            depthSlice.SetVolume(depthSlice.GetVolume() + sliceVolume);
+            if (sliceVolume > 0.0)
               depthSlice.SetArea(depthSlice.GetArea() + this._grid.Resolution);
           }
         }
@@ -166,7 +166,7 @@ public sealed class DepthHistogram
     // With no populated cells the average keeps its previous value, while the covered area becomes
     // zero.
     if (count > 0.0)
-      this.SetAverageDepth(num1 / count);
+      this.SetAverageDepth(depthSum / count);
     this.SetCoveredArea(count * this._grid.Resolution);
   }
 }
