@@ -127,65 +127,65 @@ public sealed class TileCacheBuilder
     {
         int maximumZoomLevelToUse;
         SQLiteCommand sqLiteCommand;
-        Dictionary<int, Dictionary<Tuple<int, int>, List<GroundOverlayItem>>> dictionary = new Dictionary<int, Dictionary<Tuple<int, int>, List<GroundOverlayItem>>>();
-        foreach (GroundOverlayItem item7 in MapBoxMbTileResourceReference)
+        Dictionary<int, Dictionary<Tuple<int, int>, List<GroundOverlayItem>>> overlaysByTile = new Dictionary<int, Dictionary<Tuple<int, int>, List<GroundOverlayItem>>>();
+        foreach (GroundOverlayItem overlay in MapBoxMbTileResourceReference)
         {
             // Degrees of longitude per 256 pixels of the source image. For example, 1024 px across
             // 0.01 degrees gives 0.0025.
-            double scaleToPixelDimension = 256.0 / (double)item7.GetImageDimension().Width * item7.GetActualPortionInView().Width;
+            double scaleToPixelDimension = 256.0 / (double)overlay.GetImageDimension().Width * overlay.GetActualPortionInView().Width;
             // The zoom at which one tile spans about 256 source pixels. In the example, log2(256 /
-            // 0.0025) is 16.6, so num is 17. Overlays outside zoom 1 to 22 are skipped.
-            int num = 1 + (int)Math.Log(256.0 / scaleToPixelDimension * 256.0 / FormCombinedImageDbMainTileDimensionDelta, 2.0);
-            if (num < 1 || num > 22)
+            // 0.0025) is 16.6, so startZoom is 17. Overlays outside zoom 1 to 22 are skipped.
+            int startZoom = 1 + (int)Math.Log(256.0 / scaleToPixelDimension * 256.0 / FormCombinedImageDbMainTileDimensionDelta, 2.0);
+            if (startZoom < 1 || startZoom > 22)
             {
                 continue;
             }
-            // Tiles are built from num downward and stop above max(num - 5, 1). For num = 17 that
-            // is zooms 17 to 13.
-            for (maximumZoomLevelToUse = num; maximumZoomLevelToUse > Math.Max(num - 5, 1); maximumZoomLevelToUse--)
+            // Tiles are built from startZoom downward and stop above max(startZoom - 5, 1). For
+            // startZoom = 17 that is zooms 17 to 13.
+            for (maximumZoomLevelToUse = startZoom; maximumZoomLevelToUse > Math.Max(startZoom - 5, 1); maximumZoomLevelToUse--)
             {
-                Point point = TransformToPixelTileFromPosition(item7.GetActualPortionInView().MinLongitude, item7.GetActualPortionInView().MaxLatitude, maximumZoomLevelToUse);
-                Point point2 = TransformToPixelTileFromPosition(item7.GetActualPortionInView().MaxLongitude, item7.GetActualPortionInView().MinLatitude, maximumZoomLevelToUse);
-                int num2 = (int)point.X;
-                int num3 = (int)point2.X;
-                int num4 = (int)point.Y;
-                int num5 = (int)point2.Y;
-                List<int> list = new List<int>();
+                Point point = TransformToPixelTileFromPosition(overlay.GetActualPortionInView().MinLongitude, overlay.GetActualPortionInView().MaxLatitude, maximumZoomLevelToUse);
+                Point point2 = TransformToPixelTileFromPosition(overlay.GetActualPortionInView().MaxLongitude, overlay.GetActualPortionInView().MinLatitude, maximumZoomLevelToUse);
+                int firstColumn = (int)point.X;
+                int lastColumn = (int)point2.X;
+                int firstRow = (int)point.Y;
+                int lastRow = (int)point2.Y;
+                List<int> columns = new List<int>();
                 // A start column past the end column means the overlay crosses the antimeridian.
                 // Columns wrap from the start column up to 2^z - 1, then continue from 0.
-                if (num2 > num3)
+                if (firstColumn > lastColumn)
                 {
-                    for (int i = num2; (double)i < Math.Pow(2.0, maximumZoomLevelToUse); i++)
+                    for (int i = firstColumn; (double)i < Math.Pow(2.0, maximumZoomLevelToUse); i++)
                     {
-                        list.Add(i);
+                        columns.Add(i);
                     }
-                    for (int j = 0; j <= num3; j++)
+                    for (int j = 0; j <= lastColumn; j++)
                     {
-                        list.Add(j);
+                        columns.Add(j);
                     }
                 }
                 else
                 {
-                    for (int k = num2; k <= num3; k++)
+                    for (int k = firstColumn; k <= lastColumn; k++)
                     {
-                        list.Add(k);
+                        columns.Add(k);
                     }
                 }
-                foreach (int item in list)
+                foreach (int tileColumn in columns)
                 {
-                    for (int l = num4; l <= num5; l++)
+                    for (int tileRow = firstRow; tileRow <= lastRow; tileRow++)
                     {
                         // The map is keyed by zoom and then by (column, row), and lists every
                         // overlay that touches that tile.
-                        if (!dictionary.ContainsKey(maximumZoomLevelToUse))
+                        if (!overlaysByTile.ContainsKey(maximumZoomLevelToUse))
                         {
-                            dictionary[maximumZoomLevelToUse] = new Dictionary<Tuple<int, int>, List<GroundOverlayItem>>();
+                            overlaysByTile[maximumZoomLevelToUse] = new Dictionary<Tuple<int, int>, List<GroundOverlayItem>>();
                         }
-                        if (!dictionary[maximumZoomLevelToUse].ContainsKey(new Tuple<int, int>(item, l)))
+                        if (!overlaysByTile[maximumZoomLevelToUse].ContainsKey(new Tuple<int, int>(tileColumn, tileRow)))
                         {
-                            dictionary[maximumZoomLevelToUse][new Tuple<int, int>(item, l)] = new List<GroundOverlayItem>();
+                            overlaysByTile[maximumZoomLevelToUse][new Tuple<int, int>(tileColumn, tileRow)] = new List<GroundOverlayItem>();
                         }
-                        dictionary[maximumZoomLevelToUse][new Tuple<int, int>(item, l)].Add(item7);
+                        overlaysByTile[maximumZoomLevelToUse][new Tuple<int, int>(tileColumn, tileRow)].Add(overlay);
                         TotalPossibleTiles++;
                     }
                 }
@@ -207,37 +207,37 @@ public sealed class TileCacheBuilder
                 sqLiteCommand.Parameters.AddWithValue(StringTable.Lookup(303945358), string.Empty);
                 sqLiteCommand.Parameters.AddWithValue(StringTable.Lookup(303945368), string.Empty);
                 sqLiteCommand.Parameters.AddWithValue(StringTable.Lookup(303945367), null);
-                Dictionary<GroundOverlayItem, List<TileCoordinate>> dictionary2 = new Dictionary<GroundOverlayItem, List<TileCoordinate>>();
-                foreach (KeyValuePair<int, Dictionary<Tuple<int, int>, List<GroundOverlayItem>>> item8 in dictionary)
+                Dictionary<GroundOverlayItem, List<TileCoordinate>> singleOverlayTiles = new Dictionary<GroundOverlayItem, List<TileCoordinate>>();
+                foreach (KeyValuePair<int, Dictionary<Tuple<int, int>, List<GroundOverlayItem>>> zoomTiles in overlaysByTile)
                 {
-                    foreach (KeyValuePair<Tuple<int, int>, List<GroundOverlayItem>> item9 in item8.Value)
+                    foreach (KeyValuePair<Tuple<int, int>, List<GroundOverlayItem>> tile in zoomTiles.Value)
                     {
                         // A tile covered by a single overlay is deferred and grouped by overlay,
                         // so that image is loaded only once. Tiles with several overlays are
                         // composited right away.
-                        if (item9.Value.Count == 1)
+                        if (tile.Value.Count == 1)
                         {
-                            if (!dictionary2.ContainsKey(item9.Value[0]))
+                            if (!singleOverlayTiles.ContainsKey(tile.Value[0]))
                             {
-                                dictionary2[item9.Value[0]] = new List<TileCoordinate>();
+                                singleOverlayTiles[tile.Value[0]] = new List<TileCoordinate>();
                             }
-                            dictionary2[item9.Value[0]].Add(new TileCoordinate
+                            singleOverlayTiles[tile.Value[0]].Add(new TileCoordinate
                             {
-                                zoom = item8.Key,
-                                column = item9.Key.Item1,
-                                row = item9.Key.Item2
+                                zoom = zoomTiles.Key,
+                                column = tile.Key.Item1,
+                                row = tile.Key.Item2
                             });
                         }
                         else
                         {
-                            CreateMutileResourceTileImageForTile(item8.Key, item9.Key.Item1, item9.Key.Item2, item9.Value, sqLiteCommand);
+                            CreateMutileResourceTileImageForTile(zoomTiles.Key, tile.Key.Item1, tile.Key.Item2, tile.Value, sqLiteCommand);
                             MapBoxMbTileResourceCreator_ProgressChanged();
                         }
                     }
                 }
-                foreach (KeyValuePair<GroundOverlayItem, List<TileCoordinate>> item10 in dictionary2)
+                foreach (KeyValuePair<GroundOverlayItem, List<TileCoordinate>> overlayTiles in singleOverlayTiles)
                 {
-                    CreateMBTileResourceTileImageForTileResourceInformation(item10.Key, item10.Value, sqLiteCommand);
+                    CreateMBTileResourceTileImageForTileResourceInformation(overlayTiles.Key, overlayTiles.Value, sqLiteCommand);
                 }
                 sqLiteTransaction.Commit();
             }
