@@ -100,13 +100,13 @@ public sealed class TileCacheBuilder
     /// </summary>
     private GeographicExtent GetGeographicExtentFromTileInformation(int x, int y, int z)
     {
-        double num = Math.PI - 2.0 * Math.PI * y / Math.Pow(2.0, z);
-        double value = Math.PI - 2.0 * Math.PI * (y + 1) / Math.Pow(2.0, z);
+        double top = Math.PI - 2.0 * Math.PI * y / Math.Pow(2.0, z);
+        double bottom = Math.PI - 2.0 * Math.PI * (y + 1) / Math.Pow(2.0, z);
         GeographicExtent result = new GeographicExtent();
         result.MinLongitude = (double)x / Math.Pow(2.0, z) * 360.0 - 180.0;
-        result.MaxLatitude = 57.29577951308232 * Math.Atan(Math.Sinh(num));
+        result.MaxLatitude = 57.29577951308232 * Math.Atan(Math.Sinh(top));
         result.MaxLongitude = (double)(x + 1) / Math.Pow(2.0, z) * 360.0 - 180.0;
-        result.MinLatitude = 57.29577951308232 * Math.Atan(Math.Sinh(value));
+        result.MinLatitude = 57.29577951308232 * Math.Atan(Math.Sinh(bottom));
         return result;
     }
 
@@ -273,10 +273,10 @@ public sealed class TileCacheBuilder
                     pngBitmapEncoder.Save(memoryStream);
                     // The row is flipped for storage. For example, zoom 2 row 0 becomes 4 - 0 - 1
                     // = 3.
-                    int num2 = (int)(Math.Pow(2.0, information.zoom) - (double)information.row - 1.0);
+                    int storedRow = (int)(Math.Pow(2.0, information.zoom) - (double)information.row - 1.0);
                     addTileCommand.Parameters[StringTable.Lookup(303945458)].Value = information.zoom.ToString(CultureInfo.InvariantCulture);
                     addTileCommand.Parameters[StringTable.Lookup(303945358)].Value = information.column.ToString(CultureInfo.InvariantCulture);
-                    addTileCommand.Parameters[StringTable.Lookup(303945368)].Value = num2.ToString(CultureInfo.InvariantCulture);
+                    addTileCommand.Parameters[StringTable.Lookup(303945368)].Value = storedRow.ToString(CultureInfo.InvariantCulture);
                     addTileCommand.Parameters[StringTable.Lookup(303945367)].Value = memoryStream.ToArray();
                     addTileCommand.ExecuteNonQuery();
                 }
@@ -290,10 +290,10 @@ public sealed class TileCacheBuilder
     /// </summary>
     public static bool IsBlank(BitmapSource bmpSrc)
     {
-        byte[] array = ConvertBitmapSourceToByteArray(bmpSrc);
-        for (int i = 0; i < array.GetLength(0); i++)
+        byte[] pixels = ConvertBitmapSourceToByteArray(bmpSrc);
+        for (int i = 0; i < pixels.GetLength(0); i++)
         {
-            if (array[i] != 0)
+            if (pixels[i] != 0)
             {
                 return false;
             }
@@ -304,10 +304,10 @@ public sealed class TileCacheBuilder
     private static byte[] ConvertBitmapSourceToByteArray(BitmapSource bmpSrc)
     {
         // The stride assumes whole-byte pixel formats, since BitsPerPixel / 8 truncates.
-        int num = bmpSrc.PixelWidth * (bmpSrc.Format.BitsPerPixel / 8);
-        byte[] array = new byte[bmpSrc.PixelHeight * num];
-        bmpSrc.CopyPixels(array, num, 0);
-        return array;
+        int stride = bmpSrc.PixelWidth * (bmpSrc.Format.BitsPerPixel / 8);
+        byte[] pixels = new byte[bmpSrc.PixelHeight * stride];
+        bmpSrc.CopyPixels(pixels, stride, 0);
+        return pixels;
     }
 
     private void CreateMutileResourceTileImageForTile(int zoom, int pixelXTile, int pixelYTile, IEnumerable<GroundOverlayItem> resources, SQLiteCommand addTileCommand)
@@ -351,10 +351,10 @@ public sealed class TileCacheBuilder
             using (MemoryStream memoryStream = new MemoryStream())
             {
                 pngBitmapEncoder.Save(memoryStream);
-                int num = (int)(Math.Pow(2.0, zoom) - (double)pixelYTile - 1.0);
+                int storedRow = (int)(Math.Pow(2.0, zoom) - (double)pixelYTile - 1.0);
                 addTileCommand.Parameters[StringTable.Lookup(303945458)].Value = zoom.ToString(CultureInfo.InvariantCulture);
                 addTileCommand.Parameters[StringTable.Lookup(303945358)].Value = pixelXTile.ToString(CultureInfo.InvariantCulture);
-                addTileCommand.Parameters[StringTable.Lookup(303945368)].Value = num.ToString(CultureInfo.InvariantCulture);
+                addTileCommand.Parameters[StringTable.Lookup(303945368)].Value = storedRow.ToString(CultureInfo.InvariantCulture);
                 addTileCommand.Parameters[StringTable.Lookup(303945367)].Value = memoryStream.ToArray();
                 addTileCommand.ExecuteNonQuery();
             }
