@@ -305,18 +305,18 @@ namespace Views
                 ControlPoint point = this.CalibrationPoints[0];
                 double relX = point.PixelPosition.X / pixelWidth;
                 double relY = point.PixelPosition.Y / pixelHeight;
-                double num = point.GPSPosition.X - this.Model.Extent.Width * relX;
+                double minLongitude = point.GPSPosition.X - this.Model.Extent.Width * relX;
                 // Single-point calibration keeps the current extent size and only shifts it so the
                 // picked pixel lands on its GPS position. Pixel Y grows downward while latitude
                 // grows upward, so Y is added to reach the top edge. Example: width 0.1, pixel X
                 // 250 of 1000 gives relX 0.25, and GPS X 10.0 gives MinLongitude 9.975.
-                double num2 = point.GPSPosition.Y + this.Model.Extent.Height * relY;
+                double maxLatitude = point.GPSPosition.Y + this.Model.Extent.Height * relY;
                 new ExtentImageEditor(this.Model, new GeographicExtent
                 {
-                    MinLongitude = num,
-                    MaxLongitude = num + this.Model.Extent.Width,
-                    MinLatitude = num2 - this.Model.Extent.Height,
-                    MaxLatitude = num2
+                    MinLongitude = minLongitude,
+                    MaxLongitude = minLongitude + this.Model.Extent.Width,
+                    MinLatitude = maxLatitude - this.Model.Extent.Height,
+                    MaxLatitude = maxLatitude
                 }).getExecute()();
             }
             else
@@ -335,20 +335,20 @@ namespace Views
                     // 1000 px wide image gives a width of 0.1. If both points share a pixel X or
                     // Y, the division is by zero and yields infinity or NaN in double arithmetic
                     // rather than throwing.
-                    double num3 = gpsDiffX * (pixelWidth / pixelDiffX);
-                    double num4 = gpsDiffY * (pixelHeight / pixelDiffY);
-                    double num5 = first.PixelPosition.X / pixelWidth;
-                    double num6 = first.PixelPosition.Y / pixelHeight;
+                    double width = gpsDiffX * (pixelWidth / pixelDiffX);
+                    double height = gpsDiffY * (pixelHeight / pixelDiffY);
+                    double relX = first.PixelPosition.X / pixelWidth;
+                    double relY = first.PixelPosition.Y / pixelHeight;
                     // The extent is anchored on the first point, as in the single-point case,
                     // using the newly derived width and height.
-                    double num7 = first.GPSPosition.X - num3 * num5;
-                    double num8 = first.GPSPosition.Y + num4 * num6;
+                    double minLongitude = first.GPSPosition.X - width * relX;
+                    double maxLatitude = first.GPSPosition.Y + height * relY;
                     new ExtentImageEditor(this.Model, new GeographicExtent
                     {
-                        MinLongitude = num7,
-                        MaxLongitude = num7 + num3,
-                        MinLatitude = num8 - num4,
-                        MaxLatitude = num8
+                        MinLongitude = minLongitude,
+                        MaxLongitude = minLongitude + width,
+                        MinLatitude = maxLatitude - height,
+                        MaxLatitude = maxLatitude
                     }).getExecute()();
                 }
             }
