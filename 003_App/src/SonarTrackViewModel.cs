@@ -75,14 +75,14 @@ public sealed class SonarTrackViewModel : ViewModelBase
         searchKey.SetOrder((int)point.X);
         // BinarySearch requires TrackPoints sorted by order. A miss gives the complement of the
         // first larger index.
-        int num = TrackPoints.BinarySearch(searchKey);
-        if (num < 0)
+        int firstIndex = TrackPoints.BinarySearch(searchKey);
+        if (firstIndex < 0)
         {
-            num = Math.Max(0, ~num);
+            firstIndex = Math.Max(0, ~firstIndex);
         }
         // Marked dirty even when no point falls inside the range.
         m_IsDirty = true;
-        for (int i = num; i < TrackPoints.Count; i++)
+        for (int i = firstIndex; i < TrackPoints.Count; i++)
         {
             DepthSample trackPoint = TrackPoints[i];
             if (trackPoint.GetOrder() > point2.X)
@@ -91,11 +91,11 @@ public sealed class SonarTrackViewModel : ViewModelBase
             }
             // Linear interpolation. With start (10, 2), end (20, 4) and a point at order 15, the
             // depth is 2 + 5/10 × 2 = 3.
-            double num2 = point.Y + (trackPoint.GetOrder() - point.X) / (point2.X - point.X) * (point2.Y - point.Y);
+            double depth = point.Y + (trackPoint.GetOrder() - point.X) / (point2.X - point.X) * (point2.Y - point.Y);
             // A NaN or infinite result leaves the point's depth unchanged.
-            if (!double.IsNaN(num2) && !double.IsInfinity(num2))
+            if (!double.IsNaN(depth) && !double.IsInfinity(depth))
             {
-                trackPoint.SetDepth(num2);
+                trackPoint.SetDepth(depth);
             }
         }
         OnPropertyChanged(StringTable.Lookup(303896804));
@@ -112,17 +112,17 @@ public sealed class SonarTrackViewModel : ViewModelBase
     {
         DepthSample searchKey = new DepthSample(0L);
         searchKey.SetOrder((int)time_span);
-        int num = TrackPoints.BinarySearch(searchKey);
-        if (num < 0)
+        int index = TrackPoints.BinarySearch(searchKey);
+        if (index < 0)
         {
-            num = Math.Max(0, ~num - 1);
+            index = Math.Max(0, ~index - 1);
         }
-        num = Math.Min(num, TrackPoints.Count - 1);
-        if (num < TrackPoints.Count - 1 && Math.Abs(TrackPoints[num + 1].GetOrder() - time_span) < Math.Abs(TrackPoints[num].GetOrder() - time_span))
+        index = Math.Min(index, TrackPoints.Count - 1);
+        if (index < TrackPoints.Count - 1 && Math.Abs(TrackPoints[index + 1].GetOrder() - time_span) < Math.Abs(TrackPoints[index].GetOrder() - time_span))
         {
-            num++;
+            index++;
         }
-        return TrackPoints[num];
+        return TrackPoints[index];
     }
     public List<DepthSample> TrackPoints { get => m_TrackPoints; private set => m_TrackPoints = value; }
     public GeoPlotterVisualProvider VisualProvider => mr_SonarViewerViewModel.TrackViewModel.VisualProvider;
