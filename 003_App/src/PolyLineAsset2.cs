@@ -48,10 +48,10 @@ public sealed class PolyLineAsset2 : SelectableItem
   {
     // A null a uses index 0. If a is not on the line, IndexOfPoint is negative and neither the
     // line nor the grid changes.
-    int num = (object) a != null ? this.PolyLine.IndexOfPoint(a) : 0;
-    if (num < 0)
+    int index = (object) a != null ? this.PolyLine.IndexOfPoint(a) : 0;
+    if (index < 0)
       return;
-    this.PolyLine.InsertPoint(b, num);
+    this.PolyLine.InsertPoint(b, index);
     // Keeps the node grid in step with the line so that snapping sees the new point.
     this.AddNode(b);
   }
@@ -87,11 +87,11 @@ public sealed class PolyLineAsset2 : SelectableItem
     // point-to-point distance is used instead.
     if (this._widthMetres == 0.0 || this._heightMetres == 0.0)
       return DistanceCalculations.distance_point_to_point_metres(a.Latitude, a.Longitude, b.Latitude, b.Longitude);
-    double num1 = PolyLineAsset2.Scale(a.Longitude - b.Longitude, this.PolyLine.Extent.Width, this._widthMetres);
-    double num2 = PolyLineAsset2.Scale(a.Latitude - b.Latitude, this.PolyLine.Extent.Height, this._heightMetres);
+    double dx = PolyLineAsset2.Scale(a.Longitude - b.Longitude, this.PolyLine.Extent.Width, this._widthMetres);
+    double dy = PolyLineAsset2.Scale(a.Latitude - b.Latitude, this.PolyLine.Extent.Height, this._heightMetres);
     // Treats the extent as a flat plane, so the result is an approximation within the line's own
     // extent.
-    return Math.Sqrt(num2 * num2 + num1 * num1);
+    return Math.Sqrt(dy * dy + dx * dx);
   }
 
   private void FindNearestInRow(
@@ -102,24 +102,24 @@ public sealed class PolyLineAsset2 : SelectableItem
   {
     maxDistance = double.MaxValue;
     snapPoint = (Point) null;
-    int num = ListExtensions.BinarySearch<double>((IList<double>) discreteIndex.Keys, point.Longitude);
-    if (num >= 0)
+    int keyIndex = ListExtensions.BinarySearch<double>((IList<double>) discreteIndex.Keys, point.Longitude);
+    if (keyIndex >= 0)
     {
-      double distance = this.DistanceBetween(point, discreteIndex[discreteIndex.Keys[num]]);
+      double distance = this.DistanceBetween(point, discreteIndex[discreteIndex.Keys[keyIndex]]);
       // On an exact longitude match that single node is the row's candidate. The check only
       // rejects a distance of double.MaxValue.
       if (distance >= maxDistance)
         return;
       maxDistance = distance;
-      snapPoint = discreteIndex[discreteIndex.Keys[num]];
+      snapPoint = discreteIndex[discreteIndex.Keys[keyIndex]];
     }
     else
     {
       // A negative result is the complement of the insertion index. Only the keys just before and
       // at that index are tried, clamped to the list, so each row offers at most two candidates by
       // longitude.
-      num = ~num;
-      for (int index = Math.Max(0, num - 1); index < Math.Min(num + 1, discreteIndex.Keys.Count); ++index)
+      keyIndex = ~keyIndex;
+      for (int index = Math.Max(0, keyIndex - 1); index < Math.Min(keyIndex + 1, discreteIndex.Keys.Count); ++index)
       {
         double distance = this.DistanceBetween(point, discreteIndex[discreteIndex.Keys[index]]);
         if (distance < maxDistance)
