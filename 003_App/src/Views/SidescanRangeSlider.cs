@@ -123,10 +123,10 @@ namespace Views
 			{
 				// Ticks are converted back to units and clamped to zero through MaxRange, with
 				// start never past stop. With MaxRange 20, a stop at tick 250 gives 20.
-				double num = Math.Max(0.0, (double)t.NewRangeStart / 10.0);
-				double num2 = Math.Min(MaxRange, (double)t.NewRangeStop / 10.0);
-				num = Math.Min(num, num2);
-				SidescanRange sidescanRange = new SidescanRange(num, num2);
+				double start = Math.Max(0.0, (double)t.NewRangeStart / 10.0);
+				double stop = Math.Min(MaxRange, (double)t.NewRangeStop / 10.0);
+				start = Math.Min(start, stop);
+				SidescanRange sidescanRange = new SidescanRange(start, stop);
 				if (Range != sidescanRange)
 				{
 					Range = sidescanRange;
@@ -146,10 +146,10 @@ namespace Views
 			Range = lRange;
 			RangeSlider.RangeSelectionChanged += delegate(object o, RangeSelectionChangedEventArgs t)
 			{
-				double num = Math.Max(0.0, (double)t.NewRangeStart / 10.0);
-				double num2 = Math.Min(MaxRange, (double)t.NewRangeStop / 10.0);
-				num = Math.Min(num, num2);
-				SidescanRange sidescanRange = new SidescanRange(num, num2);
+				double start = Math.Max(0.0, (double)t.NewRangeStart / 10.0);
+				double stop = Math.Min(MaxRange, (double)t.NewRangeStop / 10.0);
+				start = Math.Min(start, stop);
+				SidescanRange sidescanRange = new SidescanRange(start, stop);
 				if (Range != sidescanRange)
 				{
 					Range = sidescanRange;
