@@ -112,11 +112,11 @@ public abstract class DepthScaleOverlayBase : VisualAssetBase
         if (maxWidth <= 0)
             return string.Empty;
 
-        int num = depth.Length;
+        int length = depth.Length;
         string text = string.Empty;
-        for (; num > 0; num--)
+        for (; length > 0; length--)
         {
-            text = depth.Substring(0, num);
+            text = depth.Substring(0, length);
 
             FormattedText ft = new FormattedText(text,
                     System.Globalization.CultureInfo.GetCultureInfo("en-us"),

@@ -112,15 +112,15 @@ public abstract class RangeStatistics
 	/// </summary>
 	protected void ComputeAverage()
 	{
-		double num = 0.0;
+		double sum = 0.0;
 		foreach (IRangeValue item in GetItems())
 		{
-			num += item.GetValue();
+			sum += item.GetValue();
 		}
 		// This guard is the only thing stopping a 0/0 division on an empty list.
 		if (GetItems().Count > 0)
 		{
-			SetAverage(num / (double)GetItems().Count);
+			SetAverage(sum / (double)GetItems().Count);
 		}
 	}
 

@@ -202,8 +202,8 @@ using eDistanceUnitsSetting = LorroZo.Core.Geo.Display.eDistanceUnitsSetting;
                         if (textMeasured.Width+(xj-w) > rect.Right)
                         {
                             var charW = textMeasured.Width/str.Length;
-                            var num = (int)((rect.Right - (xj - w))/charW);
-                            textMeasured = new FormattedText(str.Substring(0,num), System.Globalization.CultureInfo.GetCultureInfo("en-us"), FlowDirection.LeftToRight,new Typeface(new FontFamily("arial"), FontStyles.Normal, FontWeights.Bold, FontStretches.Normal), 12.9, brush);
+                            var charCount = (int)((rect.Right - (xj - w))/charW);
+                            textMeasured = new FormattedText(str.Substring(0,charCount), System.Globalization.CultureInfo.GetCultureInfo("en-us"), FlowDirection.LeftToRight,new Typeface(new FontFamily("arial"), FontStyles.Normal, FontWeights.Bold, FontStretches.Normal), 12.9, brush);
 
                         }
                         drawingContext.DrawText(textMeasured, new Point(xj-w, origin.Y + 10));

@@ -405,7 +405,7 @@ namespace Views
 
             List<Point3D> point3Ds = new List<Point3D>();
 
-            var num = 0;
+            var vertexIndex = 0;
             var width = depthGridded.Width;
             var height = depthGridded.Height;
             // Maps a grid cell to its vertex index. Entries for skipped cells stay 0, so the
@@ -430,7 +430,7 @@ namespace Views
                             }
                             point3Ds.Add(new Point3D(x, y, zLevel));
                             //execute this in both cases to make sure we are not skipping any values, indices need to be in order since we are using the array as a lookup
-                            indices[x, y] = num++;
+                            indices[x, y] = vertexIndex++;
                         }
                     }
                 }

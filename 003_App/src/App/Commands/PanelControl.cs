@@ -429,14 +429,14 @@ namespace App.Commands
 
             // Ctrl doubles both the zoom step (1.25 to 1.5) and the pan distance (15 to 30
             // pixels).
-            double num = (1.0 + (0.25 * mult));
+            double zoomStep = (1.0 + (0.25 * mult));
             if (e.KeyboardDevice.IsKeyDown(Key.Add) || e.KeyboardDevice.IsKeyDown(Key.OemPlus))
             {
-                Zoom(new Point(CurrentExtent().Center.Longitude, CurrentExtent().Center.Latitude), num);
+                Zoom(new Point(CurrentExtent().Center.Longitude, CurrentExtent().Center.Latitude), zoomStep);
             }
             else if (e.KeyboardDevice.IsKeyDown(Key.Subtract) || e.KeyboardDevice.IsKeyDown(Key.OemMinus))
             {
-                Zoom(new Point(CurrentExtent().Center.Longitude, CurrentExtent().Center.Latitude), -1 * num);
+                Zoom(new Point(CurrentExtent().Center.Longitude, CurrentExtent().Center.Latitude), -1 * zoomStep);
             }
 
             double deltaLon = 0;
