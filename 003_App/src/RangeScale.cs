@@ -1,6 +1,6 @@
 /// <summary>
 /// A sonar record whose samples spread evenly from its start distance (its bearing) to its end
-/// distance. Moved out of Bd.cs word for word.
+/// distance. Moved out of RecordFile.cs word for word.
 /// </summary>
 public sealed class RangeScale : SonarRecord
 {
