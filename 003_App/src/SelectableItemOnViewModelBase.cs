@@ -83,7 +83,7 @@ public abstract class SelectableItem : ViewModelBase, lp
 
                     // VisualAssetChanged is raised before the State notification.
                     VisualAssetChanged?.Invoke(this);
-                    __nda90c6c694b9e6a64fa734cd("State");
+                    OnPropertyChanged("State");
                 }
             }
         }

@@ -90,8 +90,8 @@ namespace App.Commands
                 expanded = value;
                 // Raising Children on expand lets the tree rebind the child list so collapsed
                 // folders can show their items when opened.
-                __nda90c6c694b9e6a64fa734cd("Children");
-                TreeViewModel.ofy();
+                OnPropertyChanged("Children");
+                TreeViewModel.RefreshFolders();
 
             }
         }
@@ -146,15 +146,15 @@ namespace App.Commands
 
                 if (a.Count > 0)
                 {
-                    (new WorkspaceRepository(WorkspaceManager.Instance.DB)).kgy(Folder, a);
+                    (new WorkspaceRepository(WorkspaceManager.Instance.DB)).InsertModels(Folder, a);
                 }
                 if (b.Count > 0)
                 {
-                    (new WorkspaceRepository(WorkspaceManager.Instance.DB)).kha(Folder, b);
+                    (new WorkspaceRepository(WorkspaceManager.Instance.DB)).InsertFolders(Folder, b);
                 }
 
             }
-            TreeViewModel.ofy();
+            TreeViewModel.RefreshFolders();
         }
 
         /// <summary>
@@ -187,15 +187,15 @@ namespace App.Commands
 
                 if (a.Count > 0)
                 {
-                    (new WorkspaceRepository(WorkspaceManager.Instance.DB)).khe(Folder, a);
+                    (new WorkspaceRepository(WorkspaceManager.Instance.DB)).RemoveModels(Folder, a);
                 }
 
                 if (b.Count > 0)
                 {
-                    (new WorkspaceRepository(WorkspaceManager.Instance.DB)).khc(Folder, b);
+                    (new WorkspaceRepository(WorkspaceManager.Instance.DB)).RemoveFolders(Folder, b);
                 }
             }
-            TreeViewModel.ofy();
+            TreeViewModel.RefreshFolders();
         }
 
         public void RemoveChild(TreeNodeViewModel item)
@@ -209,7 +209,7 @@ namespace App.Commands
         /// </summary>
         public override bool CanDrop(GongSolutions.Wpf.DragDrop.IDropInfo dropInfo)
         {
-            var a = AssetTreeNode.ogc(dropInfo.DragInfo);
+            var a = AssetTreeNode.GetDraggedItems(dropInfo.DragInfo);
 
             foreach (var i in a)
             {
@@ -228,9 +228,9 @@ namespace App.Commands
         /// Runs the drop without rechecking CanDrop; AddChildren detaches each node from its
         /// current parent.
         /// </summary>
-        public override void __na11f85adafe76d577a757fdc(GongSolutions.Wpf.DragDrop.IDropInfo dropInfo)
+        public override void TreeViewDropCompleted(GongSolutions.Wpf.DragDrop.IDropInfo dropInfo)
         {
-            var a = AssetTreeNode.ogc(dropInfo.DragInfo);
+            var a = AssetTreeNode.GetDraggedItems(dropInfo.DragInfo);
             AddChildren(a);
         }
 
@@ -254,8 +254,8 @@ namespace App.Commands
             }
 
             var a = new System.Windows.Controls.ContextMenu();
-            a.Items.Add(MenuItemFactory.ocx(System.Windows.Input.ApplicationCommands.Save, "Zoom to Extents"));
-            a.Items.Add(MenuItemFactory.ocx(System.Windows.Input.ApplicationCommands.Delete, null));
+            a.Items.Add(MenuItemFactory.CreateMenuItem(System.Windows.Input.ApplicationCommands.Save, "Zoom to Extents"));
+            a.Items.Add(MenuItemFactory.CreateMenuItem(System.Windows.Input.ApplicationCommands.Delete, null));
             // Single-item actions appear only when fewer than two items are selected.
             if (TreeViewModel.SelectedItems.Count < 2)
             {
@@ -269,7 +269,7 @@ namespace App.Commands
 
         private void OnZoomToExtents()
         {
-            TreeViewModel.ogb(this);
+            TreeViewModel.CreateFolder(this);
         }
 
         private void OnRename()
@@ -280,18 +280,18 @@ namespace App.Commands
             w.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
             w.DataContext = nm;
 
-            (System.Windows.Application.Current.MainWindow as dje_zHHKB3E6CNRY4PBREFG8S4_ejd).BeginBusy();
+            (System.Windows.Application.Current.MainWindow as MainWindow2).BeginBusy();
             var a = w.ShowDialog();
             // ShowDialog returns bool?, so only an explicit true saves; cancel or close leaves the
             // name unchanged.
             if (a == true)
             {
                 Folder.Name = nm.Name;
-                (new WorkspaceRepository(WorkspaceManager.Instance.DB)).khf(Folder);
+                (new WorkspaceRepository(WorkspaceManager.Instance.DB)).UpdateModel(Folder);
             }
-            (System.Windows.Application.Current.MainWindow as dje_zHHKB3E6CNRY4PBREFG8S4_ejd).EndBusy();
+            (System.Windows.Application.Current.MainWindow as MainWindow2).EndBusy();
 
-            TreeViewModel.ofy();
+            TreeViewModel.RefreshFolders();
         }
 
         /// <summary>
