@@ -25,9 +25,9 @@ namespace AssetViews
 
         private readonly ExportOptions exportOptions;
 
-        private dje_z3ZHJ2MCW6W6PT5ZEET28YKHKU4PVKYZV446AY9GTQQUD5NN9EAXYYC4SRSSF57W4EA_ejd shapefileExporter;
+        private ShapefileExportViewModel shapefileExporter;
 
-        private dje_zC4UWMNBKYZHLW9B54F3GETE85EH6DF2YM93FQRFDLUNP4H2NXHN5Q_ejd kmlExporter;
+        private WaypointListExport kmlExporter;
 
         private UsrExporter usrExporter;
 
@@ -41,8 +41,8 @@ namespace AssetViews
         {
             windowTitle = Title;
             title = filenamebase + ResourceStrings.Lookup(907089892);
-            // When aog.kpb() returns null, a fresh ExportOptions with defaults is used instead.
-            exportOptions = aog.kpb()?.Clone() ?? new ExportOptions();
+            // When AppState.GetExportOptions() returns null, a fresh ExportOptions with defaults is used instead.
+            exportOptions = AppState.GetExportOptions()?.Clone() ?? new ExportOptions();
             waypoints = new List<Waypoint>();
             // Waypoints from all collections are flattened in collection order, and duplicates are
             // kept. An empty sequence gives an empty list.
@@ -69,7 +69,7 @@ namespace AssetViews
         {
             windowTitle = Title;
             title = filenamebase + ResourceStrings.Lookup(907089892);
-            exportOptions = aog.kpb()?.Clone() ?? new ExportOptions();
+            exportOptions = AppState.GetExportOptions()?.Clone() ?? new ExportOptions();
             this.waypoints = waypoints.ToList();
             collectionName = ResourceStrings.Lookup(907042767);
         }
@@ -82,7 +82,7 @@ namespace AssetViews
         {
             // Export runs only when the current format's check returns true. A null result counts
             // as false, so nothing is written.
-            if (SelectedFormatViewModel?.__n9eef3bc1f0d593cb4ab169ee() ?? false)
+            if (SelectedFormatViewModel?.TryExport() ?? false)
             {
                 base.ApplyChanges();
             }
@@ -103,7 +103,7 @@ namespace AssetViews
             }
         }
 
-        public asr SelectedFormatViewModel
+        public ExportOperation SelectedFormatViewModel
         {
             // Any format value outside the six handled ones throws, including an unset or cast
             // integer value.
@@ -123,9 +123,9 @@ namespace AssetViews
         /// Each getter creates its exporter once and caches it. Switching away from a format and
         /// back returns the same instance with the settings the user already changed.
         /// </summary>
-        private dje_z3ZHJ2MCW6W6PT5ZEET28YKHKU4PVKYZV446AY9GTQQUD5NN9EAXYYC4SRSSF57W4EA_ejd GetShapefileExporter() => shapefileExporter ?? (shapefileExporter = new dje_z3ZHJ2MCW6W6PT5ZEET28YKHKU4PVKYZV446AY9GTQQUD5NN9EAXYYC4SRSSF57W4EA_ejd(collectionName, waypoints, exportOptions.ShapefileExportOptions));
+        private ShapefileExportViewModel GetShapefileExporter() => shapefileExporter ?? (shapefileExporter = new ShapefileExportViewModel(collectionName, waypoints, exportOptions.ShapefileExportOptions));
 
-        private dje_zC4UWMNBKYZHLW9B54F3GETE85EH6DF2YM93FQRFDLUNP4H2NXHN5Q_ejd GetKmlExporter() => kmlExporter ?? (kmlExporter = new dje_zC4UWMNBKYZHLW9B54F3GETE85EH6DF2YM93FQRFDLUNP4H2NXHN5Q_ejd(collectionName, waypoints));
+        private WaypointListExport GetKmlExporter() => kmlExporter ?? (kmlExporter = new WaypointListExport(collectionName, waypoints));
 
         private UsrExporter GetUsrExporter() => usrExporter ?? (usrExporter = new UsrExporter(waypoints, exportOptions.USRExportOptions));
 
