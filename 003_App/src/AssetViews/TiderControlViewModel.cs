@@ -26,7 +26,7 @@ namespace AssetViews {
 					colourSetting = (ColorSetting)value;
 				}
 				__n164251752399223ad651af0b();
-				__n1b0f8cc56f34f116a6518df4(ResourceStrings.Lookup(907134918));
+				OnPropertyChanged(ResourceStrings.Lookup(907134918));
 			}
 		}
 		public System.Nullable<System.Windows.Media.Color> Colour {
@@ -43,7 +43,7 @@ namespace AssetViews {
 					colourSetting?.njf(value.Value);
 				}
 				__n164251752399223ad651af0b();
-				__n1b0f8cc56f34f116a6518df4(ResourceStrings.Lookup(907134918));
+				OnPropertyChanged(ResourceStrings.Lookup(907134918));
 			}
 		}
 	}
@@ -71,11 +71,11 @@ namespace AssetViews {
 				if (e.PropertyName != ResourceStrings.Lookup(907035122)) {
 					return;
 				}
-				this.__n1b0f8cc56f34f116a6518df4(ResourceStrings.Lookup(907035122));
+				this.OnPropertyChanged(ResourceStrings.Lookup(907035122));
 			});
 			model.TidePointsChangedEvent += new TidePointsChangedEvent((object @as, EventArgs e) => {
-				__n1b0f8cc56f34f116a6518df4(ResourceStrings.Lookup(907137990));
-				__n1b0f8cc56f34f116a6518df4(ResourceStrings.Lookup(907137975));
+				OnPropertyChanged(ResourceStrings.Lookup(907137990));
+				OnPropertyChanged(ResourceStrings.Lookup(907137975));
 			});
 		}
 		public override string ImageSource {
@@ -166,8 +166,8 @@ namespace AssetViews {
 			}
 			set {
 				this.selectedDay = value;
-				__n1b0f8cc56f34f116a6518df4(ResourceStrings.Lookup(907138042));
-				__n1b0f8cc56f34f116a6518df4(ResourceStrings.Lookup(907138028));
+				OnPropertyChanged(ResourceStrings.Lookup(907138042));
+				OnPropertyChanged(ResourceStrings.Lookup(907138028));
 				// The chart always covers exactly one day from the selected start.
 				TideControlViewModel.SetSelectedDateRange(this.selectedDay, this.selectedDay.AddDays(1));
 			}

@@ -98,8 +98,8 @@ namespace AssetViews
                 exportOptions.SelectedExportFormat = value;
                 // Both dependent properties are re-announced, so bindings to the format and its
                 // settings view refresh together.
-                __n1b0f8cc56f34f116a6518df4(ResourceStrings.Lookup(907052669));
-                __n1b0f8cc56f34f116a6518df4(ResourceStrings.Lookup(907089900));
+                OnPropertyChanged(ResourceStrings.Lookup(907052669));
+                OnPropertyChanged(ResourceStrings.Lookup(907089900));
             }
         }
 

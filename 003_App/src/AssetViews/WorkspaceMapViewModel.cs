@@ -76,7 +76,7 @@ namespace AssetViews
                 {
                     waypointPaneExpanded = value;
                     // The change notice is raised only when the value actually changes.
-                    __n1b0f8cc56f34f116a6518df4(ResourceStrings.Lookup(907098843));
+                    OnPropertyChanged(ResourceStrings.Lookup(907098843));
                 }
             }
         }
@@ -211,7 +211,7 @@ namespace AssetViews
                 // Unlike WaypointPaneExpanded, this raises the change notice even when the value
                 // is unchanged.
                 openRegionSelectToolbar = value;
-                __n1b0f8cc56f34f116a6518df4(ResourceStrings.Lookup(907098806));
+                OnPropertyChanged(ResourceStrings.Lookup(907098806));
             }
         }
 
