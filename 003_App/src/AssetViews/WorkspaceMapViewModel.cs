@@ -29,31 +29,31 @@ namespace AssetViews
         private LorroZo.UserControls.GeoPlotterVisualProvider visualProvider;
         public WorkspaceMapViewModel()
         {
-            fvp = false;
+            canClose = false;
             layers = new PlotLayerCollection();
-            trackLayer = new TrackAssetProvider(qy.fhg.WorkspaceAssets[typeof(GPSDepthTrack)], null, false)
+            trackLayer = new TrackAssetProvider(WorkspaceManager.Instance.WorkspaceAssets[typeof(GPSDepthTrack)], null, false)
             {
                 ExtentProvider = true,
             };
             // The track layer goes in at 50 and the waypoint manager at 80, so waypoints sit in a
             // higher slot than tracks. Keep these numbers apart if either changes.
-            layers.okr(50, trackLayer);
+            layers.Add(50, trackLayer);
             VisualProvider = new LorroZo.UserControls.GeoPlotterVisualProvider(layers, true, 2, false, null, true, true)
             {
                 ShowCrop = true,
-                ContextMenuGenerator = new anf(this),
+                ContextMenuGenerator = new TrackContextMenuGenerator(this),
             };
             VisualProvider.GeoPlotterVisualSelectionComplete += OnSelectionComplete;
             // The waypoint manager needs the selection manager, so it is built only after
             // VisualProvider is assigned.
             waypointManager = new WaypointLayerViewModel(layers, 80, VisualProvider.SelectionManager, true);
             VisualProvider.SelectionManager.WaypointViewModelManager = waypointManager;
-            VisualProvider.SelectionManager.elv().Add(trackLayer);
+            VisualProvider.SelectionManager.GetAssetGroups().Add(trackLayer);
             VisualProvider.SelectionManager.MultiSelectionManager.PropertyChanged += (a, b) => { };
             // The pin-drop handler is read through WaypointViewModelManager, which returns the
             // field set above. Moving this line before line 165 would subscribe through a null
             // reference.
-            VisualProvider.GeoPlotterVisualPinDropped += WaypointViewModelManager.kuj;
+            VisualProvider.GeoPlotterVisualPinDropped += WaypointViewModelManager.OnNewWaypointRequested;
             commandSink = new CommandSink();
             // Delete and Save are enabled by any single or multi selection, while Edit needs a
             // single selected asset.
@@ -102,7 +102,7 @@ namespace AssetViews
         {
             // Starts from the multi-selection export list and appends the single selected asset if
             // it is a track or waypoint. The list is not deduplicated.
-            List<ExportableItem> waypointCollections = VisualProvider.SelectionManager.MultiSelectionManager.lms();
+            List<ExportableItem> waypointCollections = VisualProvider.SelectionManager.MultiSelectionManager.GetSelectedItems();
             if (VisualProvider.SelectionManager.SelectedAsset != null)
             {
                 if (VisualProvider.SelectionManager.SelectedAsset is VisualAssetTrackAsset)
@@ -152,7 +152,7 @@ namespace AssetViews
             // here.
             if (VisualProvider.SelectionManager.SelectedAsset == null || !(VisualProvider.SelectionManager.SelectedAsset is VisualAssetWaypoint))
             {
-                var q = new dje_zR259X6782DHMDL6SV6C6EXM4RCNN4QLQBA_ejd();
+                var q = new DeleteItemsDialog();
                 q.Owner = Application.Current.MainWindow;
                 q.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 q.DataContext = DeleteSelectedItemsPopupViewModel;
@@ -187,7 +187,7 @@ namespace AssetViews
                         || (a is VisualAssetProjectAsset) && (a as VisualAssetProjectAsset).Project == proj);
                     if (asset != null)
                     {
-                        VisualProvider.SelectionManager.ely(asset, false, true);
+                        VisualProvider.SelectionManager.SelectAsset(asset, false, true);
                         return;
                     }
                 }
@@ -197,7 +197,7 @@ namespace AssetViews
         private void OnSelectionComplete(object a, SelectionCompleteEventArgs b)
         {
             // The region toolbar stays open only while the selection holds at least one asset.
-            OpenRegionSelectToolbar = VisualProvider.SelectionManager.elw().Count > 0;
+            OpenRegionSelectToolbar = VisualProvider.SelectionManager.GetSelectedAssets().Count > 0;
         }
 
         public bool OpenRegionSelectToolbar
@@ -244,36 +244,36 @@ namespace AssetViews
         /// </summary>
         public bool SelectedTracksContainSidescan =>
             (VisualProvider.SelectionManager.MultiSelectionManager.TrackSelected && dje_zBTGVDSSRN8SQU5QD388CW_ejd.dje_zQKMECQVD_ejd.SS)
-            && VisualProvider.SelectionManager.elw().Where(a => a is VisualAssetTrackAsset).Cast<VisualAssetTrackAsset>()
+            && VisualProvider.SelectionManager.GetSelectedAssets().Where(a => a is VisualAssetTrackAsset).Cast<VisualAssetTrackAsset>()
             .Any(a => a.Track.HasSidescan);
 
-        public ayf CopyWaypointsControlViewModel
+        public WaypointSelectionViewModel CopyWaypointsControlViewModel
         {
             get
             {
                 // Each read snapshots the current multi-selection into a new view model. Bindings
                 // must re-read the property to see later changes.
                 List<Waypoint> waypoints = WaypointViewModelManager.MultiSelectedWaypoints.Select(a => a.Waypoint.Model).ToList();
-                return new ayf()
+                return new WaypointSelectionViewModel()
                 {
                     HeaderText = ResourceStrings.Lookup(907098758),
-                    WaypointCollections = dje_zYH4ZVWXE7QUKTXMFPM3SCKAX9QKD9XRHQBYGSATP83DLVH2_ejd.dje_zQKMECQVD_ejd.WaypointCollectionViewModels,
+                    WaypointCollections = WaypointCollectionsViewModel.dje_zQKMECQVD_ejd.WaypointCollectionViewModels,
                     Move = false,
                     Waypoints = waypoints,
                 };
             }
         }
 
-        public ayf MoveWaypointsControlViewModel
+        public WaypointSelectionViewModel MoveWaypointsControlViewModel
         {
             get
             {
                 // Same snapshot as the copy view model, but with Move set to true.
                 List<Waypoint> waypoints = WaypointViewModelManager.MultiSelectedWaypoints.Select(a => a.Waypoint.Model).ToList();
-                return new ayf()
+                return new WaypointSelectionViewModel()
                 {
                     HeaderText = ResourceStrings.Lookup(907098724),
-                    WaypointCollections = dje_zYH4ZVWXE7QUKTXMFPM3SCKAX9QKD9XRHQBYGSATP83DLVH2_ejd.dje_zQKMECQVD_ejd.WaypointCollectionViewModels,
+                    WaypointCollections = WaypointCollectionsViewModel.dje_zQKMECQVD_ejd.WaypointCollectionViewModels,
                     Move = true,
                     Waypoints = waypoints,
                 };
@@ -285,7 +285,7 @@ namespace AssetViews
         /// </summary>
         public ICommand WriteSelectedAssets => new RelayCommand(WriteSelected);
 
-        public axm DeleteSelectedItemsPopupViewModel => new axm(VisualProvider.SelectionManager);
+        public DeleteAssetsDialogViewModel DeleteSelectedItemsPopupViewModel => new DeleteAssetsDialogViewModel(VisualProvider.SelectionManager);
 
         public IEnumerable<object> ProvideMenuItems()
         {
@@ -298,7 +298,7 @@ namespace AssetViews
             spatialQueriesMenu.Items.Add(new MenuItem()
             {
                 Header = ResourceStrings.Lookup(907098702),
-                Command = dje_zH6CHB9KYF657EFZSM944QSUB4RAA_ejd.dje_zH5P9Q3YF_ejd,
+                Command = MenuCommands.ExportHypackWaypoints,
                 Icon = new Image()
                 {
                     Source = new BitmapImage(new Uri(ResourceStrings.Lookup(907098685))),
@@ -309,7 +309,7 @@ namespace AssetViews
             spatialQueriesMenu.Items.Add(new MenuItem()
             {
                 Header = ResourceStrings.Lookup(907099106),
-                Command = dje_zH6CHB9KYF657EFZSM944QSUB4RAA_ejd.dje_zQTYHP8ST5W2Z2FYEK89XQ_ejd,
+                Command = MenuCommands.ExportSmallTrakWaypoints,
                 Icon = new Image()
                 {
                     Source = new BitmapImage(new Uri(ResourceStrings.Lookup(907079735))),
@@ -324,7 +324,7 @@ namespace AssetViews
                 spatialQueriesMenu.Items.Add(new MenuItem()
                 {
                     Header = ResourceStrings.Lookup(907087866),
-                    Command = dje_zH6CHB9KYF657EFZSM944QSUB4RAA_ejd.dje_zMN6SNZK4HJH48CZC2M9GZ_ejd,
+                    Command = MenuCommands.ExportSettings,
                     Icon = new Image()
                     {
                         Source = new BitmapImage(new Uri(ResourceStrings.Lookup(907053226))),
@@ -339,7 +339,7 @@ namespace AssetViews
             l.Add(new MenuItem()
             {
                 Header = ResourceStrings.Lookup(907099094),
-                Command = dje_zH6CHB9KYF657EFZSM944QSUB4RAA_ejd.dje_zDX64YVPDBV9P6C2_ejd,
+                Command = MenuCommands.ExportTrackWaypoints,
                 Icon = new Image()
                 {
                     Source = new BitmapImage(new Uri(ResourceStrings.Lookup(907059661))),
@@ -350,7 +350,7 @@ namespace AssetViews
             l.Add(new MenuItem()
             {
                 Header = ResourceStrings.Lookup(907099082),
-                Command = dje_zH6CHB9KYF657EFZSM944QSUB4RAA_ejd.dje_zHPZAHBNTDJ9KULQ_ejd,
+                Command = MenuCommands.ExportTrackPoints,
                 Icon = new Image()
                 {
                     Source = new BitmapImage(new Uri(ResourceStrings.Lookup(907099042))),
@@ -376,6 +376,6 @@ namespace AssetViews
 
         private void Save(object a) => SaveSelection();
 
-        private void WriteSelected(object a) => arn.lst(VisualProvider.SelectionManager.MultiSelectionManager.lms(), null);
+        private void WriteSelected(object a) => ItemActionCommand.ExecuteForItems(VisualProvider.SelectionManager.MultiSelectionManager.GetSelectedItems(), null);
     }
 }
