@@ -140,7 +140,7 @@ namespace Views
             // to it, so a dropped pin always finds a manager.
             VisualProvider.SelectionManager.MultiSelectionManager.WaypointViewModelManager = waypointManager;
 
-            VisualProvider.GeoPlotterVisualPinDropped += new PinDroppedHandler(WaypointViewModelManager.ghe);
+            VisualProvider.GeoPlotterVisualPinDropped += new PinDroppedHandler(WaypointViewModelManager.OnNewWaypointRequested);
 
             // Tracks and user maps are registered as selectable through their extent sources.
             // Waypoints are not registered here and are handled through the waypoint manager

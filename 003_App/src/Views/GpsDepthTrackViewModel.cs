@@ -31,7 +31,7 @@ namespace Views
 			track_point_display_vm = new TrackPointDisplay(track, UndoManager, VisualProvider, PaletteFactory.DefaultTrackPalette, extentLayers, null);
 			extentLayers.Add(50, track_point_display_vm.visual_asset_collection_trackpoints);
 			waypointManager = new WaypointLayerViewModel(extentLayers, 900, VisualProvider.SelectionManager, false, null);
-			VisualProvider.GeoPlotterVisualPinDropped += WaypointViewModelManager.ghe;
+			VisualProvider.GeoPlotterVisualPinDropped += WaypointViewModelManager.OnNewWaypointRequested;
 			VisualProvider.SelectionManager.MultiSelectionManager.WaypointViewModelManager = waypointManager;
 			VisualProvider.ContextMenuGenerator = new ContextMenuGenerator(this, VisualProvider.SelectionManager);
 			// The listener is held in a field and registered through PropertyChangedEventManager,
@@ -49,7 +49,7 @@ namespace Views
 					// from 10:00 to 12:00 shows tides from 09:00 to 13:00. It is null when the
 					// model has no tide info.
 					TideControlViewModel.TideTimeRange = ((Model.TideInfo != null) ? new TideOffsetTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1.0), Model.EndTime.AddHours(1.0)) : null);
-					TideControlViewModel.dwb(Model.StartTime, Model.EndTime);
+					TideControlViewModel.SetTrackStartEndTimes(Model.StartTime, Model.EndTime);
 					__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904177845));
 					__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904178512));
 				}
@@ -86,7 +86,7 @@ namespace Views
 				__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904177845));
 				__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904178512));
 			});
-			EventRegistry.fqh(metricsChangedListener);
+			EventRegistry.Register2(metricsChangedListener);
 			TideControl tideControl = new TideControl(Model.TimeZone, null);
 			// A StartTime of DateTimeOffset.MinValue marks an unset time. AddHours(-1) on it would
 			// throw ArgumentOutOfRangeException, so no range is built in that case.
@@ -137,7 +137,7 @@ namespace Views
 			}
 		}
 
-		internal void AttachRotation(aal target, RotateTransform rotateTransform)
+		internal void AttachRotation(IHandlerStore target, RotateTransform rotateTransform)
 		{
 			if (this.rotationAnimator == null)
 			{
@@ -240,7 +240,7 @@ namespace Views
 				this.showSidescan = value;
 				if (this.sidescanMosaicViewModel != null)
 				{
-					this.sidescanMosaicViewModel.lsx(value);
+					this.sidescanMosaicViewModel.SetVisibility(value);
 				}
 				__n3073d642455807b1758cc5da("ShowSidescan");
 				__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904159258));
@@ -415,7 +415,7 @@ namespace Views
 			{
 				return new Image
 				{
-					Source = TrackIconProvider.jdl(Model)
+					Source = TrackIconProvider.GetVisualImageSource(Model)
 				};
 			}
 		}
@@ -524,7 +524,7 @@ namespace Views
 		{
 			get
 			{
-				return DepthFormatter.gld(Model.StartTime, Model.TimeZone);
+				return DepthFormatter.ToDisplayTime(Model.StartTime, Model.TimeZone);
 			}
 			set
 			{
@@ -539,7 +539,7 @@ namespace Views
 		{
 			get
 			{
-				return DepthFormatter.gld(Model.EndTime, Model.TimeZone);
+				return DepthFormatter.ToDisplayTime(Model.EndTime, Model.TimeZone);
 			}
 		}
 
@@ -598,7 +598,7 @@ namespace Views
 				dialogModel.Header = "File Does Not Exist";
 				dialogModel.ShowCancelButton = true;
 				dialogModel.CloseButtonText = "Cancel";
-				dje_qVT5KATW49AMB4XH85K682JC48AJFD9XBVSSCLPK8AGGT67TA9PZQ_ejd dialog = new dje_qVT5KATW49AMB4XH85K682JC48AJFD9XBVSSCLPK8AGGT67TA9PZQ_ejd();
+				DialogWindow dialog = new DialogWindow();
 				dialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 				dialog.Owner = Application.Current.MainWindow;
 				dialog.DataContext = dialogModel;
@@ -714,13 +714,13 @@ namespace Views
 					sonarFileIndexEntry.file_name = track.Filenames[keyValuePair2.Key];
 				}
 			}
-			new GPSDepthTrackSerializer(WorkspaceManager.Instance.DB).mmu(track);
+			new GPSDepthTrackSerializer(WorkspaceManager.Instance.DB).InsertFilenames(track);
 		}
 
 		public IEnumerable<object> ProvideMenuItems(ContextMenu contextMenu)
 		{
 			List<object> list = new List<object>();
-			list.AddRange(track_point_display_vm.jgp());
+			list.AddRange(track_point_display_vm.GetContextMenuItems());
 			// The separator is added only when track-point items precede it, so the menu never
 			// starts with one.
 			if (list.Count > 0)
@@ -803,7 +803,7 @@ namespace Views
 
 		private void ApplyTiltToModel()
 		{
-			Model.mhu();
+			Model.UpdateTrackMinMaxValues();
 		}
 
 		public BottomHardnessLayers track_hardness_manager_view_model
@@ -818,7 +818,7 @@ namespace Views
 		{
 			// Playback is refused for the track currently being live-logged and while a player is
 			// already running.
-			return (WorkspaceManager.Instance.LiveTrack == null || WorkspaceManager.Instance.LiveTrack.Track != Model) && (this.trackPlayer == null || !this.trackPlayer.dnq());
+			return (WorkspaceManager.Instance.LiveTrack == null || WorkspaceManager.Instance.LiveTrack.Track != Model) && (this.trackPlayer == null || !this.trackPlayer.IsRunning());
 		}
 
 		public ICommand Play
@@ -852,7 +852,7 @@ namespace Views
 		{
 			if (this.trackPlayer != null)
 			{
-				this.trackPlayer.dnp();
+				this.trackPlayer.Pause();
 			}
 		}
 
@@ -860,7 +860,7 @@ namespace Views
 		{
 			if (this.trackPlayer != null)
 			{
-				this.trackPlayer.dns();
+				this.trackPlayer.Reset();
 			}
 		}
 
@@ -885,7 +885,7 @@ namespace Views
 		{
 			get
 			{
-				return this.trackPlayer != null && this.trackPlayer.dnq();
+				return this.trackPlayer != null && this.trackPlayer.IsRunning();
 			}
 		}
 
@@ -897,9 +897,9 @@ namespace Views
 			{
 				this.trackPlayer = new TrackPlayer(Model, Speed);
 			}
-			PlaybackService.hgw(this.trackPlayer);
-			PlaybackService.hgx(this.trackPlayer);
-			this.trackPlayer.dno();
+			PlaybackService.RaiseDepthProviderConnected(this.trackPlayer);
+			PlaybackService.RaisePositionProviderConnected(this.trackPlayer);
+			this.trackPlayer.Play();
 		}
 
 		public bool IsLiveTrack
@@ -954,7 +954,7 @@ namespace Views
 		{
 			if (IsLiveTrack)
 			{
-				WorkspaceManager.Instance.LiveTrack.azm();
+				WorkspaceManager.Instance.LiveTrack.Detach();
 			}
 		}
 
@@ -972,7 +972,7 @@ namespace Views
 			{
 				// Sonar state is saved only when sonar was available, since SonarViewerViewModel
 				// is null otherwise.
-				state.sonar_state = SonarViewerViewModel.esj();
+				state.sonar_state = SonarViewerViewModel.SaveState();
 			}
 			xmlSerializer.Serialize(stringWriter, state);
 			return stringWriter.ToString();
@@ -1003,7 +1003,7 @@ namespace Views
 				{
 					try
 					{
-						this.SonarViewerViewModel.esk(state.sonar_state);
+						this.SonarViewerViewModel.SetSerializedData(state.sonar_state);
 					}
 					catch (Exception)
 					{

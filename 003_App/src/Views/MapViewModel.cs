@@ -78,7 +78,7 @@ namespace Views {
                     }
                 }
             });
-            VisualProvider.GeoPlotterVisualPinDropped += new PinDroppedHandler(WaypointViewModelManager.ghe);
+            VisualProvider.GeoPlotterVisualPinDropped += new PinDroppedHandler(WaypointViewModelManager.OnNewWaypointRequested);
             foreach (var mapGroup in map.Groups) {
                 MapGroups.Add(anh.jcg(mapGroup, this));
             }
