@@ -301,8 +301,8 @@ namespace Views {
                     }
 
                     // Change notifications raised even when the new value is null.
-                    __n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904170645));
-                    __n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904173319));
+                    OnPropertyChanged(ResourceStrings.Lookup(-904170645));
+                    OnPropertyChanged(ResourceStrings.Lookup(-904173319));
                 }
             }
         }

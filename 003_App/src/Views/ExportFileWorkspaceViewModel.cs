@@ -533,7 +533,7 @@ namespace Views
 
                 renameCommand.__n794bd7c4bcdf470b7a808923().Invoke();
 
-                __n3073d642455807b1758cc5da("Name");
+                OnPropertyChanged("Name");
             }
         }
 

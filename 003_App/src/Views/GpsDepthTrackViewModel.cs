@@ -41,7 +41,7 @@ namespace Views
 			{
 				if (e.PropertyName == ResourceStrings.Lookup(-904170717))
 				{
-					__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904170717));
+					OnPropertyChanged(ResourceStrings.Lookup(-904170717));
 				}
 				else if (e.PropertyName == ResourceStrings.Lookup(-904177845))
 				{
@@ -50,41 +50,41 @@ namespace Views
 					// model has no tide info.
 					TideControlViewModel.TideTimeRange = ((Model.TideInfo != null) ? new TideOffsetTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1.0), Model.EndTime.AddHours(1.0)) : null);
 					TideControlViewModel.SetTrackStartEndTimes(Model.StartTime, Model.EndTime);
-					__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904177845));
-					__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904178512));
+					OnPropertyChanged(ResourceStrings.Lookup(-904177845));
+					OnPropertyChanged(ResourceStrings.Lookup(-904178512));
 				}
 				else if (e.PropertyName == ResourceStrings.Lookup(-904178512))
 				{
-					__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904178512));
+					OnPropertyChanged(ResourceStrings.Lookup(-904178512));
 				}
 				else if (e.PropertyName == ResourceStrings.Lookup(-904177829))
 				{
-					__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904177845));
-					__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904178512));
+					OnPropertyChanged(ResourceStrings.Lookup(-904177845));
+					OnPropertyChanged(ResourceStrings.Lookup(-904178512));
 				}
 				else if (e.PropertyName == ResourceStrings.Lookup(-904177710))
 				{
-					__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904178207));
+					OnPropertyChanged(ResourceStrings.Lookup(-904178207));
 				}
 				else if (e.PropertyName == ResourceStrings.Lookup(-904177726))
 				{
-					__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904177726));
+					OnPropertyChanged(ResourceStrings.Lookup(-904177726));
 				}
 				else if (e.PropertyName == "TideInfoSource")
 				{
 					TideInfoSource = Model.TideInfoSource;
 				}
-				__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904248282));
+				OnPropertyChanged(ResourceStrings.Lookup(-904248282));
 			});
 			// String.Empty subscribes to every property change on the model. The handler itself
 			// filters on the property name.
 			PropertyChangedEventManager.AddListener(Model, modelChangedListener, string.Empty);
 			metricsChangedListener = new WeakEventListener<EventArgs>(delegate(object sender, EventArgs e)
 			{
-				__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904246165));
-				__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904178207));
-				__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904177845));
-				__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904178512));
+				OnPropertyChanged(ResourceStrings.Lookup(-904246165));
+				OnPropertyChanged(ResourceStrings.Lookup(-904178207));
+				OnPropertyChanged(ResourceStrings.Lookup(-904177845));
+				OnPropertyChanged(ResourceStrings.Lookup(-904178512));
 			});
 			EventRegistry.Register2(metricsChangedListener);
 			TideControl tideControl = new TideControl(Model.TimeZone, null);
@@ -181,7 +181,7 @@ namespace Views
 				{
 					track_point_display_vm.TrackPointPalette = value;
 				}
-				__n3073d642455807b1758cc5da("SelectedPalette");
+				OnPropertyChanged("SelectedPalette");
 			}
 		}
 
@@ -242,9 +242,9 @@ namespace Views
 				{
 					this.sidescanMosaicViewModel.SetVisibility(value);
 				}
-				__n3073d642455807b1758cc5da("ShowSidescan");
-				__n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904159258));
-				__n3073d642455807b1758cc5da("SelectedPalette");
+				OnPropertyChanged("ShowSidescan");
+				OnPropertyChanged(ResourceStrings.Lookup(-904159258));
+				OnPropertyChanged("SelectedPalette");
 				// Sidescan and track points are mutually exclusive, so turning one on hides the
 				// other.
 				this.ShowTrackPoints = !value;
@@ -260,7 +260,7 @@ namespace Views
 			set
 			{
 				this.hasSidescan = value;
-				__n3073d642455807b1758cc5da("HasSidescan");
+				OnPropertyChanged("HasSidescan");
 			}
 		}
 
@@ -273,7 +273,7 @@ namespace Views
 			set
 			{
 				this.showTrackPoints = value;
-				__n3073d642455807b1758cc5da("ShowTrackPoints");
+				OnPropertyChanged("ShowTrackPoints");
 				track_point_display_vm.Visible = value;
 				if (value)
 				{
@@ -320,7 +320,7 @@ namespace Views
 			set
 			{
 				track_point_display_vm.ShowBottomType = value;
-				__n3073d642455807b1758cc5da("ShowBottomType");
+				OnPropertyChanged("ShowBottomType");
 			}
 		}
 
@@ -341,7 +341,7 @@ namespace Views
 			private set
 			{
 				this.hasSonar = value;
-				__n3073d642455807b1758cc5da("HasSonar");
+				OnPropertyChanged("HasSonar");
 			}
 		}
 
@@ -384,7 +384,7 @@ namespace Views
 				if (value != this.sonarPaneExpanded)
 				{
 					this.sonarPaneExpanded = value;
-					__n3073d642455807b1758cc5da("SonarPaneExpanded");
+					OnPropertyChanged("SonarPaneExpanded");
 				}
 			}
 		}
@@ -437,7 +437,7 @@ namespace Views
 			set
 			{
 				this.tideControl = value;
-				__n3073d642455807b1758cc5da("TideControlViewModel");
+				OnPropertyChanged("TideControlViewModel");
 			}
 		}
 
@@ -455,7 +455,7 @@ namespace Views
 					// cone angle and keel changes below are invoked directly instead.
 					UndoManager.Execute(new TideStationChangeCommand(Model, value));
 					TideControlViewModel.TideTimeRange = ((Model.TideInfo != null) ? new TideOffsetTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1.0), Model.EndTime.AddHours(1.0)) : null);
-					__n3073d642455807b1758cc5da("SelectedTideStation");
+					OnPropertyChanged("SelectedTideStation");
 				}
 			}
 		}
@@ -476,7 +476,7 @@ namespace Views
 				// re-syncs the tide control with the model.
 				TideControlViewModel.ShowUserControl = (Model.TideInfoSource == LorroZo.Models.eTideInfoSource.User);
 				TideControlViewModel.TideTimeRange = ((Model.TideInfo != null) ? new TideOffsetTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1.0), Model.EndTime.AddHours(1.0)) : null);
-				__n3073d642455807b1758cc5da("TideInfoSource");
+				OnPropertyChanged("TideInfoSource");
 			}
 		}
 
@@ -577,7 +577,7 @@ namespace Views
 			set
 			{
 				this.visualProvider = value;
-				__n3073d642455807b1758cc5da("VisualProvider");
+				OnPropertyChanged("VisualProvider");
 			}
 		}
 
@@ -789,7 +789,7 @@ namespace Views
 			set
 			{
 				Model.TiltDegrees = value;
-				__n3073d642455807b1758cc5da("TiltDegrees");
+				OnPropertyChanged("TiltDegrees");
 			}
 		}
 
@@ -877,7 +877,7 @@ namespace Views
 				{
 					this.trackPlayer.Speed = this.speed;
 				}
-				__n3073d642455807b1758cc5da("Speed");
+				OnPropertyChanged("Speed");
 			}
 		}
 
@@ -937,8 +937,8 @@ namespace Views
 					// case the value is discarded.
 					WorkspaceManager.Instance.LiveTrack.UpdateFrequency = value;
 				}
-				__n3073d642455807b1758cc5da("UpdateFrequency");
-				__n3073d642455807b1758cc5da("UpdateFrequencyString");
+				OnPropertyChanged("UpdateFrequency");
+				OnPropertyChanged("UpdateFrequencyString");
 			}
 		}
 

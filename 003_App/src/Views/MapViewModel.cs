@@ -175,7 +175,7 @@ namespace Views {
                 // Raises the change before calling jcd on the new group. Null is allowed and skips
                 // jcd.
                 selectedGroup = value;
-                __n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904249657));
+                OnPropertyChanged(ResourceStrings.Lookup(-904249657));
                 if (SelectedGroup != null) {
                     SelectedGroup.jcd(true);
                 }
@@ -253,7 +253,7 @@ namespace Views {
                 simplifiedPaths.Add(simplified);
             }
             progressWindow.Close();
-            __n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904249844));
+            OnPropertyChanged(ResourceStrings.Lookup(-904249844));
             ((MainWindow2)Application.Current.MainWindow).EndBusy();
         }
 
@@ -304,11 +304,11 @@ namespace Views {
         /// </summary>
         private void OnModelPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs args) {
             if (args.PropertyName == ResourceStrings.Lookup(-904179674)) {
-                __n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904179674));
+                OnPropertyChanged(ResourceStrings.Lookup(-904179674));
             } else if (args.PropertyName == ResourceStrings.Lookup(-904170717)) {
-                __n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904170717));
+                OnPropertyChanged(ResourceStrings.Lookup(-904170717));
             } else if (args.PropertyName == ResourceStrings.Lookup(-904249771)) {
-                __n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904249771));
+                OnPropertyChanged(ResourceStrings.Lookup(-904249771));
             }
         }
 
@@ -404,7 +404,7 @@ namespace Views {
             }
             set {
                 editingPath = value;
-                __n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904233396));
+                OnPropertyChanged(ResourceStrings.Lookup(-904233396));
             }
         }
 
@@ -414,8 +414,8 @@ namespace Views {
             }
             set {
                 editingComponent = value;
-                __n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904249560));
-                __n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904233029));
+                OnPropertyChanged(ResourceStrings.Lookup(-904249560));
+                OnPropertyChanged(ResourceStrings.Lookup(-904233029));
             }
         }
 
@@ -443,7 +443,7 @@ namespace Views {
                 // component actually changes.
                 if (EditingComponent == null || EditingComponent != component) {
                     EditingComponent = component;
-                    __n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904233029));
+                    OnPropertyChanged(ResourceStrings.Lookup(-904233029));
                 }
                 // An existing path editor is retargeted with dfv instead of being rebuilt.
                 if (EditingPath == null) {

@@ -16,7 +16,7 @@ namespace Views
             set
             {
                 note = value;
-                __n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904147185));
+                OnPropertyChanged(ResourceStrings.Lookup(-904147185));
             }
         }
         public override object Clone()

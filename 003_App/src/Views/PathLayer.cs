@@ -74,7 +74,7 @@ namespace Views
                 if (value >= 0 && value <= 100)
                 {
                     jbw.Level = value;
-                    __n3073d642455807b1758cc5da(ResourceStrings.Lookup(-904179699));
+                    OnPropertyChanged(ResourceStrings.Lookup(-904179699));
                     // The line-asset layer is removed and re-added so it takes the new level's
                     // position.
                     if (jbu != null && jbv != null && jbv.visual_layer_visual_line_assets != null)
