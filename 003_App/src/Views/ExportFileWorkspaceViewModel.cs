@@ -209,19 +209,19 @@ namespace Views
             {
                 TrackRemoveCommand trackCommand = new TrackRemoveCommand(Export, component.Model as LorroZo.Models.GPSDepthTrack);
 
-                trackCommand.__n794bd7c4bcdf470b7a808923().Invoke();
+                trackCommand.getExecute().Invoke();
             }
             else if (component.Model is WaypointCollection)
             {
                 WaypointRemoveCommand waypointCommand = new WaypointRemoveCommand(Export, component.Model as WaypointCollection);
 
-                waypointCommand.__n794bd7c4bcdf470b7a808923().Invoke();
+                waypointCommand.getExecute().Invoke();
             }
             else if (component.Model is UserMap)
             {
                 UserMapRemoveCommand userMapCommand = new UserMapRemoveCommand(Export, component.Model as UserMap);
 
-                userMapCommand.__n794bd7c4bcdf470b7a808923().Invoke();
+                userMapCommand.getExecute().Invoke();
             }
             // The whole candidate set is rebuilt so the removed model is offered again as an
             // addable item.
@@ -239,19 +239,19 @@ namespace Views
             {
                 TrackAddCommand trackCommand = new TrackAddCommand(Export, candidate.Model as LorroZo.Models.GPSDepthTrack);
 
-                trackCommand.__n794bd7c4bcdf470b7a808923().Invoke();
+                trackCommand.getExecute().Invoke();
             }
             else if (candidate.Model is WaypointCollection)
             {
                 WaypointAddCommand waypointCommand = new WaypointAddCommand(Export, candidate.Model as WaypointCollection);
 
-                waypointCommand.__n794bd7c4bcdf470b7a808923().Invoke();
+                waypointCommand.getExecute().Invoke();
             }
             else if (candidate.Model is UserMap)
             {
                 UserMapAddCommand userMapCommand = new UserMapAddCommand(Export, candidate.Model as UserMap);
 
-                userMapCommand.__n794bd7c4bcdf470b7a808923().Invoke();
+                userMapCommand.getExecute().Invoke();
             }
             RefreshCandidates();
         }
@@ -531,7 +531,7 @@ namespace Views
                 // raised only afterwards, so bindings read the new value.
                 RenameModelCommand renameCommand = new RenameModelCommand(Export, value);
 
-                renameCommand.__n794bd7c4bcdf470b7a808923().Invoke();
+                renameCommand.getExecute().Invoke();
 
                 OnPropertyChanged("Name");
             }

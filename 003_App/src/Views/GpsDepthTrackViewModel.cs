@@ -405,7 +405,7 @@ namespace Views
 			}
 			set
 			{
-				new TimeZoneChangeCommand2(Model, value).__n794bd7c4bcdf470b7a808923().Invoke();
+				new TimeZoneChangeCommand2(Model, value).getExecute().Invoke();
 			}
 		}
 
@@ -470,7 +470,7 @@ namespace Views
 			{
 				if (value != Model.TideInfoSource)
 				{
-					new TideSourceChangeCommand(Model, value).__n794bd7c4bcdf470b7a808923().Invoke();
+					new TideSourceChangeCommand(Model, value).getExecute().Invoke();
 				}
 				// This runs even when the source is unchanged, so setting the same value still
 				// re-syncs the tide control with the model.
@@ -531,7 +531,7 @@ namespace Views
 				// When times are displayed as local, the entered value is read in the track's own
 				// time zone and converted to UTC. Otherwise it is passed through unchanged.
 				DateTimeOffset startTime = (SettingsStore.TimeDisplaySetting == TimeReference.Local) ? TimeZoneInfo.ConvertTimeToUtc(value, Model.TimeZone) : value;
-				new StartTimeChangeCommand(Model, startTime).__n794bd7c4bcdf470b7a808923().Invoke();
+				new StartTimeChangeCommand(Model, startTime).getExecute().Invoke();
 			}
 		}
 
@@ -551,7 +551,7 @@ namespace Views
 			}
 			set
 			{
-				new ConeAngleChangeCommand(Model, value).__n794bd7c4bcdf470b7a808923().Invoke();
+				new ConeAngleChangeCommand(Model, value).getExecute().Invoke();
 			}
 		}
 
@@ -564,7 +564,7 @@ namespace Views
 			set
 			{
 				// The cast truncates toward zero, so fractions of a centimetre are dropped.
-				new KeelOffsetChangeCommand(Model, (int)DepthFormatter.gkt(value, eDepthUnitsSetting.Undefined)).__n794bd7c4bcdf470b7a808923().Invoke();
+				new KeelOffsetChangeCommand(Model, (int)DepthFormatter.gkt(value, eDepthUnitsSetting.Undefined)).getExecute().Invoke();
 			}
 		}
 
@@ -664,7 +664,7 @@ namespace Views
 					// saves the track to the database with whatever paths it holds at that point.
 					track.OriginalFilename = openFileDialog.FileName;
 					UpdateSourcePaths(track, openFileDialog.FileName);
-					new FilenameChangeCommand(track, openFileDialog.FileName).__n794bd7c4bcdf470b7a808923().Invoke();
+					new FilenameChangeCommand(track, openFileDialog.FileName).getExecute().Invoke();
 					return true;
 				}
 				MessageService.ghr("Dissimilar File Size", "Dissimilar File Size", "This file is not the same size as the originally imported data.", null);

@@ -283,7 +283,7 @@ namespace Views {
                 // Renaming goes through anq. The setter invokes the delegate anq returns and never
                 // writes Model.Name directly.
                 var rename = new anq(Model, value);
-                rename.__n794bd7c4bcdf470b7a808923()();
+                rename.getExecute()();
             }
         }
 

@@ -82,7 +82,7 @@ namespace Views
                         jbv.visual_layer_visual_line_assets.Remove(jbu);
                         jbv.visual_layer_visual_line_assets.Add(jcf(Level), jbu);
                     }
-                    new tt(jbw).__n794bd7c4bcdf470b7a808923().Invoke();
+                    new tt(jbw).getExecute().Invoke();
                 }
             }
         }
