@@ -15,16 +15,16 @@ namespace Views {
     /// </summary>
     public sealed class MapViewModel : ViewModelBase, IDisplayable, IExportable {
         private WaypointLayerViewModel waypointManager;
-        private vp imageAggregator;
-        private ObservableCollection<anh> mapGroups;
-        private anh selectedGroup;
-        private readonly WeakEventListener<ox> drawCompleteHandler;
-        private readonly WeakEventListener<ox> drawPointHandler;
-        private readonly WeakEventListener<ox> drawDragHandler;
+        private ImageAggregatorService imageAggregator;
+        private ObservableCollection<MapGroup> mapGroups;
+        private MapGroup selectedGroup;
+        private readonly WeakEventListener<PlotterMouseEventArgs> drawCompleteHandler;
+        private readonly WeakEventListener<PlotterMouseEventArgs> drawPointHandler;
+        private readonly WeakEventListener<PlotterMouseEventArgs> drawDragHandler;
         private UndoRedoManager undoManager;
-        private nv editingPath;
-        private ajs editingComponent;
-        private ajs editingTarget;
+        private PathEditor editingPath;
+        private ItemModel editingComponent;
+        private ItemModel editingTarget;
         private UserMap model;
         private AssetCollectionSet areaLayer;
         private AssetCollectionSet lineLayer;
@@ -41,13 +41,13 @@ namespace Views {
             var imageSource = new ExtentSource2(ImageAggregator.Assets, null, false) {
                 ExtentProvider = false
             };
-            areaAssets.drl(imagePriority, imageSource);
+            areaAssets.Add(imagePriority, imageSource);
             visual_layer_visual_line_assets = new AssetCollectionSet();
             var layers = new List<AssetCollectionSet>() {
                 visual_layer_visual_line_assets,
                 visual_layer_visual_area_assets
             };
-            var layerSource = new dw(layers);
+            var layerSource = new LayerCollection(layers);
             VisualProvider = new LorroZo.UserControls.GeoPlotterVisualProvider(layerSource, true, 2, false, null) {
                 ShowCrop = true,
                 ShowDraw = true,
@@ -66,7 +66,7 @@ namespace Views {
                 if (args.PropertyName == ResourceStrings.Lookup(-904158454)) {
                     if (VisualProvider.SelectionManager.SelectedAsset != null) {
                         foreach (var group in MapGroups) {
-                            var component = group.__n7e332e73f0c1e352d33c1eb7(VisualProvider.SelectionManager.SelectedAsset);
+                            var component = group.GetGroupItem(VisualProvider.SelectionManager.SelectedAsset);
                             if (component != null) {
                                 SetEditingTarget(component, group);
                                 SelectedGroup = group;
@@ -80,22 +80,22 @@ namespace Views {
             });
             VisualProvider.GeoPlotterVisualPinDropped += new PinDroppedHandler(WaypointViewModelManager.OnNewWaypointRequested);
             foreach (var mapGroup in map.Groups) {
-                MapGroups.Add(anh.jcg(mapGroup, this));
+                MapGroups.Add(MapGroup.Create(mapGroup, this));
             }
             // Finishing a draw only affects the path in Draw mode, and only while a path is being
             // edited.
-            drawCompleteHandler = new WeakEventListener<ox>(
+            drawCompleteHandler = new WeakEventListener<PlotterMouseEventArgs>(
                 (sender, args) => {
-                    if (VisualProvider.VisualPlotterMouseMode == dje_qM9WH4XN2RT2DC629KV455BHM8G2B56WHTETWMLH5B6VPXAXC97LZ3RCXFKB9CEZ2XCB7NTAD7ELFW_ejd.Draw && EditingPath != null) {
-                        EditingPath.dgh();
+                    if (VisualProvider.VisualPlotterMouseMode == eVisualPlotterMouseMode.Draw && EditingPath != null) {
+                        EditingPath.DrawMouseDown();
                     }
                 });
-            drawPointHandler = new WeakEventListener<ox>(OnDrawPoint);
-            drawDragHandler = new WeakEventListener<ox>(OnDrawDrag);
+            drawPointHandler = new WeakEventListener<PlotterMouseEventArgs>(OnDrawPoint);
+            drawDragHandler = new WeakEventListener<PlotterMouseEventArgs>(OnDrawDrag);
             // The handlers are kept in readonly fields so they live as long as this view model.
-            abk.gnj(VisualProvider, drawCompleteHandler);
-            aca.gpf(VisualProvider, drawPointHandler);
-            amo.izp(VisualProvider, drawDragHandler);
+            MouseDownEventManager.AddListener(VisualProvider, drawCompleteHandler);
+            MouseMoveEventManager.AddListener(VisualProvider, drawPointHandler);
+            MouseUpEventManager.AddListener(VisualProvider, drawDragHandler);
             // Drawing stays off until SetEditingTarget picks an editable component.
             VisualProvider.DrawEnabled = false;
             // A map with no groups leaves SelectedGroup null.
@@ -122,10 +122,10 @@ namespace Views {
         /// <summary>
         /// Created on first use from the workspace's background-image assets.
         /// </summary>
-        public vp ImageAggregator {
+        public ImageAggregatorService ImageAggregator {
             get {
                 if (imageAggregator == null) {
-                    imageAggregator = new vp(WorkspaceManager.Instance.WorkspaceAssets[typeof(BackgroundImage)]);
+                    imageAggregator = new ImageAggregatorService(WorkspaceManager.Instance.WorkspaceAssets[typeof(BackgroundImage)]);
                 }
                 return imageAggregator;
             }
@@ -158,26 +158,26 @@ namespace Views {
             }
         }
 
-        public ObservableCollection<anh> MapGroups {
+        public ObservableCollection<MapGroup> MapGroups {
             get {
                 if (mapGroups == null) {
-                    mapGroups = new ObservableCollection<anh>();
+                    mapGroups = new ObservableCollection<MapGroup>();
                 }
                 return mapGroups;
             }
         }
 
-        public anh SelectedGroup {
+        public MapGroup SelectedGroup {
             get {
                 return selectedGroup;
             }
             set {
-                // Raises the change before calling jcd on the new group. Null is allowed and skips
-                // jcd.
+                // Raises the change before calling SetVisible on the new group. Null is allowed and
+                // skips SetVisible.
                 selectedGroup = value;
                 OnPropertyChanged(ResourceStrings.Lookup(-904249657));
                 if (SelectedGroup != null) {
-                    SelectedGroup.jcd(true);
+                    SelectedGroup.SetVisible(true);
                 }
             }
         }
@@ -185,10 +185,10 @@ namespace Views {
         /// <summary>
         /// Returns null when no group holds the asset.
         /// </summary>
-        public IList<object> FindItemsForAsset(ea asset) {
+        public IList<object> FindItemsForAsset(SelectableItem asset) {
             foreach (var group in MapGroups) {
-                if (group.__n7e332e73f0c1e352d33c1eb7(asset) != null) {
-                    return group.__nf03810f51939969207031e37();
+                if (group.GetGroupItem(asset) != null) {
+                    return group.GetTreeItems();
                 }
             }
             return null;
@@ -203,10 +203,10 @@ namespace Views {
             }
         }
 
-        internal void SimplifyPath(dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd path, double level) {
-            // The point list is passed as a new list, so sh.eez never receives the original path's
-            // list. Depth, path type and level carry over.
-            var simplified = new dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd(sh.eez(new List<eh>(path.Path), level), path.Depth_cm, 0L) {
+        internal void SimplifyPath(GpsDepthPath path, double level) {
+            // The point list is passed as a new list, so PointSimplifier.Simplify never receives the
+            // original path's list. Depth, path type and level carry over.
+            var simplified = new GpsDepthPath(PointSimplifier.Simplify(new List<CoordinateRecord>(path.Path), level), path.Depth_cm, 0L) {
                 PathType = path.PathType,
                 SimplifiedLevel = level
             };
@@ -216,18 +216,18 @@ namespace Views {
         /// Only paths simplified below the requested level are redone. Paths already at or above it
         /// are skipped. Every item must be of the path type, or the foreach cast throws.
         /// </summary>
-        internal void SimplifyPaths(IEnumerable<fe> paths, double level) {
+        internal void SimplifyPaths(IEnumerable<TrackBase> paths, double level) {
             ((MainWindow2)Application.Current.MainWindow).BeginBusy();
-            var toSimplify = new List<dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd>();
-            foreach (dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd path in paths) {
+            var toSimplify = new List<GpsDepthPath>();
+            foreach (GpsDepthPath path in paths) {
                 if (path.SimplifiedLevel < level) {
                     toSimplify.Add(path);
                 }
             }
             // The work runs on the UI thread, so the window only repaints when PumpDispatcher is
             // called.
-            var progressWindow = new dje_qSR6Y5N36DXQSV4VYXFH4EADWKT2B95DFZBDXB5G4DWXM476VERQWBV98WANM2S2SBDAB9X99ZS985_ejd();
-            var progress = new vx() {
+            var progressWindow = new ProgressWindow();
+            var progress = new ProgressReport() {
                 OverallPercent = 0,
                 ShowSubTasks = false,
                 IsIndeterminate = true
@@ -237,7 +237,7 @@ namespace Views {
             progressWindow.Owner = Application.Current.MainWindow;
             progress.OverallPercent = 0;
             progressWindow.Show();
-            var simplifiedPaths = new List<dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd>();
+            var simplifiedPaths = new List<GpsDepthPath>();
             for (var i = 0; i < toSimplify.Count; i++) {
                 // The last argument is empty when exactly one path is processed, and the plural
                 // text otherwise.
@@ -247,7 +247,7 @@ namespace Views {
                 var percent = (double)i / (double)toSimplify.Count * 100;
                 progress.OverallPercent = percent;
                 PumpDispatcher();
-                dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd simplified = new dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd(sh.eez(new List<eh>(toSimplify[i].Path), level), toSimplify[i].Depth_cm, 0L);
+                GpsDepthPath simplified = new GpsDepthPath(PointSimplifier.Simplify(new List<CoordinateRecord>(toSimplify[i].Path), level), toSimplify[i].Depth_cm, 0L);
                 simplified.PathType = toSimplify[i].PathType;
                 simplified.SimplifiedLevel = level;
                 simplifiedPaths.Add(simplified);
@@ -280,9 +280,9 @@ namespace Views {
                 return Model.Name;
             }
             set {
-                // Renaming goes through anq. The setter invokes the delegate anq returns and never
-                // writes Model.Name directly.
-                var rename = new anq(Model, value);
+                // Renaming goes through RenameMapCommand. The setter invokes the delegate
+                // RenameMapCommand returns and never writes Model.Name directly.
+                var rename = new RenameMapCommand(Model, value);
                 rename.getExecute()();
             }
         }
@@ -390,7 +390,7 @@ namespace Views {
         /// <summary>
         /// Editing stops if the component being edited is among those removed.
         /// </summary>
-        public void OnComponentsRemoved(IEnumerable<ajs> components) {
+        public void OnComponentsRemoved(IEnumerable<ItemModel> components) {
             foreach (var component in components) {
                 if (component == EditingComponent) {
                     SetEditingTarget(null, null);
@@ -398,7 +398,7 @@ namespace Views {
             }
         }
 
-        public nv EditingPath {
+        public PathEditor EditingPath {
             get {
                 return editingPath;
             }
@@ -408,7 +408,7 @@ namespace Views {
             }
         }
 
-        public ajs EditingComponent {
+        public ItemModel EditingComponent {
             get {
                 return editingComponent;
             }
@@ -429,11 +429,11 @@ namespace Views {
         /// A null component, or a group that is not editable, ends editing and turns drawing off. A
         /// non-null component with a null group is still edited.
         /// </summary>
-        public void SetEditingTarget(ajs component, anh group) {
+        public void SetEditingTarget(ItemModel component, MapGroup group) {
             editingTarget = component;
             if (component == null || group != null && !group.IsEditable) {
                 if (EditingPath != null) {
-                    EditingPath.dfx();
+                    EditingPath.Dispose();
                 }
                 EditingPath = null;
                 EditingComponent = null;
@@ -445,11 +445,11 @@ namespace Views {
                     EditingComponent = component;
                     OnPropertyChanged(ResourceStrings.Lookup(-904233029));
                 }
-                // An existing path editor is retargeted with dfv instead of being rebuilt.
+                // An existing path editor is retargeted with Refresh instead of being rebuilt.
                 if (EditingPath == null) {
-                    EditingPath = new nv(editingTarget.editing_path, editingTarget, visual_layer_visual_line_assets, VisualProvider, VisualProvider.SelectionManager);
+                    EditingPath = new PathEditor(editingTarget.editing_path, editingTarget, visual_layer_visual_line_assets, VisualProvider, VisualProvider.SelectionManager);
                 } else {
-                    EditingPath.dfv(editingTarget.editing_path, editingTarget);
+                    EditingPath.Refresh(editingTarget.editing_path, editingTarget);
                 }
                 VisualProvider.DrawEnabled = true;
             }
@@ -466,16 +466,16 @@ namespace Views {
             }
         }
 
-        private void OnDrawDrag(object sender, ox args) {
-            // Drag points only reach the path in Draw mode, and only when args.dlf is true.
-            if (VisualProvider.VisualPlotterMouseMode == dje_qM9WH4XN2RT2DC629KV455BHM8G2B56WHTETWMLH5B6VPXAXC97LZ3RCXFKB9CEZ2XCB7NTAD7ELFW_ejd.Draw && args.dlf && EditingPath != null) {
-                EditingPath.dgg(args.dle, args.dld);
+        private void OnDrawDrag(object sender, PlotterMouseEventArgs args) {
+            // Drag points only reach the path in Draw mode, and only when args.LeftButton is true.
+            if (VisualProvider.VisualPlotterMouseMode == eVisualPlotterMouseMode.Draw && args.LeftButton && EditingPath != null) {
+                EditingPath.MouseHandlerDrawClick(args.CustomXAxis, args.CustomYAxis);
             }
         }
 
-        private void OnDrawPoint(object sender, ox args) {
-            if (VisualProvider.VisualPlotterMouseMode == dje_qM9WH4XN2RT2DC629KV455BHM8G2B56WHTETWMLH5B6VPXAXC97LZ3RCXFKB9CEZ2XCB7NTAD7ELFW_ejd.Draw && EditingPath != null) {
-                EditingPath.dgf(args.dle, args.dld);
+        private void OnDrawPoint(object sender, PlotterMouseEventArgs args) {
+            if (VisualProvider.VisualPlotterMouseMode == eVisualPlotterMouseMode.Draw && EditingPath != null) {
+                EditingPath.MouseHandlerDrag(args.CustomXAxis, args.CustomYAxis);
             }
         }
     }

@@ -11,13 +11,13 @@ namespace Views
     /// Layer listing the chart's paths as rd items; Items mirrors pathCollection.Items through a
     /// weak collection-changed listener.
     /// </summary>
-    public sealed class PathLayer : anh
+    public sealed class PathLayer : MapGroup
     {
         private z pathCollection;
         private readonly WeakEventListener<NotifyCollectionChangedEventArgs> collectionChangedHandler;
         private ajn lineAssetLayer;
         private ObservableCollection<rd> items;
-        public PathLayer(z c, dje_qNRRK4ZFZB2K94UEJ5VFVW96LH8H5UZ2W4EG55R6WZGMP4GAY47G8Y84WFN9HDH3AF9BR4493WXRVR_ejd d)
+        public PathLayer(z c, MapViewModel d)
             : base(c, d)
         {
             pathCollection = c;
@@ -39,7 +39,7 @@ namespace Views
                 // before adding the new one.
                 if (x.OldItems != null)
                 {
-                    foreach (dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd ab in x.OldItems)
+                    foreach (GpsDepthPath ab in x.OldItems)
                     {
                         PathItemFilter filter = new PathItemFilter();
                         filter.targetPath = ab;
@@ -54,7 +54,7 @@ namespace Views
                 }
                 if (x.NewItems != null)
                 {
-                    foreach (dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd f in x.NewItems)
+                    foreach (GpsDepthPath f in x.NewItems)
                     {
                         Items.Add(new rd(f, this));
                     }
@@ -102,7 +102,7 @@ namespace Views
                 c.updates_suspended = false;
             }
         }
-        public override nv EditingPath
+        public override PathEditor EditingPath
         {
             get
             {
@@ -119,12 +119,12 @@ namespace Views
         {
             return default(aey);
         }
-        protected override void ConvertToCustomPaths(List<dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd> c)
+        protected override void ConvertToCustomPaths(List<GpsDepthPath> c)
         {
             List<object> d = new List<object>();
-            foreach (dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd e in c)
+            foreach (GpsDepthPath e in c)
             {
-                e.PathType = dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd.ePathType.CustomPath;
+                e.PathType = GpsDepthPath.ePathType.CustomPath;
                 e.AT5Style = new amm();
                 // The paths are changed in place before the undo entry is recorded; nothing is
                 // recorded when the list is empty.
@@ -132,7 +132,7 @@ namespace Views
             }
             if (d.Count > 0)
             {
-                jbv.UndoManager.Execute(new ani(jbv.Model, dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd.ePathType.CustomPath, d));
+                jbv.UndoManager.Execute(new ani(jbv.Model, GpsDepthPath.ePathType.CustomPath, d));
             }
         }
         protected override void AddCustomPath()
@@ -140,17 +140,17 @@ namespace Views
             PathLayer.PathSelectionFilter e = new PathLayer.PathSelectionFilter();
             PathLayer.PathSelectionFilter s = e;
             // New path starts with no points.
-            s.targetPath = new dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd(new List<eh>(),0d, 0L);
-            s.targetPath.PathType = dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd.ePathType.CustomPath;
+            s.targetPath = new GpsDepthPath(new List<CoordinateRecord>(),0d, 0L);
+            s.targetPath.PathType = GpsDepthPath.ePathType.CustomPath;
             s.targetPath.AT5Style = new amm();
             // Recording the undo entry is expected to add the path to the stored collection, which
             // fires the listener that creates its rd item.
-            jbv.UndoManager.Execute(new ani(jbv.Model, dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd.ePathType.CustomPath, new List<object>() { s.targetPath }));
+            jbv.UndoManager.Execute(new ani(jbv.Model, GpsDepthPath.ePathType.CustomPath, new List<object>() { s.targetPath }));
             // If no item was created for the new path, FirstOrDefault yields null and null is
             // passed on.
             jbv.kzi(Items.FirstOrDefault(s.MatchesPathItem), this);
         }
-        public override ajs SelectItemForAsset(ea c)
+        public override ItemModel SelectItemForAsset(SelectableItem c)
         {
             adi d = c as adi;
             if (d != null)
@@ -167,13 +167,13 @@ namespace Views
             }
             return null;
         }
-        public override void __n938b8fdce612b7982448ff8d(ajs c)
+        public override void __n938b8fdce612b7982448ff8d(ItemModel c)
         {
             PathLayer.VisualAssetFilter e = new PathLayer.VisualAssetFilter();
             e.targetItem = c as rd;
             // Finds the visual asset whose path is the given item; a null or non-rd item matches
             // nothing.
-            ea d = lineAssetLayer.VisualAssets.FirstOrDefault(e.MatchesItem);
+            SelectableItem d = lineAssetLayer.VisualAssets.FirstOrDefault(e.MatchesItem);
             if (d != null)
             {
                 jbv.VisualProvider.SelectionManager.hfp(d, false);
@@ -181,7 +181,7 @@ namespace Views
         }
         private void LoadItems()
         {
-            foreach (dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd c in pathCollection.Items)
+            foreach (GpsDepthPath c in pathCollection.Items)
             {
                 Items.Add(new rd(c, this));
             }
@@ -221,7 +221,7 @@ namespace Views
             public VisualAssetFilter()
             {
             }
-            public bool MatchesItem(ea c)
+            public bool MatchesItem(SelectableItem c)
             {
                 // Assumes every asset in this layer is an adi; any other asset type throws here.
                 return (object)(c as adi).Path == (object)targetItem;
@@ -229,7 +229,7 @@ namespace Views
         }
         private sealed class PathItemFilter
         {
-            public dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd targetPath;
+            public GpsDepthPath targetPath;
             public PathItemFilter()
             {
             }
@@ -240,7 +240,7 @@ namespace Views
         }
         private sealed class PathSelectionFilter
         {
-            public dje_qC93ERNWN6ARC4BS59AXCZEN374K9V99BD96Z82N5WHWCJK4MRGCA_ejd targetPath;
+            public GpsDepthPath targetPath;
             public PathSelectionFilter()
             {
             }
