@@ -5,7 +5,7 @@ namespace Views
     /// </summary>
     public sealed class ColorSettings : aoh
     {
-        private agr lowranceColor;
+        private LowranceColorSelectViewModel lowranceColor;
         public ColorSettings(gn c, nb d = null)
             : base(c, d)
         {
@@ -27,7 +27,7 @@ namespace Views
                 // cleared, so the two handlers do not call each other again.
                 if (LowranceColor.SelectedColor != null)
                 {
-                    SelectedColor = new aic(LowranceColor.SelectedColor);
+                    SelectedColor = new LowranceColorItem(LowranceColor.SelectedColor);
                 }
                 else if (SelectedColor != null)
                 {
@@ -35,7 +35,7 @@ namespace Views
                 }
             }
         }
-        public agr LowranceColor
+        public LowranceColorSelectViewModel LowranceColor
         {
             get
             {
@@ -43,13 +43,13 @@ namespace Views
                 {
                     if (SelectedColor == null)
                     {
-                        lowranceColor = new agr(default(int?));
+                        lowranceColor = new LowranceColorSelectViewModel(default(int?));
                     }
                     else
                     {
-                        // Assumes a non-null SelectedColor is an aic; the picker starts from its
-                        // Id.
-                        lowranceColor = new agr((int?)((SelectedColor as aic).LowranceColor.Id));
+                        // Assumes a non-null SelectedColor is a LowranceColorItem; the picker
+                        // starts from its Id.
+                        lowranceColor = new LowranceColorSelectViewModel((int?)((SelectedColor as LowranceColorItem).LowranceColor.Id));
                     }
                 }
                 return lowranceColor;
