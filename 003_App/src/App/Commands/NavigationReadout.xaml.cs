@@ -4,7 +4,7 @@ using System.Windows.Controls;
 namespace App.Commands
 {
     /// <summary>
-    /// Interaction logic for ShortDivePlan.xaml
+    /// Interaction logic for NavigationReadout.xaml
     /// </summary>
     public sealed partial class NavigationReadout : UserControl
     {
