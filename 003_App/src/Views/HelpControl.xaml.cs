@@ -8,7 +8,7 @@ using LorroZo.Utils;
 namespace Views
 {
     /// <summary>
-    /// Interaction logic for DataInputTab.xaml
+    /// Interaction logic for HelpControl.xaml
     /// </summary>
     public sealed partial class HelpControl : UserControl
     {
