@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Runtime.Caching;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Security.AccessControl;
 using System.Security.Principal;
@@ -14,7 +15,10 @@ public sealed class FileObjectCache : ObjectCache
 
 	private readonly string filePath;
 
-	private readonly BinaryFormatter formatter = new BinaryFormatter();
+	private readonly BinaryFormatter formatter = new BinaryFormatter
+	{
+		Binder = new PlainValueBinder()
+	};
 
 	private readonly FileDb database = new FileDb
 	{
@@ -502,6 +506,25 @@ public sealed class FileObjectCache : ObjectCache
 		else
 		{
 			database?.UpdateRecordByKey(key, fieldValues);
+		}
+	}
+
+	/// <summary>
+	/// The cache file is shared with other accounts, so reading it builds only plain values:
+	/// primitives, strings, decimals, dates and time spans, and arrays of these. Any other type
+	/// fails the read, and Get drops the entry.
+	/// </summary>
+	private sealed class PlainValueBinder : SerializationBinder
+	{
+		public override Type BindToType(string assemblyName, string typeName)
+		{
+			Type type = Type.GetType(typeName + ", " + assemblyName, false);
+			Type valueType = (type != null && type.IsArray) ? type.GetElementType() : type;
+			if (valueType == null || !(valueType.IsPrimitive || valueType == typeof(string) || valueType == typeof(decimal) || valueType == typeof(DateTime) || valueType == typeof(TimeSpan)))
+			{
+				throw new SerializationException("A cached value of type " + typeName + " is not read.");
+			}
+			return type;
 		}
 	}
 }
