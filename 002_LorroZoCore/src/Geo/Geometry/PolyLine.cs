@@ -124,9 +124,9 @@ namespace LorroZo.Core.Geo.Geometry
         }
 
         /// <summary>
-        /// IntPoint takes integer coordinates, so degrees passed here lose their fractional part.
+        /// Degrees scaled to Clipper's integer units, as ClipperLibHelpers does.
         /// </summary>
-        public List<IntPoint> PolyLineAsClipperPolygon => _points?.Select(t => new IntPoint(t.Longitude, t.Latitude)).ToList();
+        public List<IntPoint> PolyLineAsClipperPolygon => _points?.Select(Operations.ClipperLibHelpers.PointAsClipperIntPoint).ToList();
     }
 
     public class PolyLineMultiScaler : GeometryMultiScaler<PolyLine>

@@ -61,9 +61,9 @@ namespace LorroZo.Core.Geo.Geometry
         /// <summary>
         /// Converst the PolyLine object to a Clipper-friendly List of IntPoint objects
         /// </summary>
-        public List<IntPoint> PolygonAsClipperPolygon => Shell?.Select(t => new IntPoint(t.Longitude, t.Latitude)).ToList();
+        public List<IntPoint> PolygonAsClipperPolygon => Shell?.Select(Operations.ClipperLibHelpers.PointAsClipperIntPoint).ToList();
 
-        public List<List<IntPoint>> HolesAsClipperPolygons => Holes?.Select(poly => poly.Select(t => new IntPoint(t.Longitude, t.Latitude)).ToList()).ToList();
+        public List<List<IntPoint>> HolesAsClipperPolygons => Holes?.Select(poly => poly.Select(Operations.ClipperLibHelpers.PointAsClipperIntPoint).ToList()).ToList();
     }
 
     public class PolygonMultiScaler : GeometryMultiScaler<Polygon>
