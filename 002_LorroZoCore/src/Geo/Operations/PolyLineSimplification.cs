@@ -88,11 +88,12 @@ namespace LorroZo.Core.Geo.Operations
             var indicesToKeep = new List<int> { iFirst, iLast };
 
             //check for single line case ... first and last points are the same
-            while ((MathUtils.within_epsilon(listOfPoints[iFirst].X, listOfPoints[iLast].X, 1e-9))
+            while ((iLast > iFirst) && (MathUtils.within_epsilon(listOfPoints[iFirst].X, listOfPoints[iLast].X, 1e-9))
             && (MathUtils.within_epsilon(listOfPoints[iFirst].Y, listOfPoints[iLast].Y, 1e-9)))
             {
                 // Steps back past trailing points equal to the first, so a closed ring is not
-                // reduced against a zero-length baseline.
+                // reduced against a zero-length baseline; it stops at the first point when all
+                // points are equal.
                 iLast--;
                 //means first and last are the same .. we're on a closed loop so don't take the last point
             }
