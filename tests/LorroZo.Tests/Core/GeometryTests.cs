@@ -89,6 +89,10 @@ namespace LorroZo.Tests.Core
 
             Assert.Equal(2, PolyLineOperations.ClipPolyLinesToPolygons(new[] { line }, new[] { SquareWithHole() }).Count);
             Assert.Null(PolyLineOperations.ClipPolyLinesToPolygons(new PolyLine[0], new[] { SquareWithHole() }));
+
+            // The App's clipper takes the line and the polygon through their own Clipper forms.
+            var appPiece = Assert.Single(PolyLineClipper.ClipPolyLinesByPolygons(new[] { line }, new[] { new Polygon(Square(0, 0.01)) }));
+            Assert.Equal(new[] { 0.0, 0.01 }, appPiece.Select(p => p.Longitude).OrderBy(x => x).Select(x => System.Math.Round(x, 9)));
         }
 
         [Fact]
@@ -118,6 +122,8 @@ namespace LorroZo.Tests.Core
             Assert.Equal(5, PolyLineSimplification.SimplifyPolyLine(line, 2).Count());
             Assert.Equal(2, PolyLineSimplification.SimplifyPolyLine(line, 6).Count());
             Assert.Equal(5, PolyLineSimplification.SimplifyPolyLine(new PolyLine(points.Take(5)), 10).Count());
+            // Ten points on one spot keep the first and the last.
+            Assert.Equal(2, PolyLineSimplification.SimplifyPolyLine(new PolyLine(Enumerable.Repeat(new Point(1, 1), 10)), 1).Count());
         }
 
         [Fact]
