@@ -111,11 +111,12 @@ public sealed class RasterTileOverlay
         }
         else
         {
+            bool refreshPending = timer != null;
             timer?.Stop();
             timer = null;
             // The timer is restarted on every render. A refresh is scheduled only when the extent
-            // changed or no tiles are loaded.
-            if ((lastExtent == null) || !lastExtent.Equals(bounds.CurrentExtent()) || (GetTiles().Count == 0))
+            // changed, no tiles are loaded, or the refresh stopped here was still pending.
+            if (refreshPending || (lastExtent == null) || !lastExtent.Equals(bounds.CurrentExtent()) || (GetTiles().Count == 0))
             {
                 timer = new System.Windows.Threading.DispatcherTimer(TimeSpan.FromMilliseconds(100),
                     System.Windows.Threading.DispatcherPriority.Background,
