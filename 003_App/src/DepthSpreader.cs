@@ -39,10 +39,7 @@ public sealed class DepthSpreader : DepthOperationBase
                 if (dist > r)
                     continue;
                 newPointSize = Math.Sqrt(Depth * Depth - (dist * 100 * (dist * 100)));
-                // Cells holding Int32.MaxValue are skipped here, so the disc never writes into an
-                // empty cell. Only the centre cell below can fill an empty cell.
-                if (DepthGrid.depth_grid[y, x] == Int32.MaxValue)
-                    continue;
+                // An empty cell (Int32.MaxValue) takes the new value.
                 DepthGrid.add_value(y, x, DepthGrid.depth_grid[y, x] != Int32.MaxValue ? Math.Max(DepthConverter.convert(DepthGrid.depth_grid[y, x]), newPointSize) : newPointSize);
             }
         }
