@@ -233,15 +233,15 @@ namespace App.Commands
                 var gpsXDP = Math.Abs(point1.GPSPosition.X - point2.GPSPosition.X);
                 var gpsYDP = Math.Abs(point1.GPSPosition.Y - point2.GPSPosition.Y);
 
-                // Two points sharing a pixel X or Y make this zero, and the span below becomes
-                // infinite or NaN.
+                // Two points sharing a pixel X or Y make this zero; that axis then keeps its
+                // current span, as with one point.
                 var pixelXDP = Math.Abs(point1.PixelPosition.X - point2.PixelPosition.X);
                 var pixelYDP = Math.Abs(point1.PixelPosition.Y - point2.PixelPosition.Y);
 
                 // Span scales the GPS distance by picture size over pixel distance. Example: 0.1
                 // degrees over 200 of 1000 pixels gives a span of 0.5.
-                var latitudeSpan = gpsXDP * (width / pixelXDP);
-                var longitudeSpan = gpsYDP * (height / pixelYDP);
+                var latitudeSpan = pixelXDP > 0 ? gpsXDP * (width / pixelXDP) : Model.Extent.Width;
+                var longitudeSpan = pixelYDP > 0 ? gpsYDP * (height / pixelYDP) : Model.Extent.Height;
 
                 // Only the first point anchors the offset; the second point only sets the scale.
                 var xPer = point1.PixelPosition.X / width;
