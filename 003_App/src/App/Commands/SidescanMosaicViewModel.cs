@@ -738,6 +738,7 @@ namespace App.Commands
 			string toolPath = AppState.GetToolPath();
 			if (string.IsNullOrEmpty(toolPath) || !File.Exists(toolPath))
 			{
+				_isOperationInProgress = false;
 				throw new Exception(StringTable.Get(1109203614));
 			}
 			bool wasIndeterminate = ApplicationShell.StatusBarViewModel.IsIndeterminate;
