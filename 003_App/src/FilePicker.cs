@@ -61,9 +61,9 @@ public sealed class FilePicker
             return false;
         }
 
-        // The version strings are compared character by character, so a version written as "10.0"
-        // ranks below one written as "9.0".
-        if (string.CompareOrdinal(FileVersionInfo.GetVersionInfo(dialog.FileName).FileVersion, StringTable.Lookup(303869910)) < 0)
+        // The file's version numbers are compared part by part with the minimum version.
+        FileVersionInfo versionInfo = FileVersionInfo.GetVersionInfo(dialog.FileName);
+        if (new Version(versionInfo.FileMajorPart, versionInfo.FileMinorPart, versionInfo.FileBuildPart, versionInfo.FilePrivatePart) < new Version(StringTable.Lookup(303869910)))
         {
             new MessageDialog
             {
