@@ -282,22 +282,23 @@ internal sealed class PolyLineDrawingVisual : LorroZo.UserControls.GeoPlotter.Dr
 
             System.Collections.Generic.List<System.Tuple<System.Collections.Generic.List<System.Windows.Point>, bool>> segments = new System.Collections.Generic.List<System.Tuple<System.Collections.Generic.List<System.Windows.Point>, bool>>();
 
+            // The geometry is opened once for all polylines; each polyline begins its own figure
+            // and writes only its own runs.
+            using (System.Windows.Media.StreamGeometryContext geometryContext = geometry.Open())
             foreach (LorroZo.Core.Geo.Geometry.PolyLine polyLine in polyLines)
             {
                 System.Collections.Generic.List<System.Windows.Point> screenPoints = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(polyLine, point => context.GeoToScreen(point.Longitude, point.Latitude).Value));
+                previousPoint = null;
+                segments.Clear();
 
-                // geometry.Open() is called again for every polyline. segments is never cleared,
-                // so each open replays every run gathered so far.
-                using (System.Windows.Media.StreamGeometryContext geometryContext = geometry.Open())
                 {
                     System.Collections.Generic.List<System.Windows.Point> currentSegment = null;
 
                     for (int i = 0; i < screenPoints.Count; i++)
                     {
-                        // previousPoint is carried across polylines, so distance keeps adding up
-                        // over the whole multi-scale set. Only the very first point of all begins
-                        // a figure here. Later polylines continue in one geometry from that
-                        // figure.
+                        // distance is carried across polylines, so labels keep their spacing
+                        // over the whole multi-scale set. The first point of each polyline begins
+                        // its figure here.
                         if (previousPoint.HasValue)
                         {
                             distance += Distance(screenPoints[i], previousPoint.Value);
