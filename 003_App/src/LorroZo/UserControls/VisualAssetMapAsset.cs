@@ -114,7 +114,7 @@ namespace LorroZo.UserControls
             result.Add(new MenuItem
             {
                 Header = "Remove from workspace...",
-                Command = new RelayCommand(ShowProperties),
+                Command = new RelayCommand(o => WorkspaceManager.Instance.DeleteAssets(new List<UserMap> { Map }, true)),
                 Icon = new Image { Source = new BitmapImage(new System.Uri("pack://application:,,,/LorroZo;component/Images/document-delete-2.png")), Height = 16, Width = 16 }
             });
 
