@@ -39,8 +39,8 @@ namespace AssetViews
 
         public WaypointExportViewModel(string filenamebase, IEnumerable<WaypointCollection> wc)
         {
-            windowTitle = Title;
             title = filenamebase + ResourceStrings.Lookup(907089892);
+            windowTitle = Title;
             // When AppState.GetExportOptions() returns null, a fresh ExportOptions with defaults is used instead.
             exportOptions = AppState.GetExportOptions()?.Clone() ?? new ExportOptions();
             waypoints = new List<Waypoint>();
@@ -67,8 +67,8 @@ namespace AssetViews
         /// </summary>
         public WaypointExportViewModel(string filenamebase, IEnumerable<Waypoint> waypoints)
         {
-            windowTitle = Title;
             title = filenamebase + ResourceStrings.Lookup(907089892);
+            windowTitle = Title;
             exportOptions = AppState.GetExportOptions()?.Clone() ?? new ExportOptions();
             this.waypoints = waypoints.ToList();
             collectionName = ResourceStrings.Lookup(907042767);

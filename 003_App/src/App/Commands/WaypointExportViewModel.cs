@@ -28,10 +28,9 @@ namespace App.Commands
 
         public WaypointExportViewModel(string title, IEnumerable<WaypointCollection> collections)
         {
-            // This reads the Title property while _title is still unset, so the window title is
-            // null.
-            _windowTitle = Title;
             _title = title + StringTable.GetString(-543160272);
+            // Title is read once _title is set; the window title is not refreshed later.
+            _windowTitle = Title;
             // Works on a clone of the stored export options, so changes made in the dialog do not
             // alter the saved settings object directly.
             _exportOptions = AppSettingsService.GetExportOptions()?.Clone() ?? new ExportOptions();
@@ -55,8 +54,8 @@ namespace App.Commands
 
         public WaypointExportViewModel(string title, IEnumerable<Waypoint> waypoints)
         {
-            _windowTitle = Title;
             _title = title + StringTable.GetString(-543160272);
+            _windowTitle = Title;
             _exportOptions = AppSettingsService.GetExportOptions()?.Clone() ?? new ExportOptions();
             _waypoints = waypoints.ToList();
             _name = StringTable.GetString(-543080000);
