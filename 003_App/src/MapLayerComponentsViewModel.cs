@@ -416,11 +416,10 @@ public class MapLayerComponentsViewModel<T> : VectorMapLayerViewModel, IEnumerab
         // both act on the component that was being edited.
         editingComponent.IsEditing = false;
         editingComponent.VisualAssetChanged?.Invoke(editingComponent);
-        editingComponent = null;
 
-        // editingComponent is already null here, so EndVectorEdit always receives null as the
-        // component.
+        // EndVectorEdit receives the component that was being edited before the field is nulled.
         MapLayerViewModelDisplayManager.EndVectorEdit(this, editingComponent);
+        editingComponent = null;
 
         foreach (var component in ViewModelComponents)
         {
