@@ -19,11 +19,11 @@ internal sealed class ViewportTransform2 : IRectProvider
 	public ViewportTransform2(Rect fullRect, Rect visibleRect)
 	{
 		this.fullRect = fullRect;
-		SetBounds(visibleRect);
 		SetOffsetY(1f);
 		SetOffsetX(1f);
 		SetTranslateY(0f);
 		SetTranslateX(0f);
+		SetBounds(visibleRect);
 	}
 
 	public ViewportTransform2()
