@@ -124,6 +124,11 @@ namespace LorroZo.Tests.Core
             Assert.Equal(5, PolyLineSimplification.SimplifyPolyLine(new PolyLine(points.Take(5)), 10).Count());
             // Ten points on one spot keep the first and the last.
             Assert.Equal(2, PolyLineSimplification.SimplifyPolyLine(new PolyLine(Enumerable.Repeat(new Point(1, 1), 10)), 1).Count());
+            // A closed square ring whose last point repeats the first keeps all four corners.
+            var ring = new[] { 0, 0.0025, 0.005, 0.0075, 0.01 }.Select(lon => new Point(0, lon))
+                .Concat(new[] { new Point(0.005, 0.01), new Point(0.01, 0.01), new Point(0.01, 0.005), new Point(0.01, 0), new Point(0, 0) });
+            var kept = PolyLineSimplification.SimplifyPolyLine(new PolyLine(ring), 1).Select(p => (p.Latitude, p.Longitude));
+            Assert.Equal(new[] { (0d, 0d), (0d, 0.01), (0.01, 0.01), (0.01, 0d), (0d, 0d) }, kept);
         }
 
         [Fact]

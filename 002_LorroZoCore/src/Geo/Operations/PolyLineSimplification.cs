@@ -97,6 +97,8 @@ namespace LorroZo.Core.Geo.Operations
                 iLast--;
                 //means first and last are the same .. we're on a closed loop so don't take the last point
             }
+            // The last point that differs from the first ends the baseline, so it is kept too.
+            if (!indicesToKeep.Contains(iLast)) indicesToKeep.Add(iLast);
 
             //the bulk of the algorithm ... call the recursive sub-routine
             douglasPeuckerReduction(listOfPoints, iFirst, iLast,
