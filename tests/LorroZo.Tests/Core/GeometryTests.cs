@@ -23,14 +23,14 @@ namespace LorroZo.Tests.Core
         }
 
         [Fact]
-        public void Union_merges_overlapping_polygons_and_fills_holes()
+        public void Union_merges_overlapping_polygons_and_keeps_holes()
         {
             var union = PolygonOperations.UnionPolygons(new[] { new Polygon(Square(0, 0.01)), new Polygon(Square(0.005, 0.015)) });
             Assert.Single(union);
             Assert.Equal(new Polygon(Square(0, 0.01)).Area() * 1.75, union[0].Area(), tolerance: 1000);
 
             var withHole = PolygonOperations.UnionPolygons(new[] { SquareWithHole() });
-            Assert.Empty(Assert.Single(withHole).Holes);
+            Assert.Equal(SquareWithHole().Area(), Assert.Single(withHole).Area(), tolerance: 1000);
         }
 
         [Fact]
@@ -68,6 +68,10 @@ namespace LorroZo.Tests.Core
             var grown = Assert.Single(PolygonOperations.OffsetPolygons(new[] { new Polygon(Square(0, 0.01)) }, 1000000));
             Assert.Equal(-0.001, grown.Extent.MinLatitude, 9);
             Assert.Equal(0.011, grown.Extent.MaxLongitude, 9);
+            // A hole shrinks as its shell grows.
+            var hole = Assert.Single(Assert.Single(PolygonOperations.OffsetPolygons(new[] { SquareWithHole() }, 1000000)).Holes);
+            Assert.Equal(0.0035, hole.Extent.MinLatitude, 9);
+            Assert.Equal(0.0065, hole.Extent.MaxLongitude, 9);
         }
 
         [Fact]

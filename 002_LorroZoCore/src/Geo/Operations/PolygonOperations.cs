@@ -198,7 +198,7 @@ namespace LorroZo.Core.Geo.Operations
                 //Simplify all subject polygons "just in case" even though they should already be simplified
                 offsetClip.AddPaths(SimplifyPolygon(ClipperLibHelpers.PolygonAsClipperPolygon(subjectPolygon)),
                     JoinType.jtMiter, EndType.etClosedPolygon);
-                offsetClip.AddPaths(SimplifyPolygons(ClipperLibHelpers.HolesAsClipperPolygons(subjectPolygon)),
+                offsetClip.AddPaths(SimplifyPolygons(ClipperLibHelpers.HolesAsClipperPolygons(subjectPolygon)).Select(hole => Enumerable.Reverse(hole).ToList()).ToList(),
                     JoinType.jtMiter, EndType.etClosedPolygon);
             }
             var solution = new PolyTree();
@@ -221,11 +221,12 @@ namespace LorroZo.Core.Geo.Operations
                 //Simplify all subject polygons "just in case" even though they should already be simplified
                 clipper.AddPaths(SimplifyPolygon(ClipperLibHelpers.PolygonAsClipperPolygon(subjectPolygon)),
                     PolyType.ptSubject, true);
-                clipper.AddPaths(SimplifyPolygons(ClipperLibHelpers.HolesAsClipperPolygons(subjectPolygon)),
+                clipper.AddPaths(SimplifyPolygons(ClipperLibHelpers.HolesAsClipperPolygons(subjectPolygon)).Select(hole => Enumerable.Reverse(hole).ToList()).ToList(),
                     PolyType.ptSubject, true);
             }
             var solution = new PolyTree();
-            // Holes are added as subjects under non-zero fill, so the union fills them in.
+            // Simplifying gives each hole the shells' winding, so it is reversed: under non-zero
+            // fill a hole stays open unless another polygon covers it.
             clipper.Execute(ClipType.ctUnion, solution, PolyFillType.pftNonZero, PolyFillType.pftNonZero);
             var solutionPolygons = new List<Polygon>();
             ClipperLibHelpers.PolyTreeToPolygons(solution, solutionPolygons);
