@@ -138,7 +138,7 @@ public sealed class SonarImageRenderer : BaseRenderer<GraphicsDeviceState>
 
     GetDeviceState().Device.ImmediateContext.UpdateSubresource(ref _waterFall, _cbMicronavData);
 
-    _navPointGeometryShader = new TwoPassEffectRenderer(GetDeviceState());
+    BufferHelper.DisposeAndSet(ref _navPointGeometryShader, new TwoPassEffectRenderer(GetDeviceState()));
   }
 
   /// <summary>
