@@ -347,6 +347,13 @@ public abstract class SonarTrackControl : FrameworkElement
     /// </summary>
     private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
     {
+        // The previous channel's models stop driving this control.
+        if (GetChannelViewModel() != null)
+        {
+            GetChannelViewModel().PropertyChanged -= OnChannelViewModelPropertyChanged;
+            GetSonarViewModel().PropertyChanged -= OnSonarViewModelPropertyChanged;
+            GetSonarViewModel().TrackViewModel.VisualProvider.PropertyChanged -= OnVisualProviderPropertyChanged;
+        }
         SetChannelViewModel(DataContext as SonarChannelViewModel);
         if (GetChannelViewModel() == null) return;
 
