@@ -5,7 +5,7 @@ using LorroZo.Models.ProjectLayers;
 
 /// <summary>
 /// Exposes the components of a vector map layer as visual assets. It follows the layer's add,
-/// remove, change and clear events.
+/// remove, change and clear events, unless it is a draft.
 /// </summary>
 public sealed class VectorLayerAdapter<T> : VisualAssetLayerBase where T : VectorMapLayerComponent
 {
@@ -15,6 +15,13 @@ public sealed class VectorLayerAdapter<T> : VisualAssetLayerBase where T : Vecto
     {
         ExtentProvider = true;
         this.mapLayerComponents = mapLayerComponents;
+        // A draft (an image export's set) is a snapshot of clones: it follows no later change of
+        // the live layer, which would add live components to it and keep it alive with the layer.
+        if (draft)
+        {
+            AddVisualAssets(true);
+            return;
+        }
         this.mapLayerComponents.MapLayerComponentChanged += (o, e) =>
         {
             VisualAssetCollectionAssetChanged?.Invoke(this, e.GetComponent());
