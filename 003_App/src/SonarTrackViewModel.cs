@@ -51,9 +51,9 @@ public sealed class SonarTrackViewModel : ViewModelBase
         {
             DataContext = new MessageDialogText
             {
-                Title = "Save Track Changes",
-                Header = "Save Track Changes",
-                DetailsText = "Save changes made to the track?"
+                Title = "Discard Track Changes",
+                Header = "Discard Track Changes",
+                DetailsText = "Discard changes made to the track?"
             },
             WindowStartupLocation = WindowStartupLocation.CenterOwner,
             Owner = Application.Current.MainWindow
