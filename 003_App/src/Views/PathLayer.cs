@@ -29,8 +29,8 @@ namespace Views
             e.ExtentProvider = true;
             s.lineAssetLayer = e;
             jbu = lineAssetLayer;
-            // The line-asset layer is placed 100 above this layer's computed level at
-            // construction; the Level setter re-adds it at jcf(Level) without the offset.
+            // The line-asset layer is placed 100 above this layer's computed level, here and in
+            // the Level setter.
             d.visual_layer_visual_line_assets.Add(jcf(Level) + 100, lineAssetLayer);
             // A weak handler is used so the stored collection does not keep this layer alive.
             collectionChangedHandler = new WeakEventListener<NotifyCollectionChangedEventArgs>(delegate (object v, NotifyCollectionChangedEventArgs x)
@@ -80,7 +80,7 @@ namespace Views
                     if (jbu != null && jbv != null && jbv.visual_layer_visual_line_assets != null)
                     {
                         jbv.visual_layer_visual_line_assets.Remove(jbu);
-                        jbv.visual_layer_visual_line_assets.Add(jcf(Level), jbu);
+                        jbv.visual_layer_visual_line_assets.Add(jcf(Level) + 100, jbu);
                     }
                     new tt(jbw).getExecute().Invoke();
                 }
