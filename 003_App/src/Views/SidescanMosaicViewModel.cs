@@ -439,7 +439,8 @@ namespace LorroZo.ViewModels.Mosaic
                         double startHeading = geometry.GetHeadingOrBearing(entry.time_offset_ms);
                         double endHeading = geometry.GetHeadingOrBearing(entry.end_time);
 
-                        // Adjust distance based on the heading angle (longer distance if more turn)
+                        // Turn radius from the chord and the heading change (smaller for a sharper
+                        // turn); equal headings give infinity, a straight run.
                         double distanceAdjustment = Math.Abs(distance / (2 * Math.Sin(GPSCoordinate.DegreesToRadians(Math.Abs(endHeading - startHeading)))));
 
                         // Create a new profile with adjusted distance
