@@ -45,11 +45,7 @@ namespace Views {
         public static ICommand CopyTrackCommand() { return copyTrackCommand; }
         private static readonly PasteTrackCommandSource pasteTrackCommand = new PasteTrackCommandSource();
         public static ICommand PasteTrackCommand() { return pasteTrackCommand; }
-        /// <summary>
-        /// The select-all command is backed by an ExportService instance; changing that type
-        /// changes what SelectAll runs.
-        /// </summary>
-        private static readonly ExportService selectAllCommand = new ExportService();
+        private static readonly SelectAllCommandSource selectAllCommand = new SelectAllCommandSource();
         public static ICommand SelectAllCommand() { return selectAllCommand; }
         private static readonly RefreshCommandSource refreshCommand = new RefreshCommandSource();
         public static ICommand RefreshCommand { get { return refreshCommand; } }
