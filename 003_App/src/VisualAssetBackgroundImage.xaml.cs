@@ -210,7 +210,7 @@ internal sealed class GeoImageVisual : DrawingVisualComponentAsset, App.Commands
 	/// Returns a hit only once Render has stored a plotter and the mouse point maps to the screen.
 	/// Calibrate mode, or the point being inside the icon extent, hits without picking a handle.
 	/// Otherwise a handle's hit box is searched and becomes m_selection. rectPoints is filled only
-	/// while DragCalibrating, so other modes find no handle.
+	/// while DragCalibrating and cleared here outside it, so other modes find no handle.
 	/// </summary>
 	public override SelectableItem MouseOver(System.Windows.Point mousePosition)
 	{
@@ -224,6 +224,8 @@ internal sealed class GeoImageVisual : DrawingVisualComponentAsset, App.Commands
 					return base.MouseOver(mousePosition);
 				}
 
+				// Hit boxes left from drag calibration are dropped once it is turned off.
+				if (m_backgroundImage?.DragCalibrating != true) rectPoints.Clear();
 				foreach (var point in rectPoints)
 				{
 					if (point.Value.Contains(translated.Value))
