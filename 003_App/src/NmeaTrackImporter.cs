@@ -130,8 +130,9 @@ public sealed class NmeaTrackImporter : ISounderProfileReader
                         DepthSample point = new DepthSample(0L) { Latitude = v.minDepth, Longitude = v.maxDepth };
                         point.SetDepth(uselessdepth);
                         // The cast to int limits order to about 24.8 days of milliseconds after
-                        // the first timestamp.
-                        point.SetOrder((int)(time.Value - firstDate.Value).TotalMilliseconds);
+                        // the first timestamp. A position without a time takes the last line's
+                        // time, and one before any timestamped line gets 0.
+                        point.SetOrder(lastDate == null ? 0 : (int)(lastDate.Value - firstDate.Value).TotalMilliseconds);
                         track.Add(point);
                         lastLat = v.minDepth;
                         lastLon = v.maxDepth;

@@ -86,14 +86,15 @@ namespace LorroZo.Tests.Import
         [Fact]
         public void An_nmea_log_read_with_the_default_sentence_choice_gives_positions_with_the_last_depth_in_centimetres()
         {
-            string file = WriteFile("log.nmea", "$GPGGA,120000,5015.000,N,00330.000,W,1,08,0.9,0.0,M,0.0,M,,\r\n"
+            string file = WriteFile("log.nmea", "$GPGGA,,5014.400,N,00330.600,W,1,08,0.9,0.0,M,0.0,M,,\r\n"
+                + "$GPGGA,120000,5015.000,N,00330.000,W,1,08,0.9,0.0,M,0.0,M,,\r\n"
                 + "$SDDBT,14.8,f,4.5,M,2.5,F\r\n"
                 + "$GPGGA,120010,5015.600,N,00329.400,W,1,08,0.9,0.0,M,0.0,M,,\r\n");
 
             ISounderProfileReader reader = ImporterFactory.CreateImporter(StringTable.Lookup(303944307), new csv_import_options(), new NmeaImportViewModel());
             var track = (GPSDepthTrack)reader.ReadProfiles(file, "log", Profile).Single().Model;
 
-            Assert.Equal(new[] { (50.25, -3.5, 0d, 0), (50.26, -3.49, 450d, 10000) },
+            Assert.Equal(new[] { (50.24, -3.51, 0d, 0), (50.25, -3.5, 0d, 0), (50.26, -3.49, 450d, 10000) },
                 track.Track_points.Select(p => (Math.Round(p.Latitude, 6), Math.Round(p.Longitude, 6), Math.Round(p.GetDepth(), 6), p.GetOrder())));
         }
 
