@@ -475,13 +475,14 @@ namespace LorroZo.Models.Serialization
                 // is still filled in that case.
                 var sonarEntries = LoadSonarEntries(id, out sonarDefaultID, out fileNames, dbConnection);
                 var layers = LoadHardnessLayers(id);
-                // The time zone column must hold an id known to the system. FindSystemTimeZoneById
-                // throws on an unknown id.
+                // The time zone column must hold an id known to the system, or be empty, as the
+                // insert leaves it for a track without one. FindSystemTimeZoneById throws on an
+                // unknown id.
                 GPSDepthTrack retVal =
                     new GPSDepthTrack(
                         LoadTrackPoints(id, layers, dbConnection),
                         DateTimeOffset.Parse(allTracks.Rows[0][DBFieldAndTableNames.StartTimeUTC] as string),
-                        TimeZoneInfo.FindSystemTimeZoneById(allTracks.Rows[0][DBFieldAndTableNames.TimeZone] as string),
+                        allTracks.Rows[0][DBFieldAndTableNames.TimeZone] is string timeZoneId ? TimeZoneInfo.FindSystemTimeZoneById(timeZoneId) : null,
                         fileNames,
                         sonarEntries,
                         null,
