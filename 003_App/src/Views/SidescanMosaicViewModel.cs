@@ -1027,6 +1027,8 @@ namespace LorroZo.ViewModels.Mosaic
             {
                 ExceptionReporter.ReportException(ex);
                 KillProcess(process);
+                IsLoading = false;
+                MainViewModel.StatusBarViewModel.IsIndeterminate = wasIndeterminate;
             }
         }
 

@@ -820,9 +820,11 @@ namespace App.Commands
 			catch (Exception ex)
 			{
 				ExceptionReporter.ReportException(ex);
-				// When Start fails, Exited never runs, so _isOperationInProgress stays true and
-				// the export commands remain disabled.
+				// When Start fails, Exited never runs, so the operation flag and the status bar
+				// are restored here.
 				KillProcess(process);
+				_isOperationInProgress = false;
+				ApplicationShell.StatusBarViewModel.IsIndeterminate = wasIndeterminate;
 			}
 		}
 
