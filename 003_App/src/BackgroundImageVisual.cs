@@ -109,11 +109,12 @@ public sealed class BackgroundImageVisual : DrawingVisualComponentAsset
     }
 
     /// <summary>
-    /// Called on every view change; each call cancels the pending fetch and redraws the current
+    /// Called on every view change; each call restarts the pending fetch and redraws the current
     /// tiles at once at their new screen positions.
     /// </summary>
     public override void Render(App.Commands.PanelControl visualAsset)
     {
+        bool fetchPending = _updateTilesTimer != null;
         if (_updateTilesTimer != null)
         {
             _updateTilesTimer.Stop();
@@ -122,8 +123,9 @@ public sealed class BackgroundImageVisual : DrawingVisualComponentAsset
 
         if (visualAsset.CurrentExtent() == null)
             return;
-        // If extent has changed, we need to draw its background image
-        if ((_pendingExtent == null) || (_pendingExtent.MinLatitude != visualAsset.CurrentExtent().MinLatitude) ||
+        // If extent has changed, or a fetch for it was still pending, we need to draw its
+        // background image
+        if (fetchPending || (_pendingExtent == null) || (_pendingExtent.MinLatitude != visualAsset.CurrentExtent().MinLatitude) ||
             (_pendingExtent.MaxLatitude != visualAsset.CurrentExtent().MaxLatitude) ||
             (_pendingExtent.MinLongitude != visualAsset.CurrentExtent().MinLongitude) ||
             (_pendingExtent.MaxLongitude != visualAsset.CurrentExtent().MaxLongitude) ||
