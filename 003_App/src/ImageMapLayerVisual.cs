@@ -94,6 +94,11 @@ public sealed class ImageMapLayerVisual : DrawingVisualComponentAsset
 				tileOverlay.OnRender(renderContext, drawingContext);
 				return;
 			}
+			// Without a background image there is neither overlay nor brush, and nothing to draw.
+			if (imageBrush == null)
+			{
+				return;
+			}
 			Point? imageTopLeft = renderContext.GeoToScreen(context.ImageMapLayerViewModel.BackgroundImage.Extent.MinLongitude, context.ImageMapLayerViewModel.BackgroundImage.Extent.MaxLatitude);
 			Point? imageBottomRight = renderContext.GeoToScreen(context.ImageMapLayerViewModel.BackgroundImage.Extent.MaxLongitude, context.ImageMapLayerViewModel.BackgroundImage.Extent.MinLatitude);
 			if (imageTopLeft.HasValue && imageBottomRight.HasValue)
