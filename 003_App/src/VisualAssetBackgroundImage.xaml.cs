@@ -354,6 +354,11 @@ internal sealed class GeoImageVisual : DrawingVisualComponentAsset, App.Commands
 			minLongX = (projector.CurrentExtent().MinLongitude + projector.CurrentExtent().MaxLongitude) / 2;
 		}
 
+		// A point outside the projection has no screen position and is not drawn.
+		if (!projector.GeoToScreen(gpsCoord.GPSPosition.X, gpsCoord.GPSPosition.Y).HasValue)
+		{
+			return;
+		}
 		var lookUpPoint = (projector.GeoToScreen(gpsCoord.GPSPosition.X, gpsCoord.GPSPosition.Y).Value);
 
 		// 34 = the 30-pixel icon plus 2 pixels of padding on each side; the label width and
