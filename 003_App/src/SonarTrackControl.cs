@@ -347,9 +347,11 @@ public abstract class SonarTrackControl : FrameworkElement
     /// </summary>
     private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
     {
-        // The previous channel's models stop driving this control.
+        // The previous channel's models stop driving this control, and its renderers leave it.
         if (GetChannelViewModel() != null)
         {
+            foreach (var renderer in GetChartItems().Where(item => item is SonarTrackRendererBase || item is RefreshableVisual).ToList())
+                GetChartItems().Remove(renderer);
             GetChannelViewModel().PropertyChanged -= OnChannelViewModelPropertyChanged;
             GetSonarViewModel().PropertyChanged -= OnSonarViewModelPropertyChanged;
             GetSonarViewModel().TrackViewModel.VisualProvider.PropertyChanged -= OnVisualProviderPropertyChanged;
