@@ -205,11 +205,14 @@ namespace Views {
 
         internal void SimplifyPath(GpsDepthPath path, double level) {
             // The point list is passed as a new list, so PointSimplifier.Simplify never receives the
-            // original path's list. Depth, path type and level carry over.
+            // original path's list. Depth, path type and level carry over, and the path then takes
+            // the reduced points and the level.
             var simplified = new GpsDepthPath(PointSimplifier.Simplify(new List<CoordinateRecord>(path.Path), level), path.Depth_cm, 0L) {
                 PathType = path.PathType,
                 SimplifiedLevel = level
             };
+            path.SetPath(simplified.Path);
+            path.SimplifiedLevel = simplified.SimplifiedLevel;
         }
 
         /// <summary>
@@ -251,6 +254,8 @@ namespace Views {
                 simplified.PathType = toSimplify[i].PathType;
                 simplified.SimplifiedLevel = level;
                 simplifiedPaths.Add(simplified);
+                toSimplify[i].SetPath(simplified.Path);
+                toSimplify[i].SimplifiedLevel = simplified.SimplifiedLevel;
             }
             progressWindow.Close();
             OnPropertyChanged(ResourceStrings.Lookup(-904249844));

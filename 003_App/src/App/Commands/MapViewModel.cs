@@ -412,8 +412,8 @@ namespace App.Commands
 
         /// <summary>
         /// The point list is copied before reduction, so the source line's path list is not
-        /// changed. Depth and path type carry over, and epsilon is recorded as the simplified
-        /// level.
+        /// changed while it is reduced. Depth and path type carry over, and epsilon is recorded as
+        /// the simplified level. The line then takes the reduced points and the level.
         /// </summary>
         internal void SimplifyPath(GpsDepthPath line, double epsilon)
         {
@@ -421,6 +421,8 @@ namespace App.Commands
             
             line2.PathType = line.PathType;
             line2.SimplifiedLevel = epsilon;
+            line.SetPath(line2.Path);
+            line.SimplifiedLevel = line2.SimplifiedLevel;
         }
 
         /// <summary>
@@ -469,6 +471,10 @@ namespace App.Commands
                 shape.PathType = lines[i].PathType;
                 shape.SimplifiedLevel = epsilon;
                 t.Add(shape);
+                // The line takes the reduced points and the level, so the same tolerance skips it
+                // next time.
+                lines[i].SetPath(shape.Path);
+                lines[i].SimplifiedLevel = shape.SimplifiedLevel;
             }
             progressWindow.Close();
             OnPropertyChanged("MapGroups");
