@@ -190,9 +190,10 @@ public sealed class SqliteSeriesStore
                         var result2 = string.Empty;
                         try
                         {
-                            // If the value cannot be read as a string, the exception is written to
-                            // the console and the value is stored as an empty string.
-                            result2 = rdr.GetString(2);
+                            // A REAL value is written in invariant form. If the value cannot be
+                            // read as a string, the exception is written to the console and the
+                            // value is stored as an empty string.
+                            result2 = res is double ? Convert.ToString(res, CultureInfo.InvariantCulture) : rdr.GetString(2);
                         }
                         catch (Exception e)
                         {

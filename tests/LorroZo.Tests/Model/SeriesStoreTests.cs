@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SQLite;
 using System.Linq;
 using Xunit;
 
@@ -24,6 +25,16 @@ namespace LorroZo.Tests.Model
             Assert.Equal(ids, series.Select(s => s.Item1).ToList());
             Assert.Equal(new[] { "Colour=red", "Width=it's 3" }, series[0].Item2.Select(p => p.Item1 + "=" + p.Item2).OrderBy(p => p));
             Assert.Equal("blue", series[1].Item2.Single().Item2);
+
+            using (var connection = new SQLiteConnection(database.dbConnection, true))
+            using (var command = new SQLiteCommand("UPDATE MapLayerComponentData SET DoubleData = @value WHERE MapLayerComponentId = @id", connection))
+            {
+                connection.Open();
+                command.Parameters.AddWithValue("@value", 2.5);
+                command.Parameters.AddWithValue("@id", ids[1]);
+                command.ExecuteNonQuery();
+            }
+            Assert.Equal("2.5", SqliteSeriesStore.LoadTertiarySeries(database, new[] { ids[1] }).Single().Item2.Single().Item2);
         }
     }
 }
