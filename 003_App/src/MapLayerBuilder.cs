@@ -146,7 +146,7 @@ public sealed class MapLayerBuilder
 
     /// <summary>
     /// This is the variant for line layers, which have no fill of their own, so the outline colour
-    /// is written into the fill column.
+    /// is written into the fill column as well as the line column.
     /// </summary>
     static List<LayerDataImporter> ColoursBase()
     {
@@ -161,10 +161,10 @@ public sealed class MapLayerBuilder
             }, true, 0)),
             new LayerAttributeColumn<int>("Line Colour", new ConditionalValue<int>((f, tt) =>
             {
-                return tt.GetLineWidth().Value;
+                return (tt.GetOutlineStyle() as LowranceColourItem).LowranceColor.Id;
             }, (f, tt) =>
             {
-                return tt.GetLineWidth().HasValue;
+                return tt.GetOutlineStyle() is LowranceColourItem;
             }, false, 0))
         ];
     }
