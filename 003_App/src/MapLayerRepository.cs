@@ -489,7 +489,7 @@ public sealed class MapLayerRepository
     /// </summary>
     public static void RemoveComponents(SQLiteDatabase database, MapLayer layer, IEnumerable<VectorMapLayerComponent> componentRange)
     {
-        database.ExecuteNonQuery("DELETE FROM " + MapLayerComponentType(layer.Type) + " WHERE attributeId IN (" +
+        database.ExecuteNonQuery("DELETE FROM " + MapLayerComponentType(layer.Type) + " WHERE parentId = " + layer.Id.ToString(CultureInfo.InvariantCulture) + " AND attributeId IN (" +
                                  string.Join(",", componentRange.Select(x => x.Id.ToString(CultureInfo.InvariantCulture))).TrimEnd(',') + ")",
             false);
     }
