@@ -26,7 +26,7 @@ internal sealed class SonarDepthRecord
     private int payloadLength;
     private int consumedBytes;
     private bool hasCoordinates;
-    private readonly int lastTime = -1;
+    private static int lastTime = -1;
 
     internal SonarDepthRecord( System.IO.BinaryReader reader, int length )
     {
@@ -100,8 +100,8 @@ internal sealed class SonarDepthRecord
         {
             timeOfDayMs = reader.ReadInt32( );
 
-            // lastTime is set only by its initializer to -1, so this branch always runs and the 60
-            // s jump check below never applies.
+            // lastTime is the previous record's time, shared across records; -1 means none, after
+            // which the 60 s jump check starts again from this record.
             if( lastTime == -1 )
                 lastTime = timeOfDayMs;
             else
