@@ -26,12 +26,12 @@ public sealed class PointGridCollector : ITrackPointBuffer
         {
             foreach (KeyValuePair<int, RunningTotal> cell in row.Value)
             {
-                // Cell centre is offset by half a cell, each by its own index's sign. With
-                // cellSize 10 and row 3, latitude distance is 30 - 5 = 25 m.
+                // AddPoint rounds to the nearest index, so a cell's centre is its index times the
+                // cell size. With cellSize 10 and row 3, latitude distance is 30 m.
                 DepthSample sample = new DepthSample(0L)
                 {
-                    Latitude = DistanceCalculations.latitude_at_distance_from_origin_metres(_origin, row.Key * _cellSize - _cellSize / 2d * Math.Sign(row.Key)),
-                    Longitude = DistanceCalculations.longitude_at_distance_from_origin_metres(_origin, cell.Key * _cellSize + _cellSize / 2d * Math.Sign(cell.Key))
+                    Latitude = DistanceCalculations.latitude_at_distance_from_origin_metres(_origin, row.Key * _cellSize),
+                    Longitude = DistanceCalculations.longitude_at_distance_from_origin_metres(_origin, cell.Key * _cellSize)
                 };
                 // Mean of the cell; every stored cell has at least one sample.
                 sample.SetDepth(cell.Value.total / cell.Value.count);

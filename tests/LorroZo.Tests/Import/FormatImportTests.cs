@@ -106,7 +106,7 @@ namespace LorroZo.Tests.Import
             var csv = new csv_import_options();
             csv.SetUseAlternateProjection(true);
             ITrackPointBuffer sink = SoundingSinkFactory.Create(csv);
-            foreach (var (latitude, longitude, depth) in new[] { (50.25, -3.5, 400d), (50.25001, -3.50001, 500d), (50.25, -3.499, 700d) })
+            foreach (var (latitude, longitude, depth) in new[] { (50.25, -3.5, 400d), (50.25001, -3.50001, 500d), (50.25, -3.499, 700d), (50.2505, -3.5, 900d) })
             {
                 var sample = new DepthSample(0L) { Latitude = latitude, Longitude = longitude };
                 sample.SetDepth(depth);
@@ -115,8 +115,12 @@ namespace LorroZo.Tests.Import
 
             List<DepthSample> points = sink.GetPoints();
 
-            Assert.Equal(new[] { 450d, 700d }, points.Select(p => p.GetDepth()));
-            Assert.Equal((50.25, -3.5), (points[0].Latitude, points[0].Longitude));
+            Assert.Equal(new[] { 900d, 450d, 700d }, points.Select(p => p.GetDepth()));
+            Assert.Equal((50.25, -3.5), (points[1].Latitude, points[1].Longitude));
+            // Each point stands at its cell's centre, a whole number of 10 m cells from the first sample.
+            var origin = new LorroZo.Core.Geo.Geometry.Point(50.25, -3.5);
+            Assert.All(points, p => Assert.Equal(0, Math.IEEERemainder(LorroZo.Core.Geo.Operations.DistanceCalculations.distance_from_origin_y_metres(origin, p.Latitude), 10), 3));
+            Assert.All(points, p => Assert.Equal(0, Math.IEEERemainder(LorroZo.Core.Geo.Operations.DistanceCalculations.distance_from_origin_x_metres(origin, p.Longitude), 10), 3));
         }
 
         [Fact]
