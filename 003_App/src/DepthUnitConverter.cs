@@ -53,7 +53,7 @@ public static class DepthUnitConverter
 		{
 			return TimeZoneInfo.ConvertTime(time, timeZone).DateTime;
 		}
-		return UnitsFormatter.datetime_in_utc_or_local(time, timeZone);
+		return UnitsFormatter.datetime_in_utc_or_local(time, null);
 	}
 
 	public static double ConvertSpeed(double speedKnots)

@@ -186,8 +186,8 @@ namespace LorroZo.Core.Utils
 
         public static DateTime datetime_in_utc_or_local(DateTimeOffset time, TimeZoneInfo timezone)
         {
-            // timezone is ignored, so the result is always UTC.
-            return time.UtcDateTime;
+            // The time in the given zone, or in UTC when no zone is given.
+            return timezone == null ? time.UtcDateTime : TimeZoneInfo.ConvertTime(time, timezone).DateTime;
         }
     }
 }

@@ -59,6 +59,8 @@ namespace LorroZo.Tests.Core
             Assert.Equal("\u00b0F", UnitsFormatter.temperature_units_string(eTemperatureUnitsSetting.Farenheit));
             Assert.Equal(1.852 * 1.94384449, UnitsFormatter.speed_metres_per_second_to_speed_in_units(1, eSpeedUnitsSetting.KMPH), 9);
             Assert.Equal(30.48, UnitsFormatter.depth_in_units_to_depth_cm(1, eDepthUnitsSetting.English), 9);
+            var station = TimeZoneInfo.CreateCustomTimeZone("Station", TimeSpan.FromHours(-5), "Station", "Station");
+            Assert.Equal(new DateTime(2026, 7, 1, 7, 0, 0), UnitsFormatter.datetime_in_utc_or_local(new DateTimeOffset(2026, 7, 1, 12, 0, 0, TimeSpan.Zero), station));
         }
     }
 }
