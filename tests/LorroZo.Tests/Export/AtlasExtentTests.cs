@@ -7,6 +7,9 @@ namespace LorroZo.Tests.Export
 {
     // The chart atlas export is gated by the licence (ExportGuard.IsAT5Available); this starts behind that gate,
     // at the outline that bounds a raster filled in behind.
+    // The shapefile tests run one at a time: side by side with this one, a shapefile read back now and then
+    // finds its dBASE records out of step with its shapes.
+    [Collection("Shapefiles")]
     public class AtlasExtentTests
     {
         [Fact]

@@ -9,6 +9,7 @@ using Point = LorroZo.Core.Geo.Geometry.Point;
 
 namespace LorroZo.Tests.Export
 {
+    [Collection("Shapefiles")]
     public class ShapefileTests
     {
         [Fact]

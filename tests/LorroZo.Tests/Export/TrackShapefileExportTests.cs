@@ -10,6 +10,7 @@ using Xunit;
 
 namespace LorroZo.Tests.Export
 {
+    [Collection("Shapefiles")]
     public class TrackShapefileExportTests
     {
         private static GPSDepthTrack Track()
