@@ -591,8 +591,8 @@ namespace LorroZo.ViewModels
         {
             Microsoft.Win32.OpenFileDialog openFileDialog1 = new Microsoft.Win32.OpenFileDialog();
             // The extension from Path.GetExtension already has its dot, so the filter text is
-            // built from that dotted value.
-            openFileDialog1.Filter = string.Format("{0} (*.{0}) | *.{0}", Path.GetExtension(orig_name));
+            // built from it without the dot.
+            openFileDialog1.Filter = string.Format("{0} (*.{0}) | *.{0}", Path.GetExtension(orig_name).TrimStart('.'));
             openFileDialog1.FilterIndex = 1;
             openFileDialog1.RestoreDirectory = true;
             openFileDialog1.Multiselect = false;
