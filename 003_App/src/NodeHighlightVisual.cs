@@ -24,16 +24,15 @@ public sealed class NodeHighlightVisual : DrawingVisualComponentAsset
         var nodePoint = dc.GeoToScreen(nodeViewModel.Node.Longitude, nodeViewModel.Node.Latitude);
         var mousePoint = dc.GeoToScreen(nodeViewModel.MousePosition.Longitude, nodeViewModel.MousePosition.Latitude);
 
-        // The mouse point and the next node's screen point are dereferenced without null checks.
-        // Only the node point is checked.
-        if (nodePoint != null)
+        // The node and the mouse need screen points; a next node without one is not drawn.
+        if (nodePoint != null && mousePoint != null)
         {
             // Coordinates are rounded to whole pixels so the 6x6 square and lines render crisply.
             var p1 = new System.Windows.Point(System.Math.Round(nodePoint.Value.X) - 3, System.Math.Round(nodePoint.Value.Y) - 3);
             var p2 = new System.Windows.Point(System.Math.Round(nodePoint.Value.X) + 3, System.Math.Round(nodePoint.Value.Y) + 3);
 
             // Opening the render context replaces any previous drawing of this visual. If the node
-            // is off-screen, the old drawing is left unchanged.
+            // or the mouse is off-screen, the old drawing is left unchanged.
             using (var drawingContext = this.RenderOpen())
             {
                 {
@@ -43,6 +42,8 @@ public sealed class NodeHighlightVisual : DrawingVisualComponentAsset
                     if (nodeViewModel.NextNode != null)
                     {
                         var np = dc.GeoToScreen(nodeViewModel.NextNode.Longitude, nodeViewModel.NextNode.Latitude);
+                        if (np == null)
+                            return;
                         var p11 = new System.Windows.Point(System.Math.Round(np.Value.X) - 3, System.Math.Round(np.Value.Y) - 3);
                         var p22 = new System.Windows.Point(System.Math.Round(np.Value.X) + 3, System.Math.Round(np.Value.Y) + 3);
 
