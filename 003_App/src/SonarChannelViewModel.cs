@@ -541,8 +541,9 @@ public ICommand UseSettingsAsDefault => new RelayCommand(OnUseSettingsAsDefault)
         MaxLowerLimit = TrackChannel.GetSampleSet().MaxRange;
         MinUpperLimit = TrackChannel.GetSampleSet().GetMinimumRange();
 
-        UpperLimit = MinUpperLimit;
+        // The lower limit goes first: the upper one is clamped to the lower limit less the gap.
         LowerLimit = MaxLowerLimit;
+        UpperLimit = MinUpperLimit;
     }
 
     /// <summary>
