@@ -828,7 +828,7 @@ public abstract class SonarTrackControl : FrameworkElement
         var cursor = new Point(GetScreenX(e.GetPosition(this)), GetScreenY(e.GetPosition(this)));
 
         // A drag rectangle is applied only when it has nonzero width and height. A click without a
-        // drag just removes the state.
+        // drag, or one along a single axis, just removes the rectangle and the state.
         if (selectionRectangle != null && GetChartItems().Contains(selectionRectangle))
             if (cursor.X != selectionStart.Value.X)
                 if (cursor.Y != selectionStart.Value.Y)
@@ -850,7 +850,8 @@ public abstract class SonarTrackControl : FrameworkElement
                 }
 
         // Every left-button release clears the selection, drag, draw and cursor state, whatever
-        // the mouse mode.
+        // the mouse mode, and takes the selection rectangle off the chart.
+        GetChartItems().Remove(selectionRectangle);
         selectionRectangle = null;
         selectionStart = null;
         dragStart = null;
