@@ -391,8 +391,8 @@ namespace Views
         /// Builds one vertex per usable grid cell and triangulates each cell with its right,
         /// diagonal and lower neighbours. Cells holding int.MaxValue are always skipped; cells
         /// holding 2147483646 are skipped unless ignoreLand is true. Returns false with null
-        /// outputs only when the grid or its extent is null; an all-skipped grid still returns true
-        /// with empty collections.
+        /// outputs when the grid or its extent is null, and false with empty collections when
+        /// every cell is skipped, as an empty mesh has no bounds to place.
         /// </summary>
         public static bool BuildTriangleMesh(gridded_depth_data depthGridded, out Point3DCollection points, out Int32Collection triangleIndices, bool ignoreLand = false)
         {
@@ -502,7 +502,7 @@ namespace Views
 
 
             FillDataCollections(triangles, point3Ds, out points, out triangleIndices);
-            return true;
+            return point3Ds.Count > 0;
 
         }
 

@@ -506,7 +506,7 @@ namespace App.Commands
             Point3DCollection positionCollection;
             Int32Collection triangleCollection;
 
-            // If there is no grid or extent, the previous surface stays in place, but _3DModel is
+            // If there is no grid, extent or usable cell, the previous surface stays in place, but _3DModel is
             // still raised.
             if (TryBuildGeometry(dg, out positionCollection, out triangleCollection, ProjectViewModel.ShowExcludedAsLand))
             {
@@ -667,7 +667,8 @@ namespace App.Commands
             }
 
             GenerateMesh(trianglesList, meshPointList, out positionCollection, out triangleCollection);
-            return true;
+            // An all-skipped grid gives no mesh: its empty bounds have no size to place.
+            return meshPointList.Count > 0;
         }
 
         private MaterialGroup _frontMaterial;
