@@ -971,6 +971,14 @@ namespace LorroZo.ViewModels.Mosaic
                 renderer.RenderToFile(Path.Combine(imageDir, ResourceStrings.GetString(-904254489)), selectedRegion, 8, false, false, true);
             }).ContinueWith(task =>
             {
+                if (task.IsFaulted)
+                {
+                    // A failed render is reported, and the tiler is not run on a missing image.
+                    ExceptionReporter.ReportException(task.Exception.GetBaseException());
+                    IsLoading = false;
+                    MainViewModel.StatusBarViewModel.IsIndeterminate = wasIndeterminate;
+                    return;
+                }
                 MainViewModel.StatusBarViewModel.SetStatus(ResourceStrings.GetString(-904254586), 0);
                 RunProcess(MosaicPaths.CreateTilingProcess(fileThresholds, workingDir, imageDir, 0.125f, 16f, regionFile, imc.imc_options.eAtlasVersion.eAV_12), workingDir, outDir, wasIndeterminate);
             }, TaskScheduler.FromCurrentSynchronizationContext());
@@ -1060,6 +1068,14 @@ namespace LorroZo.ViewModels.Mosaic
                 resampler.Resample(filename, cellSize, selectedRegion);
             }).ContinueWith(task =>
             {
+                if (task.IsFaulted)
+                {
+                    // A failed export is reported, not shown as complete.
+                    ExceptionReporter.ReportException(task.Exception.GetBaseException());
+                    IsLoading = false;
+                    MainViewModel.StatusBarViewModel.IsIndeterminate = false;
+                    return;
+                }
                 IsLoading = false;
                 MainViewModel.StatusBarViewModel.IsIndeterminate = false;
                 MainViewModel.StatusBarViewModel.SetStatus(string.Format(ResourceStrings.GetString(-904254679), Path.GetFileName(filename)), 100);
@@ -1085,6 +1101,14 @@ namespace LorroZo.ViewModels.Mosaic
                 renderer.RenderToFile(file, region, size, handleDateFilter, useViewSettings, false);
             }).ContinueWith(task =>
             {
+                if (task.IsFaulted)
+                {
+                    // A failed export is reported, not shown as complete.
+                    ExceptionReporter.ReportException(task.Exception.GetBaseException());
+                    IsLoading = false;
+                    MainViewModel.StatusBarViewModel.IsIndeterminate = false;
+                    return;
+                }
                 MainViewModel.StatusBarViewModel.IsIndeterminate = false;
                 MainViewModel.StatusBarViewModel.SetStatus(string.Format(ResourceStrings.GetString(-904254716), Path.GetFileName(file)), 100);
                 IsLoading = false;
@@ -1100,6 +1124,13 @@ namespace LorroZo.ViewModels.Mosaic
                 new RegionExportJob(filename, new ExtentPreviewRenderer(GetExtents(), TileCache.GetNativeBufferSize(), selectedRegion, false, compress), selectedRegion).Run();
             }).ContinueWith(task =>
             {
+                if (task.IsFaulted)
+                {
+                    // A failed export is reported, not shown as complete.
+                    ExceptionReporter.ReportException(task.Exception.GetBaseException());
+                    IsLoading = false;
+                    return;
+                }
                 if (openWhenDone)
                 {
                     ExportTrackCommandSource.OpenExportedFile(filename);

@@ -753,13 +753,21 @@ namespace App.Commands
 			string outputPath = Path.Combine(tempFolder, StringTable.Get(1109203676));
 			GeoReferenceWriter.WriteWorldFile(outputPath, area);
 			// Rendering runs on a worker thread. The continuation runs on the UI thread, and it
-			// starts the external tool even if rendering threw.
+			// starts the external tool only when rendering did not throw.
 			Task.Factory.StartNew(() =>
 			{
 				var exporter = new MosaicImageExporter(new MosaicDrawingProperties(GetVisibleExtents(), GetRenderer().GetRenderProperties(), area, false, includeRaw));
 				exporter.Export(Path.Combine(baseName, "reef.png"), area, 8d, false, false, true);
 			}).ContinueWith((task) =>
 			{
+				if (task.IsFaulted)
+				{
+					// A failed render is reported, and the tool is not run on a missing image.
+					ExceptionReporter.ReportException(task.Exception.GetBaseException());
+					_isOperationInProgress = false;
+					ApplicationShell.StatusBarViewModel.IsIndeterminate = wasIndeterminate;
+					return;
+				}
 				ApplicationShell.StatusBarViewModel.UpdateProgress("Executing PGM2TIF", 0);
 				RunProcessWithExitCopy(TempWorkspace.CreateProcess(toolPath, tempFolder, baseName, 0.125f, 16f, outputPath, imc.imc_options.eAtlasVersion.eAV_12), tempFolder, mosaicName, wasIndeterminate);
 			}, TaskScheduler.FromCurrentSynchronizationContext());
@@ -855,6 +863,14 @@ namespace App.Commands
 				exporter.Export(path, depth, area);
 			}).ContinueWith((task) =>
 			{
+				if (task.IsFaulted)
+				{
+					// A failed export is reported, not shown as complete.
+					ExceptionReporter.ReportException(task.Exception.GetBaseException());
+					_isOperationInProgress = false;
+					ApplicationShell.StatusBarViewModel.IsIndeterminate = false;
+					return;
+				}
 				_isOperationInProgress = false;
 				ApplicationShell.StatusBarViewModel.IsIndeterminate = false;
 				ApplicationShell.StatusBarViewModel.UpdateProgress(String.Format("Export {0} complete", Path.GetFileName(path)), 100);
@@ -872,6 +888,14 @@ namespace App.Commands
 				exporter.Export(path, area, tileSize, useCompression, includeDepth, false);
 			}).ContinueWith((task) =>
 			{
+				if (task.IsFaulted)
+				{
+					// A failed export is reported, not shown as complete.
+					ExceptionReporter.ReportException(task.Exception.GetBaseException());
+					_isOperationInProgress = false;
+					ApplicationShell.StatusBarViewModel.IsIndeterminate = false;
+					return;
+				}
 				ApplicationShell.StatusBarViewModel.IsIndeterminate = false;
 				ApplicationShell.StatusBarViewModel.UpdateProgress(String.Format("Metadata generated in folder {0}", Path.GetFileName(path)), 100);
 				_isOperationInProgress = false;
@@ -886,6 +910,13 @@ namespace App.Commands
 				new ShapeFileExporter(path, new MosaicDrawingProperties(GetVisibleExtents(), GetRenderer().GetRenderProperties(), area, false, includeRaw), area).Export();
 			}).ContinueWith((task) =>
 			{
+				if (task.IsFaulted)
+				{
+					// A failed export is reported, not shown as complete.
+					ExceptionReporter.ReportException(task.Exception.GetBaseException());
+					_isOperationInProgress = false;
+					return;
+				}
 				if (showFolder)
 				{
 					CloseWorkspaceHandler.ShowInFolder(path);
