@@ -454,7 +454,7 @@ namespace Views
 					// Tide station changes go through the track's undo stack. Tide source, time,
 					// cone angle and keel changes below are invoked directly instead.
 					UndoManager.Execute(new TideStationChangeCommand(Model, value));
-					TideControlViewModel.TideTimeRange = ((Model.TideInfo != null) ? new TideOffsetTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1.0), Model.EndTime.AddHours(1.0)) : null);
+					TideControlViewModel.TideTimeRange = ((Model.StartTime != DateTimeOffset.MinValue) ? ((Model.TideInfo != null) ? new TideOffsetTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1.0), Model.EndTime.AddHours(1.0)) : null) : null);
 					OnPropertyChanged("SelectedTideStation");
 				}
 			}
@@ -475,7 +475,7 @@ namespace Views
 				// This runs even when the source is unchanged, so setting the same value still
 				// re-syncs the tide control with the model.
 				TideControlViewModel.ShowUserControl = (Model.TideInfoSource == LorroZo.Models.eTideInfoSource.User);
-				TideControlViewModel.TideTimeRange = ((Model.TideInfo != null) ? new TideOffsetTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1.0), Model.EndTime.AddHours(1.0)) : null);
+				TideControlViewModel.TideTimeRange = ((Model.StartTime != DateTimeOffset.MinValue) ? ((Model.TideInfo != null) ? new TideOffsetTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1.0), Model.EndTime.AddHours(1.0)) : null) : null);
 				OnPropertyChanged("TideInfoSource");
 			}
 		}

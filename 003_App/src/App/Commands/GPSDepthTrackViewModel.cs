@@ -396,10 +396,10 @@ namespace LorroZo.ViewModels
                 if (value != Model.TideStation)
                 {
                     // The command is pushed before the tide range is rebuilt because the range
-                    // reads Model.TideInfo, which the station change updates. Here the range has
-                    // no check for a missing start time, unlike the constructor.
+                    // reads Model.TideInfo, which the station change updates. As in the constructor, a
+                    // missing start time gives no range.
                     UndoManager.Execute(new TideStationAssignment(Model, value));
-                    TideControlViewModel.TideTimeRange = Model.TideInfo == null ? null : new TideOffsetTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1), Model.EndTime.AddHours(1));
+                    TideControlViewModel.TideTimeRange = Model.StartTime == DateTimeOffset.MinValue ? null : Model.TideInfo == null ? null : new TideOffsetTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1), Model.EndTime.AddHours(1));
                     OnPropertyChanged("SelectedTideStation");
                 }
             }
@@ -418,7 +418,7 @@ namespace LorroZo.ViewModels
                     new TideSourceBinding(Model, value).getExecute().Invoke();
                 }
                 TideControlViewModel.ShowUserControl = Model.TideInfoSource == eTideInfoSource.User;
-                TideControlViewModel.TideTimeRange = Model.TideInfo == null ? null : new TideOffsetTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1), Model.EndTime.AddHours(1)); 
+                TideControlViewModel.TideTimeRange = Model.StartTime == DateTimeOffset.MinValue ? null : Model.TideInfo == null ? null : new TideOffsetTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1), Model.EndTime.AddHours(1)); 
                 OnPropertyChanged("TideInfoSource");
             }
         }
