@@ -664,10 +664,11 @@ public sealed class AppSettingsViewModel : ViewModelBase
         {
             if (File.Exists(openFileDialog.FileName))
             {
-                // The version check is an ordinal string comparison, not a numeric one. Versions
+                // The version check compares the version numbers, so 10.0 ranks above 9.1. Versions
                 // below the minimum show a message and leave IMCLocation unchanged.
-                if (string.Compare(FileVersionInfo.GetVersionInfo(openFileDialog.FileName).FileVersion,
-                        StringTable.Lookup(303846532)) < 0)
+                var fileVersion = FileVersionInfo.GetVersionInfo(openFileDialog.FileName);
+                if (Version.TryParse(StringTable.Lookup(303846532), out var minimumVersion) &&
+                        new Version(fileVersion.FileMajorPart, fileVersion.FileMinorPart, fileVersion.FileBuildPart, fileVersion.FilePrivatePart) < minimumVersion)
                 {
                     MessageDialog w = new MessageDialog();
                     w.DataContext = new MessageDialogViewModel
