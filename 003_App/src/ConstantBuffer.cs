@@ -132,9 +132,7 @@ public sealed class ConstantBuffer<T> : IDisposable, INotifyPropertyChanged
             _stream.Dispose();
         }
 
-        // This disposes the device passed in by the caller as well as the buffer, so a shared
-        // device is released here too.
-        Device.Dispose();
+        // Only the buffer is disposed: the device belongs to the caller, who may share it.
         Buffer.Dispose();
 
         Device = null;
