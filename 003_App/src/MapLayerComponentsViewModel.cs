@@ -40,9 +40,9 @@ public class MapLayerComponentsViewModel<T> : VectorMapLayerViewModel, IEnumerab
         _style = new LayerContext(null, VectorMapLayer.Attributes, ColourScheme, Opacity);
         _componentChangedHandler = new WeakEventListener<EventArgs>(OnMapLayerComponentChanged);
         _onSelectionManagerSelectionChanged = new WeakEventListener<ItemSelectionArgs>((sender, e) => this.OnSelectionManagerSelectionChanged());
-        // View models are built in parallel. AsParallel without AsOrdered does not promise order,
-        // so the list order may differ from GetComponents.
-        _viewModelComponents = new ObservableCollection<ComponentViewModel>(mapLayer.GetItems().AsParallel().Select(CreateComponentViewModel).ToList());
+        // View models are built in order on this thread, which also registers their listeners,
+        // so the list order matches GetComponents.
+        _viewModelComponents = new ObservableCollection<ComponentViewModel>(mapLayer.GetItems().Select(CreateComponentViewModel).ToList());
         Style.StyleChanged += OnStyleChanged;
         _commandSink = new CommandSink();
 
@@ -180,9 +180,8 @@ public class MapLayerComponentsViewModel<T> : VectorMapLayerViewModel, IEnumerab
         VectorMapLayer.AddComponents(componentList);
         if (IsLayerActive())
             ActionDispatcher.QueueUserInteractiveTask(() => MapLayerRepository.SaveComponents(WorkspaceManager.Instance.DB, componentList, MapLayer));
-        // AsParallel here too, so view models may be appended in a different order from
-        // componentList.
-        var vmComponents = componentList.AsParallel().Select(CreateComponentViewModel).ToList();
+        // Built in order on this thread too, so view models are appended in componentList's order.
+        var vmComponents = componentList.Select(CreateComponentViewModel).ToList();
 
         foreach (var vmComponent in vmComponents)
             ViewModelComponents.Add(vmComponent);
