@@ -119,9 +119,10 @@ public sealed class MapDrawingVisual : DrawingVisualComponentAsset
                             List<Point> points = new List<Point>();
                             foreach (var pathPoint in pathObj.Path)
                             {
-                                // Assumes every path point projects; a null result throws here,
-                                // unlike the corner check above.
-                                points.Add(mapPlotter.GeoToScreen(pathPoint.GetLongitude(), pathPoint.GetLatitude()).Value);
+                                // A path point that does not project is left out, as the corners
+                                // are checked above.
+                                if (mapPlotter.GeoToScreen(pathPoint.GetLongitude(), pathPoint.GetLatitude()) is Point screenPoint)
+                                    points.Add(screenPoint);
                             }
                             StreamGeometry geometry = new StreamGeometry();
                             if (points.Count > 0)
