@@ -396,8 +396,8 @@ namespace LorroZo.ViewModels
                 if (value != Model.TideStation)
                 {
                     // The command is pushed before the tide range is rebuilt because the range
-                    // reads Model.TideInfo, which the station change updates. As in the constructor, a
-                    // missing start time gives no range.
+                    // reads Model.TideInfo, which the station change updates. As in the
+                    // constructor, a missing start time gives no range.
                     UndoManager.Execute(new TideStationAssignment(Model, value));
                     TideControlViewModel.TideTimeRange = Model.StartTime == DateTimeOffset.MinValue ? null : Model.TideInfo == null ? null : new TideOffsetTimeRange(Model.TideInfo, Model.StartTime.AddHours(-1), Model.EndTime.AddHours(1));
                     OnPropertyChanged("SelectedTideStation");

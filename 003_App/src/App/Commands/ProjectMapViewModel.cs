@@ -506,8 +506,8 @@ namespace App.Commands
             Point3DCollection positionCollection;
             Int32Collection triangleCollection;
 
-            // If there is no grid, extent or usable cell, the previous surface stays in place, but _3DModel is
-            // still raised.
+            // If there is no grid, extent or usable cell, the previous surface stays in place, but
+            // _3DModel is still raised.
             if (TryBuildGeometry(dg, out positionCollection, out triangleCollection, ProjectViewModel.ShowExcludedAsLand))
             {
                 BuildSurfaceModel(positionCollection, triangleCollection);
